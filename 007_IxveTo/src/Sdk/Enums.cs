@@ -1,0 +1,80 @@
+using System.ComponentModel;
+
+namespace IxveTo.Sdk;
+
+/// <summary>
+/// Unsupported marks formats with no mapping; the wire ImageFormat has only 8- and 12-bit.
+/// </summary>
+public enum IxveToEnumImageFormat
+{
+    Raw_8,
+    Raw_12,
+    Raw_16,
+    Unsupported
+}
+
+/// <summary>
+/// The Description strings are the labels shown for the 1x, 2x and 4x gain levels.
+/// </summary>
+public enum IxveToEnumAnalogGain
+{
+    [Description("None")]
+    ag_1,
+    [Description("Low")]
+    ag_2,
+    [Description("High")]
+    ag_4,
+}
+
+public enum IxveToEnumSpeedMode
+{
+    /// <summary>
+    /// WaveformMode for IrisM and IrisMX cameras.
+    /// Not available on clustered cameras and cannot run IrisMA (high speed) and IrisM (low speed) simultaneously.
+    /// </summary>
+    [Description("IrisM")]
+    Low,
+    /// <summary>
+    /// High-speed mode for IrisM, IrisMX, and IrisMTC single-node cameras.
+    /// On clustered (sync/trigger node) cameras, this selects the QUAVIREX multi camera path.
+    /// </summary>
+    [Description("IrisMA")]
+    High
+}
+
+/// <summary>
+/// The Description strings are the labels for the binning modes, not their sizes.
+/// </summary>
+public enum IxveToEnumBinning
+{
+    [Description("Disabled")]
+    bin_None,
+    [Description("Enabled")]
+    bin_2X,
+    [Description("Enabled_4x")]
+    bin_4X
+}
+
+public enum IxveToEnumTimeUnit
+{
+    Second,
+    Minute,
+    Hour
+}
+
+/// <summary>
+/// Unknown is the default for GetMaxRecordingFrameCountAsync, which does not use the value.
+/// </summary>
+public enum IxveToEnumAcquisitionCategory
+{
+    Unknown,
+    Standard,
+    ShaftInsp,
+    HighResTmprl,
+    Strobe,
+    Trigger,
+    LongTerm,
+    ExtFrameSync,
+    Stereo,
+    Timer
+}

@@ -1,0 +1,19 @@
+using Microsoft.VisualC;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
+
+namespace FlyCapture2
+{
+	/// <summary>
+	/// Opaque 164-byte native block; only the Size must match.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential, Size = 164)]
+	[DebugInfoInPDB]
+	[MiscellaneousBits(65)]
+	[NativeCppClass]
+	internal struct ImageMetadata
+	{
+		private int _size;
+	}
+}

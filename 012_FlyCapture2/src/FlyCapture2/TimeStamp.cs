@@ -1,0 +1,19 @@
+using Microsoft.VisualC;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
+
+namespace FlyCapture2
+{
+	/// <summary>
+	/// Opaque 56-byte native block; the long field sets 8-byte alignment.
+	/// </summary>
+	[StructLayout(LayoutKind.Sequential, Size = 56)]
+	[DebugInfoInPDB]
+	[MiscellaneousBits(65)]
+	[NativeCppClass]
+	internal struct TimeStamp
+	{
+		private long seconds;
+	}
+}

@@ -1,0 +1,11 @@
+using System.Windows.Forms;
+using QUAVIREX.Licensing;
+using QUAVIREX.Modal.Structs;
+using DevExpress.XtraBars;
+using ImageAccess;
+using QUAVIREX.Common.UI.Events;
+using TaskType = QUAVIREX.Licensing.TaskType;
+
+namespace ModalAnalysis
+{
+}

@@ -1,0 +1,14 @@
+namespace QUAVIREX.Common
+{
+	/// <summary>
+	/// Values are implicit, so a new member belongs at the end.
+	/// </summary>
+	public enum enFeatureType
+	{
+		AllFeatures,
+		BestSingleCorner,
+		BestCorners,
+		HorizontalEdges,
+		VerticalEdges
+	}
+}

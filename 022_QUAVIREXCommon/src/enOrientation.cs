@@ -1,0 +1,11 @@
+namespace QUAVIREX.Common
+{
+    /// <summary>
+    /// Values are implicit, so a new member belongs at the end.
+    /// </summary>
+    public enum enOrientation
+    {
+        Horizontal,
+        Vertical
+    }
+}

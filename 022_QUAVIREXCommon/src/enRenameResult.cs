@@ -1,0 +1,18 @@
+using System.Runtime.Serialization;
+
+namespace QUAVIREX.Common
+{
+    /// <summary>
+    /// Success is 0 and therefore the default result.
+    /// </summary>
+    [DataContract]
+    public enum enRenameResult
+    {
+        [EnumMember]
+        Success,
+        [EnumMember]
+        FileAlreadyExists,
+        [EnumMember]
+        FileAlreadyOpen
+    }
+}

@@ -1,0 +1,13 @@
+namespace QUAVIREX.Common
+{
+	/// <summary>
+	/// Values are implicit, so a new member belongs at the end.
+	/// </summary>
+	public enum enReturnSamples
+	{
+		Single,
+		Latest,
+		All,
+		AllButLatest
+	}
+}

@@ -1,0 +1,11 @@
+namespace QUAVIREX.Common
+{
+    /// <summary>
+    /// Left is 0, the default value.
+    /// </summary>
+    public enum enStereoChannel
+    {
+        Left,
+        Right
+    }
+}

@@ -1,0 +1,18 @@
+using System.Runtime.Serialization;
+
+namespace QUAVIREX.Common
+{
+    /// <summary>
+    /// Values are implicit, so a new unit belongs at the end.
+    /// </summary>
+    [DataContract]
+    public enum enTimeUnit
+    {
+        [EnumMember]
+        Second,
+        [EnumMember]
+        Minute,
+        [EnumMember]
+        Hour
+    }
+}

@@ -1,0 +1,11 @@
+namespace QUAVIREX.Common
+{
+	/// <summary>
+	/// Hann is 0, the default value.
+	/// </summary>
+	public enum enWindowType
+	{
+		Hann,
+		Other,
+	}
+}

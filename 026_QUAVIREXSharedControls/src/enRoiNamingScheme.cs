@@ -1,0 +1,8 @@
+namespace QUAVIREX.Shared.Controls
+{
+    public enum enRoiNamingScheme
+    {
+        Number,
+        Letter,
+    }
+}

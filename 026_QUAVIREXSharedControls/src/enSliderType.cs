@@ -1,0 +1,11 @@
+namespace QUAVIREX.Shared.Controls
+{
+    public enum enSliderType
+    {
+        /// <summary>
+        /// Standard is 0, the default for an unset field of this type.
+        /// </summary>
+        Standard,
+        DoubleRegion,
+    }
+}
