@@ -1,0 +1,31 @@
+#!/usr/bin/env bash
+# Builds everything (native/, stubs/, the 27 parts) and runs every test assembly under Mono.
+# Prints the closing line "N passed, N failed" summed over all test assemblies; exits non-zero when a test fails.
+set -euo pipefail
+cd "$(dirname "$0")"
+export userprofile="$HOME" USERPROFILE="$HOME" MONO_IOMAP=all
+
+# The product's own native libraries (and the native stand-ins) into native/build/lib.
+for dir in native/*/ stubs/*/; do
+  [ -f "$dir/CMakeLists.txt" ] || continue
+  name=$(basename "$dir")
+  cmake -S "$dir" -B "native/build/$name" -DCMAKE_BUILD_TYPE=Release -DCMAKE_LIBRARY_OUTPUT_DIRECTORY="$PWD/native/build/lib" >/dev/null
+  cmake --build "native/build/$name" -j"$(nproc)" >/dev/null
+done
+
+dotnet build QUAVIREX.slnx -nologo -v:q -clp:NoSummary -m
+
+runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
+passed=0; failed=0; status=0
+for dll in tests/*/bin/Debug/*.Tests.dll; do
+  [ -f "$dll" ] || continue
+  out=$(xvfb-run -a mono "$runner" "$dll" -nologo -noshadow -parallel none 2>&1) || status=1
+  echo "$out" | grep -E '^\s*\[FAIL\]|Total:' || true
+  line=$(echo "$out" | grep -E 'Total: [0-9]+' | tail -1)
+  if [ -z "$line" ]; then echo "$out" | tail -20; failed=$((failed + 1)); status=1; continue; fi
+  t=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/'); e=$(echo "$line" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
+  f=$(echo "$line" | sed -E 's/.*Failed: ([0-9]+).*/\1/'); s=$(echo "$line" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')
+  passed=$((passed + t - f - s)); failed=$((failed + f + e))
+done
+echo "$passed passed, $failed failed"
+[ "$failed" -eq 0 ] && [ "$status" -eq 0 ]
