@@ -34,7 +34,7 @@ namespace LorraRex
 
                 using (var rijndaelManaged = new RijndaelManaged())
                 {
-                    using (var encryptor = rijndaelManaged.CreateEncryptor(Convert.FromBase64String(ENCRYPTION_KEY), Convert.FromBase64String(ENCRYPTION_VECTOR)))
+                    using (var encryptor = rijndaelManaged.CreateEncryptor(System.Convert.FromBase64String(ENCRYPTION_KEY), System.Convert.FromBase64String(ENCRYPTION_VECTOR)))
                     {
                         using (var memoryStream = new MemoryStream())
                         {
@@ -42,7 +42,7 @@ namespace LorraRex
                             {
                                 cryptoStream.Write(clearData, 0, clearData.Length);
                                 cryptoStream.FlushFinalBlock();
-                                encrypted = Convert.ToBase64String(memoryStream.ToArray());
+                                encrypted = System.Convert.ToBase64String(memoryStream.ToArray());
                             }
                         }
                     }
@@ -70,11 +70,11 @@ namespace LorraRex
             string decrypted;
             try
             {
-                var encryptedData = Convert.FromBase64String(data);
+                var encryptedData = System.Convert.FromBase64String(data);
 
                 using (var rijndaelManaged = new RijndaelManaged())
                 {
-                    using (var decryptor = rijndaelManaged.CreateDecryptor(Convert.FromBase64String(ENCRYPTION_KEY), Convert.FromBase64String(ENCRYPTION_VECTOR)))
+                    using (var decryptor = rijndaelManaged.CreateDecryptor(System.Convert.FromBase64String(ENCRYPTION_KEY), System.Convert.FromBase64String(ENCRYPTION_VECTOR)))
                     {
                         using (var memoryStream = new MemoryStream(encryptedData))
                         {
