@@ -181,7 +181,7 @@ namespace ImageAccess
             {
                 // 8-bit samples are widened into 16-bit words so both depths produce the same
                 // image type.
-                formattedWords = ConvertImageData.ConvertBytesEightToWordsSixteen(width: (ushort)adjusted_width, height: (ushort)roiSize.Height, bytes: capBytes);
+                formattedWords = ConvertImageData.ConvertBytesEightToWordsSixteen(width: (ushort)adjusted_width, height: (ushort)roiSize.Height, bytesEight: capBytes);
             }
             else if (bpp == 12)
             {
