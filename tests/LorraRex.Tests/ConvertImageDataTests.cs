@@ -12,7 +12,7 @@ namespace LorraRex.Tests
 
             // 3 pixels in 5 bytes: p0 high byte, p1|p0 low nibbles, p1 high byte, then the odd p2.
             byte[] twelve = ConvertImageData.ConvertWordsSixteenToBytesTwelve(3, 1, words);
-            Assert.Equal(new byte[] { 0xAB, 0x3C, 0x12, 0xFF, 0x0F }, twelve);
+            Assert.Equal(new byte[] { 0xAB, 0xC3, 0x12, 0xFF, 0xF0 }, twelve);
 
             Assert.Equal(words, ConvertImageData.ConvertBytesTwelveToWordsSixteen(width: 3, height: 1, bytesTwelve: twelve));
             Assert.Equal(new byte[] { 0xAB, 0x12, 0xFF }, ConvertImageData.ConvertBytesTwelveToBytesEight(3, 1, twelve));

@@ -4,8 +4,8 @@ namespace LorraRex.Convert
 {
     /// <summary>
     /// Managed pixel-format conversions between the recording formats, plus Unix-time helpers.
-    /// "Twelve" is packed 12-bit, two pixels in three bytes (PointGrey/GigE Mono12Packed):
-    /// byte0 = p0 bits 11..4, byte1 = p1 bits 3..0 in the high nibble and p0 bits 3..0 in the low
+    /// "Twelve" is packed 12-bit, two pixels in three bytes, as the recordings hold it (see 026 RotationUtility):
+    /// byte0 = p0 bits 11..4, byte1 = p0 bits 3..0 in the high nibble and p1 bits 3..0 in the low
     /// nibble, byte2 = p1 bits 11..4. "Sixteen" holds those 12-bit values in 16-bit words
     /// (0..4095; as bytes, little-endian), and "Eight" is one byte per pixel, so 8 bits is 12 bits
     /// shifted by 4 each way, as ConvertBayerImageData scales. Thresholds are on the 12-bit scale
@@ -190,9 +190,9 @@ namespace LorraRex.Convert
             int k = (i >> 1) * 3;
             if ((i & 1) == 0)
             {
-                return (bytesTwelve[k] << 4) | (bytesTwelve[k + 1] & 0x0F);
+                return (bytesTwelve[k] << 4) | (bytesTwelve[k + 1] >> 4);
             }
-            return (bytesTwelve[k + 2] << 4) | (bytesTwelve[k + 1] >> 4);
+            return (bytesTwelve[k + 2] << 4) | (bytesTwelve[k + 1] & 0x0F);
         }
 
         /// <summary>
@@ -238,7 +238,7 @@ namespace LorraRex.Convert
                 int p0 = Math.Min((int)wordsSixteen[i], ThresholdMapping.THRESHOLD_MAX);
                 int p1 = i + 1 < count ? Math.Min((int)wordsSixteen[i + 1], ThresholdMapping.THRESHOLD_MAX) : 0;
                 bytesTwelve[k] = (byte)(p0 >> 4);
-                bytesTwelve[k + 1] = (byte)(((p1 & 0x0F) << 4) | (p0 & 0x0F));
+                bytesTwelve[k + 1] = (byte)(((p0 & 0x0F) << 4) | (p1 & 0x0F));
                 if (i + 1 < count)
                 {
                     bytesTwelve[k + 2] = (byte)(p1 >> 4);
