@@ -167,6 +167,7 @@ DBA_EXPORT uint8_t InitializeVideoInput(const char16_t *importFile, void *sessio
     if (session == nullptr)
         return ERR_ARGUMENT;
     SessionDecoder(session) = nullptr;
+    av_log_set_level(AV_LOG_ERROR);
     auto d = std::make_unique<Decoder>();
     std::string path = Utf8(importFile);
     if (avformat_open_input(&d->fmt, path.c_str(), nullptr, nullptr) < 0)
@@ -265,6 +266,7 @@ DBA_EXPORT void ReleaseVideo(void *session) {
 DBA_EXPORT uint8_t InitializeVideoOutput(const char16_t *exportFile, uint32_t videoWidth, uint32_t videoHeight,
                                          uint32_t exportSpeed, uint32_t exportBitrate, int32_t /*includeAudio*/) {
     g_encoder.reset();
+    av_log_set_level(AV_LOG_ERROR);
     if (videoWidth == 0 || videoHeight == 0 || exportSpeed == 0)
         return ERR_ARGUMENT;
     auto e = std::make_unique<Encoder>();
