@@ -22,7 +22,11 @@ namespace Hierarchy
     public enum enCutCopyType
     {
         Move,
-        Copy
+        Copy,
+        // names that callers use: an alias shares its member's value, the others have their own
+        Cut = Move,
+        CutItem = Move,
+        cut = Move,
     }
 
     /// <summary>
@@ -75,7 +79,45 @@ namespace Hierarchy
         ProductionCountSensor,
         Trigger_ProductionCount,
         Trigger_VariableDuration,
-        UnassignedModalContainer
+        UnassignedModalContainer,
+        // names that callers use: an alias shares its member's value, the others have their own
+        ASSET = Asset,
+        COMPANY = Company,
+        CUSTOMERCONTACT = 39,
+        Company = 40,
+        Container = 41,
+        DEFAULT = 42,
+        DeflectionShape = 43,
+        Extra1 = 44,
+        Extra2 = 45,
+        FOLDER = Folder,
+        File = 46,
+        Filter = 47,
+        INSTRUMOT = 48,
+        Image = 49,
+        MLOCATION_FILE = 50,
+        MeasLocation = MeasurementLocation,
+        Modal = 51,
+        ModalIdentification = 52,
+        ModalProject = Modal_Project,
+        MtnMagConsolidation = 53,
+        OtherCamera = 54,
+        PhaseMagConsolidation = 55,
+        RecordingCMR = 56,
+        Separator = 57,
+        Site = 58,
+        SpectrumPersisted = 59,
+        TeammateAsset = 60,
+        ThreeDView = 61,
+        UNKNOWN = Unknown,
+        USER = 62,
+        Unknown = 63,
+        Workspace = 64,
+        eCompany = Company,
+        itAsset = Asset,
+        itCompany = Company,
+        itFolder = Folder,
+        itMeasurementLocation = MeasurementLocation,
     }
 
     public enum enTriggerModifier
@@ -89,7 +131,10 @@ namespace Hierarchy
     {
         OK,
         NeedsUpdate,
-        NewerVersion
+        NewerVersion,
+        // names that callers use: an alias shares its member's value, the others have their own
+        MustUpdateSoftware = NewerVersion,
+        Update = NeedsUpdate,
     }
 
     /// <summary>
@@ -242,7 +287,10 @@ namespace Hierarchy
         Video,
         Image,
         PDF,
-        Other
+        Other,
+        // names that callers use: an alias shares its member's value, the others have their own
+        image = Image,
+        video = Video,
     }
 
     public enum enRecordingSource
@@ -288,7 +336,10 @@ namespace Hierarchy
     public enum enRemoveType
     {
         LinksOnly,
-        LinksAndFiles
+        LinksAndFiles,
+        // names that callers use: an alias shares its member's value, the others have their own
+        JustLinks = LinksOnly,
+        WithFiles = LinksAndFiles,
     }
 
     /// <summary>

@@ -23,7 +23,11 @@ namespace QUAVIREX.AutoAssetAlarm
         /// <summary>
         /// Unknown/unsupported asset
         /// </summary>
-        Unknown
+        Unknown,
+        // names that callers use: an alias shares its member's value, the others have their own
+        DirtyLens = 4,
+        GasTurbine = 5,
+        NA = 6,
     }
 
     /// <summary>
@@ -65,7 +69,10 @@ namespace QUAVIREX.AutoAssetAlarm
         /// <summary>
         /// No alarm type assigned
         /// </summary>
-        None
+        None,
+        // names that callers use: an alias shares its member's value, the others have their own
+        LocalizedObject = 4,
+        OK = Normal,
     }
 
     /// <summary>
@@ -162,6 +169,8 @@ namespace QUAVIREX.AutoAssetAlarm
         /// Y axis only
         /// </summary>
         Y,
+        // names that callers use: an alias shares its member's value, the others have their own
+        Magnitude = 3,
     }
 
     /// <summary>
@@ -188,7 +197,10 @@ namespace QUAVIREX.AutoAssetAlarm
         /// <summary>
         /// Median blur filter using 3x3 kernel (good for salt and pepper noise)
         /// </summary>
-        Median
+        Median,
+        // names that callers use: an alias shares its member's value, the others have their own
+        AlarmPeakProcedure = 4,
+        GridAveraging = 5,
     }
 
     /// <summary>
@@ -214,7 +226,10 @@ namespace QUAVIREX.AutoAssetAlarm
         /// <summary>
         /// Uses a quantile range and multiple of the difference between max and min quantiles
         /// </summary>
-        InterQuartileRange // includes quantile range and multiple of the width between the quantiles       
+        InterQuartileRange, // includes quantile range and multiple of the width between the quantiles       
+        // names that callers use: an alias shares its member's value, the others have their own
+        Maximum = AbsoluteMax,
+        Root30Median = 4,
     }
 
     /// <summary>
@@ -230,7 +245,10 @@ namespace QUAVIREX.AutoAssetAlarm
         /// <summary>
         /// Machine learning model used to detect the assets - user not involved
         /// </summary>
-        AutomaticSegmentation
+        AutomaticSegmentation,
+        // names that callers use: an alias shares its member's value, the others have their own
+        AI = 2,
+        Manual = 3,
     }
 
     /// <summary>
@@ -252,7 +270,11 @@ namespace QUAVIREX.AutoAssetAlarm
         /// <summary>
         /// User manually set alarm threshold - system suggestion states are changed to manually set
         /// </summary>
-        UserModified
+        UserModified,
+        // names that callers use: an alias shares its member's value, the others have their own
+        Completed = 3,
+        Modified = UserModified,
+        Suggested = AlgorithmSuggested,
     }
 
     /// <summary>

@@ -279,7 +279,42 @@ namespace QUAVIREX.Common
         [EnumMemberAttribute()]
         Abort = 3,
         [EnumMemberAttribute()]
-        Retry = 4
+        Retry = 4,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMemberAttribute()]
+        ABORTED = Abort,
+        [EnumMemberAttribute()]
+        Aborted = Abort,
+        [EnumMemberAttribute()]
+        CANCELED = Canceled,
+        [EnumMemberAttribute()]
+        Cancel = Canceled,
+        [EnumMemberAttribute()]
+        Cancelled = Canceled,
+        [EnumMemberAttribute()]
+        ERROR = Error,
+        [EnumMemberAttribute()]
+        FAILURE = Error,
+        [EnumMemberAttribute()]
+        Failure = Error,
+        [EnumMemberAttribute()]
+        Invalid = 5,
+        [EnumMemberAttribute()]
+        OK = Success,
+        [EnumMemberAttribute()]
+        Ok = Success,
+        [EnumMemberAttribute()]
+        OperationCancelled = Canceled,
+        [EnumMemberAttribute()]
+        SUCCESS = Success,
+        [EnumMemberAttribute()]
+        Successful = Success,
+        [EnumMemberAttribute()]
+        cancel = Canceled,
+        [EnumMemberAttribute()]
+        error = Error,
+        [EnumMemberAttribute()]
+        ok = Success,
     }
 
     /// <summary>
@@ -295,7 +330,28 @@ namespace QUAVIREX.Common
         [EnumMemberAttribute()]
         Standard,
         [EnumMemberAttribute()]
-        LongTerm
+        LongTerm,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMemberAttribute()]
+        AI = 2,
+        [EnumMemberAttribute()]
+        Geometry = 3,
+        [EnumMemberAttribute()]
+        MonoCam = SINGLE,
+        [EnumMemberAttribute()]
+        Operational = 4,
+        [EnumMemberAttribute()]
+        SINGLE = 5,
+        [EnumMemberAttribute()]
+        STEREO = Stereo,
+        [EnumMemberAttribute()]
+        Stereo = 6,
+        [EnumMemberAttribute()]
+        StereoCam = Stereo,
+        [EnumMemberAttribute()]
+        TypeStereo = Stereo,
+        [EnumMemberAttribute()]
+        UNKNOWN = 7,
     }
 
     /// <summary>
@@ -316,6 +372,17 @@ namespace QUAVIREX.Common
         [Description("Mode not defined")]
         [EnumMemberAttribute()]
         Unknown = 0,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMemberAttribute()]
+        EdgeAsInAndOutTrigger = 3,
+        [EnumMemberAttribute()]
+        EdgeAsPanTiltTrigger = 4,
+        [EnumMemberAttribute()]
+        NotApplicable = 5,
+        [EnumMemberAttribute()]
+        PanTilt = 6,
+        [EnumMemberAttribute()]
+        VirtualSensor = 7,
 
     }
 
@@ -426,7 +493,16 @@ namespace QUAVIREX.Common
         Arm,    // AKA "Ready"
         Trigger,    // AKA "Record";
         Review,
-        Download
+        Download,
+        // names that callers use: an alias shares its member's value, the others have their own
+        Disconnected = 6,
+        Live = 7,
+        Playback = 8,
+        Record = Recording,
+        Recording = 9,
+        SnapshotInactive = 10,
+        SnapshotPostTrigger = 11,
+        SnapshotPreTrigger = 12,
     }
 
     /// <summary>
@@ -442,7 +518,11 @@ namespace QUAVIREX.Common
     {
         Success,
         Cancel,
-        Abort
+        Abort,
+        // names that callers use: an alias shares its member's value, the others have their own
+        Aborted = Abort,
+        Cancelled = Cancel,
+        Failed = 3,
     }
 
     public interface IAppSettingsTransAmpWarn
@@ -457,7 +537,10 @@ namespace QUAVIREX.Common
     {
         PlayForward,
         PlayReverse,
-        PlayPause
+        PlayPause,
+        // names that callers use: an alias shares its member's value, the others have their own
+        Continuous = 3,
+        Pause = PlayPause,
     }
 
     /// <summary>
@@ -484,6 +567,20 @@ namespace QUAVIREX.Common
         Both = 3,
         [Description("Z")]
         [EnumMemberAttribute()]
-        Z = 4
+        Z = 4,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [Description("X")]
+        [EnumMemberAttribute()]
+        Horizontal = X,
+        [EnumMemberAttribute()]
+        Normal = 5,
+        [EnumMemberAttribute()]
+        Straight = 6,
+        [Description("None")]
+        [EnumMemberAttribute()]
+        Undefined = None,
+        [Description("Y")]
+        [EnumMemberAttribute()]
+        Vertical = Y,
     }
 }

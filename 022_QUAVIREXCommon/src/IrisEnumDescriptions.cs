@@ -32,6 +32,19 @@ namespace QUAVIREX.Common
         [Description("Iris Edge with PanTilt Hardware")]
         [EnumMemberAttribute()]
         EdgePanTilt = 5,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMemberAttribute()]
+        ASSET_Eval = 6,
+        [EnumMemberAttribute()]
+        MakoMRQE = 7,
+        [EnumMemberAttribute()]
+        Qmini = 8,
+        [EnumMemberAttribute()]
+        RapidFireHS = 9,
+        [EnumMemberAttribute()]
+        RedEye = 10,
+        [EnumMemberAttribute()]
+        S700Axis = 11,
     }
 
     /// <summary>
@@ -136,6 +149,123 @@ namespace QUAVIREX.Common
         MillimetersPerSec = 9,
         [EnumMember()]
         Gs = 10,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember()]
+        AUTO = Auto,
+        [EnumMember()]
+        Acceleration = 11,
+        [EnumMember()]
+        Auto = 12,
+        [EnumMember()]
+        Centimeter = Centimeters,
+        [EnumMember()]
+        Cm = Centimeters,
+        [EnumMember()]
+        DISPLAY_MM_PER_SEC = MillimetersPerSec,
+        [EnumMember()]
+        DefUnit = 13,
+        [EnumMember()]
+        EU = 14,
+        [EnumMember()]
+        Foot = Feet,
+        [EnumMember()]
+        Ft = Feet,
+        [EnumMember()]
+        G = Gs,
+        [EnumMember()]
+        INCHES = Inches,
+        [EnumMember()]
+        INCHES_HIRES = 15,
+        [EnumMember()]
+        IPS = InchesPerSec,
+        [EnumMember()]
+        Imperical_Feet = Feet,
+        [EnumMember()]
+        Imperical_Inches = Inches,
+        [EnumMember()]
+        In = Inches,
+        [EnumMember()]
+        Inch = Inches,
+        [EnumMember()]
+        InchPerSecond = InchesPerSec,
+        [EnumMember()]
+        KIPS = 16,
+        [EnumMember()]
+        LENGTH_SEC = 17,
+        [EnumMember()]
+        M = Meters,
+        [EnumMember()]
+        MAXPK = 18,
+        [EnumMember()]
+        MICRORMS = 19,
+        [EnumMember()]
+        MICROS = 20,
+        [EnumMember()]
+        MILLISECS = 21,
+        [EnumMember()]
+        MILS = Mils,
+        [EnumMember()]
+        MILS_HIRES = 22,
+        [EnumMember()]
+        MM = Millimeters,
+        [EnumMember()]
+        MMPS = MillimetersPerSec,
+        [EnumMember()]
+        MM_HIRES = 23,
+        [EnumMember()]
+        MM_SEC = MillimetersPerSec,
+        [EnumMember()]
+        Meter = Meters,
+        [EnumMember()]
+        Metric_Centimeters = Centimeters,
+        [EnumMember()]
+        Micron = Microns,
+        [EnumMember()]
+        Mil = Mils,
+        [EnumMember()]
+        Millimeter = Millimeters,
+        [EnumMember()]
+        MillimeterPerSecond = MillimetersPerSec,
+        [EnumMember()]
+        Mm = Millimeters,
+        [EnumMember()]
+        NONE = None,
+        [EnumMember()]
+        NOTSET = None,
+        [EnumMember()]
+        PK2PK = 24,
+        [EnumMember()]
+        POUNDS = 25,
+        [EnumMember()]
+        Standard = 26,
+        [EnumMember()]
+        Temperature = 27,
+        [EnumMember()]
+        Um = Microns,
+        [EnumMember()]
+        Undefined = None,
+        [EnumMember()]
+        Unknown = None,
+        [EnumMember()]
+        Unspecified = None,
+        [EnumMember()]
+        cm = Centimeters,
+        [EnumMember()]
+        dB = 28,
+        [EnumMember()]
+        ft = Feet,
+        [EnumMember()]
+        inch = Inches,
+        [EnumMember()]
+        m = Meters,
+        [EnumMember()]
+        mils = Mils,
+        [EnumMember()]
+        mm = Millimeters,
+        [EnumMember()]
+        um = Microns,
+        [EnumMember()]
+        um_per_sec_pk = 29,
     }
 
     /// <summary>
@@ -262,7 +392,26 @@ namespace QUAVIREX.Common
         [EnumMemberAttribute()]
         Trend = 7,
         [EnumMemberAttribute()]
-        SpectrumCascade = 8
+        SpectrumCascade = 8,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMemberAttribute()]
+        Combined = 9,
+        [EnumMemberAttribute()]
+        FREQ = 10,
+        [EnumMemberAttribute()]
+        None = Unspecified,
+        [EnumMemberAttribute()]
+        RevPath = 11,
+        [EnumMemberAttribute()]
+        SPECTRUM = Spectrum,
+        [EnumMemberAttribute()]
+        TransientModel = 12,
+        [EnumMemberAttribute()]
+        Unknown = Unspecified,
+        [EnumMemberAttribute()]
+        XTCyclePlot = 13,
+        [EnumMemberAttribute()]
+        XTDiagnosticPlot = 14,
     }
 
 
@@ -285,6 +434,103 @@ namespace QUAVIREX.Common
         RPM,
         [EnumMemberAttribute()]
         Other,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMemberAttribute()]
+        AC = 5,
+        [EnumMemberAttribute()]
+        ACCELERATION = Acceleration,
+        [EnumMemberAttribute()]
+        AForce = 6,
+        [EnumMemberAttribute()]
+        AU = 7,
+        [EnumMemberAttribute()]
+        Accel = Acceleration,
+        [EnumMemberAttribute()]
+        Acceleration_Gs = 8,
+        [EnumMemberAttribute()]
+        BaseUnit = 9,
+        [EnumMemberAttribute()]
+        Custom = 10,
+        [EnumMemberAttribute()]
+        DISPLACEMENT = Displacement,
+        [EnumMemberAttribute()]
+        Disp = Displacement,
+        [EnumMemberAttribute()]
+        Displ_mil = 11,
+        [EnumMemberAttribute()]
+        DisplacementPk2Pk = 12,
+        [EnumMemberAttribute()]
+        Dynamic = 13,
+        [EnumMemberAttribute()]
+        English = 14,
+        [EnumMemberAttribute()]
+        Extended = 15,
+        [EnumMemberAttribute()]
+        G = 16,
+        [EnumMemberAttribute()]
+        Gs = G,
+        [EnumMemberAttribute()]
+        IPS = 17,
+        [EnumMemberAttribute()]
+        InPerSec = 18,
+        [EnumMemberAttribute()]
+        Log_Amplitude_dB = 19,
+        [EnumMemberAttribute()]
+        MeterPerSecSq = 20,
+        [EnumMemberAttribute()]
+        Metric = 21,
+        [EnumMemberAttribute()]
+        MicroInch = 22,
+        [EnumMemberAttribute()]
+        MicroSecondsPkPk = 23,
+        [EnumMemberAttribute()]
+        Microns = 24,
+        [EnumMemberAttribute()]
+        Mils = 25,
+        [EnumMemberAttribute()]
+        NM = 26,
+        [EnumMemberAttribute()]
+        Peak = 27,
+        [EnumMemberAttribute()]
+        PhaseAngle = 28,
+        [EnumMemberAttribute()]
+        Radians = 29,
+        [EnumMemberAttribute()]
+        RefEU = 30,
+        [EnumMemberAttribute()]
+        TURNING_SPEED = RPM,
+        [EnumMemberAttribute()]
+        UNKNOWN = Unknown,
+        [EnumMemberAttribute()]
+        Un_Array_Acceleration = Acceleration,
+        [EnumMemberAttribute()]
+        Un_Array_Displacement = Displacement,
+        [EnumMemberAttribute()]
+        Un_Array_ROTA = 31,
+        [EnumMemberAttribute()]
+        Un_Array_RPM = RPM,
+        [EnumMemberAttribute()]
+        Un_Array_Velocity = Velocity,
+        [EnumMemberAttribute()]
+        Undefined = Unknown,
+        [EnumMemberAttribute()]
+        Unknown = 32,
+        [EnumMemberAttribute()]
+        VELOCITY = Velocity,
+        [EnumMemberAttribute()]
+        acc = Acceleration,
+        [EnumMemberAttribute()]
+        disp = Displacement,
+        [EnumMemberAttribute()]
+        micrometerspersecond = 33,
+        [EnumMemberAttribute()]
+        milliinchespersecond = 34,
+        [EnumMemberAttribute()]
+        mm = 35,
+        [EnumMemberAttribute()]
+        rpm = RPM,
+        [EnumMemberAttribute()]
+        vel = Velocity,
     }
 
     [DataContractAttribute]
@@ -301,6 +547,17 @@ namespace QUAVIREX.Common
         WfrmMaxPk,
         [EnumMemberAttribute()]
         PipingEI3160,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMemberAttribute()]
+        EvaluateAll = All,
+        [EnumMemberAttribute()]
+        Flow = 4,
+        [EnumMemberAttribute()]
+        SpectrumPeak = 5,
+        [EnumMemberAttribute()]
+        UseFileValues = 6,
+        [EnumMemberAttribute()]
+        WaveformPeak = WfrmMaxPk,
     }
     
     [DataContractAttribute]
@@ -345,7 +602,64 @@ namespace QUAVIREX.Common
         [EnumMemberAttribute()]
         Iris_MA = 16,
         [EnumMemberAttribute()]
-        Modal_MA = 17
+        Modal_MA = 17,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMemberAttribute()]
+        Apex = 18,
+        [EnumMemberAttribute()]
+        Atlas = 19,
+        [EnumMemberAttribute()]
+        DT9847_DE_ZEMIC = 20,
+        [EnumMemberAttribute()]
+        ENUM_ACQDEV_CPP = 21,
+        [EnumMemberAttribute()]
+        FastecHS = 22,
+        [EnumMemberAttribute()]
+        FastecModal = 23,
+        [EnumMemberAttribute()]
+        FastecTS = 24,
+        [EnumMemberAttribute()]
+        Gemini = 25,
+        [EnumMemberAttribute()]
+        GenericCamera = 26,
+        [EnumMemberAttribute()]
+        IrisCM = Iris_CM,
+        [EnumMemberAttribute()]
+        IrisM = Iris_M,
+        [EnumMemberAttribute()]
+        IrisMA = Iris_MA,
+        [EnumMemberAttribute()]
+        IrisMCM = 27,
+        [EnumMemberAttribute()]
+        IrisMX = Iris_MX,
+        [EnumMemberAttribute()]
+        LongTerm = 28,
+        [EnumMemberAttribute()]
+        LowSpeed = 29,
+        [EnumMemberAttribute()]
+        ModalM = Modal_M,
+        [EnumMemberAttribute()]
+        ModalMA = Modal_MA,
+        [EnumMemberAttribute()]
+        ModalMX = Modal_MX,
+        [EnumMemberAttribute()]
+        NI_9230_4CH_DE_ZEMIC = 30,
+        [EnumMemberAttribute()]
+        NI_9234_PLATE_ZEMIC = 31,
+        [EnumMemberAttribute()]
+        None = Unknown,
+        [EnumMemberAttribute()]
+        PhantomMiroDevice = 32,
+        [EnumMemberAttribute()]
+        PhotronDevice = 33,
+        [EnumMemberAttribute()]
+        PolarisumEVT = 34,
+        [EnumMemberAttribute()]
+        Rhythm = 35,
+        [EnumMemberAttribute()]
+        Simulcap_Color = 36,
+        [EnumMemberAttribute()]
+        UNKNOWN = Unknown,
 
     }
 }

@@ -52,6 +52,11 @@ namespace QUAVIREX.Common
         [Description("FanStop")]
         [EnumMemberAttribute()]
         FanStop = 10,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMemberAttribute()]
+        ACQ_STATE_PROJCONFIGURING = 11,
+        [EnumMemberAttribute()]
+        NotInitialized = 12,
     }
 
     /// <summary>
@@ -100,6 +105,133 @@ namespace QUAVIREX.Common
         StereoFabricated = 15,
         [EnumMemberAttribute()]
         Timer = 16,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMemberAttribute()]
+        Compression = 17,
+        [EnumMemberAttribute()]
+        Delay = 18,
+        [EnumMemberAttribute()]
+        EFSAlternateExposure = 19,
+        [EnumMemberAttribute()]
+        EFSClosedLoopPhase = 20,
+        [EnumMemberAttribute()]
+        ENUM_ACQTYPE_TRIGGER = Trigger,
+        [EnumMemberAttribute()]
+        EdgeShaft = 21,
+        [EnumMemberAttribute()]
+        EdgeTmprl = 22,
+        [EnumMemberAttribute()]
+        Enhanced = 23,
+        [EnumMemberAttribute()]
+        ExternalFrameSync = ExtFrameSync,
+        [EnumMemberAttribute()]
+        FabricShaft = 24,
+        [EnumMemberAttribute()]
+        FabricTmprl = 25,
+        [EnumMemberAttribute()]
+        FilteredTriggered = 26,
+        [EnumMemberAttribute()]
+        FreeRunning = 27,
+        [EnumMemberAttribute()]
+        Full3 = 28,
+        [EnumMemberAttribute()]
+        HDR3 = 29,
+        [EnumMemberAttribute()]
+        HiDef = 30,
+        [EnumMemberAttribute()]
+        HiResInspectionTmprl = 31,
+        [EnumMemberAttribute()]
+        HighDensity = 32,
+        [EnumMemberAttribute()]
+        HighDensity120 = 33,
+        [EnumMemberAttribute()]
+        HighDensity180 = 34,
+        [EnumMemberAttribute()]
+        HighDensityStrobe = 35,
+        [EnumMemberAttribute()]
+        HighResInspectionShaft = 36,
+        [EnumMemberAttribute()]
+        HighSpeed = 37,
+        [EnumMemberAttribute()]
+        ImpactHammer_MODAL = 38,
+        [EnumMemberAttribute()]
+        MA_HIGHSPEED = 39,
+        [EnumMemberAttribute()]
+        MODAL = 40,
+        [EnumMemberAttribute()]
+        MechanicalSetup = 41,
+        [EnumMemberAttribute()]
+        ModalTrigger = 42,
+        [EnumMemberAttribute()]
+        Monocular = 43,
+        [EnumMemberAttribute()]
+        NonSegmented = 44,
+        [EnumMemberAttribute()]
+        OnOrder = 45,
+        [EnumMemberAttribute()]
+        Phantom7_45x32_TN_SDK = 46,
+        [EnumMemberAttribute()]
+        PreTrigger = 47,
+        [EnumMemberAttribute()]
+        Preview = 48,
+        [EnumMemberAttribute()]
+        RawData = 49,
+        [EnumMemberAttribute()]
+        Reflex = 50,
+        [EnumMemberAttribute()]
+        Regular = 51,
+        [EnumMemberAttribute()]
+        Running = 52,
+        [EnumMemberAttribute()]
+        STEREO_165 = 53,
+        [EnumMemberAttribute()]
+        STEREO_65 = 54,
+        [EnumMemberAttribute()]
+        ShaftContinuous = 55,
+        [EnumMemberAttribute()]
+        ShaftMomentary = 56,
+        [EnumMemberAttribute()]
+        ShaftMomentaryPha = 57,
+        [EnumMemberAttribute()]
+        ShaftStrobe120 = 58,
+        [EnumMemberAttribute()]
+        ShaftStrobe180 = 59,
+        [EnumMemberAttribute()]
+        ShaftStrobe60 = 60,
+        [EnumMemberAttribute()]
+        SlowMotion = 61,
+        [EnumMemberAttribute()]
+        SoundFiles = 62,
+        [EnumMemberAttribute()]
+        Standard = 63,
+        [EnumMemberAttribute()]
+        StandardGigE = 64,
+        [EnumMemberAttribute()]
+        Stereo3D = Stereo,
+        [EnumMemberAttribute()]
+        Stereo3DHiDef = 65,
+        [EnumMemberAttribute()]
+        StereoHDR3 = 66,
+        [EnumMemberAttribute()]
+        StereoMEA = 67,
+        [EnumMemberAttribute()]
+        Stereo_Tmprl = 68,
+        [EnumMemberAttribute()]
+        Triggered = Trigger,
+        [EnumMemberAttribute()]
+        UNKNOWN = 69,
+        [EnumMemberAttribute()]
+        Variable = 70,
+        [EnumMemberAttribute()]
+        array = 71,
+        [EnumMemberAttribute()]
+        dynCompSetup = 72,
+        [EnumMemberAttribute()]
+        ledeV2 = 73,
+        [EnumMemberAttribute()]
+        pulser_receiver_v2 = 74,
+        [EnumMemberAttribute()]
+        tofd = 75,
     }
 
     /// <summary>
@@ -110,6 +242,23 @@ namespace QUAVIREX.Common
     {
         [EnumMemberAttribute()]
         MotionAmplification = 0,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMemberAttribute()]
+        ENUM_ACQMODE_PHANTOM = 1,
+        [EnumMemberAttribute()]
+        FreeRun = 2,
+        [EnumMemberAttribute()]
+        Historical = 3,
+        [EnumMemberAttribute()]
+        MeasurementStart = 4,
+        [EnumMemberAttribute()]
+        NORMAL = Normal,
+        [EnumMemberAttribute()]
+        Normal = 5,
+        [EnumMemberAttribute()]
+        StripChart = 6,
+        [EnumMemberAttribute()]
+        Video = 7,
     }
 
     /// <summary>

@@ -6,6 +6,8 @@ namespace QUAVIREX.Common
 	public enum enApplicationLayoutMode
 	{
 		Classic,
-        HistoricalData
+        HistoricalData,
+        // names that callers use: an alias shares its member's value, the others have their own
+        Standard = 2,
 	}
 }

@@ -36,6 +36,31 @@ namespace QUAVIREX.Common
 		ParameterBand,
 		[EnumMember]
 		[Description("Production Count")]
-		ProductionCount
+		ProductionCount,
+		// names that callers use: an alias shares its member's value, the others have their own
+		[EnumMember]
+		ARCSine = 8,
+		[EnumMember]
+		BANDPASS_FILTER = 9,
+		[EnumMember]
+		BandPowerForSensor = 10,
+		[EnumMember]
+		BandPowerForSensorWithCollimation = 11,
+		[EnumMember]
+		EnvelopeBandPowerForSensor = 12,
+		[EnumMember]
+		FIXED_BAND = 13,
+		[EnumMember]
+		LatestTemperature = 14,
+		[EnumMember]
+		ORDER_BAND = 15,
+		[EnumMember]
+		OverAll = 16,
+		[EnumMember]
+		Un_Calc_Bands = 17,
+		[EnumMember]
+		Un_Calc_SPL = 18,
+		[EnumMember]
+		Undefined = 19,
 	}
 }

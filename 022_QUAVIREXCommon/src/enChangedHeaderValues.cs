@@ -13,5 +13,7 @@ namespace QUAVIREX.Common
         Distance = 2,
         Speed = 4,
         UserDescription = 8,
+        // names that callers use: an alias shares its member's value, the others have their own
+        AssetSpeed = Speed,
     }
 }

@@ -10,5 +10,7 @@ namespace QUAVIREX.Common
 		Raw,            // as supplied from the hardware (top row is first)
         DaqAligned,     // aligned in the daq section
         OptAligned,     // aligned in the optical section
+        // names that callers use: an alias shares its member's value, the others have their own
+        Displacement = 3,
     }
 }

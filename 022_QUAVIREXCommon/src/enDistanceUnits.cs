@@ -11,6 +11,35 @@ namespace QUAVIREX.Common
         [EnumMember]
         ft,
         [EnumMember]
-        m
+        m,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember]
+        English = ft,
+        [EnumMember]
+        FEET = ft,
+        [EnumMember]
+        Feet = ft,
+        [EnumMember]
+        INVALID = 2,
+        [EnumMember]
+        Inches = 3,
+        [EnumMember]
+        METERS = m,
+        [EnumMember]
+        Meter = m,
+        [EnumMember]
+        Meters = m,
+        [EnumMember]
+        Metric = m,
+        [EnumMember]
+        SI = m,
+        [EnumMember]
+        Unspecified = 4,
+        [EnumMember]
+        eFeet = ft,
+        [EnumMember]
+        rduFeet = ft,
+        [EnumMember]
+        rduMeters = m,
     }
 }

@@ -13,6 +13,13 @@ namespace QUAVIREX.Common
         [EnumMember]
         Computar,
         [EnumMember]
-        Fastec
+        Fastec,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember]
+        ENUM_ELENS_NONE = None,
+        [EnumMember]
+        MANUAL = 3,
+        [EnumMember]
+        Unknown = 4,
     }
 }

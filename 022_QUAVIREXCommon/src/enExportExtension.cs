@@ -11,6 +11,11 @@ namespace QUAVIREX.Common
         [EnumMember]
         MP4,
         [EnumMember]
-        GIF
+        GIF,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember]
+        KeepMp4 = 2,
+        [EnumMember]
+        Mp4 = MP4,
     }
 }

@@ -6,6 +6,10 @@ namespace QUAVIREX.Common
 	public enum enExportType
 	{
 		SideBySide,
-		OnlyAmplified
+		OnlyAmplified,
+		// names that callers use: an alias shares its member's value, the others have their own
+		BothVideos = SideBySide,
+		OnlyAmplifiedImage = OnlyAmplified,
+		Video = 2,
 	}
 }

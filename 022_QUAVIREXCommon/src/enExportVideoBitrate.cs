@@ -18,6 +18,9 @@ namespace QUAVIREX.Common
         [EnumMember]
         VeryLow,
         [EnumMember]
-        IttyBitty
+        IttyBitty,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember]
+        Medium = Med,
     }
 }

@@ -13,6 +13,13 @@ namespace QUAVIREX.Common
         [EnumMember]
         HD,
         [EnumMember]
-        SD
+        SD,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember]
+        Hd1080 = FHD,
+        [EnumMember]
+        Hd720 = HD,
+        [EnumMember]
+        Vga360 = SD,
     }
 }

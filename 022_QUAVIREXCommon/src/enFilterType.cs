@@ -19,6 +19,19 @@ namespace QUAVIREX.Common
         [EnumMember]
         HDR,
         [EnumMember]
-        Smoothing
+        Smoothing,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember]
+        BandPass = Bandpass,
+        [EnumMember]
+        BandStop = Bandstop,
+        [EnumMember]
+        HighPass = Highpass,
+        [EnumMember]
+        LowPass = Lowpass,
+        [EnumMember]
+        MaComb = 6,
+        [EnumMember]
+        Unfiltered = 7,
     }
 }

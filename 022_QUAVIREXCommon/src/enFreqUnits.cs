@@ -6,6 +6,11 @@ namespace QUAVIREX.Common
 	public enum enFreqUnits
 	{
 		Hz,
-		CPM
+		CPM,
+		// names that callers use: an alias shares its member's value, the others have their own
+		Frequency = 2,
+		Hertz = Hz,
+		KHz = 3,
+		RPM = CPM,
 	}
 }

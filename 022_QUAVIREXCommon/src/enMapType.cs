@@ -15,6 +15,9 @@ namespace QUAVIREX.Common
         [EnumMember]
         PhaseMap,
         [EnumMember]
-        AlarmOverlay
+        AlarmOverlay,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember]
+        Gradient = 3,
     }
 }

@@ -13,6 +13,15 @@ namespace QUAVIREX.Common
         [EnumMember]
         Displacement = 0,
         [EnumMember]
-        Velocity
+        Velocity,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember]
+        Acceleration = 2,
+        [EnumMember]
+        D = Displacement,
+        [EnumMember]
+        Peak = 3,
+        [EnumMember]
+        Pk2Pk = 4,
     }
 }

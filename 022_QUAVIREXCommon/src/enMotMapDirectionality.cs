@@ -15,6 +15,15 @@ namespace QUAVIREX.Common
         [EnumMember]
         Horizontal,
         [EnumMember]
-        Vertical
+        Vertical,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember]
+        In = 3,
+        [EnumMember]
+        Magnitude = 4,
+        [EnumMember]
+        Out = 5,
+        [EnumMember]
+        Vector = 6,
     }
 }

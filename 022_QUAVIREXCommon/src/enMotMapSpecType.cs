@@ -17,6 +17,27 @@ namespace QUAVIREX.Common
         [EnumMember]
         StdDev,
         [EnumMember]
-        AdvPeak
+        AdvPeak,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember]
+        AVG_SPEC = Average,
+        [EnumMember]
+        MAX_PK = Peak,
+        [EnumMember]
+        MS_ADVANCED10 = AdvPeak,
+        [EnumMember]
+        Maximum = Peak,
+        [EnumMember]
+        RotorSpeed = 4,
+        [EnumMember]
+        StandardDev = StdDev,
+        [EnumMember]
+        Total = 5,
+        [EnumMember]
+        advPeakSpectrum = AdvPeak,
+        [EnumMember]
+        avgSpectrum = Average,
+        [EnumMember]
+        peakSpectrum = Peak,
     }
 }

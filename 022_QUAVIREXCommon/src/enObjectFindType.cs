@@ -13,6 +13,23 @@ namespace QUAVIREX.Common
         [EnumMember]
         Pipe,
         [EnumMember]
-        All
+        All,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember]
+        ArchStatOtsu = 3,
+        [EnumMember]
+        Assets = 4,
+        [EnumMember]
+        Both = All,
+        [EnumMember]
+        ClusterAndClassify = 5,
+        [EnumMember]
+        Motion = 6,
+        [EnumMember]
+        None = 7,
+        [EnumMember]
+        Pipes = Pipe,
+        [EnumMember]
+        Planar = 8,
     }
 }

@@ -6,6 +6,9 @@ namespace QUAVIREX.Common
     public enum enOrientation
     {
         Horizontal,
-        Vertical
+        Vertical,
+        // names that callers use: an alias shares its member's value, the others have their own
+        Portrait = 2,
+        X = 3,
     }
 }

@@ -17,6 +17,17 @@ namespace QUAVIREX.Common
         FramerateRecovered,
         [EnumMember]
         [Description("FrameTimeout")]
-        FrameTimeout
+        FrameTimeout,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [Description("FramerateFailure")]
+        [EnumMember]
+        FAILED_FRAMERATE_SET = FramerateFailure,
+        [EnumMember]
+        Interrupted = 3,
+        [Description("FramerateRecovered")]
+        [EnumMember]
+        Restored = FramerateRecovered,
+        [EnumMember]
+        WARNING_CLEARED = 4,
 	}
 }

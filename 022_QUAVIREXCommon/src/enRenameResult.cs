@@ -13,6 +13,9 @@ namespace QUAVIREX.Common
         [EnumMember]
         FileAlreadyExists,
         [EnumMember]
-        FileAlreadyOpen
+        FileAlreadyOpen,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember]
+        OK = Success,
     }
 }

@@ -8,6 +8,9 @@ namespace QUAVIREX.Common
 		Single,
 		Latest,
 		All,
-		AllButLatest
+		AllButLatest,
+		// names that callers use: an alias shares its member's value, the others have their own
+		ONE = Single,
+		Time = 4,
 	}
 }

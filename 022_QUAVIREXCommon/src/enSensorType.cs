@@ -25,6 +25,47 @@ namespace QUAVIREX.Common
         [EnumMember]
         Edge,
         [EnumMember]
-        ProductionCount
+        ProductionCount,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember]
+        Accelerometer = 9,
+        [EnumMember]
+        BorescopeAccelerometer = 10,
+        [EnumMember]
+        Classification = 11,
+        [EnumMember]
+        ClipOn = 12,
+        [EnumMember]
+        Current4To20mA = mA420,
+        [EnumMember]
+        External = 13,
+        [EnumMember]
+        HotSpot = 14,
+        [EnumMember]
+        ProcessTemperature = 15,
+        [EnumMember]
+        Produce = 16,
+        [EnumMember]
+        ShockPulse = 17,
+        [EnumMember]
+        Speed_Tach = Tachometer,
+        [EnumMember]
+        TachSensor = Tachometer,
+        [EnumMember]
+        Thermocouple = 18,
+        [EnumMember]
+        TimerSensor = Timer,
+        [EnumMember]
+        Undefined = 19,
+        [EnumMember]
+        Virtual = VirtualSensor,
+        [EnumMember]
+        Virtual2 = 20,
+        [EnumMember]
+        Virtual3 = 21,
+        [EnumMember]
+        VirtualSensor = 22,
+        [EnumMember]
+        Wireless_Runtime_Performance_Analyzer = 23,
     }
 }

@@ -15,6 +15,12 @@ namespace QUAVIREX.Common
 
         [EnumMember]
         [Description("IrisMA")]
-        High
+        High,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember]
+        HighSpeed1080pUHD = 2,
+        [Description("IrisM")]
+        [EnumMember]
+        Slow = Low,
     }
 }

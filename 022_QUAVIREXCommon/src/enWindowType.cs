@@ -7,5 +7,13 @@ namespace QUAVIREX.Common
 	{
 		Hann,
 		Other,
+		// names that callers use: an alias shares its member's value, the others have their own
+		HANNING = Hann,
+		Hamming = 2,
+		Hanning = Hann,
+		NONE = None,
+		None = 3,
+		Rectangular30DB = 4,
+		enHamming = Hamming,
 	}
 }

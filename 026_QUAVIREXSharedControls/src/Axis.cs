@@ -87,6 +87,8 @@ namespace QUAVIREX.Shared.Controls
             /// by the constructor.
             /// </summary>
             Test = 0x40000000,
+            // names that callers use: an alias shares its member's value, the others have their own
+            Style = 16,
 		}
 		#endregion
 		#region transform mechanics

@@ -76,7 +76,12 @@ namespace QUAVIREX.Shared.Controls
             DeleteMeasLoc,
             DuplicateMeasLoc,
             DuplicateAllMeasLocs,
-            CreateMeasLocArray
+            CreateMeasLocArray,
+            // names that callers use: an alias shares its member's value, the others have their own
+            DeleteAllMeasurementLocations = 60,
+            DeleteMeasurementLocation = 61,
+            DuplicateAllMeasurementLocations = 62,
+            DuplicateMeasurementLocation = 63,
         };
 
         #endregion

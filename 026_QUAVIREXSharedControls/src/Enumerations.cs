@@ -21,7 +21,11 @@ public enum enApplication
     CableTension, 
     ModalAnalysis,
     MissionExplorer, 
-    Unknown 
+    Unknown, 
+    // names that callers use: an alias shares its member's value, the others have their own
+    DeathStar = 9,
+    Modal = ModalAnalysis,
+    eModal = ModalAnalysis,
 };
 
 public enum enButtonSize              
@@ -30,21 +34,32 @@ public enum enButtonSize
     Medium, 
     Large, 
     ExtraLarge, 
-    Separator 
+    Separator, 
+    // names that callers use: an alias shares its member's value, the others have their own
+    ICON24 = 5,
+    XSmall = 6,
+    standard = 7,
+    tiny = 8,
 };
 
 public enum enButtonState             
 { 
     Active, 
     Disabled, 
-    Hover 
+    Hover, 
+    // names that callers use: an alias shares its member's value, the others have their own
+    EB_STATE_1 = 3,
+    EB_STATE_2 = 4,
+    Enabled = Active,
 };
 
 public enum enActionControlType       
 { 
     Ribbon, 
     ContextMenu, 
-    Both
+    Both,
+    // names that callers use: an alias shares its member's value, the others have their own
+    None = 3,
 };
 
 public enum enActionState             
@@ -73,7 +88,11 @@ public enum enEnableDisableButtonState
 public enum enDefaultLineFreq         
 { 
     Fifty, 
-    Sixty 
+    Sixty, 
+    // names that callers use: an alias shares its member's value, the others have their own
+    DEFAULT_60HZ = Sixty,
+    Hz60 = Sixty,
+    eLineFreq60Hz = Sixty,
 };
 
 /// <summary>
@@ -176,7 +195,12 @@ public enum enDirection
     X, 
     Y, 
     X_Y, 
-    Z
+    Z,
+    // names that callers use: an alias shares its member's value, the others have their own
+    Horizontal = X,
+    Straight = 4,
+    Transverse = 5,
+    Vertical = Y,
 };
 
 public enum enDirectionCombination    
@@ -213,7 +237,7 @@ public enum enGridViewColumns
     FiltersApplied
 };
 
-public enum enContourType             { Unknown, Overall, Frequency };
+public enum enContourType             { Unknown, Overall, Frequency, CoherenceMap = 3 };
 public enum enCameraView              { Configure, Review };
 public enum enFilterMenuAction        { NoOp, ROI, MotionMap, Options };
 public enum enRoiAction             
@@ -230,7 +254,10 @@ public enum RoiMenuAction
     Add,
     DeleteActive,
     DeleteAll,
-    AddArray
+    AddArray,
+    // names that callers use: an alias shares its member's value, the others have their own
+    Invalid = 5,
+    NoAction = NoOp,
 };
 /// <summary>
 /// Flags enum: values combine bitwise, so a refresh can carry several reasons at once, and new
@@ -250,7 +277,9 @@ public enum LayoutChange
     /// All is built from the members rather than a literal, so it stays correct if one of those
     /// values changes.
     /// </summary>
-    All = Range | Layout | Center
+    All = Range | Layout | Center,
+    // names that callers use: an alias shares its member's value, the others have their own
+    Unknown = 4,
 };
 public enum enFilterMode            
 { 
@@ -270,7 +299,10 @@ public enum PlotCursorSnapMode
 { 
     SnapToLine, 
     SnapToPoint, 
-    DropToPoint 
+    DropToPoint, 
+    // names that callers use: an alias shares its member's value, the others have their own
+    None = 3,
+    Off = None,
 };
 public enum PlotCursorFlagType
 { 
@@ -294,7 +326,14 @@ public enum PlotCursorFlagType
     Square_Plus, 
     Square_X, 
     Square_HBar, 
-    Square_VBar
+    Square_VBar,
+    // names that callers use: an alias shares its member's value, the others have their own
+    Cross = 21,
+    DownArrowTri = 22,
+    LineHoriz = 23,
+    NoFlag = None,
+    Star = 24,
+    UpArrowTri = 25,
 };
 public enum PlotCursorFlagLocation
 { 
@@ -307,7 +346,11 @@ public enum PlotCursorDisplayMode
     None, 
     External, 
     Top, 
-    Right
+    Right,
+    // names that callers use: an alias shares its member's value, the others have their own
+    Off = None,
+    ScaledToMatchScreen = 4,
+    ShowInfoInCursorPane = 5,
 }
 public enum PlotAxis                
 { 
@@ -317,14 +360,25 @@ public enum PlotAxis
     Z, 
     PolarAngle, 
     PolarRadius, 
-    YY 
+    YY, 
+    // names that callers use: an alias shares its member's value, the others have their own
+    AltY = YY,
+    None = Unknown,
+    XAxis = X,
+    X_AXIS = X,
+    Y1 = Y,
+    YAxis = Y,
+    Y_AXIS = Y,
 };
 public enum PlotOrientation         
 { 
     Unspecified, 
     X, 
     Y, 
-    Z 
+    Z, 
+    // names that callers use: an alias shares its member's value, the others have their own
+    Horizontal = X,
+    Vertical = Y,
 };
 public enum UserLimitAxes           
 { 
@@ -340,7 +394,7 @@ public enum TriState
     Mixed
 };
 
-public enum LensSetType                                 { Undefined, M, MX, EdgePanTilt, LensService, IrisMA };
+public enum LensSetType                                 { Undefined, M, MX, EdgePanTilt, LensService, IrisMA, LTFastec = 6, LTIrisMA = IrisMA, LTPointGrey = 7, LTUnknown = Undefined };
 
 public enum RegionSegmentCreateType                     { Rectangle, Ellipse, Polygon };
 public enum AnnotationCreateType                        
@@ -372,12 +426,12 @@ public enum BulletType                                  { Dot, Dash, Number}
 /// The trailing comment marks this as the source kind for the classic image display.
 /// </summary>
 public enum enImageSource { Undefined, Recording, OfflineFolder, SnapshotFile };    // classic image display
-public enum ROICalcState                                { Unknown, Uncalculated, CalcPrep, InProgress, Invalid, Success, Cancel, Error, Abort, RecalcNeeded };
+public enum ROICalcState                                { Unknown, Uncalculated, CalcPrep, InProgress, Invalid, Success, Cancel, Error, Abort, RecalcNeeded, Transformed = 10 };
 public enum enImageResourceChangeState                  { None, ROI, MotionMap, MotionMap_Uncal, PhaseMap_Uncal, StereoImages, TVRegistration };
-public enum enMapType                                   { Amplitude, Phase };
+public enum enMapType                                   { Amplitude, Phase, Alarm = 2, Motion = 3, RawMap = 4 };
 public enum enSaveImageType                             { PlotImage, SourceImage, AttachmentBitmap };
 public enum enExportDataRequestType                     { SinglePlot, AllPlots};
-public enum enExportFileType                            { Video, Movie };
+public enum enExportFileType                            { Video, Movie, VIDEO = Video };
 
 /// <summary>
 /// Flags enum with one bit per mode from 0x0001 to 0x0010; All is 0x001F, the OR of those five
@@ -395,7 +449,15 @@ public enum PlotCursorMode
     /// <summary>
     /// A new mode bit must also be added here, or All will not include it.
     /// </summary>
-    All =                   0x001F
+    All =                   0x001F,
+    // names that callers use: an alias shares its member's value, the others have their own
+    Active = 32,
+    ActiveHarmonic = 64,
+    ActiveSimple = 128,
+    Normal = 256,
+    Orthogonal = 512,
+    Rectanglar = Rectangle,
+    Rectangle = 1024,
 }
 
 public enum enResult
@@ -420,7 +482,7 @@ public enum enResult
     NoImageResultsPresent
 };
 
-public enum OverlayPaneType                             { Unknown, Left, Right };
+public enum OverlayPaneType                             { Unknown, Left, Right, Bottom = 3, Top = 4, UPPER_LEFT = 5 };
 
 public enum AnnotationMenuAction
 {
@@ -441,7 +503,10 @@ public enum AnnotationMenuAction
     ZoomBox,
     ScaledGrid,
     DeleteActive,
-    DeleteAll
+    DeleteAll,
+    // names that callers use: an alias shares its member's value, the others have their own
+    Invalid = 18,
+    NoAction = NoOp,
 };
 
 /// <summary>
@@ -460,7 +525,9 @@ public enum DataTransforms                              { Linear            = 0x
                                                           /// </summary>
                                                           Decibel           = 0x0000_0000_2000_0000,
                                                           Log               = 0x0000_0000_4000_0000,
-                                                          None              = 0
+                                                          None              = 0,
+                                                          // names that callers use: an alias shares its member's value, the others have their own
+                                                          New = 2,
                                                          };
                                 
 /// <summary>
@@ -532,6 +599,9 @@ public enum MeasurementOverlays
     None = 0,
     Left = 1,
     Right = 2,
-    All = Left | Right
+    All = Left | Right,
+    // names that callers use: an alias shares its member's value, the others have their own
+    Cursor = 4,
+    MarkPointCoordinates = 8,
 }
 }

@@ -20,6 +20,8 @@ namespace QUAVIREX.Shared.Controls
             Hz,
             Cpm,
             Orders,
+            // names that callers use: an alias shares its member's value, the others have their own
+            KHz = 3,
         } // FrequencyUnits enum
 
 

@@ -63,6 +63,9 @@ namespace QUAVIREX.Shared.Controls
             Periodic,
             Differential,
             Mirror,
+            // names that callers use: an alias shares its member's value, the others have their own
+            General = 4,
+            LogicalUnits = 5,
         }
 
         public enum LabelType
@@ -70,6 +73,9 @@ namespace QUAVIREX.Shared.Controls
             None,
             Tip,
             Center,
+            // names that callers use: an alias shares its member's value, the others have their own
+            Number = 3,
+            Right = 4,
         }
         #endregion enumerations
 

@@ -67,7 +67,12 @@ namespace QUAVIREX.Shared.Controls
 			Scale = 2,
 			Point = 4,
 			Cursor = 8,
-			RefCursor = 16
+			RefCursor = 16,
+			// names that callers use: an alias shares its member's value, the others have their own
+			CursorLocation = Cursor,
+			CursorPos = Cursor,
+			CursorRef = RefCursor,
+			TooltipValid = 32,
 		}
 
 

@@ -31,7 +31,9 @@ namespace QUAVIREX.Shared.Controls
 			FrequencyUnit = 0,
 			TimeUnit,
 			Log,
-			Decibel
+			Decibel,
+			// names that callers use: an alias shares its member's value, the others have their own
+			FreqUnit = FrequencyUnit,
 		}
 
 		[Flags]
@@ -57,6 +59,15 @@ namespace QUAVIREX.Shared.Controls
 			Y_AxisMaxTick = 11,
 			YY_AxisMinTick = 12,
 			YY_AxisMaxTick = 13,
+			// names that callers use: an alias shares its member's value, the others have their own
+			Background = 14,
+			ID_PLOT_CLICK_TYPE_OVERLAY = 15,
+			ID_PLOT_CLICK_TYPE_X_AXIS = X_Axis,
+			ID_PLOT_CLICK_TYPE_Y_AXIS = Y_Axis,
+			None = Inactive,
+			Plot = 16,
+			Target = 17,
+			Xlabel = 18,
 		}
 
 		protected enum DataChangeType

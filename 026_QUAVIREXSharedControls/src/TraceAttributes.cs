@@ -19,7 +19,9 @@ namespace QUAVIREX.Shared.Controls
             PointToPoint = 1,
 
             /// <summary> Vector lines. </summary>
-            Vector = 2
+            Vector = 2,
+            // names that callers use: an alias shares its member's value, the others have their own
+            NoLine = None,
         };
 
         /// <summary> Trace Line and Point color modes. </summary>
@@ -85,7 +87,12 @@ namespace QUAVIREX.Shared.Controls
             IBeam = 7,
 
             /// <summary> Letter <c>H</c>. </summary>
-            HBeam = 8
+            HBeam = 8,
+            // names that callers use: an alias shares its member's value, the others have their own
+            None = 9,
+            SquareOutline = 10,
+            Star6 = 11,
+            Triangle = 12,
         };
 
         // Current "Line Draw" Mode.

@@ -556,5 +556,11 @@ namespace QUAVIREX.Shared.Controls
         QuickGif_Inactive,
 
         LiveAmpl_Inactive,
+        // names that callers use: an alias shares its member's value, the others have their own
+        AnnotationDelete = 390,
+        AnnotationDeleteAll = 391,
+        ROI_Calc_Mode_Disable = 392,
+        ROI_Delete = 393,
+        ROI_DeleteAll = 394,
 }
 }

@@ -8,5 +8,7 @@ namespace QUAVIREX.Shared.Controls
         X_Y,
         X,
         Y,
+        // names that callers use: an alias shares its member's value, the others have their own
+        BOTH = X_Y,
     }
 }

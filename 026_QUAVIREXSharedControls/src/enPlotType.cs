@@ -12,5 +12,7 @@ namespace QUAVIREX.Shared.Controls
         Transient,
         Path,
         Trend,
+        // names that callers use: an alias shares its member's value, the others have their own
+        Wave = Waveform,
     }
 }

@@ -12,5 +12,17 @@ namespace QUAVIREX.Shared.Controls
         /// None.
         /// </summary>
         None,
+        // names that callers use: an alias shares its member's value, the others have their own
+        Create = 4,
+        DRAW = Draw,
+        Draw = 5,
+        EDIT = 6,
+        Hide = 7,
+        MultiROI = Multiple,
+        Points = 8,
+        ROI = 9,
+        Rectangle = 10,
+        SpecifyFixedSize = 11,
+        eNone = None,
     }
 }

@@ -7,5 +7,11 @@ namespace QUAVIREX.Shared.Controls
         /// </summary>
         Inclusive,
         Exclusive,
+        // names that callers use: an alias shares its member's value, the others have their own
+        Add = 2,
+        Dark = 3,
+        Exclude = Exclusive,
+        Include = Inclusive,
+        Objects = 4,
     }
 }

@@ -8,5 +8,9 @@ namespace QUAVIREX.Shared.Controls
         Amplification,
         Mapping,
         Mapping_Uncal,
+        // names that callers use: an alias shares its member's value, the others have their own
+        AmplifyRecal = 3,
+        Amplitude = 4,
+        AmplitudeAlarms = 5,
     }
 }

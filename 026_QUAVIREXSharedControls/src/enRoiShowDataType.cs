@@ -10,5 +10,7 @@ namespace QUAVIREX.Shared.Controls
         X_PkPk,
         Y_PkPk,
         Z_PkPk,
+        // names that callers use: an alias shares its member's value, the others have their own
+        Nothing = None,
     }
 }

@@ -7,5 +7,7 @@ namespace QUAVIREX.Shared.Controls
         /// </summary>
         Standard,
         DoubleRegion,
+        // names that callers use: an alias shares its member's value, the others have their own
+        SingleRegion = 2,
     }
 }

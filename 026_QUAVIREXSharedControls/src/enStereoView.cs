@@ -8,5 +8,12 @@ namespace QUAVIREX.Shared.Controls
         LeftCamera,
         RightCamera,
         StereoRegion,
+        // names that callers use: an alias shares its member's value, the others have their own
+        Left = LeftCamera,
+        OverlayPair = StereoRegion,
+        Right = RightCamera,
+        StereoLeft = LeftCamera,
+        StereoOverlap = StereoRegion,
+        StereoRight = RightCamera,
     }
 }

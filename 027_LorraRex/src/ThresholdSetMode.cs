@@ -9,5 +9,17 @@ namespace LorraRex
     Default = 1,
     Auto = 2,
     User = 3,
+    // names that callers use: an alias shares its member's value, the others have their own
+    AutoCalc = Auto,
+    Automatic = Auto,
+    Basic = 4,
+    Excitation = 5,
+    HardCoded = 6,
+    HardCodedRun = 7,
+    None = 8,
+    NoneSet = Unknown,
+    UnSet = Unknown,
+    Undefined = Unknown,
+    UserAdjusted = User,
   }
 }

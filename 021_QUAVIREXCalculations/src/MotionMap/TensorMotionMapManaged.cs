@@ -194,7 +194,13 @@ namespace QUAVIREX.Calculations.MotionMap
             Peak,
             Average,
             Overall,
-            WaveformPeak
+            WaveformPeak,
+            // names that callers use: an alias shares its member's value, the others have their own
+            CompositeOverall = Overall,
+            Gmax = 5,
+            Map = 6,
+            Maximum = 7,
+            StandardDev = StdDev,
         }
 
         public enum CompositeStatisticType
@@ -202,7 +208,9 @@ namespace QUAVIREX.Calculations.MotionMap
             AbsoluteMax,
             StdDevAboveMean,
             Median,
-            InterQuartileRange
+            InterQuartileRange,
+            // names that callers use: an alias shares its member's value, the others have their own
+            StandardDeviationAboveMean = StdDevAboveMean,
         }
 
         public enum MapDataPreFilter
@@ -211,6 +219,10 @@ namespace QUAVIREX.Calculations.MotionMap
             Average,
             Gaussian,
             Median,
+            // names that callers use: an alias shares its member's value, the others have their own
+            PreFilterGaussian = Gaussian,
+            PreFilterMedian = Median,
+            PreFilterNone = None,
         }
 
         #endregion

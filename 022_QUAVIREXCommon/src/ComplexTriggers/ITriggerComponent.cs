@@ -45,7 +45,10 @@ namespace QUAVIREX.Common.ComplexTriggers
         [EnumMember] AND,
         [EnumMember] OR,
         [EnumMember] XOR,
-        [EnumMember] NOR
+        [EnumMember] NOR,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember] And = AND,
+        [EnumMember] Or = OR,
     }
 
     /// <summary>
@@ -72,7 +75,16 @@ namespace QUAVIREX.Common.ComplexTriggers
         GreaterThanEqualTo,
         [EnumMember]
         [System.ComponentModel.Description("<=")]
-        LessThanEqualTo
+        LessThanEqualTo,
+        // names that callers use: an alias shares its member's value, the others have their own
+        [EnumMember]
+        Equal = EqualTo,
+        [EnumMember]
+        GT = GreaterThan,
+        [EnumMember]
+        Greater = GreaterThan,
+        [EnumMember]
+        Less = LessThan,
     }    
 
     #endregion

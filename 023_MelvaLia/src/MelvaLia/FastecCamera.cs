@@ -9,7 +9,10 @@ namespace MelvaLia
         Arm,
         Trigger,
         Review,
-        PowerDown
+        PowerDown,
+        // names that callers use: an alias shares its member's value, the others have their own
+        Ready = 6,
+        Recording = 7,
     }
     public enum IrisHSBatteryState
     {
