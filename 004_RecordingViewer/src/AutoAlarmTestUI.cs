@@ -13,6 +13,7 @@ using ScottPlot;
 using System.Data;
 using System.Diagnostics;
 using System.Text;
+using enCalculationType = QUAVIREX.AutoAssetAlarm.enCalculationType;
 
 
 namespace RecordingViewer

@@ -131,7 +131,11 @@ namespace QUAVIREX.AutoAssetAlarm
         /// <summary>
         /// Calculate weighted 1x and 3x amplitudes for E-I 3160 model
         /// </summary>
-        PipingEI3160
+        PipingEI3160,
+        // names that callers use: an alias shares its member's value, the others have their own
+        AverageMaxInClass = 3,
+        Peak = WaveformMaxPk,
+        Spectral = SpectrumOverall,
     }
 
     /// <summary>

@@ -10,6 +10,16 @@ namespace QUAVIREX.Common
     public static class Helpers
     {
         /// <summary>
+        /// Conversion factor from feet to meters (1 ft = 0.3048 m).
+        /// </summary>
+        public const double CFT2M = 0.3048;
+
+        /// <summary>
+        /// Conversion factor from meters to feet, the inverse of CFT2M.
+        /// </summary>
+        public const double CM2FT = 1.0 / CFT2M;
+
+        /// <summary>
         /// Maps an orientation to its clockwise angle in degrees. Any value other than the three
         /// rotations, including unknown enum values, gives 0.
         /// </summary>

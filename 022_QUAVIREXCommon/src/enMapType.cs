@@ -15,9 +15,6 @@ namespace QUAVIREX.Common
         [EnumMember]
         PhaseMap,
         [EnumMember]
-        AlarmOverlay,
-        // names that callers use: an alias shares its member's value, the others have their own
-        [EnumMember]
-        Gradient = 3,
+        AlarmOverlay
     }
 }

@@ -19,6 +19,7 @@ using QUAVIREX.Common;
 using QUAVIREX.Segmentation;
 
 using LorraRex;
+using enCalculationType = QUAVIREX.AutoAssetAlarm.enCalculationType;
 
 namespace QUAVIREX.Shared.Controls
 {

@@ -1016,10 +1016,10 @@ namespace QUAVIREX.Shared.Controls
                             RefreshImage();
 
                             // update ROI data summary display
-                            QUAVIREX.Common.enROIProcessReturnCode retVal = UpdateRoiData();
+                            enResult retVal = UpdateRoiData();
                             // If the data update does not succeed, the ROI is removed again. The
                             // second UpdateRoiData call then clears the summary.
-                            if (retVal != QUAVIREX.Common.enROIProcessReturnCode.Success)
+                            if (retVal != enResult.Success)
                             {
                                 _annotationContainer.ClearROIs();
                                 RefreshImage();

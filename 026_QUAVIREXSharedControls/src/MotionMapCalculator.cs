@@ -458,7 +458,7 @@ namespace QUAVIREX.Shared.Controls
             {
                 Bitmap overlayBmp;
 
-                overlayBmp = _mm.FormMap(QUAVIREX.Common.enMapType.Gradient,
+                overlayBmp = _mm.FormMap(QUAVIREX.Shared.Controls.enMapType.Gradient,
                                         _mPrf, null, 0);
 
                 MapChanged?.Invoke(this);

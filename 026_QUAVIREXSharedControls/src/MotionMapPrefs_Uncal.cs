@@ -262,7 +262,7 @@ namespace QUAVIREX.Shared.Controls
             sldFrq = this._pctSldFrq;
         }
 
-        public QUAVIREX.Common.enContourType CurrentMapType
+        public QUAVIREX.Shared.Controls.enContourType CurrentMapType
         {
             get { return this._mapType; }
             set { this._mapType = value; }
@@ -279,9 +279,9 @@ namespace QUAVIREX.Shared.Controls
             {
                 float high = -1.0f;
 
-                if (this._mapType == QUAVIREX.Common.enContourType.Overall)
+                if (this._mapType == QUAVIREX.Shared.Controls.enContourType.Overall)
                 { high = this._asLimitOvl; }
-                else if (this._mapType == QUAVIREX.Common.enContourType.Frequency)
+                else if (this._mapType == QUAVIREX.Shared.Controls.enContourType.Frequency)
                 { high = this._asLimitFrq; }
 
                 return high;
@@ -338,9 +338,9 @@ namespace QUAVIREX.Shared.Controls
             {
                 float range = -1.0f;
 
-                if (this._mapType == QUAVIREX.Common.enContourType.Overall)
+                if (this._mapType == QUAVIREX.Shared.Controls.enContourType.Overall)
                 { range = this._sldRngOvl; }
-                else if (this._mapType == QUAVIREX.Common.enContourType.Frequency)
+                else if (this._mapType == QUAVIREX.Shared.Controls.enContourType.Frequency)
                 { range = this._sldRngFrq; }
                 return range;
             }
@@ -362,9 +362,9 @@ namespace QUAVIREX.Shared.Controls
             {
                 float pct = -1.0f;
 
-                if (this._mapType == QUAVIREX.Common.enContourType.Overall)
+                if (this._mapType == QUAVIREX.Shared.Controls.enContourType.Overall)
                 { pct = this._pctAsOvl; }
-                else if (this._mapType == QUAVIREX.Common.enContourType.Frequency)
+                else if (this._mapType == QUAVIREX.Shared.Controls.enContourType.Frequency)
                 { pct = this._pctAsFrq; }
 
                 return pct;
@@ -377,9 +377,9 @@ namespace QUAVIREX.Shared.Controls
             {
                 float pct = -1.0f;
 
-                if (this._mapType == QUAVIREX.Common.enContourType.Overall)
+                if (this._mapType == QUAVIREX.Shared.Controls.enContourType.Overall)
                 { pct = this._pctSldOvl; }
-                else if (this._mapType == QUAVIREX.Common.enContourType.Frequency)
+                else if (this._mapType == QUAVIREX.Shared.Controls.enContourType.Frequency)
                 { pct = this._pctSldFrq; }
 
                 return pct;
@@ -803,8 +803,8 @@ namespace QUAVIREX.Shared.Controls
                     this._persistState = bool.Parse(xr.ReadElementString("persistState"));
                     if (this._persistState)
                     {
-                        this._mode = (QUAVIREX.Common.enMotMapMode)int.Parse(xr.ReadElementString("mode"));
-                        this._mapType = (QUAVIREX.Common.enContourType)int.Parse(xr.ReadElementString("mapType"));
+                        this._mode = (QUAVIREX.Shared.Controls.enMotMapMode)int.Parse(xr.ReadElementString("mode"));
+                        this._mapType = (QUAVIREX.Shared.Controls.enContourType)int.Parse(xr.ReadElementString("mapType"));
                         this._freq = float.Parse(xr.ReadElementString("freq"), System.Globalization.NumberStyles.Any, finfo);
                         this._autoscale = bool.Parse(xr.ReadElementString("autoscale"));
                         this._pctAsOvl = float.Parse(xr.ReadElementString("pctAsOvl"), System.Globalization.NumberStyles.Any, finfo);

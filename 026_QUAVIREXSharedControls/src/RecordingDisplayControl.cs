@@ -930,7 +930,7 @@ namespace QUAVIREX.Shared.Controls
             get
             {
 
-                return Common.DistanceInfo.ConvertDistanceValue(
+                return DistanceInfo.ConvertDistanceValue(
                     this.textBoxDistance.Value,
                     this._recProps.DistanceUnits,
                     _appSettingsShared.UnitSystem,
@@ -938,7 +938,7 @@ namespace QUAVIREX.Shared.Controls
             }
             set
             {
-                this.textBoxDistance.Value = (float)Common.DistanceInfo.ConvertDistanceValue(
+                this.textBoxDistance.Value = (float)DistanceInfo.ConvertDistanceValue(
                                         value,
                                         this._recProps.DistanceUnits,
                                         _appSettingsShared.UnitSystem,

@@ -43,7 +43,7 @@ namespace QUAVIREX.Shared.Controls
             _pdc = pdc;
             _plot_X = new WaveformPlot(pltMgr, roi, imageProvider,
                                             new PlotExpandedDelegate(OnPlotExpanded), sord,
-                                            usd, QUAVIREX.Common.enDirection.X,
+                                            usd, QUAVIREX.Shared.Controls.enDirection.X,
                                             _pdc, scpid, sesd, sasd, lpd, swpr, spectraAllowed,
                                             defFreqUnits, defTimeRevs, showLegend, null, true, true);
             // Plot names are built from a direction prefix and the region name, so two containers
@@ -57,7 +57,7 @@ namespace QUAVIREX.Shared.Controls
             _plot_X.Dock = DockStyle.Fill;
             _plot_Y = new WaveformPlot(pltMgr, roi, imageProvider,
                                             new PlotExpandedDelegate(OnPlotExpanded), sord,
-                                            usd, QUAVIREX.Common.enDirection.Y,
+                                            usd, QUAVIREX.Shared.Controls.enDirection.Y,
                                             _pdc, scpid, sesd, sasd, lpd, swpr, spectraAllowed,
                                             defFreqUnits, defTimeRevs, showLegend, null, true, true);
             _plot_Y.Name = "WY_" + roi.Name;
@@ -76,7 +76,7 @@ namespace QUAVIREX.Shared.Controls
                 Controls.Add(panelZ);
                 _plot_Z = new WaveformPlot(pltMgr, roi, imageProvider,
                                             new PlotExpandedDelegate(OnPlotExpanded), sord,
-                                            usd, QUAVIREX.Common.enDirection.Z,
+                                            usd, QUAVIREX.Shared.Controls.enDirection.Z,
                                             _pdc, scpid, sesd, sasd, lpd, swpr, spectraAllowed,
                                             defFreqUnits, defTimeRevs, showLegend, null, true, true);
                 _plot_Z.Name = "WZ_" + roi.Name;
