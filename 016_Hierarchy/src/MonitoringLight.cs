@@ -2,7 +2,7 @@ using Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
-using static QUAVIREX.Common;
+using QUAVIREX.Common;
 
 namespace Hierarchy
 {

@@ -45,6 +45,10 @@ namespace QUAVIREX.Common
         RedEye = 10,
         [EnumMemberAttribute()]
         S700Axis = 11,
+        [EnumMemberAttribute()]
+        HighlandRing = 12,
+        [EnumMemberAttribute()]
+        HighlandSurgFlex = 13,
     }
 
     /// <summary>

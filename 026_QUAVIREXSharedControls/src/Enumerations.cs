@@ -479,7 +479,27 @@ public enum enResult
     NoOutlineEdges,
     UserCancel,
     CoordinatesExceedImageBoundaryError,
-    NoImageResultsPresent
+    NoImageResultsPresent,
+    // names that callers use: an alias shares its member's value, the others have their own
+    Abort = 18,
+    CANCEL = UserCancel,
+    Cancel = UserCancel,
+    Cancelled = UserCancel,
+    Error = 19,
+    Failed = 20,
+    Ok = OK,
+    Okay = OK,
+    SUCCESS = OK,
+    Success = OK,
+    Unknown = Undefined,
+    doROI_FAILED = Failed,
+    doSUCCESS = OK,
+    eError = Error,
+    eSuccess = OK,
+    error = Error,
+    invalid = 21,
+    noTrackedPoints = 22,
+    ok = OK,
 };
 
 public enum OverlayPaneType                             { Unknown, Left, Right, Bottom = 3, Top = 4, UPPER_LEFT = 5 };

@@ -578,7 +578,7 @@ namespace QUAVIREX.Shared.Controls
 
         public bool IgnoreLeftClick { get; set; } = false;
 
-        public enum ToolTipMode { Off, ValueAndPixel, PixelOnly, ObjectTag };
+        public enum ToolTipMode { Off, ValueAndPixel, PixelOnly, ObjectTag, None = Off };
 
         public bool AllowSegmentedObjects
         {
