@@ -78,12 +78,16 @@ namespace QUAVIREX.Common.ComplexTriggers
         LessThanEqualTo,
         // names that callers use: an alias shares its member's value, the others have their own
         [EnumMember]
+        [System.ComponentModel.Description("=")]
         Equal = EqualTo,
         [EnumMember]
+        [System.ComponentModel.Description(">")]
         GT = GreaterThan,
         [EnumMember]
+        [System.ComponentModel.Description(">")]
         Greater = GreaterThan,
         [EnumMember]
+        [System.ComponentModel.Description("<")]
         Less = LessThan,
     }    
 

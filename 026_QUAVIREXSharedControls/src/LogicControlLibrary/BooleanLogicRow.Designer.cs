@@ -290,7 +290,8 @@ namespace LogicControlLibrary
                     comboBoxSensor.Items.Add(sb);
                 }
 
-                foreach (var op in Enum.GetValues(typeof(enSimpleTriggerMathOperator)))
+                // Aliases share a value: one item per value keeps the item index equal to the operator's value.
+                foreach (var op in Enum.GetValues(typeof(enSimpleTriggerMathOperator)).Cast<object>().Distinct())
                 {
                     if ((enSimpleTriggerMathOperator)op == enSimpleTriggerMathOperator.Greater)
                     {
