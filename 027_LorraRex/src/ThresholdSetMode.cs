@@ -16,7 +16,7 @@ namespace LorraRex
     Excitation = 5,
     HardCoded = 6,
     HardCodedRun = 7,
-    None = 8,
+    None = Unknown,
     NoneSet = Unknown,
     UnSet = Unknown,
     Undefined = Unknown,
