@@ -11,7 +11,7 @@ namespace QUAVIREX.Common
         EnglishUS = Imperial,
         IPS = Imperial,
         METRIC = Metric,
-        MetricUS = 2,
+        MetricUS = Metric,
         SI = Metric,
         US = Imperial,
         US_Customary = Imperial,
