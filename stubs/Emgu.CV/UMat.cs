@@ -1,0 +1,24 @@
+// Stand-in for Emgu.CV.UMat: OpenCV's transparent-API matrix. There is no OpenCL device here, so it holds an
+// OpenCvSharp Mat like Mat does.
+using System;
+using Emgu.Util;
+
+namespace Emgu.CV
+{
+    public class UMat : UnmanagedObject, IInputOutputArray
+    {
+        public enum Usage { Default = 0, AllocateHostMemory = 1, AllocateDeviceMemory = 2, AllocateSharedMemory = 4 }
+
+        internal OpenCvSharp.Mat M;
+
+        public UMat() { M = new OpenCvSharp.Mat(); }
+        internal UMat(OpenCvSharp.Mat shared) { M = new OpenCvSharp.Mat(shared, new OpenCvSharp.Rect(0, 0, shared.Cols, shared.Rows)); }
+
+        public override IntPtr Ptr => M.CvPtr;
+        internal override OpenCvSharp.Mat CvIn() => M;
+
+        public Mat GetMat(CvEnum.AccessType access) => new Mat(new OpenCvSharp.Mat(M, new OpenCvSharp.Rect(0, 0, M.Cols, M.Rows)));
+
+        protected override void DisposeObject() => M.Dispose();
+    }
+}
