@@ -103,6 +103,8 @@ namespace Emgu.CV
         public static Mat GetStructuringElement(ElementShape shape, Size ksize, Point anchor)
             => new Mat(Cv2.GetStructuringElement((OpenCvSharp.MorphShapes)shape, Arr.Cv(ksize), Arr.Cv(anchor)));
 
+        public static Mat GetStructuringElement(MorphShapes shape, Size ksize, Point anchor) => GetStructuringElement((ElementShape)shape, ksize, anchor);
+
         public static void Erode(IInputArray src, IOutputArray dst, IInputArray element, Point anchor, int iterations, BorderType borderType, MCvScalar borderValue)
         { Cv2.Erode(Arr.InA(src), Arr.Out(dst), Arr.InA(element), Arr.Cv(anchor), iterations, (OpenCvSharp.BorderTypes)borderType, Arr.Cv(borderValue)); Arr.Done(dst); }
 

@@ -223,6 +223,38 @@ namespace Emgu.CV
             throw new NotSupportedException("colour conversion " + f + " to " + t);
         }
 
+        /// <summary>The ROI rotated by angle degrees (counter-clockwise) about its centre; crop keeps the size, else the image grows to hold all of it.</summary>
+        public Image<TColor, TDepth> Rotate(double angle, TColor background, bool crop = true)
+        {
+            var src = View;
+            var center = new OpenCvSharp.Point2f(src.Cols / 2f, src.Rows / 2f);
+            using (var rot = OpenCvSharp.Cv2.GetRotationMatrix2D(center, angle, 1))
+            using (var dst = new OpenCvSharp.Mat())
+            {
+                var size = src.Size();
+                if (!crop)
+                {
+                    double a = angle * Math.PI / 180, c = Math.Abs(Math.Cos(a)), s = Math.Abs(Math.Sin(a));
+                    size = new OpenCvSharp.Size((int)Math.Round(src.Cols * c + src.Rows * s), (int)Math.Round(src.Cols * s + src.Rows * c));
+                    rot.Set<double>(0, 2, rot.At<double>(0, 2) + size.Width / 2.0 - center.X);
+                    rot.Set<double>(1, 2, rot.At<double>(1, 2) + size.Height / 2.0 - center.Y);
+                }
+                OpenCvSharp.Cv2.WarpAffine(src, dst, rot, size, OpenCvSharp.InterpolationFlags.Linear, OpenCvSharp.BorderTypes.Constant, Arr.Cv(background.MCvScalar));
+                return FromMat(dst);
+            }
+        }
+
+        /// <summary>The mean of each channel over the ROI.</summary>
+        public TColor GetAverage()
+        {
+            var c = new TColor();
+            c.MCvScalar = Arr.Sd(OpenCvSharp.Cv2.Mean(View));
+            return c;
+        }
+
+        /// <summary>A UMat holding a copy of the ROI.</summary>
+        public UMat ToUMat() => new UMat(View.Clone(), true);
+
         public Image<Gray, TDepth>[] Split()
         {
             var parts = View.Split();

@@ -13,9 +13,12 @@ namespace Emgu.CV
 
         public UMat() { M = new OpenCvSharp.Mat(); }
         internal UMat(OpenCvSharp.Mat shared) { M = new OpenCvSharp.Mat(shared, new OpenCvSharp.Rect(0, 0, shared.Cols, shared.Rows)); }
+        internal UMat(OpenCvSharp.Mat owned, bool own) { M = owned; }
 
         public override IntPtr Ptr => M.CvPtr;
         internal override OpenCvSharp.Mat CvIn() => M;
+
+        public Image<TColor, TDepth> ToImage<TColor, TDepth>() where TColor : struct, IColor where TDepth : new() => Image<TColor, TDepth>.FromMat(M);
 
         public Mat GetMat(CvEnum.AccessType access) => new Mat(new OpenCvSharp.Mat(M, new OpenCvSharp.Rect(0, 0, M.Cols, M.Rows)));
 

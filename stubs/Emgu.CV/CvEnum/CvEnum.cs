@@ -27,6 +27,9 @@ namespace Emgu.CV.CvEnum
 
     public enum ElementShape { Rectangle = 0, Cross = 1, Ellipse = 2 }
 
+    /// <summary>The other name the code uses for the structuring element shape.</summary>
+    public enum MorphShapes { Rectangle = 0, Cross = 1, Ellipse = 2 }
+
     public enum CmpType { Equal = 0, GreaterThan = 1, GreaterEqual = 2, LessThan = 3, LessEqual = 4, NotEqual = 5 }
 
     public enum FontFace { HersheySimplex = 0, HersheyPlain = 1, HersheyDuplex = 2, HersheyComplex = 3, HersheyTriplex = 4 }
