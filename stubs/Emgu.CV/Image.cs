@@ -26,23 +26,10 @@ namespace Emgu.CV
 
         public Image(Size size) : this(size.Width, size.Height) { }
 
-        public Image(int width, int height, TColor value) : this(width, height) { SetValue(value); }
-
         /// <summary>An image with a copy of the pixels at scan0 (rows stride bytes apart).</summary>
         public Image(int width, int height, int stride, IntPtr scan0) : this(width, height)
         {
             using (var src = OpenCvSharp.Mat.FromPixelData(height, width, Arr.Type(DepthT, Channels), scan0, stride)) src.CopyTo(_full);
-        }
-
-        public Image(TDepth[,,] data)
-        {
-            _array = data;
-            _full = OpenCvSharp.Mat.FromPixelData(data.GetLength(0), data.GetLength(1), Arr.Type(DepthT, Channels), data);
-        }
-
-        public Image(Bitmap bitmap)
-        {
-            using (var m = BitmapExtension.BitmapToMat(bitmap)) Adopt(m);
         }
 
         private void Alloc(int rows, int cols)
@@ -114,7 +101,6 @@ namespace Emgu.CV
         public int Cols => Width;
         public int Rows => Height;
         public Size Size => new Size(Width, Height);
-        public int NumberOfChannels => Channels;
 
         public Rectangle ROI
         {
@@ -125,8 +111,6 @@ namespace Emgu.CV
                 _roi = value.IsEmpty || r == new Rectangle(0, 0, _full.Cols, _full.Rows) ? Rectangle.Empty : r;
             }
         }
-
-        public bool IsROISet => !_roi.IsEmpty;
 
         /// <summary>The raw pixels of the whole image, row after row.</summary>
         public byte[] Bytes
@@ -285,8 +269,6 @@ namespace Emgu.CV
         #region pixel work
         public void SetZero() => View.SetTo(new OpenCvSharp.Scalar(0));
 
-        public void SetValue(TColor color) => View.SetTo(Arr.Cv(color.MCvScalar));
-
         public void Draw(Rectangle rect, TColor color, int thickness = 1, LineType lineType = LineType.EightConnected, int shift = 0)
             => OpenCvSharp.Cv2.Rectangle(View, Arr.Cv(rect), Arr.Cv(color.MCvScalar), thickness, (OpenCvSharp.LineTypes)lineType, shift);
 
@@ -318,11 +300,8 @@ namespace Emgu.CV
         }
 
         public static Image<TColor, TDepth> operator *(Image<TColor, TDepth> img, double scale) => img.Apply(m => m * scale);
-        public static Image<TColor, TDepth> operator *(double scale, Image<TColor, TDepth> img) => img.Apply(m => m * scale);
         public static Image<TColor, TDepth> operator /(Image<TColor, TDepth> img, double scale) => img.Apply(m => m / scale);
         public static Image<TColor, TDepth> operator ~(Image<TColor, TDepth> img) => img.Apply(m => ~m);
-        public static Image<TColor, TDepth> operator +(Image<TColor, TDepth> a, Image<TColor, TDepth> b) => a.Apply(m => m + b.View);
-        public static Image<TColor, TDepth> operator -(Image<TColor, TDepth> a, Image<TColor, TDepth> b) => a.Apply(m => m - b.View);
         #endregion
 
         protected override void DisposeObject() { _full?.Dispose(); _array = null; }

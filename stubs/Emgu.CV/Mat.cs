@@ -28,8 +28,6 @@ namespace Emgu.CV
         /// <summary>A header over a region of another Mat (shares its data).</summary>
         public Mat(Mat mat, Rectangle roi) : this(new OpenCvSharp.Mat(mat.M, Arr.Cv(roi))) { }
 
-        public Mat(string fileName, ImreadModes loadType = ImreadModes.Color) : this(new OpenCvSharp.Mat(fileName, (OpenCvSharp.ImreadModes)loadType)) { }
-
         public override IntPtr Ptr => M.CvPtr;
         internal override OpenCvSharp.Mat CvIn() => M;
 
@@ -42,7 +40,6 @@ namespace Emgu.CV
         public DepthType Depth => (DepthType)M.Depth();
         public int NumberOfChannels => M.Channels();
         public int ElementSize => (int)M.ElemSize();
-        public int Step => (int)M.Step();
         public bool IsEmpty => M.Empty();
         public IntPtr DataPointer => M.Data;
         #endregion
@@ -69,8 +66,6 @@ namespace Emgu.CV
 
         public void SetTo(MCvScalar value, IInputArray mask = null) => M.SetTo(Arr.Cv(value), Arr.In(mask));
 
-        public void SetTo(IInputArray value, IInputArray mask = null) => M.SetTo(Arr.InA(value), Arr.In(mask));
-
         public Mat[] Split() => Array.ConvertAll(M.Split(), m => new Mat(m));
 
         /// <summary>The pixels as a managed array: [rows, cols] for one channel, else [rows, cols, channels].</summary>
@@ -93,11 +88,8 @@ namespace Emgu.CV
 
         #region operators
         public static Mat operator *(double v, Mat m) => new Mat((v * m.M).ToMat());
-        public static Mat operator *(Mat m, double v) => new Mat((m.M * v).ToMat());
         public static Mat operator -(double v, Mat m) => new Mat((new OpenCvSharp.Scalar(v) - m.M).ToMat());
-        public static Mat operator -(Mat m, double v) => new Mat((m.M - new OpenCvSharp.Scalar(v)).ToMat());
         public static Mat operator +(Mat a, Mat b) => new Mat((a.M + b.M).ToMat());
-        public static Mat operator -(Mat a, Mat b) => new Mat((a.M - b.M).ToMat());
         public static Mat operator /(Mat m, double v) => new Mat((m.M / v).ToMat());
         #endregion
 

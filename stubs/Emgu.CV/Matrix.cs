@@ -20,14 +20,6 @@ namespace Emgu.CV
             Alloc(rows, cols);
         }
 
-        public Matrix(TDepth[,] data)
-        {
-            _channels = 1;
-            _array = data;
-            _m = OpenCvSharp.Mat.FromPixelData(data.GetLength(0), data.GetLength(1), Arr.Type(Arr.DepthOf(typeof(TDepth)), 1), data);
-            _data = _m.Data;
-        }
-
         private void Alloc(int rows, int cols)
         {
             _m?.Dispose();
@@ -39,10 +31,7 @@ namespace Emgu.CV
         public TDepth[,] Data => _array;
         public int Rows => _m.Rows;
         public int Cols => _m.Cols;
-        public int NumberOfChannels => _channels;
         public Mat Mat => new Mat(new OpenCvSharp.Mat(_m, new OpenCvSharp.Rect(0, 0, _m.Cols, _m.Rows)));
-
-        public TDepth this[int row, int col] { get => _array[row, col]; set => _array[row, col] = value; }
 
         public override IntPtr Ptr => _m.CvPtr;
         internal override OpenCvSharp.Mat CvIn() => _m;

@@ -8,7 +8,6 @@ namespace Emgu.CV
     {
         private readonly OpenCvSharp.Scalar _s;
         public ScalarArray(double value) { _s = new OpenCvSharp.Scalar(value); }
-        public ScalarArray(MCvScalar value) { _s = Arr.Cv(value); }
         internal override OpenCvSharp.InputArray CvInArr() => OpenCvSharp.InputArray.Create(_s);
         internal override OpenCvSharp.Mat CvIn() => OpenCvSharp.Mat.FromArray(new[] { _s.Val0, _s.Val1, _s.Val2, _s.Val3 });
         protected override void DisposeObject() { }

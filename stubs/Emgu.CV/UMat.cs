@@ -20,8 +20,6 @@ namespace Emgu.CV
 
         public Image<TColor, TDepth> ToImage<TColor, TDepth>() where TColor : struct, IColor where TDepth : new() => Image<TColor, TDepth>.FromMat(M);
 
-        public Mat GetMat(CvEnum.AccessType access) => new Mat(new OpenCvSharp.Mat(M, new OpenCvSharp.Rect(0, 0, M.Cols, M.Rows)));
-
         protected override void DisposeObject() => M.Dispose();
     }
 }

@@ -8,6 +8,5 @@ namespace Emgu.CV.Structure
         public double Intensity { get => _s.V0; set => _s.V0 = value; }
         public int Dimension => 1;
         public MCvScalar MCvScalar { get => _s; set => _s = value; }
-        public override string ToString() => "[" + Intensity + "]";
     }
 }

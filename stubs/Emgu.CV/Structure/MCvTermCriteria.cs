@@ -9,7 +9,5 @@ namespace Emgu.CV.Structure
         public int MaxIter;
         public double Epsilon;
         public MCvTermCriteria(int maxIteration, double eps) { Type = TermCritType.Iter | TermCritType.Eps; MaxIter = maxIteration; Epsilon = eps; }
-        public MCvTermCriteria(int maxIteration) { Type = TermCritType.Iter; MaxIter = maxIteration; Epsilon = 0; }
-        public MCvTermCriteria(double eps) { Type = TermCritType.Eps; MaxIter = 0; Epsilon = eps; }
     }
 }

@@ -5,6 +5,7 @@ namespace Emgu.CV.Structure
     {
         private MCvScalar _s;
         public Rgb(double red, double green, double blue) { _s = new MCvScalar(red, green, blue); }
+        public Rgb(System.Drawing.Color c) : this(c.R, c.G, c.B) { }
         public double Red { get => _s.V0; set => _s.V0 = value; }
         public double Green { get => _s.V1; set => _s.V1 = value; }
         public double Blue { get => _s.V2; set => _s.V2 = value; }

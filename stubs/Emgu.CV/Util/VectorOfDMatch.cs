@@ -15,8 +15,6 @@ namespace Emgu.CV.Util
         public int Size => Items.Count;
         public MDMatch this[int index] => Items[index];
         public void Push(MDMatch[] values) => Items.AddRange(values);
-        public void Clear() => Items.Clear();
-        public MDMatch[] ToArray() => Items.ToArray();
 
         internal OpenCvSharp.DMatch[] Cv => Items.ConvertAll(d => d.Cv).ToArray();
 

@@ -14,9 +14,6 @@ namespace Emgu.CV.Util
 
         public int Size => Items.Count;
         public MKeyPoint this[int index] => Items[index];
-        public void Push(MKeyPoint[] values) => Items.AddRange(values);
-        public void Clear() => Items.Clear();
-        public MKeyPoint[] ToArray() => Items.ToArray();
 
         internal OpenCvSharp.KeyPoint[] Cv => Items.ConvertAll(k => k.Cv).ToArray();
 

@@ -14,8 +14,8 @@ namespace Emgu.CV.Util
         public int Size => Items.Count;
         public Mat this[int index] => Items[index];
         public void Push(Mat value) => Items.Add(value);
-        public void Push(Mat[] values) => Items.AddRange(values);
-        public void Clear() => Items.Clear();
+        /// <summary>Adds a Mat header over the matrix's values.</summary>
+        public void Push<TDepth>(Matrix<TDepth> value) where TDepth : new() => Items.Add(value.Mat);
 
         internal OpenCvSharp.Mat[] Cv => Items.ConvertAll(m => m.M).ToArray();
 

@@ -16,9 +16,6 @@ namespace Emgu.CV.Util
 
         public int Size => Items.Count;
         public Point this[int index] => Items[index];
-        public void Push(Point[] values) => Items.AddRange(values);
-        public void Clear() => Items.Clear();
-        public Point[] ToArray() => Items.ToArray();
 
         internal OpenCvSharp.Point[] Cv => Items.ConvertAll(Arr.Cv).ToArray();
 

@@ -17,7 +17,6 @@ namespace Emgu.CV.Util
         public int Size => Items.Count;
         public PointF this[int index] => Items[index];
         public void Push(PointF[] values) => Items.AddRange(values);
-        public void Clear() => Items.Clear();
         public PointF[] ToArray() => Items.ToArray();
 
         internal OpenCvSharp.Point2f[] Cv => Items.ConvertAll(Arr.Cv).ToArray();

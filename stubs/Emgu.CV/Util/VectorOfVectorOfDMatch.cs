@@ -14,8 +14,6 @@ namespace Emgu.CV.Util
         public int Size => Items.Count;
         public VectorOfDMatch this[int index] => Items[index];
         public void Push(VectorOfDMatch value) => Items.Add(value);
-        public void Clear() => Items.Clear();
-        public MDMatch[][] ToArrayOfArray() => Items.ConvertAll(v => v.ToArray()).ToArray();
 
         internal OpenCvSharp.DMatch[][] Cv => Items.ConvertAll(v => v.Cv).ToArray();
 
