@@ -15,6 +15,7 @@ namespace Emgu.CV
         private OpenCvSharp.Mat _full;
         private Rectangle _roi = Rectangle.Empty;
         private OpenCvSharp.Mat _out;
+        private IntPtr _outData;
 
         private static readonly int Channels = default(TColor).Dimension;
         private static readonly DepthType DepthT = Arr.DepthOf(typeof(TDepth));
@@ -78,7 +79,7 @@ namespace Emgu.CV
 
         public override IntPtr Ptr => _full.CvPtr;
         internal override OpenCvSharp.Mat CvIn() => View;
-        internal override OpenCvSharp.Mat CvOut() { _out = View; return _out; }
+        internal override OpenCvSharp.Mat CvOut() { _out = View; _outData = _out.Data; return _out; }
 
         /// <summary>When OpenCV reallocated the output (other size or type), the image takes the result over.</summary>
         internal override void CvDone()
@@ -86,8 +87,7 @@ namespace Emgu.CV
             var o = _out;
             _out = null;
             if (o == null) return;
-            IntPtr expect = _roi.IsEmpty ? _full.Data : _full.Ptr(_roi.Y) + _roi.X * (int)_full.ElemSize();
-            bool inPlace = o.Data == expect && o.Type() == _full.Type() && o.Rows == Height && o.Cols == Width;
+            bool inPlace = o.Data == _outData && o.Type() == Arr.Type(DepthT, Channels) && o.Rows == Height && o.Cols == Width;
             if (!inPlace) using (var copy = o.Clone()) Adopt(copy);
             if (o != _full) o.Dispose();
         }
