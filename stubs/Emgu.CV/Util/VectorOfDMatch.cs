@@ -10,7 +10,7 @@ namespace Emgu.CV.Util
         internal readonly List<MDMatch> Items = new List<MDMatch>();
 
         public VectorOfDMatch() { }
-        public VectorOfDMatch(MDMatch[] values) { Items.AddRange(values); }
+        internal VectorOfDMatch(MDMatch[] values) { Items.AddRange(values); }
 
         public int Size => Items.Count;
         public MDMatch this[int index] => Items[index];

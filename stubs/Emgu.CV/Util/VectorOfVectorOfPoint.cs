@@ -12,7 +12,6 @@ namespace Emgu.CV.Util
 
         public int Size => Items.Count;
         public VectorOfPoint this[int index] => Items[index];
-        public void Push(VectorOfPoint value) => Items.Add(value);
 
         internal OpenCvSharp.Point[][] Cv => Items.ConvertAll(v => v.Cv).ToArray();
 
