@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data.SQLite;
 using System.IO;
-using SQLite.Utilities;
 using QUAVIREX.Common;
-using QUAVIREX.Hardware;
-using QUAVIREX.Monitoring;
 
 namespace Hierarchy
 {

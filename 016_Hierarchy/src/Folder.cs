@@ -121,7 +121,7 @@ namespace Hierarchy
                 }
                 else
                 {
-                    _children.AddRange(MonitoringDevice.GetMonitoringDevices(this, fetchDatastore: true));
+                    _children.AddRange(MonitoringDevice.GetMonitoringDevices(this, filter: true));
                 }
             }
             return _children;

@@ -5,7 +5,6 @@ using System.Data.SQLite;
 using System.IO;
 using System.Reflection.Emit;
 using System.Runtime.CompilerServices;
-using Utilities.Logging;
 
 namespace Hierarchy
 {

@@ -44,7 +44,7 @@ namespace Hierarchy
         {
             get
             {
-                return (int)enHierarchyImages.Job;
+                return (int)enSmallHierarchyImageIndexes.Job;
             }
         }
 

@@ -1,4 +1,3 @@
-using Interfaces;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;
@@ -83,6 +82,53 @@ namespace Hierarchy
 					{
 						e.ToString();
 						return;
+					}
+				}
+			}
+		}
+
+		/// <summary>
+		/// A light belongs to its device and is not pasted elsewhere; nothing changes.
+		/// </summary>
+		public override IItem Paste(IItem destination, enCutCopyType type)
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// Reads the light's row again by its table id; with no row the properties stay as they are.
+		/// </summary>
+		public override void Refresh()
+		{
+			using (SQLiteConnection conn = new SQLiteConnection(HierarchyAccess.GetConnectionString(DatabaseID), true))
+			{
+				conn.Open();
+
+				using (SQLiteCommand cmd = new SQLiteCommand("SELECT * FROM MonitoringLights WHERE LightID = @Id", conn))
+				{
+					cmd.Parameters.AddWithValue("@Id", TableId);
+
+					using (SQLiteDataReader reader = cmd.ExecuteReader())
+					{
+						if (reader.Read())
+						{
+							ReadLightProperties(reader, out string name, out string desc, out int lightId, out int cameraId, out Guid guid, out int orderOnParent, out string ipAddress, out int number,
+								out LightingMode lightingMode, out int nominalLevel, out int intensity, out int aboveIntensity, out int belowIntensity, out LightManufacturer lightManufacturer, out int parentDeviceID, out Guid triggerGuid);
+
+							Name = name;
+							Description = desc;
+							OrderOnParent = orderOnParent;
+							IPAddress = ipAddress;
+							Number = number;
+							LightingMode = lightingMode;
+							NominalLevel = nominalLevel;
+							Intensity = intensity;
+							AboveIntensity = aboveIntensity;
+							BelowIntensity = belowIntensity;
+							LightManufacturer = lightManufacturer;
+							TriggerId = triggerGuid;
+							Camera = MonitoringCamera.FindFromCameraId(cameraId, DatabaseID);
+						}
 					}
 				}
 			}

@@ -1,5 +1,3 @@
-using RDPMobile.DataSetRoutines;
-using RDPMobile.HelperRoutines;
 using System;
 using System.Collections.Generic;
 using System.Data.SQLite;

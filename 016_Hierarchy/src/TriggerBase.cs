@@ -1,4 +1,4 @@
-using HierarchyAccess;
+using Hierarchy;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -148,6 +148,13 @@ namespace Hierarchy
 		public List<IItem> GetChildren()
 		{
 			return new List<IItem>();
+		}
+
+		/// <summary>
+		/// A trigger is a leaf, so there is no child order to check.
+		/// </summary>
+		public void VerifyChildOrder()
+		{
 		}
 
 		public long SizeOnDisk

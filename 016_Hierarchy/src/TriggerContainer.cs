@@ -45,6 +45,41 @@ namespace Hierarchy
 			return _children;
 		}
 
+		/// <summary>
+		/// The container has no row of its own: deleting it deletes every trigger it holds.
+		/// </summary>
+		public override void Delete(enRemoveType removeType, DeleteConfirmationDelegate dcd)
+		{
+			foreach (IItem trigger in GetChildren())
+			{
+				trigger.Delete(removeType, dcd);
+			}
+			_children = null;
+		}
+
+		/// <summary>
+		/// The container belongs to its device and is not pasted elsewhere; nothing changes.
+		/// </summary>
+		public override IItem Paste(IItem destination, enCutCopyType type)
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// Drops the cached children so the next GetChildren reads them again.
+		/// </summary>
+		public override void Refresh()
+		{
+			_children = null;
+		}
+
+		/// <summary>
+		/// The container has no row of its own, so there is nothing to write.
+		/// </summary>
+		public override void Update()
+		{
+		}
+
 		#endregion
 	}
 }

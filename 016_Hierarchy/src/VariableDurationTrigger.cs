@@ -85,7 +85,7 @@ namespace Hierarchy
                     // The stored name may differ from the requested one, because it must not clash
                     // with any sibling name collected above. The returned instance carries the
                     // stored name.
-                    var uniqueName = FindUniqueNameUnderParent(name, 0, triggerNames);
+                    var uniqueName = HierarchyBase.FindUniqueNameUnderParent(name, 0, triggerNames);
                     using (var insert = new SQLiteCommand(conn))
                     {
                         insert.CommandText =
@@ -320,6 +320,15 @@ namespace Hierarchy
             {
                 Trace.WriteLine(string.Format("Update({0}) threw an exception {1} {2}", VariableDurationTriggerId, ex.Message, ex.StackTrace));
             }
+        }
+
+        /// <summary>
+        /// A variable duration trigger is built from its own device's start and stop triggers, so it
+        /// is not pasted elsewhere; nothing changes.
+        /// </summary>
+        public override IItem Paste(IItem destination, enCutCopyType type)
+        {
+            return null;
         }
 
         public override void Refresh()

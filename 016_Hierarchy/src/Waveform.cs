@@ -135,7 +135,7 @@ namespace Hierarchy
         {
             get
             {
-                return (int)enTreeViewImage.Waveform;
+                return (int)enSmallHierarchyImageIndexes.Waveform;
             }
         }
 
