@@ -43,7 +43,16 @@ namespace QUAVIREX.Licensing
         /// License that supports QUAVIREX Import functionality
         /// </summary>
         QUAVIREXImport = 6,
-        VisionScale = 7
+        VisionScale = 7,
+        // names that callers use: an alias shares its member's value, the others have their own
+        None = Unlicensed,
+        Invalid = Unlicensed,
+        MotionAmplificationLicense = MotionAmplification,
+        StandAloneMotionMonitorLicense = StandAloneMotionMonitor,
+        /// <summary>
+        /// A trial licence whose trial period is over
+        /// </summary>
+        TrialComplete = 8
     }
 
     /// <summary>

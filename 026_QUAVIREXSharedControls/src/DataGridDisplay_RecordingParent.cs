@@ -1181,7 +1181,7 @@ namespace QUAVIREX.Shared.Controls
                         if (_licenseManager != null)
                         {
                             // Without a license manager, all four feature flags stay false.
-                            _licenseManager.EvaluateFunctionality(ref outlierIIS, ref outlierGigE, ref forensic, ref greenFire);
+                            _licenseManager.EvaluateFunctionality(out outlierIIS, out outlierGigE, out forensic, out greenFire);
                         }
                         // The menu is filled from _selectedItems, not only from the clicked row.
                         _cmp.Populate(_selectedItems, menu, outlierIIS, forensic, outlierGigE, greenFire, _searchResultsDisplayed);

@@ -1371,7 +1371,7 @@ namespace QUAVIREX.Shared.Controls
                         // provider stays false.
                         if (_licenseManager != null)
                         {
-                            _licenseManager.EvaluateFunctionality(ref processing, ref automaticFaultDetection, ref recordingAmplitude, ref airborne);
+                            _licenseManager.EvaluateFunctionality(out processing, out automaticFaultDetection, out recordingAmplitude, out airborne);
                             productionCount = _licenseManager.ProductionCountEnabled();
                         }
 
