@@ -84,7 +84,7 @@ namespace Hierarchy
         ASSET = Asset,
         COMPANY = Company,
         CUSTOMERCONTACT = 39,
-        Company = 40,
+        Company = Root,
         Container = 41,
         DEFAULT = 42,
         DeflectionShape = 43,

@@ -1,0 +1,144 @@
+using System;
+using System.ComponentModel;
+using System.Data.SQLite;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using QUAVIREX.Common;
+using Xunit;
+
+namespace Hierarchy.Tests
+{
+    /// <summary>
+    /// Each test works on its own temporary database, opened through the export connection.
+    /// </summary>
+    public class HierarchyDatabaseTests : IDisposable
+    {
+        private static readonly Version Current = new Version(3, 9, 1, 0);
+        private readonly int _db = HierarchyAccess.EXPORT_DB_KEY;
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "hierarchy_tests_" + Guid.NewGuid().ToString("N"));
+        private readonly string _file;
+
+        public HierarchyDatabaseTests()
+        {
+            _file = Path.Combine(_dir, "hierarchy.db");
+            HierarchyAccess.SetupDefaultDBConnectionString();
+            HierarchyAccess.AddExportConnectionString(_file);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_dir, true);
+        }
+
+        private bool Create(Version version)
+        {
+            return HierarchyAccess.CreateDatabase(new BackgroundWorker { WorkerReportsProgress = true }, _db, version);
+        }
+
+        private long Scalar(string sql)
+        {
+            using (SQLiteConnection conn = new SQLiteConnection("Data Source=" + _file))
+            {
+                conn.Open();
+                using (SQLiteCommand cmd = new SQLiteCommand(sql, conn))
+                {
+                    return Convert.ToInt64(cmd.ExecuteScalar());
+                }
+            }
+        }
+
+        [Fact]
+        public void NewDatabase_AndAnOlderOneIsMigrated()
+        {
+            Assert.True(Create(new Version(3, 8, 0, 0)));
+            Assert.NotNull(Root.GetRoot(_db));
+
+            // Take the database back to what 3.8 had: no variable duration triggers, no modal containers.
+            Scalar("DROP TABLE VariableDurationTriggers; DROP TABLE ModalContainers");
+
+            Assert.True(HierarchyAccess.UpdateDatabase(new BackgroundWorker { WorkerReportsProgress = true }, _db, Current));
+            Assert.Equal("3.9.1.0", HierarchyAccess.GetDBVersion(_db));
+            Assert.Equal(2, Scalar("SELECT COUNT(*) FROM sqlite_master WHERE type = 'table' AND name IN ('VariableDurationTriggers', 'ModalContainers')"));
+        }
+
+        [Fact]
+        public void TreeItems_AddRenameMoveCopyDelete_AndListBack()
+        {
+            Assert.True(Create(Current));
+            Folder root = Root.GetRoot(_db);
+
+            Folder plant = Folder.CreateFolder(root, "Plant", "");
+            Folder store = Folder.CreateFolder(root, "Plant", "");
+            Assert.Equal("Plant (2)", store.Name);
+            Asset pump = Asset.CreateAsset(plant, "Pump", "");
+            Job survey = Job.CreateJob(pump, "Survey", "");
+            Job repeat = Job.CreateJob(pump, "Repeat", "");
+            Recording run = survey.AddRecording(Path.Combine(_dir, "run.quavirex"), enRecordingSource.Unknown);
+
+            store.Name = "Store";
+            store.Update();
+            run.Name = "First run";
+            run.Update();
+            run.Paste(repeat, enCutCopyType.Cut);
+            pump.Paste(store, enCutCopyType.Cut);
+            store.Paste(plant, enCutCopyType.Copy);
+            survey.Delete(enRemoveType.LinksOnly, null);
+
+            Folder[] folders = Root.GetRoot(_db).GetChildren().OfType<Folder>().ToArray();
+            Assert.Equal(new[] { "Plant", "Store" }, folders.Select(f => f.Name));
+
+            Asset movedPump = folders[1].GetChildren().OfType<Asset>().Single();
+            Assert.Equal(new[] { "Repeat" }, movedPump.GetChildren().OfType<Job>().Select(j => j.Name));
+            Recording movedRun = movedPump.GetChildren().OfType<Job>().Single().GetChildren().OfType<Recording>().Single();
+            Assert.Equal("First run", movedRun.Name);
+
+            Folder copied = folders[0].GetChildren().OfType<Folder>().Single();
+            Assert.Equal("Store", copied.Name);
+            Assert.Equal("Pump", copied.GetChildren().OfType<Asset>().Single().Name);
+        }
+
+        [Fact]
+        public void MonitoringDevices_AndSensors_AreStoredAndReadBack()
+        {
+            Assert.True(Create(Current));
+            Folder devices = DeviceRoot.GetRoot(_db);
+
+            MonitoringDevice device = MonitoringDevice.CreateMonitoringDevice(devices, "Line 1", "", "http://localhost:8080", "host", HardwareType.Edge);
+            MonitoringCamera camera = MonitoringCamera.CreateCamera(device, "Camera", "", Guid.NewGuid(), "1234", "IrisM", enFrameOrientation.Standard, 0, enDistanceUnits.ft, 0, AcquisitionType.Standard);
+            SpotSensor spot = SpotSensor.CreateSpotSensor(camera, "Spot", "", Guid.NewGuid(), "S1", Guid.Empty, new byte[] { 1, 2, 3 }, "");
+            spot.ROIImage = new Bitmap(8, 6);
+            spot.Update();
+            MonitoringLight light = MonitoringLight.CreateLight("Light", "", Guid.NewGuid(), "localhost", 1, true, LightingMode.Manual, 10, 20, 30, 5, LightManufacturer.Aputure, device, camera, Guid.Empty);
+            Trigger trigger = Trigger.CreateTrigger(device, camera, spot, "Hot spot", "", true, false, Guid.NewGuid(), Guid.Empty, default(enSimpleTriggerMathOperator), 40.0, new byte[] { 9 });
+
+            MonitoringDevice readDevice = MonitoringDevice.GetMonitoringDevices(devices).Single();
+            MonitoringCamera readCamera = MonitoringCamera.GetCameras(readDevice).Single();
+            Assert.Equal("1234", readCamera.SerialNumber);
+            SpotSensor readSpot = SpotSensor.GetSpotSensors(readCamera).Single();
+            Assert.Equal(new Size(8, 6), readSpot.ROIImage.Size);
+            Assert.Equal(new byte[] { 1, 2, 3 }, readSpot.ReferenceSensor);
+
+            MonitoringLight readLight = MonitoringLight.GetLights(readDevice).Single();
+            light.Intensity = 77;
+            light.Update();
+            readLight.Refresh();
+            Assert.Equal(77, readLight.Intensity);
+
+            Trigger copy = (Trigger)trigger.Paste(readDevice, enCutCopyType.Copy);
+            Assert.Equal(new[] { "Hot spot", "Hot spot (2)" }, Trigger.GetSpotTriggers(readDevice).Select(t => t.Name));
+            Assert.Equal(40.0, copy.TriggerLevel);
+        }
+
+        [Fact]
+        public void NewerDatabase_IsRefused()
+        {
+            Assert.True(Create(new Version(9, 0, 0, 0)));
+
+            // An existing file is not created over, and a database from a newer program is not imported.
+            Assert.False(Create(Current));
+            HierarchyAccess.AddImportConnectionString(_file);
+            Assert.Equal(enDatabaseState.NewerVersion, HierarchyAccess.IsImportDatabaseCurrent(Current));
+        }
+    }
+}
