@@ -40,11 +40,11 @@ namespace QUAVIREX.Common
         [EnumMember]
         External = 13,
         [EnumMember]
-        HotSpot = 14,
+        HotSpot = Spot,
         [EnumMember]
         ProcessTemperature = 15,
         [EnumMember]
-        Produce = 16,
+        Produce = ProductionCount,
         [EnumMember]
         ShockPulse = 17,
         [EnumMember]

@@ -5,6 +5,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using QUAVIREX.Common;
+using QUAVIREX.Common.ComplexTriggers;
 using Xunit;
 
 namespace Hierarchy.Tests
@@ -81,11 +82,13 @@ namespace Hierarchy.Tests
             run.Name = "First run";
             run.Update();
             run.Paste(repeat, enCutCopyType.Cut);
+            plant.GetChildren();   // the tree has listed the folder before one of its assets is cut
             pump.Paste(store, enCutCopyType.Cut);
+            store.Refresh();       // and shows the destination again after the paste
             store.Paste(plant, enCutCopyType.Copy);
             survey.Delete(enRemoveType.LinksOnly, null);
 
-            Folder[] folders = Root.GetRoot(_db).GetChildren().OfType<Folder>().ToArray();
+            Folder[] folders = Root.GetRoot(_db).GetChildren().OfType<Folder>().Where(f => f.Type == enItemType.Folder).ToArray();
             Assert.Equal(new[] { "Plant", "Store" }, folders.Select(f => f.Name));
 
             Asset movedPump = folders[1].GetChildren().OfType<Asset>().Single();
