@@ -161,19 +161,19 @@ namespace ImageAccess
 
 
         /// <summary>
-        /// imgBytes must point to at least byte_length writable bytes. The native side writes the
+        /// dataOut must point to at least byteArraySize writable bytes. The native side writes the
         /// full frame there.
         /// </summary>
         [DllImport("DBAccess", CallingConvention = CallingConvention.Cdecl)]
         public unsafe static extern Byte ReadImage(
-            IntPtr pFile,
-            IntPtr chunkMutex,
-            UInt32 timeout,
-            UInt32 image_index,
-            Byte* imgBytes,
-            UInt32 byte_length,
-            Int64* time_stamp,
-            UInt32* micro_seconds);
+            IntPtr fchunkFile,
+            IntPtr mutexHandle,
+            UInt32 mutexTimeout,
+            UInt32 imageIndex,
+            Byte* dataOut,
+            UInt32 byteArraySize,
+            Int64* dataTime,
+            UInt32* dataTimeExtra);
 
         /// <summary>
         /// The variants named Unsafe take no mutex or timeout. They must not run while another
@@ -181,12 +181,12 @@ namespace ImageAccess
         /// </summary>
         [DllImport("DBAccess", CallingConvention = CallingConvention.Cdecl)]
         public unsafe static extern Byte ReadImageUnsafe(
-            IntPtr pFile,
-            UInt32 image_index,
-            Byte* imgBytes,
-            UInt32 byte_length,
-            Int64* time_stamp,
-            UInt32* micro_seconds);
+            IntPtr fchunkFile,
+            UInt32 imageIndex,
+            Byte* dataOut,
+            UInt32 byteArraySize,
+            Int64* dataTime,
+            UInt32* dataTimeExtra);
 
         [DllImport("DBAccess", CallingConvention = CallingConvention.Cdecl)]
         public static extern Byte CloseImageChunk(
@@ -290,14 +290,14 @@ namespace ImageAccess
             UInt32 timeout);
 
         /// <summary>
-        /// The caller must size imgBytes from CapImageSize for the same handle.
+        /// The caller must size result from CapImageSize for the same handle.
         /// </summary>
         [DllImport("DBAccess", CallingConvention = CallingConvention.Cdecl)]
         public static extern unsafe int CapRead(
             IntPtr pFile,
             UInt32 timeout,
-            UInt32 frameNum,
-            Byte* imgBytes,
+            UInt32 address,
+            Byte* result,
             out UInt64 timeStamp,
             out UInt32 microSeconds);
 
@@ -384,21 +384,21 @@ namespace ImageAccess
         
         [DllImport("DBAccess", CallingConvention = CallingConvention.Cdecl)]
         public static extern void ConvertCapImage8to8(
-            IntPtr convImage,
-            IntPtr imagePtr,
-            UInt32 imageSize,
+            IntPtr resultEight,
+            IntPtr dataEight,
+            UInt32 numPixels,
             Boolean  swapBytes);
         
         /// <summary>
-        /// imageSize counts the source bytes. convImage receives 16-bit output and so needs room
+        /// numPixels counts the output pixels. resultTwelve receives 16-bit output and so needs room
         /// for the wider result.
         /// </summary>
         [DllImport("DBAccess", CallingConvention = CallingConvention.Cdecl)]
         public static extern void ConvertCapImage12to16(
-            IntPtr convImage,
-            IntPtr imagePtr,
-            UInt32 imageSize,
-            Boolean  swapWords);
+            IntPtr resultTwelve,
+            IntPtr dataTwelve,
+            UInt32 numPixels,
+            Boolean  swapBytes);
 
         #endregion
     }

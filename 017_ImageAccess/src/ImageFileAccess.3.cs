@@ -3,6 +3,7 @@ namespace ImageAccess
     using Emgu.CV;
     using Emgu.CV.Structure;
     using LorraRex;
+    using ConvertImage = LorraRex.ConvertImage;
     using LorraRex.Convert;
     using QUAVIREX.Common;
     using System;
@@ -71,7 +72,7 @@ namespace ImageAccess
                     }
                     // Pooled buffers are keyed by name, so the band and row paths for each bit
                     // depth draw from separate pools.
-                    buffer = BufferPool.Instance.GetU8Buffer(key: "capRoi12_s", bufferSize: height * numColGroups * 8);
+                    buffer = BufferPool.Instance.GetU8Buffer(poolName: "capRoi12_s", length: height * numColGroups * 8);
                     fixed (ushort* pRes = capWords)
                     {
                         fixed (byte* pBuf = buffer)
@@ -91,7 +92,7 @@ namespace ImageAccess
                 {
                     // The row reader needs 2 bytes per padded pixel plus 10 extra units per row,
                     // for every ROI row.
-                    buffer = BufferPool.Instance.GetU8Buffer(key: "capRoi12_r", bufferSize: height * (10 + adjusted_width) * 2);
+                    buffer = BufferPool.Instance.GetU8Buffer(poolName: "capRoi12_r", length: height * (10 + adjusted_width) * 2);
                     fixed (ushort* pRes = capWords)
                     {
                         fixed (byte* pBuf = buffer)
@@ -112,7 +113,7 @@ namespace ImageAccess
                 if (stripeMethod)
                 {
                     // The 8-bit band reader takes one byte per full-width pixel for each ROI row.
-                    buffer = BufferPool.Instance.GetU8Buffer(key: "capRoi8_s", bufferSize: height * props.Width);
+                    buffer = BufferPool.Instance.GetU8Buffer(poolName: "capRoi8_s", length: height * props.Width);
                     fixed (byte* pRes = capBytes)
                     {
                         fixed (byte* pBuf = buffer)
@@ -129,7 +130,7 @@ namespace ImageAccess
                 {
                     // The 8-bit row reader gets a scratch buffer of only one padded row plus 10
                     // bytes, not the whole ROI.
-                    buffer = BufferPool.Instance.GetU8Buffer(key: "capRoi8_r", bufferSize: 10 + adjusted_width);
+                    buffer = BufferPool.Instance.GetU8Buffer(poolName: "capRoi8_r", length: 10 + adjusted_width);
                     fixed (byte* pRes = capBytes)
                     {
                         fixed (byte* pBuf = buffer)
@@ -242,7 +243,7 @@ namespace ImageAccess
 
             IntPtr filePtr = _imgFilePtrList[adjusted_index];
 
-            byte[] rawFileBytes = BufferPool.Instance.GetU8Buffer(key: "ifa_raw8", bufferSize: (int)_bytesPerImage);
+            byte[] rawFileBytes = BufferPool.Instance.GetU8Buffer(poolName: "ifa_raw8", length: (int)_bytesPerImage);
             long targetTime; uint timeMS;
             uint reducedIndex = imageIndex % _imagesInEachFile;
             byte ret = 0;
@@ -362,7 +363,7 @@ namespace ImageAccess
                 {
                     // 16-bit frames are read straight into a word buffer of half the byte size, so
                     // no conversion step is needed.
-                    rawFileWords = BufferPool.Instance.GetU16Buffer(key: "ifa_raw16", bufferSize: (int)_bytesPerImage / 2);
+                    rawFileWords = BufferPool.Instance.GetU16Buffer(poolName: "ifa_raw16", length: (int)_bytesPerImage / 2);
                     fixed (ushort* pRes = rawFileWords)
                     {
                         ret = DBAccessInvoke.ReadImage(fchunkFile: filePtr, mutexHandle: _chunkMutexList[adjusted_index], mutexTimeout: _chunkMutexTimeout,
@@ -372,7 +373,7 @@ namespace ImageAccess
                 }
                 else
                 {
-                    rawFileBytes = BufferPool.Instance.GetU8Buffer(key: "ifa_raw8", bufferSize: (int)_bytesPerImage);
+                    rawFileBytes = BufferPool.Instance.GetU8Buffer(poolName: "ifa_raw8", length: (int)_bytesPerImage);
                     fixed (byte* pRes = rawFileBytes)
                     {
                         ret = DBAccessInvoke.ReadImage(fchunkFile: filePtr, mutexHandle: _chunkMutexList[adjusted_index], mutexTimeout: _chunkMutexTimeout,
@@ -425,13 +426,13 @@ namespace ImageAccess
                 {
                     // The grey result comes from the same "ifa_raw16" pool key. The input words
                     // are released only after the conversion has read them.
-                    ushort[] result = BufferPool.Instance.GetU16Buffer(key: "ifa_raw16", bufferSize: dataWords.Length);
+                    ushort[] result = BufferPool.Instance.GetU16Buffer(poolName: "ifa_raw16", length: dataWords.Length);
                     ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToGrayscaleSixteen(
                                                         width: (ushort)recProps.Width,
                                                         height: (ushort)recProps.Height,
-                                                        orientation: (int)recProps.FrameOrientationApplied,
-                                                        inputWords: dataWords,
-                                                        resultWords: result);
+                                                        iRot: (int)recProps.FrameOrientationApplied,
+                                                        words16: dataWords,
+                                                        grayscaleVals: result);
                     BufferPool.Instance.ReleaseBuffer(dataWords);
                     dataWords = result;
                 }
@@ -456,16 +457,16 @@ namespace ImageAccess
                             displayBytes = ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToGrayscaleImageBytesPooled(
                                                                                     width: (ushort)recProps.Width,
                                                                                     height: (ushort)recProps.Height,
-                                                                                    orientation: (int)recProps.FrameOrientationApplied,
-                                                                                    sixteenBitWords: dataWords);
+                                                                                    iRot: (int)recProps.FrameOrientationApplied,
+                                                                                    words16: dataWords);
                         }
                         else
                         {
                             displayBytes = ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToColorImageBytesPooled(
                                                                                     width: (ushort)recProps.Width,
                                                                                     height: (ushort)recProps.Height,
-                                                                                    orientation: (int)recProps.FrameOrientationApplied,
-                                                                                    sixteenBitWords: dataWords);
+                                                                                    iRot: (int)recProps.FrameOrientationApplied,
+                                                                                    words16: dataWords);
                         }
                     }
                     else
@@ -503,7 +504,7 @@ namespace ImageAccess
                 return 1;
             }
 
-            byte[] rawFileBytes = BufferPool.Instance.GetU8Buffer(key: "ifa_craw8", bufferSize: (int)_bytesPerImage);
+            byte[] rawFileBytes = BufferPool.Instance.GetU8Buffer(poolName: "ifa_craw8", length: (int)_bytesPerImage);
             fixed (byte* pBuf = rawFileBytes)
             {
                 // The capture read takes whole seconds and a sub-second part, and both feed the
@@ -529,7 +530,7 @@ namespace ImageAccess
             {
                 // The converted 8-bit frame is sized from recProps at one byte per pixel. The
                 // native conversion writes exactly that many pixels.
-                byte[] convertedBytes = BufferPool.Instance.GetU8Buffer(key: "ifa_ccnv8", bufferSize: (recProps.Width * recProps.Height));
+                byte[] convertedBytes = BufferPool.Instance.GetU8Buffer(poolName: "ifa_ccnv8", length: (recProps.Width * recProps.Height));
                 fixed (byte* pRes = convertedBytes)
                 {
                     fixed (byte* pBuf = rawFileBytes)
@@ -545,7 +546,7 @@ namespace ImageAccess
             {
                 // For 12-bit data the native routine unpacks straight to 16-bit words, and this
                 // pooled buffer becomes dataWords.
-                ushort[] bytesTwelveResult = BufferPool.Instance.GetU16Buffer(key: "ifa_ccnv16", bufferSize: recProps.Width * recProps.Height);
+                ushort[] bytesTwelveResult = BufferPool.Instance.GetU16Buffer(poolName: "ifa_ccnv16", length: recProps.Width * recProps.Height);
                 fixed (ushort* pRes = bytesTwelveResult)
                 {
                     fixed (byte* pBuf = rawFileBytes)
@@ -613,7 +614,7 @@ namespace ImageAccess
             {
                 if (recProps.IsStereo)
                 {
-                    return ReadImagePairChan(stereoChannel: enStereoChannel.LT, imageIndex, props: recProps, dateTime: out dateTime, formattedBytes: out dataWords, incDispBytes: incDispBytes, displayBytes: out displayBytes);
+                    return ReadImagePairChan(enStereoChannel.LT, imageIndex, recProps, out dateTime, out dataWords, incDispBytes, out displayBytes);
                 }
                 else
                 {
@@ -695,9 +696,9 @@ namespace ImageAccess
                         ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToGrayscaleSixteen(
                                                             width: (ushort)recProps.Width,
                                                             height: (ushort)recProps.Height,
-                                                            orientation: (int)recProps.FrameOrientationApplied,
-                                                            inputWords: dataWords,
-                                                            resultWords: result);
+                                                            iRot: (int)recProps.FrameOrientationApplied,
+                                                            words16: dataWords,
+                                                            grayscaleVals: result);
                         dataWords = result;
                     }
 
@@ -710,16 +711,16 @@ namespace ImageAccess
                                 displayBytes = ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToGrayscaleImageBytes(
                                                                                         width: (ushort)recProps.Width,
                                                                                         height: (ushort)recProps.Height,
-                                                                                        orientation: (int)recProps.FrameOrientationApplied,
-                                                                                        sixteenBitWords: dataWords);
+                                                                                        iRot: (int)recProps.FrameOrientationApplied,
+                                                                                        words16: dataWords);
                             }
                             else
                             {
                                 displayBytes = ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToColorImageBytes(
                                                                                         width: (ushort)recProps.Width,
                                                                                         height: (ushort)recProps.Height,
-                                                                                        orientation: (int)recProps.FrameOrientationApplied,
-                                                                                        sixteenBitWords: dataWords);
+                                                                                        iRot: (int)recProps.FrameOrientationApplied,
+                                                                                        words16: dataWords);
                             }
                         }
                         else
@@ -758,7 +759,7 @@ namespace ImageAccess
                 throw new Exception("ImageFileAccess.ReadCapImage called with _pCapFile == IntPtr.Zero");
             }
 
-            byte[] rawFileBytes = BufferPool.Instance.GetU8Buffer(key: "ifa_craw8", bufferSize: (int)_bytesPerImage);
+            byte[] rawFileBytes = BufferPool.Instance.GetU8Buffer(poolName: "ifa_craw8", length: (int)_bytesPerImage);
             long targetTime = 0;
             uint timeMS = 0;
             dateTime = DateTime.MinValue;
@@ -783,7 +784,7 @@ namespace ImageAccess
             dateTime = new DateTime(dateTime.Ticks + (long)(timeMS * (ulong)TimeSpan.TicksPerMillisecond) / 1000);
             if (bpp == 8)
             {
-                byte[] convertedBytes = BufferPool.Instance.GetU8Buffer(key: "ifa_ccnv8", bufferSize: (recProps.Width * recProps.Height));
+                byte[] convertedBytes = BufferPool.Instance.GetU8Buffer(poolName: "ifa_ccnv8", length: (recProps.Width * recProps.Height));
                 fixed (byte* pRes = convertedBytes)
                 {
                     fixed (byte* pBuf = rawFileBytes)
@@ -937,9 +938,9 @@ namespace ImageAccess
                 ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToGrayscaleSixteen(
                                                     width: (ushort)recProps.Width,
                                                     height: (ushort)recProps.Height,
-                                                    orientation: (int)recProps.FrameOrientationApplied,
-                                                    inputWords: dataWords,
-                                                    resultWords: result);
+                                                    iRot: (int)recProps.FrameOrientationApplied,
+                                                    words16: dataWords,
+                                                    grayscaleVals: result);
                 dataWords = result;
             }
 
@@ -952,16 +953,16 @@ namespace ImageAccess
                         displayBytes = ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToGrayscaleImageBytes(
                                                                                 width: (ushort)recProps.Width,
                                                                                 height: (ushort)recProps.Height,
-                                                                                orientation: (int)recProps.FrameOrientationApplied,
-                                                                                sixteenBitWords: dataWords);
+                                                                                iRot: (int)recProps.FrameOrientationApplied,
+                                                                                words16: dataWords);
                     }
                     else
                     {
                         displayBytes = ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToColorImageBytes(
                                                                                 width: (ushort)recProps.Width,
                                                                                 height: (ushort)recProps.Height,
-                                                                                orientation: (int)recProps.FrameOrientationApplied,
-                                                                                sixteenBitWords: dataWords);
+                                                                                iRot: (int)recProps.FrameOrientationApplied,
+                                                                                words16: dataWords);
                     }
                 }
                 else

@@ -292,16 +292,16 @@ namespace ImageAccess
 				// Convert image data from Bayer color to grayscale or color.  According to CXP, 'dataWordsR' has representation of a Color image (with false color/Bayer color).
                 if (colToGray)
 				{
-						imageL = LorraRex.ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToGrayscaleImage(props.Width, props.Height,
+						imageL = (Bitmap)LorraRex.ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToGrayscaleImage(props.Width, props.Height,
 							(Int32)props.FrameOrientationApplied, dataWordsL);
-						imageR = LorraRex.ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToGrayscaleImage(props.Width, props.Height,
+						imageR = (Bitmap)LorraRex.ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToGrayscaleImage(props.Width, props.Height,
 							(Int32)props.FrameOrientationApplied, dataWordsR);
 				}
 				else
 				{
-						imageL = LorraRex.ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToColorImage(props.Width, props.Height,
+						imageL = (Bitmap)LorraRex.ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToColorImage(props.Width, props.Height,
 							(Int32)props.FrameOrientationApplied, dataWordsL);
-						imageR = LorraRex.ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToColorImage(props.Width, props.Height,
+						imageR = (Bitmap)LorraRex.ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToColorImage(props.Width, props.Height,
 							(Int32)props.FrameOrientationApplied, dataWordsR);
 				}
 			}
@@ -588,12 +588,12 @@ namespace ImageAccess
 				//					 'dataWordsR' has representation of a Color image (with false/Bayer color)
 				if (colToGray)
 				{
-						image = LorraRex.ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToGrayscaleImage(
+						image = (Bitmap)LorraRex.ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToGrayscaleImage(
 							props.Width, props.Height, (Int32)props.FrameOrientationApplied, dataWords);
 				}
 				else
 				{
-						image = LorraRex.ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToColorImage(
+						image = (Bitmap)LorraRex.ConvertImage.ConvertBayerImageData.ConvertBayerWordsSixteenToColorImage(
 							props.Width, props.Height, (Int32)props.FrameOrientationApplied, dataWords);
 				}
 			}

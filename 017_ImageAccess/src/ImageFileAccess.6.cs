@@ -12,7 +12,6 @@ using Emgu.CV.Structure;
 using Emgu.CV.CvEnum;
 using System.Drawing;
 
-using CLURDIDBFileAccess;
 
 namespace ImageAccess
 {

@@ -325,10 +325,9 @@ namespace ImageAccess {
     }
 
     public static void SetupBaseFilename(string fileStr, out string directoryName, out string baseFilename) {
-      // The last four characters (a dot plus a three-letter extension) are removed, and the
-      // remaining path is used as the chunk directory. The name needs at least four characters or
-      // Substring throws.
-      string s = fileStr.Substring(0, fileStr.Length - 4);
+      // The extension (".quavirex") is removed, and the remaining path is used as the chunk
+      // directory.
+      string s = Path.ChangeExtension(fileStr, null);
       directoryName = s;
       int x = s.LastIndexOf(Path.DirectorySeparatorChar);
       if (x >= 0) {

@@ -173,7 +173,7 @@ namespace ImageAccess
             float stepFrequency = (float)_recProps.EffectiveFramerate / _recProps.TotalNumImages;
             // Bytes per magnitude map at 4 bytes per float; e.g. 640 x 480 gives 1,228,800 bytes.
             // Width times Height must stay under 2^30 or this uint product wraps.
-            uint pixFreqBytesMag = 4 * _recProps.Width * _recProps.Height;
+            uint pixFreqBytesMag = 4u * _recProps.Width * _recProps.Height;
             uint pixFreqLength = (uint)_recProps.Width * (uint)_recProps.Height;
 
             // set pixFreq file size limit

@@ -16,6 +16,26 @@ namespace ImageAccess
     //
     public class MotionBasisFileHeader
     {
+        /// <summary>
+        /// Source versions of a header file that are no longer valid: the file set is removed.
+        /// </summary>
+        public enum ArtemisaVersion
+        {
+            deprecated = 0
+        }
+
+        /// <summary>
+        /// Codes returned by MotionBasisAccess.OpenBasisFile (the same numbers as
+        /// MotionBasisAccess_Uncal.OpenBasisFile).
+        /// </summary>
+        public enum ReadReturnCodes : byte
+        {
+            success = 0,
+            failure = 1,
+            openFailure = 2,
+            integrityFail = 3
+        }
+
         private static int version = 4;
 
         // Image data stuff

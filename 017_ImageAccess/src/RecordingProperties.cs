@@ -2002,7 +2002,7 @@ namespace ImageAccess
             // The offset uses the recording's distance units but the caller's distance value, so
             // dist must already be in _distanceUnits.
             offset = QUAVIREX.Common.StereoHelper.StereoOffset(dist, _distanceUnits, pixel_size, _focalLength, _stBaseline);
-            return QUAVIREX.Common.StereoHelper.StereoDistanceLimits(pixel_size, _focalLength, _stBaseline, ref ang_rad, ref zeroDist);
+            return QUAVIREX.Common.StereoHelper.StereoDistanceLimits(pixel_size, _focalLength, _stBaseline, out ang_rad, out zeroDist);
         }
 
         /// <summary>

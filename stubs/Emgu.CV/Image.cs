@@ -9,7 +9,7 @@ using Emgu.Util;
 
 namespace Emgu.CV
 {
-    public class Image<TColor, TDepth> : UnmanagedObject, IInputOutputArray where TColor : struct, IColor where TDepth : new()
+    public class Image<TColor, TDepth> : CvArray<TDepth>, IInputOutputArray where TColor : struct, IColor where TDepth : new()
     {
         private TDepth[,,] _array;
         private OpenCvSharp.Mat _full;
@@ -113,7 +113,7 @@ namespace Emgu.CV
         }
 
         /// <summary>The raw pixels of the whole image, row after row.</summary>
-        public byte[] Bytes
+        public override byte[] Bytes
         {
             get
             {
@@ -155,6 +155,15 @@ namespace Emgu.CV
         {
             var img = new Image<TColor, TDepth>(Width, Height);
             View.CopyTo(img._full);
+            return img;
+        }
+
+        /// <summary>A new image holding a copy of the ROI where the mask is non-zero (all of it for no mask).</summary>
+        public Image<TColor, TDepth> Copy(Image<Gray, byte> mask)
+        {
+            if (mask == null) return Copy();
+            var img = new Image<TColor, TDepth>(Width, Height);
+            View.CopyTo(img._full, mask.View);
             return img;
         }
 

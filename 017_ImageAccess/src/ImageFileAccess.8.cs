@@ -1,0 +1,299 @@
+namespace ImageAccess
+{
+    using Emgu.CV;
+    using Emgu.CV.Structure;
+    using LorraRex.Convert;
+    using QUAVIREX.Common;
+    using System;
+    using System.Drawing;
+    using System.Drawing.Imaging;
+    using System.IO;
+    using System.Runtime.InteropServices;
+    using System.Text;
+
+    public partial class ImageFileAccess
+    {
+        #region File names
+
+        /// <summary>
+        /// Full name of one chunk file of the recording: directoryName\baseFilename_NNNN.div, with
+        /// the 1-based chunk number in four digits. Right-eye chunks of a stereo recording pass
+        /// fileExtension "A", which is added to the name: baseFilenameA_NNNN.div, so the last four
+        /// characters of every chunk name stay its number.
+        /// </summary>
+        private StringBuilder GenerateDivFilename(string directoryName, string baseFilename, ushort frameNumber, string fileExtension = null)
+        {
+            string name = string.Format("{0}{1}_{2:D4}.div", baseFilename, fileExtension, frameNumber);
+            return new StringBuilder(Path.Combine(directoryName, name));
+        }
+
+        /// <summary>
+        /// The header file name of the recording that is open or being written.
+        /// </summary>
+        public string GetFilename()
+        {
+            return _currFilename;
+        }
+
+        /// <summary>
+        /// The folder beside the header file that holds the chunk files and the companion files.
+        /// </summary>
+        public string GetDivFilesDirectory()
+        {
+            return _directoryName;
+        }
+
+        #endregion File names
+
+        #region Image size
+
+        /// <summary>
+        /// Bytes that one frame takes in a chunk file: one byte per pixel for 8-bit, two pixels in
+        /// three bytes for packed 12-bit (an odd pixel count rounds up, (3n+1)/2), two bytes per
+        /// pixel for 16-bit.
+        /// </summary>
+        public uint BytesPerImage(RecordingProperties recProps)
+        {
+            uint pixels = (uint)recProps.Width * recProps.Height;
+            switch (recProps.ImageFormat)
+            {
+                case enImageFormat.TwelveBit: return (3 * pixels + 1) / 2;
+                case enImageFormat.SixteenBit: return 2 * pixels;
+                default: return pixels;
+            }
+        }
+
+        #endregion Image size
+
+        #region RectangleToArray/ArrayToRectangle
+
+        /// <summary>
+        /// The header keeps a rectangle as four values: X, Y, Width, Height.
+        /// </summary>
+        private uint[] RectangleToArray(Rectangle rect)
+        {
+            return new uint[] { (uint)rect.X, (uint)rect.Y, (uint)rect.Width, (uint)rect.Height };
+        }
+
+        public static Rectangle ArrayToRectangle(uint[] values)
+        {
+            if (values == null || values.Length < 4)
+            {
+                return Rectangle.Empty;
+            }
+            return new Rectangle((int)values[0], (int)values[1], (int)values[2], (int)values[3]);
+        }
+
+        #endregion RectangleToArray/ArrayToRectangle
+
+        #region BuildBitmap
+
+        /// <summary>
+        /// An 8-bit grey bitmap (indexed, grey palette) of width x height from one byte per pixel,
+        /// row after row. The pixels are copied, so buffer8 may be reused afterwards.
+        /// </summary>
+        public static Bitmap BuildBitmap(ushort width, ushort height, byte[] buffer8)
+        {
+            Bitmap bmp = new Bitmap(width, height, PixelFormat.Format8bppIndexed);
+            ColorPalette palette = bmp.Palette;
+            for (int i = 0; i < 256; i++)
+            {
+                palette.Entries[i] = _palette_8Bit[i];
+            }
+            bmp.Palette = palette;
+
+            BitmapData data = bmp.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly, PixelFormat.Format8bppIndexed);
+            for (int row = 0; row < height; row++)
+            {
+                Marshal.Copy(buffer8, row * width, data.Scan0 + row * data.Stride, width);
+            }
+            bmp.UnlockBits(data);
+            return bmp;
+        }
+
+        #endregion BuildBitmap
+
+        #region Reference frame
+
+        /// <summary>
+        /// The reference (median) frame file: name\name.amp for a reference over the whole
+        /// recording, name\name.amq for one over part of it.
+        /// </summary>
+        private string ReferenceFilename(bool full)
+        {
+            return Path.Combine(_directoryName, _baseFilename + (full ? _fullExt : _partExt));
+        }
+
+        /// <summary>
+        /// Writes the reference frame (length 16-bit values) computed over frames start..end.
+        /// full marks a reference over the whole recording. Returns 0 on success.
+        /// </summary>
+        public unsafe byte WriteReferenceFrame(ushort[] referenceFrame, uint length, uint start, uint end, bool full)
+        {
+            ReferenceFileInfo rfi = new ReferenceFileInfo();
+            rfi.file_version = CURRENT_FILE_VERSION;
+            rfi.start_frame = start;
+            rfi.end_frame = end;
+            fixed (ushort* pRef = referenceFrame)
+            {
+                return DBAccessInvoke.CreateMedianFile(new StringBuilder(ReferenceFilename(full)), rfi, pRef, length);
+            }
+        }
+
+        /// <summary>
+        /// Reads the saved reference frame, the full one if present, else the partial one, with the
+        /// span of frames it was computed over. Returns null (and 0, 0) when there is none.
+        /// </summary>
+        public unsafe ushort[] GetReferenceFrame(RecordingProperties recProps, out uint start, out uint stop)
+        {
+            start = 0;
+            stop = 0;
+            string filename = ReferenceFilename(true);
+            if (!File.Exists(filename))
+            {
+                filename = ReferenceFilename(false);
+                if (!File.Exists(filename))
+                {
+                    return null;
+                }
+            }
+
+            ushort[] referenceFrame = new ushort[recProps.Width * recProps.Height];
+            IntPtr pInfo = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(ReferenceFileInfo)));
+            try
+            {
+                byte ret;
+                fixed (ushort* pRef = referenceFrame)
+                {
+                    ret = DBAccessInvoke.ReadMedianFile(new StringBuilder(filename), pInfo, pRef, (uint)referenceFrame.Length,
+                        new StringBuilder(CURRENT_FILE_VERSION));
+                }
+                if (ret != 0)
+                {
+                    return null;
+                }
+                ReferenceFileInfo rfi = (ReferenceFileInfo)Marshal.PtrToStructure(pInfo, typeof(ReferenceFileInfo));
+                start = rfi.start_frame;
+                stop = rfi.end_frame;
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(pInfo);
+            }
+            return referenceFrame;
+        }
+
+        public bool FullReferenceFrameExists()
+        {
+            return File.Exists(ReferenceFilename(true));
+        }
+
+        public void RemovePartialAmpFile()
+        {
+            string filename = ReferenceFilename(false);
+            if (File.Exists(filename))
+            {
+                File.Delete(filename);
+            }
+        }
+
+        #endregion Reference frame
+
+        #region ReadImageROI16Bit
+
+        /// <summary>
+        /// Reads a region of one frame as 16-bit words (8-bit pixels widened, 12-bit unpacked), with
+        /// no thresholds. Capture-format recordings go to ReadCapImageROI16Bit. Returns 1 when the
+        /// chunk for the index is not open, 255 for a format the region read does not handle, or
+        /// the native code when the read fails.
+        /// </summary>
+        public unsafe byte ReadImageROI16Bit(uint imageIndex, RecordingProperties props, Point roiPoint, Size roiSize, ref Image<Gray, ushort> imageOut)
+        {
+            if (props.IsCapFormat)
+            {
+                return ReadCapImageROI16Bit(imageIndex, props, roiPoint, roiSize, out imageOut);
+            }
+            if (_stereo)
+            {
+                throw new Exception("ImageFileAccess.ReadImageROI16Bit called with _stereo = true");
+            }
+
+            ushort listIndex = (ushort)(imageIndex / _imagesInEachFile);
+            if (_imgFilePtrList == null || _imgFilePtrList.Count <= listIndex)
+            {
+                return 1;
+            }
+
+            // Rows come back padded to a multiple of 4 pixels, as in ReadImageROI.
+            int width = roiSize.Width % 4 == 0 ? roiSize.Width : roiSize.Width + (4 - (roiSize.Width % 4));
+            bool twelveBit = props.ImageFormat == enImageFormat.TwelveBit;
+            if (!twelveBit && props.ImageFormat != enImageFormat.EightBit)
+            {
+                return 255;
+            }
+            byte[] regionBytes = new byte[twelveBit ? (3 * width * roiSize.Height + 1) / 2 : width * roiSize.Height];
+
+            long unix;
+            uint micros;
+            byte ret;
+            fixed (byte* pRegion = regionBytes)
+            {
+                ret = DBAccessInvoke.ReadImageRegionBytes(_imgFilePtrList[listIndex], _chunkMutexList[listIndex],
+                    _chunkMutexTimeout, imageIndex % _imagesInEachFile,
+                    (uint)roiPoint.X, (uint)roiPoint.Y, (uint)roiSize.Width, (uint)roiSize.Height, props.Width,
+                    (uint)props.ImageFormat, pRegion, _bytesPerImage, &unix, &micros);
+            }
+            if (ret != 0)
+            {
+                return ret;
+            }
+
+            ushort[] words = twelveBit
+                ? ConvertImageData.ConvertBytesTwelveToWordsSixteen((ushort)width, (ushort)roiSize.Height, regionBytes)
+                : ConvertImageData.ConvertBytesEightToWordsSixteen((ushort)width, (ushort)roiSize.Height, regionBytes);
+            byte[] wordBytes = new byte[words.Length * 2];
+            Buffer.BlockCopy(words, 0, wordBytes, 0, wordBytes.Length);
+
+            Image<Gray, ushort> image = new Image<Gray, ushort>(width, roiSize.Height);
+            image.Bytes = wordBytes;
+            image.ROI = new Rectangle(0, 0, roiSize.Width, roiSize.Height);
+            imageOut = image.Copy();
+            return 0;
+        }
+
+        #endregion ReadImageROI16Bit
+
+        #region Directory deletion management
+
+        /// <summary>
+        /// Thread procedure of DeleteCurrentRecording(wait = false): deletes the folder named in
+        /// _directoryDeleteCtrl, with DeleteInProgress set while it runs.
+        /// </summary>
+        private void DoDirectoryDelete()
+        {
+            string directoryName;
+            lock (_directoryDeleteCtrl)
+            {
+                _directoryDeleteCtrl.DeleteInProgress = true;
+                directoryName = _directoryDeleteCtrl.DirectoryName;
+            }
+            try
+            {
+                Directory.Delete(directoryName, true);
+            }
+            catch (Exception exp)
+            {
+                _logger?.LogToDesktop_ForPrototypingOnly("ImageFileAccess.DoDirectoryDelete: " + exp.Message);
+            }
+            finally
+            {
+                lock (_directoryDeleteCtrl)
+                {
+                    _directoryDeleteCtrl.DeleteInProgress = false;
+                }
+            }
+        }
+
+        #endregion Directory deletion management
+    }
+}
