@@ -124,8 +124,8 @@ namespace RecordingViewer
                 {
                     if (recProps.IsStereo)
                     {
-                        imageFileAccess.ReadImagePair(imageNum, recProps, ref timestampTrigger, ref timestampComplete,
-                            ref imageL, ref imageR, false, ref empty1, ref empty2, false, false);
+                        imageFileAccess.ReadImagePair(imageNum, recProps, out timestampTrigger, out timestampComplete,
+                            out imageL, out imageR, false, out empty1, out empty2, false, false);
                     }
                     else
                     {
@@ -203,7 +203,7 @@ namespace RecordingViewer
                     // Only try to read one frame
                     Bitmap bmp = new(height, width);
                     long tsCurrent = 0;
-                    MP4importer.ReadFrame(ref tsCurrent, ref bmp);
+                    MP4importer.ReadFrame(out tsCurrent, ref bmp);
 
                     string downSampFileName = Path.Combine(parms.ExportFolderPath, csvName + ".png");
                     try

@@ -304,7 +304,7 @@ namespace RecordingViewer
             {
                 // Load the current image (raw image bits)
                 Image<Gray, byte> intermediateImage = new Image<Gray, byte>(_roiSize);
-                _imageFileAccess.ReadImageROI((uint)idx, _recProps, _roiPnt, _roiSize, true, ref intermediateImage, false);
+                _imageFileAccess.ReadImageROI((uint)idx, _recProps, _roiPnt, _roiSize, true, out intermediateImage, false);
                 imageCurrentGray = intermediateImage;
             }
             else

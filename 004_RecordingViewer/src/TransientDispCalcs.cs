@@ -267,10 +267,10 @@ namespace RecordingViewer
             Emgu.CV.Image<Gray, byte> prevImageGray = new Emgu.CV.Image<Gray, byte>(_roiSize);
             // Both frames are read at the same UpperLeft, so any shift that optical flow finds is
             // motion between frames and not a window offset.
-            _imageFileAccess.ReadImageROI((uint)(idx - 1), _recProps, UpperLeft, _roiSize, true, ref prevImageGray, false);
+            _imageFileAccess.ReadImageROI((uint)(idx - 1), _recProps, UpperLeft, _roiSize, true, out prevImageGray, false);
 
             Emgu.CV.Image<Gray, byte> currentImageGray = new Emgu.CV.Image<Gray, byte>(_roiSize);
-            _imageFileAccess.ReadImageROI((uint)idx, _recProps, UpperLeft, _roiSize, true, ref currentImageGray, false);
+            _imageFileAccess.ReadImageROI((uint)idx, _recProps, UpperLeft, _roiSize, true, out currentImageGray, false);
 
             PointF[] currentPointsArray;
             byte[] status;

@@ -203,12 +203,13 @@ namespace ImageAccess
 
         /// <summary>
         /// Reads a region of one frame as 16-bit words (8-bit pixels widened, 12-bit unpacked), with
-        /// no thresholds. Capture-format recordings go to ReadCapImageROI16Bit. Returns 1 when the
+        /// no thresholds, into a new image of exactly roiSize. Capture-format recordings go to ReadCapImageROI16Bit. Returns 1 when the
         /// chunk for the index is not open, 255 for a format the region read does not handle, or
         /// the native code when the read fails.
         /// </summary>
-        public unsafe byte ReadImageROI16Bit(uint imageIndex, RecordingProperties props, Point roiPoint, Size roiSize, ref Image<Gray, ushort> imageOut)
+        public unsafe byte ReadImageROI16Bit(uint imageIndex, RecordingProperties props, Point roiPoint, Size roiSize, out Image<Gray, ushort> imageOut)
         {
+            imageOut = null;
             if (props.IsCapFormat)
             {
                 return ReadCapImageROI16Bit(imageIndex, props, roiPoint, roiSize, out imageOut);

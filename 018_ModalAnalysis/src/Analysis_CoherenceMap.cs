@@ -662,7 +662,7 @@ namespace ModalAnalysis
                     }
 
                     Image<Gray, byte> imgThR = null;
-                    if (access.ReadImagePairChan(enStereoChannel.Right, idx, rp, false, ref timestampR, ref imgThR) != ImageFileErrorCode.NoError)
+                    if (access.ReadImagePairChan(enStereoChannel.Right, idx, rp, false, out timestampR, out imgThR) != ImageFileErrorCode.NoError)
                     {
                         access.CloseImageFile();
                         return false;

@@ -2388,7 +2388,7 @@ namespace ModalAnalysis
 							accessL.CloseImageFile();
 							return false;
 						}
-						if (accessL.ReadImagePairChan(enStereoChannel.Right, _imgIdx, rProps, false, ref date, ref _currStImgThR) != (int)ErrorsNReturns.NoError)
+						if (accessL.ReadImagePairChan(enStereoChannel.Right, _imgIdx, rProps, false, out date, out _currStImgThR) != (int)ErrorsNReturns.NoError)
 						{
 							accessL.CloseImageFile();
 							return false;

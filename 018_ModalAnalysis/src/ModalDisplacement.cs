@@ -549,7 +549,7 @@ namespace ModalAnalysis
           }
           else
           {
-            ima.ReadImage(0, recProps, ref timestamp, ref imageYBits, false, ref imgYBytes);
+            ima.ReadImage(0, recProps, out timestamp, out imageYBits, false, out imgYBytes);
           }
           ComputeOpticalTriax(logger, parent, project, ima, recProps, measLoc, timestamp, sampleRate);
           // Each recording is closed before the next one is opened on the same ImageFileAccess.

@@ -248,7 +248,7 @@ namespace ModalAnalysis
 						imgAccess.CloseImageFile();
 						return false;
 					}
-					if (imgAccess.ReadImagePairChan(enStereoChannel.Threshold, imgIdx, recProps, false, ref tsR, out tmpImageThR) != 0)
+					if (imgAccess.ReadImagePairChan(enStereoChannel.Threshold, imgIdx, recProps, false, out tsR, out tmpImageThR) != 0)
 					{
 						imgAccess.CloseImageFile();
 						return false;

@@ -100,7 +100,7 @@ namespace QUAVIREX.Calculations
                 {
                     DisplayRegionError();
 
-                    if (imageFileAccessIn.OpenImageFile(inputFileName, ref _recProps) != 0)
+                    if (imageFileAccessIn.OpenImageFile(inputFileName, out _recProps) != 0)
                     {
                         return (Result.Invalid, 0, 0);
                     }
@@ -110,7 +110,7 @@ namespace QUAVIREX.Calculations
 
                 ImageFileAccess stabilizedFile  = new ImageFileAccess();
                 RecordingProperties recPropsOut = default(RecordingProperties);
-                if (stabilizedFile.OpenImageFile(_stabilizedFilename, ref recPropsOut) == 0)
+                if (stabilizedFile.OpenImageFile(_stabilizedFilename, out recPropsOut) == 0)
                 {
                     if (_recProps.IsStereo)
                     {
@@ -141,7 +141,7 @@ namespace QUAVIREX.Calculations
                 return (Result.Error, 0, 0);
             }
 
-            imageFileAccessIn.OpenImageFile(inputFileName, ref _recProps);
+            imageFileAccessIn.OpenImageFile(inputFileName, out _recProps);
             return (Result.Cancelled, 0, 0);
         }
 

@@ -226,7 +226,7 @@ namespace QUAVIREX.Calculations
       if (PlatformHelper.IsWindows())
         result = _imageFileAccess.ReadImage((uint)_frameIdxForFeatures, _recProps, true, out timestamp, out bmp, true);
       else
-        result = _imageFileAccess.ReadImageDisplayBytes((uint)_frameIdxForFeatures, _recProps, ref timestamp, ref arDisplayBytes, false);
+        result = _imageFileAccess.ReadImageDisplayBytes((uint)_frameIdxForFeatures, _recProps, out timestamp, out arDisplayBytes, false);
       if (result != 0) throw new Exception("ProcessDisplacement.ProcessImages - Unable to obtain image from recording");
 
       if (_calcMode == enROICalculationMode.Automatic
@@ -461,7 +461,7 @@ namespace QUAVIREX.Calculations
           return;
 
         _imageFileAccess.ReadImageROI16Bit((uint)(imageIdx + _startFrame), _recProps, roiRect.Location,
-                                    roiRect.Size, ref workImageGray);
+                                    roiRect.Size, out workImageGray);
 
         DisplacementCalcs.CalculateDisplacement_Core16(roiImageGray, workImageGray, inputFeaturesArray, magnifier,
                                                      imageIdx, wfrmX, wfrmY, errors, false);

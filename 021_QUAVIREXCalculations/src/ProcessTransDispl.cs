@@ -388,7 +388,7 @@ namespace QUAVIREX.Calculations
          Image<Gray, byte> refROI = new Image<Gray, byte>(_roiSize);
          // Both frames are read at the same cutout location, so any shift the flow finds is motion
          // between the frames.
-         _imageFileAccess.ReadImageROI((UInt16)(idx - 1), _recProps, cutoutLoc, _roiSize, true, ref refROI);
+         _imageFileAccess.ReadImageROI((UInt16)(idx - 1), _recProps, cutoutLoc, _roiSize, true, out refROI);
 
          int iWidth = refROI.Width;
 
@@ -398,7 +398,7 @@ namespace QUAVIREX.Calculations
          }
 
          Image<Gray, byte> curROI = new Image<Gray, byte>(_roiSize);
-         _imageFileAccess.ReadImageROI((UInt16)(idx), _recProps, cutoutLoc, _roiSize, true, ref curROI);
+         _imageFileAccess.ReadImageROI((UInt16)(idx), _recProps, cutoutLoc, _roiSize, true, out curROI);
 
          if (curROI.Cols != iWidth)
          {
@@ -536,7 +536,7 @@ namespace QUAVIREX.Calculations
 
          Image<Gray, byte> refROI = new Image<Gray, byte>(_roiSize);
          // The reference is the later frame. The flow measures motion going back in time.
-         _imageFileAccess.ReadImageROI((UInt16)(idx), _recProps, cutoutLoc, _roiSize, true, ref refROI);
+         _imageFileAccess.ReadImageROI((UInt16)(idx), _recProps, cutoutLoc, _roiSize, true, out refROI);
 
          int iWidth = refROI.Width;
 
@@ -546,7 +546,7 @@ namespace QUAVIREX.Calculations
          }
 
          Image<Gray, byte> curROI = new Image<Gray, byte>(_roiSize);
-         _imageFileAccess.ReadImageROI((UInt16)(idx - 1), _recProps, cutoutLoc, _roiSize, true, ref curROI);
+         _imageFileAccess.ReadImageROI((UInt16)(idx - 1), _recProps, cutoutLoc, _roiSize, true, out curROI);
 
          if (curROI.Cols != iWidth)
          {

@@ -1341,11 +1341,11 @@ namespace QUAVIREX.Calculations
                 Image<Gray, byte> roiImageGrayFrameInX = new Image<Gray, byte>(roiSize);
                 // In sequential mode the previous frame is the reference, and at idx 0 that is
                 // _startFrame - 1. In that mode roiSize is the expanded size.
-                _imageFileAccess.ReadImagePairChanROI(stChan, (uint)(idx + _startFrame - 1), _recProps, roiPnt, roiSize, true, ref dtChanDummy, ref roiImageGrayFrameInX);
+                _imageFileAccess.ReadImagePairChanROI(stChan, (uint)(idx + _startFrame - 1), _recProps, roiPnt, roiSize, true, out dtChanDummy, out roiImageGrayFrameInX);
                 roiImageGray = roiImageGrayFrameInX;
             }
             Image<Gray, byte> roiImageGrayFrameIn = new Image<Gray, byte>(roiSize);
-            _imageFileAccess.ReadImagePairChanROI(stChan, (uint)idx + _startFrame, _recProps, roiPnt, roiSize, true, ref dtChanDummy, ref roiImageGrayFrameIn);
+            _imageFileAccess.ReadImagePairChanROI(stChan, (uint)idx + _startFrame, _recProps, roiPnt, roiSize, true, out dtChanDummy, out roiImageGrayFrameIn);
 
             if (_showFeatureTrack)
             {

@@ -386,7 +386,7 @@ namespace QUAVIREX.Calculations
             }
             else
             {
-                result = _imageFileAccess.ReadImageDisplayBytes((uint)frameIdx, _recProps, ref frameTime, ref frameBytes, false);
+                result = _imageFileAccess.ReadImageDisplayBytes((uint)frameIdx, _recProps, out frameTime, out frameBytes, false);
             }
 
             // A failed read throws instead of returning null, so ProcessFrame never tracks a

@@ -113,8 +113,8 @@ namespace QUAVIREX.Shared.Controls
             Bitmap frame = new Bitmap(width, height, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 
             long frameNum = 0;
-            // frameNum and frame are passed by ref, so the importer may replace either.
-            importer.ReadFrame(ref frameNum, ref frame);
+            // frame is passed by ref, so the importer may replace it.
+            importer.ReadFrame(out frameNum, ref frame);
 
             thumb = CreateThumb(frame);
 

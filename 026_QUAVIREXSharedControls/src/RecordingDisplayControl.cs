@@ -239,7 +239,7 @@ namespace QUAVIREX.Shared.Controls
 					// check if recording is stereo and if there is an overlap region
 					if (_recProps.IsStereo && !_recProps.StereoOverlapRonL.IsEmpty)
 					{
-						this._imageFileAccess.ReadImagePairChan(enStereoChannel.Left, 0, _recProps, false, ref collectionDate, ref bmp, false);
+						this._imageFileAccess.ReadImagePairChan(enStereoChannel.Left, 0, _recProps, false, out collectionDate, out bmp, false);
 					}
 					else
 					{

@@ -214,7 +214,7 @@ namespace QUAVIREX.Shared.Controls
                 }
 
                 // Read in the frame data
-                _imageFileAccess_In.ReadImageWords(frameIndex, _inRecProps, ref timeStamp, inputImageWords, false);
+                _imageFileAccess_In.ReadImageWords(frameIndex, _inRecProps, out timeStamp, inputImageWords, false);
 
                 // Put the UInt16 frame into a bitmap
                 Bitmap bitmap = new Bitmap(_inRecProps.Width, _inRecProps.Height, PixelFormat.Format16bppGrayScale);

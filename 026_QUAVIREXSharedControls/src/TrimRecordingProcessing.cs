@@ -262,11 +262,11 @@ namespace QUAVIREX.Shared.Controls
 
                 if (_recProps.IsStereo == false)
                 {
-                    _imageFileAccess_In.ReadRawImageIntoExistingByteArray((uint)i, _recProps, ref dt, tempImageData);
+                    _imageFileAccess_In.ReadRawImageIntoExistingByteArray((uint)i, _recProps, out dt, tempImageData);
                 }
                 else
                 {
-                    _imageFileAccess_In.ReadRawImagePairIntoExistingByteArrays((uint)i, _recProps, ref dt, ref dt2, tempImageData, rightEyeImageData);
+                    _imageFileAccess_In.ReadRawImagePairIntoExistingByteArrays((uint)i, _recProps, out dt, out dt2, tempImageData, rightEyeImageData);
                 }
 
                 if (_recProps.IsStereo == false)

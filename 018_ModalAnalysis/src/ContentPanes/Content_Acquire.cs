@@ -3162,7 +3162,7 @@ namespace ModalAnalysis.ContentPanes
 				{
 					// Frame 0 supplies the timestamp used to align DAQ data and compute
 					// displacements.
-					_imageFileAccess.ReadImage(0, _recProps, ref timestamp, ref imageData, false, ref imageBytes, false, false);
+					_imageFileAccess.ReadImage(0, _recProps, out timestamp, out imageData, false, out imageBytes, false, false);
 				}
 
 				if (_project.MeasurementLocations.Count > 0)

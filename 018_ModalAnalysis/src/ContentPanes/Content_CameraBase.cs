@@ -587,7 +587,7 @@ namespace ModalAnalysis.ContentPanes
                 {
                     DateTime imageTime = default(DateTime);
                     ushort[] data = null;
-                    imgAccess.ReadImage(0, recProperties, ref imageTime, ref data, true, ref result, false, false);
+                    imgAccess.ReadImage(0, recProperties, out imageTime, out data, true, out result, false, false);
                     imgAccess.CloseImageFile();
                 }
                 _thresholdLow = tLowSav;
@@ -2219,7 +2219,7 @@ namespace ModalAnalysis.ContentPanes
                     imgAccess.CloseImageFile();
                     return false;
                 }
-                if (imgAccess.ReadImagePairChan(enStereoChannel.Right, requestedStereoImageIndex, recProps, false, ref imageTime, ref thrImg) != 0)
+                if (imgAccess.ReadImagePairChan(enStereoChannel.Right, requestedStereoImageIndex, recProps, false, out imageTime, out thrImg) != 0)
                 {
                     imgAccess.CloseImageFile();
                     return false;

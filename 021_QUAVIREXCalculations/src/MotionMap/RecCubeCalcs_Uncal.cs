@@ -96,7 +96,7 @@ namespace QUAVIREX.Calculations.MotionMap
 
                 if (_mba.BasisFileExists)
                 {
-                    _mba.OpenBasisFile(ref mbfh);
+                    _mba.OpenBasisFile(out mbfh);
                 }
                 else
                 {
@@ -318,7 +318,7 @@ namespace QUAVIREX.Calculations.MotionMap
             GCSettings.LargeObjectHeapCompactionMode = GCLargeObjectHeapCompactionMode.CompactOnce;
             GC.Collect();
 
-            _mba.OpenBasisFile(ref _mbfh);
+            _mba.OpenBasisFile(out _mbfh);
 
             if (_mbfh == null)
             {
@@ -785,7 +785,7 @@ namespace QUAVIREX.Calculations.MotionMap
                     // The files are closed after the first chunk and reopened so later chunks can
                     // read back and update each bin.
                     _mba.UpdateAndCloseFiles(numSp);  // this opens a temporary file for updating on the next pass
-                    _mba.OpenBasisFile(ref _mbfh);
+                    _mba.OpenBasisFile(out _mbfh);
 
                 }
                 else
@@ -800,7 +800,7 @@ namespace QUAVIREX.Calculations.MotionMap
 
                         // Later chunks read the whole bin row back, overwrite only their own pixel
                         // range, and write it back, so earlier chunks' data survives.
-                        _mba.ReadPixFreq_Uncal((uint)i, hldMag, hldPh, ref readFreq);
+                        _mba.ReadPixFreq_Uncal((uint)i, hldMag, hldPh, out readFreq);
 
                         for (int m = 0; m < pixelsThisChunk; m++)
                         {
