@@ -116,7 +116,7 @@ namespace ImageAccess
             _cameraModel = cameraModel;
             _strBaseDir = fileSystemLocation;
             // Plain concatenation, so fileSystemLocation must end with a path separator.
-            _strSegmentDir = _strBaseDir + cameraSerialNumber + "\\";
+            _strSegmentDir = _strBaseDir + cameraSerialNumber + Path.DirectorySeparatorChar;
             _segmentGranularity = segmentGranularity;
         }
 

@@ -183,9 +183,9 @@ namespace QUAVIREX.Common
         [EnumMemberAttribute()]
         Running = 52,
         [EnumMemberAttribute()]
-        STEREO_165 = 53,
+        STEREO_165 = Stereo_Tmprl,
         [EnumMemberAttribute()]
-        STEREO_65 = 54,
+        STEREO_65 = Stereo,
         [EnumMemberAttribute()]
         ShaftContinuous = 55,
         [EnumMemberAttribute()]
