@@ -9,7 +9,8 @@ using Emgu.Util;
 
 namespace Emgu.CV
 {
-    public class Image<TColor, TDepth> : CvArray<TDepth>, IInputOutputArray where TColor : struct, IColor where TDepth : new()
+    [Serializable]
+    public class Image<TColor, TDepth> : CvArray<TDepth>, IInputOutputArray, System.Runtime.Serialization.ISerializable where TColor : struct, IColor where TDepth : new()
     {
         private TDepth[,,] _array;
         private OpenCvSharp.Mat _full;
@@ -31,6 +32,20 @@ namespace Emgu.CV
         public Image(int width, int height, int stride, IntPtr scan0) : this(width, height)
         {
             using (var src = OpenCvSharp.Mat.FromPixelData(height, width, Arr.Type(DepthT, Channels), scan0, stride)) src.CopyTo(_full);
+        }
+
+        /// <summary>Serialized as Emgu does it: the size and the raw pixels (an image kept in a BinaryFormatter state).</summary>
+        protected Image(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        {
+            Alloc(info.GetInt32("Rows"), info.GetInt32("Cols"));
+            Bytes = (byte[])info.GetValue("Bytes", typeof(byte[]));
+        }
+
+        public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        {
+            info.AddValue("Rows", _full.Rows);
+            info.AddValue("Cols", _full.Cols);
+            info.AddValue("Bytes", Bytes);
         }
 
         private void Alloc(int rows, int cols)
