@@ -486,8 +486,7 @@ namespace RecordingViewer
                     0, //Don't use ROI-only histogram
                     0, //No ROI brightness threshold
                     0, //No ROI brightness threshold override
-                    null, //No camera model
-                    QUAVIREX.Common.enHDROptimizationType.ENUM_HDRTYPE_NONE);
+                    null); //No camera model
 
 
         }

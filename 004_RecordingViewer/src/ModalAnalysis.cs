@@ -622,7 +622,7 @@ namespace RecordingViewer
                 , 0, 0
                 , 0
                 , 0, 0, null, 0, null, default(QUAVIREX.Common.enELensType)
-                , 0, 0, 0, null, default(QUAVIREX.Common.enHDROptimizationType));
+                , 0, 0, 0, null);
                 
 
             try

@@ -405,10 +405,10 @@ namespace QUAVIREX.Calculations
 
         if (_recProps.IsStereo)
           _imageFileAccess.ReadImagePairChanROI(enStereoChannel.A, (uint)(imageIdx + _startFrame), _recProps, new Point((int)Math.Round(roiRect.Location.X + _recProps.StereoOffset), roiRect.Y),
-                                                roiImageGray.Size, true, ref ts, ref disp);
+                                                roiImageGray.Size, true, out ts, out disp);
         else
           _imageFileAccess.ReadImageROI((uint)(imageIdx + _startFrame), _recProps, roiRect.Location,
-                                        roiImageGray.Size, true, ref disp, _stripeMethod);
+                                        roiImageGray.Size, true, out disp, _stripeMethod);
 
         DisplacementCalcs.CalculateDisplacement_Core(roiImageGray, disp, inputFeaturesArray, magnifier,
                                                        imageIdx, wfrmX, wfrmY, errors, false);
@@ -666,7 +666,7 @@ namespace QUAVIREX.Calculations
         // same pixels from the full frame.
         Point workPnt = new Point(roiPnt.X + referenceRoiForFlow.X, roiPnt.Y + referenceRoiForFlow.Y);
         _imageFileAccess.ReadImageROI((uint)idx, _recProps, workPnt,
-                                      workRoiSize, true, ref disp, _stripeMethod);
+                                      workRoiSize, true, out disp, _stripeMethod);
       }
       else
       {

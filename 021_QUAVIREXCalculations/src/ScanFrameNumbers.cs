@@ -104,7 +104,7 @@ namespace QUAVIREX.Calculations
             this._indices = new uint[totalImages];
             this._mismatches = new List<uint>();
 
-            ulong frameNumber;
+            uint frameNumber;
             DateTime timestamp;
 
             for (uint i = 0; i < totalImages; i++)

@@ -79,7 +79,7 @@ namespace QUAVIREX.Shared.Controls
 				{
 
 					if (_imageFileAccess.ReadImagePair(idx, recProps, true,
-						    ref imageTime, ref imageTime2, ref leftBitmap, ref rightBitmap, false) != 0)
+						    out imageTime, out imageTime2, out leftBitmap, out rightBitmap, false) != 0)
 					{
 						return (false, null, null, null, idx);
 					}

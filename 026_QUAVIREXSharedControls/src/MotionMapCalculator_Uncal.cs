@@ -529,7 +529,7 @@ namespace QUAVIREX.Shared.Controls
             {
                float[] tda = new float[_mBHdr.Width * _mBHdr.Height];
                float f;
-               byte rslt = _mBA.ReadMotionMapContourUncal(0, out f, tda);
+               _mBA.ReadMotionMapContourUncal(0, out f, tda);
                // The container is sized to the recording's dimensions, but the data array uses the
                // header's dimensions; the two are assumed to match.
                _mmtcOverall = new MotionMapThresholdContainer_Uncal(_width, _height);
@@ -580,7 +580,7 @@ namespace QUAVIREX.Shared.Controls
 
                   float[] tda = new float[_mBHdr.Width * _mBHdr.Height];
                   float f;
-                  byte rslt = _mBA.ReadMotionMapContourUncal((uint)_idxFreq, out f, tda);
+                  _mBA.ReadMotionMapContourUncal((uint)_idxFreq, out f, tda);
                   _mmtcFreq = new MotionMapThresholdContainer_Uncal(_width, _height);
                   _mmtcFreq.Data = tda;
                   // The stored frequency is snapped to the centre of the chosen bin, so the next
@@ -628,7 +628,7 @@ namespace QUAVIREX.Shared.Controls
 
             float[] tda = new float[_mBHdr.Width * _mBHdr.Height];
             float f;
-            byte rslt = _mBA.ReadMotionMapContourUncal((uint)_idxFreq, out f, tda);
+            _mBA.ReadMotionMapContourUncal((uint)_idxFreq, out f, tda);
             _mmtcFreq = new MotionMapThresholdContainer_Uncal(_width, _height);
             _mmtcFreq.Data = tda;
             Preferences.Frequency = IndexToFrequency(_idxFreq);

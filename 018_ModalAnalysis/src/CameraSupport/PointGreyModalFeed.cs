@@ -1802,7 +1802,8 @@ namespace ModalAnalysis.CameraSupport
                 frameRate, frameRate / 2.0, _cameraProps[0].Gain, _cameraProps[0].Shutter, _cameraProps[0].ShutterPercentage,
                 enImageFormat.Mono12, _cameraInfo[0].driverName, _cameraInfo[0].firmwareBuildTime, _cameraInfo[0].firmwareVersion, _cameraInfo[0].iidcVersion, _cameraInfo[0].modelName, _cameraInfo[0].sensorInfo, _cameraInfo[0].sensorResolution, _cameraInfo[0].serialNumber.ToString(),
                 focalLength, distance, distanceUnits, 0, enLightingType.TransmittedWhite, enAcquisitionMode.MeasurementStart, acquisitionType,
-                string.Empty, 60.0, 0, frameOrientation);
+                string.Empty, 60.0, 0, frameOrientation, enFrameOrientation.Standard, frameRate,
+                enAnalogGain.UNKNOWN, enBinning.UNKNOWN, enAcquisitionDevice.Unknown);
             
             if ((thresholdSetBy != ThresholdSetMode.Undefined))
             {

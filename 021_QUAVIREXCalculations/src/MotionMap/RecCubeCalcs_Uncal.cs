@@ -125,7 +125,7 @@ namespace QUAVIREX.Calculations.MotionMap
                 if (ret != Result.Ok)
                 {
                     _mba.CloseBasisFiles();
-                    _mba.DeleteMotionBasisFiles_Uncal(alsoTags: false, alsoMRtmpF: false);
+                    _mba.DeleteMotionBasisFiles_Uncal(false, false);
                 }
 
                 // Setting _cts to null is what makes ProcessingActive report false.
