@@ -264,6 +264,186 @@ namespace ImageAccess
 
         #endregion ReadImageROI16Bit
 
+        #region Recording files
+
+        /// <summary>
+        /// The acquisition type stored in the header of a recording, without opening it. Unknown
+        /// (0) when the header cannot be read.
+        /// </summary>
+        public static enAcquisitionType GetRecordingType(string filename)
+        {
+            IntPtr status;
+            ushort type = DBAccessInvoke.GetRecordingType(new StringBuilder(filename), new HeaderFileInfo(), new StringBuilder(), out status);
+            return status == IntPtr.Zero ? (enAcquisitionType)type : default(enAcquisitionType);
+        }
+
+        /// <summary>
+        /// True when the header file of the recording cannot be opened exclusively, i.e. another
+        /// program (or another ImageFileAccess) holds it.
+        /// </summary>
+        public static bool IsRecordingInUse(string filename)
+        {
+            try
+            {
+                using (new FileStream(filename, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                {
+                }
+                return false;
+            }
+            catch (IOException)
+            {
+                return File.Exists(filename);
+            }
+            catch (UnauthorizedAccessException)
+            {
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// Reads only the header of a recording into recProps (left as it was on failure). Returns
+        /// the OpenImageFile codes: 0, 1 unknown version, 2 unsupported version, 4 not found.
+        /// </summary>
+        public byte GetHeaderInfo(string filename, ref RecordingProperties recProps)
+        {
+            if (!File.Exists(filename))
+            {
+                return 4;
+            }
+            ImageFileAccess header = new ImageFileAccess(_logger);
+            header._currFilename = filename;
+            int retCode = header.OpenHeaderFile(out HeaderFileInfo fi);
+            header.CloseImageFile();
+            if (retCode == 0)
+            {
+                recProps = new RecordingProperties(fi);
+            }
+            return (byte)retCode;
+        }
+
+        /// <summary>
+        /// Deletes a recording (its header and its folder) by name, closing it first if it is the
+        /// one open here. wait as for DeleteCurrentRecording.
+        /// </summary>
+        public void DeleteQuavirexRecording(string filename, bool wait = true)
+        {
+            if (_currFilename != null && Path.GetFullPath(_currFilename) == Path.GetFullPath(filename))
+            {
+                CloseImageFile();
+            }
+            _currFilename = filename;
+            SetupBaseFilename(filename, out _directoryName, out _baseFilename);
+            DeleteCurrentRecording(wait);
+        }
+
+        public static void DeleteRecordingFiles(string filename, bool wait)
+        {
+            new ImageFileAccess(_logger).DeleteQuavirexRecording(filename, wait);
+        }
+
+        /// <summary>
+        /// Renames a closed recording: the header file, its folder, and every file in the folder
+        /// named after the recording (chunks, reference and motion-basis files).
+        /// </summary>
+        public static enRenameResult RenameRecording(string oldFilename, string newFilename)
+        {
+            if (File.Exists(newFilename))
+            {
+                return enRenameResult.FileAlreadyExists;
+            }
+            if (IsRecordingInUse(oldFilename))
+            {
+                return enRenameResult.FileAlreadyOpen;
+            }
+            SetupBaseFilename(oldFilename, out string oldDir, out string oldBase);
+            SetupBaseFilename(newFilename, out string newDir, out string newBase);
+            if (Directory.Exists(newDir))
+            {
+                return enRenameResult.FileAlreadyExists;
+            }
+
+            File.Move(oldFilename, newFilename);
+            if (Directory.Exists(oldDir))
+            {
+                Directory.Move(oldDir, newDir);
+                foreach (string file in Directory.GetFiles(newDir, oldBase + "*"))
+                {
+                    string name = Path.GetFileName(file);
+                    File.Move(file, Path.Combine(newDir, newBase + name.Substring(oldBase.Length)));
+                }
+            }
+            return enRenameResult.Success;
+        }
+
+        #endregion Recording files
+
+        #region Bitmap helpers
+
+        /// <summary>
+        /// The pixels of a bitmap, row after row without the stride padding, in its own pixel
+        /// format (so bytes per pixel = length / (width * height)).
+        /// </summary>
+        public static byte[] BitmapToByteArray(Bitmap bmp)
+        {
+            int rowBytes = bmp.Width * Image.GetPixelFormatSize(bmp.PixelFormat) / 8;
+            byte[] bytes = new byte[rowBytes * bmp.Height];
+            BitmapData data = bmp.LockBits(new Rectangle(0, 0, bmp.Width, bmp.Height), ImageLockMode.ReadOnly, bmp.PixelFormat);
+            for (int row = 0; row < bmp.Height; row++)
+            {
+                Marshal.Copy(data.Scan0 + row * data.Stride, bytes, row * rowBytes, rowBytes);
+            }
+            bmp.UnlockBits(data);
+            return bytes;
+        }
+
+        /// <summary>
+        /// One grey byte per pixel: the palette grey of an 8-bit bitmap, else the luminance.
+        /// </summary>
+        public static byte[] ImageIntensitiesBuffered(Bitmap bmp)
+        {
+            if (bmp.PixelFormat == PixelFormat.Format8bppIndexed)
+            {
+                return BitmapToByteArray(bmp);
+            }
+            byte[] argb = ArgbBytes(bmp);
+            byte[] gray = new byte[bmp.Width * bmp.Height];
+            for (int i = 0; i < gray.Length; i++)
+            {
+                gray[i] = (byte)((argb[4 * i + 2] * 299 + argb[4 * i + 1] * 587 + argb[4 * i] * 114) / 1000);
+            }
+            return gray;
+        }
+
+        /// <summary>
+        /// A region mask of width x height bytes from a mask bitmap: 255 where the pixel is
+        /// opaque and not black (include), 0 elsewhere (exclude).
+        /// </summary>
+        public static byte[] ImageMask(Bitmap bmp)
+        {
+            byte[] argb = ArgbBytes(bmp);
+            byte[] mask = new byte[bmp.Width * bmp.Height];
+            for (int i = 0; i < mask.Length; i++)
+            {
+                bool include = argb[4 * i + 3] != 0 && (argb[4 * i] | argb[4 * i + 1] | argb[4 * i + 2]) != 0;
+                mask[i] = include ? (byte)255 : (byte)0;
+            }
+            return mask;
+        }
+
+        private static byte[] ArgbBytes(Bitmap bmp)
+        {
+            if (bmp.PixelFormat == PixelFormat.Format32bppArgb)
+            {
+                return BitmapToByteArray(bmp);
+            }
+            using (Bitmap argb = bmp.Clone(new Rectangle(0, 0, bmp.Width, bmp.Height), PixelFormat.Format32bppArgb))
+            {
+                return BitmapToByteArray(argb);
+            }
+        }
+
+        #endregion Bitmap helpers
+
         #region Directory deletion management
 
         /// <summary>
