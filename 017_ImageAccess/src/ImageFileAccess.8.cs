@@ -444,6 +444,117 @@ namespace ImageAccess
 
         #endregion Bitmap helpers
 
+        #region Rotation
+
+        /// <summary>
+        /// Rotates frame imageIndex in place from the recording's applied orientation to the
+        /// requested one. The frame keeps its byte size; the caller swaps Width and Height in the
+        /// header afterwards for a quarter turn. Safe to call for several frames at once.
+        /// </summary>
+        public byte RotateImage(uint imageIndex, RecordingProperties recProps)
+        {
+            byte ret = ReadRawImage(imageIndex, recProps, out DateTime dateTime, out byte[] imageBytes);
+            if (ret != 0)
+            {
+                return ret;
+            }
+            RotateFrameBytes(imageBytes, recProps);
+            return UpdateImage(imageIndex, imageBytes);
+        }
+
+        /// <summary>
+        /// Rotates a frame about to be written (its own array, in place) from the applied
+        /// orientation of recProps to the requested one.
+        /// </summary>
+        public void RotateQuavirexImageOcv(QUAVIREX_Image image, RecordingProperties recProps)
+        {
+            if (image.Bytes != null)
+            {
+                RotateFrameBytes(image.Bytes, recProps);
+            }
+            else if (image.Words != null)
+            {
+                ushort[] rotated = RotateQuarterTurns(image.Words, recProps.Width, recProps.Height, QuarterTurns(recProps));
+                Array.Copy(rotated, image.Words, rotated.Length);
+            }
+        }
+
+        /// <summary>
+        /// Clockwise quarter turns from the applied to the requested orientation (Rotate_90 is a
+        /// quarter turn clockwise).
+        /// </summary>
+        private static int QuarterTurns(RecordingProperties recProps)
+        {
+            return (((int)recProps.FrameOrientationRequested - (int)recProps.FrameOrientationApplied) % 4 + 4) % 4;
+        }
+
+        /// <summary>
+        /// Rotates a stored frame (8-bit, packed 12-bit or 16-bit) in place.
+        /// </summary>
+        private static void RotateFrameBytes(byte[] frame, RecordingProperties recProps)
+        {
+            int turns = QuarterTurns(recProps);
+            ushort w = recProps.Width, h = recProps.Height;
+            if (turns == 0)
+            {
+                return;
+            }
+            if (recProps.ImageFormat == enImageFormat.TwelveBit)
+            {
+                ushort[] rotated = RotateQuarterTurns(ConvertImageData.ConvertBytesTwelveToWordsSixteen(w, h, frame), w, h, turns);
+                for (int p = 0; p < rotated.Length; p++)
+                {
+                    // Two pixels in three bytes: byte0 = P0[11:4], byte1 = P0[3:0] << 4 | P1[3:0], byte2 = P1[11:4].
+                    int b = p / 2 * 3, v = rotated[p] & 0x0FFF;
+                    if (p % 2 == 0)
+                    {
+                        frame[b] = (byte)(v >> 4);
+                        frame[b + 1] = (byte)((frame[b + 1] & 0x0F) | (v & 0x0F) << 4);
+                    }
+                    else
+                    {
+                        frame[b + 2] = (byte)(v >> 4);
+                        frame[b + 1] = (byte)((frame[b + 1] & 0xF0) | (v & 0x0F));
+                    }
+                }
+            }
+            else if (recProps.ImageFormat == enImageFormat.SixteenBit)
+            {
+                ushort[] words = new ushort[w * h];
+                Buffer.BlockCopy(frame, 0, words, 0, words.Length * 2);
+                Buffer.BlockCopy(RotateQuarterTurns(words, w, h, turns), 0, frame, 0, words.Length * 2);
+            }
+            else
+            {
+                Array.Copy(RotateQuarterTurns(frame, w, h, turns), frame, w * h);
+            }
+        }
+
+        /// <summary>
+        /// A w x h image turned clockwise by turns quarter turns (h x w for an odd count).
+        /// </summary>
+        private static T[] RotateQuarterTurns<T>(T[] src, int w, int h, int turns)
+        {
+            T[] dst = new T[w * h];
+            for (int y = 0; y < h; y++)
+            {
+                for (int x = 0; x < w; x++)
+                {
+                    T v = src[y * w + x];
+                    switch (turns)
+                    {
+                        case 1: dst[x * h + (h - 1 - y)] = v; break;
+                        case 2: dst[(h - 1 - y) * w + (w - 1 - x)] = v; break;
+                        case 3: dst[(w - 1 - x) * h + y] = v; break;
+                        default: dst[y * w + x] = v; break;
+                    }
+                }
+            }
+            return dst;
+        }
+
+        #endregion Rotation
+
         #region Directory deletion management
 
         /// <summary>
