@@ -5,8 +5,6 @@ using System.Data.SQLite;
 using System.IO;
 using SQLite.Utilities;
 using QUAVIREX.Common;
-using QUAVIREX.Hardware;
-using QUAVIREX.Monitoring;
 
 namespace Hierarchy
 {
