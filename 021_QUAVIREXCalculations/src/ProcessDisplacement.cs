@@ -226,7 +226,7 @@ namespace QUAVIREX.Calculations
       if (PlatformHelper.IsWindows())
         result = _imageFileAccess.ReadImage((uint)_frameIdxForFeatures, _recProps, true, out timestamp, out bmp, true);
       else
-        result = _imageFileAccess.ReadImageDisplayBytes((uint)_frameIdxForFeatures, _recProps, ref timestamp, ref arDisplayBytes, false);
+        result = _imageFileAccess.ReadImageDisplayBytes((uint)_frameIdxForFeatures, _recProps, out timestamp, out arDisplayBytes, false);
       if (result != 0) throw new Exception("ProcessDisplacement.ProcessImages - Unable to obtain image from recording");
 
       if (_calcMode == enROICalculationMode.Automatic
@@ -405,10 +405,10 @@ namespace QUAVIREX.Calculations
 
         if (_recProps.IsStereo)
           _imageFileAccess.ReadImagePairChanROI(enStereoChannel.A, (uint)(imageIdx + _startFrame), _recProps, new Point((int)Math.Round(roiRect.Location.X + _recProps.StereoOffset), roiRect.Y),
-                                                roiImageGray.Size, true, ref ts, ref disp);
+                                                roiImageGray.Size, true, out ts, out disp);
         else
           _imageFileAccess.ReadImageROI((uint)(imageIdx + _startFrame), _recProps, roiRect.Location,
-                                        roiImageGray.Size, true, ref disp, _stripeMethod);
+                                        roiImageGray.Size, true, out disp, _stripeMethod);
 
         DisplacementCalcs.CalculateDisplacement_Core(roiImageGray, disp, inputFeaturesArray, magnifier,
                                                        imageIdx, wfrmX, wfrmY, errors, false);
@@ -461,7 +461,7 @@ namespace QUAVIREX.Calculations
           return;
 
         _imageFileAccess.ReadImageROI16Bit((uint)(imageIdx + _startFrame), _recProps, roiRect.Location,
-                                    roiRect.Size, ref workImageGray);
+                                    roiRect.Size, out workImageGray);
 
         DisplacementCalcs.CalculateDisplacement_Core16(roiImageGray, workImageGray, inputFeaturesArray, magnifier,
                                                      imageIdx, wfrmX, wfrmY, errors, false);
@@ -666,7 +666,7 @@ namespace QUAVIREX.Calculations
         // same pixels from the full frame.
         Point workPnt = new Point(roiPnt.X + referenceRoiForFlow.X, roiPnt.Y + referenceRoiForFlow.Y);
         _imageFileAccess.ReadImageROI((uint)idx, _recProps, workPnt,
-                                      workRoiSize, true, ref disp, _stripeMethod);
+                                      workRoiSize, true, out disp, _stripeMethod);
       }
       else
       {

@@ -9,7 +9,8 @@ using Emgu.Util;
 
 namespace Emgu.CV
 {
-    public class Image<TColor, TDepth> : UnmanagedObject, IInputOutputArray where TColor : struct, IColor where TDepth : new()
+    [Serializable]
+    public class Image<TColor, TDepth> : CvArray<TDepth>, IInputOutputArray, System.Runtime.Serialization.ISerializable where TColor : struct, IColor where TDepth : new()
     {
         private TDepth[,,] _array;
         private OpenCvSharp.Mat _full;
@@ -31,6 +32,20 @@ namespace Emgu.CV
         public Image(int width, int height, int stride, IntPtr scan0) : this(width, height)
         {
             using (var src = OpenCvSharp.Mat.FromPixelData(height, width, Arr.Type(DepthT, Channels), scan0, stride)) src.CopyTo(_full);
+        }
+
+        /// <summary>Serialized as Emgu does it: the size and the raw pixels (an image kept in a BinaryFormatter state).</summary>
+        protected Image(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        {
+            Alloc(info.GetInt32("Rows"), info.GetInt32("Cols"));
+            Bytes = (byte[])info.GetValue("Bytes", typeof(byte[]));
+        }
+
+        public void GetObjectData(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context)
+        {
+            info.AddValue("Rows", _full.Rows);
+            info.AddValue("Cols", _full.Cols);
+            info.AddValue("Bytes", Bytes);
         }
 
         private void Alloc(int rows, int cols)
@@ -113,7 +128,7 @@ namespace Emgu.CV
         }
 
         /// <summary>The raw pixels of the whole image, row after row.</summary>
-        public byte[] Bytes
+        public override byte[] Bytes
         {
             get
             {
@@ -155,6 +170,15 @@ namespace Emgu.CV
         {
             var img = new Image<TColor, TDepth>(Width, Height);
             View.CopyTo(img._full);
+            return img;
+        }
+
+        /// <summary>A new image holding a copy of the ROI where the mask is non-zero (all of it for no mask).</summary>
+        public Image<TColor, TDepth> Copy(Image<Gray, byte> mask)
+        {
+            if (mask == null) return Copy();
+            var img = new Image<TColor, TDepth>(Width, Height);
+            View.CopyTo(img._full, mask.View);
             return img;
         }
 
