@@ -18,7 +18,8 @@
 //
 // The work calls report progress 0..100 through the callback and send 300 when they stop without
 // finishing (cancelled or failed), which 026 FilterOptimized treats as the native cancel signal.
-// Create/Add/Set/Commit/Destroy return 0 on success, 1 on bad arguments or an unreadable /
+// A cancel is kept until the next Create call, so one that comes before the work call starts
+// still stops it. Create/Add/Set/Commit/Destroy return 0 on success, 1 on bad arguments or an unreadable /
 // unwritable recording.
 //
 // Recording frames are read and written through native/common/recording.h (the format of
@@ -143,7 +144,6 @@ CO_EXPORT int DestroyFilteredRecording() {
 
 CO_EXPORT void DoWorkFilterRecording(void (*progress)(int)) {
     std::lock_guard<std::mutex> l(g_jobMutex);
-    g_cancel = false;
     std::unique_ptr<rec::Reader> reader = rec::OpenReader(g_job.src);
     if (!reader || g_job.hdr) { Report(progress, 300); return; }
     const rec::Info info = reader->info();
@@ -213,7 +213,6 @@ CO_EXPORT int AddHdrFilter(float freq) {
 
 CO_EXPORT void DoWorkFilterHdrRecording(void (*progress)(int)) {
     std::lock_guard<std::mutex> l(g_jobMutex);
-    g_cancel = false;
     std::unique_ptr<rec::Reader> reader = rec::OpenReader(g_job.src);
     if (!reader || !g_job.hdr) { Report(progress, 300); return; }
     const rec::Info info = reader->info();
