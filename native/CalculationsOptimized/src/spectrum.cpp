@@ -6,7 +6,8 @@
 //    bin are scaled 1/N. MKL_Complex16 is {double real; double imag}. Returns 0.
 //  Resample(inRate, outRate, pIn, samplesIn, pOut): samplesIn*outRate/inRate samples, band
 //    limited (FFT zero padding / truncation). Upsample(multiplier, ...): samplesIn*multiplier.
-//    Both return a 4-byte BOOL (1 success).
+//    *pSamplesOut comes in as the room in pOut (025 passes its buffer length) and goes out as the
+//    count written. Both return a 4-byte BOOL (1 success).
 #include "common.h"
 #include <fftw3.h>
 #include <cmath>
@@ -103,7 +104,9 @@ CO_EXPORT int32_t Upsample(uint32_t multiplier, const float *pIn, uint32_t sampl
     int m = (int)(samplesIn * multiplier);
     std::vector<double> x(pIn, pIn + samplesIn);
     std::vector<double> y = ResampleFFT(x.data(), (int)samplesIn, m);
-    for (int i = 0; i < m; i++) pOut[i] = (float)y[i];
-    if (pSamplesOut) *pSamplesOut = (uint32_t)m;
+    // 025 passes its buffer length in *pSamplesOut: no more than that is written.
+    int count = (pSamplesOut && *pSamplesOut > 0 && (int)*pSamplesOut < m) ? (int)*pSamplesOut : m;
+    for (int i = 0; i < count; i++) pOut[i] = (float)y[i];
+    if (pSamplesOut) *pSamplesOut = (uint32_t)count;
     return 1;
 }
