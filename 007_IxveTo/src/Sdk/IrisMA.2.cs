@@ -1,6 +1,5 @@
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
-using Grpc.Net.Client;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -10,9 +9,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using IxveTo.grpc;
-using static IxveTo.Sdk.Helpers.ApplicationException;
-using static IxveTo.Sdk.Helpers.ApplicationProperties;
-using static IxveTo.Sdk.Helpers.CameraInfo;
 
 namespace IxveTo.Sdk
 {

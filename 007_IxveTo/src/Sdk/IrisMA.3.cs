@@ -1,7 +1,7 @@
 #pragma warning disable IDE0053
 
 using IxveTo.grpc;
-using IxveTo.grpc.QUAVIREXCameraService;
+using static IxveTo.grpc.QUAVIREXCameraService;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
 using Newtonsoft.Json;

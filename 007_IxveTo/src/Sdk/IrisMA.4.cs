@@ -2,7 +2,6 @@ using IxveTo;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Collections.Immutable;
 using System.IO;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
@@ -11,7 +10,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using System.Runtime.Intrinsics.Arm;
 using System.Security.Cryptography;
 using System.Net;
 using IxveTo.grpc;
@@ -25,11 +23,9 @@ using Microsoft.VisualBasic;
 using Amazon;
 using Amazon.S3;
 using Amazon.S3.Model;
-using System.Formats.Tar;
 using System.IO.Compression;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
-using Grpc.Net.Client;
 using Grpc.Core.Interceptors;
 using System.Security.Principal;
 
@@ -113,6 +109,8 @@ namespace IxveTo.Sdk
             return (matches[0].Entry, matches[0].Path, null);
         }
 
+        // Repeated copy: UpdateFwOfflineAsync of IrisMA.7.cs is built.
+#if IXVETO_REPEATED_COPY
         public async Task<(bool Done, string Message)> UpdateFwOfflineAsync(string packageDirectoryPath, CancellationToken cancellationToken)
         {
             try
@@ -217,6 +215,7 @@ namespace IxveTo.Sdk
                 return (false, $"Error occurred while updating firmware: {ex.Message}");
             }
         }
+#endif
 
         public async Task<IxveTo.grpc.UploadLicenseResponse> UploadLicenseFilesAsync(string filePath, CancellationToken cancellationToken)
         {
@@ -375,31 +374,11 @@ namespace IxveTo.Sdk
 
         private void InitializeChannelAndClient()
         {
-            var handler = new SocketsHttpHandler
+            // Grpc.Core's native transport: Grpc.Net.Client needs WinHTTP on .NET Framework, which Mono lacks.
+            _channel = new Channel(IPEndPoint.Address.ToString(), GRPC_PORT, ChannelCredentials.Insecure, new[]
             {
-                UseProxy = false,
-                ConnectTimeout = TimeSpan.FromSeconds(30),
-                KeepAlivePingDelay = TimeSpan.FromSeconds(1),
-                KeepAlivePingTimeout = TimeSpan.FromSeconds(1),
-                KeepAlivePingPolicy = HttpKeepAlivePingPolicy.Always
-            };
-            // When discovery found a local interface, the connection is bound to it, and the bound
-            // transport also becomes the source of the connectivity state.
-            if (_discoveryLocalAddress is not null)
-            {
-                _boundTransport = new BoundCameraTransport(_discoveryLocalAddress);
-                handler.ConnectCallback = _boundTransport.ConnectAsync;
-                _logger?.Information(
-                    "Binding camera {Address}:{Port} to discovery source {LocalAddress}",
-                    IPEndPoint.Address, GRPC_PORT, _discoveryLocalAddress);
-            }
-
-            _channel = GrpcChannel.ForAddress($"http://{IPEndPoint.Address}:{GRPC_PORT}", new GrpcChannelOptions
-            {
-                HttpHandler = handler,
-                DisposeHttpClient = true,
-                MaxSendMessageSize = 100 * 1024 * 1024,
-                MaxReceiveMessageSize = 100 * 1024 * 1024
+                new ChannelOption(ChannelOptions.MaxSendMessageLength, 100 * 1024 * 1024),
+                new ChannelOption(ChannelOptions.MaxReceiveMessageLength, 100 * 1024 * 1024)
             });
 
             _pipingCallInvoker = new PipingModeCallInvoker(_channel.CreateCallInvoker());
@@ -407,23 +386,14 @@ namespace IxveTo.Sdk
             _camera_server_client = new QUAVIREXCameraServiceClient(_pipingCallInvoker);
         }
 
-        private ConnectivityState GetChannelState(GrpcChannel channel)
+        private ChannelState GetChannelState(Channel channel)
         {
-            if (_boundTransport is not null)
-            {
-                // With a bound transport the channel's own state is not used; the transport is the
-                // authority.
-                return _boundTransport.State;
-            }
-
             return channel.State;
         }
 
-        private void DisposeChannel(GrpcChannel channel)
+        private void DisposeChannel(Channel channel)
         {
-            channel.Dispose();
-            _boundTransport?.Dispose();
-            _boundTransport = null;
+            _ = channel.ShutdownAsync();
         }
 
         private void StartConnectionMonitor()
@@ -446,20 +416,18 @@ namespace IxveTo.Sdk
             // The channel and transport are captured at start so that this monitor can tell when
             // it has been replaced and stop acting.
             var channel = _channel;
-            var boundTransport = _boundTransport;
             try
             {
                 // The first state waited on is Connecting, so the first observed change, such as
                 // Ready, gets reported.
-                var lastState = ConnectivityState.Connecting;
+                var lastState = ChannelState.Connecting;
                 // An infinite delay bound to the token acts as the cancellation signal that
                 // WhenAny races against the state change.
                 var cancellationTask = Task.Delay(Timeout.Infinite, token);
 
                 while (true)
                 {
-                    var stateChangedTask = boundTransport?.WaitForStateChangedAsync(lastState)
-                        ?? channel.WaitForStateChangedAsync(lastState);
+                    var stateChangedTask = channel.WaitForStateChangedAsync(lastState);
 
                     var completedTask = await Task.WhenAny(stateChangedTask, cancellationTask).ConfigureAwait(false);
 
@@ -489,14 +457,14 @@ namespace IxveTo.Sdk
                         return;
                     }
 
-                    var currentState = (boundTransport is not null) ? boundTransport.State : channel.State;
+                    var currentState = channel.State;
                     if (currentState != lastState)
                     {
                         LogStringWMethodName(nameof(MonitorChannelStateAsync), $"State changed: {lastState} -> {currentState}");
 
-                        if (currentState == ConnectivityState.Shutdown
-                                || currentState == ConnectivityState.TransientFailure
-                                || currentState == ConnectivityState.Idle)
+                        if (currentState == ChannelState.Shutdown
+                                || currentState == ChannelState.TransientFailure
+                                || currentState == ChannelState.Idle)
                         {
                             // During a reboot or shutdown a channel drop is expected, so it is not
                             // reported as a lost connection.
@@ -514,7 +482,7 @@ namespace IxveTo.Sdk
                                 }
                             }
                         }
-                        else if (currentState == ConnectivityState.Ready)
+                        else if (currentState == ChannelState.Ready)
                         {
                             MonitorSeesConnection = true;
                             _cameraState.IsConnected = true;
@@ -791,6 +759,8 @@ namespace IxveTo.Sdk
             return parsedResponse["status"].ToString() == 0.ToString();
         }
 
+        // Repeated copy: StopLiveStreamAsync of IrisMA.7.cs is built (it drives _imageStopCompletion, which RestoreStreamSubscriptionsAsync waits on); StopLiveStreamCoreAsync served only this copy.
+#if IXVETO_REPEATED_COPY
         private async Task<bool> StopLiveStreamAsync(bool waitForImageTask = true)
         {
             // The emergency path skips the command lock and also skips waiting for the image
@@ -813,7 +783,10 @@ namespace IxveTo.Sdk
                 _liveStreamCommands.Release();
             }
         }
+#endif
 
+        // Served only the repeated StopLiveStreamAsync above.
+#if IXVETO_REPEATED_COPY
         private async Task<bool> StopLiveStreamCoreAsync(bool waitForImageTask)
         {
             // The subscription flags are cleared first, so a restore that runs at the same time
@@ -921,6 +894,7 @@ namespace IxveTo.Sdk
                 _imageStopCompletion = null;
             }
         }
+#endif
 
         private async Task<bool> DisconnectStreamersAsync()
         {

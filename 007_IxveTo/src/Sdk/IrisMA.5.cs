@@ -13,7 +13,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using IxveTo.grpc; // Using the C# generated gRPC classes
-using static IxveTo.Sdk.FanMode;
 using static IxveTo.Sdk.IIxveTo;
 
 namespace IxveTo.Sdk;
@@ -458,6 +457,8 @@ public partial class IrisMA : IIxveTo
     }
 
 
+    // Repeated copy: the newer ProcessNotificationsAsync in IrisMA.7.cs (sequence-gap check) is built.
+#if IXVETO_REPEATED_COPY
     async Task ProcessNotificationsAsync(CancellationToken token)
     {
         while (!token.IsCancellationRequested)
@@ -474,6 +475,7 @@ public partial class IrisMA : IIxveTo
             }
         }
     }
+#endif
 
     async Task ProcessSingleNotificationAsync(NotificationData notification)
     {

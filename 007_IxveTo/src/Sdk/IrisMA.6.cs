@@ -17,7 +17,6 @@ using System.Security.Cryptography;
 using System.Linq;
 using Microsoft.Win32.SafeHandles;
 using IxveTo.grpc;
-using IxveTo.Servo;
 using Amazon.S3;
 using Amazon.S3.Util;
 using Amazon.S3.Transfer;
@@ -32,7 +31,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Serilog;
 
-using static IxveTo.Utils;
 
 namespace IxveTo.Sdk;
 
@@ -68,6 +66,8 @@ public partial class IrisMA : IIxveTo, IDisposable
         public string ReleaseTrack { get; set; }
     }
 
+    // Stale copy: firmware status is GetFwStatusAsync (IrisMA.3.cs); this one builds an IrisHSFirmwareStatus that IrisHS.cs no longer has.
+#if IXVETO_REPEATED_COPY
     public async Task<IrisHSFirmwareStatus> GetFirmwareStatusAsync(CancellationToken cancellationToken)
     {
         IrisMAFirmwareUpdateEndpointInfo endpoint = GetFirmwareUpdateEndpointInfo();
@@ -101,13 +101,14 @@ public partial class IrisMA : IIxveTo, IDisposable
             LatestFirmwareVersion: dict?.Version,
             LatestFirmwareVersionDate: $"{dict?.BuildDate?.ToUniversalTime().ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture)}{(dict == null ? "" : " UTC")}");
     }
+#endif
 
     /// <summary>
     /// Opens the gRPC channel to the camera, verifies its state, restores internal timing, FPN mode and clock,
     /// then starts the notification processor, the notification listener and the connection monitor.
     /// An open channel that is still ready is reused. A failed or canceled attempt tears the new channel down.
     /// </summary>
-    protected async Task<bool> ConnectAsync(CancellationToken cancellationToken = default)
+    public async Task<bool> ConnectAsync(CancellationToken cancellationToken = default)
     {
         // Only one connect runs at a time; a second caller waits here and may then find a Ready
         // channel to reuse.
@@ -123,7 +124,7 @@ public partial class IrisMA : IIxveTo, IDisposable
                 cancellationToken.ThrowIfCancellationRequested();
                 // A channel that is still Ready is kept and only its stream subscriptions are
                 // restored; the handshake steps below are skipped.
-                if (_channel != null && GetChannelState(_channel) == ConnectivityState.Ready)
+                if (_channel != null && GetChannelState(_channel) == ChannelState.Ready)
                 {
                     await RestoreStreamSubscriptionsAsync().ConfigureAwait(false);
                     valid = true;
@@ -273,6 +274,8 @@ public partial class IrisMA : IIxveTo, IDisposable
         }
     }
 
+    // Stale copy: discovery listening is ListenForDiscoveryMessagesAsync in IrisMA.5.cs.
+#if IXVETO_REPEATED_COPY
     private static async Task ListenForDiscoveryMessagesAsync(TaskCompletionSource<bool> listenerReady, CancellationToken cancellationToken = default)
     {
         UdpClient udpClient = null;
@@ -358,4 +361,5 @@ public partial class IrisMA : IIxveTo, IDisposable
             listenerReady?.TrySetCanceled(cancellationToken);
         }
     }
+#endif
 }

@@ -1,13 +1,10 @@
 using System.Net.Sockets;
 using System.Net.NetworkInformation;
 using IxveTo.grpc;
-using Grpc.Net.Client;
 using Newtonsoft.Json;
 using Grpc.Core;
-using static IxveTo.Sdk.utils;
 using System.Collections.Concurrent;
 using Serilog;
-using static IxveTo.Sdk.LogHelper;
 using Logger = Serilog.Log;
 using Google.Protobuf;
 using Amazon;
@@ -17,7 +14,6 @@ using Amazon.Runtime;
 using System.Net.Http;
 using System.Buffers.Binary;
 using System.Security.Cryptography;
-using NotificationType = IxveTo.Sdk.LogHelper.NotificationType;
 
 namespace IxveTo.Sdk
 {
@@ -204,7 +200,7 @@ namespace IxveTo.Sdk
         /// throwing. Unexpected exceptions are reported through OnServerError and returned as
         /// false.
         /// </summary>
-        public async Task<(bool, string)> UpdateFwOfflineAsync(string packageDirectoryPath, CancellationToken cancellationToken)
+        public async Task<(bool success, string? message)> UpdateFwOfflineAsync(string packageDirectoryPath, CancellationToken cancellationToken)
         {
             var scope = nameof(UpdateFwOfflineAsync);
             LogStringWMethodName(scope, $"Starting offline firmware update from: {packageDirectoryPath}");

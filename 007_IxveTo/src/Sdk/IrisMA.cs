@@ -1,5 +1,5 @@
 using IxveTo.grpc;
-using IxveTo.grpc.QUAVIREXCameraService;
+using static IxveTo.grpc.QUAVIREXCameraService;
 using IxveTo.Sdk;
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
@@ -394,7 +394,7 @@ namespace IxveTo.Sdk
         /// method never throws on RPC or unexpected errors, only when there is no connection. No
         /// deadline is set, so the cancellationToken is the only way to bound the call.
         /// </summary>
-        public async Task<(float Speed, string Reason)> GetShaftSpeedAsync(Rectangle roi, SpeedCalcType speedCalcType, float userEstimate, CancellationToken cancellationToken)
+        public async Task<(float revsPerMinute, string rpmError)> GetShaftSpeedAsync(Rectangle roi, SpeedCalcType speedCalcType, float userEstimate, CancellationToken cancellationToken)
         {
             if (_camera_server_client == null)
             {
@@ -429,7 +429,7 @@ namespace IxveTo.Sdk
 
                 // Zero, negative, NaN and infinite results are all normalised to -1. A generic
                 // hint is supplied only when the server gave no reason.
-                if (!float.IsFinite(speed) || speed <= 0f)
+                if (float.IsNaN(speed) || float.IsInfinity(speed) || speed <= 0f)
                 {
                     speed = -1f;
                     if (string.IsNullOrWhiteSpace(reason))
