@@ -10,7 +10,10 @@ public enum IxveToEnumImageFormat
     Raw_8,
     Raw_12,
     Raw_16,
-    Unsupported
+    Unsupported,
+    // Names the callers (004 IrisHSDialog) use for the same formats.
+    Mono8 = Raw_8,
+    Mono12 = Raw_12
 }
 
 /// <summary>
@@ -24,6 +27,10 @@ public enum IxveToEnumAnalogGain
     ag_2,
     [Description("High")]
     ag_4,
+    // Names the callers (004 IrisHSDialog) use for the same gains.
+    X1 = ag_1,
+    X2 = ag_2,
+    X4 = ag_4
 }
 
 public enum IxveToEnumSpeedMode
@@ -52,7 +59,11 @@ public enum IxveToEnumBinning
     [Description("Enabled")]
     bin_2X,
     [Description("Enabled_4x")]
-    bin_4X
+    bin_4X,
+    // Names the callers (004 IrisHSDialog) use for the same binnings.
+    BinningX1 = bin_None,
+    BinningX2 = bin_2X,
+    BinningX4 = bin_4X
 }
 
 public enum IxveToEnumTimeUnit

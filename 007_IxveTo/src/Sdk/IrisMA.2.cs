@@ -182,7 +182,7 @@ namespace IxveTo.Sdk
         public async Task<bool> SetBitDepthAsync(IxveToEnumImageFormat imageFormat)
         {
             // Every format other than 8-bit mono writes 48.
-            var reg = imageFormat == IxveToEnumImageFormat.iaiFormat_8Bit_Mono ? 20u : 48u;
+            var reg = imageFormat == IxveToEnumImageFormat.Raw_8 ? 20u : 48u;
             var response = await WriteRegistersAsync([new(0xC020u, reg)], nameof(SetBitDepthAsync)).ConfigureAwait(false);
             var responsestatus = JsonConvert.DeserializeObject<Dictionary<string, object>>(response.RegValue);
             var status = responsestatus["status"].ToString();

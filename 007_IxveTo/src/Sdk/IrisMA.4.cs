@@ -55,7 +55,7 @@ namespace IxveTo.Sdk
                 };
                 // Each entry is tested alone by wrapping it in a one-entry manifest, so every
                 // compatible entry is considered rather than only the single best one.
-                if (GetBestCompatibleFirmwareEntry(compatibleManifest, hardwareId, camVersion) is null)
+                if (GetBestCompatibleFirmwareEntry(compatibleManifest, hardwareId, camVersion, GetPreferredFirmwareManifestReleaseTrack()) is null)
                 {
                     continue;
                 }
@@ -972,7 +972,7 @@ namespace IxveTo.Sdk
                     return false;
                 }
 
-                if (!await StopLiveDisplacementAsync(respectStreamingLock: true).ConfigureAwait(false))
+                if (!await StopLiveDisplacementAsync(allowUnsupported: true).ConfigureAwait(false))
                 {
                     return false;
                 }
@@ -985,7 +985,7 @@ namespace IxveTo.Sdk
                     allowUnsupported: true).ConfigureAwait(false);
 
                 if (probeResponse is not null
-                    && !await SetLiveMAOnAsync(withReset: false).ConfigureAwait(false))
+                    && !await SetLiveMAOnAsync(false).ConfigureAwait(false))
                 {
                     return false;
                 }

@@ -413,7 +413,7 @@ public partial class IrisMA : IIxveTo
     private void StartNotificationProcessor()
     {
         // The previous processor is cancelled first, so two loops never drain the same queue.
-        _notificationProcessorCts?.Cancel(); // Cancel any existing provessing loop before starting a new one
+        this._notificationProcessorCts?.Cancel(); // Cancel any existing provessing loop before starting a new one
         // The local variable shadows the field on purpose. The lambda captures this source, not
         // whatever the field holds later.
         var _notificationProcessorCts = CancellationTokenSource.CreateLinkedTokenSource(_instanceCts.Token);

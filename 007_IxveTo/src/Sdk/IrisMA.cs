@@ -905,18 +905,18 @@ namespace IxveTo.Sdk
 
                 if (status != "0")
                 {
-                    HandleServerError(nameof(SetLowLightOnAsync), status, configurationError: OnConfigurationError);
+                    HandleServerError(nameof(SetLowLightOnAsync), status, errorEvent: OnConfigurationError);
                     success = false;
                 }
             }
             catch (RpcException ex)
             {
-                HandleRpcError(nameof(SetLowLightOnAsync), ex, configurationError: OnConfigurationError);
+                HandleRpcError(nameof(SetLowLightOnAsync), ex, errorEvent: OnConfigurationError);
                 success = false;
             }
             catch (Exception ex)
             {
-                HandleUnexpectedError(nameof(SetLowLightOnAsync), ex.Message, configurationError: OnConfigurationError);
+                HandleUnexpectedError(nameof(SetLowLightOnAsync), ex.Message, errorEvent: OnConfigurationError);
                 success = false;
             }
 
