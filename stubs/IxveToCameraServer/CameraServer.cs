@@ -51,7 +51,9 @@ namespace IxveToCameraServer
             _discovery?.Dispose();
             _discovery = null;
             Camera.Dispose();
-            _server?.KillAsync().Wait();
+            // Kill cancels every call at once and frees the port; the native server sometimes takes
+            // seconds more to report itself finished, which nobody needs to wait for.
+            _server?.KillAsync().Wait(TimeSpan.FromSeconds(2));
             _server = null;
         }
     }

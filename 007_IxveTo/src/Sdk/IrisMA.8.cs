@@ -48,7 +48,10 @@ namespace IxveTo.Sdk
 
         #region Fields
 
+        /// <summary>Cameras reported by the current discovery session, by address.</summary>
         private static readonly ConcurrentDictionary<IPAddress, IrisMA> _discoveredCameras = new ConcurrentDictionary<IPAddress, IrisMA>();
+        /// <summary>Every camera instance discovery has created; a camera found again gets its instance back.</summary>
+        private static readonly List<IrisMA> _knownCameras = new List<IrisMA>();
         private static readonly object _discoveredCamerasLock = new object();
         private static CameraDiscoveredEventHandler _cameraDiscovered;
 
@@ -176,10 +179,12 @@ namespace IxveTo.Sdk
         {
             lock (_discoveredCamerasLock)
             {
-                var known = _discoveredCameras.Values.FirstOrDefault(c => c.CameraInfo?.SerialNumber == cameraInfo.SerialNumber);
+                var known = _knownCameras.FirstOrDefault(c => c.CameraInfo?.SerialNumber == cameraInfo.SerialNumber);
                 if (known == null)
                 {
-                    return new IrisMA(remoteEndPoint, cameraInfo);
+                    known = new IrisMA(remoteEndPoint, cameraInfo);
+                    _knownCameras.Add(known);
+                    return known;
                 }
 
                 lock (known._discoveryPathLock)
@@ -193,10 +198,11 @@ namespace IxveTo.Sdk
 
         /// <summary>
         /// Sends a discovery request on every network interface once per interval until the token
-        /// is cancelled. Cameras are reported through CameraDiscovered.
+        /// is cancelled. Each session reports every camera it finds once through CameraDiscovered.
         /// </summary>
         public static Task StartDiscoveryTask(CancellationToken token, int intervalMs = DEFAULT_DISCOVERY_INTERVAL_MS)
         {
+            _discoveredCameras.Clear();
             return Task.Run(async () =>
             {
                 while (!token.IsCancellationRequested)
