@@ -665,11 +665,15 @@ public partial class IrisMA : IIxveTo
         {
             // Only Ethernet and Wi-Fi adapters that are up are probed. Each IPv4 address gets its
             // own send, bound to that address.
+            // A configured loopback target (a camera on this machine) is reached through the loopback
+            // interface too, whose status Linux reports as unknown rather than up.
+            bool loopbackTarget = networkInterface.NetworkInterfaceType == System.Net.NetworkInformation.NetworkInterfaceType.Loopback &&
+                configuredTarget != null && IPAddress.IsLoopback(configuredTarget);
             if (networkInterface.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Ethernet &&
-                networkInterface.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Wireless80211)
+                networkInterface.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Wireless80211 && !loopbackTarget)
                 continue;
 
-            if (networkInterface.OperationalStatus != System.Net.NetworkInformation.OperationalStatus.Up)
+            if (networkInterface.OperationalStatus != System.Net.NetworkInformation.OperationalStatus.Up && !loopbackTarget)
                 continue;
 
             // Only IPv4 addresses are used for discovery
