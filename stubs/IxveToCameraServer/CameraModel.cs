@@ -50,6 +50,7 @@ namespace IxveToCameraServer
         private CancellationTokenSource _recordingCts;
         private uint _requestedFrames;
         private uint _capturedFrames;
+        private uint _holdAtFrames;   // a triggered capture waits here (its pre-trigger frames) until triggered
 
         public CameraModel(CameraSettings settings)
         {
@@ -181,7 +182,12 @@ namespace IxveToCameraServer
         public uint MaxRecordingFrames => 20000;
 
         /// <summary>Starts recording frameCount frames at the current frame rate; JSON status.</summary>
-        public string StartCapture(uint frameCount)
+        public string StartCapture(uint frameCount) => StartCapture(frameCount, 0);
+
+        /// <summary>
+        /// Starts recording; with preTriggerFrames the recording holds after them until Trigger.
+        /// </summary>
+        public string StartCapture(uint frameCount, uint preTriggerFrames)
         {
             CancellationTokenSource cts;
             lock (_lock)
@@ -192,6 +198,7 @@ namespace IxveToCameraServer
                 }
                 _recordingCts = cts = new CancellationTokenSource();
                 _requestedFrames = Math.Max(1, Math.Min(frameCount, MaxRecordingFrames));
+                _holdAtFrames = Math.Min(preTriggerFrames, _requestedFrames);
                 _capturedFrames = 0;
             }
 
@@ -205,7 +212,7 @@ namespace IxveToCameraServer
                     lock (_lock)
                     {
                         if (_recordingCts != cts) return;
-                        _capturedFrames = Math.Min(_requestedFrames, _capturedFrames + step);
+                        _capturedFrames = Math.Min(_holdAtFrames > 0 ? _holdAtFrames : _requestedFrames, _capturedFrames + step);
                         captured = _capturedFrames;
                     }
                     Notify(0xC7E0, captured);
@@ -219,6 +226,17 @@ namespace IxveToCameraServer
             return new JObject { ["status"] = "0" }.ToString();
         }
 
+        /// <summary>Releases a triggered capture to record its post-trigger frames; false when none is armed.</summary>
+        public bool Trigger()
+        {
+            lock (_lock)
+            {
+                if (_recordingCts == null || _holdAtFrames == 0) return false;
+                _holdAtFrames = 0;
+                return true;
+            }
+        }
+
         /// <summary>Ends a running recording and stores what was captured as a JPEG stack.</summary>
         public void StopRecording()
         {
@@ -229,7 +247,15 @@ namespace IxveToCameraServer
                 _recordingCts.Cancel();
                 _recordingCts = null;
                 frames = Math.Max(1, _capturedFrames);
+            }
+            SaveFrames(frames);
+        }
 
+        /// <summary>Stores frames as a new JPEG-stack recording and announces the total.</summary>
+        public void SaveFrames(uint frames)
+        {
+            lock (_lock)
+            {
                 uint firstFrame = (uint)_recordings.Sum(r => r.Stack.FrameCount);
                 string name = $"capture_{_recordings.Count + 1:D4}";
                 long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
@@ -240,6 +266,13 @@ namespace IxveToCameraServer
             }
             Notify(0xC7E5, frames);
         }
+
+        /// <summary>Record/playback loop state of the simulated memory.</summary>
+        public LoopState Loop { get; set; } = LoopState.Idle;
+        public uint LoopFrames { get; set; }
+        public bool AutoDeleteEnabled { get; set; }
+        public bool JpegStackAutosaveEnabled { get; set; }
+        public uint JpegStackAutosaveDebounceMs { get; set; }
 
         public List<StoredRecording> StoredRecordings { get { lock (_lock) { return _recordings.Select(r => r.File).ToList(); } } }
         public List<JpegStackRecording> JpegStacks { get { lock (_lock) { return _recordings.Select(r => r.Stack).ToList(); } } }

@@ -241,6 +241,115 @@ namespace IxveToCameraServer
         public override Task<JsonResponse> StartFrameCountCapture(StartFrameCountCaptureRequest request, ServerCallContext context)
             => Task.FromResult(new JsonResponse { RegValue = _camera.StartCapture((uint)Math.Max(1, request.FrameCount)) });
 
+        /// <summary>Pre-trigger frames are recorded, then the capture waits for TriggerCapture.</summary>
+        public override Task<JsonResponse> StartTriggeredCapture(StartTriggeredCaptureRequest request, ServerCallContext context)
+        {
+            uint pre = (uint)Math.Ceiling(_camera.FrameRate * request.PreTriggerDurationSeconds);
+            uint total = pre + (uint)Math.Ceiling(_camera.FrameRate * request.PostTriggerDurationSeconds);
+            var reply = JObject.Parse(_camera.StartCapture(total, Math.Max(1, pre)));
+            reply["pre_trigger_frames"] = pre.ToString();
+            reply["total_frames"] = total.ToString();
+            return Task.FromResult(Json(reply));
+        }
+
+        public override Task<JsonResponse> TriggerCapture(Empty request, ServerCallContext context)
+            => Task.FromResult(_camera.Trigger() ? Ok() : Json(new JObject { ["status"] = "32774" }));
+
+        /// <summary>Saves the chosen range of the last recording as a further stored recording.</summary>
+        public override Task<JsonResponse> TriggerManualSave(TriggerManualSaveRequest request, ServerCallContext context)
+        {
+            _camera.SaveFrames((uint)Math.Max(1, request.EndFrameIndex - request.StartFrameIndex + 1));
+            return Task.FromResult(Ok());
+        }
+
+        /// <summary>A long record of one frame per interval for the duration (in minutes).</summary>
+        public override Task<JsonResponse> ConfigureLongRecord(ConfigureLongRecordRequest request, ServerCallContext context)
+        {
+            double secondsPerFrame = request.TimePerFrame * (request.TimeUnit == TimeUnit.Seconds ? 1 : request.TimeUnit == TimeUnit.Minutes ? 60 : 3600);
+            uint frames = (uint)Math.Floor(request.DurationMinutes * 60 / Math.Max(1e-6, secondsPerFrame)) + 1;
+            return Task.FromResult(new JsonResponse { RegValue = _camera.StartCapture(frames) });
+        }
+
+        private LoopStatusResponse LoopStatus(bool success = true, string message = "OK")
+            => new LoopStatusResponse
+            {
+                Success = success,
+                Message = message,
+                State = _camera.Loop,
+                FrameCount = _camera.LoopFrames,
+                CanStartLoop = _camera.Loop == LoopState.Idle,
+                CleanupPending = false,
+                CanWriteRegisters = _camera.Loop == LoopState.Idle
+            };
+
+        public override Task<LoopStatusResponse> StartRecordLoop(StartRecordLoopRequest request, ServerCallContext context)
+        {
+            if (_camera.Loop != LoopState.Idle) return Task.FromResult(LoopStatus(false, "A loop is already running."));
+            _camera.Loop = LoopState.Recording;
+            _camera.LoopFrames = request.FrameCount == 0 ? 1000 : request.FrameCount;
+            return Task.FromResult(LoopStatus());
+        }
+
+        public override Task<LoopStatusResponse> StartPlaybackLoop(StartPlaybackLoopRequest request, ServerCallContext context)
+        {
+            if (_camera.Loop == LoopState.PlayingBack) return Task.FromResult(LoopStatus(false, "Already playing back."));
+            _camera.Loop = LoopState.PlayingBack;
+            return Task.FromResult(LoopStatus());
+        }
+
+        public override Task<LoopStatusResponse> StopLoop(Empty request, ServerCallContext context)
+        {
+            _camera.Loop = LoopState.Idle;
+            return Task.FromResult(LoopStatus());
+        }
+
+        public override Task<LoopStatusResponse> GetLoopStatus(Empty request, ServerCallContext context) => Task.FromResult(LoopStatus());
+
+        public override Task<LoopStatusResponse> WaitForLoopReady(WaitForLoopReadyRequest request, ServerCallContext context) => Task.FromResult(LoopStatus());
+
+        public override Task<AutoDeleteConfigResponse> GetAutoDeleteConfig(Empty request, ServerCallContext context)
+            => Task.FromResult(new AutoDeleteConfigResponse { Enabled = _camera.AutoDeleteEnabled, StatusCode = 0 });
+
+        public override Task<Response> SetAutoDeleteConfig(SetAutoDeleteConfigRequest request, ServerCallContext context)
+        {
+            _camera.AutoDeleteEnabled = request.Enabled;
+            return Task.FromResult(Success());
+        }
+
+        public override Task<JpegStackAutosaveConfigResponse> GetJpegStackAutosaveConfig(Empty request, ServerCallContext context)
+            => Task.FromResult(new JpegStackAutosaveConfigResponse { Enabled = _camera.JpegStackAutosaveEnabled, RootPath = CameraModel.CapturePath, DebounceMs = _camera.JpegStackAutosaveDebounceMs, StatusCode = 0 });
+
+        public override Task<Response> SetJpegStackAutosaveConfig(SetJpegStackAutosaveConfigRequest request, ServerCallContext context)
+        {
+            _camera.JpegStackAutosaveEnabled = request.Enabled;
+            _camera.JpegStackAutosaveDebounceMs = request.DebounceMs;
+            return Task.FromResult(Success());
+        }
+
+        /// <summary>Accepts a stored frame for display on the camera's playback output.</summary>
+        public override Task<RequestJpegStackPlaybackFrameResponse> RequestJpegStackPlaybackFrame(RequestJpegStackPlaybackFrameRequest request, ServerCallContext context)
+        {
+            bool stored = _camera.TryFindFrame(request.FrameIndex, out _, out _);
+            return Task.FromResult(new RequestJpegStackPlaybackFrameResponse { Accepted = stored, RequestedFrameIndex = request.FrameIndex, StatusCode = stored ? 0u : 2u, Message = stored ? "OK" : "Frame is not stored." });
+        }
+
+        /// <summary>Shaft speed from the ROI is not simulated: the reply says so.</summary>
+        public override Task<GetShaftSpeedResponse> GetShaftSpeed(GetShaftSpeedRequest request, ServerCallContext context)
+            => Task.FromResult(new GetShaftSpeedResponse { Speed = request.UserEstimate > 0 ? request.UserEstimate : 0f, Reason = request.UserEstimate > 0 ? "" : "No shaft detected in the simulated image." });
+
+        public override async Task StreamTelemetryNotify(StreamTelemetrySubscribe request, IServerStreamWriter<JsonResponse> responseStream, ServerCallContext context)
+        {
+            try
+            {
+                while (!context.CancellationToken.IsCancellationRequested)
+                {
+                    await responseStream.WriteAsync(Ok(new JObject { ["fps"] = _camera.FrameRate })).ConfigureAwait(false);
+                    await Task.Delay((int)Math.Max(100, request.IntervalMs), context.CancellationToken).ConfigureAwait(false);
+                }
+            }
+            catch (OperationCanceledException) { }
+        }
+
         public override Task<JsonResponse> DeleteImageMemoryRecording(Empty request, ServerCallContext context) => Task.FromResult(Ok());
 
         public override Task<StorageCapacityResponse> GetStorageCapacity(Empty request, ServerCallContext context)
