@@ -83,8 +83,8 @@ namespace IxveTo.Tests
                 try
                 {
                     Assert.True(await camera.SetLiveStreamOnAsync(true));
-                    Assert.True(decoded.Task.Wait(TimeSpan.FromSeconds(10)), "no live frames");
-                    Assert.Equal(new Size(640, 480), decoded.Task.Result);
+                    Assert.True(await Within(decoded.Task, 10), "no live frames");
+                    Assert.Equal(new Size(640, 480), await decoded.Task);
                     Assert.True(await camera.SetLiveStreamOnAsync(false));
                 }
                 finally
@@ -105,7 +105,7 @@ namespace IxveTo.Tests
                 try
                 {
                     Assert.True(await camera.StartFrameCountCaptureAsync(100000));
-                    Assert.True(progress.Task.Wait(TimeSpan.FromSeconds(10)), "no recording progress");
+                    Assert.True(await Within(progress.Task, 10), "no recording progress");
                     Assert.True(await camera.StopRecordingAsync());
 
                     var stored = await camera.ListStoredRecordingsAsync();
@@ -171,10 +171,13 @@ namespace IxveTo.Tests
             var rpcError = new TaskCompletionSource<string>();
             camera.OnRPCError += message => rpcError.TrySetResult(message);
             await Assert.ThrowsAsync<ExternalException>(() => camera.GetFrameRateAsync());
-            Assert.True(rpcError.Task.Wait(TimeSpan.FromSeconds(5)), "no RPC error event");
+            Assert.True(await Within(rpcError.Task, 5), "no RPC error event");
             await camera.DisconnectAsync();
         }
 
         private const string IPAddressLoopback = "127.0.0.1";
+
+        private static async Task<bool> Within(Task task, int seconds)
+            => await Task.WhenAny(task, Task.Delay(TimeSpan.FromSeconds(seconds))) == task;
     }
 }
