@@ -1,6 +1,5 @@
 using Google.Protobuf.WellKnownTypes;
 using Grpc.Core;
-using Grpc.Net.Client;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -10,9 +9,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using IxveTo.grpc;
-using static IxveTo.Sdk.Helpers.ApplicationException;
-using static IxveTo.Sdk.Helpers.ApplicationProperties;
-using static IxveTo.Sdk.Helpers.CameraInfo;
 
 namespace IxveTo.Sdk
 {
@@ -186,7 +182,7 @@ namespace IxveTo.Sdk
         public async Task<bool> SetBitDepthAsync(IxveToEnumImageFormat imageFormat)
         {
             // Every format other than 8-bit mono writes 48.
-            var reg = imageFormat == IxveToEnumImageFormat.iaiFormat_8Bit_Mono ? 20u : 48u;
+            var reg = imageFormat == IxveToEnumImageFormat.Raw_8 ? 20u : 48u;
             var response = await WriteRegistersAsync([new(0xC020u, reg)], nameof(SetBitDepthAsync)).ConfigureAwait(false);
             var responsestatus = JsonConvert.DeserializeObject<Dictionary<string, object>>(response.RegValue);
             var status = responsestatus["status"].ToString();

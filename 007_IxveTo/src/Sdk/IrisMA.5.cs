@@ -13,7 +13,6 @@ using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using IxveTo.grpc; // Using the C# generated gRPC classes
-using static IxveTo.Sdk.FanMode;
 using static IxveTo.Sdk.IIxveTo;
 
 namespace IxveTo.Sdk;
@@ -414,7 +413,7 @@ public partial class IrisMA : IIxveTo
     private void StartNotificationProcessor()
     {
         // The previous processor is cancelled first, so two loops never drain the same queue.
-        _notificationProcessorCts?.Cancel(); // Cancel any existing provessing loop before starting a new one
+        this._notificationProcessorCts?.Cancel(); // Cancel any existing provessing loop before starting a new one
         // The local variable shadows the field on purpose. The lambda captures this source, not
         // whatever the field holds later.
         var _notificationProcessorCts = CancellationTokenSource.CreateLinkedTokenSource(_instanceCts.Token);
@@ -458,6 +457,8 @@ public partial class IrisMA : IIxveTo
     }
 
 
+    // Repeated copy: the newer ProcessNotificationsAsync in IrisMA.7.cs (sequence-gap check) is built.
+#if IXVETO_REPEATED_COPY
     async Task ProcessNotificationsAsync(CancellationToken token)
     {
         while (!token.IsCancellationRequested)
@@ -474,6 +475,7 @@ public partial class IrisMA : IIxveTo
             }
         }
     }
+#endif
 
     async Task ProcessSingleNotificationAsync(NotificationData notification)
     {
@@ -663,11 +665,15 @@ public partial class IrisMA : IIxveTo
         {
             // Only Ethernet and Wi-Fi adapters that are up are probed. Each IPv4 address gets its
             // own send, bound to that address.
+            // A configured loopback target (a camera on this machine) is reached through the loopback
+            // interface too, whose status Linux reports as unknown rather than up.
+            bool loopbackTarget = networkInterface.NetworkInterfaceType == System.Net.NetworkInformation.NetworkInterfaceType.Loopback &&
+                configuredTarget != null && IPAddress.IsLoopback(configuredTarget);
             if (networkInterface.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Ethernet &&
-                networkInterface.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Wireless80211)
+                networkInterface.NetworkInterfaceType != System.Net.NetworkInformation.NetworkInterfaceType.Wireless80211 && !loopbackTarget)
                 continue;
 
-            if (networkInterface.OperationalStatus != System.Net.NetworkInformation.OperationalStatus.Up)
+            if (networkInterface.OperationalStatus != System.Net.NetworkInformation.OperationalStatus.Up && !loopbackTarget)
                 continue;
 
             // Only IPv4 addresses are used for discovery
