@@ -13,6 +13,8 @@ namespace QUAVIREX.Common
         [EnumMember]
         Minute,
         [EnumMember]
-        Hour
+        Hour,
+        [EnumMember]
+        enTU_Uninitialized
     }
 }
