@@ -41,6 +41,7 @@ namespace CommunicationsLibrary
 		string _pipeName;
 
 		enCommStatus _status;
+		Task _connecting;
 		public CommManagerClient(string pipeName, StatusChangedDelegate scd)
 		{
 			_pipeName = pipeName;
@@ -82,10 +83,15 @@ namespace CommunicationsLibrary
 				lookForConnectionTimer.Stop();
 				connectionStillGoodTimer.Start();
 			}
-			if (!client_pipe.IsConnected)
+			// One connection attempt at a time: on Unix a second, overlapping Connect also succeeds
+			// (into the server's backlog) and replaces the handle that the server accepted.
+			lock (client_pipe)
 			{
-				Task task = new Task(LookForConnection);
-				task.Start();
+				if (!client_pipe.IsConnected && (_connecting == null || _connecting.IsCompleted))
+				{
+					_connecting = new Task(LookForConnection);
+					_connecting.Start();
+				}
 			}
 		}
 

@@ -44,7 +44,7 @@ namespace CommunicationsLibrary
 				{
 					// Only one instance is allowed, so a second server with the same name fails
 					// here and server_pipe stays unchanged.
-					server_pipe = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Message, PipeOptions.Asynchronous);
+					server_pipe = new NamedPipeServerStream(_pipeName, PipeDirection.InOut, 1, StreamString.UnixPipes ? PipeTransmissionMode.Byte : PipeTransmissionMode.Message, PipeOptions.Asynchronous);
 				}
 				catch (Exception ex)
 				{
@@ -52,7 +52,9 @@ namespace CommunicationsLibrary
 				}
 				if (server_pipe != null)
 				{
-					server_pipe.BeginWaitForConnection(WaitForConnectionAsyncCallback, null);
+					// The read loop runs on a task of its own: left on the I/O callback, it keeps
+					// Mono from ending the process while it waits for a message.
+					server_pipe.BeginWaitForConnection(result => Task.Run(() => WaitForConnectionAsyncCallback(result)), null);
 				}
 			}));
 		}
@@ -64,7 +66,8 @@ namespace CommunicationsLibrary
 				server_pipe.EndWaitForConnection(result);
 
 				StreamReader ir = new StreamReader(server_pipe);
-				XmlReader reader = XmlReader.Create(server_pipe);
+				// No XmlReader is opened on the pipe here: creating one reads ahead and swallows
+				// whatever messages are already waiting.
 				while (true)
 				{
 					// After the peer leaves, the pipe is closed and a new server instance is

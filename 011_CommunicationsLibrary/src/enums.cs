@@ -41,6 +41,17 @@ namespace CommunicationsLibrary
     OpenRecordingAI,
     AddFileToReport,
     OpenReportByName,
+    CLIENT_DISCONNECTED,
+    FILE_CREATED,
+    // Names used by the Modal application for the requests above; same values, so either name
+    // reads the same request.
+    HIERARCHY_CHANGED = HierarchyChanged,
+    HIERARCHY_ITEM_CREATED = HierarchyItemCreated,
+    SHAREDPREFERENCES_CHANGED = SharedPrefsChanged,
+    LICENSE_REFRESH_REQUIRED = RefreshLicense,
+    OPEN_NEW_PROJECT_REQUESTED = NewModalProject,
+    OPEN_PROJECT_REQUESTED = OpenModalProject,
+    OPEN_MODAL_FILE = OpenModalRecording,
   }
 
   public enum enApplication
@@ -61,6 +72,9 @@ namespace CommunicationsLibrary
     Sucess,
     Failure_Retry_OK,
     Failure_Retry_No,
+    PipeConnectionFailed,
+    MessageTransferError,
+    Success = Sucess,
   }
 
   public enum enWaitForMainWindowStatus
@@ -69,6 +83,7 @@ namespace CommunicationsLibrary
     Failure_Null_Process,
     Failure_Timeout,
     Failure_Process_Exited,
-    Failure_Exception
+    Failure_Exception,
+    InvalidMainWindow
   }
 }

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Threading;
+using CommunicationsLibrary;
+using Xunit;
+
+namespace Base.Tests
+{
+    public class CommunicationsTests
+    {
+        // One application's side of the link, as the suite's programs subclass it.
+        class Side : BaseCommInterface
+        {
+            public readonly BlockingCollection<TransportData> Received = new BlockingCollection<TransportData>();
+            public Side(string serverName, string clientName) : base(serverName, clientName, null, null) { }
+            public override void AnnounceMessages(TransportData td) { Received.Add(td); }
+            public bool Send(TransportData td) { return SendMessage(td); }
+        }
+
+        static bool WaitConnected(BaseCommInterface side)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            while (!side.IsClientConnected() && sw.ElapsedMilliseconds < 15000)
+                Thread.Sleep(100);
+            return side.IsClientConnected();
+        }
+
+        [Fact]
+        public void MessageSentByOneSideIsAnnouncedByTheOther()
+        {
+            // The sides' BackgroundWorker never ends; without this, xunit's context would wait for it.
+            SynchronizationContext.SetSynchronizationContext(null);
+            string id = Guid.NewGuid().ToString("N");
+            Side modal = new Side("Explorer_to_Modal" + id, "Modal_to_Explorer" + id);
+            Side explorer = new Side("Modal_to_Explorer" + id, "Explorer_to_Modal" + id);
+            Assert.True(WaitConnected(explorer));
+
+            Assert.True(explorer.SharedPreferenceResetRequested());
+
+            Assert.True(modal.Received.TryTake(out TransportData td, 15000));
+            Assert.Equal(enRequestType.SharedPrefResetRequested, td.RequestType);
+        }
+    }
+}
