@@ -41,5 +41,15 @@ namespace Base.Tests
             Assert.True(modal.Received.TryTake(out TransportData td, 15000));
             Assert.Equal(enRequestType.SharedPrefResetRequested, td.RequestType);
         }
+
+        [Fact]
+        public void SendingWithoutAPeerReportsNotSent()
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+            string id = Guid.NewGuid().ToString("N");
+            Side lonely = new Side("Nobody_to_Modal" + id, "Modal_to_Nobody" + id);
+
+            Assert.False(lonely.SharedPreferenceResetRequested());
+        }
     }
 }
