@@ -76,6 +76,13 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
         public DefaultBoolean AllowFloat { get; set; } = DefaultBoolean.Default;
     }
 
+    /// <summary>Defaults for all documents of a view.</summary>
+    public class TabbedViewDocumentProperties
+    {
+        public bool AllowClose { get; set; } = true;
+        public bool AllowFloat { get; set; } = true;
+    }
+
     public class Document : BaseDocument
     {
         public Document() { }
@@ -128,7 +135,7 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
 
         public DocumentCollection Documents { get; }
         public List<DocumentGroup> DocumentGroups { get; } = new List<DocumentGroup>();
-        public DocumentProperties DocumentProperties { get; } = new DocumentProperties();
+        public TabbedViewDocumentProperties DocumentProperties { get; } = new TabbedViewDocumentProperties();
         public DockingContainerRoot RootContainer { get; } = new DockingContainerRoot();
 
         public event QueryControlEventHandler QueryControl;

@@ -13,6 +13,22 @@ using DevExpress.Utils;
 
 namespace DevExpress.XtraCharts
 {
+    /// <summary>The chart element a click selected: a series (with the point hit) or the chart itself.</summary>
+    public class HotTrackEventArgs : EventArgs
+    {
+        internal HotTrackEventArgs(object obj, object additionalObject)
+        {
+            Object = obj;
+            AdditionalObject = additionalObject;
+        }
+
+        public object Object { get; }
+        public object AdditionalObject { get; }
+        public bool Cancel { get; set; }
+    }
+
+    public delegate void HotTrackEventHandler(object sender, HotTrackEventArgs e);
+
     public class ChartControl : Control, ISupportInitialize
     {
         private static readonly Color[] DefaultColors =
@@ -73,6 +89,26 @@ namespace DevExpress.XtraCharts
 
         /// <summary>The chart's data binding (the designer clears it); series are bound one by one.</summary>
         public new object DataBindings { get; set; }
+
+        /// <summary>Raised when a click selects a series point (or the chart).</summary>
+        public event HotTrackEventHandler ObjectSelected;
+
+        protected override void OnMouseClick(MouseEventArgs e)
+        {
+            base.OnMouseClick(e);
+            if (ObjectSelected == null) return;
+            object hitSeries = this, hitPoint = null;
+            double best = 8;
+            for (int i = 0; i < Series.Count; i++)
+            {
+                foreach (SeriesPoint p in Series[i].GetDrawPoints())
+                {
+                    double d = Math.Abs(X(p.NumericalArgument) - e.X) + Math.Abs(Y(p.Value) - e.Y);
+                    if (d < best) { best = d; hitSeries = Series[i]; hitPoint = p; }
+                }
+            }
+            ObjectSelected(this, new HotTrackEventArgs(hitSeries, hitPoint));
+        }
 
         public void BeginInit() { _initCount++; }
 

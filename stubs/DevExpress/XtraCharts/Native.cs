@@ -15,10 +15,10 @@ namespace DevExpress.XtraCharts.Native
 
     public static class RectangleExtensions
     {
-        public static Point LeftTop(Rectangle r) { return new Point(r.Left, r.Top); }
-        public static Point RightTop(Rectangle r) { return new Point(r.Right, r.Top); }
-        public static Point LeftBottom(Rectangle r) { return new Point(r.Left, r.Bottom); }
-        public static Point RightBottom(Rectangle r) { return new Point(r.Right, r.Bottom); }
+        public static Point LeftTop(this Rectangle r) { return new Point(r.Left, r.Top); }
+        public static Point RightTop(this Rectangle r) { return new Point(r.Right, r.Top); }
+        public static Point LeftBottom(this Rectangle r) { return new Point(r.Left, r.Bottom); }
+        public static Point RightBottom(this Rectangle r) { return new Point(r.Right, r.Bottom); }
     }
 }
 

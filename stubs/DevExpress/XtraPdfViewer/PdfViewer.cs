@@ -1,4 +1,4 @@
-// Stand-in for DevExpress.XtraPdfViewer.PdfViewer: a scrolling panel that shows the pages of a PDF file, rendered to
+// Stand-in for DevExpress.XtraPdfViewer.PdfViewer: a scrolling user control that shows the pages of a PDF file, rendered to
 // images by Ghostscript ("gs") when it is installed, at ZoomFactor percent (FitToVisible fits the page width); without
 // Ghostscript it shows the file's name. DevExpress.XtraPdfViewer.Forms is a namespace named by a using.
 using System;
@@ -14,7 +14,7 @@ namespace DevExpress.XtraPdfViewer
     public enum PdfZoomMode { Custom, ActualSize, PageLevel, FitToWidth, FitToVisible }
     public enum PdfNavigationPanePageVisibility { Default, None, Attachments, Bookmarks, Thumbnails }
 
-    public class PdfViewer : Panel
+    public class PdfViewer : UserControl
     {
         private readonly List<Image> _pages = new List<Image>();
         private string _file;

@@ -55,6 +55,12 @@ namespace DevExpress.XtraTreeList.Columns
         public int Count { get { return _list.Count; } }
         public TreeListColumn this[int index] { get { return _list[index]; } }
 
+        /// <summary>The column with the field name, else the one with that caption (callers name columns they only captioned).</summary>
+        public TreeListColumn this[string name]
+        {
+            get { return _list.Find(c => c.FieldName == name) ?? _list.Find(c => c.Caption == name); }
+        }
+
         /// <summary>Adds a new column.</summary>
         public TreeListColumn Add()
         {
