@@ -13,10 +13,24 @@ namespace DevExpress.XtraEditors
     {
         private decimal _value;
 
+        private readonly Panel _spin;
+
         public SpinEdit()
         {
             base.EditValue = 0m;
             ShowText(FormatValue(0m));
+            // The built-in up/down pair, shown unless the designer's buttons bring their own spin buttons.
+            _spin = new Panel { Dock = DockStyle.Right, Width = 16 };
+            var up = new Button { Text = "\u25B4", FlatStyle = FlatStyle.Flat, TabStop = false, Dock = DockStyle.Top, Font = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 6f) };
+            var down = new Button { Text = "\u25BE", FlatStyle = FlatStyle.Flat, TabStop = false, Dock = DockStyle.Fill, Font = up.Font };
+            up.FlatAppearance.BorderSize = 0;
+            down.FlatAppearance.BorderSize = 0;
+            up.Click += (s, e) => Step(1);
+            down.Click += (s, e) => Step(-1);
+            _spin.Resize += (s, e) => up.Height = _spin.Height / 2;
+            _spin.Controls.Add(down);
+            _spin.Controls.Add(up);
+            Controls.Add(_spin);
         }
 
         public new RepositoryItemSpinEdit Properties { get { return (RepositoryItemSpinEdit)base.Properties; } }
@@ -110,6 +124,9 @@ namespace DevExpress.XtraEditors
         protected internal override void OnPropertiesChanged()
         {
             base.OnPropertiesChanged();
+            if (_spin != null)
+                _spin.Visible = !Properties.Buttons.Exists(b => b.Kind == ButtonPredefines.SpinUp || b.Kind == ButtonPredefines.SpinDown
+                    || b.Kind == ButtonPredefines.Up || b.Kind == ButtonPredefines.Down || b.Kind == ButtonPredefines.Combo);
             decimal v = Clamp(_value);
             if (v != _value) EditValue = v;
             else ShowText(FormatValue(_value));
