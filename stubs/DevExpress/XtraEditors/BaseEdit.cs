@@ -220,15 +220,13 @@ namespace DevExpress.XtraEditors
             {
                 EditorButton eb = Properties.Buttons[i];
                 if (!eb.Visible) continue;
-                var b = new Button
+                var b = new FaceButton
                 {
                     Text = eb.FaceText,
                     Image = eb.ImageOptions.Image,
                     Enabled = eb.Enabled,
                     Dock = DockStyle.Left,
                     Width = eb.Width > 0 ? eb.Width : Math.Max(18, Height),
-                    FlatStyle = FlatStyle.Flat,
-                    TabStop = false,
                     Tag = eb
                 };
                 b.Click += (s, e) => OnButtonPressed(eb);

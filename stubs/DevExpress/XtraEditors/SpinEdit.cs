@@ -21,10 +21,8 @@ namespace DevExpress.XtraEditors
             ShowText(FormatValue(0m));
             // The built-in up/down pair, shown unless the designer's buttons bring their own spin buttons.
             _spin = new Panel { Dock = DockStyle.Right, Width = 16 };
-            var up = new Button { Text = "\u25B4", FlatStyle = FlatStyle.Flat, TabStop = false, Dock = DockStyle.Top, Font = new System.Drawing.Font(System.Drawing.FontFamily.GenericSansSerif, 6f) };
-            var down = new Button { Text = "\u25BE", FlatStyle = FlatStyle.Flat, TabStop = false, Dock = DockStyle.Fill, Font = up.Font };
-            up.FlatAppearance.BorderSize = 0;
-            down.FlatAppearance.BorderSize = 0;
+            var up = new FaceButton { Text = "\u25B4", Dock = DockStyle.Top };
+            var down = new FaceButton { Text = "\u25BE", Dock = DockStyle.Fill };
             up.Click += (s, e) => Step(1);
             down.Click += (s, e) => Step(-1);
             _spin.Resize += (s, e) => up.Height = _spin.Height / 2;
