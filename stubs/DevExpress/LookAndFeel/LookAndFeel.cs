@@ -26,11 +26,10 @@ namespace DevExpress.LookAndFeel
 
 namespace DevExpress.Skins
 {
-    /// <summary>A skin's name.</summary>
+    /// <summary>A skin (only its existence is used).</summary>
     public class Skin
     {
-        internal Skin(string name) { Name = name; }
-        public string Name { get; }
+        internal Skin() { }
     }
 
     /// <summary>The ribbon skins; the one asked for is the look-and-feel's skin.</summary>
@@ -38,7 +37,7 @@ namespace DevExpress.Skins
     {
         public static Skin GetSkin(DevExpress.LookAndFeel.UserLookAndFeel lookAndFeel)
         {
-            return new Skin(lookAndFeel?.SkinName);
+            return new Skin();
         }
     }
 }

@@ -43,8 +43,8 @@ namespace DevExpress.Utils.Layout
     public abstract class TablePanelEntity
     {
         protected TablePanelEntity(TablePanelEntityStyle style, float value) { Style = style; Value = value; }
-        public TablePanelEntityStyle Style { get; set; }
-        public float Value { get; set; }
+        internal TablePanelEntityStyle Style { get; }
+        internal float Value { get; }
 
         internal SizeType SizeType
         {
@@ -62,13 +62,11 @@ namespace DevExpress.Utils.Layout
 
     public class TablePanelRow : TablePanelEntity
     {
-        public TablePanelRow() : this(TablePanelEntityStyle.Relative, 1f) { }
         public TablePanelRow(TablePanelEntityStyle style, float height) : base(style, height) { }
     }
 
     public class TablePanelColumn : TablePanelEntity
     {
-        public TablePanelColumn() : this(TablePanelEntityStyle.Relative, 1f) { }
         public TablePanelColumn(TablePanelEntityStyle style, float width) : base(style, width) { }
     }
 
@@ -78,8 +76,7 @@ namespace DevExpress.Utils.Layout
         private readonly Action<T> _added;
         internal TablePanelEntityCollection(Action<T> added) { _added = added; }
 
-        public new void Add(T item) { base.Add(item); _added(item); }
-        public new void AddRange(IEnumerable<T> items) { foreach (T item in items) Add(item); }
+        public new void AddRange(IEnumerable<T> items) { foreach (T item in items) { base.Add(item); _added(item); } }
     }
 
     /// <summary>Children laid out in a grid of relative/absolute rows and columns.</summary>

@@ -38,7 +38,7 @@ namespace DevExpress.Utils.Menu
         public event EventHandler Click;
 
         /// <summary>Raises Click as a user's click does.</summary>
-        public virtual void OnClick() { Click?.Invoke(this, EventArgs.Empty); }
+        internal virtual void OnClick() { Click?.Invoke(this, EventArgs.Empty); }
 
         /// <summary>A fresh Windows Forms item that shows this one.</summary>
         internal virtual ToolStripItem CreateToolStripItem()
@@ -88,8 +88,6 @@ namespace DevExpress.Utils.Menu
         private bool _checked;
 
         public DXMenuCheckItem() { }
-        public DXMenuCheckItem(string caption) : base(caption) { }
-        public DXMenuCheckItem(string caption, bool check) : base(caption) { _checked = check; }
 
         public bool Checked
         {
@@ -104,7 +102,7 @@ namespace DevExpress.Utils.Menu
 
         public event EventHandler CheckedChanged;
 
-        public override void OnClick()
+        internal override void OnClick()
         {
             Checked = !Checked;
             base.OnClick();

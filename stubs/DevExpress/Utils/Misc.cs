@@ -12,15 +12,12 @@ namespace DevExpress.Utils
     /// <summary>A keyboard shortcut of a button.</summary>
     public class KeyShortcut
     {
-        public KeyShortcut() : this(Keys.None) { }
-        public KeyShortcut(Keys key) { Key = key; }
-        public Keys Key { get; }
+        public KeyShortcut() { }
     }
 
-    /// <summary>Rich tool-tip: only its text is kept.</summary>
+    /// <summary>Rich tool-tip (the designer only casts resources to it).</summary>
     public class SuperToolTip
     {
-        public string Text { get; set; }
     }
 
     /// <summary>Where a tool-tip is anchored.</summary>
@@ -29,7 +26,7 @@ namespace DevExpress.Utils
     /// <summary>Mouse arguments that a handler can mark handled, so the control skips its own processing.</summary>
     public class DXMouseEventArgs : MouseEventArgs
     {
-        public DXMouseEventArgs(MouseButtons button, int clicks, int x, int y, int delta) : base(button, clicks, x, y, delta) { }
+        internal DXMouseEventArgs(MouseButtons button, int clicks, int x, int y, int delta) : base(button, clicks, x, y, delta) { }
 
         public bool Handled { get; set; }
 
@@ -43,10 +40,7 @@ namespace DevExpress.Utils
     /// <summary>A list of images that editors pick by index.</summary>
     public class ImageCollection : Component
     {
-        public ImageCollection() { }
-        public ImageCollection(IContainer container) { container?.Add(this); }
-
-        public List<Image> Images { get; } = new List<Image>();
+        internal List<Image> Images { get; } = new List<Image>();
 
         public void AddImage(Image image) { Images.Add(image); }
     }

@@ -12,13 +12,13 @@ namespace DevExpress.Utils
     public class ToolTipControlInfo
     {
         public ToolTipControlInfo(object obj, string text) { Object = obj; Text = text; }
-        public object Object { get; }
-        public string Text { get; set; }
+        internal object Object { get; }
+        internal string Text { get; }
     }
 
     public class ToolTipControllerGetActiveObjectInfoEventArgs : EventArgs
     {
-        public ToolTipControllerGetActiveObjectInfoEventArgs(Control control, Point position)
+        internal ToolTipControllerGetActiveObjectInfoEventArgs(Control control, Point position)
         {
             SelectedControl = control;
             ControlMousePosition = position;

@@ -38,7 +38,6 @@ namespace DevExpress.XtraBars.Navigation
         private string _text = string.Empty;
 
         public AccordionControlElement() { }
-        public AccordionControlElement(ElementStyle style) { Style = style; }
 
         public string Name { get; set; } = string.Empty;
         public ElementStyle Style { get; set; } = ElementStyle.Group;
@@ -57,7 +56,6 @@ namespace DevExpress.XtraBars.Navigation
         private readonly AccordionControl _owner;
         internal AccordionControlElementCollection(AccordionControl owner) { _owner = owner; }
 
-        public new void Add(AccordionControlElement e) { e.Owner = _owner; base.Add(e); _owner.Relayout(); }
         public void AddRange(AccordionControlElement[] elements) { foreach (var e in elements) { e.Owner = _owner; base.Add(e); } _owner.Relayout(); }
 
         public new bool Remove(AccordionControlElement e)

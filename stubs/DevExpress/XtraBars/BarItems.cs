@@ -13,13 +13,12 @@ namespace DevExpress.XtraBars
 {
     public enum BarButtonStyle { Default, Check, DropDown, CheckDropDown }
     public enum AnimationType { System, None, Fade, Slide, Unfold, Random }
-    public enum BarItemVisibility { Always, Never, OnlyInCustomizing, OnlyInRuntime }
+    internal enum BarItemVisibility { Always, Never }
 
     public class ItemClickEventArgs : EventArgs
     {
-        public ItemClickEventArgs(BarItem item, BarItemLink link) { Item = item; Link = link; }
+        internal ItemClickEventArgs(BarItem item) { Item = item; }
         public BarItem Item { get; }
-        public BarItemLink Link { get; }
     }
 
     public delegate void ItemClickEventHandler(object sender, ItemClickEventArgs e);
@@ -45,13 +44,13 @@ namespace DevExpress.XtraBars
 
         public BarItem() { ImageOptions = new BarItemImageOptions(this); }
 
-        public BarItem(BarManager manager) : this()
+        protected BarItem(BarManager manager) : this()
         {
             Manager = manager;
             manager?.Items.Add(this);
         }
 
-        public BarManager Manager { get; set; }
+        internal BarManager Manager { get; set; }
         public int Id { get; set; } = -1;
         public string Name { get; set; } = string.Empty;
         public object Tag { get; set; }
@@ -62,16 +61,14 @@ namespace DevExpress.XtraBars
         public string Caption { get { return _caption; } set { _caption = value; UpdateViews(); } }
         public bool Enabled { get { return _enabled; } set { _enabled = value; UpdateViews(); } }
         public int ImageIndex { get { return _imageIndex; } set { _imageIndex = value; UpdateViews(); } }
-        public BarItemVisibility Visibility { get { return _visibility; } set { _visibility = value; UpdateViews(); } }
+        internal BarItemVisibility Visibility { get { return _visibility; } set { _visibility = value; UpdateViews(); } }
 
         public event ItemClickEventHandler ItemClick;
 
-        /// <summary>Acts as a click on the item: raises ItemClick, then the manager's ItemClick.</summary>
-        public virtual void PerformClick() { OnClick(null); }
-
-        internal virtual void OnClick(BarItemLink link)
+        /// <summary>A click on the item: raises ItemClick, then the manager's ItemClick.</summary>
+        internal virtual void OnClick()
         {
-            var args = new ItemClickEventArgs(this, link);
+            var args = new ItemClickEventArgs(this);
             ItemClick?.Invoke(this, args);
             Manager?.RaiseItemClick(args);
         }
@@ -95,7 +92,7 @@ namespace DevExpress.XtraBars
         protected virtual ToolStripItem CreateViewCore(bool inMenu)
         {
             ToolStripItem view = inMenu ? (ToolStripItem)new ToolStripMenuItem() : new ToolStripButton();
-            view.Click += (s, e) => OnClick(null);
+            view.Click += (s, e) => OnClick();
             return view;
         }
 
@@ -127,7 +124,6 @@ namespace DevExpress.XtraBars
         private bool _down;
 
         public BarButtonItem() { }
-        public BarButtonItem(BarManager manager, string caption) : base(manager) { Caption = caption; }
 
         public BarButtonStyle ButtonStyle { get { return _style; } set { _style = value; UpdateViews(); } }
 
@@ -137,10 +133,10 @@ namespace DevExpress.XtraBars
         /// <summary>Menu that the drop-down arrow opens.</summary>
         public PopupMenu DropDownControl { get; set; }
 
-        internal override void OnClick(BarItemLink link)
+        internal override void OnClick()
         {
             if (_style == BarButtonStyle.Check || _style == BarButtonStyle.CheckDropDown) Down = !_down;
-            base.OnClick(link);
+            base.OnClick();
         }
 
         protected override ToolStripItem CreateViewCore(bool inMenu)
@@ -148,7 +144,7 @@ namespace DevExpress.XtraBars
             if (_style == BarButtonStyle.DropDown && !inMenu)
             {
                 var split = new ToolStripSplitButton();
-                split.ButtonClick += (s, e) => OnClick(null);
+                split.ButtonClick += (s, e) => OnClick();
                 split.DropDownOpening += (s, e) =>
                 {
                     split.DropDownItems.Clear();
@@ -175,19 +171,14 @@ namespace DevExpress.XtraBars
     {
         private bool _checked;
 
-        public BarCheckItem() { }
         public BarCheckItem(BarManager manager) : base(manager) { }
-        public BarCheckItem(BarManager manager, bool check) : base(manager) { _checked = check; }
 
         public bool Checked { get { return _checked; } set { _checked = value; UpdateViews(); } }
 
-        public event ItemClickEventHandler CheckedChanged;
-
-        internal override void OnClick(BarItemLink link)
+        internal override void OnClick()
         {
             Checked = !_checked;
-            CheckedChanged?.Invoke(this, new ItemClickEventArgs(this, link));
-            base.OnClick(link);
+            base.OnClick();
         }
 
         protected override void UpdateView(ToolStripItem view)
@@ -202,8 +193,7 @@ namespace DevExpress.XtraBars
     public class BarItemLink
     {
         internal BarItemLink(BarItem item) { Item = item; }
-        public BarItem Item { get; }
-        public bool BeginGroup { get; set; }
+        internal BarItem Item { get; }
     }
 
     /// <summary>Item links of a group, page header or popup menu.</summary>
@@ -220,25 +210,12 @@ namespace DevExpress.XtraBars
             return link;
         }
 
-        public BarItemLink Add(BarItem item, bool beginGroup)
-        {
-            BarItemLink link = Add(item);
-            link.BeginGroup = beginGroup;
-            return link;
-        }
-
         public new void Clear() { base.Clear(); _changed(); }
 
-        public void Remove(BarItem item) { RemoveAll(l => l.Item == item); _changed(); }
-
-        /// <summary>Windows Forms items for the links, a separator before each BeginGroup link.</summary>
+        /// <summary>Windows Forms items for the links.</summary>
         internal void Fill(ToolStripItemCollection target, bool inMenu)
         {
-            foreach (BarItemLink link in this)
-            {
-                if (link.BeginGroup && target.Count > 0) target.Add(new ToolStripSeparator());
-                target.Add(link.Item.CreateView(inMenu));
-            }
+            foreach (BarItemLink link in this) target.Add(link.Item.CreateView(inMenu));
         }
     }
 
@@ -263,9 +240,8 @@ namespace DevExpress.XtraBars
         private int _maxId;
 
         public BarManager() { Items = new BarItems(this); }
-        public BarManager(IContainer container) : this() { container?.Add(this); }
 
-        public BarItems Items { get; }
+        internal BarItems Items { get; }
 
         /// <summary>The form (control) the menus belong to.</summary>
         public Control Form { get; set; }
@@ -273,13 +249,13 @@ namespace DevExpress.XtraBars
         public AnimationType MenuAnimationType { get; set; } = AnimationType.System;
 
         /// <summary>ImageList or ImageCollection that item ImageIndex values point into.</summary>
-        public virtual object Images { get; set; }
+        internal virtual object Images { get; set; }
 
         public event ItemClickEventHandler ItemClick;
 
         internal void RaiseItemClick(ItemClickEventArgs e) { ItemClick?.Invoke(this, e); }
 
-        public int MaxItemId { get { return _maxId; } set { _maxId = value; } }
+        internal int MaxItemId { get { return _maxId; } set { _maxId = value; } }
 
         /// <summary>A new unique item id.</summary>
         public int GetNewItemId() { return _maxId++; }

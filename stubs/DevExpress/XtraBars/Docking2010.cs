@@ -16,7 +16,7 @@ namespace DevExpress.XtraBars.Docking2010.Views
     public class BaseDocument : Component
     {
         public BaseDocument() { }
-        public BaseDocument(IContainer container) { container?.Add(this); }
+        protected BaseDocument(IContainer container) { container?.Add(this); }
 
         public string Caption { get; set; } = string.Empty;
         public string ControlName { get; set; } = string.Empty;
@@ -26,7 +26,7 @@ namespace DevExpress.XtraBars.Docking2010.Views
 
     public class DocumentEventArgs : EventArgs
     {
-        public DocumentEventArgs(BaseDocument document) { Document = document; }
+        internal DocumentEventArgs(BaseDocument document) { Document = document; }
         public BaseDocument Document { get; }
     }
 
@@ -34,7 +34,7 @@ namespace DevExpress.XtraBars.Docking2010.Views
 
     public class QueryControlEventArgs : DocumentEventArgs
     {
-        public QueryControlEventArgs(BaseDocument document) : base(document) { }
+        internal QueryControlEventArgs(BaseDocument document) : base(document) { }
         public Control Control { get; set; }
     }
 
@@ -42,7 +42,7 @@ namespace DevExpress.XtraBars.Docking2010.Views
 
     public class DeferredControlLoadEventArgs : DocumentEventArgs
     {
-        public DeferredControlLoadEventArgs(BaseDocument document) : base(document) { }
+        internal DeferredControlLoadEventArgs(BaseDocument document) : base(document) { }
     }
 
     public delegate void DeferredControlLoadEventHandler(object sender, DeferredControlLoadEventArgs e);
@@ -79,7 +79,6 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
     /// <summary>Defaults for all documents of a view.</summary>
     public class TabbedViewDocumentProperties
     {
-        public bool AllowClose { get; set; } = true;
         public bool AllowFloat { get; set; } = true;
     }
 
@@ -102,7 +101,6 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
     public class DockingContainer
     {
         public DocumentGroup Element { get; set; }
-        public List<DockingContainer> Nodes { get; } = new List<DockingContainer>();
     }
 
     /// <summary>Documents of a view; adding or removing one updates the tabs.</summary>

@@ -13,14 +13,13 @@ namespace DevExpress.XtraBars
         private ContextMenuStrip _strip;
         private BarManager _manager;
 
-        public PopupMenu() { ItemLinks = new BarItemLinkCollection(() => { }); }
-        public PopupMenu(IContainer container) : this() { container?.Add(this); }
-        public PopupMenu(BarManager manager) : this() { _manager = manager; }
+        public PopupMenu(IContainer container) { ItemLinks = new BarItemLinkCollection(() => { }); container?.Add(this); }
+        public PopupMenu(BarManager manager) { ItemLinks = new BarItemLinkCollection(() => { }); _manager = manager; }
 
         public BarItemLinkCollection ItemLinks { get; }
         public string Name { get; set; } = string.Empty;
 
-        public BarManager Manager { get { return _manager ?? Ribbon?.Manager; } set { _manager = value; } }
+        internal BarManager Manager { get { return _manager ?? Ribbon?.Manager; } }
 
         /// <summary>The ribbon whose manager owns the items.</summary>
         public RibbonControl Ribbon { get; set; }
@@ -46,7 +45,7 @@ namespace DevExpress.XtraBars
             _strip.Show(screenPoint);
         }
 
-        public void HidePopup() { if (_strip != null && _strip.Visible) _strip.Close(); }
+        private void HidePopup() { if (_strip != null && _strip.Visible) _strip.Close(); }
 
         internal void FillItems(ToolStripItemCollection target) { ItemLinks.Fill(target, true); }
 

@@ -23,7 +23,6 @@ namespace DevExpress.XtraBars.Ribbon
         private string _text = string.Empty;
 
         public RibbonPageGroup() { ItemLinks = new BarItemLinkCollection(Changed); }
-        public RibbonPageGroup(string text) : this() { _text = text; }
 
         public BarItemLinkCollection ItemLinks { get; }
         public string Name { get; set; } = string.Empty;
@@ -41,8 +40,6 @@ namespace DevExpress.XtraBars.Ribbon
         internal RibbonPageGroupCollection(RibbonPage page) { _page = page; }
 
         public new void Add(RibbonPageGroup group) { group.Page = _page; base.Add(group); _page.Changed(); }
-        public new void Insert(int index, RibbonPageGroup group) { group.Page = _page; base.Insert(index, group); _page.Changed(); }
-        public new void Remove(RibbonPageGroup group) { base.Remove(group); _page.Changed(); }
         public new void Clear() { base.Clear(); _page.Changed(); }
     }
 
@@ -52,7 +49,6 @@ namespace DevExpress.XtraBars.Ribbon
         private string _text = string.Empty;
 
         public RibbonPage() { Groups = new RibbonPageGroupCollection(this); }
-        public RibbonPage(string text) : this() { _text = text; }
 
         public RibbonPageGroupCollection Groups { get; }
         public string Name { get; set; } = string.Empty;
@@ -70,8 +66,6 @@ namespace DevExpress.XtraBars.Ribbon
 
         public new void Add(RibbonPage page) { page.Ribbon = _ribbon; base.Add(page); _ribbon.Rebuild(); }
         public new void Insert(int index, RibbonPage page) { page.Ribbon = _ribbon; base.Insert(index, page); _ribbon.Rebuild(); }
-        public new void Remove(RibbonPage page) { base.Remove(page); _ribbon.Rebuild(); }
-        public new void Clear() { base.Clear(); _ribbon.Rebuild(); }
     }
 
     /// <summary>The ribbon's item store: creates and registers its items.</summary>
@@ -94,7 +88,7 @@ namespace DevExpress.XtraBars.Ribbon
         private readonly RibbonControl _ribbon;
         internal RibbonBarManager(RibbonControl ribbon) { _ribbon = ribbon; }
 
-        public override object Images { get { return _ribbon.Images; } set { _ribbon.Images = value; } }
+        internal override object Images { get { return _ribbon.Images; } set { _ribbon.Images = value; } }
     }
 
     public class RibbonOptionsPageCategories
@@ -159,7 +153,7 @@ namespace DevExpress.XtraBars.Ribbon
             set { _headersMode = value; Rebuild(); }
         }
 
-        public RibbonPage SelectedPage
+        internal RibbonPage SelectedPage
         {
             get { return _selected; }
             set { _selected = value; Rebuild(); }

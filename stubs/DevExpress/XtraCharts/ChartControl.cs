@@ -24,7 +24,6 @@ namespace DevExpress.XtraCharts
 
         public object Object { get; }
         public object AdditionalObject { get; }
-        public bool Cancel { get; set; }
     }
 
     public delegate void HotTrackEventHandler(object sender, HotTrackEventArgs e);
@@ -133,14 +132,6 @@ namespace DevExpress.XtraCharts
             return DefaultColors[index % DefaultColors.Length];
         }
 
-        /// <summary>Renders the chart into a bitmap of the control's size.</summary>
-        public Bitmap DrawToBitmap()
-        {
-            var bmp = new Bitmap(Math.Max(1, Width), Math.Max(1, Height));
-            using (Graphics g = Graphics.FromImage(bmp)) Render(g);
-            return bmp;
-        }
-
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
@@ -150,10 +141,9 @@ namespace DevExpress.XtraCharts
         internal DiagramCoordinates PointToDiagram(Point p)
         {
             if (_plot.Width <= 0 || _plot.Height <= 0) Layout(CreateGraphicsSafe());
-            if (!_plot.Contains(p)) return new DiagramCoordinates(true, 0, 0);
+            if (!_plot.Contains(p)) return new DiagramCoordinates(true, 0);
             double x = _xMin + (p.X - _plot.Left) * (_xMax - _xMin) / _plot.Width;
-            double y = _yMax - (p.Y - _plot.Top) * (_yMax - _yMin) / _plot.Height;
-            return new DiagramCoordinates(false, x, y);
+            return new DiagramCoordinates(false, x);
         }
 
         private Graphics CreateGraphicsSafe()

@@ -38,8 +38,6 @@ namespace DevExpress.XtraCharts
         private object _argument;
         private double[] _values;
 
-        public SeriesPoint() : this(0.0, 0.0) { }
-
         public SeriesPoint(object argument, params double[] values)
         {
             _argument = argument;
@@ -48,7 +46,7 @@ namespace DevExpress.XtraCharts
 
         internal Series Owner { get; set; }
 
-        public object Argument
+        internal object Argument
         {
             get { return _argument; }
             set { _argument = value; Owner?.PointsChanged(); }
@@ -108,8 +106,6 @@ namespace DevExpress.XtraCharts
             _points.AddRange(points);
             _owner.PointsChanged();
         }
-
-        public void Remove(SeriesPoint point) { if (_points.Remove(point)) _owner.PointsChanged(); }
 
         public void Clear()
         {
@@ -266,8 +262,6 @@ namespace DevExpress.XtraCharts
         public int Count { get { return _list.Count; } }
         public Series this[int index] { get { return _list[index]; } }
 
-        public Series this[string name] { get { return _list.Find(s => s.Name == name); } }
-
         public int Add(Series series)
         {
             series.Chart = _chart;
@@ -277,9 +271,7 @@ namespace DevExpress.XtraCharts
         }
 
         public void AddRange(Series[] series) { foreach (Series s in series) { s.Chart = _chart; _list.Add(s); } _chart.OnModelChanged(); }
-        public void Remove(Series series) { if (_list.Remove(series)) { series.Chart = null; _chart.OnModelChanged(); } }
         public void Clear() { foreach (Series s in _list) s.Chart = null; _list.Clear(); _chart.OnModelChanged(); }
-        public int IndexOf(Series series) { return _list.IndexOf(series); }
 
         public IEnumerator<Series> GetEnumerator() { return _list.GetEnumerator(); }
         IEnumerator IEnumerable.GetEnumerator() { return _list.GetEnumerator(); }
@@ -350,16 +342,14 @@ namespace DevExpress.XtraCharts
     /// <summary>A point of the diagram in data units; empty outside the plot area.</summary>
     public class DiagramCoordinates
     {
-        internal DiagramCoordinates(bool empty, double argument, double value)
+        internal DiagramCoordinates(bool empty, double argument)
         {
             IsEmpty = empty;
             NumericalArgument = argument;
-            NumericalValue = value;
         }
 
         public bool IsEmpty { get; }
         public double NumericalArgument { get; }
-        public double NumericalValue { get; }
     }
 
     public class Diagram : ChartElement, ISupportInitialize
@@ -374,7 +364,7 @@ namespace DevExpress.XtraCharts
         public DiagramCoordinates PointToDiagram(Point p)
         {
             ChartControl chart = FindChart();
-            if (chart == null) return new DiagramCoordinates(true, 0, 0);
+            if (chart == null) return new DiagramCoordinates(true, 0);
             return chart.PointToDiagram(p);
         }
     }
@@ -406,30 +396,23 @@ namespace DevExpress.XtraCharts
         public bool TextVisible { get { return _textVisible; } set { _textVisible = value; Changed(); } }
     }
 
-    /// <summary>A colour of a palette (the second colour is a gradient's end).</summary>
+    /// <summary>A colour of a palette (the second colour, a gradient's end, is not drawn).</summary>
     public class PaletteEntry
     {
-        public PaletteEntry(Color color) : this(color, color) { }
-        public PaletteEntry(Color color, Color color2) { Color = color; Color2 = color2; }
-        public Color Color { get; }
-        public Color Color2 { get; }
+        public PaletteEntry(Color color, Color color2) { Color = color; }
+        internal Color Color { get; }
     }
 
     /// <summary>Named list of colours that series take in turn.</summary>
     public class Palette
     {
-        public Palette(string name) : this(name, PaletteScaleMode.Repeat, new PaletteEntry[0]) { }
-
+        /// <summary>Series take the entries in turn, repeating them (the only scale mode callers use).</summary>
         public Palette(string name, PaletteScaleMode scaleMode, PaletteEntry[] entries)
         {
-            Name = name;
-            ScaleMode = scaleMode;
             Entries = new List<PaletteEntry>(entries ?? new PaletteEntry[0]);
         }
 
-        public string Name { get; }
-        public PaletteScaleMode ScaleMode { get; }
-        public List<PaletteEntry> Entries { get; }
+        internal List<PaletteEntry> Entries { get; }
     }
 
     public class PaletteRepository : Dictionary<string, Palette>

@@ -155,7 +155,7 @@ namespace DevExpress.XtraEditors
             set { _box.SelectionLength = value; }
         }
 
-        public void SelectAll() { _box.SelectAll(); }
+        internal void SelectAll() { _box.SelectAll(); }
 
         /// <summary>Shows a value as text without feeding it back as typed input.</summary>
         protected void ShowText(string text)
@@ -183,7 +183,7 @@ namespace DevExpress.XtraEditors
         protected internal override void OnPropertiesChanged()
         {
             if (_external) return;
-            _box.ReadOnly = Properties.ReadOnly || Properties.TextEditStyle != TextEditStyles.Standard;
+            _box.ReadOnly = Properties.TextEditStyle != TextEditStyles.Standard;
             _box.Visible = Properties.TextEditStyle != TextEditStyles.HideTextEditor;
             if (Properties.Appearance.Options.UseFont) _box.Font = Properties.Appearance.Font;
         }

@@ -15,13 +15,12 @@ namespace DevExpress.XtraEditors.Controls
     /// <summary>Image settings of an editor button.</summary>
     public class EditorButtonImageOptions
     {
-        public Image Image { get; set; }
+        internal Image Image { get; set; }
     }
 
     /// <summary>A button shown at the side of a button editor.</summary>
     public class EditorButton
     {
-        public EditorButton() : this(ButtonPredefines.Ellipsis) { }
         public EditorButton(ButtonPredefines kind) { Kind = kind; }
 
         /// <summary>The designer's full form: kind, caption, width, enabled, visible, left side, image, shortcut,
@@ -36,25 +35,15 @@ namespace DevExpress.XtraEditors.Controls
             Width = width;
             Enabled = enabled;
             Visible = visible;
-            IsLeft = isLeft;
             ImageOptions = imageOptions ?? new EditorButtonImageOptions();
-            Shortcut = shortcut;
-            Appearance = appearance;
-            ToolTip = toolTip;
-            Tag = tag;
         }
 
-        public ButtonPredefines Kind { get; set; }
-        public string Caption { get; set; }
-        public int Width { get; set; } = -1;
-        public bool Enabled { get; set; } = true;
-        public bool Visible { get; set; } = true;
-        public bool IsLeft { get; set; }
-        public EditorButtonImageOptions ImageOptions { get; } = new EditorButtonImageOptions();
-        public KeyShortcut Shortcut { get; set; }
-        public AppearanceObject Appearance { get; }
-        public string ToolTip { get; set; }
-        public object Tag { get; set; }
+        public ButtonPredefines Kind { get; }
+        internal string Caption { get; }
+        internal int Width { get; } = -1;
+        internal bool Enabled { get; } = true;
+        internal bool Visible { get; } = true;
+        internal EditorButtonImageOptions ImageOptions { get; } = new EditorButtonImageOptions();
 
         /// <summary>Text of the button face: its caption, else a glyph for its kind.</summary>
         internal string FaceText
@@ -84,14 +73,12 @@ namespace DevExpress.XtraEditors.Controls
         private readonly Action _changed;
         internal EditorButtonCollection(Action changed) { _changed = changed; }
 
-        public new void Add(EditorButton button) { base.Add(button); _changed(); }
         public void AddRange(EditorButton[] buttons) { base.AddRange(buttons); _changed(); }
-        public new void Clear() { base.Clear(); _changed(); }
     }
 
     public class ButtonPressedEventArgs : EventArgs
     {
-        public ButtonPressedEventArgs(EditorButton button) { Button = button; }
+        internal ButtonPressedEventArgs(EditorButton button) { Button = button; }
         public EditorButton Button { get; }
     }
 
@@ -100,7 +87,6 @@ namespace DevExpress.XtraEditors.Controls
     /// <summary>One entry of an image combo box: text, value and image index.</summary>
     public class ImageComboBoxItem
     {
-        public ImageComboBoxItem() { }
         public ImageComboBoxItem(string description, object value, int imageIndex)
         {
             Description = description;
@@ -108,9 +94,9 @@ namespace DevExpress.XtraEditors.Controls
             ImageIndex = imageIndex;
         }
 
-        public string Description { get; set; }
-        public object Value { get; set; }
-        public int ImageIndex { get; set; } = -1;
+        internal string Description { get; }
+        internal object Value { get; }
+        internal int ImageIndex { get; }
 
         public override string ToString() { return Description ?? string.Empty; }
     }

@@ -60,18 +60,6 @@ namespace DevExpress.XtraEditors
             }
         }
 
-        public ImageComboBoxItem SelectedItem
-        {
-            get { return _combo.SelectedItem as ImageComboBoxItem; }
-            set { EditValue = value?.Value; }
-        }
-
-        public int SelectedIndex
-        {
-            get { return _combo.SelectedIndex; }
-            set { EditValue = value >= 0 && value < Properties.Items.Count ? Properties.Items[value].Value : null; }
-        }
-
         protected internal override void OnPropertiesChanged()
         {
             base.OnPropertiesChanged();

@@ -11,8 +11,7 @@ namespace DevExpress.XtraEditors.Controls
 {
     public class ImageChangedEventArgs : EventArgs
     {
-        public ImageChangedEventArgs(int index) { CurrentIndex = index; }
-        public int CurrentIndex { get; }
+        internal ImageChangedEventArgs() { }
     }
 
     public class ImageSlider : Control, System.ComponentModel.ISupportInitialize
@@ -37,12 +36,12 @@ namespace DevExpress.XtraEditors.Controls
             set { SetIndex(value); }
         }
 
-        public Image CurrentImage { get { return _index >= 0 && _index < Images.Count ? Images[_index] : null; } }
+        private Image CurrentImage { get { return _index >= 0 && _index < Images.Count ? Images[_index] : null; } }
 
         public event EventHandler<ImageChangedEventArgs> ImageChanged;
 
-        public void SlideNext() { if (_index + 1 < Images.Count) SetIndex(_index + 1); }
-        public void SlidePrev() { if (_index > 0) SetIndex(_index - 1); }
+        private void SlideNext() { if (_index + 1 < Images.Count) SetIndex(_index + 1); }
+        private void SlidePrev() { if (_index > 0) SetIndex(_index - 1); }
 
         private void SetIndex(int value)
         {
@@ -51,7 +50,7 @@ namespace DevExpress.XtraEditors.Controls
             if (value == _index) return;
             _index = value;
             Invalidate();
-            ImageChanged?.Invoke(this, new ImageChangedEventArgs(_index));
+            ImageChanged?.Invoke(this, new ImageChangedEventArgs());
         }
 
         internal void OnImagesChanged()
@@ -114,7 +113,6 @@ namespace DevExpress.XtraEditors.Controls
 
             public new void Add(Image image) { base.Add(image); _owner.OnImagesChanged(); }
             public new void Clear() { base.Clear(); _owner.OnImagesChanged(); }
-            public new bool Remove(Image image) { bool r = base.Remove(image); _owner.OnImagesChanged(); return r; }
         }
     }
 }

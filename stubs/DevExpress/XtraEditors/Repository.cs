@@ -16,8 +16,6 @@ namespace DevExpress.XtraEditors.Repository
 
         public AppearanceObject Appearance { get; } = new AppearanceObject();
         public bool AllowFocused { get; set; } = true;
-        public bool ReadOnly { get; set; }
-        public BorderStyles BorderStyle { get; set; }
 
         /// <summary>The editor these settings belong to, if any.</summary>
         internal BaseEdit OwnerEdit { get; set; }

@@ -32,7 +32,7 @@ namespace DevExpress.XtraEditors
 
         protected override RepositoryItem CreateRepositoryItem() { return new RepositoryItemCheckEdit(); }
 
-        public bool Checked
+        internal bool Checked
         {
             get { return _check.Checked; }
             set { _check.Checked = value; }
@@ -53,9 +53,7 @@ namespace DevExpress.XtraEditors
             }
         }
 
-        public event EventHandler CheckedChanged;
-
-        protected virtual void OnCheckedChanged() { CheckedChanged?.Invoke(this, EventArgs.Empty); }
+        protected virtual void OnCheckedChanged() { }
 
         public override string Text
         {

@@ -31,7 +31,7 @@ namespace DevExpress.XtraGrid
     public class GridControl : DataGridView
     {
         /// <summary>Handle of no row.</summary>
-        public const int InvalidRowHandle = int.MinValue;
+        internal const int InvalidRowHandle = int.MinValue;
 
         private object _dataSource;
         private BaseView _mainView;

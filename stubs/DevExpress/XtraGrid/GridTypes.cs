@@ -26,7 +26,6 @@ namespace DevExpress.XtraGrid.Columns
     {
         public bool AllowMove { get; set; } = true;
         public bool FixedWidth { get; set; }
-        public bool AllowEdit { get; set; } = true;
     }
 
     /// <summary>A column of a grid view, bound to one field of the data source.</summary>
@@ -105,14 +104,6 @@ namespace DevExpress.XtraGrid.Columns
         public GridColumn this[int index] { get { return index >= 0 && index < _list.Count ? _list[index] : null; } }
         public GridColumn this[string fieldName] { get { return _list.Find(c => c.FieldName == fieldName); } }
 
-        public GridColumn Add(GridColumn column)
-        {
-            column.View = View;
-            _list.Add(column);
-            View.ColumnsChanged();
-            return column;
-        }
-
         internal void ClearSilently() { _list.Clear(); }
         internal void AddSilently(GridColumn c) { c.View = View; _list.Add(c); }
         internal int IndexOf(GridColumn c) { return _list.IndexOf(c); }
@@ -128,56 +119,42 @@ namespace DevExpress.XtraGrid.Views.Base
 
     public class CellValueChangedEventArgs : EventArgs
     {
-        public CellValueChangedEventArgs(int rowHandle, GridColumn column, object value)
+        internal CellValueChangedEventArgs(int rowHandle, GridColumn column)
         {
             RowHandle = rowHandle;
             Column = column;
-            Value = value;
         }
 
         public int RowHandle { get; }
         public GridColumn Column { get; }
-        public object Value { get; }
     }
 
     public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
 
     public class CustomColumnSortEventArgs : EventArgs
     {
-        internal CustomColumnSortEventArgs(GridColumn column, object value1, object value2, int row1, int row2, ColumnSortOrder order)
+        internal CustomColumnSortEventArgs(GridColumn column, object value1, object value2)
         {
             Column = column;
             Value1 = value1;
             Value2 = value2;
-            ListSourceRowIndex1 = row1;
-            ListSourceRowIndex2 = row2;
-            SortOrder = order;
         }
 
         public GridColumn Column { get; }
         public object Value1 { get; }
         public object Value2 { get; }
-        public int ListSourceRowIndex1 { get; }
-        public int ListSourceRowIndex2 { get; }
-        public ColumnSortOrder SortOrder { get; }
         public int Result { get; set; }
         public bool Handled { get; set; }
     }
 
     public delegate void CustomColumnSortEventHandler(object sender, CustomColumnSortEventArgs e);
 
-    public enum ColumnSortOrder { None, Ascending, Descending }
+    internal enum ColumnSortOrder { None, Ascending, Descending }
 
+    /// <summary>Named by a handler signature only; the view raises no focused-row event.</summary>
     public class FocusedRowChangedEventArgs : EventArgs
     {
-        public FocusedRowChangedEventArgs(int prevFocusedRowHandle, int focusedRowHandle)
-        {
-            PrevFocusedRowHandle = prevFocusedRowHandle;
-            FocusedRowHandle = focusedRowHandle;
-        }
-
-        public int PrevFocusedRowHandle { get; }
-        public int FocusedRowHandle { get; }
+        internal FocusedRowChangedEventArgs() { }
     }
 
     /// <summary>A way of showing a grid control's data.</summary>
@@ -244,15 +221,12 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public class PopupMenuShowingEventArgs : EventArgs
     {
-        public PopupMenuShowingEventArgs(DevExpress.XtraGrid.Menu.GridViewMenu menu, GridHitInfo hitInfo)
+        internal PopupMenuShowingEventArgs(DevExpress.XtraGrid.Menu.GridViewMenu menu)
         {
             Menu = menu;
-            HitInfo = hitInfo;
         }
 
         public DevExpress.XtraGrid.Menu.GridViewMenu Menu { get; }
-        public GridHitInfo HitInfo { get; }
-        public bool Allow { get; set; } = true;
     }
 
     public delegate void PopupMenuShowingEventHandler(object sender, PopupMenuShowingEventArgs e);
@@ -276,8 +250,7 @@ namespace DevExpress.XtraGrid.Views.Grid.ViewInfo
         public Point HitPoint { get; }
         public GridHitTest HitTest { get; }
         public int RowHandle { get; }
-        public GridColumn Column { get; }
-        public bool InRowCell { get { return HitTest == GridHitTest.RowCell; } }
+        internal GridColumn Column { get; }
     }
 }
 
@@ -288,8 +261,8 @@ namespace DevExpress.XtraGrid.Menu
     {
         public GridViewMenu(GridView view) { View = view; }
 
-        public GridView View { get; }
-        public GridHitInfo HitInfo { get; private set; }
+        internal GridView View { get; }
+        internal GridHitInfo HitInfo { get; private set; }
 
         /// <summary>Binds the menu to what was clicked.</summary>
         public void Init(GridHitInfo hitInfo) { HitInfo = hitInfo; }
@@ -304,7 +277,7 @@ namespace DevExpress.XtraGrid.Menu
     /// <summary>A column header's menu: sorting, hiding and sizing the column.</summary>
     public class GridViewColumnMenu : GridViewMenu
     {
-        public GridViewColumnMenu(GridView view) : base(view) { }
+        internal GridViewColumnMenu(GridView view) : base(view) { }
 
         /// <summary>Fills the standard column commands.</summary>
         internal void CreateItems(GridColumn column)

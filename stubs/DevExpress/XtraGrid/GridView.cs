@@ -41,8 +41,6 @@ namespace DevExpress.XtraGrid.Views.Grid
             Columns = new GridColumnCollection(this);
         }
 
-        public GridView(GridControl grid) : this() { GridControl = grid; }
-
         #region Options and appearance
 
         public GridColumnCollection Columns { get; }
@@ -146,7 +144,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             object v1 = GetListValue(a, col), v2 = GetListValue(b, col);
             if (col.SortMode == ColumnSortMode.Custom && CustomColumnSort != null)
             {
-                var args = new CustomColumnSortEventArgs(col, v1, v2, a, b, _sortOrder);
+                var args = new CustomColumnSortEventArgs(col, v1, v2);
                 CustomColumnSort(this, args);
                 if (args.Handled) return args.Result;
             }
@@ -177,7 +175,7 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         public int RowCount { get { return _order.Count; } }
 
-        public object GetRowCellValue(int rowHandle, GridColumn column)
+        internal object GetRowCellValue(int rowHandle, GridColumn column)
         {
             return IsValidHandle(rowHandle) && column != null ? GetListValue(_order[rowHandle], column) : null;
         }
@@ -190,7 +188,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             if (row is DataRowView drv) drv.Row[column.FieldName] = value ?? DBNull.Value;
             else _props?.Find(column.FieldName, false)?.SetValue(row, value);
             if (_grid != null && rowHandle < _grid.RowCount) _grid.InvalidateRow(rowHandle);
-            CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rowHandle, column, value));
+            CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(rowHandle, column));
         }
 
         public void BeginUpdate() { _updateCount++; }
@@ -469,13 +467,12 @@ namespace DevExpress.XtraGrid.Views.Grid
                 var menu = new GridViewColumnMenu(this);
                 menu.Init(hit);
                 menu.CreateItems(hit.Column);
-                var args = new PopupMenuShowingEventArgs(menu, hit);
-                PopupMenuShowing?.Invoke(this, args);
-                if (args.Allow) menu.Show(p);
+                PopupMenuShowing?.Invoke(this, new PopupMenuShowingEventArgs(menu));
+                menu.Show(p);
             }
             else if (hit.HitTest == GridHitTest.RowCell)
             {
-                PopupMenuShowing?.Invoke(this, new PopupMenuShowingEventArgs(null, hit));
+                PopupMenuShowing?.Invoke(this, new PopupMenuShowingEventArgs(null));
             }
         }
 

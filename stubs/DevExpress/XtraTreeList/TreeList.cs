@@ -29,9 +29,9 @@ namespace DevExpress.XtraTreeList
 
         public int Count { get { return _list.Count; } }
         public TreeListNode this[int index] { get { return _list[index]; } }
-        public bool Contains(TreeListNode node) { return _list.Contains(node); }
+        internal bool Contains(TreeListNode node) { return _list.Contains(node); }
 
-        public void Add(TreeListNode node)
+        internal void Add(TreeListNode node)
         {
             if (node == null || _list.Contains(node)) return;
             if (!_tree.OptionsSelection.MultiSelect) _list.Clear();
@@ -39,7 +39,7 @@ namespace DevExpress.XtraTreeList
             _tree.OnSelectionChanged();
         }
 
-        public void Remove(TreeListNode node) { if (_list.Remove(node)) _tree.OnSelectionChanged(); }
+        internal void Remove(TreeListNode node) { if (_list.Remove(node)) _tree.OnSelectionChanged(); }
 
         public void Clear()
         {
@@ -156,7 +156,7 @@ namespace DevExpress.XtraTreeList
             }
         }
 
-        public TreeListColumn FocusedColumn { get; set; }
+        internal TreeListColumn FocusedColumn { get; set; }
 
         public TreeListState State { get { return _editor != null ? TreeListState.Editing : TreeListState.Regular; } }
 
@@ -263,10 +263,9 @@ namespace DevExpress.XtraTreeList
         private void SetFocused(TreeListNode node)
         {
             if (node == _focused) return;
-            TreeListNode old = _focused;
             _focused = node;
             if (node != null && !OptionsSelection.MultiSelect) Selection.Set(node);
-            FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(old, node));
+            FocusedNodeChanged?.Invoke(this, new FocusedNodeChangedEventArgs(node));
             _view.Invalidate();
         }
 
@@ -354,7 +353,7 @@ namespace DevExpress.XtraTreeList
                     ForeColor = selected ? SystemColors.HighlightText : _view.ForeColor,
                     Font = _view.Font
                 };
-                NodeCellStyle?.Invoke(this, new GetCustomNodeCellStyleEventArgs(node, span.Key, app));
+                NodeCellStyle?.Invoke(this, new GetCustomNodeCellStyleEventArgs(node, app));
                 var args = new CustomDrawNodeCellEventArgs(e.Graphics, span.Value, node, span.Key, app, node.GetValue(span.Key));
                 CustomDrawNodeCell?.Invoke(this, args);
                 if (!args.Handled) DrawCellDefault(args);
@@ -398,16 +397,16 @@ namespace DevExpress.XtraTreeList
             Point p = new Point(point.X, point.Y - (_header.Visible ? _header.Height : 0));
             TreeViewHitTestInfo ht = _view.HitTest(p);
             var node = ht.Node?.Tag as TreeListNode;
-            if (node == null) return new TreeListHitInfo(null, null, HitInfoType.Empty, point);
+            if (node == null) return new TreeListHitInfo(null, null, HitInfoType.Empty);
             TreeListColumn col = null;
             foreach (var span in ColumnSpans(ht.Node.Bounds.X, ht.Node.Bounds.Y, ht.Node.Bounds.Height))
                 if (p.X >= span.Value.X && p.X < span.Value.Right) col = span.Key;
             switch (ht.Location)
             {
-                case TreeViewHitTestLocations.PlusMinus: return new TreeListHitInfo(node, null, HitInfoType.Button, point);
-                case TreeViewHitTestLocations.Image: return new TreeListHitInfo(node, null, HitInfoType.SelectImage, point);
-                case TreeViewHitTestLocations.Indent: return new TreeListHitInfo(node, null, HitInfoType.RowIndent, point);
-                default: return new TreeListHitInfo(node, col ?? VisibleColumns().FirstOrDefault(), HitInfoType.Cell, point);
+                case TreeViewHitTestLocations.PlusMinus: return new TreeListHitInfo(node, null, HitInfoType.Button);
+                case TreeViewHitTestLocations.Image: return new TreeListHitInfo(node, null, HitInfoType.SelectImage);
+                case TreeViewHitTestLocations.Indent: return new TreeListHitInfo(node, null, HitInfoType.RowIndent);
+                default: return new TreeListHitInfo(node, col ?? VisibleColumns().FirstOrDefault(), HitInfoType.Cell);
             }
         }
 
@@ -457,7 +456,7 @@ namespace DevExpress.XtraTreeList
             if (changed)
             {
                 node.SetValue(col, text);
-                CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(node, col, text));
+                CellValueChanged?.Invoke(this, new CellValueChangedEventArgs(node));
             }
         }
 
@@ -487,7 +486,6 @@ namespace DevExpress.XtraTreeList
             {
                 var args = new BeforeCollapseEventArgs(e.Node.Tag as TreeListNode);
                 BeforeCollapse?.Invoke(this, args);
-                e.Cancel = !args.CanCollapse;
             };
             _view.DrawNode += (s, e) => DrawNode(e);
             _view.MouseDown += (s, e) =>
@@ -510,7 +508,7 @@ namespace DevExpress.XtraTreeList
                 MouseEventArgs te = Translate(e);
                 OnMouseClick(te);
                 TreeListHitInfo hit = CalcHitInfo(te.Location);
-                if (hit.HitInfoType == HitInfoType.Cell) RowCellClick?.Invoke(this, new RowCellClickEventArgs(te, hit.Node, hit.Column));
+                if (hit.HitInfoType == HitInfoType.Cell) RowCellClick?.Invoke(this, new RowCellClickEventArgs(te, hit.Node));
             };
             _view.Click += (s, e) => OnClick(e);
             _view.DoubleClick += (s, e) => OnDoubleClick(e);
@@ -543,9 +541,8 @@ namespace DevExpress.XtraTreeList
         private void OnRightClick(Point p)
         {
             var menu = new TreeListMenu(this);
-            var args = new PopupMenuShowingEventArgs(menu, p);
-            PopupMenuShowing?.Invoke(this, args);
-            if (args.Allow && menu.Items.Count > 0) menu.Show(p);
+            PopupMenuShowing?.Invoke(this, new PopupMenuShowingEventArgs(menu));
+            if (menu.Items.Count > 0) menu.Show(p);
         }
 
         public override bool AllowDrop

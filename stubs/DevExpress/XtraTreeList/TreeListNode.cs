@@ -26,7 +26,7 @@ namespace DevExpress.XtraTreeList.Nodes
 
         internal TreeNode TreeNode { get; }
 
-        public TreeList TreeList { get; }
+        internal TreeList TreeList { get; }
         public TreeListNode ParentNode { get; internal set; }
         public TreeListNodes Nodes { get; }
         public object Tag { get; set; }
@@ -75,7 +75,7 @@ namespace DevExpress.XtraTreeList.Nodes
         public bool Focused { get { return TreeList.FocusedNode == this; } }
 
         public object GetValue(TreeListColumn column) { return column == null ? null : GetValue(column.AbsoluteIndex); }
-        public object GetValue(int columnIndex) { return columnIndex >= 0 && columnIndex < _values.Length ? _values[columnIndex] : null; }
+        internal object GetValue(int columnIndex) { return columnIndex >= 0 && columnIndex < _values.Length ? _values[columnIndex] : null; }
 
         public void SetValue(TreeListColumn column, object value) { if (column != null) SetValue(column.AbsoluteIndex, value); }
 
@@ -124,7 +124,6 @@ namespace DevExpress.XtraTreeList.Nodes
 
         public int Count { get { return _list.Count; } }
         public TreeListNode this[int index] { get { return _list[index]; } }
-        public TreeListNode ParentNode { get { return _owner; } }
 
         /// <summary>A new child node holding the values (an object[] of column values).</summary>
         public TreeListNode Add(object nodeData)

@@ -34,13 +34,13 @@ namespace DevExpress.XtraTreeList.Columns
         /// <summary>Index of the column's value in each node's data.</summary>
         public int AbsoluteIndex { get; internal set; }
 
-        public string FieldName { get; set; } = string.Empty;
+        internal string FieldName { get; set; } = string.Empty;
         public TreeListOptionsColumn OptionsColumn { get; } = new TreeListOptionsColumn();
         public RepositoryItem ColumnEdit { get; set; }
 
         public string Caption { get { return _caption; } set { _caption = value; Tree?.LayoutChanged(); } }
         public int VisibleIndex { get { return _visibleIndex; } set { _visibleIndex = value; Tree?.LayoutChanged(); } }
-        public bool Visible { get { return _visibleIndex >= 0; } }
+        internal bool Visible { get { return _visibleIndex >= 0; } }
         public int Width { get { return _width; } set { _width = Math.Max(_minWidth, value); Tree?.LayoutChanged(); } }
         public int MinWidth { get { return _minWidth; } set { _minWidth = value; if (_width < value) _width = value; Tree?.LayoutChanged(); } }
     }
@@ -52,8 +52,7 @@ namespace DevExpress.XtraTreeList.Columns
 
         internal TreeListColumnCollection(TreeList tree) { _tree = tree; }
 
-        public int Count { get { return _list.Count; } }
-        public TreeListColumn this[int index] { get { return _list[index]; } }
+        internal int Count { get { return _list.Count; } }
 
         /// <summary>The column with the field name, else the one with that caption (callers name columns they only captioned).</summary>
         public TreeListColumn this[string name]
@@ -69,7 +68,7 @@ namespace DevExpress.XtraTreeList.Columns
             return c;
         }
 
-        public void Add(TreeListColumn column)
+        private void Add(TreeListColumn column)
         {
             column.Tree = _tree;
             column.AbsoluteIndex = _list.Count;
@@ -148,23 +147,21 @@ namespace DevExpress.XtraTreeList
     /// <summary>What lies under a point of the tree.</summary>
     public class TreeListHitInfo
     {
-        internal TreeListHitInfo(TreeListNode node, TreeListColumn column, HitInfoType type, Point point)
+        internal TreeListHitInfo(TreeListNode node, TreeListColumn column, HitInfoType type)
         {
             Node = node;
             Column = column;
             HitInfoType = type;
-            MousePoint = point;
         }
 
         public TreeListNode Node { get; }
         public TreeListColumn Column { get; }
         public HitInfoType HitInfoType { get; }
-        public Point MousePoint { get; }
     }
 
     public class NodeEventArgs : EventArgs
     {
-        public NodeEventArgs(TreeListNode node) { Node = node; }
+        internal NodeEventArgs(TreeListNode node) { Node = node; }
         public TreeListNode Node { get; }
     }
 
@@ -172,60 +169,47 @@ namespace DevExpress.XtraTreeList
 
     public class BeforeCollapseEventArgs : NodeEventArgs
     {
-        public BeforeCollapseEventArgs(TreeListNode node) : base(node) { }
-        public bool CanCollapse { get; set; } = true;
+        internal BeforeCollapseEventArgs(TreeListNode node) : base(node) { }
     }
 
     public delegate void BeforeCollapseEventHandler(object sender, BeforeCollapseEventArgs e);
 
     public class FocusedNodeChangedEventArgs : NodeEventArgs
     {
-        public FocusedNodeChangedEventArgs(TreeListNode oldNode, TreeListNode node) : base(node) { OldNode = oldNode; }
-        public TreeListNode OldNode { get; }
+        internal FocusedNodeChangedEventArgs(TreeListNode node) : base(node) { }
     }
 
     public delegate void FocusedNodeChangedEventHandler(object sender, FocusedNodeChangedEventArgs e);
 
     public class CellValueChangedEventArgs : NodeEventArgs
     {
-        public CellValueChangedEventArgs(TreeListNode node, TreeListColumn column, object value) : base(node)
-        {
-            Column = column;
-            Value = value;
-        }
-
-        public TreeListColumn Column { get; }
-        public object Value { get; }
+        internal CellValueChangedEventArgs(TreeListNode node) : base(node) { }
     }
 
     public delegate void CellValueChangedEventHandler(object sender, CellValueChangedEventArgs e);
 
     public class RowCellClickEventArgs : MouseEventArgs
     {
-        public RowCellClickEventArgs(MouseEventArgs e, TreeListNode node, TreeListColumn column)
+        internal RowCellClickEventArgs(MouseEventArgs e, TreeListNode node)
             : base(e.Button, e.Clicks, e.X, e.Y, e.Delta)
         {
             Node = node;
-            Column = column;
         }
 
         public TreeListNode Node { get; }
-        public TreeListColumn Column { get; }
     }
 
     public delegate void RowCellClickEventHandler(object sender, RowCellClickEventArgs e);
 
     public class GetCustomNodeCellStyleEventArgs : EventArgs
     {
-        public GetCustomNodeCellStyleEventArgs(TreeListNode node, TreeListColumn column, AppearanceObject appearance)
+        internal GetCustomNodeCellStyleEventArgs(TreeListNode node, AppearanceObject appearance)
         {
             Node = node;
-            Column = column;
             Appearance = appearance;
         }
 
         public TreeListNode Node { get; }
-        public TreeListColumn Column { get; }
         public AppearanceObject Appearance { get; }
     }
 
@@ -262,10 +246,10 @@ namespace DevExpress.XtraTreeList
         public GraphicsCache Cache { get; } = new GraphicsCache();
         public Rectangle Bounds { get; }
         public TreeListNode Node { get; }
-        public TreeListColumn Column { get; }
+        internal TreeListColumn Column { get; }
         public AppearanceObject Appearance { get; }
-        public object CellValue { get; }
-        public string CellText { get { return CellValue is Image ? string.Empty : Convert.ToString(CellValue); } }
+        internal object CellValue { get; }
+        internal string CellText { get { return CellValue is Image ? string.Empty : Convert.ToString(CellValue); } }
         public bool Handled { get; set; }
     }
 
@@ -282,15 +266,14 @@ namespace DevExpress.XtraTreeList
 
     public class CalcNodeHeightEventArgs : NodeEventArgs
     {
-        public CalcNodeHeightEventArgs(TreeListNode node, int height) : base(node) { NodeHeight = height; }
+        internal CalcNodeHeightEventArgs(TreeListNode node, int height) : base(node) { NodeHeight = height; }
         public int NodeHeight { get; set; }
     }
 
-    public delegate void CalcNodeHeightEventHandler(object sender, CalcNodeHeightEventArgs e);
 
     public class CalcNodeDragImageIndexEventArgs : NodeEventArgs
     {
-        public CalcNodeDragImageIndexEventArgs(TreeListNode node, int imageIndex) : base(node) { ImageIndex = imageIndex; }
+        internal CalcNodeDragImageIndexEventArgs(TreeListNode node, int imageIndex) : base(node) { ImageIndex = imageIndex; }
         public int ImageIndex { get; set; }
     }
 
@@ -298,15 +281,12 @@ namespace DevExpress.XtraTreeList
 
     public class PopupMenuShowingEventArgs : EventArgs
     {
-        public PopupMenuShowingEventArgs(DevExpress.XtraTreeList.Menu.TreeListMenu menu, Point point)
+        internal PopupMenuShowingEventArgs(DevExpress.XtraTreeList.Menu.TreeListMenu menu)
         {
             Menu = menu;
-            Point = point;
         }
 
         public DevExpress.XtraTreeList.Menu.TreeListMenu Menu { get; }
-        public Point Point { get; }
-        public bool Allow { get; set; } = true;
     }
 
     public delegate void PopupMenuShowingEventHandler(object sender, PopupMenuShowingEventArgs e);
@@ -317,13 +297,9 @@ namespace DevExpress.XtraTreeList
         public TreeListCellToolTipInfo(TreeListNode node, TreeListColumn column, object obj)
         {
             Node = node;
-            Column = column;
-            Object = obj;
         }
 
         public TreeListNode Node { get; }
-        public TreeListColumn Column { get; }
-        public object Object { get; }
     }
 
     /// <summary>Draws cells as the tree does by default.</summary>
@@ -373,7 +349,7 @@ namespace DevExpress.XtraTreeList.Menu
     {
         public TreeListMenu(TreeList tree) { TreeList = tree; }
 
-        public TreeList TreeList { get; }
+        internal TreeList TreeList { get; }
 
         public void Show(Point point) { if (TreeList != null) ShowOn(TreeList, point); }
     }
