@@ -13,7 +13,7 @@ using DevExpress.XtraBars.Docking2010.Views.Tabbed;
 namespace DevExpress.XtraBars.Docking2010.Views
 {
     /// <summary>A document: a caption and the control it shows.</summary>
-    public class BaseDocument : Component
+    public class BaseDocument : Component, ISupportInitialize
     {
         public BaseDocument() { }
         protected BaseDocument(IContainer container) { container?.Add(this); }
@@ -22,6 +22,10 @@ namespace DevExpress.XtraBars.Docking2010.Views
         public string ControlName { get; set; } = string.Empty;
         public string ControlTypeName { get; set; } = string.Empty;
         public Control Control { get; internal set; }
+
+        // The designer brackets its settings; a document needs no deferred work.
+        public void BeginInit() { }
+        public void EndInit() { }
     }
 
     public class DocumentEventArgs : EventArgs
@@ -90,12 +94,15 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
         public DocumentProperties Properties { get; } = new DocumentProperties();
     }
 
-    public class DocumentGroup : Component
+    public class DocumentGroup : Component, ISupportInitialize
     {
         public DocumentGroup() { }
         public DocumentGroup(IContainer container) { container?.Add(this); }
 
         public List<Document> Items { get; } = new List<Document>();
+
+        public void BeginInit() { }
+        public void EndInit() { }
     }
 
     public class DockingContainer
