@@ -33,9 +33,12 @@ namespace DevExpress.XtraEditors
 
         internal void Apply()
         {
-            if (Options.UseBackColor && !BackColor.IsEmpty) _control.BackColor = BackColor;
-            if (Options.UseForeColor && !ForeColor.IsEmpty) _control.ForeColor = ForeColor;
-            if (Options.UseFont) _control.Font = Font;
+            // Only values that were set count; UseFont alone keeps the control's own font.
+            Color back = BackColorOr(Color.Empty), fore = ForeColorOr(Color.Empty);
+            Font font = FontOr(null);
+            if (!back.IsEmpty) _control.BackColor = back;
+            if (!fore.IsEmpty) _control.ForeColor = fore;
+            if (font != null) _control.Font = font;
         }
     }
 

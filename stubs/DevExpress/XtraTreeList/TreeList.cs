@@ -299,7 +299,7 @@ namespace DevExpress.XtraTreeList
         /// <summary>Column layout has changed: node texts, header and lines follow.</summary>
         internal void LayoutChanged()
         {
-            if (_updateCount > 0) return;
+            if (_updateCount > 0 || _view == null) return;
             _view.ShowLines = OptionsView.TreeLineStyle != LineStyle.None;
             Font rowFont = Appearance.Row.FontOr(Font);
             if (_view.Font != rowFont) _view.Font = rowFont;
