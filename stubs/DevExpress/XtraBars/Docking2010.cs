@@ -134,6 +134,7 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
         private readonly HashSet<BaseDocument> _shown = new HashSet<BaseDocument>();
         private int _initCount;
         private bool _rebuilding;
+        private List<BaseDocument> _order = new List<BaseDocument>();
 
         public TabbedView() { Documents = new DocumentCollection(this); }
         public TabbedView(IContainer container) : base(container) { Documents = new DocumentCollection(this); }
@@ -176,17 +177,29 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
             try
             {
                 _tabs.TabPages.Clear();
-                foreach (BaseDocument doc in Documents)
+                _order = Ordered();
+                foreach (BaseDocument doc in _order)
                 {
                     var page = new TabPage(doc.Caption) { Tag = doc };
                     _tabs.TabPages.Add(page);
                     PlaceControl(doc, page);
                 }
-                int index = _active != null ? Documents.IndexOf(_active) : -1;
+                int index = _active != null ? _order.IndexOf(_active) : -1;
                 if (index >= 0) _tabs.SelectedIndex = index;
             }
             finally { _rebuilding = false; }
             if (_tabs.IsHandleCreated) OnSelected();
+        }
+
+        /// <summary>Tab order: the documents in their groups' order, then any others in Documents order.</summary>
+        private List<BaseDocument> Ordered()
+        {
+            var result = new List<BaseDocument>();
+            foreach (DocumentGroup g in DocumentGroups)
+                foreach (Document d in g.Items)
+                    if (Documents.Contains(d) && !result.Contains(d)) result.Add(d);
+            foreach (BaseDocument d in Documents) if (!result.Contains(d)) result.Add(d);
+            return result;
         }
 
         private static void PlaceControl(BaseDocument doc, TabPage page)
@@ -205,7 +218,7 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
                 QueryControl?.Invoke(this, args);
                 doc.Control = args.Control;
             }
-            int i = Documents.IndexOf(doc);
+            int i = _order.IndexOf(doc);
             if (i >= 0 && i < _tabs.TabPages.Count) PlaceControl(doc, _tabs.TabPages[i]);
         }
 
@@ -226,9 +239,9 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
         {
             if (_tabs == null) return;
             foreach (BaseDocument d in Documents) EnsureControl(d);
-            for (int i = 0; i < Documents.Count; i++)
+            for (int i = 0; i < _order.Count; i++)
             {
-                BaseDocument d = Documents[i];
+                BaseDocument d = _order[i];
                 if (d.Control == control || (control != null && d.ControlName == control.Name))
                 {
                     _tabs.SelectedIndex = i;
