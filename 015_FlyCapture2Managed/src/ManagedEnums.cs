@@ -9,6 +9,7 @@ namespace FlyCapture2Managed
          Usb3 = 2,
          GigE = 3,
          Unknown = 4,
+         USB2 = Usb2,             // spelling used by callers
       };
 
       /// <summary>
@@ -31,7 +32,9 @@ namespace FlyCapture2Managed
          GigE_10000Base_T,
          Fastest,
          Any,
-         Unknown = -1
+         Unknown = -1,
+         S_FASTEST = Fastest,     // spellings used by callers
+         SFastest = Fastest
       };
 
       public enum PCIeBusSpeed
@@ -78,7 +81,9 @@ namespace FlyCapture2Managed
          Mode29,
          Mode30,
          Mode31,
-         NumberOfModes
+         NumberOfModes,
+         MODE_0 = Mode0,          // spellings used by callers
+         MODE_7 = Mode7
       };
 
       public enum VideoMode
@@ -142,7 +147,9 @@ namespace FlyCapture2Managed
       {
          DropFrames,
          BufferFrames,
-         Unspecified
+         Unspecified,
+         BUFFER_FRAMES = BufferFrames,   // spellings used by callers
+         BufferFrame = BufferFrames
       };
 
       /// <summary>
@@ -220,13 +227,18 @@ namespace FlyCapture2Managed
          BufferTooSmall,
          ImageConsistencyError,
          IncompatibleDriver,
+         INVALID_BUS_MANAGER = InvalidBuManager,   // spellings used by callers
+         TimeOut = Timeout,
+         IsochBufferTooSmall = BufferTooSmall,
       };
 
       public enum ManagedCallbackType
       {
          BusReset,
          Arrival,
-         Removal
+         Removal,
+         BusArrival = Arrival,    // spellings used by callers
+         BusRemoval = Removal
       };
 
       public enum ColorProcessingAlgorithm
@@ -320,6 +332,8 @@ namespace FlyCapture2Managed
          /// above.
          /// </summary>
          NumberOfPixelFormats = 20,                // Number of pixel formats.
+         PIXEL_FORMAT_RAW8 = PixelFormatRaw8,        // spellings used by callers
+         PIXEL_FORMAT_422YUV8 = PixelFormat422Yuv8,
       };
 
       public enum PropertyType

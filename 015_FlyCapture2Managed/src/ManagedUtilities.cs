@@ -2,7 +2,7 @@ using System;
 
 namespace FlyCapture2Managed
 {
-    public class ManagedUtilities : IDisposable
+    public partial class ManagedUtilities : IDisposable
     {
 
         /// <summary>

@@ -279,18 +279,18 @@ namespace FlyCapture2Managed
             // The struct is read in 4-byte words. doNotFragment is one byte inside its own word,
             // and the pointer moves on by a whole word after it.
             Int32* pInt = (Int32*)pNative;
-            mgd.networkInterfaceIndex = (UInt32)*pInt++;
-            mgd.hostPort = (UInt32)*pInt++;
+            mgd.networkInterfaceIndex = (uint)*pInt++;
+            mgd.hostPort = (uint)*pInt++;
             Byte* pByte = (Byte*)pInt++;
             mgd.doNotFragment = ((*pByte++) != 0);
-            mgd.packetSize = (UInt32)*pInt++;
-            mgd.interPacketDelay = (UInt32)*pInt++;
+            mgd.packetSize = (uint)*pInt++;
+            mgd.interPacketDelay = (uint)*pInt++;
             IPAddress destinationIpAddress = mgd.destinationIpAddress;
             // The destination address takes one 4-byte word. sourcePort is the word after it, at
             // byte 24, which matches ToNative.
             Translate.ToMgd((FlyCapture2.IPAddress*)pInt++, ref destinationIpAddress);
             mgd.destinationIpAddress = destinationIpAddress;
-            mgd.sourcePort = (UInt32)*pInt;
+            mgd.sourcePort = (uint)*pInt;
         }
 
         static internal unsafe void ToMgd(
@@ -308,11 +308,11 @@ namespace FlyCapture2Managed
             Int32* pInt = (Int32*)pNative;
             // pixelFormat is the fifth word, at byte 16. Its raw value is cast to the native enum
             // and then mapped across.
-            mgd.offsetX = (UInt32)*pInt++;
-            mgd.offsetY = (UInt32)*pInt++;
-            mgd.width = (UInt32)*pInt++;
-            mgd.height = (UInt32)*pInt++;
-            FlyCapture2.PixelFormat pf = (FlyCapture2.PixelFormat)((UInt32)*pInt);
+            mgd.offsetX = (uint)*pInt++;
+            mgd.offsetY = (uint)*pInt++;
+            mgd.width = (uint)*pInt++;
+            mgd.height = (uint)*pInt++;
+            FlyCapture2.PixelFormat pf = (FlyCapture2.PixelFormat)((uint)*pInt);
             mgd.pixelFormat = Translate.translate(pf);            
 
         }
@@ -322,14 +322,14 @@ namespace FlyCapture2Managed
             GigEImageSettingsInfo mgd)
         {
             Int32* pInt = (Int32*)pNative;
-            mgd.maxWidth = (UInt32)*pInt++;
-            mgd.maxHeight = (UInt32)*pInt++;
-            mgd.offsetHStepSize = (UInt32)*pInt++;
-            mgd.offsetVStepSize = (UInt32)*pInt++;
-            mgd.imageHStepSize = (UInt32)*pInt++;
-            mgd.imageVStepSize = (UInt32)*pInt++;
-            mgd.pixelFormatBitField = (UInt32)*pInt++;
-            mgd.vendorPixelFormatBitField = (UInt32)*pInt;
+            mgd.maxWidth = (uint)*pInt++;
+            mgd.maxHeight = (uint)*pInt++;
+            mgd.offsetHStepSize = (uint)*pInt++;
+            mgd.offsetVStepSize = (uint)*pInt++;
+            mgd.imageHStepSize = (uint)*pInt++;
+            mgd.imageVStepSize = (uint)*pInt++;
+            mgd.pixelFormatBitField = (uint)*pInt++;
+            mgd.vendorPixelFormatBitField = (uint)*pInt;
         }
 
         static internal unsafe void ToMgd(
@@ -345,9 +345,9 @@ namespace FlyCapture2Managed
             // The two flags take only 2 bytes of the second 4-byte word. The pointer is set again
             // to word 2 rather than moved on from the byte pointer, which skips the padding bytes.
             pInt = (Int32*)pNative + 2;
-            mgd.min = (UInt32)*pInt++;
-            mgd.max = (UInt32)*pInt++;
-            mgd.value = (UInt32)*pInt;
+            mgd.min = (uint)*pInt++;
+            mgd.max = (uint)*pInt++;
+            mgd.value = (uint)*pInt;
         }
 
         static internal unsafe void ToMgd(
@@ -385,10 +385,10 @@ namespace FlyCapture2Managed
             FC2Version mgd)
         {
             Int32* pInt = (Int32*)pNative;
-            mgd.major = (UInt32)*(pInt++);
-            mgd.minor = (UInt32)*(pInt++);
-            mgd.type = (UInt32)*(pInt++);
-            mgd.build = (UInt32)*pInt;
+            mgd.major = (uint)*(pInt++);
+            mgd.minor = (uint)*(pInt++);
+            mgd.type = (uint)*(pInt++);
+            mgd.build = (uint)*pInt;
 
         }
 
@@ -413,13 +413,13 @@ namespace FlyCapture2Managed
             FlyCapture2.ByteOrder byteOrder = (FlyCapture2.ByteOrder)((UInt32)(*(pInt++)));
             mgd.byteOrder = Translate.translate(byteOrder);
             
-            mgd.systemMemorySize = (UInt32)*(pInt++);
+            mgd.systemMemorySize = (uint)*(pInt++);
 
             pSByte = (sbyte*)pInt;
             mgd.cpuDescription = new String(pSByte);
 
             pInt = (Int32*)(pSByte + 512);
-            mgd.numCpuCores = (UInt32)*(pInt++);
+            mgd.numCpuCores = (uint)*(pInt++);
 
             pSByte = (sbyte*)pInt;
             mgd.driverList = new String(pSByte);
@@ -434,8 +434,8 @@ namespace FlyCapture2Managed
             mgd.gpuDescription = new String(pSByte);
 
             pInt = (Int32*)(pSByte + 512);
-            mgd.screenWidth = (UInt32)*(pInt++);
-            mgd.screenHeight = (UInt32)*pInt;
+            mgd.screenWidth = (uint)*(pInt++);
+            mgd.screenHeight = (uint)*pInt;
 
         }
 
@@ -479,11 +479,11 @@ namespace FlyCapture2Managed
             // The two flag bytes are padded out to a full 4-byte word, so the counts begin at word
             // 1, which is byte 4.
             Int32* pInt = (Int32*)pNative + 1;
-            mgd.numBanks = (UInt32)*(pInt)++;
-            mgd.numChannels = (UInt32)*(pInt)++;
-            mgd.inputBitDepth = (UInt32)*(pInt)++;
-            mgd.outputBitDepth = (UInt32)*(pInt)++;
-            mgd.numEntries = (UInt32)*(pInt)++;
+            mgd.numBanks = (uint)*(pInt)++;
+            mgd.numChannels = (uint)*(pInt)++;
+            mgd.inputBitDepth = (uint)*(pInt)++;
+            mgd.outputBitDepth = (uint)*(pInt)++;
+            mgd.numEntries = (uint)*(pInt)++;
         }
 
         static internal unsafe void ToMgd(
@@ -491,16 +491,16 @@ namespace FlyCapture2Managed
             ImageMetadata mgd)
         {
             Int32* pInt = (Int32*)pNative;
-            mgd.embeddedTimeStamp = (UInt32)*(pInt++);
-            mgd.embeddedGain = (UInt32)*(pInt++);
-            mgd.embeddedShutter = (UInt32)*(pInt++);
-            mgd.embeddedBrightness = (UInt32)*(pInt++);
-            mgd.embeddedExposure = (UInt32)*(pInt++);
-            mgd.embeddedWhiteBalance = (UInt32)*(pInt++);
-            mgd.embeddedFrameCounter = (UInt32)*(pInt++);
-            mgd.embeddedStrobePattern = (UInt32)*(pInt++);
-            mgd.embeddedGPIOPinState = (UInt32)*(pInt++);
-            mgd.embeddedROIPosition = (UInt32)*(pInt++);
+            mgd.embeddedTimeStamp = (uint)*(pInt++);
+            mgd.embeddedGain = (uint)*(pInt++);
+            mgd.embeddedShutter = (uint)*(pInt++);
+            mgd.embeddedBrightness = (uint)*(pInt++);
+            mgd.embeddedExposure = (uint)*(pInt++);
+            mgd.embeddedWhiteBalance = (uint)*(pInt++);
+            mgd.embeddedFrameCounter = (uint)*(pInt++);
+            mgd.embeddedStrobePattern = (uint)*(pInt++);
+            mgd.embeddedGPIOPinState = (uint)*(pInt++);
+            mgd.embeddedROIPosition = (uint)*(pInt++);
         }
 
         static internal unsafe void ToMgd(
@@ -508,7 +508,7 @@ namespace FlyCapture2Managed
             CameraInfo mgd)
         {
             Byte* pByte = (Byte*)pNative;
-            mgd.serialNumber = (UInt32)*(Int32*)pByte;
+            mgd.serialNumber = (uint)*(Int32*)pByte;
             mgd.interfaceType = Translate.translate((FlyCapture2.InterfaceType)(*(Int32*)(pByte + 4)));
             mgd.driverType = Translate.translate((FlyCapture2.DriverType)(*(Int32*)(pByte + 8)));
             mgd.isColorCamera = (*(pByte + 12) != 0);
@@ -534,9 +534,9 @@ namespace FlyCapture2Managed
             mgd.bayerTileFormat = Translate.translate((FlyCapture2.BayerTileFormat)(*(Int32*)(pByte + 3604)));
             mgd.busNumber = *(UInt16*)(pByte + 3608);
             mgd.nodeNumber = *(UInt16*)(pByte + 3610);
-            mgd.iidcVersion = (UInt32)*(Int32*)(pByte + 3616);
-            mgd.gigEMajorVersion = (UInt32)*(Int32*)(pByte + 4236);
-            mgd.gigEMinorVersion = (UInt32)*(Int32*)(pByte + 4240);
+            mgd.iidcVersion = (uint)*(Int32*)(pByte + 3616);
+            mgd.gigEMajorVersion = (uint)*(Int32*)(pByte + 4236);
+            mgd.gigEMinorVersion = (uint)*(Int32*)(pByte + 4240);
             mgd.userDefinedName = new String((sbyte*)(pByte + 4244));
             mgd.xmlURL1 = new String((sbyte*)(pByte + 4756));
             mgd.xmlURL2 = new String((sbyte*)(pByte + 5268));
@@ -561,9 +561,9 @@ namespace FlyCapture2Managed
             mgd.subnetMask = subnetMask;
             mgd.defaultGateway = defaultGateway;
 
-            mgd.ccpStatus = (UInt32)*(Int32*)(pByte + 5800);
-            mgd.applicationIPAddress = (UInt32)*(Int32*)(pByte + 5804);
-            mgd.applicationPort = (UInt32)*(Int32*)(pByte + 5808);
+            mgd.ccpStatus = (uint)*(Int32*)(pByte + 5800);
+            mgd.applicationIPAddress = (uint)*(Int32*)(pByte + 5804);
+            mgd.applicationPort = (uint)*(Int32*)(pByte + 5808);
         }
 
         static internal unsafe void ToMgd(
@@ -571,16 +571,16 @@ namespace FlyCapture2Managed
             ConfigROM mgd)
         {
             Int32* pInt = (Int32*)pNative;
-            mgd.nodeVendorId = (UInt32)*pInt++;
-            mgd.chipIdHi = (UInt32)*pInt++;
-            mgd.chipIdLo = (UInt32)*pInt++;
-            mgd.unitSpecId = (UInt32)*pInt++;
-            mgd.unitSWVer = (UInt32)*pInt++;
-            mgd.unitSubSWVer = (UInt32)*pInt++;
-            mgd.vendorUniqueInfo0 = (UInt32)*pInt++;
-            mgd.vendorUniqueInfo1 = (UInt32)*pInt++;
-            mgd.vendorUniqueInfo2 = (UInt32)*pInt++;
-            mgd.vendorUniqueInfo3 = (UInt32)*pInt++;
+            mgd.nodeVendorId = (uint)*pInt++;
+            mgd.chipIdHi = (uint)*pInt++;
+            mgd.chipIdLo = (uint)*pInt++;
+            mgd.unitSpecId = (uint)*pInt++;
+            mgd.unitSWVer = (uint)*pInt++;
+            mgd.unitSubSWVer = (uint)*pInt++;
+            mgd.vendorUniqueInfo0 = (uint)*pInt++;
+            mgd.vendorUniqueInfo1 = (uint)*pInt++;
+            mgd.vendorUniqueInfo2 = (uint)*pInt++;
+            mgd.vendorUniqueInfo3 = (uint)*pInt++;
             // The keyword is a zero-terminated string that starts right after the ten 4-byte
             // words, at byte 40.
             sbyte* pSByte = (sbyte*)pInt;
@@ -595,10 +595,10 @@ namespace FlyCapture2Managed
             // 2, which is byte 8.
             mgd.seconds = *(Int64*)pNative;
             Int32* pInt = (Int32*)pNative + 2;
-            mgd.microSeconds = (UInt32)*pInt++;
-            mgd.cycleSeconds = (UInt32)*pInt++;
-            mgd.cycleCount = (UInt32)*pInt++;
-            mgd.cycleOffset = (UInt32)*pInt;
+            mgd.microSeconds = (uint)*pInt++;
+            mgd.cycleSeconds = (uint)*pInt++;
+            mgd.cycleCount = (uint)*pInt++;
+            mgd.cycleOffset = (uint)*pInt;
         }
 
         static internal unsafe void ToMgd(
@@ -606,9 +606,9 @@ namespace FlyCapture2Managed
             Format7PacketInfo mgd)
         {
             Int32* pInt = (Int32*)pNative;
-            mgd.recommendedBytesPerPacket = (UInt32)*pInt++;
-            mgd.maxBytesPerPacket = (UInt32)*pInt++;
-            mgd.unitBytesPerPacket = (UInt32)*pInt;
+            mgd.recommendedBytesPerPacket = (uint)*pInt++;
+            mgd.maxBytesPerPacket = (uint)*pInt++;
+            mgd.unitBytesPerPacket = (uint)*pInt;
         }
 
         static internal unsafe void ToMgd(
@@ -617,17 +617,17 @@ namespace FlyCapture2Managed
         {
             Int32* pInt = (Int32*)pNative;
             mgd.mode = Translate.translate((FlyCapture2.Mode)((UInt32)(*(pInt++))));
-            mgd.maxWidth = (UInt32)*pInt++;
-            mgd.maxHeight = (UInt32)*pInt++;
-            mgd.offsetHStepSize = (UInt32)*pInt++;
-            mgd.offsetVStepSize = (UInt32)*pInt++;
-            mgd.imageHStepSize = (UInt32)*pInt++;
-            mgd.imageVStepSize = (UInt32)*pInt++;
-            mgd.pixelFormatBitField = (UInt32)*pInt++;
-            mgd.vendorPixelFormatBitField = (UInt32)*pInt++;
-            mgd.packetSize = (UInt32)*pInt++;
-            mgd.minPacketSize = (UInt32)*pInt++;
-            mgd.maxPacketSize = (UInt32)*pInt++;
+            mgd.maxWidth = (uint)*pInt++;
+            mgd.maxHeight = (uint)*pInt++;
+            mgd.offsetHStepSize = (uint)*pInt++;
+            mgd.offsetVStepSize = (uint)*pInt++;
+            mgd.imageHStepSize = (uint)*pInt++;
+            mgd.imageVStepSize = (uint)*pInt++;
+            mgd.pixelFormatBitField = (uint)*pInt++;
+            mgd.vendorPixelFormatBitField = (uint)*pInt++;
+            mgd.packetSize = (uint)*pInt++;
+            mgd.minPacketSize = (uint)*pInt++;
+            mgd.maxPacketSize = (uint)*pInt++;
 
             // percentage is a 32-bit float in the word after maxPacketSize, the thirteenth word.
             Single* pSingle = (Single*)pInt;
@@ -640,10 +640,10 @@ namespace FlyCapture2Managed
         {
             Int32* pInt = (Int32*)pNative;
             mgd.mode = Translate.translate((FlyCapture2.Mode)((UInt32)(*(pInt++))));
-            mgd.offsetX = (UInt32)*pInt++;
-            mgd.offsetY = (UInt32)*pInt++;
-            mgd.width = (UInt32)*pInt++;
-            mgd.height = (UInt32)*pInt++;
+            mgd.offsetX = (uint)*pInt++;
+            mgd.offsetY = (uint)*pInt++;
+            mgd.width = (uint)*pInt++;
+            mgd.height = (uint)*pInt++;
             mgd.pixelFormat = Translate.translate((FlyCapture2.PixelFormat)((UInt32)(*pInt)));
         }
 
@@ -652,7 +652,7 @@ namespace FlyCapture2Managed
             StrobeControl mgd)
         {
             Int32* pInt = (Int32*)pNative;
-            mgd.source = (UInt32)*(pInt++);
+            mgd.source = (uint)*(pInt++);
             Byte* pByte = (Byte*)pInt;
             mgd.onOff = (*(pByte++)) != 0;
             // onOff is one byte inside word 1. polarity is read from word 2 and the delay and
@@ -669,7 +669,7 @@ namespace FlyCapture2Managed
              StrobeInfo mgd)
         {
             Int32* pInt = (Int32*)pNative;
-            mgd.source = (UInt32)*(pInt++);
+            mgd.source = (uint)*(pInt++);
             
             Byte* pByte = (Byte*)pInt;
             mgd.present = ((*pByte++) != 0);
@@ -693,9 +693,9 @@ namespace FlyCapture2Managed
             mgd.onOff = ((*pByte++) != 0);
             Int32* pInt = (Int32*)pNative + 1;
             mgd.polarity = (UInt32)(*pInt++);
-            mgd.source = (UInt32)*pInt++;
-            mgd.mode = (UInt32)*pInt++;
-            mgd.parameter = (UInt32)*pInt;
+            mgd.source = (uint)*pInt++;
+            mgd.mode = (uint)*pInt++;
+            mgd.parameter = (uint)*pInt;
         }
 
         static internal unsafe void ToMgd(
@@ -712,11 +712,11 @@ namespace FlyCapture2Managed
             // softwareTriggerSupported takes one byte of word 3 and is padded, so modeMask sits at
             // word 4.
             Int32* pInt = (Int32*)pNative + 2;
-            mgd.sourceMask = (UInt32)*pInt++;
+            mgd.sourceMask = (uint)*pInt++;
             pByte = (Byte*)pInt;
             mgd.softwareTriggerSupported = ((*pByte++) != 0);
             pInt = (Int32*)pNative + 4;
-            mgd.modeMask = (UInt32)*pInt;
+            mgd.modeMask = (uint)*pInt;
         }
 
         static internal unsafe void ToMgd(
@@ -735,8 +735,8 @@ namespace FlyCapture2Managed
             // The five flags after the 4-byte type take bytes 4 to 8 and are padded to byte 12, so
             // valueA starts at word 3.
             pInt = (Int32*)pNative + 3;
-            mgd.valueA = (UInt32)*pInt++;
-            mgd.valueB = (UInt32)*pInt++;
+            mgd.valueA = (uint)*pInt++;
+            mgd.valueB = (uint)*pInt++;
 
             Single* pFloat = (Single*)pInt;
             mgd.absValue = *pFloat;
@@ -778,9 +778,9 @@ namespace FlyCapture2Managed
             FC2Config mgd)
         {
             Int32* pInt = (Int32*)pNative;
-            mgd.numBuffers = (UInt32)*pInt++;
-            mgd.numImageNotifications = (UInt32)*pInt++;
-            mgd.minNumImageNotifications = (UInt32)*pInt++;
+            mgd.numBuffers = (uint)*pInt++;
+            mgd.numImageNotifications = (uint)*pInt++;
+            mgd.minNumImageNotifications = (uint)*pInt++;
             // grabTimeout is kept as a signed value with no cast, unlike the fields around it.
             mgd.grabTimeout = *pInt++;
             mgd.grabMode = Translate.translate((FlyCapture2.GrabMode)((UInt32)(*pInt)));
@@ -791,8 +791,8 @@ namespace FlyCapture2Managed
             mgd.isochBusSpeed = Translate.translate((FlyCapture2.BusSpeed)((UInt32)(*pInt++)));
             mgd.asyncBusSpeed = Translate.translate((FlyCapture2.BusSpeed)((UInt32)(*pInt++)));
             mgd.bandwidthAllocation =  Translate.translate((FlyCapture2.BandwidthAllocation)((UInt32)(*pInt++)));
-            mgd.registerTimeoutRetries = (UInt32)*pInt++;
-            mgd.registerTimeout = (UInt32)*pInt;
+            mgd.registerTimeoutRetries = (uint)*pInt++;
+            mgd.registerTimeout = (uint)*pInt;
         }
 
         static internal unsafe void ToNative(

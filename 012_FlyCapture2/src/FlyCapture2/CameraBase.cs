@@ -12,7 +12,7 @@ namespace FlyCapture2
 	[DebugInfoInPDB]
 	[MiscellaneousBits(64)]
 	[NativeCppClass]
-	public struct CameraBase
+	public partial struct CameraBase
 	{
 		private long Instance;
 	}

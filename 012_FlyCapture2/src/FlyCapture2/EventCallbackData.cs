@@ -12,7 +12,7 @@ namespace FlyCapture2
 	[DebugInfoInPDB]
 	[MiscellaneousBits(65)]
 	[NativeCppClass]
-	internal struct EventCallbackData
+	internal partial struct EventCallbackData
 	{
 		private long timerEvent;
 	}

@@ -12,7 +12,7 @@ namespace FlyCapture2
 	[DebugInfoInPDB]
 	[MiscellaneousBits(64)]
 	[NativeCppClass]
-	public struct Image
+	public partial struct Image
 	{
 		private long ImageBuffer;
 	}

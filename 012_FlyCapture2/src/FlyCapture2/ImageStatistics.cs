@@ -12,7 +12,7 @@ namespace FlyCapture2
 	[DebugInfoInPDB]
 	[MiscellaneousBits(64)]
 	[NativeCppClass]
-	internal struct ImageStatistics
+	internal partial struct ImageStatistics
 	{
 		private long pImpl;
 	}

@@ -12,7 +12,7 @@ namespace FlyCapture2
 	[DebugInfoInPDB]
 	[MiscellaneousBits(65)]
 	[NativeCppClass]
-	internal struct TIFFOption
+	internal partial struct TIFFOption
 	{
 		private int _size;
 	}

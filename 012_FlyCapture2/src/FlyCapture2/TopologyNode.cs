@@ -12,7 +12,7 @@ namespace FlyCapture2
 	[DebugInfoInPDB]
 	[MiscellaneousBits(64)]
 	[NativeCppClass]
-	internal struct TopologyNode
+	internal partial struct TopologyNode
 	{
 		private long Impl;
 	}

@@ -1,0 +1,95 @@
+// Stand-in for the image calls of the camera maker's wrapper (the other half of 015's partial
+// ManagedImage): an unmanaged pixel buffer that RetrieveBuffer fills with a synthetic frame (a
+// gradient that moves with the frame counter) plus its size, format and time stamp.
+using System;
+using System.Runtime.InteropServices;
+
+namespace FlyCapture2Managed
+{
+    public partial class ManagedImage
+    {
+        private IntPtr m_buffer;
+        private uint m_capacity;
+
+        public ManagedImage()
+        {
+        }
+
+        ~ManagedImage()
+        {
+            Dispose(false);
+        }
+
+        public unsafe byte* data
+        {
+            get { return (byte*)m_buffer; }
+        }
+
+        public uint rows { get; private set; }
+
+        public uint cols { get; private set; }
+
+        public uint stride { get; private set; }
+
+        public uint dataSize
+        {
+            get { return m_capacity; }
+        }
+
+        public uint receivedDataSize { get; private set; }
+
+        public PixelFormat pixelFormat { get; private set; }
+
+        public TimeStamp timeStamp { get; private set; }
+
+        // Gives the buffer back; the next RetrieveBuffer takes a new one.
+        public void ReleaseBuffer()
+        {
+            ReleaseUnmanaged();
+        }
+
+        internal unsafe void Fill(Format7ImageSettings geometry, uint frameCounter, TimeStamp stamp)
+        {
+            uint size = geometry.width * geometry.height * SimulatedCamera.BitsPerPixel(geometry.pixelFormat) / 8;
+            if (m_capacity < size)
+            {
+                ReleaseUnmanaged();
+                m_buffer = Marshal.AllocHGlobal((int)size);
+                m_capacity = size;
+            }
+            rows = geometry.height;
+            cols = geometry.width;
+            stride = rows == 0 ? 0 : size / rows;
+            pixelFormat = geometry.pixelFormat;
+            receivedDataSize = size;
+            timeStamp = stamp;
+
+            byte* p = (byte*)m_buffer;
+            uint shift = frameCounter * 4;
+            for (uint y = 0; y < rows; y++)
+            {
+                byte* line = p + y * stride;
+                for (uint x = 0; x < stride; x++)
+                {
+                    line[x] = (byte)(x + y + shift);
+                }
+            }
+        }
+
+        private void Destroy()
+        {
+            ReleaseUnmanaged();
+        }
+
+        private void ReleaseUnmanaged()
+        {
+            if (m_buffer != IntPtr.Zero)
+            {
+                Marshal.FreeHGlobal(m_buffer);
+                m_buffer = IntPtr.Zero;
+            }
+            m_capacity = 0;
+            receivedDataSize = 0;
+        }
+    }
+}
