@@ -476,7 +476,7 @@ namespace GigEConfigurator
                             networkInterfaceNode.Text = adapter.Name;
                             // Adapter Id is a GUID string; the panel worker later finds the
                             // adapter again by comparing this Guid.
-                            networkInterfaceNode.Guid = new Guid(adapter.Id);
+                            networkInterfaceNode.Guid = AdapterGuid(adapter.Id);
                             treeViewDeviceList.Nodes[0].Nodes.Add(networkInterfaceNode);
                         }
                     }
@@ -682,7 +682,7 @@ namespace GigEConfigurator
                     NetworkInterfaceNode networkNode = (NetworkInterfaceNode)helper.m_selectedNode;
                     // Only the adapter whose Guid matches the selected node gets a panel; others
                     // are skipped.
-                    if (networkNode.Guid != new Guid(adapter.Id))
+                    if (networkNode.Guid != AdapterGuid(adapter.Id))
                         continue;
                     
                     //found interface now build or updatepanel
@@ -996,6 +996,20 @@ namespace GigEConfigurator
         private void btn_Refresh_Click(object sender, EventArgs e)
         {
             RefreshAll();
+        }
+
+        /// <summary>
+        /// Adapter ids are GUID strings on Windows; under Mono they are interface names (eth0),
+        /// which are turned into a stable Guid so the tree and panel lookups still match.
+        /// </summary>
+        private static Guid AdapterGuid(string adapterId)
+        {
+            Guid guid;
+            if (Guid.TryParse(adapterId, out guid))
+            {
+                return guid;
+            }
+            return new Guid(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(adapterId)));
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Threading;
 using System.Windows.Forms;
 using System.Net;
+using System.Net.NetworkInformation;
 using FlyCapture2Managed;
 using System.Management;
 #pragma warning disable 1591
@@ -1125,7 +1126,7 @@ namespace GigEConfigurator
         {
             string errorMessage = string.Empty;
             IPConfiguration ipConfig = IPAddressValidator.ValidateIPConfig(currentIPAddressControl.IPAddressInString,
-                                                                           currentSubnetControl.IPAddressInString, currentGatewayControl.IPAddressInString, out errorMessage);
+                                                                           currentSubnetControl.IPAddressInString, currentGatewayControl.IPAddressInString, ref errorMessage);
             // Any non-empty message from the validator is treated as a rejection. ipConfig is used
             // only when the message is empty.
             if (errorMessage.Length != 0)
@@ -1180,7 +1181,7 @@ namespace GigEConfigurator
         {
             string errorMessage = string.Empty;
             IPConfiguration ipConfig = IPAddressValidator.ValidateIPConfig(persistentIPAddressControl.IPAddressInString,
-                                                                           persistentSubnetControl.IPAddressInString, persistentGatewayControl.IPAddressInString, out errorMessage);
+                                                                           persistentSubnetControl.IPAddressInString, persistentGatewayControl.IPAddressInString, ref errorMessage);
             if (errorMessage.Length != 0)
             {
                 MessageBox.Show(errorMessage, "Invalid entry", MessageBoxButtons.OK, MessageBoxIcon.Error);
