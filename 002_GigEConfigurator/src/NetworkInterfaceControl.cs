@@ -10,7 +10,7 @@ namespace GigEConfigurator
 {
     /// <summary>
     /// Panel of one network adapter: name, description, MAC, state, speed and its IPv4
-    /// configuration. Built without an adapter (group nodes) it stays empty. Also holds the
+    /// configuration. Built without an adapter (group nodes) its fields stay empty. Also holds the
     /// Windows look-ups of an adapter's configuration (WMI and netsh) used by the camera panel.
     /// </summary>
     public class NetworkInterfaceControl : UserControl
@@ -63,7 +63,6 @@ namespace GigEConfigurator
             this.groupBoxAdapter.Size = new System.Drawing.Size(519, 220);
             this.groupBoxAdapter.TabStop = false;
             this.groupBoxAdapter.Text = "Network Adapter Information";
-            this.groupBoxAdapter.Visible = false;
             // 
             // NetworkInterfaceControl
             // 
@@ -122,7 +121,6 @@ namespace GigEConfigurator
                     break;
                 }
             }
-            groupBoxAdapter.Visible = true;
         }
 
         /// <summary>

@@ -257,7 +257,7 @@ namespace FlyCapture2Managed
                 info.serialNumber = SerialNumber;
                 info.interfaceType = IsGigE ? InterfaceType.GigE : InterfaceType.Usb3;
                 info.driverType = IsGigE ? DriverType.GigE_Filter : DriverType.Usb3_Pro;
-                info.modelName = IsGigE ? "Blackfly GigE Vision BFLY-PGE-23S6M" : "Grasshopper3 GS3-U3-23S6M";
+                info.modelName = IsGigE ? "Simulated GigE Camera" : "Grasshopper3 GS3-U3-23S6M";
                 info.vendorName = "VALVOBEX";
                 info.sensorInfo = "Simulated mono CMOS sensor";
                 info.sensorResolution = SensorWidth + "x" + SensorHeight;
