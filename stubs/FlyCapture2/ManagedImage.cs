@@ -29,16 +29,7 @@ namespace FlyCapture2Managed
 
         public uint cols { get; private set; }
 
-        public uint stride { get; private set; }
-
-        public uint dataSize
-        {
-            get { return m_capacity; }
-        }
-
         public uint receivedDataSize { get; private set; }
-
-        public PixelFormat pixelFormat { get; private set; }
 
         public TimeStamp timeStamp { get; private set; }
 
@@ -59,8 +50,7 @@ namespace FlyCapture2Managed
             }
             rows = geometry.height;
             cols = geometry.width;
-            stride = rows == 0 ? 0 : size / rows;
-            pixelFormat = geometry.pixelFormat;
+            uint stride = rows == 0 ? 0 : size / rows;
             receivedDataSize = size;
             timeStamp = stamp;
 

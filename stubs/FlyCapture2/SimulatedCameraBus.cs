@@ -214,7 +214,7 @@ namespace FlyCapture2Managed
                 GvcpRegisters[0x66C] = 0;       // persistent default gateway
             }
             AddProperty(PropertyType.FrameRate, 30f, 1f, 240f, "fps");
-            AddProperty(PropertyType.Shutter, 10f, 0.005f, 1000f, "ms");
+            AddProperty(PropertyType.Shutter, 10f, 0.005f, 1000f / 30f, "ms");
             AddProperty(PropertyType.Gain, 0f, 0f, 24f, "dB");
             AddProperty(PropertyType.AutoExposure, 0f, -7.5f, 2.5f, "EV");
             AddProperty(PropertyType.TriggerMode, 0f, 0f, 0f, "");
@@ -302,8 +302,8 @@ namespace FlyCapture2Managed
         {
             lock (Sync)
             {
-                CameraPropertyInfo info;
-                if (!m_propertyInfos.TryGetValue(property.type, out info))
+                CameraPropertyInfo info = GetPropertyInfo(property.type);
+                if (!info.present)
                 {
                     throw new FC2Exception(ErrorType.PropertyNotPresent, "Property is not present on this camera.");
                 }
@@ -321,10 +321,22 @@ namespace FlyCapture2Managed
             }
         }
 
+        // The shutter can stay open at most one frame period of the current frame rate.
         internal CameraPropertyInfo GetPropertyInfo(PropertyType type)
         {
-            CameraPropertyInfo info;
-            return m_propertyInfos.TryGetValue(type, out info) ? info : new CameraPropertyInfo { type = type };
+            lock (Sync)
+            {
+                CameraPropertyInfo info;
+                if (!m_propertyInfos.TryGetValue(type, out info))
+                {
+                    return new CameraPropertyInfo { type = type };
+                }
+                if (type == PropertyType.Shutter)
+                {
+                    info.absMax = 1000f / m_properties[PropertyType.FrameRate].absValue;
+                }
+                return info;
+            }
         }
 
         private static CameraProperty Copy(CameraProperty p)
