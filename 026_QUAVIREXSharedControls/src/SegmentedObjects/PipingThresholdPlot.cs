@@ -19,7 +19,7 @@ namespace QUAVIREX.Shared.Controls.SegmentedObjects
         private FormsPlot _spectrumPlot;
         private ScatterPlot _spectrumScatter;
         private MarkerPlot _highlightedPoint;
-        private Annotation _highlightedAnnotation;
+        private ScottPlot.Plottable.Annotation _highlightedAnnotation;
         private float _deltaFreqHz;
         private double[] _spectrum;
         private double[] _freqs;
