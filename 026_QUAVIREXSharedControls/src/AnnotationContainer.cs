@@ -18,7 +18,6 @@ using HierarchyCommon;
 using QUAVIREX.Shared.Controls.Properties;
 using System.Windows.Forms;
 using QUAVIREX.Common;
-using ScottPlot.Drawing.Colormaps;
 
 namespace QUAVIREX.Shared.Controls
 {

@@ -1,5 +1,4 @@
 using RecordingViewer.Modal;
-using ScottPlot.WinForms;
 using System;
 using System.Collections.Generic;
 using System.Linq;
