@@ -22,17 +22,22 @@ namespace Plots.Tests
 
                 using (Bitmap bitmap = PlotPixels.Render(view))
                 {
-                    var blue = Enumerable.Range(0, bitmap.Width)
-                        .Select(x => PlotPixels.RowsIn(bitmap, x, PlotPixels.IsBlue))
-                        .Select((rows, x) => (x, rows))
-                        .Where(c => c.rows.Any())
-                        .ToList();
-                    Assert.NotEmpty(blue);
+                    int left = bitmap.Width, right = -1, columns = 0, top = bitmap.Height, bottom = -1;
+                    for (int x = 0; x < bitmap.Width; x++)
+                    {
+                        var rows = PlotPixels.RowsIn(bitmap, x, PlotPixels.IsBlue);
+                        if (rows.Any())
+                        {
+                            left = System.Math.Min(left, x);
+                            right = x;
+                            columns++;
+                            top = System.Math.Min(top, rows.Min());
+                            bottom = System.Math.Max(bottom, rows.Max());
+                        }
+                    }
 
-                    int left = blue.First().x, right = blue.Last().x;
                     Assert.True(right - left > bitmap.Width * 8 / 10, "the chirp spans the time axis");
-                    Assert.True(blue.Count > (right - left) * 95 / 100, "the line is unbroken");
-                    int top = blue.Min(c => c.rows.Min()), bottom = blue.Max(c => c.rows.Max());
+                    Assert.True(columns > (right - left) * 95 / 100, "the line is unbroken");
                     Assert.True(bottom - top > bitmap.Height * 7 / 10, "the chirp swings over the value axis");
                 }
             }
