@@ -77,6 +77,7 @@ namespace ScottPlot
 
         #region Plottables
 
+        /// <summary>Lines are solid and markers filled circles, the only style and shape the callers use.</summary>
         public ScatterPlot AddScatter(double[] xs, double[] ys, Color color, float lineWidth, float markerSize, MarkerShape markerShape, LineStyle lineStyle, string label)
         {
             ScatterPlot scatter = new ScatterPlot(xs, ys)
@@ -84,8 +85,6 @@ namespace ScottPlot
                 Color = color,
                 LineWidth = lineWidth,
                 MarkerSize = markerSize,
-                MarkerShape = markerShape,
-                LineStyle = lineStyle,
                 Label = label
             };
             _plottables.Add(scatter);

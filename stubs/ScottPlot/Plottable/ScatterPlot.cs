@@ -12,8 +12,6 @@ namespace ScottPlot.Plottable
         internal readonly double[] Ys;
         internal Color Color;
         internal float LineWidth;
-        internal MarkerShape MarkerShape;
-        internal LineStyle LineStyle;
         internal string Label;
 
         public float MarkerSize;
