@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using NationalInstruments;
 using NationalInstruments.DAQmx;
 
-using RecordingViewer.ModalRevised.DaqHardware;
+using static RecordingViewer.ModalRevised.DaqHardware;
 
 namespace RecordingViewer
 {
@@ -176,6 +176,7 @@ namespace RecordingViewer
             _channel1Buff = new CircBuffer<double>(2 * _samplesRequested);
 
             StartOutputTest();
+            _reader.BeginReadMultiSample(_bufferSize, OnDataReady, null);   // The first read starts the input task; OnDataReady queues the next
 
 
             _masd(ModalRevised.ModalAcqState.Running);

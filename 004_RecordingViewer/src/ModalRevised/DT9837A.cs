@@ -6,10 +6,7 @@ using OpenLayers.Base;
 using System.Diagnostics;
 using System.Threading;
 using System.ComponentModel;
-using RecordingViewer.QuavirexResources;
 using Emgu.CV;
-using QuavirexTools;
-using SharedApp;
 
 namespace RecordingViewer.ModalRevised
 {
