@@ -1,12 +1,12 @@
 // Stand-in for the setting enums of OpenLayers.Base that the DT9837A code sets: they are stored by the
-// simulated subsystems as given.
+// simulated subsystems as given. CouplingType.Dc is the spelling 004 ModalPropertiesExt uses for DC.
 namespace OpenLayers.Base
 {
     public enum SubsystemType { AnalogInput, AnalogOutput }
 
     public enum ExcitationCurrentSource { Disabled, Internal, External }
 
-    public enum CouplingType { DC, AC }
+    public enum CouplingType { DC, AC, Dc = DC }
 
     public enum SynchronizationModes { None, Master, Slave }
 
@@ -14,5 +14,5 @@ namespace OpenLayers.Base
 
     public enum TriggerType { Software, TTLPos, TTLNeg, ThresholdPos, ThresholdNeg }
 
-    public enum ReferenceTriggerType { None, TTLPos, TTLNeg, ThresholdPos, ThresholdNeg }
+    public enum ReferenceTriggerType { None, Software, TTLPos, TTLNeg, ThresholdPos, ThresholdNeg }
 }
