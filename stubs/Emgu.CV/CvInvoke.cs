@@ -178,10 +178,10 @@ namespace Emgu.CV
 
         #region optical flow and calibration
         public static void CalcOpticalFlowPyrLK(IInputArray prevImg, IInputArray nextImg, PointF[] prevFeatures, Size winSize, int level, MCvTermCriteria criteria,
-            out PointF[] currFeatures, out byte[] status, out float[] trackError, LKFlowFlag flags = LKFlowFlag.Default, double minEigThreshold = 0.0001)
+            out PointF[] currFeatures, out byte[] status, out float[] trackError, LKFlowFlag flag = LKFlowFlag.Default, double minEigThreshold = 0.0001)
         {
             OpenCvSharp.Point2f[] next = new OpenCvSharp.Point2f[0];
-            Cv2.CalcOpticalFlowPyrLK(Arr.InA(prevImg), Arr.InA(nextImg), Arr.Cv(prevFeatures), ref next, out status, out trackError, Arr.Cv(winSize), level, Arr.Cv(criteria), (OpenCvSharp.OpticalFlowFlags)flags, minEigThreshold);
+            Cv2.CalcOpticalFlowPyrLK(Arr.InA(prevImg), Arr.InA(nextImg), Arr.Cv(prevFeatures), ref next, out status, out trackError, Arr.Cv(winSize), level, Arr.Cv(criteria), (OpenCvSharp.OpticalFlowFlags)flag, minEigThreshold);
             currFeatures = Arr.Sd(next);
         }
 
