@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Threading.Tasks;
 using ImageAccess;
 using QUAVIREX.Calculations;
 using QUAVIREX.Common;
@@ -18,7 +19,7 @@ namespace EmguCV.Tests
         public void Dispose() { try { Directory.Delete(_dir, true); } catch (IOException) { } }
 
         [Fact]
-        public void BlobMovedTwoRightOneDownEachFrameIsFollowed()
+        public async Task BlobMovedTwoRightOneDownEachFrameIsFollowed()
         {
             const ushort w = 96, h = 64;
             const int frames = 5;
@@ -47,8 +48,8 @@ namespace EmguCV.Tests
             Assert.Equal(0, reader.OpenImageFile(path, out RecordingProperties rp));
             var calc = new ProcessTransDispl(null);
             // ROI of 32 x 32 at (32, 16); the feature is the blob's centre in ROI coordinates.
-            Result r = calc.PerformCalculations(reader, rp, 0, enFeatureType.BestSingleCorner, 30, 0.01, 21, 3, 1,
-                new Point(32, 16), new Size(32, 32), new[] { new PointF(16, 16) }, null, 10, "feet", enDistanceUnits.eFeet, 25.0, 5.0, null).Result;
+            Result r = await calc.PerformCalculations(reader, rp, 0, enFeatureType.BestSingleCorner, 30, 0.01, 21, 3, 1,
+                new Point(32, 16), new Size(32, 32), new[] { new PointF(16, 16) }, null, 10, "feet", enDistanceUnits.eFeet, 25.0, 5.0, null);
             reader.CloseImageFile();
 
             Assert.Equal(Result.Success, r);
