@@ -134,7 +134,9 @@ namespace RecordingViewer
         BestSingleCorner,
         BestCorners,
         HorizontalEdges,
-        VerticalEdges
+        VerticalEdges,
+        // "all features" are found as good features to track (DispCalcs.FindFeatures)
+        GoodFeatures = AllFeatures
     }
 
     public enum enThresholdType
