@@ -1,9 +1,11 @@
 // Pyramid amplification (PyramidAmplification.cs): the "noise reduction" variant of the
-// amplification in AmplificationUtility / LiveAmplification_OCV. The difference between a frame
-// and its reference frame is split into a Laplacian pyramid of `levels` levels (OpenCV pyrDown /
-// pyrUp); every band but the finest one (pixel noise), and the low-pass residual, is amplified by
-// ampFactor and added to the frame, so a small motion comes out (1 + ampFactor) times larger
-// while sensor noise is not amplified. levels <= 1 amplifies the plain difference.
+// amplification in AmplificationUtility / LiveAmplification_OCV (frame + ampFactor * (frame -
+// reference)). The difference between a frame and its reference frame is split into a Laplacian
+// pyramid of `levels` levels (OpenCV pyrDown / pyrUp); in every band the differences smaller than
+// quantisation noise are cored away (soft threshold, 1 count on the 12-bit scale in the finest band,
+// halving per level) before the bands and the low-pass residual are amplified and added to the
+// frame. A motion thus comes out about (1 + ampFactor) times larger while pixel noise is not
+// amplified. levels <= 1 amplifies the plain difference.
 // The result then goes through the same clamp / brightness / threshold steps as the managed path:
 // 12-bit data (0..4095), brightness adds 200 per level, full thresholds (0..4095) shift to 8 bits,
 // other thresholds stretch low..high onto 0..255 (or 0..4095 for the 16-bit output).
@@ -12,6 +14,7 @@
 #include <opencv2/imgproc.hpp>
 
 #include <atomic>
+#include <vector>
 
 namespace {
 
@@ -25,18 +28,29 @@ public:
 
     // frame + ampFactor * (the difference without its finest band); no reference: the frame.
     // Pixels whose mask byte is 0 keep the frame's value.
-    cv::Mat Amplify(const cv::Mat &frame, const cv::Mat &ref, const uint8_t *mask, double ampFactor) const {
+    cv::Mat Amplify(const cv::Mat &frame, const cv::Mat &ref, const uint8_t *mask, double ampFactor,
+                    float noise = 1.0f) const {
         if (ref.empty() || ref.size() != frame.size())
             return frame.clone();
         cv::Mat diff = frame - ref;
         const int levels = levels_.load();
         cv::Mat motion = diff;
         if (levels > 1 && std::min(diff.rows, diff.cols) >= 4) {
-            // Bands 1 .. levels-1 and the residual sum to up(G1): the difference without its
-            // finest band L0 = G0 - up(G1).
-            cv::Mat down;
-            cv::pyrDown(diff, down);
-            cv::pyrUp(down, motion, diff.size());
+            std::vector<cv::Mat> g(1, diff);
+            while ((int)g.size() < levels && std::min(g.back().rows, g.back().cols) >= 8) {
+                cv::Mat down;
+                cv::pyrDown(g.back(), down);
+                g.push_back(down);
+            }
+            motion = g.back(); // the residual is kept whole
+            for (int l = (int)g.size() - 2; l >= 0; l--) {
+                cv::Mat up, band;
+                cv::pyrUp(g[l + 1], up, g[l].size());
+                band = g[l] - up;
+                Core(band, noise / (float)(1 << l));
+                cv::pyrUp(motion, up, g[l].size());
+                motion = up + band;
+            }
         }
         cv::Mat out = frame + motion * ampFactor;
         if (mask != nullptr) {
@@ -47,6 +61,15 @@ public:
     }
 
 private:
+    // Soft threshold: values within +-t become 0, the others move t towards 0.
+    static void Core(cv::Mat &band, float t) {
+        for (int y = 0; y < band.rows; y++) {
+            float *r = band.ptr<float>(y);
+            for (int x = 0; x < band.cols; x++)
+                r[x] = r[x] > t ? r[x] - t : (r[x] < -t ? r[x] + t : 0.0f);
+        }
+    }
+
     int width_ = 0, height_ = 0;
     std::atomic<int> levels_{4};
 };
@@ -141,8 +164,8 @@ VX_EXPORT void pyramidAmplificationAmplifyFrame16(void *pObj, const uint16_t *fr
 }
 
 // Mats (single channel, any depth; LiveAmplification_OCV hands 8-bit levels in 16U Mats) to an
-// 8-bit frame: values are on the Mat's own scale, so the thresholds (0..255 there) stretch
-// low..high onto 0..255 and a brightness level adds 200/16 per level.
+// 8-bit frame: values are on the Mat's own 8-bit scale, so the thresholds (0..255 there) stretch
+// low..high onto 0..255, the noise threshold and a brightness level are 1/16 of the 12-bit ones.
 VX_EXPORT void pyramidAmplificationAmplifyFrameMat(void *pObj, const void *frameMat, const void *refFrameMat,
                                                    uint8_t *outFrame, const uint8_t *regionMask, int width, int height,
                                                    double ampFactor, int brightnessLevel, int threshold_low,
@@ -152,7 +175,7 @@ VX_EXPORT void pyramidAmplificationAmplifyFrameMat(void *pObj, const void *frame
         return;
     cv::Mat r = vx::ForeignMat(refFrameMat);
     cv::Mat a = static_cast<PyramidAmplifier *>(pObj)->Amplify(Single32F(f), r.empty() ? cv::Mat() : Single32F(r),
-                                                               regionMask, ampFactor);
+                                                               regionMask, ampFactor, 1.0f / 16.0f);
     const int w = std::min(width, a.cols), h = std::min(height, a.rows);
     const int high = threshold_high > threshold_low ? threshold_high : threshold_low + 1;
     for (int y = 0; y < h; y++) {

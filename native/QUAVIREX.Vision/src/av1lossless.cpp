@@ -41,7 +41,9 @@ AVPixelFormat PickFormat(const AVCodec *codec, int depth) {
 
 class Av1Encoder {
 public:
-    Av1Encoder(int width, int height, int bitDepth) : width_(width), height_(height), bitDepth_(bitDepth) {}
+    Av1Encoder(int width, int height, int bitDepth) : width_(width), height_(height), bitDepth_(bitDepth) {
+        av_log_set_level(AV_LOG_ERROR);
+    }
     ~Av1Encoder() { Close(); }
 
     bool Open(const std::string &path) {
@@ -69,12 +71,17 @@ public:
         if (fc_->oformat->flags & AVFMT_GLOBALHEADER)
             cc_->flags |= AV_CODEC_FLAG_GLOBAL_HEADER;
         AVDictionary *opts = nullptr;
-        av_dict_set(&opts, "lossless", "1", 0);
+        // libaom's lossless mode (AV1E_SET_LOSSLESS); quantiser 0 keeps the rate control from
+        // picking its default CRF.
+        av_dict_set(&opts, "aom-params", "lossless=1", 0);
+        av_dict_set(&opts, "crf", "0", 0);
+        av_dict_set(&opts, "b", "0", 0);
         av_dict_set(&opts, "cpu-used", "8", 0);
         av_dict_set(&opts, "row-mt", "1", 0);
         int r = avcodec_open2(cc_, codec, &opts);
+        const bool unused = av_dict_count(opts) > 0;
         av_dict_free(&opts);
-        if (r < 0 || avcodec_parameters_from_context(st_->codecpar, cc_) < 0)
+        if (r < 0 || unused || avcodec_parameters_from_context(st_->codecpar, cc_) < 0)
             return false;
         st_->time_base = cc_->time_base;
         av_dict_set(&fc_->metadata, "comment", ("QUAVIREX bitDepth=" + std::to_string(bitDepth_)).c_str(), 0);
@@ -179,6 +186,7 @@ private:
 class Av1Decoder {
 public:
     explicit Av1Decoder(const std::string &path) {
+        av_log_set_level(AV_LOG_ERROR);
         if (avformat_open_input(&fc_, path.c_str(), nullptr, nullptr) < 0)
             return;
         if (avformat_find_stream_info(fc_, nullptr) < 0)

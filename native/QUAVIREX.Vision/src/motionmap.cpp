@@ -28,11 +28,9 @@
 #include <opencv2/imgproc.hpp>
 
 #include <algorithm>
-#include <atomic>
 #include <cmath>
 #include <cstring>
 #include <fstream>
-#include <mutex>
 #include <vector>
 
 namespace {
@@ -434,48 +432,47 @@ private:
                     k = 2;
                 kind.at<uint8_t>(y, x) = k;
             }
-        std::mutex pm;
-        std::atomic<int> done{0};
-        std::atomic<bool> cancel{false};
-        cv::parallel_for_(cv::Range(0, (int)M_), [&](const cv::Range &range) {
-            for (int t = range.start; t < range.end && !cancel; t++) {
-                cv::Mat it = frames_[t] - ref;
-                cv::Mat bx = smooth(ix.mul(it)), by = smooth(iy.mul(it));
-                cv::Mat ux(ch_, cw_, CV_32F), uy(ch_, cw_, CV_32F);
-                for (int y = 0; y < ch_; y++)
-                    for (int x = 0; x < cw_; x++) {
-                        float u = 0, v = 0;
-                        const uint8_t k = kind.at<uint8_t>(y, x);
-                        const float b1 = bx.at<float>(y, x), b2 = by.at<float>(y, x);
-                        if (k == 1) {
-                            const float a = jxx.at<float>(y, x), b = jxy.at<float>(y, x), c = jyy.at<float>(y, x);
-                            const float det = a * c - b * b;
-                            u = -(c * b1 - b * b2) / det;
-                            v = -(-b * b1 + a * b2) / det;
-                        } else if (k == 2) {
-                            const float e1 = ex.at<float>(y, x), e2 = ey.at<float>(y, x);
-                            const float s = -(b1 * e1 + b2 * e2) / lmaxM.at<float>(y, x);
-                            u = s * e1;
-                            v = s * e2;
+        // Frames are solved in parallel batches; progress is reported between batches on the
+        // calling thread (a callback into Mono from a pool thread would attach that thread).
+        const int batch = std::max(1, cv::getNumThreads()) * 4;
+        for (int t0 = 0; t0 < (int)M_; t0 += batch) {
+            const int t1 = std::min((int)M_, t0 + batch);
+            cv::parallel_for_(cv::Range(t0, t1), [&](const cv::Range &range) {
+                for (int t = range.start; t < range.end; t++) {
+                    cv::Mat it = frames_[t] - ref;
+                    cv::Mat bx = smooth(ix.mul(it)), by = smooth(iy.mul(it));
+                    cv::Mat ux(ch_, cw_, CV_32F), uy(ch_, cw_, CV_32F);
+                    for (int y = 0; y < ch_; y++)
+                        for (int x = 0; x < cw_; x++) {
+                            float u = 0, v = 0;
+                            const uint8_t k = kind.at<uint8_t>(y, x);
+                            const float b1 = bx.at<float>(y, x), b2 = by.at<float>(y, x);
+                            if (k == 1) {
+                                const float a = jxx.at<float>(y, x), b = jxy.at<float>(y, x), c = jyy.at<float>(y, x);
+                                const float det = a * c - b * b;
+                                u = -(c * b1 - b * b2) / det;
+                                v = -(-b * b1 + a * b2) / det;
+                            } else if (k == 2) {
+                                const float e1 = ex.at<float>(y, x), e2 = ey.at<float>(y, x);
+                                const float s = -(b1 * e1 + b2 * e2) / lmaxM.at<float>(y, x);
+                                u = s * e1;
+                                v = s * e2;
+                            }
+                            ux.at<float>(y, x) = u * up;
+                            uy.at<float>(y, x) = v * up;
                         }
-                        ux.at<float>(y, x) = u * up;
-                        uy.at<float>(y, x) = v * up;
+                    if (median_ == 3 || median_ == 5) {
+                        cv::medianBlur(ux, ux, (int)median_);
+                        cv::medianBlur(uy, uy, (int)median_);
                     }
-                if (median_ == 3 || median_ == 5) {
-                    cv::medianBlur(ux, ux, (int)median_);
-                    cv::medianBlur(uy, uy, (int)median_);
+                    std::memcpy(&dx[(size_t)t * P], ux.ptr<float>(), P * sizeof(float));
+                    std::memcpy(&dy[(size_t)t * P], uy.ptr<float>(), P * sizeof(float));
                 }
-                std::memcpy(&dx[(size_t)t * P], ux.ptr<float>(), P * sizeof(float));
-                std::memcpy(&dy[(size_t)t * P], uy.ptr<float>(), P * sizeof(float));
-                const int n = ++done;
-                if (progress != nullptr) {
-                    std::lock_guard<std::mutex> g(pm);
-                    if (progress((int)(90.0 * n / M_)) != 0)
-                        cancel = true;
-                }
-            }
-        });
-        return !cancel;
+            });
+            if (progress != nullptr && progress((int)(90.0 * t1 / M_)) != 0)
+                return false;
+        }
+        return true;
     }
 
     // Column t of `d` (M_ x P, frame-major) per pixel -> bins_ complex values per pixel.

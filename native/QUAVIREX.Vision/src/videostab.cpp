@@ -70,6 +70,7 @@ struct StabConfig {
     uint8_t ws_loc_outlier_reject, ws_lp, save_motions2, load_motions2, gpu;
 };
 #pragma pack(pop)
+static_assert(sizeof(StabConfig) == 133, "Marshal.SizeOf(VideoStabilizeConfig) under Mono");
 
 const float kAutoFloat = 3.4028235E+38f;
 
