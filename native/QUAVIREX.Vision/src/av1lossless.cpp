@@ -7,6 +7,9 @@
 // (libaom-av1 through libavcodec, lossless mode), the decoder (libdav1d, else libaom) gives
 // v << (12 - bitDepth) back, so frames whose lower 12 - bitDepth bits are zero return bit for bit.
 // The bit depth is kept in the MP4's comment tag ("QUAVIREX bitDepth=N") for 9 and 11 bits.
+// AV1 carries at most 12 bits a sample, so bitDepth 16 (whole 16-bit words, beyond the 8..12 the
+// viewer offers) is stored losslessly in two planes of a 12-bit 4:4:4 stream: the upper 12 bits
+// in Y, the lower 4 in U; the decoder joins them again.
 #include "vision.h"
 
 #include <algorithm>
@@ -47,12 +50,18 @@ public:
     ~Av1Encoder() { Close(); }
 
     bool Open(const std::string &path) {
-        if (width_ <= 0 || height_ <= 0 || bitDepth_ < 8 || bitDepth_ > 12)
+        if (width_ <= 0 || height_ <= 0 || ((bitDepth_ < 8 || bitDepth_ > 12) && bitDepth_ != 16))
             return false;
         const AVCodec *codec = avcodec_find_encoder_by_name("libaom-av1");
         if (codec == nullptr)
             return false;
-        const AVPixelFormat fmt = PickFormat(codec, PlaneDepth(bitDepth_));
+        AVPixelFormat fmt = PickFormat(codec, PlaneDepth(bitDepth_));
+        if (bitDepth_ == 16) {
+            fmt = AV_PIX_FMT_NONE;
+            for (const AVPixelFormat *p = codec->pix_fmts; p != nullptr && *p != AV_PIX_FMT_NONE; p++)
+                if (*p == AV_PIX_FMT_YUV444P12)
+                    fmt = *p;
+        }
         if (fmt == AV_PIX_FMT_NONE)
             return false;
         if (avformat_alloc_output_context2(&fc_, nullptr, "mp4", path.c_str()) < 0 || fc_ == nullptr)
@@ -105,6 +114,21 @@ public:
     bool Encode(const uint16_t *pixels) {
         if (!ready_ || pixels == nullptr || av_frame_make_writable(frame_) < 0)
             return false;
+        if (bitDepth_ == 16) {
+            for (int y = 0; y < height_; y++) {
+                const uint16_t *src = pixels + (size_t)y * width_;
+                uint16_t *py = reinterpret_cast<uint16_t *>(frame_->data[0] + (size_t)y * frame_->linesize[0]);
+                uint16_t *pu = reinterpret_cast<uint16_t *>(frame_->data[1] + (size_t)y * frame_->linesize[1]);
+                uint16_t *pv = reinterpret_cast<uint16_t *>(frame_->data[2] + (size_t)y * frame_->linesize[2]);
+                for (int x = 0; x < width_; x++) {
+                    py[x] = (uint16_t)(src[x] >> 4);
+                    pu[x] = (uint16_t)(src[x] & 0x0F);
+                    pv[x] = 0;
+                }
+            }
+            frame_->pts = pts_++;
+            return Send(frame_);
+        }
         const int shift = 12 - bitDepth_;
         const uint16_t maxv = (uint16_t)((1 << bitDepth_) - 1);
         const bool wide = PlaneDepth(bitDepth_) > 8;
@@ -211,7 +235,7 @@ public:
         const AVDictionaryEntry *e = av_dict_get(fc_->metadata, "comment", nullptr, 0);
         if (e != nullptr && std::strncmp(e->value, "QUAVIREX bitDepth=", 18) == 0)
             bitDepth_ = std::atoi(e->value + 18);
-        if (bitDepth_ < 8 || bitDepth_ > 12) {
+        if ((bitDepth_ < 8 || bitDepth_ > 12) && bitDepth_ != 16) {
             const AVPixFmtDescriptor *d = av_pix_fmt_desc_get((AVPixelFormat)par->format);
             bitDepth_ = d != nullptr ? std::min(12, (int)d->comp[0].depth) : 8;
         }
@@ -263,8 +287,18 @@ private:
     void Copy(uint16_t *out) {
         const AVPixFmtDescriptor *d = av_pix_fmt_desc_get((AVPixelFormat)frame_->format);
         const bool wide = d->comp[0].depth > 8;
-        const int shift = 12 - bitDepth_;
         const int w = std::min(width_, frame_->width), h = std::min(height_, frame_->height);
+        if (bitDepth_ == 16 && wide && d->nb_components == 3 && d->log2_chroma_w == 0 && d->log2_chroma_h == 0) {
+            for (int y = 0; y < h; y++) {
+                const uint16_t *py = reinterpret_cast<const uint16_t *>(frame_->data[0] + (size_t)y * frame_->linesize[0]);
+                const uint16_t *pu = reinterpret_cast<const uint16_t *>(frame_->data[1] + (size_t)y * frame_->linesize[1]);
+                uint16_t *dst = out + (size_t)y * width_;
+                for (int x = 0; x < w; x++)
+                    dst[x] = (uint16_t)((py[x] << 4) | (pu[x] & 0x0F));
+            }
+            return;
+        }
+        const int shift = std::max(0, 12 - bitDepth_);
         for (int y = 0; y < h; y++) {
             const uint8_t *row = frame_->data[0] + (size_t)y * frame_->linesize[0];
             uint16_t *dst = out + (size_t)y * width_;

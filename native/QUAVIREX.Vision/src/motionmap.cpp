@@ -98,7 +98,7 @@ public:
     int SetLut(const cv::Mat &m, bool phase) {
         if (m.empty() || m.total() < 256)
             return -1;
-        cv::Mat lut = m.reshape(0, 256).clone();
+        cv::Mat lut = m.clone().reshape(0, 256);
         if (lut.channels() == 4)
             cv::cvtColor(lut, lut, cv::COLOR_BGRA2BGR);
         if (lut.type() != CV_8UC3)
