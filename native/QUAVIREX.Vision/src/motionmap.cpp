@@ -6,7 +6,8 @@
 // ((v/4095)^(1/gamma)) and reduced by downLevels-1 OpenCV pyrDown steps. CalculateMotionMap then
 // measures, at every reduced pixel, the displacement of each frame against the mean frame with
 // the structure tensor J = G_sigma * [Ix^2 IxIy; IxIy Iy^2] of the mean frame (Lucas-Kanade with
-// a fixed reference): d = -J^-1 G_sigma * [Ix It; Iy It]. Pixels whose smaller eigenvalue is under
+// a fixed reference): d = -J^-1 G_sigma * [Ix It; Iy It], refined by resampling the frame at
+// x + d (three steps). Pixels whose smaller eigenvalue is under
 // minEigenValue carry too little texture and stay at rest; where the eigenvalue ratio exceeds
 // maxEigenRatio (an edge) only the motion across the edge is kept. A spatial median of
 // spatialMedianLen (3 or 5) cleans each displacement field. The displacement series of
@@ -439,28 +440,43 @@ private:
             const int t1 = std::min((int)M_, t0 + batch);
             cv::parallel_for_(cv::Range(t0, t1), [&](const cv::Range &range) {
                 for (int t = range.start; t < range.end; t++) {
-                    cv::Mat it = frames_[t] - ref;
-                    cv::Mat bx = smooth(ix.mul(it)), by = smooth(iy.mul(it));
-                    cv::Mat ux(ch_, cw_, CV_32F), uy(ch_, cw_, CV_32F);
-                    for (int y = 0; y < ch_; y++)
-                        for (int x = 0; x < cw_; x++) {
-                            float u = 0, v = 0;
-                            const uint8_t k = kind.at<uint8_t>(y, x);
-                            const float b1 = bx.at<float>(y, x), b2 = by.at<float>(y, x);
-                            if (k == 1) {
-                                const float a = jxx.at<float>(y, x), b = jxy.at<float>(y, x), c = jyy.at<float>(y, x);
-                                const float det = a * c - b * b;
-                                u = -(c * b1 - b * b2) / det;
-                                v = -(-b * b1 + a * b2) / det;
-                            } else if (k == 2) {
-                                const float e1 = ex.at<float>(y, x), e2 = ey.at<float>(y, x);
-                                const float s = -(b1 * e1 + b2 * e2) / lmaxM.at<float>(y, x);
-                                u = s * e1;
-                                v = s * e2;
-                            }
-                            ux.at<float>(y, x) = u * up;
-                            uy.at<float>(y, x) = v * up;
+                    // Three Gauss-Newton steps: the frame is resampled at x + d and the rest of
+                    // the motion solved again, so the gradient approximation does not bias d.
+                    cv::Mat ux = cv::Mat::zeros(ch_, cw_, CV_32F), uy = cv::Mat::zeros(ch_, cw_, CV_32F);
+                    cv::Mat mapx(ch_, cw_, CV_32F), mapy(ch_, cw_, CV_32F), warped;
+                    for (int iter = 0; iter < 3; iter++) {
+                        if (iter > 0) {
+                            for (int y = 0; y < ch_; y++)
+                                for (int x = 0; x < cw_; x++) {
+                                    mapx.at<float>(y, x) = x + ux.at<float>(y, x);
+                                    mapy.at<float>(y, x) = y + uy.at<float>(y, x);
+                                }
+                            cv::remap(frames_[t], warped, mapx, mapy, cv::INTER_LINEAR, cv::BORDER_REPLICATE);
                         }
+                        cv::Mat it = (iter == 0 ? frames_[t] : warped) - ref;
+                        cv::Mat bx = smooth(ix.mul(it)), by = smooth(iy.mul(it));
+                        for (int y = 0; y < ch_; y++)
+                            for (int x = 0; x < cw_; x++) {
+                                float u = 0, v = 0;
+                                const uint8_t k = kind.at<uint8_t>(y, x);
+                                const float b1 = bx.at<float>(y, x), b2 = by.at<float>(y, x);
+                                if (k == 1) {
+                                    const float a = jxx.at<float>(y, x), b = jxy.at<float>(y, x), c = jyy.at<float>(y, x);
+                                    const float det = a * c - b * b;
+                                    u = -(c * b1 - b * b2) / det;
+                                    v = -(-b * b1 + a * b2) / det;
+                                } else if (k == 2) {
+                                    const float e1 = ex.at<float>(y, x), e2 = ey.at<float>(y, x);
+                                    const float s = -(b1 * e1 + b2 * e2) / lmaxM.at<float>(y, x);
+                                    u = s * e1;
+                                    v = s * e2;
+                                }
+                                ux.at<float>(y, x) += u;
+                                uy.at<float>(y, x) += v;
+                            }
+                    }
+                    ux *= up;
+                    uy *= up;
                     if (median_ == 3 || median_ == 5) {
                         cv::medianBlur(ux, ux, (int)median_);
                         cv::medianBlur(uy, uy, (int)median_);
