@@ -405,8 +405,11 @@ private:
             return true;
         }
         cv::Mat ix, iy;
-        cv::Sobel(ref, ix, CV_32F, 1, 0, 3, 0.125);
-        cv::Sobel(ref, iy, CV_32F, 0, 1, 3, 0.125);
+        // Five-point central differences (no cross smoothing): accurate up to mid frequencies,
+        // which the reduced frames reach.
+        const cv::Mat k5 = (cv::Mat_<float>(1, 5) << 1.0f / 12, -8.0f / 12, 0, 8.0f / 12, -1.0f / 12);
+        cv::filter2D(ref, ix, CV_32F, k5, cv::Point(-1, -1), 0, cv::BORDER_REPLICATE);
+        cv::filter2D(ref, iy, CV_32F, k5.t(), cv::Point(-1, -1), 0, cv::BORDER_REPLICATE);
         const double sg = sigma_ > 0 ? sigma_ : 1.0;
         auto smooth = [&](const cv::Mat &m) {
             cv::Mat o;
@@ -451,7 +454,7 @@ private:
                                     mapx.at<float>(y, x) = x + ux.at<float>(y, x);
                                     mapy.at<float>(y, x) = y + uy.at<float>(y, x);
                                 }
-                            cv::remap(frames_[t], warped, mapx, mapy, cv::INTER_LINEAR, cv::BORDER_REPLICATE);
+                            cv::remap(frames_[t], warped, mapx, mapy, cv::INTER_CUBIC, cv::BORDER_REPLICATE);
                         }
                         cv::Mat it = (iter == 0 ? frames_[t] : warped) - ref;
                         cv::Mat bx = smooth(ix.mul(it)), by = smooth(iy.mul(it));
