@@ -1,9 +1,7 @@
 using System;
 
 
-using QUAVIREX.CoreUI.Graphics;
 using DevExpress.XtraPrinting;
-using Shared;
 
 namespace QUAVIREX.Shared.Controls
 {

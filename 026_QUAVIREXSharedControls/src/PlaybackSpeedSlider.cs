@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using QUAVIREX.Utility;
-using QUAVIREX.Shared.Controls.Resources;
 
 namespace QUAVIREX.Shared.Controls
 {
