@@ -157,6 +157,7 @@ namespace QUAVIREX.Shared.Controls
         private int _rawLogoHeight;
         private Bitmap _rawLogoBitmap;
 
+        [NonSerialized]
         private WritePreferencesDelegate _wpd;
 
         // app version

@@ -240,14 +240,6 @@ public enum enGridViewColumns
 public enum enContourType             { Unknown, Overall, Frequency, CoherenceMap = 3 };
 public enum enCameraView              { Configure, Review };
 public enum enFilterMenuAction        { NoOp, ROI, MotionMap, Options };
-public enum enRoiAction             
-{ 
-    Keep, 
-    Clear, 
-    Remove, 
-    RemoveOut, 
-    RemoveIn 
-};
 public enum RoiMenuAction
 {
     NoOp,
@@ -429,7 +421,6 @@ public enum enImageSource { Undefined, Recording, OfflineFolder, SnapshotFile };
 public enum ROICalcState                                { Unknown, Uncalculated, CalcPrep, InProgress, Invalid, Success, Cancel, Error, Abort, RecalcNeeded, Transformed = 10 };
 public enum enImageResourceChangeState                  { None, ROI, MotionMap, MotionMap_Uncal, PhaseMap_Uncal, StereoImages, TVRegistration };
 public enum enMapType                                   { Amplitude, Phase, Alarm = 2, Motion = 3, RawMap = 4, Gradient = 5 };
-public enum enSaveImageType                             { PlotImage, SourceImage, AttachmentBitmap };
 public enum enExportDataRequestType                     { SinglePlot, AllPlots};
 public enum enExportFileType                            { Video, Movie, VIDEO = Video };
 
@@ -558,7 +549,6 @@ public enum DistMarkerInvalidItem                       { None = 0, NoName = 1, 
 
 public enum enPlotPreferencesControlContext             { Sidebar, Options };
 public enum enWaveformPlotStartLocAction                { None, Undo, Align };
-public enum enPlotSavePurpose                           { Export, Report, ImageResults};
 
 public enum PlotActiveAction                            { Click, GotFocus, LostFocus };
 
