@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
-using HierarchyAccess;
+using Hierarchy;
 using ImageAccess;
 using QUAVIREX.Common;
 using LorraRex;
