@@ -2019,7 +2019,7 @@ namespace QUAVIREX.Shared.Controls
             if (Scroll != null && Value == barMaximum)
                 Scroll(this, new ScrollEventArgs(ScrollEventType.Last, Value));
 
-            Point cursor = PointToClient(Cursor.Position);
+            Point cursor = PointToClient(System.Windows.Forms.Cursor.Position);
             // A synthetic move with no button refreshes the hover flags and the tooltip after the
             // thumb moved under a still pointer.
             OnMouseMove(new MouseEventArgs(MouseButtons.None, 0, cursor.X, cursor.Y, 0));
