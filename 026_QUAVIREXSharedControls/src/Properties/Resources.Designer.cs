@@ -2114,7 +2114,7 @@ namespace QUAVIREX.Shared.Controls.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Decrease Hint.
+        ///   Looks up a localized string similar to Decrease.
         /// </summary>
         public static string ID_DecreaseHint {
             get {
@@ -2519,7 +2519,7 @@ namespace QUAVIREX.Shared.Controls.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Increase Hint.
+        ///   Looks up a localized string similar to Increase.
         /// </summary>
         public static string ID_IncreaseHint {
             get {
@@ -3798,7 +3798,7 @@ namespace QUAVIREX.Shared.Controls.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Plot Control Instantiation Warning.
+        ///   Looks up a localized string similar to Instantiation Warning.
         /// </summary>
         public static string PlotControl_InstantiationWarning {
             get {
@@ -3816,7 +3816,7 @@ namespace QUAVIREX.Shared.Controls.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Plot Control No Lines Points Or Fill.
+        ///   Looks up a localized string similar to No Lines Points Or Fill.
         /// </summary>
         public static string PlotControl_NoLinesPointsOrFill {
             get {
@@ -3825,7 +3825,7 @@ namespace QUAVIREX.Shared.Controls.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Plot Control No Points Visible.
+        ///   Looks up a localized string similar to No Points Visible.
         /// </summary>
         public static string PlotControl_NoPointsVisible {
             get {
@@ -3861,7 +3861,7 @@ namespace QUAVIREX.Shared.Controls.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Plot Control XY Default X Axis Label.
+        ///   Looks up a localized string similar to X Axis.
         /// </summary>
         public static string PlotControlXY_DefXAxisLabel {
             get {
@@ -3870,7 +3870,7 @@ namespace QUAVIREX.Shared.Controls.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Plot Control XY Default Y Axis Label.
+        ///   Looks up a localized string similar to Y Axis.
         /// </summary>
         public static string PlotControlXY_DefYAxisLabel {
             get {
@@ -3879,7 +3879,7 @@ namespace QUAVIREX.Shared.Controls.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Plot Control XY Sideband Without Frequency.
+        ///   Looks up a localized string similar to Sideband Without Frequency.
         /// </summary>
         public static string PlotControlXY_SidebandWithoutFrequency {
             get {
@@ -3888,7 +3888,7 @@ namespace QUAVIREX.Shared.Controls.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Plot Control XYY Default YY Axis Label.
+        ///   Looks up a localized string similar to YY Axis.
         /// </summary>
         public static string PlotControlXYY_DefYYAxisLabel {
             get {
@@ -3897,7 +3897,7 @@ namespace QUAVIREX.Shared.Controls.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Plot Control XYZ Default Z Axis Label.
+        ///   Looks up a localized string similar to Z Axis.
         /// </summary>
         public static string PlotControlXYZ_DefZAxisLabel {
             get {
