@@ -130,6 +130,27 @@ namespace QUAVIREX.Shared.Controls {
             if(diff > 180.0) diff = 360.0 - diff;
             return diff;
         }
+        /// <summary>
+        /// Signed difference of angle a2 from the reference angle a1, in -180..180. Example: a
+        /// reference of 170 and an angle of -170 give 20.
+        /// </summary>
+        public static double RelativeAngularDifference(double a1, double a2) {
+            return NormalizeDegrees180(a2 - a1);
+        }
+        /// <summary>
+        /// Phase in degrees (-180..180) of the component of wfrm at frequency (Hz), from a single
+        /// DFT bin over the whole waveform sampled at framerate (samples per second).
+        /// </summary>
+        public static void WaveformPhaseAtFrequency(float[] wfrm, double framerate, double frequency, ref double phase) {
+            double re = 0.0;
+            double im = 0.0;
+            double w = 2.0 * Math.PI * frequency / framerate;
+            for(int i = 0; i < wfrm.Length; i++) {
+                re += wfrm[i] * Math.Cos(w * i);
+                im -= wfrm[i] * Math.Sin(w * i);
+            }
+            phase = RadToDeg(Math.Atan2(im, re));
+        }
         public static float NormalizeDegrees(float a) {
             while(a < 0) a += 360;
             while(a > 360) a -= 360;

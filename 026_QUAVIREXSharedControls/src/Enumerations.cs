@@ -24,6 +24,7 @@ public enum enApplication
     Unknown, 
     // names that callers use: an alias shares its member's value, the others have their own
     DeathStar = 9,
+    PostAcq = 10,
     Modal = ModalAnalysis,
     eModal = ModalAnalysis,
 };

@@ -89,6 +89,21 @@ namespace QUAVIREX.Shared.Controls
             _labelText.Text = text;
         }
 
+        /// <summary>
+        /// Closes the dialog with the given result, from any thread (the calculation's completion
+        /// event is raised on its worker thread).
+        /// </summary>
+        public void CloseWithResult(DialogResult result)
+        {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action(() => CloseWithResult(result)));
+                return;
+            }
+            DialogResult = result;
+            Close();
+        }
+
         private void ShowProgress()
         {
             _progressBar.Value = _progress;
