@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using DevExpress.XtraPdfViewer;
 using QUAVIREX.Shared.Controls.Properties;
-using HierarchyAccess;
 using System.IO;
 
 namespace QUAVIREX.Shared.Controls
