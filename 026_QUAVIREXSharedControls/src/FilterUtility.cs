@@ -30,17 +30,17 @@ namespace QUAVIREX.Shared.Controls
             #region Apply defined filters
             foreach (FilterDefinition filter in listFreqFilters)
             {
-                if (filter.Type == QUAVIREX.Common.enFilterType.HighPass)
+                if (filter.Type == QUAVIREX.Common.enFilterType.LowPass)
                 {
-                    // A HighPass filter clears lines from HighCutoff upward.
+                    // A LowPass filter clears lines from HighCutoff upward.
                     for (int i = (int)Math.Round(filter.HighCutoff / base_frequency); i < linesToInclude.Length; i++)
                     {
                         linesToInclude[i] = false;
                     }
                 }
-                else if (filter.Type == QUAVIREX.Common.enFilterType.LowPass)
+                else if (filter.Type == QUAVIREX.Common.enFilterType.HighPass)
                 {
-                    // A LowPass filter clears lines from 0 through LowCutoff. The upper index is
+                    // A HighPass filter clears lines from 0 through LowCutoff. The upper index is
                     // clamped to the array.
                     int to = (int)Math.Round(filter.LowCutoff / base_frequency);
                     if (to > (linesToInclude.Length - 1))
