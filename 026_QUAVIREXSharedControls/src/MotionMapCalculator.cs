@@ -671,7 +671,7 @@ namespace QUAVIREX.Shared.Controls
                 ? enAmplitudeUnits.AU
                 : enAmplitudeUnits.AC,
                  _appSettingsShared.UnitSystem,
-                _appSettingsShared.UnitModes, bShort);
+                _appSettingsShared.UnitModes, bShort, string.Empty);
         }
         /// <summary>
         /// _mm must be set, or this throws. D amplitudes are halved in place on the array
@@ -714,11 +714,11 @@ namespace QUAVIREX.Shared.Controls
             float[] specOut = SpectrumHelper.ConvertSpecForDisplay(retSpec, DeltaFreq,
                 _appSettingsShared.UnitModes, baseUnits,
                 baseUnits, _appSettingsShared.UnitSystem,
-                false, ref multiplier);
+                false, out multiplier);
 
             string unitStr = SpectrumHelper.SpecAmplUnitString(baseUnits,
                 _appSettingsShared.UnitSystem,
-                _appSettingsShared.UnitModes, true);
+                _appSettingsShared.UnitModes, true, string.Empty);
 
             return specOut;
         }

@@ -24,7 +24,7 @@ namespace QUAVIREX.Shared.Controls
         public SegmentedObject(int id, string name, float distance, Color objectColor, bool isCalculated,
             List<SegmentationResult> predictions, List<PointF> includePoints, List<PointF> excludePoints)
         {
-            ID = id;
+            ID = (uint)id;
             Name = name;
             Distance = distance;
             ObjectColor = objectColor;
@@ -38,7 +38,7 @@ namespace QUAVIREX.Shared.Controls
 
         #region Properties
 
-        public int ID { get; set; }
+        public uint ID { get; set; }
 
         public string Name { get; set; } = "";
 
