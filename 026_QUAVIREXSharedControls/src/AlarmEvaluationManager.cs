@@ -53,7 +53,7 @@ namespace QUAVIREX.Shared.Controls
 
         bool _processing = false;
 
-        public AutoAssetAlarm _autoAssetAlarm = null;
+        public QUAVIREX.AutoAssetAlarm.AutoAssetAlarm _autoAssetAlarm = null;
 
         SegmentedObjectManager _som = null;
 
@@ -304,7 +304,7 @@ namespace QUAVIREX.Shared.Controls
             ushort[] vals;
             _imageFileAccess.ReadImage(0, _recProps, out readTime, out vals, true, out binVals, false, false);
 
-            _autoAssetAlarm = new AutoAssetAlarm(binVals, _recProps, enObjectFindType.None, 0, numFrames);
+            _autoAssetAlarm = new QUAVIREX.AutoAssetAlarm.AutoAssetAlarm(binVals, _recProps, enObjectFindType.None, 0, numFrames);
 
             CalculateAlarmBasis basisDialog = new CalculateAlarmBasis(_logger, true);
             // This blocks until the dialog hides. The .smm and .sfl files are loaded instead of

@@ -747,7 +747,7 @@ namespace QUAVIREX.Shared.Controls
             {
                 _afa = new ArrayFileAccess(_logger);
             }
-            return _afa.WriteByteArray(this.RegionFilename, mask) == (int)FILEACCESS_RETVAL.FA_SUCCESS;
+            return _afa.WriteByteArray(this.RegionFilename, mask) == (int)ERRORS.NO_ERROR;
         }
         public byte[] LoadRegion()
         {
@@ -757,7 +757,7 @@ namespace QUAVIREX.Shared.Controls
             }
 
             byte[] ba = new byte[this.Width * this.Height];
-            if (_afa.ReadByteArray(this.RegionFilename, ba) == (int)FILEACCESS_RETVAL.FA_SUCCESS)
+            if (_afa.ReadByteArray(this.RegionFilename, ba) == (int)ERRORS.NO_ERROR)
             {
                 return ba;
             }

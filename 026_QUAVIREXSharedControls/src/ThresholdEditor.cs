@@ -137,7 +137,7 @@ namespace QUAVIREX.Shared.Controls
             chartControl1.MouseMove += chart_MouseMove;
             chartControl1.MouseUp += chart_MouseUp;
 
-            pictureBoxBrightness.Image = imageProvider.GetImageList(enButtonSize.Medium, false).Images[(int)CICButtonImageStripIndicies.Brightness];
+            pictureBoxBrightness.Image = imageProvider.GetImageList(enButtonSize.Medium, false).Images[(int)enImageIndexMedium.Brightness];
             sliderBrightness = new ColorSlider(false);
             sliderBrightness.Orientation = Orientation.Vertical;
             sliderBrightness.Location = new Point(7, 59);
@@ -202,7 +202,7 @@ namespace QUAVIREX.Shared.Controls
                 // so the number of pixels kept must not exceed that.
                 for (uint i = 0; i < imageBytes.Length; i++)
                 {
-                    if (!i.IsPixelOutsideOverlapRegion(rp))
+                    if (!StereoHelperExt.IsPixelOutsideOverlapRegion(i, rp))
                     {
                         overlapRegion_imageBytes[dest] = imageBytes[i];
                         dest++;

@@ -1,5 +1,6 @@
 namespace QUAVIREX.Shared.Controls.Logic_Control
 {
+    using Hierarchy;
     using QUAVIREX.Common;
     using QUAVIREX.Common.ComplexTriggers;
     using System;
