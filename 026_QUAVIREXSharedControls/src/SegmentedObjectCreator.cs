@@ -902,7 +902,7 @@ namespace QUAVIREX.Shared.Controls
         {
             if (aaa == null) return new List<SegmentationResult>();
 
-            return aaa.FindObjectSegmentations(confThreshold: 0.6f, iouThreshold: 0.2f);
+            return aaa.FindObjectSegmentations(0.6f, 0.2f);
         }
 
         /// <summary>
