@@ -1,0 +1,279 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Hierarchy;
+using ImageAccess;
+using LorraRex;
+using QUAVIREX.AutoAssetAlarm;
+using QUAVIREX.Common;
+using QUAVIREX.Common.ComplexTriggers;
+using QUAVIREX.Segmentation;
+using QUAVIREX.Shared.Controls;
+using QUAVIREX.Shared.Controls.Logic_Control;
+using Xunit;
+
+namespace SharedControls.Tests
+{
+    /// <summary>
+    /// Jobs of 026 S7 (motion maps, alarm limits, logic blocks) and S8 (rotate, trim, export,
+    /// frequency filter, recording information), each on a small recording the test writes
+    /// through ImageFileAccess: 64 x 48 pixels, 100 fps, a 16 x 16 square whose bright edge moves
+    /// one pixel back and forth at 10 Hz, the rest still.
+    /// </summary>
+    public class S78MapTests : IDisposable
+    {
+        private const ushort W = 64, H = 48;
+        private const int N = 64;
+        private static readonly Rectangle Square = new Rectangle(24, 16, 16, 16);
+        private static readonly DateTime T0 = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "s78_" + Guid.NewGuid().ToString("N"));
+        private readonly QUAVIREX_log _log;
+        private readonly AppSettingsShared _settings = new AppSettingsShared();
+
+        public S78MapTests()
+        {
+            Directory.CreateDirectory(_dir);
+            _log = new QUAVIREX_log(Path.Combine(_dir, "log.txt"), false);
+        }
+
+        public void Dispose() { try { Directory.Delete(_dir, true); } catch (IOException) { } }
+
+        private static RecordingProperties Props()
+        {
+            return new RecordingProperties(W, H, 0, 0, 100d, 50d, 0d, 1d, 0d, enImageFormat.EightBit, "", "", "", 0, "test", "", "", "1234",
+                25.0, 2.0, enDistanceUnits.Meters, 0, enLightingType.UNKNOWN, enAcquisitionMode.NORMAL, enAcquisitionType.UNKNOWN,
+                "desc", 60d, 0, enFrameOrientation.NONE, enFrameOrientation.NONE, 100d, enAnalogGain.UNKNOWN,
+                enBinning.UNKNOWN, enAcquisitionDevice.UNKNOWN);
+        }
+
+        /// <summary>Frame i: grey 40, the square 200 with its left edge at x + (1 at 10 Hz).</summary>
+        private static byte[] Frame(int i)
+        {
+            var b = Enumerable.Repeat((byte)40, W * H).ToArray();
+            int shift = Math.Sin(2 * Math.PI * 10 * i / 100.0) >= 0 ? 1 : 0;
+            for (int y = Square.Top; y < Square.Bottom; y++)
+                for (int x = Square.Left + shift; x < Square.Right; x++)
+                    b[y * W + x] = 200;
+            return b;
+        }
+
+        private string WriteRecording(string name)
+        {
+            string path = Path.Combine(_dir, name + ".quavirex");
+            var ifa = new ImageFileAccess();
+            Assert.True(ifa.InitializeImageFile(path, Props()));
+            for (uint i = 0; i < N; i++)
+                Assert.Equal(0, ifa.AddImage(new QUAVIREX_Image(Frame((int)i), i, T0.AddMilliseconds(10 * i)), false));
+            ifa.UpdateAndCloseImageFile(N);
+            return path;
+        }
+
+        private static ImageFileAccess Open(string path, out RecordingProperties rp)
+        {
+            var ifa = new ImageFileAccess();
+            Assert.Equal(0, ifa.OpenImageFile(path, out rp));
+            return ifa;
+        }
+
+        private static byte[] ReadFrame(ImageFileAccess ifa, RecordingProperties rp, uint i)
+        {
+            Assert.Equal(0, ifa.ReadRawImage(i, rp, out DateTime when, out byte[] bytes));
+            return bytes;
+        }
+
+        /// <summary>The square as the segmented object of a prediction mask.</summary>
+        private static SegmentedObject SquareObject()
+        {
+            var mask = new Bitmap(W, H, PixelFormat.Format8bppIndexed);
+            var data = mask.LockBits(new Rectangle(0, 0, W, H), ImageLockMode.WriteOnly, mask.PixelFormat);
+            var bytes = new byte[data.Stride * H];
+            for (int y = Square.Top; y < Square.Bottom; y++)
+                for (int x = Square.Left; x < Square.Right; x++)
+                    bytes[y * data.Stride + x] = 255;
+            System.Runtime.InteropServices.Marshal.Copy(bytes, 0, data.Scan0, bytes.Length);
+            mask.UnlockBits(data);
+            var prediction = new SegmentationResult("motor", 0, 1f, Square, mask);
+            return new SegmentedObject(0, "motor", 0f, Color.Blue, true, new List<SegmentationResult> { prediction }, new List<PointF>(), new List<PointF>())
+            { AssetType = enAssetType.Motor, AssetSpeed = 600 };
+        }
+
+        [Fact]
+        public void MotionMapColoursTheVibratingRegionAndThePaletteSliderRescalesIt()
+        {
+            string path = WriteRecording("map");
+            var ifa = Open(path, out RecordingProperties rp);
+            var mmc = MotionMapCalculator.Instance;
+            mmc.Initialize(_log, _settings);
+            Assert.True(mmc.InitializeCalcs(null, path, ifa, rp));
+
+            Bitmap map = mmc.BuildOverlay();
+            Assert.NotNull(map);
+            Color inside = map.GetPixel(Square.Left + 1, Square.Top + 8);
+            Color outside = map.GetPixel(4, 4);
+            Assert.True(inside.A > outside.A, $"square {inside} not coloured above the still background {outside}");
+
+            mmc.ResetBarBitmaps();
+            Color low = mmc.GetHorizontalBarBitmap(new PaletteSlider(0, 30)).GetPixel(50, 2);
+            mmc.ResetBarBitmaps();
+            Color high = mmc.GetHorizontalBarBitmap(new PaletteSlider(60, 100)).GetPixel(50, 2);
+            Assert.NotEqual(low, high);
+            MotionMapCalculator.Release();
+        }
+
+        [Fact]
+        public void AlarmLimitFromTheEditorFiresAboveTheObjectsMotionOnlyWhenPassed()
+        {
+            string path = WriteRecording("alarm");
+            var ifa = Open(path, out RecordingProperties rp);
+            var prefs = new MotionMapPrefs(_log, enMotMapSpecType.Peak, enMotMapSpecType.Peak, enAmplitudeUnits.Displacement, enAlarmEvalParamType.WaveformPeak);
+            Color Evaluate(double limit)
+            {
+                var source = SquareObject();
+                source.AlarmLimits_WfrmDisp = new SegmentedObjectAlarmLimits(limit, limit * 2);
+                var target = SquareObject();
+                var editor = new AlarmLimitEditor(_settings);
+                editor.SetContext(source);
+                editor.UpdateObject(target);          // the limit as the editor writes it
+                SegmentedObjectManager.Instance.SegmentedObjects.Clear();
+                SegmentedObjectManager.Instance.SegmentedObjects.Add(target);
+
+                var aem = AlarmEvaluationManager.Instance;
+                aem.Initialize(_log, _settings);
+                aem.SetRecording(ifa, rp);
+                Assert.True(aem.CalculateBasis());
+                Color c = aem.FormMap(QUAVIREX.Shared.Controls.enMapType.RawMap, prefs).GetPixel(Square.Left + 8, Square.Top + 8);
+                AlarmEvaluationManager.Release();
+                return c;
+            }
+
+            Color passed = Evaluate(1e-9);   // far below the square's motion
+            Color quiet = Evaluate(1e3);     // far above it
+            Assert.NotEqual(quiet, passed);
+        }
+
+        [Fact]
+        public void LogicRulesNestAndCollapseAsTheLibraryBuildsThem()
+        {
+            var sensor = new ExternalSensor("probe", "", 1, Guid.NewGuid(), null, 0, "sn", "mf", enSensorType.External);
+            var meas = new LogicMeasurement(sensor, new Measurement(Guid.NewGuid(), "Vel", QUAVIREX.Common.enCalculationType.Spectrum, 5, 500, "mm/s"));
+            var lc = new LogicContainer();
+            lc.AddToExistingBlock(lc.ContainerLogicBlock, meas, enSimpleTriggerMathOperator.GreaterThan, 1);
+            LogicBlock first = lc.ContainerLogicBlock;
+            lc.OutermostAdd(meas, enSimpleTriggerMathOperator.LessThan, 9);
+
+            // And[ And[a > 1], b < 9 ]
+            var root = lc.ContainerLogicBlock.GetListEntities();
+            Assert.Same(first, root[0]);
+            Assert.Equal(9, ((LogicElement)root[1]).TriggerValue);
+            Assert.Equal(enComplexTriggerLogicOperator.And, lc.ContainerLogicBlock.LogicOperator);
+
+            // removing the first group leaves b < 9 as the root's only rule
+            lc.RemoveLogicBlock(first);
+            Assert.Single(lc.ContainerLogicBlock.GetListEntities());
+            Assert.Equal(enSimpleTriggerMathOperator.LessThan, ((LogicElement)lc.ContainerLogicBlock.GetListEntities()[0]).MathOperator);
+        }
+
+        [Fact]
+        public void RotateAndTrimWriteNewRecordingsTurnedAndCut()
+        {
+            string path = WriteRecording("rt");
+            var ifa = Open(path, out RecordingProperties rp);
+
+            string trimmed = Path.Combine(_dir, "trim.quavirex");
+            Assert.Equal(enResult.Success, new TrimRecordingProcessing(_log).PerformTrim(rp, ifa, trimmed, 10, 19, out string xml));
+            var tIfa = Open(trimmed, out RecordingProperties trp);
+            Assert.Equal(10u, trp.TotalNumImages);
+            Assert.Equal(Frame(10), ReadFrame(tIfa, trp, 0));
+            tIfa.CloseImageFile();
+
+            string rotated = Path.Combine(_dir, "rot.quavirex");
+            File.Copy(path, rotated);
+            foreach (string div in Directory.GetFiles(Path.Combine(_dir, "rt")))
+            {
+                Directory.CreateDirectory(Path.Combine(_dir, "rot"));
+                File.Copy(div, Path.Combine(_dir, "rot", Path.GetFileName(div).Replace("rt_", "rot_")));
+            }
+            var rIfa = Open(rotated, out RecordingProperties rrp);
+            rrp.FrameOrientationApplied = enFrameOrientation.Rotate90;
+            Assert.True(new RotateRecordingInPlace(_log).PerformRotate(rrp, rIfa));
+            rIfa.CloseImageFile();
+            rIfa = Open(rotated, out rrp);
+            Assert.Equal(H, rrp.Width);
+            Assert.Equal(W, rrp.Height);
+            byte[] src = Frame(0), turned = ReadFrame(rIfa, rrp, 0);
+            // clockwise: source (x, y) lands at (H - 1 - y, x)
+            Assert.Equal(src[Square.Top * W + Square.Left + 4], turned[(Square.Left + 4) * H + (H - 1 - Square.Top)]);
+        }
+
+        [Fact]
+        public void ExportWritesAnMp4AndAGifWhoseFramesAreTheRecordings()
+        {
+            string path = WriteRecording("exp");
+            var ifa = Open(path, out RecordingProperties rp);
+            string gifFile = Path.Combine(_dir, "exp.gif"), mp4File = Path.Combine(_dir, "exp.mp4");
+            var gif = new GifExport(_log);
+            var mp4 = new MP4_Storage();
+            Assert.Equal(0, gif.InitializeExport(gifFile, 25, 8, enExportVideoBitrate.High, enExportVideoSize.Vga360, 1.0));
+            Assert.Equal(0, mp4.InitializeExport(mp4File, 640, 360, 25, 1500000, false));
+            for (uint i = 0; i < 8; i++)
+            {
+                // the recording's frame, grey to BGRA, in the top-left corner of the export frame
+                byte[] grey = ReadFrame(ifa, rp, i), bgra = new byte[640 * 360 * 4];
+                for (int y = 0; y < H; y++)
+                    for (int x = 0; x < W; x++)
+                        for (int c = 0; c < 3; c++)
+                            bgra[(y * 640 + x) * 4 + c] = grey[y * W + x];
+                Assert.Equal(0, gif.AddFrame(bgra));
+                Assert.Equal(0, mp4.AddFrame(bgra));
+            }
+            gif.FinalizeExport();
+            mp4.FinalizeExport();
+
+            Assert.True(new FileInfo(mp4File).Length > 0);
+            using (var img = Image.FromFile(gifFile))
+            {
+                var dim = new FrameDimension(img.FrameDimensionsList[0]);
+                Assert.Equal(8, img.GetFrameCount(dim));
+                img.SelectActiveFrame(dim, 3);
+                var bmp = new Bitmap(img);
+                byte[] expected = Frame(3);
+                foreach (var p in new[] { new Point(2, 2), new Point(Square.Left + 8, Square.Top + 8) })
+                    Assert.InRange((int)bmp.GetPixel(p.X, p.Y).R, expected[p.Y * W + p.X] - 12, expected[p.Y * W + p.X] + 12);
+            }
+        }
+
+        [Fact]
+        public void FrequencyFilterKeepsTheChosenBand()
+        {
+            var rp = Props();                       // 100 fps; 200 samples: 0.5 Hz per line
+            var filters = new List<FilterDefinition> { new FilterDefinition(enFilterType.LowPass, 0f, 20f) };
+            Assert.True(FilterUtility.CalculateLinesToInclude(rp, filters, 200, out bool[] lines));
+            Assert.True(lines[20]);                 // 10 Hz kept by a 20 Hz low pass
+            Assert.False(lines[60]);                // 30 Hz removed
+
+            filters = new List<FilterDefinition> { new FilterDefinition(enFilterType.HighPass, 20f, 0f) };
+            Assert.True(FilterUtility.CalculateLinesToInclude(rp, filters, 200, out lines));
+            Assert.False(lines[20]);
+            Assert.True(lines[60]);
+        }
+
+        [Fact]
+        public void RecordingInformationShowsTheHeadersValues()
+        {
+            string path = WriteRecording("info");
+            var ifa = Open(path, out RecordingProperties rp);
+            using (var dlg = new RecordingInfoDlg(enApplication.MotionAmplification, path, rp, ifa, T0, new ImageProvider(), _log,
+                       0, enFreqUnits.Hz, enUnitSystem.Metric, null, null, false))
+            {
+                dlg.Show();
+                Assert.Equal(rp.ImageSizeString, dlg.Controls.Find("labelImageSize", true).Single().Text);
+                Assert.Equal("desc", dlg.Controls.Find("textDesc", true).Single().Text);
+                dlg.Close();
+            }
+        }
+    }
+}
