@@ -18,11 +18,13 @@ namespace QUAVIREX.Shared.Controls {
 		private AppSettingsShared	_appSettingsShared;
 		private List<UserLensInfo>	_userLensList;
 		private List<float>			_allowedFocalLengths;
+		private List<LensInfo>		_lensList;
 
 		public LensSet(LensSetType setType, AppSettingsShared appSettingsShared) {
 			SetType				= setType;
 			_appSettingsShared	= appSettingsShared;
 			_userLensList		= ParseBlob(appSettingsShared?.UserLensListsBlob);
+			BuildLensList();
 		}
 
 		public LensSetType	SetType				{ get; private set; }
@@ -36,6 +38,7 @@ namespace QUAVIREX.Shared.Controls {
 			get { return _userLensList; }
 			set {
 				_userLensList = value;
+				BuildLensList();
 				if (_appSettingsShared != null) {
 					_appSettingsShared.UserLensListsBlob = string.Join("|", _userLensList.Select(l =>
 						((int)l.SetType).ToString() + "," + l.FocalLength.ToString(CultureInfo.InvariantCulture) + "," + (l.BandColor.HasValue ? l.BandColor.Value.ToArgb().ToString() : "")));
@@ -45,25 +48,22 @@ namespace QUAVIREX.Shared.Controls {
 		}
 
 		/// <summary>
-		/// The set's Quavirex and user lenses, sorted by focal length, only the allowed ones when limited.
+		/// The set's Quavirex and user lenses, sorted by focal length, only the allowed ones when
+		/// limited. The same LensInfo objects are returned until the list changes, so that a combo
+		/// filled from it can select LensForFocalLength's result.
 		/// </summary>
 		public List<LensInfo> LensList {
-			get {
-				List<LensInfo>	list = QUAVIREX_FOCAL_LENGTHS.Select(f => new LensInfo(SetType, f, null)).ToList();
-				list.AddRange(_userLensList.Where(l => l.SetType == SetType));
-				if (_allowedFocalLengths != null) {
-					list = list.Where(l => _allowedFocalLengths.Contains(l.FocalLength)).ToList();
-				}
-				return list.OrderBy(l => l.FocalLength).ToList();
-			}
+			get { return _lensList; }
 		}
 
 		public void LimitFocalLengths(List<float> allowedFocalLengths) {
 			_allowedFocalLengths = allowedFocalLengths;
+			BuildLensList();
 		}
 
 		public void AllowAllFocalLengths() {
 			_allowedFocalLengths = null;
+			BuildLensList();
 		}
 
 		/// <summary>
@@ -71,6 +71,15 @@ namespace QUAVIREX.Shared.Controls {
 		/// </summary>
 		public LensInfo LensForFocalLength(float focalLength) {
 			return LensList.OrderBy(l => Math.Abs(l.FocalLength - focalLength)).FirstOrDefault();
+		}
+
+		private void BuildLensList() {
+			List<LensInfo>	list = QUAVIREX_FOCAL_LENGTHS.Select(f => new LensInfo(SetType, f, null)).ToList();
+			list.AddRange(_userLensList.Where(l => l.SetType == SetType));
+			if (_allowedFocalLengths != null) {
+				list = list.Where(l => _allowedFocalLengths.Contains(l.FocalLength)).ToList();
+			}
+			_lensList = list.OrderBy(l => l.FocalLength).ToList();
 		}
 
 		private static List<UserLensInfo> ParseBlob(string blob) {
