@@ -134,6 +134,7 @@ namespace SharedControls.Tests
             {
                 var source = SquareObject();
                 source.AlarmLimits_WfrmDisp = new SegmentedObjectAlarmLimits(limit, limit * 2);
+                source.AlarmLimits_WfrmVel = new SegmentedObjectAlarmLimits(limit, limit * 2);
                 var target = SquareObject();
                 var editor = new AlarmLimitEditor(_settings);
                 editor.SetContext(source);
