@@ -191,23 +191,20 @@ namespace SharedControls.Tests
             Assert.Equal(Frame(10), ReadFrame(tIfa, trp, 0));
             tIfa.CloseImageFile();
 
-            string rotated = Path.Combine(_dir, "rot.quavirex");
-            File.Copy(path, rotated);
-            foreach (string div in Directory.GetFiles(Path.Combine(_dir, "rt")))
-            {
-                Directory.CreateDirectory(Path.Combine(_dir, "rot"));
-                File.Copy(div, Path.Combine(_dir, "rot", Path.GetFileName(div).Replace("rt_", "rot_")));
-            }
+            string rotated = WriteRecording("rot");     // rotated in place
             var rIfa = Open(rotated, out RecordingProperties rrp);
-            rrp.FrameOrientationApplied = enFrameOrientation.Rotate90;
+            rrp.FrameOrientationRequested = enFrameOrientation.Rotate_90;
             Assert.True(new RotateRecordingInPlace(_log).PerformRotate(rrp, rIfa));
             rIfa.CloseImageFile();
             rIfa = Open(rotated, out rrp);
             Assert.Equal(H, rrp.Width);
             Assert.Equal(W, rrp.Height);
-            byte[] src = Frame(0), turned = ReadFrame(rIfa, rrp, 0);
-            // clockwise: source (x, y) lands at (H - 1 - y, x)
-            Assert.Equal(src[Square.Top * W + Square.Left + 4], turned[(Square.Left + 4) * H + (H - 1 - Square.Top)]);
+            // a quarter turn clockwise: source (x, y) lands at (H - 1 - y, x) of the H-wide frame
+            byte[] src = Frame(0), expected = new byte[src.Length];
+            for (int y = 0; y < H; y++)
+                for (int x = 0; x < W; x++)
+                    expected[x * H + (H - 1 - y)] = src[y * W + x];
+            Assert.Equal(expected, ReadFrame(rIfa, rrp, 0));
         }
 
         [Fact]
