@@ -340,6 +340,8 @@ namespace Hierarchy
 
         public string Units { get; }
 
+        public ROIOrientation Orientation { get; set; }
+
         #endregion Public Properties
     }
 }

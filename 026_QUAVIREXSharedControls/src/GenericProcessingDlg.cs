@@ -24,6 +24,10 @@ namespace QUAVIREX.Shared.Controls
         {
         }
 
+        public GenericProcessingDlg(string title, CancelRequestDelegate crd) : this(title, null, crd, 1, true)
+        {
+        }
+
         public GenericProcessingDlg(string title, string text, CancelRequestDelegate crd, int progressStep, bool closeOnComplete)
         {
             _crd = crd;

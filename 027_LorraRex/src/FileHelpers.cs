@@ -105,7 +105,7 @@ namespace LorraRex
         /// gives "scan_filtered.csv", "scan_filtered.csv" gives "scan_filtered_01.csv", and
         /// "scan_filtered_02.csv" gives "scan_filtered_03.csv".
         /// </summary>
-        public static string BuildIncrementedFilename(string originalPath, string modifier, List<string> listExcludedNames)
+        public static string BuildIncrementedFilename(string originalPath, string modifier, List<string> listExcludedNames = null)
         {
             string extension = Path.GetExtension(originalPath);
 
