@@ -11,7 +11,6 @@ using QUAVIREX.Common;
 using Emgu.CV;
 using Emgu.CV.Structure;
 using ImageAccess;
-using Series = ImageAccess.Series;
 
 namespace QUAVIREX.Shared.Controls {
     /// <summary>

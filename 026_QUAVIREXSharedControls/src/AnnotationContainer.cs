@@ -1,9 +1,8 @@
 using QUAVIREX.AutoAssetAlarm;
-using QUAVIREX.RsaAnalysisTools;
 using DevExpress.Utils;
 using DevExpress.Utils.Menu;
 using DevExpress.XtraEditors;
-using WinTouch;
+using Alteridem.WinTouch;
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -14,7 +13,7 @@ using Emgu.CV;
 using Emgu.CV.Structure;
 using System.Drawing.Imaging;
 using LorraRex;
-using HierarchyCommon;
+using Hierarchy;
 using QUAVIREX.Shared.Controls.Properties;
 using System.Windows.Forms;
 using QUAVIREX.Common;
@@ -191,61 +190,46 @@ namespace QUAVIREX.Shared.Controls
         //****************************************************
         #region define events that Parent or other clients can subscribe
         // Alert clients that some/all annotations have changed.
-        public delegate void AnnotationsChangedHandler(AnnotationContainer sender);
+        // The delegate types of these events are declared in AnnotationContainer.10.cs (the signatures the raisers and 004/018 handlers use).
         public event AnnotationsChangedHandler AnnotationsChanged = null;
         // Alert clients that the current set of annotations (or ROIs?) have changed
-        public delegate void AnnotationPastedHandler(AnnotationContainer sender);
         public event AnnotationPastedHandler AnnotationPasted = null;
 
         // Alert clients that the active annotation has changed.
-        public delegate void ActiveAnnotationChangedHandler(AnnotationContainer sender, Annotation re);
         public event ActiveAnnotationChangedHandler ActiveAnnotationChanged = null;
         public event ActiveAnnotationChangedHandler ActiveAnnotationUpdateRequest = null;
         // Alert clients that the edit state for the annotation has changed
-        public delegate void AnnotationsEditChangedHandler(AnnotationContainer sender, bool editActive);
         public event AnnotationsEditChangedHandler AnnotationsEditChanged = null;
         // Alert clients that image and thereby annotation placement has changed
-        public delegate void ImageOrFixAspectChangedHandler(AnnotationContainer sender, ImageAnnotation annot);
         public event ImageOrFixAspectChangedHandler ImageOrFixAspectChanged = null;
 
-		public delegate void FrameIndexUpdateHandler(AnnotationContainer sender, uint fi);
         public event FrameIndexUpdateHandler FrameIndexUpdate = null;
 
         // Alert clients that the current set of regions (or ROIs?) have changed
-        public delegate void RegionChangedHandler(AnnotationContainer sender, enRegionSetType rst);
         public event RegionChangedHandler RegionChanged = null;
 
         // Alert clients that the current set of regions (or ROIs?) have changed
-        public delegate void RegionActiveSegmentChangedHandler(AnnotationContainer sender, enRegionSetType rst, ref int segKeyChange);
         public event RegionActiveSegmentChangedHandler RegionActiveSegmentChanged = null;
 
         // Alert clients that the edit state for an annotation or 'region' region has changed
-        public delegate void RegionEditChangedHandler(AnnotationContainer sender, bool editActive, enRegionSetType rt, string regName);
         public event RegionEditChangedHandler RegionEditChanged = null;
 
         // Alert clients that distance units have been changed
-        public delegate void DistanceUnitsChangedHandler(AnnotationContainer sender, double newDef, enDistanceUnits newUnits);
         public event DistanceUnitsChangedHandler DistanceUnitsChanged = null;
 
         // Alert clients that default distance (or type) has been changed
-        public delegate void DefaultDistanceChangedHandler(AnnotationContainer sender, double newDef, bool isCalculated, enDistanceUnits newUnits);
         public event DefaultDistanceChangedHandler DefaultDistanceChanged = null;
 
         // Alert clients that a distance marker has been added
-        public delegate void DistMarkerAddedHandler(AnnotationContainer sender, DistanceMarkerAnnot dma);
         public event DistMarkerAddedHandler DistMarkerAdded = null;
         // Alert clients that the current set of distance markers have changed
-        public delegate void DistMarkersChangedHandler(AnnotationContainer sender);
         public event DistMarkersChangedHandler DistMarkersChanged = null;
         // Alert clients that active distance marker has changed
-        public delegate void ActiveDistMarkerChangedHandler(AnnotationContainer sender, DistanceMarkerAnnot dma);
         public event ActiveDistMarkerChangedHandler ActiveDistMarkerChanged = null;
         // Alert clients that the edit state for the current distance marker has changed
-        public delegate void DistMarkersEditChangedHandler(AnnotationContainer sender, bool editActive);
         public event DistMarkersEditChangedHandler DistMarkersEditChanged = null;
 
         // Alert clients that the state of the ROI has changed, for example a move or resize.
-        public delegate void RoiChangedHandler(AnnotationContainer sender, Roi roi);
         public event RoiChangedHandler RoiVolatileChanged = null;
         public event RoiChangedHandler RoiCalcStateChanged = null;
         public event RoiChangedHandler RoiColorChanged = null;
@@ -254,27 +238,22 @@ namespace QUAVIREX.Shared.Controls
         public event RoiChangedHandler RoiRemoved = null;
 
 		// Alert clients that something has changed about the current ROI (timely refresh)
-		public delegate void RoiDataRescaledHandler(AnnotationContainer sender);
 		public event RoiDataRescaledHandler RoiDataRescaled = null;
 
         // Alert clients to refresh ROI auto calculations - this is allowed with hierachy graph and timeline updates.
-        public delegate void RoiRefreshHandler(AnnotationContainer sender);
         public event RoiRefreshHandler RoiRefresh = null;
         public event RoiRefreshHandler SecondaryRoiRefresh = null;
 
         //Alert clients that the ROI Array has been replaced, so plots should update
-        public delegate void RoiArrayAddedHandler(AnnotationContainer sender);
 		public event RoiArrayAddedHandler RoiArrayAdded = null;
 
         //Alert clients that the ability to add ROIs has changed able to addregardless of Roi mode
-        public delegate void RoiAddAllowedChangedHandler(AnnotationContainer sender, bool addAllowed);
         public event RoiAddAllowedChangedHandler RoiAddAllowedChanged = null;
 
         // Alert clients that the relationship between the image and window has changed (zoom, scroll, pan, resize...)
         public event DisplayCoordinatesChangedHandler DisplayCoordinatesChanged = null;
 
         // Alert clients that the motion vectors changed
-        public delegate void MotionVectorPrefsChangedHandler(AnnotationContainer sender);
         public event MotionVectorPrefsChangedHandler MotionVectorPrefsChanged = null;
 
 
@@ -373,8 +352,6 @@ namespace QUAVIREX.Shared.Controls
 
 
         // Alert clients that a new stereo image pair is available.
-        public delegate void StereoImageUpdateHandler(AnnotationContainer sender, Image<Gray, byte> imgl, Image<Gray, byte> imgr,
-            Image<Gray, byte> imgTh, float zoomFact, float? stOff);
         public event StereoImageUpdateHandler StereoImageUpdate = null;
 
 

@@ -8,7 +8,6 @@ using Emgu.CV.CvEnum;
 using QUAVIREX.Common;
 using QUAVIREX.Common.UI;
 using QUAVIREX.Shared.Controls.ROIs;
-using QUAVIREX.Shared.Controls.ROIs.ShapeFinders;
 using DevExpress.XtraEditors;
 using DevExpress.Utils;
 using DevExpress.XtraEditors.DXErrorProvider;

@@ -8,7 +8,7 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraCharts;
 
 using System.Diagnostics;
-using HierarchyAccess;
+using Hierarchy;
 using DevExpress.XtraEditors.Mask;
 
 using Emgu.CV;
@@ -28,7 +28,6 @@ using System.Security;
 using System.Windows;
 using QUAVIREX.Common.Graphics;
 using DevExpress.Skins;
-using static QUAVIREX.AutoAssetAlarm.AssetAlarm;
 
 namespace QUAVIREX.Shared.Controls {
      public partial class ImageControl : System.Windows.Forms.UserControl {

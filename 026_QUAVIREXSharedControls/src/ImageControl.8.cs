@@ -12,10 +12,9 @@ using QUAVIREX.Common;
 using QUAVIREX.Common.UI;
 using QUAVIREX.Shared.Controls.Properties;
 using QUAVIREX.Segmentation;
-using HA = QUAVIREX.Hierarchy;
-using WT = QUAVIREX.Win.Touch;
-using static QUAVIREX.AutoAssetAlarm.IDFilters;
-using IA = QUAVIREX.ImageAccess;
+using HA = Hierarchy;
+using WT = Alteridem.WinTouch;
+using IA = ImageAccess;
 
 namespace QUAVIREX.Shared.Controls
 {

@@ -4,7 +4,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using QUAVIREX.Calculations;
 using QUAVIREX.Common;
-using IA = QUAVIREX.ImageAccess;
+using IA = ImageAccess;
 
 namespace QUAVIREX.Shared.Controls
 {

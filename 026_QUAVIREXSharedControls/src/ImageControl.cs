@@ -3,10 +3,9 @@ using System.Windows.Forms;
 using System.Drawing;
 
 using QUAVIREX.Common;
-using QUAVIREX.Annotation;
 using QUAVIREX.Calculations;
 using LorraRex;
-using HierarchyAccess;
+using Hierarchy;
 using System.Reflection.Emit;
 using DevExpress.XtraBars;
 using DevExpress.XtraPrinting;
@@ -17,119 +16,86 @@ namespace QUAVIREX.Shared.Controls
 {
 	public partial class ImageControl : System.Windows.Forms.UserControl
 	{
-        public delegate void AmplifyRegionChangedHandler ( object sender, AmplifyRegionChangedEventArgs e );
-		public delegate void RegionChangedHandler( object sender, RegionChangedEventArgs e );
+        // The delegate types of these events are declared in ImageControl.9.cs (the signatures the raisers and 004/018 handlers use).
 		public event RegionChangedHandler AmplifyRegionChanged;
 		public event RegionChangedHandler MappingRegionChanged;
 		public event RegionChangedHandler MappingRegionUncalChanged;
 
-		public delegate void RegionCreatorClosedHandler( object sender, RegionCreatorClosedEventArgs e );
 		public event RegionCreatorClosedHandler RegionCreatorClosed;
 
-		public delegate void DistancesEditChangedHandler( object sender, DistanceChangedEventArgs e );
 		public event DistancesEditChangedHandler DistancesEditChanged;
 
-		public delegate void DistanceMarkerDragActionHandler( object sender, DistanceChangedEventArgs e );
 		public event DistanceMarkerDragActionHandler DistanceMarkerDragAction;
 
-		public delegate void ObjectsChangedHandler ( object sender, ObjectChangedEventArgs e );
 		public event ObjectsChangedHandler ObjectsChanged;
 
-		public delegate void ThresholdChangedHandler( object sender, ThresholdChangedEventArgs e );
 		public event ThresholdChangedHandler ThresholdChanged;
 
-		public delegate void GetThresholdImageHandler( object sender, GetThresholdImageEventArgs e );
 		public event GetThresholdImageHandler NeedThresholdImage;
 
-		public delegate void EditActiveChangedHandler ( object sender, EventArgs e );
 		public event EditActiveChangedHandler EditActiveChanged;
 
-		public delegate void CreateActiveChangedHandler ( object sender, EventArgs e );
 		public event CreateActiveChangedHandler CreateActiveChanged;
 
-		public delegate void LowLightActiveChangedHandler (object sender, LowLightActiveChangedEventArgs e);
 		public event LowLightActiveChangedHandler LowLightActiveChanged;
 
-		public delegate void LowLightPercentageChangedHandler ( object sender, LowLightPercentageChangedEventArgs e ) ;
 		public event LowLightPercentageChangedHandler LowLightPercentageChanged;
 
-		public delegate void SaturationActiveChangedHandler ( object sender, EventArgs e ) ;
 		public event SaturationActiveChangedHandler SaturationActiveChanged;
 
-		public delegate void LiveMAActiveChangedHandler ( object sender, EventArgs e ) ;
 		public event LiveMAActiveChangedHandler LiveMAActiveChanged;
 
-		public delegate void TransAmplActiveChangedHandler (object sender, TransientAmplificationActiveChangedEventArgs e ) ;
 		public event TransAmplActiveChangedHandler TransAmplActiveChanged;
 
-		public delegate void TransAmplSpanChangedHandler ( object sender, TransientAmplificationActiveChangedEventArgs e ) ;
 		/// <summary>
 		/// Transient and live amplification span changes share one delegate and argument type. A
 		/// handler can tell them apart only by which event it is attached to.
 		/// </summary>
 		public event TransAmplSpanChangedHandler TransAmplSpanChanged, LiveAmplSpanChanged;
 
-		public delegate void RoiChangedHandler ( object sender, RoiDataRescaledEventArgs e ) ;
 		public event RoiChangedHandler RoiDataRescaled;
 
-		public delegate void RoiHiddenChangedHandler ( object sender, EventArgs e );
 		public event RoiHiddenChangedHandler RoiHiddenChanged;
 
-		public delegate void MotionMapPrefsChangedHandler ( object sender, MotionMapPrefChangedEventArgs e ) ;
 		public event MotionMapPrefsChangedHandler MotionMapPrefsChanged;
 
-		public delegate void MotionMapPrefsChangedHandler_Uncal ( object sender, MotionMapPrefChangedEventArgs_Uncal e );
 		public event MotionMapPrefsChangedHandler_Uncal MotionMapPrefsChanged_Uncal;
 
-		public delegate void AcqRoisActiveChangedHandler ( object sender, AcqRoiActiveChangedEventArgs e ) ;
 		public event AcqRoisActiveChangedHandler AcqRoisActiveChanged;
 
-		public delegate void MeasLocsActiveChangedHandler ( object sender, MeasLocsActiveChangedEventArgs e );
 		public event MeasLocsActiveChangedHandler MeasLocsActiveChanged;
 
-		public delegate void AnnotationPastedHandler ( object sender, AnnotationPastedEventArgs e );
 		public event AnnotationPastedHandler AnnotationPasted;
 
 		/// <summary>
 		/// The request events return bool so a handler can report whether the request was accepted.
 		/// With more than one subscriber, a plain invocation yields only the last handler's result.
 		/// </summary>
-		public delegate bool TrimRequestHandler ( object sender, TrimRequestEventArgs e );
 		public event TrimRequestHandler TrimRequest;
 
-		public delegate bool RotateRequestHandler ( object sender, RotateRequestEventArgs e );
 		public event RotateRequestHandler RotateRequest;
 
-		public delegate bool CropRequestHandler ( object sender, CropRequestEventArgs e );
 		public event CropRequestHandler CropRequest;
 
-		public delegate bool StabilizeRequestHandler ( object sender, StabilizeRequestEventArgs e );
 		public event StabilizeRequestHandler StabilizeRequest;
 
-		public delegate bool FilterRequestHandler ( object sender, FilterRequestEventArgs e );
 		public event FilterRequestHandler FilterRequest;
 
-		public delegate void FilterWizardRequestHandler ( object sender, FilterWizardRequestEventArgs e );
 		public event FilterWizardRequestHandler FilterWizardRequest;
 
-        public delegate void AlignmentOverlayChangedHandler ( object sender, AlignmentOverlayChangedEventArgs e );
         public event AlignmentOverlayChangedHandler AlignmentOverlayChanged;
 
-        public delegate void AlignmentOverlayOpacityChangedHandler ( object sender, AlignmentOverlayOpacityChangedEventArgs e );
         public event AlignmentOverlayOpacityChangedHandler AlignmentOverlayOpacityChanged;
 
-        public delegate void FrameGeometryChangeHandler ( object sender, FrameGeometryChangedEventArgs e );
         public event FrameGeometryChangeHandler FrameGeometryChange;
 
         /// <summary>
         /// These events carry no sender or arguments. Subscribers get only the notification that
         /// the request happened.
         /// </summary>
-        public delegate void SimpleDelegate ();
         public event SimpleDelegate AccAccelRequest;
         public event SimpleDelegate QuickGifRequest;
 
-        public delegate void NoiseReductionChangedHandler ( object sender, NoiseReductionChangedEventArgs e );
         public event NoiseReductionChangedHandler NoiseReductionChanged;
 
         private System.Windows.Forms.Panel panelRecordPlayback;
@@ -590,6 +556,7 @@ namespace QUAVIREX.Shared.Controls
 		#region Initialization
 		#endregion
 
+#if IMAGECONTROL_OLD_DESIGNER // stale copy: Dispose/InitializeComponent are built from ImageControl.9.cs (this one hooks the missing panelImageControls_Resize)
 		#region Overridden Methods
 		/// <summary>
 		/// Managed members are released only when disposing is true. On the finalizer path they are
@@ -677,5 +644,6 @@ namespace QUAVIREX.Shared.Controls
 
 		}
 		#endregion
+#endif
     }
 }

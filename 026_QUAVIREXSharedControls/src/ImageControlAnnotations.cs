@@ -1,11 +1,10 @@
 using System;
 using System.Windows.Forms;
 using QUAVIREX.Common;
-using static QUAVIREX.Win.Touch.GestureListener;
-using IA = QUAVIREX.ImageAccess;
-using HA = QUAVIREX.Hierarchy;
+using System.Drawing;
+using IA = ImageAccess;
+using HA = Hierarchy;
 using QUAVIREX.AutoAssetAlarm;
-using static QUAVIREX.AutoAssetAlarm.IDFilters;
 
 namespace QUAVIREX.Shared.Controls
 {

@@ -1,14 +1,12 @@
 using System;
 using System.Windows.Forms;
 using QUAVIREX.Common;
-using static QUAVIREX.Win.Touch.GestureListener;
-using IA = QUAVIREX.ImageAccess;
-using HA = QUAVIREX.Hierarchy;
+using IA = ImageAccess;
+using HA = Hierarchy;
 using QUAVIREX.Common.UI;
 using System.Drawing;
 using QUAVIREX.AutoAssetAlarm;
 using QUAVIREX.Shared.Controls.Properties;
-using static QUAVIREX.AutoAssetAlarm.IDFilters;
 
 namespace QUAVIREX.Shared.Controls
 {

@@ -7,10 +7,8 @@ using QUAVIREX.AutoAssetAlarm;
 using QUAVIREX.Calculations;
 using QUAVIREX.Common;
 using QUAVIREX.Common.UI;
-using static QUAVIREX.AutoAssetAlarm.IDFilters;
-using QUAVIREX.Media.Image;
 using QUAVIREX.Segmentation;
-using WT = QUAVIREX.Win.Touch;
+using WT = Alteridem.WinTouch;
 using Font = System.Drawing.Font;
 using QUAVIREX.Shared.Controls.Properties;
 

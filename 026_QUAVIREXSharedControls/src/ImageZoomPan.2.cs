@@ -5,17 +5,11 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Linq;
-using QUAVIREX.Shared.Controls.Annotation;
-using QUAVIREX.Utility.Enumerations;
 using QUAVIREX.Licensing;
-using AltoControlDefs;
 using ImageAccess;
 using QUAVIREX.AutoAssetAlarm;
 using LorraRex;
-using static LorraRex.Concurrency;
 using static QUAVIREX.Shared.Controls.DrawingTools;
-using QUAVIREX.Shared.Controls.DLTrain;
-using AltoControlDefs.DLControlDefs.Segmentation;
 using QUAVIREX.Segmentation;
 using System.Diagnostics.Eventing.Reader;
 

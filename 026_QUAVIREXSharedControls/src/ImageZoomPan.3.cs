@@ -4,19 +4,15 @@ using System.Threading;
 using System.Windows.Forms;
 using System.Drawing;
 using Emgu.CV;
-using QUAVIREX.Utility;
 using QUAVIREX.Common;
 using QUAVIREX.Shared.Controls.ROIs;
 using ImageAccess;
-using ImageAccess.LazyLoaders;
 using System.Linq;
-using QUAVIREX.Shared.Utils;
 using System.ComponentModel;
 using Emgu.CV.Util;
 using Emgu.CV.Structure;
 using Timer = System.Windows.Forms.Timer;
 using System.Xml.Linq;
-using QUAVIREX.Shared.Controls.ImageZoom;
 
 
 namespace QUAVIREX.Shared.Controls
@@ -1076,7 +1072,7 @@ namespace QUAVIREX.Shared.Controls
                                         // Any exception from the stereo match is treated as a
                                         // failure. stereoRetVal keeps its failure value, and no
                                         // ROI is built.
-                                        stereoRetVal = QUAVIREX.Calculations.StereoHelperExt.GetSecondaryROI(img1, img2, rect, distance.Value, ref secRect);
+                                        stereoRetVal = QUAVIREX.Calculations.StereoHelperExt.GetSecondaryROI(img1, img2, rect, distance.Value, out secRect);
                                     }
                                     catch (Exception)
                                     {
@@ -1110,7 +1106,7 @@ namespace QUAVIREX.Shared.Controls
                                 if (myRoi.DistanceDetection)
                                 {
                                     // find closest Distance Marker to center of ROI
-                                    var result = QUAVIREX.Shared.Utils.SegmentedObjectManager.Instance.BestIntersection(myRoi.ImageRectangle);
+                                    var result = SegmentedObjectManager.Instance.BestIntersection(myRoi.ImageRectangle);
                                     // When a segmented object intersects the ROI, its name and
                                     // distance are used. Otherwise the container's active distance
                                     // is applied.

@@ -4,9 +4,8 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using LorraRex;
-using Image_Access;
-using QUAVIREX_Common.Math;
-using M = QUAVIREX_Common.Math.DrawingMath;
+using ImageAccess;
+using M = QUAVIREX.Shared.Controls.DrawingMath;
 
 namespace QUAVIREX.Shared.Controls
 {

@@ -9,7 +9,6 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using QUAVIREX.AutoAssetAlarm;
 using Emgu.CV;
-using PopupButton = QUAVIREX.Segmentation.PopupButton;
 using Image = System.Drawing.Image;
 using System.Collections.Concurrent;
 using System.Drawing.Text;
@@ -19,7 +18,6 @@ using DevExpress.Utils;
 using DevExpress.XtraPdfViewer;
 using DevExpress.XtraGrid;
 using DevExpress.Data;
-using Gif.Components;
 
 namespace QUAVIREX.Shared.Controls
 {

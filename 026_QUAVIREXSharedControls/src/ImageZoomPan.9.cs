@@ -512,7 +512,7 @@ namespace QUAVIREX.Shared.Controls
                     {
                         // Any exception from the secondary-ROI match is folded into an error code,
                         // so only a Success code creates a stereo ROI.
-                        eCode = Left.GetSecondaryROI(Right, primaryPoint, (float)bl, ref secondaryRect);
+                        eCode = StereoHelperExt.GetSecondaryROI(Left, Right, primaryPoint, (float)bl, out secondaryRect);
                     }
                     catch (Exception)
                     {
@@ -690,7 +690,7 @@ namespace QUAVIREX.Shared.Controls
 			set { _allowRoiArray = value; }
 		}
 
-		public delegate void CreateRoiArrayHandler(object sender);
+		// delegate CreateRoiArrayHandler is declared in ImageZoomPan.10.cs
 		public event CreateRoiArrayHandler CreateRoiArray = null;
 		public void RoiArray_Click(object sender, System.EventArgs e)
 		{

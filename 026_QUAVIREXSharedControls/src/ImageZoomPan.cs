@@ -9,7 +9,6 @@ using QUAVIREX.Common.UI.ToastMessage;
 using QUAVIREX.Common.UI.ToastMessage.Interfaces;
 using QUAVIREX.Licensing;
 using QUAVIREX.Segmentation;
-using QUAVIREX.Shared.Annotations;
 using LorraRex;
 using System;
 using System.Collections.Concurrent;
@@ -337,12 +336,7 @@ namespace QUAVIREX.Shared.Controls
             set { _undoMgr = value; }
         }
 
-        public enum ToolTipMode
-        {
-            Off,
-            MouseOver,
-            LeftClick
-        }
+        // enum ToolTipMode is declared in ImageZoomPan.10.cs (the values the callers use)
 
         public ToolTipMode ToolTip
         {

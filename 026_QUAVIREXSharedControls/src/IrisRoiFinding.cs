@@ -6,7 +6,6 @@ using ImageAccess;
 using System.Windows.Forms;
 using System.Text;
 using LorraRex;
-using HierarchyAccess;
 using System.Collections.Generic;
 using System.Drawing;
 using QUAVIREX.Common;

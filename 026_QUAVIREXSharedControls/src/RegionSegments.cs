@@ -2,7 +2,6 @@
 using System.Drawing;
 using System.Globalization;
 using System.Xml;
-using QUAVIREX.Utility;
 using System.Media;
 
 namespace QUAVIREX.Shared.Controls

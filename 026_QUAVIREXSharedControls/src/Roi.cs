@@ -10,8 +10,6 @@ using DevExpress.XtraEditors;
 using QUAVIREX.Common;
 using QUAVIREX.Common.UI;
 using QUAVIREX.Shared;
-using QUAVIREX.Shared.Actions;
-using QUAVIREX.Shared.Controls.Controller;
 
 namespace QUAVIREX.Shared.Controls
 {

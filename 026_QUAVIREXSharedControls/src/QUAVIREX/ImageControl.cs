@@ -13,11 +13,10 @@ using QUAVIREX.Common;
 using QUAVIREX.Common.UI;
 using QUAVIREX.AutoAssetAlarm;
 using QUAVIREX.Segmentation;
-using QUAVIREX.HierarchyAccess.Engineering;
+using Hierarchy;
 
 using QUAVIREX.Shared.Controls.Properties;
 
-using QUAVIREX.Calculations.MblTransferFunctions;
 
 namespace QUAVIREX
 {
