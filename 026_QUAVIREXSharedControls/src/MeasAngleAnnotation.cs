@@ -61,7 +61,7 @@ namespace QUAVIREX.Shared.Controls
                     if ( this._numPts < 2 )
                         return false;
                     dist = DrawingMath.Distance( this._ptsScreen[1], this._ptsScreen[0] );
-                    return dist >= MeasurementAnnotation.MinimumSizeDisplay;
+                    return dist >= this.MinimumSizeDisplay;
                 }
 
                 if ( this._numPts < 3 )
@@ -75,7 +75,7 @@ namespace QUAVIREX.Shared.Controls
                 if ( dist < minDist ) minDist = dist;
                 dist = DrawingMath.Distance( this._ptsScreen[2], this._ptsScreen[0] );
                 if ( dist < minDist ) minDist = dist;
-                return minDist >= MeasurementAnnotation.MinimumSizeDisplay;
+                return minDist >= this.MinimumSizeDisplay;
             }
         }
         #endregion Properties
