@@ -2199,7 +2199,7 @@ namespace QUAVIREX.Shared.Controls
                             // Temporary holders for handles and intersections
                             PointF[] ptsHndl = new PointF[dhCnt];
                             PointF[] ptsHndlBnds = new PointF[dhCnt];
-                            Cursor[] crsHndl = new Cursor[dhCnt];
+                            System.Windows.Forms.Cursor[] crsHndl = new System.Windows.Forms.Cursor[dhCnt];
 
                             #region Setup Handle Locations
 
@@ -3195,7 +3195,7 @@ namespace QUAVIREX.Shared.Controls
                             // Setup drag handle placement objects
                             Pen pnHndl = new Pen(Color.Black, 0.0F);
                             SolidBrush bshHndl = new SolidBrush(Color.White);
-                            Cursor crsHndl = Cursors.SizeAll;
+                            System.Windows.Forms.Cursor crsHndl = Cursors.SizeAll;
 
                             // Handles are drawn one radius beyond each end, but register loc and
                             // end as their points.

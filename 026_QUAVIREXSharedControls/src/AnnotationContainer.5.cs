@@ -587,7 +587,7 @@ namespace QUAVIREX.Shared.Controls
         {
             // The active annotation is cleared before the list is replaced, so no stale selection
             // points into the old list.
-            ActivateAnnotation(null);
+            ActivateAnnotation((Annotation)null);
             if (blob != null && blob.Length > 0)
             {
                 using (StringReader sr = new StringReader(blob))
@@ -610,7 +610,7 @@ namespace QUAVIREX.Shared.Controls
 
         public string RemovePlotsFromAnnotationsXml(string blob)
         {
-            ActivateAnnotation(null);
+            ActivateAnnotation((Annotation)null);
            
             // The live list and dirty flag are set aside so that the temporary parse can reuse
             // AnnotationsFromXml and AnnotationsToXml. Both are restored at the end and the
@@ -694,7 +694,7 @@ namespace QUAVIREX.Shared.Controls
 
         public void SetROIsXml(string blob, double rpm, bool rename = false)
         {
-            ActivateAnnotation(null);
+            ActivateAnnotation((Annotation)null);
             if (blob != null && blob.Length > 0)
             {
                 using (StringReader sr = new StringReader(blob))

@@ -432,7 +432,7 @@ namespace QUAVIREX.Shared.Controls
                 Annotation aa = GetActiveAnnotation();
                 if (aa != null && aa is ScaledGridAnnotation)
                 {
-                    ActivateAnnotation(null);
+                    ActivateAnnotation((Annotation)null);
                 }
                 foreach (Annotation a in _listAnnotations)
                 {

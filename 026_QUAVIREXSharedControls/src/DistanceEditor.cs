@@ -117,13 +117,13 @@ namespace QUAVIREX.Shared.Controls
 
         private void buttonOK_Click(object sender, EventArgs e)
         {
-            _annotationContainer.ActivateDistMarker( null);
+            _annotationContainer.ActivateDistMarker((Annotation)null);
             this.Close();
         }
 
         private void buttonCancel_Click(object sender, EventArgs e)
         {
-            _annotationContainer.ActivateDistMarker(null);
+            _annotationContainer.ActivateDistMarker((Annotation)null);
             this.Close();
         }
 

@@ -1056,7 +1056,7 @@ namespace QUAVIREX.Shared.Controls
         void ImageZoomPan_CreateRoiArray(object sender)
         {
             // The cursor position is read but not used further in this method.
-            Point cursorPt = Cursor.Position;
+            Point cursorPt = System.Windows.Forms.Cursor.Position;
 
             ManageRoiArrayInfoMessage();
 

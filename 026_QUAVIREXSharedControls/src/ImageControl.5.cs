@@ -787,7 +787,7 @@ namespace QUAVIREX.Shared.Controls
                 return;
             }
 
-            popUpMenuPanMode.ShowPopup(Cursor.Position);
+            popUpMenuPanMode.ShowPopup(System.Windows.Forms.Cursor.Position);
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace QUAVIREX.Shared.Controls
         {
             // The cursor position is captured before ManageAnnotationInfoMessage runs, so the
             // context menu opens where the user clicked even if that call shows a message first.
-            var curPoint = Cursor.Position;
+            var curPoint = System.Windows.Forms.Cursor.Position;
             ManageAnnotationInfoMessage();
             // No annotation menu is shown while an active annotation is still incomplete.
             if (_annotationContainer.UnsafeActiveAnnotation)

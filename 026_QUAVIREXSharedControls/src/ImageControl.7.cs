@@ -367,7 +367,7 @@ namespace QUAVIREX.Shared.Controls
 
         private void OnSnapshot()
         {
-            System.Drawing.Point p = Cursor.Position;
+            System.Drawing.Point p = System.Windows.Forms.Cursor.Position;
             // The third argument, showDelOpts, is not used by the menu builder, so this always
             // shows the same three items.
             ShowScreenShotContextMenuStrip(p.X, p.Y, true);
@@ -439,7 +439,7 @@ namespace QUAVIREX.Shared.Controls
 
             if (buttonEditRecording.CurrentState == enEnableDisableButtonState.Inactive) return;
 
-            System.Drawing.Point p = Cursor.Position;
+            System.Drawing.Point p = System.Windows.Forms.Cursor.Position;
             ShowEditContextMenuStrip(p.X, p.Y);
         }
 
@@ -603,7 +603,7 @@ namespace QUAVIREX.Shared.Controls
 
         private void OnFilterWizardClick()
         {
-            System.Drawing.Point p = Cursor.Position;
+            System.Drawing.Point p = System.Windows.Forms.Cursor.Position;
             ShowFilterContextMenuStrip(p.X, p.Y);
         }
 

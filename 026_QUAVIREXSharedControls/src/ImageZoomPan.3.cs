@@ -1230,7 +1230,7 @@ namespace QUAVIREX.Shared.Controls
                     // clicked outside current Distance Marker - deactivate it
                     var prevActive = _activeDistMarker;
 
-                    _annotationContainer.ActivateDistMarker(null);
+                    _annotationContainer.ActivateDistMarker((Annotation)null);
 
                     if (prevActive.Creating)
                     {
@@ -1244,7 +1244,7 @@ namespace QUAVIREX.Shared.Controls
                     // clicked outside current region segment - deactivate it
                     var prevActive = _activeRegionSegment;
 
-                    _annotationContainer.ActivateRegionSegment(null);
+                    _annotationContainer.ActivateRegionSegment((Annotation)null);
 
                     if (prevActive.Creating)
                     {
@@ -1286,7 +1286,7 @@ namespace QUAVIREX.Shared.Controls
                     }
                     // Deactivation happens before removal, so a half-created item is never left
                     // active after it has been removed.
-                    _annotationContainer.ActivateAnnotation(null);  // clear any active annotation from ROIContainer
+                    _annotationContainer.ActivateAnnotation((Annotation)null);  // clear any active annotation from ROIContainer
 
                     if (ann.Creating)
                     {

@@ -317,7 +317,7 @@ namespace QUAVIREX.Shared.Controls
                                         SetDefaultCursor();
                                     }
                                     else
-                                        _annotationContainer.ActivateAnnotation(null);
+                                        _annotationContainer.ActivateAnnotation((Annotation)null);
                                 }
                             }
                             else if (_activeAnnotation != null && _activeAnnotation.IsROI)
@@ -357,7 +357,7 @@ namespace QUAVIREX.Shared.Controls
                             // is then cleared so that no secondary ROI stays active.
                             if (((Roi)_activeAnnotation).Volatile)
                                 ((Roi)_activeAnnotation).PrimaryRoi.Volatile = true;
-                            _annotationContainer.ActivateAnnotation(null);
+                            _annotationContainer.ActivateAnnotation((Annotation)null);
                         }
                     }
                 }

@@ -403,7 +403,7 @@ namespace QUAVIREX.Shared.Controls
                 {
                     // Starting playback deselects the active annotation, which runs the
                     // active-annotation handler and drops any half-drawn gesture.
-                    _annotationContainer.ActivateAnnotation(null);
+                    _annotationContainer.ActivateAnnotation((Annotation)null);
                 }
             }
         }

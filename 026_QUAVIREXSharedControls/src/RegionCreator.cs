@@ -413,7 +413,7 @@ namespace QUAVIREX.Shared.Controls
 					e.Cancel = true;
 					return;
 				}
-				_annotationContainer.ActivateRegionSegment(null);
+				_annotationContainer.ActivateRegionSegment((Annotation)null);
 			}
 
 			// determine if region has changed by comparing current region to region set at start

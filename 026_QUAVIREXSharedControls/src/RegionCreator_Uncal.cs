@@ -306,7 +306,7 @@ namespace QUAVIREX.Shared.Controls {
             }
 
             // Deactivate the current region segment prior to closing.
-            _annotationContainer.ActivateRegionSegment( null);
+            _annotationContainer.ActivateRegionSegment((Annotation)null);
          }
 
          // Both flags are set before the prompt and recomputed if the user discards.

@@ -677,7 +677,7 @@ namespace QUAVIREX.Shared.Controls
                 // reused; the placeholder grid is removed first and the preferences saved.
                 e.Cancel = true;
                 this.Hide();
-                _annotationContainer.ActivateAnnotation(null);
+                _annotationContainer.ActivateAnnotation((Annotation)null);
             }
         }
 

@@ -453,7 +453,7 @@ namespace QUAVIREX.Shared.Controls
                         inSecRoiUpdate = true;
                         if (_imageControlSecRoi != null)
                         {
-                            _secAnnotationContainer.ActivateAnnotation(null);
+                            _secAnnotationContainer.ActivateAnnotation((Annotation)null);
                             _imageControlSecRoi.ClearImage();
                             _imageControlSecRoi.ClearROIs();
                             List<Color> colors = new List<Color>();
@@ -1301,7 +1301,7 @@ namespace QUAVIREX.Shared.Controls
                 // by its name, which comes back through ActiveAnnotationChanged.
                 if (cbActiveAnnot.SelectedIndex == -1)
                 {
-                    _annotationContainer.ActivateAnnotation(null);
+                    _annotationContainer.ActivateAnnotation((Annotation)null);
                 }
                 else
                 {
@@ -1377,7 +1377,7 @@ namespace QUAVIREX.Shared.Controls
                 Hide();
                 // Deactivating after hiding raises ActiveAnnotationChanged with null, which clears
                 // the dialog's state.
-                _annotationContainer.ActivateAnnotation(null);
+                _annotationContainer.ActivateAnnotation((Annotation)null);
             }
         }
 

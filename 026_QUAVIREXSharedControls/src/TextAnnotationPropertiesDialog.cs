@@ -740,7 +740,7 @@ namespace QUAVIREX.Shared.Controls {
         private void cbActiveAnnot_SelectedIndexChanged(object sender, EventArgs e) {
             if (!inActivate) {
                 if (cbActiveAnnot.SelectedIndex == -1) {
-                    _annotationContainer.ActivateAnnotation(null);
+                    _annotationContainer.ActivateAnnotation((Annotation)null);
                 } else {
                     _annotationContainer.ActivateAnnotation((string)cbActiveAnnot.SelectedItem);
                 }
@@ -769,7 +769,7 @@ namespace QUAVIREX.Shared.Controls {
                     }
                 }
                 this.Hide();
-                _annotationContainer.ActivateAnnotation(null);
+                _annotationContainer.ActivateAnnotation((Annotation)null);
             }
         }//TextAnnotationPropertiesDialog_FormClosing
 
