@@ -74,8 +74,8 @@ namespace QUAVIREX.Shared.Controls
             _mdfActive = false;
 
             // assign image to the image boxes
-            pbxOpaque.Image = imageProvider.GetImageList(enButtonSize.Small, touchUIMode).Images[(int)enImageIndex.ImageOpaque];
-            pbxTransparent.Image = imageProvider.GetImageList(enButtonSize.Small, touchUIMode).Images[(int)enImageIndex.ImageTransparent];
+            pbxOpaque.Image = imageProvider.GetImageList(enButtonSize.Small, touchUIMode).Images[(int)enImageIndexSmall.Ovly_Opaque];
+            pbxTransparent.Image = imageProvider.GetImageList(enButtonSize.Small, touchUIMode).Images[(int)enImageIndexSmall.Ovly_Transparent];
 
             _slider = new ColorSlider(false);
             _slider.Dock = DockStyle.Fill;

@@ -211,11 +211,11 @@ namespace QUAVIREX.Shared.Controls
                 if (MOD_APPNAME.Equals(AppId, StringComparison.OrdinalIgnoreCase))
                     return false;
                 else if (_imageControl != null)
-                    return (_appSettingsShared == null) ? false : (_appSettingsShared.ShowRoiDataType != enROIDataType.None &&
+                    return (_appSettingsShared == null) ? false : (_appSettingsShared.ShowRoiDataType != enRoiShowDataType.None &&
                         !MM_APPNAME.Equals(AppId, StringComparison.OrdinalIgnoreCase) && !MIE_APPNAME.Equals(AppId, StringComparison.OrdinalIgnoreCase) &&
                         (!_imageControl.AcquisitionROIStyle || _imageControl.AcquisitionROIsActive == true));
                 else
-                    return (_appSettingsShared == null) ? false : _appSettingsShared.ShowRoiDataType != enROIDataType.None;
+                    return (_appSettingsShared == null) ? false : _appSettingsShared.ShowRoiDataType != enRoiShowDataType.None;
             }
         }
         public void ActivateAnnotation(Annotation aa)

@@ -221,13 +221,13 @@ namespace QUAVIREX.Shared.Controls
             if (this._currentRecording.DoesFileExist())
             {
                 bool bIsIris = false;
-                RecordingAppendErrorCode stat;
+                byte stat; // ImageFileAccess.OpenImageFile code, 0 = success
                 DateTime collectionDate = new DateTime();
 
                 // Replaces _recProps with the header just read; Save, Cancel and the distance
                 // conversion all rely on this copy.
                 stat = this._imageFileAccess.OpenImageFile(this._currentRecording.LinkPath, out this._recProps);
-                if (stat != RecordingAppendErrorCode.Success)
+                if (stat != 0)
                     return;
 
                 // A recording with no frames keeps the previous picture box size but still shows
@@ -608,7 +608,7 @@ namespace QUAVIREX.Shared.Controls
                 textDesc.Text = textDesc.Text.Substring(0, 150);
             }
 
-            RecordingAppendErrorCode stat;
+            byte stat; // ImageFileAccess.OpenImageFile code, 0 = success
             // Reopening reloads the header from disk. Only focal length, distance, asset speed and
             // notes are written back over it, so other header fields keep their stored values.
             stat = this._imageFileAccess.OpenImageFile(this._currentRecording.LinkPath, out this._recProps);
