@@ -410,7 +410,7 @@ namespace QUAVIREX.Shared.Controls {
             toolTip.SetToolTip(buttonSaveImage, Properties.Resources.ID_ScreenImage);
 
             // Quick GIF button.
-            buttonQuickGif = _imageProvider.BuildButton(386, 388, 387, enButtonSize.Small, touchUIMode, useCircularButtons: false);
+            buttonQuickGif = _imageProvider.BuildButton(386, 388, 387, enButtonSize.Small, touchUIMode); // image strips only: PictureButton has no circular style
             buttonQuickGif.Click += new System.EventHandler(QuickGif_Click);
             buttonQuickGif.SetImage(enButtonState.Disabled);
             toolTip.SetToolTip(buttonQuickGif, Properties.Resources.QuickGif);
@@ -460,7 +460,7 @@ namespace QUAVIREX.Shared.Controls {
             separator9A = _imageProvider.BuildSeparator(touchUIMode);
 
             // Acq Browser launch.
-            buttonAcqAccel = _imageProvider.BuildButton(383, 385, 384, enButtonSize.Small, touchUIMode, useCircularButtons: false);
+            buttonAcqAccel = _imageProvider.BuildButton(383, 385, 384, enButtonSize.Small, touchUIMode); // image strips only: PictureButton has no circular style
             buttonAcqAccel.Click += new System.EventHandler(AcqAccel_Click);
             buttonAcqAccel.SetImage(enButtonState.Disabled);
             toolTip.SetToolTip(buttonAcqAccel, Properties.Resources.AcqAccel);
@@ -474,7 +474,7 @@ namespace QUAVIREX.Shared.Controls {
             toolTip.SetToolTip(buttonLiveMA, Properties.Resources.ID_LiveMA);
 
             // Return to live.
-            buttonReturnToLive = _imageProvider.BuildButton(183, 184, 185, enButtonSize.Small, touchUIMode, useCircularButtons: false);
+            buttonReturnToLive = _imageProvider.BuildButton(183, 184, 185, enButtonSize.Small, touchUIMode); // image strips only: PictureButton has no circular style
             buttonReturnToLive.Click += new System.EventHandler(ReturnToLive_Click);
             buttonReturnToLive.SetImage(enButtonState.Disabled);
             toolTip.SetToolTip(buttonReturnToLive, Properties.Resources.ReturnToLive); // Return to live, not Camera Config.

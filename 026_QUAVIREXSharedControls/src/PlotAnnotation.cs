@@ -318,11 +318,11 @@ namespace QUAVIREX.Shared.Controls
 				if (pd == null && this.sv_Available)
 				{
 					if (_plotType == PlotType.Spectrum)
-						this._roi.PlotDetails.SetSpectrumDetails(this._plotOrientation, (FrequencyAxis.FrequencyUnits)sv_xAxisUnits, sv_yAxisLog, sv_useExtLim, sv_extMin, sv_extMax);
+						this._roi.PlotDetails.SetSpectrumDetails(this._plotOrientation, (FrequencyAxis.FrequencyUnits)sv_xAxisUnits, sv_yAxisLog, sv_useExtLim, sv_extMin, sv_extMax, AmpDisplayUnit.None, false); // version 4/5 files stored no limit unit and no legend
 					else if (_plotType == PlotType.Waveform)
-						this._roi.PlotDetails.SetWaveformDetails(this._plotOrientation, (TimeAxis.TimeUnits)sv_xAxisUnits, sv_useExtLim, sv_extMin, sv_extMax);
+						this._roi.PlotDetails.SetWaveformDetails(this._plotOrientation, (TimeAxis.TimeUnits)sv_xAxisUnits, sv_useExtLim, sv_extMin, sv_extMax, AmpDisplayUnit.None, false);
 					else if (_plotType == PlotType.Orbit)
-						this._roi.PlotDetails.SetOrbitDetails(sv_orl, false, sv_useExtLim, sv_extMin, sv_extMax);
+						this._roi.PlotDetails.SetOrbitDetails(sv_orl, false, sv_useExtLim, sv_extMin, sv_extMax, AmpDisplayUnit.None, false, enDirectionCombination.XY);
 				}
 
 				if (_plotType == PlotType.Orbit && this._roi.CalculationContainer.WfrmX != null && this._roi.CalculationContainer.WfrmY != null)
