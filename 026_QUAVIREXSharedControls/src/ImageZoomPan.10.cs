@@ -342,9 +342,9 @@ namespace QUAVIREX.Shared.Controls
                     object[] objs = null;
                     objs = new object[2] { origAnnot.Replicate(), annot.Replicate() };
                     if (type == ObjectAction.ObjectActionType.RenameAnnotation)
-                        new ObjectAction(actionStr, this, ObjectAction.ObjectActionType.RenameAnnotation, objs);
+                        _undoMgr.Do(new ObjectAction(actionStr, this, ObjectAction.ObjectActionType.RenameAnnotation, objs));
                     else
-                        new ObjectAction(actionStr, this, ObjectAction.ObjectActionType.ChangeAnnotation, objs);
+                        _undoMgr.Do(new ObjectAction(actionStr, this, ObjectAction.ObjectActionType.ChangeAnnotation, objs));
                 }
             }
             // Repaint happens whether or not an undo step was recorded.

@@ -276,6 +276,7 @@ namespace QUAVIREX.Shared.Controls
                                     // annotation do not alter the undo state.
                                     var objs = new object[] { _origAnnotation.Replicate(), _activeAnnotation.Replicate() };
                                     var oa = new ObjectAction(s, this, ObjectAction.ObjectActionType.ChangeAnnotation, objs);
+                                    _undoMgr.Do(oa);
                                 }
                                 _annotationContainer.ProcessExternalAnnotationChange();
                             }
@@ -437,6 +438,7 @@ namespace QUAVIREX.Shared.Controls
 
                                 var objs = new object[] { _origAnnotation.Replicate(), _activeRegionSegment.Replicate() };
                                 var oa = new ObjectAction(s, this, ObjectAction.ObjectActionType.ChangeAnnotation, objs);
+                                _undoMgr.Do(oa);
                             }
                         }
                     }
