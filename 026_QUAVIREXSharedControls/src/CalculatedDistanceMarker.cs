@@ -520,7 +520,7 @@ namespace QUAVIREX.Shared.Controls
             // The reference length is converted to feet before scaling. For example, 1 inch
             // becomes about 0.0833 ft.
             double lengthDisplayed = Helpers.ConvertValue(_lengthUnit,
-                                                  (float)_length, AmpDisplayUnit.Foot);
+                                                  (float)_length, AmpDisplayUnit.Mils); // mils: the divisors below are mils per foot (12000) and per meter (39370.08)
 
             double umPerPixel;
             double unFillFactor;
