@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
-using WinTouch;
-using HierarchyAccess;
+using Alteridem.WinTouch;
+using Hierarchy;
 using QUAVIREX.Common;
 using QUAVIREX.Common.UI;
 using LorraRex;
@@ -1056,7 +1056,7 @@ namespace QUAVIREX.Shared.Controls
         void ImageZoomPan_CreateRoiArray(object sender)
         {
             // The cursor position is read but not used further in this method.
-            Point cursorPt = Cursor.Position;
+            Point cursorPt = System.Windows.Forms.Cursor.Position;
 
             ManageRoiArrayInfoMessage();
 

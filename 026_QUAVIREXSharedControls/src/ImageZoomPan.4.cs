@@ -276,6 +276,7 @@ namespace QUAVIREX.Shared.Controls
                                     // annotation do not alter the undo state.
                                     var objs = new object[] { _origAnnotation.Replicate(), _activeAnnotation.Replicate() };
                                     var oa = new ObjectAction(s, this, ObjectAction.ObjectActionType.ChangeAnnotation, objs);
+                                    _undoMgr.Do(oa);
                                 }
                                 _annotationContainer.ProcessExternalAnnotationChange();
                             }
@@ -317,7 +318,7 @@ namespace QUAVIREX.Shared.Controls
                                         SetDefaultCursor();
                                     }
                                     else
-                                        _annotationContainer.ActivateAnnotation(null);
+                                        _annotationContainer.ActivateAnnotation((Annotation)null);
                                 }
                             }
                             else if (_activeAnnotation != null && _activeAnnotation.IsROI)
@@ -357,7 +358,7 @@ namespace QUAVIREX.Shared.Controls
                             // is then cleared so that no secondary ROI stays active.
                             if (((Roi)_activeAnnotation).Volatile)
                                 ((Roi)_activeAnnotation).PrimaryRoi.Volatile = true;
-                            _annotationContainer.ActivateAnnotation(null);
+                            _annotationContainer.ActivateAnnotation((Annotation)null);
                         }
                     }
                 }
@@ -437,6 +438,7 @@ namespace QUAVIREX.Shared.Controls
 
                                 var objs = new object[] { _origAnnotation.Replicate(), _activeRegionSegment.Replicate() };
                                 var oa = new ObjectAction(s, this, ObjectAction.ObjectActionType.ChangeAnnotation, objs);
+                                _undoMgr.Do(oa);
                             }
                         }
                     }
