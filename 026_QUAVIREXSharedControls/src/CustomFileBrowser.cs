@@ -764,6 +764,17 @@ namespace QUAVIREX.Shared.Controls
     /// </summary>
     public class HierarchyImageProvider
     {
+        /// <summary>
+        /// Indexes into the small hierarchy image strip, the same ones the 016 items give as their
+        /// ImageIndex (Folder 1, Asset 2, ModalContainer 78).
+        /// </summary>
+        public enum enImage
+        {
+            Folder = 1,
+            Asset = 2,
+            ModalContainer = 78
+        }
+
         private ImageList _images_16;
         private ImageList _images_32;
         private ImageList _images_64;

@@ -25,7 +25,7 @@ namespace QUAVIREX.Shared.Controls
   public class DataGridDisplay : UserControl
   {
     GridControl grid;
-    DataSet _ds = null;
+    System.Data.DataSet _ds = null;
     GridView gridView = null;
     int _currentRowHandle = -1;
     string _beforeEdit = string.Empty;
@@ -394,7 +394,7 @@ namespace QUAVIREX.Shared.Controls
         dt.Rows.Add(new object[] { item.Name, item.Description, itemSize, item.ImageIndex, item.Id });
       }
 
-      _ds = new DataSet();
+      _ds = new System.Data.DataSet();
       _ds.Tables.Add(dt);
 
       // Rebinding raises selection events. The flag keeps GridView_SelectionChanged from

@@ -31,7 +31,7 @@ namespace QUAVIREX.Shared.Controls
     /// </summary>
     public class DataGridDisplay_RecordingParent : UserControl
     {
-        private DataSet _ds;
+        private System.Data.DataSet _ds;
         private ImageList _images_hierarchy_16;
         private QUAVIREX_log _logger;
         private List<IItem> _listIItems;
@@ -179,7 +179,7 @@ namespace QUAVIREX.Shared.Controls
             _dt.Columns.Add(GetColumnName(enGridViewColumns.Stabilized), typeof(string));
             _dt.Columns.Add(GetColumnName(enGridViewColumns.FiltersApplied), typeof(string));
 
-            _ds = new DataSet();
+            _ds = new System.Data.DataSet();
             _ds.Tables.Add(_dt);
 
             grid.DataSource = _ds.Tables[0];
@@ -1247,7 +1247,7 @@ namespace QUAVIREX.Shared.Controls
 
                     List<IItem> dragItems = new List<IItem>();
                     dragItems.AddRange(_selectedItems);
-                    view.GridControl.DoDragDrop(new QUAVIREX.Shared.DragDropInfo(dragItems), effects);
+                    view.GridControl.DoDragDrop(new DragDropInfo(dragItems), effects);
 
                     _downHitInfo = null;
                     // Marks the move as handled, so the grid does not also treat it as a selection

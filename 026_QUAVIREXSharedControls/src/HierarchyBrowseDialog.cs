@@ -451,7 +451,7 @@ namespace QUAVIREX.Shared.Controls
                 else if (action == enItemActionType.NewFolder)
                 {
                     IItem selItem = _selectedItem;
-                    IItem newFolder = Folder.CreateFolder(selItem, "New " + _appSettingsShared.FolderKeyword);
+                    IItem newFolder = Folder.CreateFolder(selItem, "New " + _appSettingsShared.FolderKeyword, string.Empty);
                     // Clearing Children makes the parent reload its child list, so the refreshed
                     // node shows the item just created before it is selected and put into rename.
                     selItem.Children = null;
@@ -463,7 +463,7 @@ namespace QUAVIREX.Shared.Controls
                 else if (action == enItemActionType.NewAsset)
                 {
                     IItem selItem = _selectedItem;
-                    IItem newAsset = Asset.CreateAsset(selItem, "New " + _appSettingsShared.AssetKeyword);
+                    IItem newAsset = Asset.CreateAsset(selItem, "New " + _appSettingsShared.AssetKeyword, string.Empty);
                     // Unlike the other create branches, Children is not cleared before this
                     // refresh.
                     _tree.RefreshNode(selItem, false, true);
@@ -475,7 +475,7 @@ namespace QUAVIREX.Shared.Controls
                 else if (action == enItemActionType.NewMeasLoc)
                 {
                     IItem selItem = _selectedItem;
-                    IItem newMeasLoc = MeasurementLocation.CreateMeasurementLocation(selItem, "New " + _appSettingsShared.MeasLocKeyword);
+                    IItem newMeasLoc = MeasurementLocation.CreateMeasurementLocation(selItem, "New " + _appSettingsShared.MeasLocKeyword, string.Empty);
                     selItem.Children = null;
                     _tree.RefreshNode(selItem, false, true);
                     _tree.SelectChildNode(newMeasLoc);
@@ -485,7 +485,7 @@ namespace QUAVIREX.Shared.Controls
                 else if (action == enItemActionType.NewJob)
                 {
                     IItem selItem = _selectedItem;
-                    IItem newJob = Job.CreateJob(selItem, "New " + _appSettingsShared.JobKeyword);
+                    IItem newJob = Job.CreateJob(selItem, "New " + _appSettingsShared.JobKeyword, string.Empty);
                     selItem.Children = null;
                     _tree.RefreshNode(selItem, false, true);
                     _tree.SelectChildNode(newJob);

@@ -11,9 +11,7 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraTreeList.Nodes;
 using DevExpress.XtraTreeList.Columns;
 
-using Hierarchy = HierarchyAccess.Hierarchy;
-using Image = HierarchyAccess.Hierarchy.Image;
-using Video = HierarchyAccess.Hierarchy.Video;
+using Hierarchy;
 using DevExpress.XtraTreeList.Menu;
 using QUAVIREX.Licensing;
 using System.Diagnostics;
@@ -38,8 +36,8 @@ namespace QUAVIREX.Shared.Controls
         private bool _hideDropDowns;
         private TreeListColumn _treeCol;
         private SetDragDropBufferContentDelegate _sdbcd;
-        private HierarchyAccess.Hierarchy.EvaluateCameraStateDelegate _ecsd;
-        private HierarchyAccess.Hierarchy.EvaluateSensorStateDelegate _essd;
+        private Hierarchy.EvaluateCameraStateDelegate _ecsd;
+        private Hierarchy.EvaluateSensorStateDelegate _essd;
         private bool _editorShown;
         private QUAVIREX.Licensing.MotionAmplificationLicenseManager _licenseManager;
         private bool _revert;
@@ -140,11 +138,11 @@ namespace QUAVIREX.Shared.Controls
             _appSettingsShared = appSettingsShared;
         }
 
-        public void SetEvaluateCameraStateDelegate(HierarchyAccess.Hierarchy.EvaluateCameraStateDelegate ecsd)
+        public void SetEvaluateCameraStateDelegate(Hierarchy.EvaluateCameraStateDelegate ecsd)
         {
             _ecsd = ecsd;
         }
-        public void SetEvaluateSensorStateDelegate(HierarchyAccess.Hierarchy.EvaluateSensorStateDelegate essd)
+        public void SetEvaluateSensorStateDelegate(Hierarchy.EvaluateSensorStateDelegate essd)
         {
             _essd = essd;
         }
@@ -278,7 +276,7 @@ namespace QUAVIREX.Shared.Controls
             if (targetNode == null)
                 return DragDropEffects.None;
 
-            HierarchyAccess.Hierarchy.IItem destinationItem = targetNode.Tag as Hierarchy.IItem;
+            Hierarchy.IItem destinationItem = targetNode.Tag as Hierarchy.IItem;
 
             if (destinationItem == null) return DragDropEffects.None;
 

@@ -70,7 +70,7 @@ namespace QUAVIREX.Shared.Controls
             _cmp = new ModalHierarchyBrowse_ContextMenuProvider(OnContextMenuItemClick);
 
             //Create the Tree control with all modal functions.
-            _tree = new HierarchyTree(isd, ard, null, _hip.GetSmallImages(), _cmp, false, false, false, false);
+            _tree = new HierarchyTree(isd, ard, null, _hip.GetSmallImages(), _cmp, false, false, false, false, null, null);
             // Set before the tree is populated in LoadHierarchy, which runs on Load.
             _tree.SetAppSettingsShared(_appSettingsShared);
             _tree.Dock = System.Windows.Forms.DockStyle.Fill;

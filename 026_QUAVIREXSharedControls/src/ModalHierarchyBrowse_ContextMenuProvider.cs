@@ -14,12 +14,10 @@ using DevExpress.XtraGrid.Columns;
 
 using Hierarchy;
 using QUAVIREX.AutoAssetAlarm;
-using QUAVIREX.Shared.UICommands;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Docking;
 using DevExpress.Utils.Menu;
 
-using WinTouchWorkstation;
 using QUAVIREX.Shared.Controls.Properties;
 
 namespace QUAVIREX.Shared.Controls
