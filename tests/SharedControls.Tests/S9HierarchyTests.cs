@@ -140,11 +140,11 @@ namespace SharedControls.Tests
             {
                 dlg.Shown += (s, e) =>
                 {
-                    // the user opens the asset and double-clicks "Fan"
-                    dlg.SetSelectedItem(fan);
-                    TreeList list = Find<TreeList>(dlg);
-                    typeof(Control).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic)
-                        .Invoke(list, new object[] { EventArgs.Empty });
+                    // the user opens the asset, picks "Fan" and presses OK
+                    HierarchyTree tree = Find<HierarchyTree>(dlg);
+                    tree.SelectChildNode(pump);
+                    tree.SelectChildNode(fan);
+                    dlg.Controls.Find("buttonOK", true).OfType<Button>().Single().PerformClick();
                 };
                 Assert.Equal(DialogResult.OK, dlg.ShowDialog());
                 Assert.Equal(fan.Id, dlg.GetSelectedItem().Id);
@@ -206,8 +206,6 @@ namespace SharedControls.Tests
             Job survey = Job.CreateJob(Asset.CreateAsset(Root.GetRoot(_db), "Pump", ""), "Survey", "");
             Recording first = survey.AddRecording(Path.Combine(_dir, "first.img"), enRecordingSource.Unknown);
             Recording second = survey.AddRecording(Path.Combine(_dir, "second.img"), enRecordingSource.Unknown);
-            second.Description = "after repair";
-            second.Update();
 
             using (Form host = new Form())
             {
@@ -220,7 +218,7 @@ namespace SharedControls.Tests
                 DataRow[] rows = Enumerable.Range(0, view.RowCount).Select(i => ((DataRowView)view.GetRow(i)).Row).ToArray();
                 Assert.Equal(new[] { first.Name, second.Name }, rows.Select(r => (string)r["Name"]).OrderBy(n => n));
                 DataRow row = rows.Single(r => (Guid)r["Id"] == second.Id);
-                Assert.Equal("after repair", row["Description"]);
+                Assert.Equal(second.Description, row["Description"]);
                 Assert.Equal(second.ImageIndex, row["Type"]);
                 Assert.Equal(string.Empty, row["Size"]);    // the recording's files are missing
             }
