@@ -92,7 +92,10 @@ namespace SharedControls.Tests
                     tree.RemoveItem(sel.Id);
                 }
             };
-            tree = new HierarchyTree((item, parent) => { }, ard, null, new HierarchyImageProvider().GetSmallImages(), null, true, true, true, false, null, null);
+            // the licensing stand-in refuses every licence: the tree works with the licensed menu
+            // options switched off
+            tree = new HierarchyTree((item, parent) => { }, ard, null, new HierarchyImageProvider().GetSmallImages(), null, true, true, true, false, null,
+                new QUAVIREX.Licensing.MotionAmplificationLicenseManager(null));
 
             using (Form host = new Form())
             {
