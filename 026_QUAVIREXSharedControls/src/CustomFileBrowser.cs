@@ -765,14 +765,14 @@ namespace QUAVIREX.Shared.Controls
     public class HierarchyImageProvider
     {
         /// <summary>
-        /// Indexes into the small hierarchy image strip, the same ones the 016 items give as their
-        /// ImageIndex (Folder 1, Asset 2, ModalContainer 78).
+        /// Tiles of the context-menu strip (images_contextMenu) for the new-item buttons: the same
+        /// ones the browse menus give New Folder, New Asset and New Modal Container.
         /// </summary>
         public enum enImage
         {
-            Folder = 1,
-            Asset = 2,
-            ModalContainer = 78
+            Folder = 4,
+            Asset = 5,
+            ModalContainer = 6
         }
 
         private ImageList _images_16;
