@@ -764,6 +764,17 @@ namespace QUAVIREX.Shared.Controls
     /// </summary>
     public class HierarchyImageProvider
     {
+        /// <summary>
+        /// Tiles of the context-menu strip (images_contextMenu) for the new-item buttons: the same
+        /// ones the browse menus give New Folder, New Asset and New Modal Container.
+        /// </summary>
+        public enum enImage
+        {
+            Folder = 4,
+            Asset = 5,
+            ModalContainer = 6
+        }
+
         private ImageList _images_16;
         private ImageList _images_32;
         private ImageList _images_64;
