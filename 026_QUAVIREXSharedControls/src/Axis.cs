@@ -349,10 +349,18 @@ namespace QUAVIREX.Shared.Controls
 		{
 			IncludeInRange(oValue, bNotify, false);
 		}
+		public void IncludeInRange(object oValue)
+		{
+			IncludeInRange(oValue, false, false);
+		}
 		public abstract void IncludeInRange(object oValue, bool bNotify, bool bReset);
 		/// <summary>
 		/// Provides a way for the axis to clamp itself to full data limits.
 		/// </summary>
+		public void TrueRange()
+		{
+			TrueRange(false);
+		}
 		public abstract void TrueRange(bool bNotify);
 		/// <summary>
 		/// Provides a way for the axis to determine its full data limits, irrespective of
@@ -399,6 +407,10 @@ namespace QUAVIREX.Shared.Controls
 		/// <summary>
 		/// Same as SetFixedScale(), but specifying base numeric limits that should be used.
 		/// </summary>
+		public void SetFixedScale(object oFixMin, object oFixMax)
+		{
+			SetFixedScale(oFixMin, oFixMax, true);
+		}
 		public abstract void SetFixedScale(object oFixMin, object oFixMax, bool bNotify);
 		/// <summary>
 		/// Returns fixed limits if supported and set.
@@ -440,6 +452,10 @@ namespace QUAVIREX.Shared.Controls
 		/// <summary>
 		/// User fixes current range, overriding fixed scale.
 		/// </summary>
+		public void SetUserScale()
+		{
+			SetUserScale(true);
+		}
 		public virtual void SetUserScale(bool bNotify)
 		{
 			// Nothing happens, including no range adjustment, unless the derived axis reports that
@@ -470,10 +486,18 @@ namespace QUAVIREX.Shared.Controls
 		/// <summary>
 		/// Turns off user-fixed limit feature.
 		/// </summary>
+		public void ClearUserScale()
+		{
+			ClearUserScale(true);
+		}
 		public abstract void ClearUserScale(bool bNotify);
 		/// <summary>
 		/// Turns off fixed limit feature, user fixed limit feature.
 		/// </summary>
+		public void SetAutoScale()
+		{
+			SetAutoScale(true);
+		}
 		public virtual void SetAutoScale(bool bNotify)
 		{
 			Log("SetAutoScale:  bNotify = " + Convert.ToString(bNotify));

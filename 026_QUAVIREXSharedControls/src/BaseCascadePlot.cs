@@ -47,6 +47,8 @@ namespace QUAVIREX.Shared.Controls
         /// </summary>
         protected bool _tracesChanged = true;
         protected List<ScaledDataSet> _traceDataSets = null;
+        /// <summary> The data sets of all traces shown: the plot's own first, then its overlays. </summary>
+        protected abstract ScaledDataSet[] TraceDataSets { get; }
 
         protected string _appName;
         protected bool _isHistoricalPlot = false;

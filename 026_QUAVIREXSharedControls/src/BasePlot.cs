@@ -73,6 +73,8 @@ namespace QUAVIREX.Shared.Controls
         protected bool _useExternalLimits;
         protected bool _tracesChanged;
         protected List<ScaledDataSet> _traceDataSets = null;
+        /// <summary> The data sets of all traces shown: the plot's own first, then its overlays. </summary>
+        protected abstract ScaledDataSet[] TraceDataSets { get; }
 
         // Local plot limits
         protected AmpDisplayUnit _ampUnit_local = AmpDisplayUnit.Unknown;

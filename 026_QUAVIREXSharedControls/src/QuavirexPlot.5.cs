@@ -1048,6 +1048,11 @@ namespace QUAVIREX.Shared.Controls
 
 
 
+      public void ClearCursors()
+      {
+        ClearCursors(true);
+      }
+
       public void ClearCursors(bool bRefresh)
       {
         // The cursor list is left untouched when cursors are off, but listeners and the panel are

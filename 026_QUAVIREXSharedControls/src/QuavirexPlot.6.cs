@@ -330,6 +330,12 @@ namespace QUAVIREX.Shared.Controls
 			RefreshDisplay(LayoutChange.Range, axisID);
 		}
 
+		// enables a transformation that takes no coefficients
+		public void EnableAxisTransform(PlotAxis axisID, DataTransforms type)
+		{
+			EnableAxisTransform(axisID, type, null);
+		}
+
 		// disables the specified transformation on the axis and associated data
 		public virtual void DisableAxisTransform(PlotAxis axisID, DataTransforms type)
 		{

@@ -1565,6 +1565,11 @@ namespace QUAVIREX.Shared.Controls
         // though it would be desirable to calculate the actual values to which they correspond,
         // they are going to correspond to bin or revolution numbers anyway and this is faster.
         // Also, the X value held in the cursor will be used to return the CrossCoord for any extrema.
+        public bool CursorOffData(int iSet, Object oXin, Object oYin)
+        {
+            return CursorOffData(iSet, oXin, oYin, null);
+        }
+
         public virtual bool CursorOffData(int iSet, Object oXin, Object oYin, Object oZin)
         {
             ReorderCoordinates(ref oXin, ref oYin, ref oZin);

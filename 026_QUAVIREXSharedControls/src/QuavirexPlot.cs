@@ -5,11 +5,9 @@ using System.Data;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using QUAVIREX.Shared.Controls.Plot;
 using QUAVIREX.Shared.Controls.Properties;
 using System.Threading;
 
-using QUAVIREX.Shared.Controls.ThresholdRatingSet;
 using QUAVIREX.Segmentation;
 
 
@@ -17,20 +15,6 @@ namespace QUAVIREX.Shared.Controls
 {
   public abstract partial class QuavirexPlot : UserControl, ISupportInitialize, IDrawable, IOverlayable, IOpacity
   {
-    public delegate void RightClickDelegate(object sender, Point p);
-
-    public delegate void PointSelectDelegate(object sender, object oX, object oY, object oZ);
-
-    public delegate void CursorMoveDelegate(object sender, int cursorIndex, object oX, object oY, object oZ);
-
-    public delegate void CursorClearDelegate(object sender, int actCursorIndex, int refCursorIndex);
-
-    public delegate void AxisUnitChangeDelegate(object sender, PlotAxis axis, AxisUnitChangeType type, bool userSet);
-
-    public delegate void AxisScaleChangeDelegate(object sender, PlotAxis axisId);
-
-    public delegate void AxisUserLimitChangeDelegate(object sender);
-
     public event RightClickDelegate RightClicked;
 
     public event PointSelectDelegate PointSelected;
@@ -221,10 +205,12 @@ namespace QUAVIREX.Shared.Controls
     protected Font activeOverlayFontBase;
     protected Font activeOverlayFont;
 
-    protected abstract void RecalcLayout(bool bNotify);
     protected abstract PointF Origin(int iSet);
+    public abstract float AxisWorldToScreen(PlotAxis ax, int iSet, object o);
+    public abstract object AxisScreenToWorld(PlotAxis ax, int iSet, float f);
+    public abstract float AxisScaleWorldToScreen(PlotAxis ax, int iSet, object o);
+    public abstract object AxisUnscaleScreenToWorld(PlotAxis ax, int iSet, float f);
     protected abstract PointF WorldToScreen(int iSet, object o1, object o2, object o3);
-    protected abstract void ScreenToWorld(int iSet, PointF p, out object o1, out object o2, out object o3);
     protected abstract void RenderPlotImage(Graphics grf);
     protected abstract void DrawCursors(Graphics grf);
     public abstract void ResetPlot();
@@ -285,6 +271,11 @@ namespace QUAVIREX.Shared.Controls
     /// Waits for any paint in progress to finish before touching the trace list, so rendering never
     /// walks a list being cleared. The wait has no timeout.
     /// </summary>
+    public void ClearData()
+    {
+      ClearData(true);
+    }
+
     public void ClearData(bool bRefresh)
     {
       // To avoid race condition, restrict to just one call at a time
@@ -510,6 +501,11 @@ namespace QUAVIREX.Shared.Controls
     public virtual void AddData(Data newData, object oExtraCoord, bool bUpdateOnly)
     {
       AddData(newData, oExtraCoord, null, null, Color.Empty, bUpdateOnly, false);
+    }
+
+    public void AddData(Data newData, object oExtraCoord, string strName, string strName2, Color colId)
+    {
+      AddData(newData, oExtraCoord, strName, strName2, colId, false, false);
     }
 
     public void AddData(Data newData, string strName, string strName2)
