@@ -9,7 +9,7 @@ namespace QUAVIREX.Shared.Controls
         public int iSet;
         public object xCoord;
         public float ht;
-        public System.Windows.Forms.Cursor cur;
+        public Cursor cur;
         public float fade = 1f;
     }
 }

@@ -12,23 +12,23 @@ namespace QUAVIREX.Shared.Controls
 		private float[] _amplitudeDataY;
 		private double _deltaTime;
 		private double _firstTime;
-		private enDirectionCombination _orientation;
+		private enDirectionCombination _direction;
 
 		public ExportContainer_Orbit(IPlotManager pltMgr, enFreqUnits freqUnits, float distance, string distanceUnit, float[] amplitudeDataX, float[] amplitudeDataY,
-			double deltaTime, double firstTime, enDirectionCombination orientation, string units, string plotName, bool isHistorical)
+			double deltaTime, double firstTime, enDirectionCombination direction, string units, string plotName, bool isHistorical)
 			: base(pltMgr, freqUnits, distance, distanceUnit, units, plotName, isHistorical)
 		{
 			_amplitudeDataX = amplitudeDataX;
 			_amplitudeDataY = amplitudeDataY;
 			_deltaTime = deltaTime;
 			_firstTime = firstTime;
-			_orientation = orientation;
+			_direction = orientation;
 		}
 
 		public float[] AmplitudeDataX { get { return _amplitudeDataX; } }
 		public float[] AmplitudeDataY { get { return _amplitudeDataY; } }
 		public double DeltaTime { get { return _deltaTime; } }
 		public double FirstTime { get { return _firstTime; } }
-		public enDirectionCombination Orientation { get { return _orientation; } }
+		public enDirectionCombination Direction { get { return _direction; } }
 	}
 }

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 
-using WinTouch;
 
-using QUAVIREX.CoreUI.Graphics;
-using QUAVIREX.Utility;
 
 namespace QUAVIREX.Shared.Controls
 {

@@ -143,7 +143,7 @@ namespace QUAVIREX.Shared.Controls
 		/// </summary>
 		/// <param name="nLines">The total number of lines of text to be rendered in this overlay box.</param>
 		/// <param name="newText">An array of strings to be rendered in successive lines, one string per line.</param>
-		public void SetText(int nLines, string[] newText)
+		public void SetText(int nLines, params string[] newText)
 		{
 			// The array reference is stored as given, and nLines is not checked against its
 			// length.

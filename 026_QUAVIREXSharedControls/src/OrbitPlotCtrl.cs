@@ -9,7 +9,6 @@ using DevExpress.XtraPrinting;
 
 using ScottPlot;
 
-using HA = HierarchyAccess;
 
 
 namespace QUAVIREX.Shared.Controls
@@ -328,7 +327,7 @@ namespace QUAVIREX.Shared.Controls
                 latestUserLimitDateTime = userLimitDateTime;
 
                 // X-axis is symmetrical around 0 -- and for now, we only really care about X
-                maxVal = Math.Abs(maxUserLimit.ToDouble());
+                maxVal = Math.Abs(Convert.ToDouble(maxUserLimit));
                 minVal = -maxVal;
             }
 

@@ -333,7 +333,7 @@ namespace QUAVIREX.Shared.Controls
                 latestUserLimitDateTime = userLimitDateTime;
 
                 // X-axis is symmetrical around 0 -- and for now, we only really care about X
-                maxVal = Math.Abs(maxUserLimit.ToDouble());
+                maxVal = Math.Abs(Convert.ToDouble(maxUserLimit));
                 minVal = -maxVal;
             }
 

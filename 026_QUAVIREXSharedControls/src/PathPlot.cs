@@ -3,7 +3,6 @@ using QUAVIREX.Common.Algorithms;
 using QUAVIREX.Common.DataH5File;
 using QUAVIREX.Common.UI;
 using QUAVIREX.Calculations;
-using QUAVIREX.Calculations.AmplStatistic;
 
 using System;
 using System.Collections.Generic;

@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using QUAVIREX.Common;
 using QUAVIREX.Calculations;
-using QUAVIREX.UI;
-using QUAVIREX.UI.Plot;
 using System.Linq;
 
 namespace QUAVIREX.Shared.Controls

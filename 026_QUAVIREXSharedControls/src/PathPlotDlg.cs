@@ -80,7 +80,7 @@ namespace QUAVIREX.Shared.Controls
 						if (roi.CalculationContainer != null)
 						{
 							roi.CalculationContainer.GetErrorCount(out pathErrorCount, out pathErrorPercent);
-							TransPathSegment activeSegment = roi.CalculationContainer.TransPathActiveSegment;
+							QUAVIREX.Calculations.TransPathSegment activeSegment = roi.CalculationContainer.TransPathActiveSegment;
 							if (activeSegment != null)
 								nWfrmStart = activeSegment.PathStartIdx;
 						}

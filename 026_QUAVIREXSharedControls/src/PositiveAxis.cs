@@ -1,5 +1,4 @@
 using ImageAccess;
-using QUAVIREX.HierarchyAccess;
 using QUAVIREX.Shared.Controls.Properties;
 using System;
 using System.Windows.Forms;

@@ -3,7 +3,6 @@ namespace QUAVIREX.Shared.Controls
     using System.Windows.Forms;
     using System.ComponentModel;
     using System.Drawing;
-    using QUAVIREX.Shared.DrawingMath;
     using System.Drawing.Drawing2D;
     using System;
     public abstract partial class QuavirexPlot : UserControl, ISupportInitialize, IDrawable, IOverlayable, IOpacity

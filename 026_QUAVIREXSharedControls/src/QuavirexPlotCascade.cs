@@ -8,8 +8,6 @@ namespace QUAVIREX.Shared.Controls
 	using System.Diagnostics;
 	using System.Windows.Forms;
 
-	using DrawingTools	= QUAVIREX.Shared.Controls.DrawingTools;
-	using DrawingMath	= QUAVIREX.Shared.Controls.DrawingMath;
 
 	/// <summary>Custom client control that displays cascading 2D plots.</summary>
 	/// <remarks>Client applications that wish to display 2D plots require an instance of this class to
@@ -171,7 +169,7 @@ namespace QUAVIREX.Shared.Controls
 				this.dCascadeOverlap = nv;
 				// A Layout refresh is needed because the overlap changes the per-trace height and
 				// the horizontal shift computed in RecalcLayout.
-				this.RefreshDisplay(QuavirexPlot.LayoutChange.Layout);
+				this.RefreshDisplay(LayoutChange.Layout);
 			}
 		}
 
@@ -235,7 +233,7 @@ namespace QUAVIREX.Shared.Controls
 			set
 			{
 				this.bShowWalls = value;
-				this.RefreshDisplay(QuavirexPlot.LayoutChange.Layout);
+				this.RefreshDisplay(LayoutChange.Layout);
 			}
 		}
 
@@ -277,7 +275,7 @@ namespace QUAVIREX.Shared.Controls
 			set
 			{
 				this.labelTraces = value;
-				this.RefreshDisplay(QuavirexPlot.LayoutChange.Layout);
+				this.RefreshDisplay(LayoutChange.Layout);
 			}
 		}
 
@@ -295,7 +293,7 @@ namespace QUAVIREX.Shared.Controls
 			set
 			{
 				this.labelTraces2ndLine = value;
-				this.RefreshDisplay(QuavirexPlot.LayoutChange.Layout);
+				this.RefreshDisplay(LayoutChange.Layout);
 			}
 		}
 
@@ -3314,7 +3312,7 @@ namespace QUAVIREX.Shared.Controls
 		/// <param name="ptShows">Boolean flag indicating whether or not the plot point will actually 
 		/// display.</param>
 		/// <returns>Whether or not the test succeeded.</returns>
-		protected override bool WillPointShow(PointF pt, RectangleF frame, PointF prevPt, QuavirexPlotXY.TraceAttributes.FillStyle fill, out bool ptShows)
+		protected override bool WillPointShow(PointF pt, RectangleF frame, PointF prevPt, TraceAttributes.FillStyle fill, out bool ptShows)
 		{
 			bool test = base.WillPointShow (pt, frame, prevPt, fill, out ptShows);
 

@@ -99,7 +99,7 @@ namespace QUAVIREX.Shared.Controls
             SetupXYPlot(plot);
             if (roi != null && roi.CalculationContainer != null)
             {
-                var amplDescription = roi.CalculationContainer.WfrmAmplUnitString();
+                var amplDescription = roi.CalculationContainer.WfrmAmplUnitString(false, AmpDisplayUnit.None);
                 plot.XAxisLabel = "X - " + amplDescription;
                 plot.YAxisLabel = "Y - " + amplDescription;
             }
@@ -122,7 +122,7 @@ namespace QUAVIREX.Shared.Controls
 
             if (roi != null && roi.CalculationContainer != null)
             {
-                var amplDescription = roi.CalculationContainer.TransPathWfrmAmplUnitString();
+                var amplDescription = roi.CalculationContainer.TransPathWfrmAmplUnitString(false, AmpDisplayUnit.None);
                 plot.XAxisLabel = "X - " + amplDescription;
                 plot.YAxisLabel = "Y - " + amplDescription;
             }
@@ -155,7 +155,7 @@ namespace QUAVIREX.Shared.Controls
                 // 260 pixels is the cut-off: a 250-pixel plot gets the short label, a 300-pixel
                 // one the long label.
                 bool shortY = plot.Height <= 260;   // if height is smaller conserve space by shortening labels
-                plot.YAxisLabel = roi.CalculationContainer.SpecAmplUnitString(shortY);
+                plot.YAxisLabel = roi.CalculationContainer.SpecAmplUnitString(shortY, AmpDisplayUnit.None, false);
                 if (roi.CalculationContainer.FreqUnits == enFreqUnits.Hz)
                     ((FrequencyAxis)plot.XAxis).FrequencyDisplay = FrequencyAxis.FrequencyUnits.Hz;
                 else
@@ -172,7 +172,7 @@ namespace QUAVIREX.Shared.Controls
 
             if (roi != null && roi.CalculationContainer != null)
             {
-                plot.YAxisLabel = roi.CalculationContainer.WfrmAmplUnitString();
+                plot.YAxisLabel = roi.CalculationContainer.WfrmAmplUnitString(false, AmpDisplayUnit.None);
             }
 
             plot.SetCoordinateNames(new string[] { "Time", "Amp" });
@@ -234,7 +234,7 @@ namespace QUAVIREX.Shared.Controls
 
             if (roi != null && roi.CalculationContainer != null)
             {
-                plot.YAxisLabel = roi.CalculationContainer.WfrmAmplUnitString();
+                plot.YAxisLabel = roi.CalculationContainer.WfrmAmplUnitString(false, AmpDisplayUnit.None);
             }
 
             plot.SetCoordinateNames(new string[] { "Time", "Amp" });

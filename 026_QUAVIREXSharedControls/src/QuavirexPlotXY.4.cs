@@ -5,7 +5,6 @@ using System.Drawing.Drawing2D;
 using System.Windows.Forms;
 using QUAVIREX.Common;
 using QUAVIREX.Calculations;
-using Data = QUAVIREX.Calculations.Data;   // We need to call Data.GetPoint.
 
 namespace QUAVIREX.Shared.Controls
 {
@@ -74,7 +73,7 @@ namespace QUAVIREX.Shared.Controls
                 else if (ao.LabelStyle == MarkerOverlay.LabelType.Center)
                     lblArea = new RectangleF(0, (displayArea.Top + displayArea.Bottom)/2-szf.Height/2-2, szf.Width, szf.Height+4);
             }
-            else if (ao.FlagType != MarkerOverlay.Flag.None)
+            else if (ao.FlagType != PlotCursorFlagType.None)
             {
                 // Means we're to display a flag in place of a label.
                 szf = new SizeF(ao.FlagSize, ao.FlagSize);
@@ -213,7 +212,7 @@ namespace QUAVIREX.Shared.Controls
                     // Avoid blurring across x by using integers only for start point.
                     grf.DrawImage(ao.Glyph, (int)System.Math.Round(lblArea.Left), (int)System.Math.Round(lblArea.Top+2));
                 }
-                else if (ao.FlagType != MarkerOverlay.Flag.None)
+                else if (ao.FlagType != PlotCursorFlagType.None)
                 {
                     // Draw the flag.
                     lblArea.X = xscreen - szf.Width/2;
@@ -262,7 +261,7 @@ namespace QUAVIREX.Shared.Controls
                     // so the label can be grabbed too.
                     Region grabArea = new Region(new RectangleF(xscreen - GRAB_AREA_HALF, displayArea.Top,
                         GRAB_AREA_WIDTH, displayArea.Bottom - displayArea.Top));
-                    if ((ao.Glyph != null) || (ao.FlagType != MarkerOverlay.Flag.None)
+                    if ((ao.Glyph != null) || (ao.FlagType != PlotCursorFlagType.None)
                         || ((ao.Label.Length > 0) && (ao.LabelStyle != MarkerOverlay.LabelType.None)))
                         grabArea.Union(lblArea);
                     // The list index matches the marker index i, including any Periodic marker
@@ -330,7 +329,7 @@ namespace QUAVIREX.Shared.Controls
                 else if (ao.LabelStyle == MarkerOverlay.LabelType.Center)
                     lblArea = new RectangleF(0, (displayArea.Top + displayArea.Bottom) / 2 - szf.Height / 2 - 2, szf.Width, szf.Height + 4);
             }
-            else if (ao.FlagType != MarkerOverlay.Flag.None)
+            else if (ao.FlagType != PlotCursorFlagType.None)
             {
                 // Means we're to display a flag in place of a label.
                 szf = new SizeF(ao.FlagSize, ao.FlagSize);
@@ -447,7 +446,7 @@ namespace QUAVIREX.Shared.Controls
                     // Avoid blurring across x by using integers only for start point.
                     grf.DrawImage(ao.Glyph, (int)System.Math.Round(lblArea.Left), (int)System.Math.Round(lblArea.Top + 2));
                 }
-                else if (ao.FlagType != MarkerOverlay.Flag.None)
+                else if (ao.FlagType != PlotCursorFlagType.None)
                 {
                     // Draw the flag.
                     lblArea.X = xscreen - szf.Width / 2;
@@ -489,7 +488,7 @@ namespace QUAVIREX.Shared.Controls
                 {
                     Region grabArea = new Region(new RectangleF(xscreen - GRAB_AREA_HALF, displayArea.Top,
                         GRAB_AREA_WIDTH, displayArea.Bottom - displayArea.Top));
-                    if ((ao.Glyph != null) || (ao.FlagType != MarkerOverlay.Flag.None)
+                    if ((ao.Glyph != null) || (ao.FlagType != PlotCursorFlagType.None)
                         || ((ao.Label.Length > 0) && (ao.LabelStyle != MarkerOverlay.LabelType.None)))
                         grabArea.Union(lblArea);
                     ao.AdjustRegionList.Add(grabArea);
@@ -555,7 +554,7 @@ namespace QUAVIREX.Shared.Controls
                 else if (ao.LabelStyle == MarkerOverlay.LabelType.Center)
                     lblArea = new RectangleF((displayArea.Left + displayArea.Right)/2-szf.Width/2-2, 0, szf.Width+4, szf.Height);
             }
-            else if (ao.FlagType != MarkerOverlay.Flag.None)
+            else if (ao.FlagType != PlotCursorFlagType.None)
             {
                 // Means we're to display a flag in place of a label.
                 szf = new SizeF(ao.FlagSize, ao.FlagSize);
@@ -673,7 +672,7 @@ namespace QUAVIREX.Shared.Controls
                     // Avoid blurring across x by using integers only for start point.
                     grf.DrawImage(ao.Glyph, (int)System.Math.Round(lblArea.Left + 2), (int)System.Math.Round(lblArea.Top));
                 }
-                else if (ao.FlagType != MarkerOverlay.Flag.None)
+                else if (ao.FlagType != PlotCursorFlagType.None)
                 {
                     // Draw the flag.
                     lblArea.Y = yscreen - szf.Height/2;
@@ -701,7 +700,7 @@ namespace QUAVIREX.Shared.Controls
                     // joined with the label rectangle when a label is shown.
                     Region grabArea = new Region(new RectangleF(displayArea.Left, yscreen - GRAB_AREA_HALF,
                         displayArea.Right - displayArea.Left, GRAB_AREA_WIDTH));
-                    if ((ao.Glyph != null) || (ao.FlagType != MarkerOverlay.Flag.None)
+                    if ((ao.Glyph != null) || (ao.FlagType != PlotCursorFlagType.None)
                         || ((ao.Label.Length > 0) && (ao.LabelStyle != MarkerOverlay.LabelType.None)))
                         grabArea.Union(lblArea);
                     ao.AdjustRegionList.Add(grabArea);

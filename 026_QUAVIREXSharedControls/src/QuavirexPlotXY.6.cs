@@ -1164,7 +1164,7 @@ namespace QUAVIREX.Shared.Controls
         public QuavirexPlot.AxisAutoscaleDelegate AxisAutoscaleOverride
         {
             get => (_axisAutoscaleOverride);
-            set => (_axisAutoscaleOverride = value);
+            set => _axisAutoscaleOverride = value;
         }
 
         /// <summary>

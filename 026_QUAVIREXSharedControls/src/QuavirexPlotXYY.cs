@@ -3,7 +3,6 @@ using System.Collections;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
-using QUAVIREX.Shared.Controls.Helpers;
 using QUAVIREX.Shared.Controls.Properties;
 
 namespace QUAVIREX.Shared.Controls

@@ -340,7 +340,7 @@ namespace QUAVIREX.Shared.Controls
 
 		protected override void UpdatePlotDetails()
 		{
-			if (_accumDetails)
+			if (_accumDetails > 0)
 			{
 				return;
 			}

@@ -181,12 +181,12 @@ namespace QUAVIREX.Shared.Controls
                 ToolStripMenuItem mmf = new ToolStripMenuItem("Set Calibrated Motion Map Frequency", null, OnUpdateMotionMapFreq);
                 menu.Items.Add(mmf);
             }
-            if (_mmc_Uncal != null && _mmc_Uncal.BasisFileHeader is BasisFileHeaderUncal && _mmc_Uncal.IsMotionMapActive)
+            if (_mmc_Uncal != null && _mmc_Uncal.BasisFileHeader is ImageAccess.MotionBasisFileHeader_Uncal && _mmc_Uncal.IsMotionMapActive)
             {
                 ToolStripMenuItem mmUncal = new ToolStripMenuItem("Set Motion Map Frequency", null, OnUpdateMotionMapFreq);
                 menu.Items.Add(mmUncal);
             }
-            if (_pmc != null && _pmc.BasisFileHeader is BasisFileHeader && _pmc.IsPhaseMapActive)
+            if (_pmc != null && _pmc.BasisFileHeader is ImageAccess.MotionBasisFileHeader_Uncal && _pmc.IsPhaseMapActive)
             {
                 ToolStripMenuItem pmf = new ToolStripMenuItem("Set Phase Map Frequency", null, OnUpdatePhaseMapFreq);
                 menu.Items.Add(pmf);

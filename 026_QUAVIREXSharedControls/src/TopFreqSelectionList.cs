@@ -31,7 +31,7 @@ namespace QUAVIREX.Shared.Controls
 
         private int _lastSelectedRow= -1;
         private float[] _arFreqs;
-        private DataSet _ds;
+        private System.Data.DataSet _ds;
         private List<TopFreqContainer> _availItems;
         private TopFreqContainer _currentSelItem;
         TopFreqSelectedDelegate _tfsd;
@@ -372,7 +372,7 @@ namespace QUAVIREX.Shared.Controls
             }
 
             //Now add the data table to the data set
-            _ds = new DataSet();
+            _ds = new System.Data.DataSet();
             _ds.Tables.Add(_dt);
 
             //Attach the grid

@@ -114,10 +114,10 @@ namespace QUAVIREX.Shared.Controls
         }
 
         /// <summary> Trace drawing rectangles for all band colors. </summary>
-        public ArrayList bandRects = new ArrayList();
+        public System.Collections.Generic.List<RectangleF> bandRects = new System.Collections.Generic.List<RectangleF>();
 
         /// <summary> Color <c>Brush</c> for each trace <i>Band</i>. </summary>
-        public ArrayList bandBrushes = new ArrayList();
+        public System.Collections.Generic.List<Brush> bandBrushes = new System.Collections.Generic.List<Brush>();
 
 
 
@@ -316,6 +316,16 @@ namespace QUAVIREX.Shared.Controls
             FillColor = cLine;
             FillMode = FillStyle.None;
             FillFrom = null;
+        }
+
+        /// <summary> Line, point and fill colors with a line style; no points, no fill. </summary>
+        /// <param name="cLine">Line <c>Color</c>.</param>
+        /// <param name="cPoint">Point <c>Color</c>.</param>
+        /// <param name="cFill">Fill <c>Color</c>.</param>
+        /// <param name="styleLine">Line <c>Style</c>.</param>
+        public TraceAttributes(Color cLine, Color cPoint, Color cFill, LineStyle styleLine)
+            : this(cLine, cPoint, cFill, styleLine, false, FillStyle.None, 10)
+        {
         }
 
         /// <summary> Simple colors and points based on Trace only. FIll defaults to Line color. </summary>

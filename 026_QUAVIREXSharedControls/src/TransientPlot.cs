@@ -132,7 +132,7 @@ namespace QUAVIREX.Shared.Controls
                                                  true);
         }
 
-        protected override void FormContextMenu(PlotClickType type, PointF pt, ref ContextMenuStrip menu)
+        protected override void FormContextMenu(QuavirexPlot.PlotClickType type, PointF pt, ref ContextMenuStrip menu)
         {
             // should we deal with the playback Option
             int set, channel, pos;

@@ -7,8 +7,6 @@ using System.Windows.Forms;
 
 using QUAVIREX.Calculations;
 using QUAVIREX.Common;
-using QUAVIREX.Plotting;
-using QUAVIREX.Utility;
 
 namespace QUAVIREX.Shared.Controls
 {
@@ -81,7 +79,7 @@ namespace QUAVIREX.Shared.Controls
 
                 protected override void UpdatePlotDetails()
                 {
-                    if (_accumDetails)
+                    if (_accumDetails > 0)
                         return;
                 }
 

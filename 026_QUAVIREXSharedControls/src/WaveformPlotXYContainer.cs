@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
 using QUAVIREX.Common.Exceptions;
-using QUAVIREX.Utility;
 #endregion UsingDirectives
 
 namespace QUAVIREX.Shared.Controls

@@ -185,7 +185,7 @@ namespace QUAVIREX.Shared.Controls
 
 			BuildButtonImage(enEnableDisableButtonState.EnableHover);
 			// The menu opens at the cursor, not aligned to the button.
-			_ms.Show(Cursor.Position.X, Cursor.Position.Y);
+			_ms.Show(System.Windows.Forms.Cursor.Position.X, System.Windows.Forms.Cursor.Position.Y);
 		}
 
 		private void menuItem_Click(object sender, EventArgs e)
