@@ -22,7 +22,7 @@ namespace QUAVIREX.Shared.Controls
 			_amplitudeDataY = amplitudeDataY;
 			_deltaTime = deltaTime;
 			_firstTime = firstTime;
-			_direction = orientation;
+			_direction = direction;
 		}
 
 		public float[] AmplitudeDataX { get { return _amplitudeDataX; } }
