@@ -214,7 +214,7 @@ namespace QUAVIREX.Shared.Controls
                     
                     // The file name carries the peak in display units, e.g. "filter_12.30 Hz BP"
                     // or "filter_738.0 CPM BP". Only the file name part is kept for the grid.
-                    string candidateFilename = FileHelpers.BuildIncrementedFilename(originalFilename, "filter_" + amplUtilue.ToString(formatString) + " " + freqUnitsFilePart + " BP");
+                    string candidateFilename = FileHelpers.BuildIncrementedFilename(originalFilename, "filter_" + amplUtilue.ToString(formatString) + " " + freqUnitsFilePart + " BP", null);
                     _availItems.Add(new TopFreqContainer(true, Path.GetFileName(candidateFilename),
                                                     peakCoord, lowBinFreq, highBinFreq));
                 }
@@ -319,7 +319,7 @@ namespace QUAVIREX.Shared.Controls
                         formatString = FORMAT_STRING_CPM;
                     }
                     
-                    string candidateFilename = FileHelpers.BuildIncrementedFilename(originalFilename, "filter_" + amplUtilue.ToString(formatString) + " " + freqUnitsFilePart + " BP");
+                    string candidateFilename = FileHelpers.BuildIncrementedFilename(originalFilename, "filter_" + amplUtilue.ToString(formatString) + " " + freqUnitsFilePart + " BP", null);
                     _availItems.Add(new TopFreqContainer(true, Path.GetFileName(candidateFilename),
                                                     peakCoord, lowBinFreq, highBinFreq));
                 }
@@ -811,7 +811,7 @@ namespace QUAVIREX.Shared.Controls
                 
                 // newF is formatted directly with the display-unit format, so in CPM mode the name
                 // uses the value as returned by the dialog.
-                string candidateFilename = FileHelpers.BuildIncrementedFilename(_originalFilename, "filter_" + newF.ToString(formatString) + " " + freqUnitsFilePart + " BP");
+                string candidateFilename = FileHelpers.BuildIncrementedFilename(_originalFilename, "filter_" + newF.ToString(formatString) + " " + freqUnitsFilePart + " BP", null);
                 TopFreqContainer tfc = new TopFreqContainer(true, Path.GetFileName(candidateFilename), newF, loF, hiF);
                 // The row is added to _dt and the container to _availItems, so the two stay in
                 // step. Focusing the last row assumes the grid shows rows in the order they were

@@ -378,7 +378,17 @@ namespace DevExpress.XtraGrid.Views.Grid
             return rows.ToArray();
         }
 
-        internal void OnGridSelectionChanged() { SelectionChanged?.Invoke(this, new SelectionChangedEventArgs()); }
+        // A handler that adjusts the selection (clear, then select the focused row) gets no nested
+        // SelectionChanged for its own changes, as with the grid this stands in for.
+        private bool _raisingSelectionChanged;
+
+        internal void OnGridSelectionChanged()
+        {
+            if (_raisingSelectionChanged) return;
+            _raisingSelectionChanged = true;
+            try { SelectionChanged?.Invoke(this, new SelectionChangedEventArgs()); }
+            finally { _raisingSelectionChanged = false; }
+        }
 
         public void Focus() { _grid?.Focus(); }
 

@@ -1,0 +1,203 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using QUAVIREX.Common;
+using QUAVIREX.Shared.Controls;
+using Xunit;
+
+namespace SharedControls.Tests
+{
+    /// <summary>
+    /// The plot engine (026 S3) and the analysis plot windows (026 S4), each job through the part's
+    /// own classes, on a form shown under Xvfb.
+    /// </summary>
+    public class S34PlotTests
+    {
+        private static float[] Tones(int n, double rate, params double[] freqAmp)
+        {
+            // freqAmp holds (frequency Hz, amplitude) pairs
+            float[] w = new float[n];
+            for (int i = 0; i < n; i++)
+                for (int k = 0; k < freqAmp.Length; k += 2)
+                    w[i] += (float)(freqAmp[k + 1] * Math.Sin(2.0 * Math.PI * freqAmp[k] * i / rate));
+            return w;
+        }
+
+        private static double D(object o)
+        {
+            return Convert.ToDouble(o, CultureInfo.InvariantCulture);
+        }
+
+        [Fact]
+        public void XYPlot_DrawsItsDataOnNumericTimeAndFrequencyAxes_ZoomNarrowsTheRange_CursorReadsTheValue()
+        {
+            using (Form form = new Form { Width = 600, Height = 400 })
+            using (QuavirexPlotXY plot = new QuavirexPlotXY { Dock = DockStyle.Fill })
+            {
+                form.Controls.Add(plot);
+                form.Show();
+
+                // y = 2x at x = 0, 0.5, ... 49.5
+                float[] y = Enumerable.Range(0, 100).Select(i => (float)i).ToArray();
+                Data1Num data = new Data1Num();
+                data.Populate(y.Length, y, 0.5f, 0f);
+
+                foreach (Axis xAxis in new Axis[] { new NumericAxis(), new TimeAxis(), new FrequencyAxis() })
+                {
+                    plot.XAxis = xAxis;
+                    plot.CursorMode = PlotCursorMode.Single;
+                    plot.SetData(data);
+                    plot.XAxis.SetAutoScale();
+                    plot.YAxis.SetAutoScale();
+                    Application.DoEvents();
+
+                    object xMin, xMax;
+                    plot.XAxis.GetDataLimits(out xMin, out xMax);
+                    Assert.Equal(0.0, D(xMin), 3);
+                    Assert.Equal(49.5, D(xMax), 3);
+                    Assert.True(D(plot.YAxis.Maximum) >= 99.0);
+
+                    using (Bitmap bmp = plot.GetPlotBitmap())
+                        Assert.Equal(plot.Width, bmp.Width);
+
+                    double span = D(plot.XAxis.Maximum) - D(plot.XAxis.Minimum);
+                    plot.XAxis.ZoomIn();
+                    Assert.Equal(span / 2, D(plot.XAxis.Maximum) - D(plot.XAxis.Minimum), 3);
+
+                    Assert.True(plot.CursorToCoordinate(20.0, null, null));
+                    object cx, cy, cz;
+                    Assert.True(plot.GetCursor(out cx, out cy, out cz));
+                    Assert.Equal(20.0, D(cx), 3);
+                    Assert.Equal(40.0, D(cy), 3);
+                }
+            }
+        }
+
+        [Fact]
+        public void SpectrumOfKnownTones_PeaksAtTheirFrequencies_TopFrequencyListNamesThem()
+        {
+            const double rate = 200.0;
+            const int n = 400;
+            float[] wfrm = Tones(n, rate, 12.5, 3.0, 31.0, 1.5);
+            float[] re = (float[])wfrm.Clone();
+            float[] im = new float[n];
+            float[] spec = SimpleDFT.PerformDFT_Magnitude(1, enWindowType.Hann, n, ref re, ref im);
+            float deltaFreq = (float)(rate / n);
+
+            // lines 25 and 62 carry the tones, with their amplitudes
+            Assert.Equal(3.0, spec[25], 1);
+            Assert.Equal(1.5, spec[62], 1);
+
+            using (Form form = new Form { Width = 700, Height = 500 })
+            using (SpectrumPlotSimple plot = new SpectrumPlotSimple { Dock = DockStyle.Top, Height = 250 })
+            using (TopFreqSelectionList list = new TopFreqSelectionList(null, null) { Dock = DockStyle.Fill })
+            {
+                form.Controls.Add(list);
+                form.Controls.Add(plot);
+                form.Show();
+                plot.DisplayData(spec, deltaFreq, "Amplitude", enFreqUnits.Hz);
+                Application.DoEvents();
+                using (Bitmap bmp = plot.GetBitmap())
+                    Assert.Equal(250, bmp.Height);
+
+                List<TopFreqContainer> top = list.Populate(spec, deltaFreq, Path.Combine(Path.GetTempPath(), "tones.rec"), enFreqUnits.Hz, enMotMapSpecType.Average);
+                Application.DoEvents();
+                List<float> freqs = top.Select(t => t.BaseFreq).ToList();
+                Assert.Contains(freqs, f => Math.Abs(f - 12.5) < deltaFreq);
+                Assert.Contains(freqs, f => Math.Abs(f - 31.0) < deltaFreq);
+            }
+        }
+
+        [Fact]
+        public void WaveformSpectrumAndOrbit_ExportToCsvWithThePlottedValues()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "s34export_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            AppSettingsShared settings = new AppSettingsShared { FrequencyUnits = enFreqUnits.Hz };
+            string sep = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
+            float[] a = { 1.5f, -2.25f, 0.5f };
+            float[] b = { -1f, 3f, 0.125f };
+
+            var wfrm = new List<ExportContainer_Base> { new ExportContainer_Waveform(null, enFreqUnits.Hz, 2.0f, "Meters", a, 0.01, 1.0, enDirection.X, "mils", "Wfrm X", false) };
+            var spec = new List<ExportContainer_Base> { new ExportContainer_Spectrum(null, enFreqUnits.Hz, 2.0f, "Meters", a, 0.25, 0.5, 2.8, enDirection.X, "mils", "Spec X", false) };
+            var orbit = new List<ExportContainer_Base> { new ExportContainer_Orbit(null, enFreqUnits.Hz, 2.0f, "Meters", a, b, 0.01, 1.0, enDirectionCombination.XY, "mils", "Orbit", false) };
+
+            string wf = Export(new ExportWaveform("run", wfrm, settings, false), Path.Combine(dir, "w.csv"), f => f.GetExportedFile());
+            string sf = Export(new ExportSpectrum("run", spec, settings, false), Path.Combine(dir, "s.csv"), f => f.GetExportedFile());
+            string of = Export(new ExportOrbit("run", orbit, settings, false), Path.Combine(dir, "o.csv"), f => f.GetExportedFile());
+
+            string w = File.ReadAllText(wf), s = File.ReadAllText(sf), o = File.ReadAllText(of);
+            Assert.Contains("Wfrm X", w);
+            Assert.Contains("1.0100" + sep + (-2.25f).ToString("0.0000"), w);          // time of sample 1, its value
+            Assert.Contains("Spec X", s);
+            Assert.Contains("0.7500" + sep + (-2.25f).ToString("0.0000"), s);           // frequency of line 1, its value
+            Assert.Contains((-2.25f).ToString("0.0000") + sep + (3f).ToString("0.0000"), o);   // X and Y of sample 1
+            Assert.Contains("Distance", w);
+            Directory.Delete(dir, true);
+        }
+
+        /// <summary> Closes the export dialog with OK on the given path and returns the file written. </summary>
+        private static string Export<T>(T dlg, string path, Func<T, string> written) where T : Form
+        {
+            using (dlg)
+            {
+                dlg.Controls.OfType<TextBox>().First().Text = path;
+                dlg.Show();
+                dlg.DialogResult = DialogResult.OK;
+                dlg.Close();
+                Application.DoEvents();
+                Assert.True(File.Exists(path));
+                return written(dlg);
+            }
+        }
+
+        [Fact]
+        public void OrbitOfTwoSines_DrawsTheEllipseOfTheirAmplitudesAndPhase()
+        {
+            // x = 2 sin(wt), y = 1 sin(wt + 90 deg): an upright ellipse with half axes 2 and 1
+            const int n = 360;
+            float[] x = new float[n], y = new float[n];
+            for (int i = 0; i < n; i++)
+            {
+                double t = 2.0 * Math.PI * i / n;
+                x[i] = (float)(2.0 * Math.Sin(t));
+                y[i] = (float)(1.0 * Math.Sin(t + Math.PI / 2));
+            }
+
+            using (Form form = new Form { Width = 500, Height = 500 })
+            using (QuavirexPlotXY plot = new QuavirexPlotXY { Dock = DockStyle.Fill })
+            {
+                form.Controls.Add(plot);
+                form.Show();
+                QuavirexPlotSetup.SetupOrbitPlot(plot, null);
+                Data2Num data = new Data2Num();
+                data.Populate(n, x, y);
+                plot.SetData(data);
+                plot.XAxis.SetAutoScale();
+                plot.YAxis.SetAutoScale();
+                Application.DoEvents();
+
+                object xMin, xMax, yMin, yMax;
+                plot.XAxis.GetDataLimits(out xMin, out xMax);
+                plot.YAxis.GetDataLimits(out yMin, out yMax);
+                Assert.Equal(-2.0, D(xMin), 2);
+                Assert.Equal(2.0, D(xMax), 2);
+                Assert.Equal(-1.0, D(yMin), 2);
+                Assert.Equal(1.0, D(yMax), 2);
+
+                // where x peaks the 90 degree phase puts y on zero
+                plot.CursorMode = PlotCursorMode.Single;
+                Assert.True(plot.CursorToCoordinate(2.0, 0.0, null));
+                object cx, cy, cz;
+                Assert.True(plot.GetCursor(out cx, out cy, out cz));
+                Assert.Equal(2.0, D(cx), 2);
+                Assert.Equal(0.0, D(cy), 1);
+            }
+        }
+    }
+}
