@@ -65,9 +65,12 @@ namespace SharedControls.Tests
                     using (Bitmap bmp = plot.GetPlotBitmap())
                         Assert.Equal(plot.Width, bmp.Width);
 
-                    double span = D(plot.XAxis.Maximum) - D(plot.XAxis.Minimum);
+                    object range, offset;
+                    plot.XAxis.GetRangeOffset(out range, out offset);
+                    double span = D(range);
                     plot.XAxis.ZoomIn();
-                    Assert.Equal(span / 2, D(plot.XAxis.Maximum) - D(plot.XAxis.Minimum), 3);
+                    plot.XAxis.GetRangeOffset(out range, out offset);
+                    Assert.Equal(span / 2, D(range), 3);
 
                     Assert.True(plot.CursorToCoordinate(20.0, null, null));
                     object cx, cy, cz;
@@ -190,11 +193,11 @@ namespace SharedControls.Tests
                 Assert.Equal(-1.0, D(yMin), 2);
                 Assert.Equal(1.0, D(yMax), 2);
 
-                // where x peaks the 90 degree phase puts y on zero
+                // at a quarter turn x peaks and the 90 degree phase puts y on zero
                 plot.CursorMode = PlotCursorMode.Single;
-                Assert.True(plot.CursorToCoordinate(2.0, 0.0, null));
+                Assert.True(plot.CursorToPoint(0, n / 4), "orbit cursor placed");
                 object cx, cy, cz;
-                Assert.True(plot.GetCursor(out cx, out cy, out cz));
+                Assert.True(plot.GetCursor(out cx, out cy, out cz), "orbit cursor read");
                 Assert.Equal(2.0, D(cx), 2);
                 Assert.Equal(0.0, D(cy), 1);
             }
