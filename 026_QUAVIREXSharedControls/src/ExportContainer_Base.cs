@@ -39,10 +39,8 @@ namespace QUAVIREX.Shared.Controls
 
 		public string PlotName { get { return _plotName; } }
 		public string Units { get { return _units; } }
-		public enFreqUnits FrequencyUnits { get { return _freqUnits; } }
 		public float Distance { get { return _distance; } }
 		public string DistanceUnit { get { return _distanceUnit; } }
-		public bool IsHistorical { get { return _isHistorical; } }
 		public string RecordingName { get { return _recordingName; } }
 		public DateTime RecordingTime { get { return _recordingTime; } }
 

@@ -28,7 +28,5 @@ namespace QUAVIREX.Shared.Controls
 		public float[] AmplitudeData { get { return _amplitudeData; } }
 		public double DeltaFrq { get { return _deltaFrq; } }
 		public double MinFrq { get { return _minFrq; } }
-		public double Overall { get { return _overall; } }
-		public enDirection Direction { get { return _direction; } }
 	}
 }

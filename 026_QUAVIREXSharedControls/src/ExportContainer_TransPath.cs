@@ -22,10 +22,5 @@ namespace QUAVIREX.Shared.Controls
 			_deltaTime = deltaTime;
 			_direction = direction;
 		}
-
-		public float[] AmplitudeDataX { get { return _amplitudeDataX; } }
-		public float[] AmplitudeDataY { get { return _amplitudeDataY; } }
-		public double DeltaTime { get { return _deltaTime; } }
-		public enDirection Direction { get { return _direction; } }
 	}
 }

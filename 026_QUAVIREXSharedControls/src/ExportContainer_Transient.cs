@@ -22,10 +22,5 @@ namespace QUAVIREX.Shared.Controls
 			_deltaTime = deltaTime;
 			_direction = direction;
 		}
-
-		public float[] AmplitudeData { get { return _amplitudeData; } }
-		public float[] SmoothedData { get { return _smoothedData; } }
-		public double DeltaTime { get { return _deltaTime; } }
-		public enDirection Direction { get { return _direction; } }
 	}
 }

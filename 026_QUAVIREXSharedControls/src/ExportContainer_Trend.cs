@@ -18,8 +18,5 @@ namespace QUAVIREX.Shared.Controls
 			_amplitudeData = amplitudeData;
 			_times = times;
 		}
-
-		public float[] AmplitudeData { get { return _amplitudeData; } }
-		public DateTime[] Times { get { return _times; } }
 	}
 }

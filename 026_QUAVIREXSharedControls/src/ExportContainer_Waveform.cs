@@ -26,6 +26,5 @@ namespace QUAVIREX.Shared.Controls
 		public float[] AmplitudeData { get { return _amplitudeData; } }
 		public double DeltaTime { get { return _deltaTime; } }
 		public double FirstTime { get { return _firstTime; } }
-		public enDirection Direction { get { return _direction; } }
 	}
 }
