@@ -265,13 +265,13 @@ namespace QUAVIREX.Shared.Controls
 			switch(axisID)
 			{
 				case PlotAxis.X:
-					sCursInfoFormat[(int)PlotAxis.X] = sFormat;
+					sCursInfoFormat[GetAxisID(PlotAxis.X)] = sFormat;
 					break;
 				case PlotAxis.Y:
-					sCursInfoFormat[(int)PlotAxis.Y] = sFormat;
+					sCursInfoFormat[GetAxisID(PlotAxis.Y)] = sFormat;
 					break;
 				case PlotAxis.Z:
-					sCursInfoFormat[(int)PlotAxis.Z] = sFormat;
+					sCursInfoFormat[GetAxisID(PlotAxis.Z)] = sFormat;
 					break;
 				default:
 					throw new ArgumentException("Invalid plot axis specified.", "axisID");
@@ -288,13 +288,13 @@ namespace QUAVIREX.Shared.Controls
 			switch(axisID)
 			{
 				case PlotAxis.X:
-					sFormat = sCursInfoFormat[(int)PlotAxis.X];
+					sFormat = sCursInfoFormat[GetAxisID(PlotAxis.X)];
 					break;
 				case PlotAxis.Y:
-					sFormat = sCursInfoFormat[(int)PlotAxis.Y];
+					sFormat = sCursInfoFormat[GetAxisID(PlotAxis.Y)];
 					break;
 				case PlotAxis.Z:
-					sFormat = sCursInfoFormat[(int)PlotAxis.Z];
+					sFormat = sCursInfoFormat[GetAxisID(PlotAxis.Z)];
 					break;
 				default:
 					throw new ArgumentException("Invalid plot axis specified.", "axisID");

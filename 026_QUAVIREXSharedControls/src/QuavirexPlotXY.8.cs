@@ -20,7 +20,7 @@ namespace QUAVIREX.Shared.Controls
 				return null;
 			}
 
-			if (axis[(int) PlotAxis.X] is NumericAxis)
+			if (axis[GetAxisID(PlotAxis.X)] is NumericAxis)
 			{
 				float fX = DrawingMath.ToFloat(oX);
 				object oXThis, oYThis;
@@ -73,7 +73,7 @@ namespace QUAVIREX.Shared.Controls
 					}
 				}
 			}
-			else if (axis[(int) PlotAxis.X] is DateTimeAxis)
+			else if (axis[GetAxisID(PlotAxis.X)] is DateTimeAxis)
 			{
 				// The DateTime axis expects oX to be a DateTime. Any other type throws on this
 				// cast.
@@ -371,7 +371,7 @@ namespace QUAVIREX.Shared.Controls
 			{
 				// With a fixed or user Y scale, points clipped vertically are still shown if they
 				// fall within the frame horizontally. A later Y fit may bring them into view.
-				if (axis[(int) PlotAxis.Y].FixedScaleActive || axis[(int) PlotAxis.Y].UserScaleActive)
+				if (axis[GetAxisID(PlotAxis.Y)].FixedScaleActive || axis[GetAxisID(PlotAxis.Y)].UserScaleActive)
 				{
 					if ((pt.X >= frame.Left) && (pt.X <= frame.Right))
 					{

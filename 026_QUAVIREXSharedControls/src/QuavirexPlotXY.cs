@@ -80,16 +80,16 @@ namespace QUAVIREX.Shared.Controls
 			cursorSnapMode = PlotCursorSnapMode.DropToPoint;
 
 			// set up axis objects
-			if( axis[ (int)PlotAxis.X ] != null )
+			if( axis[ GetAxisID(PlotAxis.X) ] != null )
 			{
-				axis[ (int)PlotAxis.X ].Parent = this;
-				axis[ (int)PlotAxis.X ].Type = PlotAxis.X;
+				axis[ GetAxisID(PlotAxis.X) ].Parent = this;
+				axis[ GetAxisID(PlotAxis.X) ].Type = PlotAxis.X;
 			}
-			if( axis[ (int)PlotAxis.Y ] != null )
+			if( axis[ GetAxisID(PlotAxis.Y) ] != null )
 			{
-				axis[ (int)PlotAxis.Y ].Parent = this;
-				axis[ (int)PlotAxis.Y ].Type = PlotAxis.Y;
-				axis[ (int)PlotAxis.Y ].PerpendicularTicks = !bYTickLabelVert;
+				axis[ GetAxisID(PlotAxis.Y) ].Parent = this;
+				axis[ GetAxisID(PlotAxis.Y) ].Type = PlotAxis.Y;
+				axis[ GetAxisID(PlotAxis.Y) ].PerpendicularTicks = !bYTickLabelVert;
 			}
 
 			// if we have default labels, set the # of lines
@@ -321,8 +321,8 @@ namespace QUAVIREX.Shared.Controls
 				// Both axes get their pixel span only after the legend, tick label and axis label
 				// frames have been subtracted, so the maps always describe the area left for the
 				// data.
-				axis[ (int)PlotAxis.X ].SetMap( wmap, xAxisInset );
-				axis[ (int)PlotAxis.Y ].SetMap( hmap, yAxisInset );
+				axis[ GetAxisID(PlotAxis.X) ].SetMap( wmap, xAxisInset );
+				axis[ GetAxisID(PlotAxis.Y) ].SetMap( hmap, yAxisInset );
 
 				// retry until the frame sizes settle
 				if( ( nloop != 0

@@ -62,6 +62,10 @@ namespace SharedControls.Tests
                     Assert.Equal(49.5, D(xMax), 3);
                     Assert.True(D(plot.YAxis.Maximum) >= 99.0);
 
+                    // the trace spans the data area: its last point lands near the right edge, its
+                    // largest value near the top
+                    Assert.True(plot.AxisWorldToScreen(PlotAxis.X, 0, 49.5) > 0.8f * plot.Width);
+                    Assert.True(plot.AxisWorldToScreen(PlotAxis.Y, 0, 99.0) < 0.2f * plot.Height);
                     using (Bitmap bmp = plot.GetPlotBitmap())
                         Assert.Equal(plot.Width, bmp.Width);
 
