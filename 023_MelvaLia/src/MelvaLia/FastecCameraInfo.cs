@@ -732,13 +732,6 @@ namespace MelvaLia
         }
     }
 
-    // filters for rec (capture) length change to preserve
-    public enum enRecLengthPreserve
-    {
-        Frames,
-        Time,
-        RatePlaybackTimeProportion
-    };
 
 
 

@@ -795,6 +795,7 @@ namespace MelvaLia
         public enum ShimDownloadState
         {
             Idle = 0,
+            NotStarted = Idle,
             Starting,
             Active,
             Pausing,

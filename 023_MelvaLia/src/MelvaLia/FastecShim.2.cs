@@ -6,7 +6,6 @@ using QUAVIREX.Common.UI;
 using System.IO;
 using System.Threading;
 using System.Drawing;
-using QUAVIREX.Utility;
 using IxveTo.Sdk;
 
 namespace MelvaLia

@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using FastecImaging;
 using ImageAccess;
-using ImageAccess.ImageObjects;
 using QUAVIREX.Common;
 using QUAVIREX.Common.UI;
 using static FastecImaging.Fastec;

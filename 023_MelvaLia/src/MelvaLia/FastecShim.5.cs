@@ -1,11 +1,8 @@
 using IxveTo;
-using IxveTo.Protobuf;
 using IxveTo.Sdk;
-using Devices;
 using Google.Protobuf.Collections;
 using ImageAccess;
 using QUAVIREX;
-using QUAVIREX.License;
 using IO = System.IO;
 
 using QUAVIREX.Common;
@@ -655,22 +652,6 @@ namespace MelvaLia
         #endregion
 
         #region Download engine
-        public enum ShimDownloadState
-        {
-            NotStarted,
-            Active,
-            Pausing,
-            /// <summary>
-            /// The Frozen states and Stopping, Cancelling and Finalizing follow the watchdog's
-            /// handling. Only Finalizing leads it to Completed.
-            /// </summary>
-            FrozenOpCancelled, // set when download stops because we have lost access to the camera
-            FrozenOpWasInterrupted,
-            Stopping,  // queued to notify file writer to stop - buffers may still exist
-            Cancelling,
-            Finalizing,
-            Completed
-        }
         public ShimDownloadState DownloadState
         {
             get 

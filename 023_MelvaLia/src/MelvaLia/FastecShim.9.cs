@@ -20,60 +20,9 @@ namespace MelvaLia
    /// </remarks>
    public sealed partial class FastecShim : ICameraProperties
    {
-      #region Variables
-
-      private ConcurrentQueue<FastecQueuedOperation> _operationQueue;
-
-      private FastecCameraInfo _camera_info;
-      private bool _accumulateCaptureSettingChanges;
-      private FI_CAPTURE_SETTINGS _acc_capture_settings;
-
-      private bool _restartLive;
-      private bool _reenableLive;
-
-      
-
-      private const int TURBO_DELAY_INC = 100; // ms
-      private const int RESUME_COUNT = 50;
-
-      private uint _reqPostTriggerFramesNonUser;
-
-      private FI_CAPTURE_SETTINGS _capture_settings_chk;
-
-      private uint _completeAG_roiWidth;
-
-      private enAnalogGain? _lastRequestedGain = null;
-      private bool _analogGainChangeInProgress;
-
-      private bool _completeBinningSetting;
-      private uint _completeBinning_bns;
-      private uint _completeBinning_roiWidth;
-      private uint _completeBinning_roiHeight;
-      private uint _completeBinning_roiXOffset;
-      private uint _completeBinning_roiYOffset;
-
-      private bool _completeLowLightSetting;
-      private uint _completeLL_exposure;
-      private uint _completeLL_lowlight;
-
-      private bool _autoSettings;
-      private bool _firmwarePost_2_5_2;
-
-      private IntPtr _client_handle;
-      private IntPtr _camera_handle;
-
-      private readonly uint _minRecordingFrames;
-
-      private float _latestLowLightPercentage;
-      #endregion
-
-      #region Properties
-      public string ActiveCameraModel { get; }
-      #endregion
 
       #region InitRecordingFrames
 
-      public uint RecordingFrames { get; set; }
 
       /// <summary>
       /// Value carries the post-trigger frames and Value2 the pre-trigger frames, both as uint.
@@ -514,6 +463,30 @@ namespace MelvaLia
 
             return _camera_info.CaptureSettings.exposure.exposure_max;
          }
+      }
+      #endregion
+
+      #region Gain
+
+      // Fastec cameras have only the hardware AnalogGain; the unit-less Gain is not supported,
+      // as in FastecCameraProperties.
+      public float Gain
+      {
+         get { throw (new NotImplementedException()); }
+         set { throw (new NotImplementedException()); }
+      }
+      public float GainPercentage
+      {
+         get { throw (new NotImplementedException()); }
+         set { throw (new NotImplementedException()); }
+      }
+      public float GainMin
+      {
+         get { throw (new NotImplementedException()); }
+      }
+      public float GainMax
+      {
+         get { throw (new NotImplementedException()); }
       }
       #endregion
 

@@ -1,8 +1,5 @@
 using IxveTo;
-using IxveTo.Common;
-using IxveTo.Devices;
 using IxveTo.Sdk;
-using FastecFilmSearch;
 using FastecImaging;
 using Google.Protobuf.WellKnownTypes;
 using ImageAccess;
@@ -187,31 +184,6 @@ namespace MelvaLia
         private bool _downloadCancelled;
         private bool _downloadAborted;
         private bool _forceDownloadReadErrors;
-        private enum DownloadPauseType
-        {
-            DownloadPauseTypeNone,
-            DownloadPauseTypeDropRecover,
-            DownloadPauseTypeDropRepause,
-            DownloadPauseTypeRepeatRepause,
-            DownloadPauseTypeResync,
-            DownloadPauseTypeFilesWrite,
-            DownloadPauseTypeStalled
-        }
-
-        private class DownloadBufferBlock
-        {
-            public int FrameStart;
-            public int FrameCount;
-            public double BufferTimeAllowance = 0.0;
-            public int GoprosAfterWrite = 10;
-            public int GoprosAfterRequest = 30;
-        }
-        private class DownloadStartMonitor
-        {
-            public int LastGoodFrame = -1;
-            public DateTime LastGoodFrameTime = DateTime.UtcNow;
-            public bool StartMonitorFlag = false;
-        }
         private uint _downloadCurDroppedFrames;
         private uint _downloadMaxDroppedFrames;
         private uint _downloadMaxRepeatedFrames;
