@@ -6,7 +6,7 @@ using System.Runtime.InteropServices;
 
 namespace FastecImaging
 {
-	public class Fastec
+	public partial class Fastec
 	{
 
 		#region Constants

@@ -516,9 +516,9 @@ namespace MelvaLia
 			LogString($"    {_downloadFramesExpected}  {_downloadFrameWidth} x {_downloadFrameHeight}  {_downloadBitsPerPixel}-bit Frames  binning = {_downloadBinning}");
 			LogString($"    buffers = {_downloadBuffersInit} --> {_downloadBuffersMax}");
 			LogString($"    turbo delay = {_downloadTurboDelayInit} --> {_downloadTurboDelayMax}");
-			int downloadRestarts = _downloadRestarts;
-			int downloadTimeouts = _downloadTimeouts;
-			int downloadMaxDroppedFrames = _downloadMaxDroppedFrames;
+			uint downloadRestarts = _downloadRestarts;
+			uint downloadTimeouts = _downloadTimeouts;
+			uint downloadMaxDroppedFrames = _downloadMaxDroppedFrames;
 			LogString($"    restarts = {_downloadRestarts}  timeouts = {_downloadTimeouts}  " + $"frmdrops = {_downloadMaxDroppedFrames}  frmRpts = {_downloadMaxRepeatedFrames}");
 			LogString($"    pauses: unspec = {_downloadPauseTypes[0]}  noBuf = {_downloadPauseTypes[1]}  drop = {_downloadPauseTypes[2]}" +
                 $"  rclBuf = {_downloadPauseTypes[3]}  queTO = {_downloadPauseTypes[4]}  TO {_downloadPauseTypes[5]}  chunk {_downloadPauseTypes[6]}");

@@ -942,7 +942,7 @@ namespace MelvaLia
                                 // dereferences a null.
                                 switch (queuedGainSetting.Parameter)
                                 {
-                                    case FastecQueuedGainParameter.Gain:
+                                    case FastecQueuedAnalogGainParameter.SetGain:
                                         SetAnalogGain(queuedGainSetting);
                                         break;
                                     default:

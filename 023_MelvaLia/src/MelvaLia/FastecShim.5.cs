@@ -142,8 +142,8 @@ namespace MelvaLia
                             // it directly would wrap to a huge position. In modal mode the
                             // processed position is reported as the received frame too.
                             uint pos = (uint)(this._downloadMaxProcFrame < 0 ? 0 : this._downloadMaxProcFrame);
-                            DownloadProgressUpdate?.Invoke(this, first_unreviewed: ActualTotalFrames, start_frame: (uint)_downloadStartFrame,
-                                stop_frame: (uint)_downloadStopFrame, DownloadFramePos: pos, received_frame: pos, this._downloadCurDroppedFrames);
+                            DownloadProgressUpdate?.Invoke(this, ActualTotalFrames, (uint)_downloadStartFrame,
+                                (uint)_downloadStopFrame, pos, pos, this._downloadCurDroppedFrames);
                         }
                         else
                         {
@@ -151,8 +151,8 @@ namespace MelvaLia
                             // processed position, each clamped at 0.
                             uint received = (uint)(this._maxRcvdFrame < 0 ? 0 : this._maxRcvdFrame);
                             uint pos = (uint)(this._downloadMaxProcFrame < 0 ? 0 : this._downloadMaxProcFrame);
-                            DownloadProgressUpdate?.Invoke(this, ActualTotalFrames, start_frame: (uint)_downloadStartFrame,
-                                stop_frame: (uint)_downloadStopFrame, DownloadFramePos: pos, received_frame: received, this._downloadCurDroppedFrames);
+                            DownloadProgressUpdate?.Invoke(this, ActualTotalFrames, (uint)_downloadStartFrame,
+                                (uint)_downloadStopFrame, pos, received, this._downloadCurDroppedFrames);
                         }
                         _lastDownloadProgressUpdate = DateTime.Now;
                     }

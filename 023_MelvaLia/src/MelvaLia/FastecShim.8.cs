@@ -16,6 +16,23 @@ namespace MelvaLia
 {
     public sealed partial class FastecShim : ICameraProperties
     {
+        #region State codes
+
+        // Camera states as StateControl takes them and State reports them (Fastec command codes);
+        // NONE and UNDEFINED are never reported by a camera.
+        public const uint FI_STATE_NONE = 0;
+        public const uint FI_STATE_IDLE = Fastec.FI_STATE_IDLE;
+        public const uint FI_STATE_ARM = Fastec.FI_STATE_ARM;
+        public const uint FI_STATE_RECORD = Fastec.FI_STATE_TRIGGER;
+        public const uint FI_STATE_PLAYBACK = Fastec.FI_STATE_REVIEW;
+        public const uint FI_STATE_POWERDOWN = Fastec.FI_STATE_POWERDOWN;
+        public const uint FI_STATE_UPDATE = Fastec.FI_STATE_UPDATE;
+        public const uint FI_STATE_UNDEFINED = 0xFFFFFFFF;
+
+        public const uint FI_FPN_MODE_SENSOR = Fastec.FI_FPN_MODE_SENSOR;
+
+        #endregion
+
         #region Private member variables
 
         /// <summary>
@@ -232,7 +249,7 @@ namespace MelvaLia
             {
                 // A forced refresh is done first so the loop does not start from the cached
                 // command read at the top of the method.
-                GetCommandSettings(forceRefresh: true);
+                GetCommandSettings();
                 LogString("FastecShim.StateControl - after first GetCommandSettings for state change wait loop");
                 LogFlush();
                 // The new state is polled every 5 ms for up to 2000 ms. Modal trigger requests
