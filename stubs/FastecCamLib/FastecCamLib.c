@@ -171,6 +171,7 @@ static FI_LENS_SETTINGS g_lens;
 static FI_ANALOG_GAIN g_gain;
 static uint32_t g_state = ST_IDLE;
 static int g_state_event_pending;
+static int g_change_pending[EV_STREAM_CHANGE + 1];  /* setup change events still to report */
 static uint32_t g_recorded;        /* frames held in memory (0: nothing recorded) */
 static uint32_t g_rec_length, g_rec_trigger, g_rec_w, g_rec_h, g_rec_bits;
 static double g_post_done;         /* post-trigger frames recorded so far */
@@ -364,13 +365,34 @@ static void *library_thread(void *arg)
         release_all(&g_release_play, EV_RX_PLAYBACK);
         release_all(&g_release_down, EV_RX_DOWNLOAD);
 
+        /* a setup the client changed is reported back as a change event with the new settings */
+        for (int ev = EV_CAPTURE_CHANGE; ev <= EV_STREAM_CHANGE; ev++) {
+            union { FI_CAPTURE_SETTINGS c; FI_DOWNLOAD_SETTINGS d; FI_IO_SETTINGS i; FI_PLAYBACK_SETTINGS p; FI_STREAM_SETTINGS s; FI_LENS_SETTINGS l; } u;
+            pthread_mutex_lock(&g_lock);
+            int pending = g_change_pending[ev];
+            g_change_pending[ev] = 0;
+            switch (ev) {
+            case EV_CAPTURE_CHANGE: u.c = g_cap; break;
+            case EV_DOWNLOAD_CHANGE: u.d = g_dl; break;
+            case EV_IO_CHANGE: u.i = g_io; break;
+            case EV_PLAYBACK_CHANGE: u.p = g_pb; break;
+            case EV_STREAM_CHANGE: u.s = g_stream; break;
+            case EV_LENS_CHANGE: u.l = g_lens; break;
+            default: pending = 0;
+            }
+            pthread_mutex_unlock(&g_lock);
+            if (pending) emit(ev, &u);
+        }
+
         /* recording after the trigger, with progress reports, then review */
         pthread_mutex_lock(&g_lock);
         FI_PROGRESS prog; int progress = 0;
         if (g_state == ST_TRIGGER) {
+            /* the recording length in force while recording is the one kept */
+            if (g_cap.record.length > g_rec_trigger) g_rec_length = g_cap.record.length;
             uint32_t post = g_rec_length - g_rec_trigger;
-            double step = g_cap.record.rate * dt;
-            if (step < post / 40.0) step = post / 40.0;
+            double step = g_cap.record.rate * dt / g_cap.record.rate_divisor;   /* real time, at most 2 s */
+            if (step < post / 1000.0) step = post / 1000.0;
             g_post_done += step;
             if (g_post_done >= post) {
                 g_post_done = post; g_recorded = g_rec_length; g_state = ST_REVIEW; g_state_event_pending = 1;
@@ -590,8 +612,13 @@ EXPORT FI_STATUS CS_FI_setup_capture_syn(void *cli_h, void *cam_h, FI_CAPTURE_SE
     /* the maximum rate grows as the image shrinks (pixel rate of the full sensor at 500 fps) */
     r->rate_max = (uint32_t)(500.0 * SENSOR_W * SENSOR_H / ((double)s->roi_width * s->roi_height));
     if (r->rate_max > 100000) r->rate_max = 100000;
-    TAKE(rr, r, rate, r->rate_min, r->rate_max);
-    if (r->rate > r->rate_max) r->rate = r->rate_max;
+    if (rr->rate_flags & F_SET) {   /* frames per second = rate / rate_divisor */
+        uint32_t div = rr->rate_divisor ? rr->rate_divisor : 1;
+        double fps = (double)rr->rate / div;
+        if (fps < r->rate_min || fps > r->rate_max) { r->rate_flags |= F_ERROR; err = 1; }
+        else { r->rate = rr->rate; r->rate_divisor = div; r->rate_flags |= F_CHANGE; }
+    }
+    if ((double)r->rate / r->rate_divisor > r->rate_max) { r->rate = r->rate_max; r->rate_divisor = 1; }
     g_cap = rep; r->length_max = memory_frames(); rep.record.length_max = r->length_max;
     TAKE(rr, r, length, 1u, r->length_max);
     if (r->length > r->length_max) r->length = r->length_max;
@@ -599,12 +626,12 @@ EXPORT FI_STATUS CS_FI_setup_capture_syn(void *cli_h, void *cam_h, FI_CAPTURE_SE
     if (r->trigger > r->length) r->trigger = r->length;
     TAKE(rr, r, mode, 0u, 5u);
     FI_EXPOSURE_SETTINGS *e = &rep.exposure; const FI_EXPOSURE_SETTINGS *re = &req.exposure;
-    e->exposure_max = 1000000u / (r->rate ? r->rate : 1);
+    e->exposure_max = (uint32_t)(1000000.0 * r->rate_divisor / (r->rate ? r->rate : 1));
     TAKE(re, e, exposure, e->exposure_min, e->exposure_max);
     if (e->exposure > e->exposure_max) e->exposure = e->exposure_max;
     TAKE(re, e, lowlight, e->lowlight_min, e->lowlight_max);
     if (err) rep.flags |= F_ERROR;
-    else g_cap = rep;
+    else { g_cap = rep; g_change_pending[EV_CAPTURE_CHANGE] = 1; }
     g_cap.sensor.bit_mode_flags = g_cap.sensor.bns_mode_flags = g_cap.sensor.fpn_mode_flags = 0;
     g_cap.sensor.roi_width_flags = g_cap.sensor.roi_height_flags = g_cap.sensor.roi_x_offset_flags = g_cap.sensor.roi_y_offset_flags = 0;
     g_cap.record.rate_flags = g_cap.record.length_flags = g_cap.record.trigger_flags = g_cap.record.mode_flags = 0;
@@ -638,6 +665,7 @@ EXPORT FI_STATUS CS_FI_setup_download_syn(void *cli_h, void *cam_h, FI_DOWNLOAD_
         g_dl.flags = g_dl.turbo_pkt_len_flags = g_dl.turbo_delay_us_flags = g_dl.start_flags = g_dl.stop_flags = 0;
         g_dl.jpeg_quality_flags = g_dl.format_flags = g_dl.rate_control_flags = 0;
         g_down_next = 0;   /* a new setup starts the stream again at its start frame */
+        g_change_pending[EV_DOWNLOAD_CHANGE] = 1;
     }
     pthread_mutex_unlock(&g_lock);
     *out = rep;
@@ -660,7 +688,7 @@ EXPORT FI_STATUS CS_FI_setup_playback_syn(void *cli_h, void *cam_h, FI_PLAYBACK_
     TAKE(&req, &rep, interval, 0u, 1000000u);
     TAKE(&req, &rep, trigger, 0u, last);
     if (err) rep.flags |= F_ERROR;
-    else { g_pb = rep; g_pb.flags = g_pb.mode_flags = g_pb.current_flags = g_pb.cut_in_flags = g_pb.cut_out_flags = g_pb.interval_flags = g_pb.trigger_flags = 0; }
+    else { g_pb = rep; g_pb.flags = g_pb.mode_flags = g_pb.current_flags = g_pb.cut_in_flags = g_pb.cut_out_flags = g_pb.interval_flags = g_pb.trigger_flags = 0; g_change_pending[EV_PLAYBACK_CHANGE] = 1; }
     pthread_mutex_unlock(&g_lock);
     *out = rep;
     return FI_OK;
@@ -676,7 +704,7 @@ EXPORT FI_STATUS CS_FI_setup_stream_syn(void *cli_h, void *cam_h, FI_STREAM_SETT
     TAKE(&req, &rep, jpeg_quality, rep.jpeg_quality_min, rep.jpeg_quality_max);
     if (req.interpkt_delay_flags & F_SET) rep.interpkt_delay_us = req.interpkt_delay_us;
     if (err) rep.flags |= F_ERROR;
-    else { g_stream = rep; g_stream.flags = g_stream.jpeg_quality_flags = g_stream.interpkt_delay_flags = 0; }
+    else { g_stream = rep; g_stream.flags = g_stream.jpeg_quality_flags = g_stream.interpkt_delay_flags = 0; g_change_pending[EV_STREAM_CHANGE] = 1; }
     pthread_mutex_unlock(&g_lock);
     *out = rep;
     return FI_OK;
@@ -695,6 +723,7 @@ EXPORT FI_STATUS CS_FI_setup_io_syn(void *cli_h, void *cam_h, FI_IO_SETTINGS *in
     if (req.fan.flags & F_SET) g_io.fan.fan_disable = req.fan.fan_disable;
     if (req.ext_io_pref.flags & F_SET) g_io.ext_io_pref.voltage = req.ext_io_pref.voltage;
     FI_IO_SETTINGS rep = g_io;
+    g_change_pending[EV_IO_CHANGE] = 1;
     pthread_mutex_unlock(&g_lock);
     *out = rep;
     return FI_OK;
@@ -704,7 +733,7 @@ EXPORT FI_STATUS CS_FI_setup_lens_syn(void *cli_h, void *cam_h, FI_LENS_SETTINGS
 {
     CHECK(cli_h, cam_h);
     pthread_mutex_lock(&g_lock);
-    if (lens->flags & F_SET) { g_lens = *lens; g_lens.flags = 0; }
+    if (lens->flags & F_SET) { g_lens = *lens; g_lens.flags = 0; g_change_pending[EV_LENS_CHANGE] = 1; }
     *lens = g_lens;
     pthread_mutex_unlock(&g_lock);
     return FI_OK;
