@@ -33,7 +33,7 @@ public class IrisHSFirmwareUpdateRequiredDlg : Form
 
     public IrisHSFirmwareUpdateRequiredDlg(string appName, IrisHSFirmwareStatus status)
     {
-        ArgumentNullException.ThrowIfNull(status);
+        if (status == null) throw new ArgumentNullException(nameof(status));
 
         _appName = appName ?? string.Empty;
         _status = status;

@@ -45,7 +45,7 @@ namespace QUAVIREX.CameraControls
 
         public void Initialize(IrisHSFirmwareStatus status)
         {
-            ArgumentNullException.ThrowIfNull(status);
+            if (status == null) throw new ArgumentNullException(nameof(status));
 
             _hasLatestCompatibleFirmware = status.HasLatestCompatibleFirmware;
             lblUpdateNeeded.Text = status.AppRequired
