@@ -171,12 +171,8 @@ namespace QUAVIREX.CameraControls
             EnsureContentFits();
         }
 
-        protected override void OnDpiChanged(DpiChangedEventArgs e)
-        {
-            base.OnDpiChanged(e);
-            EnsureContentFits();
-            KeepWithinWorkingArea();
-        }
+        // No OnDpiChanged override: Mono's Windows Forms lacks it and the form would not load. A
+        // DPI change rescales the fonts, and OnFontChanged fits the content again.
 
         private void EnsureContentFits()
         {

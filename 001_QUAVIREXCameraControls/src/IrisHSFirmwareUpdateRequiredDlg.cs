@@ -145,12 +145,8 @@ public class IrisHSFirmwareUpdateRequiredDlg : Form
             ApplyResponsiveLayout();
     }
 
-    protected override void OnDpiChanged(DpiChangedEventArgs e)
-    {
-        base.OnDpiChanged(e);
-        if (_initialized)
-            ApplyResponsiveLayout();
-    }
+    // No OnDpiChanged override: Mono's Windows Forms lacks it and the form would not load. A DPI
+    // change rescales the form, and OnResize then applies the layout again.
 
     private void ApplyResponsiveLayout()
     {
