@@ -1,7 +1,9 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using IxveTo.Sdk;
 using IxveToCameraServer;
 using MelvaLia;
 using Xunit;
@@ -13,23 +15,31 @@ namespace MelvaLia.Tests
     /// </summary>
     public class IrisHSShimTests
     {
-        private static int FreePort(SocketType socketType, ProtocolType protocol)
+        /// <summary>Free loopback ports, all bound at once so that no two are the same.</summary>
+        private static int[] FreePorts(params (SocketType, ProtocolType)[] kinds)
         {
-            using (var socket = new Socket(AddressFamily.InterNetwork, socketType, protocol))
+            var sockets = kinds.Select(k => new Socket(AddressFamily.InterNetwork, k.Item1, k.Item2)).ToList();
+            try
             {
-                socket.Bind(new IPEndPoint(IPAddress.Loopback, 0));
-                return ((IPEndPoint)socket.LocalEndPoint).Port;
+                sockets.ForEach(s => s.Bind(new IPEndPoint(IPAddress.Loopback, 0)));
+                return sockets.Select(s => ((IPEndPoint)s.LocalEndPoint).Port).ToArray();
+            }
+            finally
+            {
+                sockets.ForEach(s => s.Dispose());
             }
         }
 
         [Fact]
         public void CameraInformationAndFirmwareStatusAreRead()
         {
-            int grpcPort = FreePort(SocketType.Stream, ProtocolType.Tcp), discoveryPort = FreePort(SocketType.Dgram, ProtocolType.Udp);
-            Environment.SetEnvironmentVariable("IXVETO_SDK_GRPC_PORT", grpcPort.ToString());
-            Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_PORT", discoveryPort.ToString());
-            Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_LOCAL_PORT", FreePort(SocketType.Dgram, ProtocolType.Udp).ToString());
+            int[] ports = FreePorts((SocketType.Stream, ProtocolType.Tcp), (SocketType.Dgram, ProtocolType.Udp), (SocketType.Dgram, ProtocolType.Udp));
+            Environment.SetEnvironmentVariable("IXVETO_SDK_GRPC_PORT", ports[0].ToString());
+            Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_PORT", ports[1].ToString());
+            Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_LOCAL_PORT", ports[2].ToString());
             Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_TARGET_IP", IPAddress.Loopback.ToString());
+            // IrisMA reads its ports once: when another test touched it first, it keeps those.
+            int grpcPort = IrisMA.GRPC_PORT, discoveryPort = IrisMA.GIGE_SERVER_UDP_PORT;
 
             using (var server = new CameraServer(new CameraSettings { GrpcPort = grpcPort, DiscoveryPort = discoveryPort }))
             {
