@@ -200,6 +200,78 @@ namespace MelvaLia
 
         #endregion
 
+        #region Settings
+
+        public bool SetFramerate(float fps)
+        {
+            bool done = _activeCamera.SetFrameRateAsync(fps).Result;
+            if (done)
+            {
+                _cameraInfo.Framerate = fps;
+                _cameraInfo.FramerateSettingValid = true;
+            }
+            return done;
+        }
+
+        public bool SetShutterSpeed(int shutterSpeed)
+        {
+            bool done = _activeCamera.SetShutterSpeedAsync(shutterSpeed).Result;
+            if (done)
+            {
+                _cameraInfo.Shutter = shutterSpeed;
+                _cameraInfo.ShutterSettingValid = true;
+            }
+            return done;
+        }
+
+        /// <summary>
+        /// Whether the camera's fans run, read from the camera while the cached value is not valid.
+        /// </summary>
+        public bool FansEnabled
+        {
+            get
+            {
+                if (!_cameraInfo.FansSettingValid)
+                {
+                    _cameraInfo.FansEnabled = _activeCamera.GetFansAreOnAsync().Result;
+                    _cameraInfo.FansSettingValid = true;
+                }
+                return _cameraInfo.FansEnabled;
+            }
+        }
+
+        public bool SetFansOn(bool fansOn)
+        {
+            _cameraInfo.FansSettingValid = false;
+            return _activeCamera.SetFansAsync(fansOn).Result;
+        }
+
+        #endregion
+
+        #region Recording
+
+        public bool StartPostTrigger()
+        {
+            return _activeCamera.StartPostTriggerAsync().Result;
+        }
+
+        public bool StopRecording()
+        {
+            return _activeCamera.StopRecordingAsync().Result;
+        }
+
+        public bool TriggerManualSave(int startFrameIndex, int endFrameIndex)
+        {
+            return _activeCamera.TriggerManualSave(startFrameIndex, endFrameIndex).Result;
+        }
+
+        public bool DeleteImageMemoryRecording()
+        {
+            return _activeCamera.DeleteImageMemoryRecordingAsync().Result;
+        }
+
+        #endregion
+
         #region Firmware and licence
 
         public string GetVersion()
