@@ -1,11 +1,8 @@
 using IxveTo;
-using IxveTo.Protobuf;
 using IxveTo.Sdk;
-using Devices;
 using Google.Protobuf.Collections;
 using ImageAccess;
 using QUAVIREX;
-using QUAVIREX.License;
 using IO = System.IO;
 
 using QUAVIREX.Common;
@@ -145,8 +142,8 @@ namespace MelvaLia
                             // it directly would wrap to a huge position. In modal mode the
                             // processed position is reported as the received frame too.
                             uint pos = (uint)(this._downloadMaxProcFrame < 0 ? 0 : this._downloadMaxProcFrame);
-                            DownloadProgressUpdate?.Invoke(this, first_unreviewed: ActualTotalFrames, start_frame: (uint)_downloadStartFrame,
-                                stop_frame: (uint)_downloadStopFrame, DownloadFramePos: pos, received_frame: pos, this._downloadCurDroppedFrames);
+                            DownloadProgressUpdate?.Invoke(this, ActualTotalFrames, (uint)_downloadStartFrame,
+                                (uint)_downloadStopFrame, pos, pos, this._downloadCurDroppedFrames);
                         }
                         else
                         {
@@ -154,8 +151,8 @@ namespace MelvaLia
                             // processed position, each clamped at 0.
                             uint received = (uint)(this._maxRcvdFrame < 0 ? 0 : this._maxRcvdFrame);
                             uint pos = (uint)(this._downloadMaxProcFrame < 0 ? 0 : this._downloadMaxProcFrame);
-                            DownloadProgressUpdate?.Invoke(this, ActualTotalFrames, start_frame: (uint)_downloadStartFrame,
-                                stop_frame: (uint)_downloadStopFrame, DownloadFramePos: pos, received_frame: received, this._downloadCurDroppedFrames);
+                            DownloadProgressUpdate?.Invoke(this, ActualTotalFrames, (uint)_downloadStartFrame,
+                                (uint)_downloadStopFrame, pos, received, this._downloadCurDroppedFrames);
                         }
                         _lastDownloadProgressUpdate = DateTime.Now;
                     }
@@ -655,22 +652,6 @@ namespace MelvaLia
         #endregion
 
         #region Download engine
-        public enum ShimDownloadState
-        {
-            NotStarted,
-            Active,
-            Pausing,
-            /// <summary>
-            /// The Frozen states and Stopping, Cancelling and Finalizing follow the watchdog's
-            /// handling. Only Finalizing leads it to Completed.
-            /// </summary>
-            FrozenOpCancelled, // set when download stops because we have lost access to the camera
-            FrozenOpWasInterrupted,
-            Stopping,  // queued to notify file writer to stop - buffers may still exist
-            Cancelling,
-            Finalizing,
-            Completed
-        }
         public ShimDownloadState DownloadState
         {
             get 
