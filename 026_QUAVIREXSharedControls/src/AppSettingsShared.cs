@@ -483,6 +483,14 @@ namespace QUAVIREX.Shared.Controls
             set { _dontShowAudioGuide = value; }
         }
 
+        // plot CSV exports: write the recording and distance lines
+        private bool _exportPlotMetadata = true;
+        public bool ExportPlotMetadata
+        {
+            get { return _exportPlotMetadata; }
+            set { _exportPlotMetadata = value; }
+        }
+
         // exported plots
         public void SetExportLogo(byte[] logoBytes, int width, int height)
         {
@@ -1177,6 +1185,7 @@ namespace QUAVIREX.Shared.Controls
             
             this._dontShowQuickStartGuide = newPrefs._dontShowQuickStartGuide;
             this._dontShowAudioGuide = newPrefs._dontShowAudioGuide;
+            this._exportPlotMetadata = newPrefs._exportPlotMetadata;
             
             this._exportLogoBytes = newPrefs._exportLogoBytes;
             this._logoWidth = newPrefs._logoWidth;

@@ -28,7 +28,7 @@ namespace QUAVIREX.Shared.Controls
 		///	<summary>
 		///	The	cursor that	will be shown while dragging.
 		///	</summary>
-		protected Cursor								dragCursor;
+		protected System.Windows.Forms.Cursor								dragCursor;
 
 
 
@@ -83,7 +83,7 @@ namespace QUAVIREX.Shared.Controls
 		/// The	cursor that	will be shown while dragging.
 		/// </summary>
 		/// <value>The drag cursor.</value>
-		public Cursor DragCursor
+		public System.Windows.Forms.Cursor DragCursor
 		{
 			get
 			{
@@ -102,7 +102,7 @@ namespace QUAVIREX.Shared.Controls
 		/// <param name="pt">An instance of a System.Drawing.PointF structure that represents the physical point of attachment that can be dragged.</param>
 		/// <param name="rg">An instance of a System.Drawing.Region object that represents the active drag region.</param>
 		/// <param name="cur">An instance of a System.Windows.Forms.Cursor that will be shown when the user drags the connection point.</param>
-		public DragHandle(PointF pt, Region rg, Cursor cur)
+		public DragHandle(PointF pt, Region rg, System.Windows.Forms.Cursor cur)
 		{
 			attachPoint					=	pt;
 			// The region is stored as given, not copied, and is disposed if ActiveRegion is later

@@ -11,7 +11,7 @@ namespace QUAVIREX.Shared.Controls {
         protected PointF startPoint;
         protected PointF endPoint;
         protected Region activeRegion;
-        protected Cursor dragCursor;
+        protected System.Windows.Forms.Cursor dragCursor;
         public PointF StartPoint {
             get { return startPoint; }
             set { startPoint = value; }
@@ -29,11 +29,11 @@ namespace QUAVIREX.Shared.Controls {
                 activeRegion = value;
             }
         }
-        public Cursor DragCursor {
+        public System.Windows.Forms.Cursor DragCursor {
             get { return dragCursor; }
             set { dragCursor = value; }
         }
-        public DragLine(PointF pt1, PointF pt2, Region rg, Cursor cur) {
+        public DragLine(PointF pt1, PointF pt2, Region rg, System.Windows.Forms.Cursor cur) {
             startPoint = pt1;
             endPoint = pt2;
             // The constructor stores the region directly without disposing anything, since no
