@@ -149,5 +149,41 @@ namespace QUAVIREX.Calculations
         {
             return Init(_highResFlow, width, height, winSize, numLevels, numIterations, threshold);
         }
+
+        /// <summary>
+        /// Tracks features from prev to next (16-bit frames of Init's size); a feature that can't
+        /// be tracked keeps its position.
+        /// </summary>
+        public unsafe int Calc(Image<Gray, ushort> prev, Image<Gray, ushort> next, PointF[] prevFeatures, out PointF[] nextFeatures)
+        {
+            int width = prev.Width;
+            int height = prev.Height;
+            ushort[] prevData = new ushort[width * height];
+            ushort[] nextData = new ushort[width * height];
+            prev.Mat.CopyTo(prevData);
+            next.Mat.CopyTo(nextData);
+
+            packedPt[] prevPts = new packedPt[prevFeatures.Length];
+            packedPt[] nextPts = new packedPt[prevFeatures.Length];
+            for (int i = 0; i < prevFeatures.Length; i++)
+            {
+                prevPts[i].x = prevFeatures[i].X;
+                prevPts[i].y = prevFeatures[i].Y;
+            }
+
+            int result;
+            fixed (ushort* pPrev = prevData, pNext = nextData)
+            fixed (packedPt* pPrevPts = prevPts, pNextPts = nextPts)
+            {
+                result = Calc(_highResFlow, pPrev, pNext, width, height, prevPts.Length, (float*)pPrevPts, (float*)pNextPts);
+            }
+
+            nextFeatures = new PointF[prevFeatures.Length];
+            for (int i = 0; i < nextFeatures.Length; i++)
+            {
+                nextFeatures[i] = new PointF(nextPts[i].x, nextPts[i].y);
+            }
+            return result;
+        }
     }
 }

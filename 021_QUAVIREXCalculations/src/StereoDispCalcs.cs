@@ -17,7 +17,6 @@ using Emgu.CV.Util;
 using ImageAccess;
 using QUAVIREX.Common;
 using QUAVIREX.Calculations.Filtering;
-using QUAVIREX.Calculations.Math;
 using LorraRex;
 
 namespace QUAVIREX.Calculations
