@@ -59,7 +59,8 @@ namespace QUAVIREX.Calculations
             [MarshalAs(UnmanagedType.LPWStr)] string srcName,
             [MarshalAs(UnmanagedType.LPWStr)] string dstName,
             int framesHdr,
-            float framerateHdr);
+            float framerateHdr,
+            int numFramesToProcess);
 
         [DllImport("CalculationsOptimized.dll", CallingConvention = CallingConvention.StdCall)]
         public static extern int CommitFilteredHdrRecording();
@@ -178,7 +179,7 @@ namespace QUAVIREX.Calculations
         {
             // Same as InitFilter: any running work is stopped before the HDR recording is created.
             CancelFilteredRecording();
-            var result = CreateFilteredHdrRecording(inputFile, outputFile, newSamples, newFrameRate);
+            var result = CreateFilteredHdrRecording(inputFile, outputFile, newSamples, newFrameRate, -1);
             return result == 0; // success
         }
 

@@ -77,9 +77,8 @@ namespace QUAVIREX.Calculations
                 float[] quantile = new float[3];
                 fixed (float* pData = fData, pProb = q, pQuantiles = quantile)
                 {
-                    // The data length passed here is q.Length (3), not fData.Length, so the
-                    // quartiles come from the first three samples only.
-                    fQuantile(pData, q.Length, pProb, q.Length, pQuantiles);
+                    // The quartiles are taken over all of fData.
+                    fQuantile(pData, fData.Length, pProb, q.Length, pQuantiles);
                 }
                 // Outlier-style threshold: Q3 + iqr*(Q3 - Q1). With Q1 = 2, Q3 = 6 and iqr = 1.5
                 // it is 6 + 1.5*4 = 12.
