@@ -607,6 +607,68 @@ namespace QUAVIREX.Calculations.MotionMap
         }
 
         /// <summary>
+        /// The motion map at one frequency bin drawn as a BGRA overlay of the map's size (null when
+        /// there is no native instance or the native call fails). lower/upper are the fractions of
+        /// the range shown, transparency the overlay's opacity.
+        /// </summary>
+        public unsafe Image<Bgra, Byte> MotionSlice(uint binIdx, uint measType, uint direction, uint gaussKernel, float gaussSigma, float lower, float upper, float transparency, bool fillBelow, Mat inclusionMat, bool fillAbove)
+        {
+            if (_unmanagedInstance == IntPtr.Zero)
+            {
+                return null;
+            }
+            Image<Bgra, Byte> img = new Image<Bgra, Byte>(Width, Height);
+            fixed (byte* frame = img.Data)
+            {
+                if (tensorMmSlice(_unmanagedInstance, binIdx, frame, (uint)(Width * Height * 4), measType, direction, gaussKernel, gaussSigma, lower, upper, transparency, (byte)(fillBelow ? 1 : 0), (byte)(fillAbove ? 1 : 0), inclusionMat.Ptr) != 0)
+                {
+                    return null;
+                }
+            }
+            return img;
+        }
+
+        /// <summary>
+        /// As MotionSlice, for a composite over the bins startBin..endBin (-1: all).
+        /// </summary>
+        public unsafe Image<Bgra, Byte> CompositeSlice(CompositeMapType type, uint measType, uint direction, uint gaussKernel, float gaussSigma, float lower, float upper, float transparency, bool fillBelow, Mat inclusionMat, bool fillAbove, int startBin = -1, int endBin = -1)
+        {
+            if (_unmanagedInstance == IntPtr.Zero)
+            {
+                return null;
+            }
+            Image<Bgra, Byte> img = new Image<Bgra, Byte>(Width, Height);
+            fixed (byte* frame = img.Data)
+            {
+                if (tensorMmCompositeSlice(_unmanagedInstance, (uint)type, frame, (uint)(Width * Height * 4), measType, direction, gaussKernel, gaussSigma, lower, upper, transparency, (byte)(fillBelow ? 1 : 0), (byte)(fillAbove ? 1 : 0), inclusionMat.Ptr, startBin, endBin) != 0)
+                {
+                    return null;
+                }
+            }
+            return img;
+        }
+
+        /// <summary>
+        /// As MotionSlice, the phase at one frequency bin drawn with the phase colour map.
+        /// </summary>
+        public unsafe Image<Bgra, Byte> PhaseSlice(uint binIdx, uint measType, uint direction, uint gaussKernel, float gaussSigma, float lower, float upper, float transparency, bool fillBelow, Mat inclusionMat, bool fillAbove)
+        {
+            if (_unmanagedInstance == IntPtr.Zero)
+            {
+                return null;
+            }
+            Image<Bgra, Byte> img = new Image<Bgra, Byte>(Width, Height);
+            fixed (byte* frame = img.Data)
+            {
+                if (tensorPmSlice(_unmanagedInstance, binIdx, frame, (uint)(Width * Height * 4), measType, direction, gaussKernel, gaussSigma, lower, upper, transparency, (byte)(fillBelow ? 1 : 0), (byte)(fillAbove ? 1 : 0), inclusionMat.Ptr) != 0)
+                {
+                    return null;
+                }
+            }
+            return img;
+        }
+
+        /// <summary>
         /// Gets the highest number of measurements available at any given pixel. (The size of a spectrum for an individual pixel.)
         /// </summary>
         public int MaxMeasurements()
