@@ -151,7 +151,12 @@ namespace QUAVIREX.AutoAssetAlarm
         /// <summary>
         /// Velocity spectrum type
         /// </summary>
-        Velocity
+        Velocity,
+
+        /// <summary>
+        /// RMS values, which the map scaling halves (AutoAssetAlarm, ObjectAlarm)
+        /// </summary>
+        RMS
     }
 
     /// <summary>

@@ -6,6 +6,7 @@ using Emgu.CV.Structure;
 using QUAVIREX.Calculations.MotionMap;
 using QUAVIREX.Common;
 using QUAVIREX.Segmentation;
+using enMeasurementType = QUAVIREX.AutoAssetAlarm.MeasurementType;
 using System.Drawing;
 
 namespace QUAVIREX.AutoAssetAlarm

@@ -4,6 +4,7 @@ using Emgu.CV;
 using QUAVIREX.Calculations.MotionMap;
 using QUAVIREX.Common;
 using QUAVIREX.Segmentation;
+using enMeasurementType = QUAVIREX.AutoAssetAlarm.MeasurementType;
 
 namespace QUAVIREX.AutoAssetAlarm
 {
