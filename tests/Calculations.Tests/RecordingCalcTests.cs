@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Threading.Tasks;
+using ImageAccess;
+using QUAVIREX.Calculations;
+using QUAVIREX.Common;
+using Xunit;
+
+namespace Calculations.Tests
+{
+    /// <summary>
+    /// Jobs of 021 on recordings the tests write: displacement of an ROI, frame-time scan, a
+    /// band-pass filtered recording (native CalculationsOptimized), stereo Z and live amplification.
+    /// </summary>
+    public class RecordingCalcTests : IDisposable
+    {
+        private readonly Recordings _rec = new Recordings();
+
+        public void Dispose() => _rec.Dispose();
+
+        [Fact]
+        public async Task RoiDisplacementFollowsAKnownShiftInPixelsAndMils()
+        {
+            // A bright square moving right by 1 px per frame on a dark background.
+            string path = _rec.Write("disp", 64, 48, 8, 100, (i, x, y) => (byte)(x >= 24 + i && x < 36 + i && y >= 18 && y < 30 ? 220 : 20));
+            var ifa = new ImageFileAccess();
+            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
+            // The camera model "IL5" has 5 um pixels; with a 50 mm lens at 10 ft that is
+            // 10 * 12000 * 0.005 / 50 = 12 mils per pixel.
+            Assert.Equal(5.0, rp.PixelSize);
+            rp.FocalLength = 50.0;
+
+            var calc = new ProcessDisplacement(null);
+            Result result = await calc.PerformCalculationsAsync(ifa, rp, new Rectangle(16, 10, 32, 28), 10.0, "here", enDistanceUnits.ft,
+                enROICalculationMode.Automatic, 0, 0, 7, enHighPassFilter.None, null);
+            ifa.CloseImageFile();
+
+            Assert.Equal(Result.Successful, result);
+            calc.GetWaveform(out float[] x, out float[] y, out bool[] errors, out double distance, out _, out _);
+            Assert.Equal(10.0, distance);
+            for (int i = 0; i < 8; i++)
+            {
+                Assert.False(errors[i]);
+                Assert.Equal(12.0 * i, Math.Abs(x[i]), 0);
+                Assert.Equal(0.0, y[i], 0);
+            }
+        }
+
+        [Fact]
+        public async Task FrameTimeScanFindsTheDroppedFrame()
+        {
+            // 100 fps, with frame 5 onwards one period late: one drop.
+            string path = _rec.Write("times", 8, 4, 10, 100, (i, x, y) => (byte)i, i => (i < 5 ? i : i + 1) / 100.0);
+            var ifa = new ImageFileAccess();
+            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
+
+            var scan = new ScanFrameTimes(null);
+            Assert.Equal(Result.Success, await scan.PerformScan(ifa, rp, null));
+            ifa.CloseImageFile();
+
+            scan.Results(out float expected, out float[] times, out float avg, out float min, out float max, out int drops, out List<uint> dropIdx,
+                out _, out _, out _, out _, out _, out _);
+            Assert.Equal(10f, expected, 3);
+            Assert.Equal(1, drops);
+            Assert.Equal(20f, max, 1);
+        }
+
+        [Fact]
+        public async Task BandpassFilteredRecordingKeepsTheInBandMotionOnly()
+        {
+            // 128 frames at 128 fps (1 Hz bins); every pixel carries 8 Hz and 40 Hz flicker.
+            Func<int, double> inBand = i => 40 * Math.Sin(2 * Math.PI * 8 * i / 128.0);
+            string src = _rec.Write("src", 8, 4, 128, 128, (i, x, y) => (byte)Math.Round(128 + inBand(i) + 40 * Math.Sin(2 * Math.PI * 40 * i / 128.0)));
+            string dst = System.IO.Path.Combine(_rec.Dir, "dst.quavirex");
+
+            var filter = new FilterOptimized(null, v => { });
+            Assert.True(filter.InitFilter(src, dst, -1, -1));
+            Assert.Equal(0, filter.PushFilter(2, 5f, 12f));
+            Assert.Equal(Result.OK, await filter.ProcessImagesAsync());
+            FilterOptimized.DestroyFilteredRecording();
+
+            var ifa = new ImageFileAccess();
+            Assert.Equal(0, ifa.OpenImageFile(dst, out RecordingProperties rp));
+            Assert.Equal(128u, rp.TotalNumImages);
+            for (uint i = 0; i < 128; i++)
+            {
+                Assert.Equal(0, ifa.ReadRawImage(i, rp, out _, out byte[] frame));
+                Assert.All(frame, p => Assert.InRange(p - (128 + inBand((int)i)), -2.0, 2.0));
+            }
+            ifa.CloseImageFile();
+        }
+
+        [Fact]
+        public unsafe void StereoDisplacementZKeepsTheCommonMotionOfBothCameras()
+        {
+            // Left and right x tracks of one feature: the disparity (left - right) changes by
+            // 2 px at 8 Hz as the depth changes; the left track also has 30 Hz noise of its own.
+            const int n = 256;
+            const float fs = 256;
+            float[] left = Enumerable.Range(0, n).Select(i => (float)(100 + Math.Sin(2 * Math.PI * 8 * i / n) + 0.3 * Math.Sin(2 * Math.PI * 30 * i / n))).ToArray();
+            float[] right = Enumerable.Range(0, n).Select(i => (float)(60 - Math.Sin(2 * Math.PI * 8 * i / n))).ToArray();
+            int bins = n / 2 + 1;
+            float[] specL = new float[bins], specR = new float[bins], normL = new float[bins], normR = new float[bins], normCoef = new float[bins];
+            float[] z = new float[n], noise = new float[n];
+            int[] common = { 8 }, allowed = new int[1];
+            float[] commonFreq = { 8f };
+            int outBins;
+            float sigmaL, sigmaR;
+            fixed (float* pL = left, pR = right, pSL = specL, pSR = specR, pNL = normL, pNR = normR, pNC = normCoef, pZ = z, pN = noise, pCF = commonFreq)
+            fixed (int* pC = common, pA = allowed)
+            {
+                Assert.Equal(0, StereoDispCalcs.normalizeSpectrum(pL, pR, n, fs, pSL, pSR, pNL, pNR, pNC, &outBins));
+                Assert.Equal(bins, outBins);
+                Assert.Equal(0, StereoDispCalcs.ComputeDisplacementZ(pL, pR, n, fs, pZ, pN, pC, pCF, 1, true, pA, pNC, pNL, pNR, bins,
+                    pC, 1, pC, 1, &sigmaL, &sigmaR));
+            }
+            Assert.Equal(1, allowed[0]);
+            for (int i = 0; i < n; i++)
+                Assert.Equal(40 + 2 * Math.Sin(2 * Math.PI * 8 * i / n), z[i], 2);
+        }
+
+        [Fact]
+        public void LiveAmplificationMakesASmallFlickerLarger()
+        {
+            // 100 fps with 25 Hz of interest: a window of 12 frames; a patch flickers +-2 grey levels.
+            const int w = 16, h = 8;
+            var ma = new MAEvaluator();
+            ma.SetParameters(100, 25, w, h, 10, false);
+            bool available = false;
+            ma.SetFrameAvailableCallBack(() => available = true);
+            byte[] last = null;
+            for (int i = 0; i < 12; i++)
+            {
+                last = Enumerable.Range(0, w * h).Select(p => (byte)(p % w < 8 ? (i % 2 == 0 ? 118 : 122) : 60)).ToArray();
+                ma.AddFrame(last);
+            }
+            Assert.True(available);
+
+            Bitmap amplified = ma.GetAmplifiedFrame();
+            // The last frame is 122 against a mean of 120: 122 + 10 * 2 = 142; the still part stays.
+            Assert.Equal(142, amplified.GetPixel(2, 3).R);
+            Assert.Equal(60, amplified.GetPixel(12, 3).R);
+            ma.Cleanup();
+        }
+    }
+}

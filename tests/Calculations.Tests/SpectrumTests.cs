@@ -1,0 +1,76 @@
+using System;
+using System.Linq;
+using QUAVIREX.Calculations;
+using QUAVIREX.Calculations.Filtering;
+using QUAVIREX.Common;
+using Xunit;
+
+namespace Calculations.Tests
+{
+    /// <summary>
+    /// Forward and inverse FFT (native Calculations), peak picking with quartiles (native
+    /// CalculationsOptimized fQuantile) and unit conversion, through 021's own classes.
+    /// </summary>
+    public class SpectrumTests
+    {
+        private const int N = 1024;   // 1 Hz per bin at 1024 samples per second
+
+        private static float[] Tones(params (double amplitude, double hz)[] tones) =>
+            Enumerable.Range(0, N).Select(i => (float)tones.Sum(t => t.amplitude * Math.Sin(2 * Math.PI * t.hz * i / N))).ToArray();
+
+        private static int ArgMax(float[] a) => Array.IndexOf(a, a.Max());
+
+        [Fact]
+        public void SpectrumPeaksAtTheToneAndTheInverseTransformReturnsTheSignal()
+        {
+            float[] x = Tones((0.5, 64));
+            float[] spectrum = WaveformHelper.GetSpectrum(x, false);
+            Assert.Equal(N / 2, spectrum.Length);
+            Assert.Equal(64, ArgMax(spectrum));
+
+            // A pass band around the tone leaves it as it was: forward, bins cleared, backward.
+            var bandpass = new BandpassFilterWaveform_MKL(null, N, 8);
+            float[] back = bandpass.Execute(x, 1.0, 64);
+            bandpass.MKLCleanup();
+            for (int i = 0; i < N; i++)
+                Assert.Equal(x[i], back[i], 3);
+        }
+
+        [Fact]
+        public void BandpassKeepsTheInBandToneAndRemovesTheOther()
+        {
+            var bandpass = new BandpassFilterWaveform_MKL(null, N, 10);
+            float[] filtered = bandpass.Execute(Tones((1.0, 40), (1.0, 300)), 1.0, 40);
+            bandpass.MKLCleanup();
+
+            float[] expected = Tones((1.0, 40));
+            Assert.True(filtered.Zip(expected, (a, b) => Math.Abs(a - b)).Max() < 1e-3);
+        }
+
+        [Fact]
+        public void PeakListWithQuartileThresholdFindsTheTwoTonesOnly()
+        {
+            var rnd = new Random(1);
+            float[] spectrum = Enumerable.Range(0, 512).Select(i => (float)(0.01 + 0.01 * rnd.NextDouble())).ToArray();
+            spectrum[50] = 1.0f;
+            spectrum[120] = 0.5f;
+
+            int toFind = 0;
+            float[,] peaks = Peaks.PeakList(ref toFind, spectrum, 0, 0, 1.0f, 0, enWindowType.None, Peaks.enSortOrder.ByMagnitudeHighToLow, false, 1.5f);
+
+            Assert.Equal(2, peaks.GetLength(0));
+            Assert.Equal(50f, peaks[0, 1]);
+            Assert.Equal(120f, peaks[1, 1]);
+        }
+
+        [Fact]
+        public void DisplacementSpectrumConvertsToVelocity()
+        {
+            // 1 mil at 50 Hz is 2 * pi * 50 * 0.001 = 0.314 in/s.
+            var displacement = new float[101];
+            displacement[50] = 1.0f;
+            float[] velocity = SpectrumHelper.ConvertSpecForDisplay(displacement, enAmplitudeUnits.Velocity, enUnitSystem.US, 1.0, null);
+            Assert.Equal(0.3142f, velocity[50], 3);
+        }
+    }
+}
