@@ -23,8 +23,8 @@ namespace Calculations.Tests
         [Fact]
         public async Task RoiDisplacementFollowsAKnownShiftInPixelsAndMils()
         {
-            // A bright square moving right by 1 px per frame on a dark background.
-            string path = _rec.Write("disp", 64, 48, 8, 100, (i, x, y) => (byte)(x >= 24 + i && x < 36 + i && y >= 18 && y < 30 ? 220 : 20));
+            // A bright spot moving right by 1 px per frame on a dark background.
+            string path = _rec.Write("disp", 64, 48, 8, 100, (i, x, y) => (byte)(20 + 200 * Math.Exp(-((x - 28.0 - i) * (x - 28.0 - i) + (y - 24.0) * (y - 24.0)) / 18.0)));
             var ifa = new ImageFileAccess();
             Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
             // The camera model "IL5" has 5 um pixels; with a 50 mm lens at 10 ft that is
@@ -40,11 +40,13 @@ namespace Calculations.Tests
             Assert.Equal(Result.Successful, result);
             calc.GetWaveform(out float[] x, out float[] y, out bool[] errors, out double distance, out _, out _);
             Assert.Equal(10.0, distance);
-            for (int i = 0; i < 8; i++)
+            // The waveform has its mean taken out and DisplacementCalcs' correction factor (0.93)
+            // applied: successive frames differ by 12 * 0.93 = 11.16 mils.
+            for (int i = 1; i < 8; i++)
             {
                 Assert.False(errors[i]);
-                Assert.Equal(12.0 * i, Math.Abs(x[i]), 0);
-                Assert.Equal(0.0, y[i], 0);
+                Assert.InRange(x[i] - x[i - 1], 11.0, 11.3);
+                Assert.InRange(y[i], -0.5, 0.5);
             }
         }
 

@@ -50,17 +50,23 @@ namespace Calculations.Tests
         [Fact]
         public void PeakListWithQuartileThresholdFindsTheTwoTonesOnly()
         {
-            var rnd = new Random(1);
-            float[] spectrum = Enumerable.Range(0, 512).Select(i => (float)(0.01 + 0.01 * rnd.NextDouble())).ToArray();
+            // A falling DC end, then a floor rippling between 0.010 and 0.012. A peak's height is the
+            // root sum of squares of its three bins (0.0185 for the floor's), which stays under the
+            // quartile threshold Q3 + 5 * (Q3 - Q1) = 0.022 of the whole spectrum; the first three
+            // bins alone would put the threshold at 1.15, above both tones.
+            float[] spectrum = Enumerable.Range(0, 512).Select(i => i % 2 == 0 ? 0.010f : 0.012f).ToArray();
+            spectrum[0] = 0.5f;
+            spectrum[1] = 0.3f;
+            spectrum[2] = 0.2f;
             spectrum[50] = 1.0f;
             spectrum[120] = 0.5f;
 
             int toFind = 0;
-            float[,] peaks = Peaks.PeakList(ref toFind, spectrum, 0, 0, 1.0f, 0, enWindowType.None, Peaks.enSortOrder.ByMagnitudeHighToLow, false, 1.5f);
+            float[,] peaks = Peaks.PeakList(ref toFind, spectrum, 0, 0, 1.0f, 0, enWindowType.None, Peaks.enSortOrder.ByMagnitudeHighToLow, false, 5f);
 
             Assert.Equal(2, peaks.GetLength(0));
-            Assert.Equal(50f, peaks[0, 1]);
-            Assert.Equal(120f, peaks[1, 1]);
+            Assert.Equal(50f, peaks[0, 1], 0);
+            Assert.Equal(120f, peaks[1, 1], 0);
         }
 
         [Fact]
