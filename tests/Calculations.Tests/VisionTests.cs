@@ -1,0 +1,139 @@
+// waits for native/QUAVIREX.Vision (issue 11): these tests run 021's amplification, stabilisation,
+// turning-speed spectra and 020's alarms on the motion map, all of which call libQUAVIREX.Vision.
+// The file is left out of the test project until that library is in the build.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.Linq;
+using System.Threading.Tasks;
+using ImageAccess;
+using QUAVIREX.AutoAssetAlarm;
+using QUAVIREX.Calculations;
+using QUAVIREX.Calculations.MotionMap;
+using QUAVIREX.Common;
+using QUAVIREX.Segmentation;
+using Xunit;
+
+namespace Calculations.Tests
+{
+    public class VisionTests : IDisposable
+    {
+        private readonly Recordings _rec = new Recordings();
+
+        public void Dispose() => _rec.Dispose();
+
+        private static double Spot(double x, double y, double cx, double cy) => 20 + 200 * Math.Exp(-((x - cx) * (x - cx) + (y - cy) * (y - cy)) / 18.0);
+
+        /// <summary>A mask bitmap (32 bpp, white inside rect) for a segmented object.</summary>
+        private static SegmentationResult Object(string label, Rectangle rect, int w, int h)
+        {
+            var mask = new Bitmap(w, h, PixelFormat.Format32bppArgb);
+            using (var g = Graphics.FromImage(mask))
+            {
+                g.Clear(Color.Black);
+                g.FillRectangle(Brushes.White, rect);
+            }
+            return new SegmentationResult(label, 1, 0.9f, rect, mask);
+        }
+
+        [Fact]
+        public void PyramidAmplificationMakesASmallShiftLarger()
+        {
+            const int w = 64, h = 48;
+            ushort[] reference = new ushort[w * h], frame = new ushort[w * h];
+            for (int y = 0; y < h; y++)
+                for (int x = 0; x < w; x++)
+                {
+                    reference[y * w + x] = (ushort)(256 * Spot(x, y, 32, 24));
+                    frame[y * w + x] = (ushort)(256 * Spot(x, y, 32.2, 24));
+                }
+            var amplified = new byte[w * h];
+            var pyramid = new PyramidAmplification();
+            pyramid.SetResolution(w, h);
+            pyramid.SetLevels(4);
+            pyramid.AmplifyFrame(frame, reference, amplified, null, w, h, 10, 0, 0, 65535);
+            pyramid.Dispose();
+
+            // The spot's centre of brightness moves from 32.2 towards 32 + 10 * 0.2 = 34.
+            double sum = 0, sumX = 0;
+            for (int y = 0; y < h; y++)
+                for (int x = 0; x < w; x++)
+                {
+                    double v = Math.Max(0, amplified[y * w + x] - 20);
+                    sum += v;
+                    sumX += v * x;
+                }
+            Assert.InRange(sumX / sum, 33.0, 35.0);
+        }
+
+        [Fact]
+        public async Task StabilisationRemovesAKnownGlobalShift()
+        {
+            // Every other frame is shifted 2 px right; the stabilised recording holds still.
+            string path = _rec.Write("shaky", 64, 48, 40, 30, (i, x, y) => (byte)Math.Min(255, Spot(x, y, 20 + (i % 2) * 2, 16) + Spot(x, y, 44 + (i % 2) * 2, 32) - 20));
+            string output = System.IO.Path.Combine(_rec.Dir, "steady.quavirex");
+            var ifa = new ImageFileAccess();
+            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
+            var (result, _, _) = await new ImageStabilization(null).PerformStabilizationAsync(rp, ifa, output,
+                new List<Rectangle> { new Rectangle(0, 0, 64, 48) }, new StabilizerProperties(), null);
+            ifa.CloseImageFile();
+            Assert.Equal(Result.Success, result);
+
+            var reader = new ImageFileAccess();
+            Assert.Equal(0, reader.OpenImageFile(output, out RecordingProperties outProps));
+            Assert.Equal(0, reader.ReadRawImage(10, outProps, out _, out byte[] even));
+            Assert.Equal(0, reader.ReadRawImage(11, outProps, out _, out byte[] odd));
+            reader.CloseImageFile();
+            // Away from the borders the two frames now match within a few grey levels.
+            for (int y = 8; y < 40; y++)
+                for (int x = 8; x < 56; x++)
+                    Assert.InRange(odd[y * 64 + x] - even[y * 64 + x], -12, 12);
+        }
+
+        [Fact]
+        public void TurningSpeedComesFromTheObjectsMotion()
+        {
+            // A spot circling at 20 Hz (1200 RPM), 256 frames per second, 128 frames.
+            string path = _rec.Write("shaft", 64, 48, 128, 256, (i, x, y) => (byte)Spot(x, y,
+                32 + 2 * Math.Cos(2 * Math.PI * 20 * i / 256.0), 24 + 2 * Math.Sin(2 * Math.PI * 20 * i / 256.0)));
+            var ifa = new ImageFileAccess();
+            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
+            var estimate = new TurningSpeedEstimate(null, ifa, rp);
+            Assert.True(estimate.LoadObjects(new List<SegmentationResult> { Object("shaft", new Rectangle(20, 12, 24, 24), 64, 48) }));
+            for (int i = 0; i < 128; i++)
+                Assert.True(estimate.ProcessFrame(i));
+            Assert.True(estimate.EstimateTurningSpeed(128));
+            ifa.CloseImageFile();
+
+            Assert.Equal(1200f, estimate.GetTurningSpeedRPM().Single(), 0);
+        }
+
+        [Fact]
+        public void ObjectAlarmFiresAboveItsLimitAndNotBelow()
+        {
+            // An object vibrating 1 px at 10 Hz in a still scene, 100 fps, 128 frames.
+            const int w = 64, h = 48, n = 128;
+            var map = new TensorMotionMapManaged(1, n, w, h, 100f, 3.048f, 50f, 5f);
+            for (int i = 0; i < n; i++)
+            {
+                var frame = new ushort[w * h];
+                for (int y = 0; y < h; y++)
+                    for (int x = 0; x < w; x++)
+                        frame[y * w + x] = (ushort)(256 * Spot(x, y, 32 + Math.Sin(2 * Math.PI * 10 * i / 100.0), 24));
+                Assert.True(map.LoadFrame((uint)i, frame));
+            }
+            Assert.True(map.CalculateMotionMap(v => 0));
+
+            var region = Object("pump", new Rectangle(24, 16, 16, 16), w, h);
+            var low = new ObjectAlarm(1, "pump", region);
+            low.NewAlarm(AlarmType.Alert, MeasurementType.Displacement, DirectionType.All, QUAVIREX.AutoAssetAlarm.enCalculationType.SpectrumOverall, 0.001f);
+            var high = new ObjectAlarm(2, "pump", region);
+            high.NewAlarm(AlarmType.Alert, MeasurementType.Displacement, DirectionType.All, QUAVIREX.AutoAssetAlarm.enCalculationType.SpectrumOverall, 1e6f);
+
+            Assert.Equal(AlarmType.Alert, low.CalculateAlarm(map).Item1);
+            Assert.Equal(AlarmType.Normal, high.CalculateAlarm(map).Item1);
+            map.Dispose();
+        }
+    }
+}
