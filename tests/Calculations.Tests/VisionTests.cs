@@ -40,19 +40,20 @@ namespace Calculations.Tests
         [Fact]
         public void PyramidAmplificationMakesASmallShiftLarger()
         {
+            // 12-bit frames (0..4095); the full threshold range gives the 8-bit frame.
             const int w = 64, h = 48;
             ushort[] reference = new ushort[w * h], frame = new ushort[w * h];
             for (int y = 0; y < h; y++)
                 for (int x = 0; x < w; x++)
                 {
-                    reference[y * w + x] = (ushort)(256 * Spot(x, y, 32, 24));
-                    frame[y * w + x] = (ushort)(256 * Spot(x, y, 32.2, 24));
+                    reference[y * w + x] = (ushort)(16 * Spot(x, y, 32, 24));
+                    frame[y * w + x] = (ushort)(16 * Spot(x, y, 32.2, 24));
                 }
             var amplified = new byte[w * h];
             var pyramid = new PyramidAmplification();
             pyramid.SetResolution(w, h);
             pyramid.SetLevels(4);
-            pyramid.AmplifyFrame(frame, reference, amplified, null, w, h, 10, 0, 0, 65535);
+            pyramid.AmplifyFrame(frame, reference, amplified, null, w, h, 10, 0, 0, 4095);
             pyramid.Dispose();
 
             // The spot's centre of brightness moves from 32.2 towards 32 + 10 * 0.2 = 34.
@@ -70,8 +71,10 @@ namespace Calculations.Tests
         [Fact]
         public async Task StabilisationRemovesAKnownGlobalShift()
         {
-            // Every other frame is shifted 2 px right; the stabilised recording holds still.
-            string path = _rec.Write("shaky", 64, 48, 40, 30, (i, x, y) => (byte)Math.Min(255, Spot(x, y, 20 + (i % 2) * 2, 16) + Spot(x, y, 44 + (i % 2) * 2, 32) - 20));
+            // A blocky texture; every other frame is shifted 2 px right. The stabilised recording
+            // holds still.
+            Func<int, int, byte> scene = (x, y) => (byte)(40 + ((x / 6) * 7 + (y / 6) * 13) % 5 * 40);
+            string path = _rec.Write("shaky", 64, 48, 40, 30, (i, x, y) => scene(Math.Max(0, x - (i % 2) * 2), y));
             string output = System.IO.Path.Combine(_rec.Dir, "steady.quavirex");
             var ifa = new ImageFileAccess();
             Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
@@ -94,9 +97,10 @@ namespace Calculations.Tests
         [Fact]
         public void TurningSpeedComesFromTheObjectsMotion()
         {
-            // A spot circling at 20 Hz (1200 RPM), 256 frames per second, 128 frames.
+            // A spot circling at 21 Hz (1260 RPM), 256 frames per second, 128 frames (2 Hz lines:
+            // the tone lies between two lines, as a real one does).
             string path = _rec.Write("shaft", 64, 48, 128, 256, (i, x, y) => (byte)Spot(x, y,
-                32 + 2 * Math.Cos(2 * Math.PI * 20 * i / 256.0), 24 + 2 * Math.Sin(2 * Math.PI * 20 * i / 256.0)));
+                32 + 2 * Math.Cos(2 * Math.PI * 21 * i / 256.0), 24 + 2 * Math.Sin(2 * Math.PI * 21 * i / 256.0)));
             var ifa = new ImageFileAccess();
             Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
             var estimate = new TurningSpeedEstimate(null, ifa, rp);
@@ -106,7 +110,7 @@ namespace Calculations.Tests
             Assert.True(estimate.EstimateTurningSpeed(128));
             ifa.CloseImageFile();
 
-            Assert.Equal(1200f, estimate.GetTurningSpeedRPM().Single(), 0);
+            Assert.InRange(estimate.GetTurningSpeedRPM().Single(), 1230f, 1290f);
         }
 
         [Fact]
