@@ -10,6 +10,11 @@ namespace QUAVIREX.Calculations.Filtering
         {
         }
 
+        // 004 FreqBasedFiltering: no logger, the band width given by name.
+        public BandstopFilterWaveform_MKL(int count, double BandwidthStandalone) : base(null, count, BandwidthStandalone)
+        {
+        }
+
         public unsafe override float[] Execute(float[] original, double deltaFreq, double cutoffFreq)
         {
             // Convert the incoming data to an array of complex values.
