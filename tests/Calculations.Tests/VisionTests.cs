@@ -1,6 +1,5 @@
-// waits for native/QUAVIREX.Vision (issue 11): these tests run 021's amplification, stabilisation,
-// turning-speed spectra and 020's alarms on the motion map, all of which call libQUAVIREX.Vision.
-// The file is left out of the test project until that library is in the build.
+// These tests run 021's amplification, stabilisation, turning-speed spectra and 020's alarms on the
+// motion map, all of which call libQUAVIREX.Vision.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
