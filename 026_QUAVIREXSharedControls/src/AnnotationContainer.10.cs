@@ -396,7 +396,7 @@ namespace QUAVIREX.Shared.Controls {
                 QuavirexCommon.TaggedTracer.TraceData("msg", msg);
                 QuavirexCommon.TaggedTracer.TraceData("RoiName", r.DisplayName);
                 QuavirexCommon.TaggedTracer.TraceData("ImageRectangle", RectangleFToString(r.ImageRectangle));
-                QuavirexCommon.TaggedTracer.TraceData("SrcRectangle", RectangleFToString(r.SourceRectangle));
+                QuavirexCommon.TaggedTracer.TraceData("SrcRectangle", RectangleFToString(r.ImageRectangle));
             }
         }
 

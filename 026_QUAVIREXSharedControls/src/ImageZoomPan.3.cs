@@ -393,7 +393,7 @@ namespace QUAVIREX.Shared.Controls
                                     // Stereo ROIs are offered when stereo is allowed and the
                                     // application is not post-acquisition. In post-acquisition
                                     // they are offered only when acquisition ROI mode is on.
-                                    if (_allowStereo && (_application != ApplicationType.PostAcq || (_application == ApplicationType.PostAcq && _acqRoiMode)))
+                                    if (_allowStereo && (_application != enApplication.PostAcq || (_application == enApplication.PostAcq && _acqRoiMode)))
                                     {
                                         ann = new StereoRoi(pt, _roiCalculationMode, _roiMinWidth, _roiMinHeight, _roiMaxWidth, _roiMaxHeight);
                                     }
@@ -1048,7 +1048,7 @@ namespace QUAVIREX.Shared.Controls
                             }
 
                             Roi myRoi = null;
-                            if (_allowStereo && (_application != ApplicationType.PostAcq || (_application == ApplicationType.PostAcq && _acqRoiMode)))
+                            if (_allowStereo && (_application != enApplication.PostAcq || (_application == enApplication.PostAcq && _acqRoiMode)))
                             {
                                 // check if we can relocate the fixed sized ROI to the same 3D location in the secondary image
                                 Image<Gray, byte> img1 = null;
@@ -1169,7 +1169,7 @@ namespace QUAVIREX.Shared.Controls
                                 Annotation ann = null;
 
                                 // check if we can support fixed-size ROIs (i.e. allow stereo ROI)
-                                if (_allowStereo && (_application != ApplicationType.PostAcq || (_application == ApplicationType.PostAcq && _acqRoiMode)))
+                                if (_allowStereo && (_application != enApplication.PostAcq || (_application == enApplication.PostAcq && _acqRoiMode)))
                                 {
                                     ann = new StereoRoi(pt, _roiCalculationMode, _roiMinWidth, _roiMinHeight, _roiMaxWidth, _roiMaxHeight);
                                 }

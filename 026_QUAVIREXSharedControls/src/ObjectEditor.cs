@@ -98,6 +98,14 @@ namespace QUAVIREX.Shared.Controls
             get { return _imageProvider; }
         }
 
+        /// <summary>
+        /// The shared settings of the creator inside the window.
+        /// </summary>
+        public AppSettingsShared AppSettingsShared
+        {
+            set { _segObjCreator.AppSettingsShared = value; }
+        }
+
         public Button ButtonReset { get { return buttonReset; } }
 
         public Button ButtonOK { get { return buttonOK; } }

@@ -95,6 +95,28 @@ namespace QUAVIREX.Shared.Controls
       public bool SpectraChange { get; set; } = true;
 
       /// <summary>
+      /// True while the phase map is shown; a change raises PhaseMapStateChanged.
+      /// </summary>
+      public bool IsPhaseMapActive
+      {
+         get { return _phaseMapActive; }
+         set
+         {
+            if (_phaseMapActive != value)
+            {
+               _phaseMapActive = value;
+               PhaseMapStateChanged?.Invoke(this, value);
+            }
+         }
+      }
+      private bool _phaseMapActive;
+
+      /// <summary>
+      /// True while PrefsChanged is raised for a new frequency.
+      /// </summary>
+      public bool FrequencyChange { get; private set; }
+
+      /// <summary>
       /// The map's frequency (Hz); below 0 when none is chosen.
       /// </summary>
       public float Frequency
@@ -105,7 +127,9 @@ namespace QUAVIREX.Shared.Controls
             if (_frequency != value)
             {
                _frequency = value;
+               FrequencyChange = true;
                PrefsChanged?.Invoke(this, true);
+               FrequencyChange = false;
             }
          }
       }

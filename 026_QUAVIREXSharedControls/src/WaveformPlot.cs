@@ -2005,7 +2005,7 @@ namespace QUAVIREX.Shared.Controls
 
             // The transform is sized to the selected length and released by Cleanup once the
             // spectrum has been read.
-            QUAVIREX.Calculations.Filtering.MKL_FFT fft = new QUAVIREX.Calculations.Filtering.MKL_FFT(null, arSelect.Length);
+            QUAVIREX.Calculations.Filtering.MKL_FFT fft = new QUAVIREX.Calculations.Filtering.MKL_FFT((LorraRex.QUAVIREX_log)null, arSelect.Length);
             var arWindowed = QUAVIREX.Calculations.Windowing.Hanning(arSelect);
             arSpec = fft.Execute(arWindowed, enWindowType.Hanning);
 
