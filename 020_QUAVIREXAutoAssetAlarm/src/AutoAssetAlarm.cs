@@ -67,7 +67,7 @@ namespace QUAVIREX.AutoAssetAlarm
     /// </summary>
     ~AutoAssetAlarm()
     {
-      _tmm.Dispose();
+      _tmm?.Dispose();
     }
 
     public List<SegmentationResult> FindObjectSegmentations(float confidence = 0.6f, float IoU = 0.2f)

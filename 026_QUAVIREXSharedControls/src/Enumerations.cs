@@ -421,7 +421,7 @@ public enum BulletType                                  { Dot, Dash, Number}
 public enum enImageSource { Undefined, Recording, OfflineFolder, SnapshotFile };    // classic image display
 public enum ROICalcState                                { Unknown, Uncalculated, CalcPrep, InProgress, Invalid, Success, Cancel, Error, Abort, RecalcNeeded, Transformed = 10 };
 public enum enImageResourceChangeState                  { None, ROI, MotionMap, MotionMap_Uncal, PhaseMap_Uncal, StereoImages, TVRegistration };
-public enum enMapType                                   { Amplitude, Phase, Alarm = 2, Motion = 3, RawMap = 4, Gradient = 5 };
+public enum enMapType                                   { Amplitude, Phase, Alarm = 2, Motion = 3, RawMap = Alarm, Gradient = Motion };   // RawMap is the alarm map AlarmEvaluationManager forms, Gradient the motion map MapManager forms
 public enum enExportDataRequestType                     { SinglePlot, AllPlots};
 public enum enExportFileType                            { Video, Movie, VIDEO = Video };
 

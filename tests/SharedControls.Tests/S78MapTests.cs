@@ -159,7 +159,7 @@ namespace SharedControls.Tests
         [Fact]
         public void LogicRulesNestAndCollapseAsTheLibraryBuildsThem()
         {
-            var sensor = new ExternalSensor("probe", "", 1, Guid.NewGuid(), null, 0, "sn", "mf", enSensorType.External);
+            var sensor = new ExternalSensor("probe", "", 1, Guid.NewGuid(), new Asset("pump", "", 1, Guid.NewGuid(), 0, 1), 0, "sn", "mf", enSensorType.External);
             var meas = new LogicMeasurement(sensor, new Measurement(Guid.NewGuid(), "Vel", QUAVIREX.Common.enCalculationType.Spectrum, 5, 500, "mm/s"));
             var lc = new LogicContainer();
             lc.AddToExistingBlock(lc.ContainerLogicBlock, meas, enSimpleTriggerMathOperator.GreaterThan, 1);
