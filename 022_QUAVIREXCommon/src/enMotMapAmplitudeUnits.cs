@@ -20,7 +20,7 @@ namespace QUAVIREX.Common
         [EnumMember]
         D = Displacement,
         [EnumMember]
-        Peak = 3,
+        Peak = Displacement,   // the motion map's displacement amplitude (D, the peak: half of peak-to-peak)
         [EnumMember]
         Pk2Pk = 4,
     }

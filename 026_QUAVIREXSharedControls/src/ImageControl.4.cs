@@ -127,7 +127,7 @@ namespace QUAVIREX.Shared.Controls {
         private void AdjustPanels() {
             // Sizes below 5 px occur while the control is minimised or still being created. The
             // method returns early so the image is never given a zero or negative limit.
-            if ((this.Width < 5) || (this.Height < 5)) return;
+            if ((this.Width < 5) || (this.Height < 5) || imageZoomPan == null) return;   // Mono resizes during InitializeComponent, before imageZoomPan exists
 
             this.SuspendLayout();
 

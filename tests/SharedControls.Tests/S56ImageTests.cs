@@ -221,7 +221,9 @@ namespace SharedControls.Tests
                 var target = new Rectangle(8, 10, SQ + 4, SQ + 4);
                 Bitmap diag;
                 bool ok;
-                Rectangle found = ROIFinding.FindROI(search, reference, target, enRoiFindingType.Maximum, out diag, out ok);
+                Rectangle found;
+                using (Bitmap template = reference.Clone(target, reference.PixelFormat))   // the ROI's patch of the reference frame
+                    found = ROIFinding.FindROI(search, template, target, enRoiFindingType.Maximum, out diag, out ok);
                 diag?.Dispose();
                 Assert.True(ok);
                 Assert.Equal(new Rectangle(12, 10, SQ + 4, SQ + 4), found);
