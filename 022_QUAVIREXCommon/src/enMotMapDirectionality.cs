@@ -20,10 +20,10 @@ namespace QUAVIREX.Common
         [EnumMember]
         In = 3,
         [EnumMember]
-        Magnitude = 4,
+        Magnitude = All,   // the motion of all directions: the engine's magnitude
         [EnumMember]
         Out = 5,
         [EnumMember]
-        Vector = 6,
+        Vector = Magnitude,   // the length of the motion vector
     }
 }
