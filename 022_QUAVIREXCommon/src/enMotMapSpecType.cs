@@ -32,7 +32,7 @@ namespace QUAVIREX.Common
         [EnumMember]
         StandardDev = StdDev,
         [EnumMember]
-        Total = 5,
+        Total = Peak,   // the shared settings' default map: the peak of the whole spectrum, one of the three the preferences show
         [EnumMember]
         advPeakSpectrum = AdvPeak,
         [EnumMember]
