@@ -117,9 +117,9 @@ namespace SharedControls.Tests
             Assert.True(inside.A > outside.A, $"square {inside} not coloured above the still background {outside}");
 
             mmc.ResetBarBitmaps();
-            Color low = mmc.GetHorizontalBarBitmap(new PaletteSlider(0, 30)).GetPixel(50, 2);
+            Color low = mmc.GetHorizontalBarBitmap(new PaletteSlider(0, 30)).GetPixel(50, 1);
             mmc.ResetBarBitmaps();
-            Color high = mmc.GetHorizontalBarBitmap(new PaletteSlider(60, 100)).GetPixel(50, 2);
+            Color high = mmc.GetHorizontalBarBitmap(new PaletteSlider(60, 100)).GetPixel(50, 1);
             Assert.NotEqual(low, high);
             MotionMapCalculator.Release();
         }
