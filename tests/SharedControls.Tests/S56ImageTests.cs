@@ -112,6 +112,7 @@ namespace SharedControls.Tests
                     if (ac == null)
                         continue;
                     ic.SetImage(ac._idx, ac._date, ac._bytes, rp.Width, rp.Height, 0, null, enFrameOrientation.Normal);
+                    zp.ForceImageUpdate();      // the frame is queued for the display's update timer; show it now
                     Assert.Equal(ac._idx, zp.CurrentFrameIndex);
                     Assert.Equal(Frame((int)ac._idx), ac._bytes);
                     shown = ac._idx;
@@ -179,7 +180,7 @@ namespace SharedControls.Tests
 
                 var roi = new Roi(new Point(2, 2), new Size(SQ + 4, SQ + 4));
                 Assert.True(ac.AddROI(roi, true));
-                roi.AnchorImage = new PointF(15, 17);           // moved onto the square
+                roi.SetImageRectangle(new RectangleF(8, 10, SQ + 4, SQ + 4));   // moved onto the square
                 Rectangle r = Rectangle.Round(roi.ImageRectangle);
                 Assert.Equal(new Point(8, 10), r.Location);
 
@@ -241,6 +242,7 @@ namespace SharedControls.Tests
                 ic.SetImage(0, T0, Frame(0), W, H, enFrameOrientation.Normal);
                 AnnotationContainer ac = ic.AnnotationContainer;
                 ac.RecProperties = rp;
+                ic.SetDefaultDistance(rp.Distance, rp.DistanceUnits);   // the recording's distance, as the host hands it over
                 ImageZoomPan zp = ic.GetImageZoomPan();
 
                 // A line across the square: SQ image pixels, which the user says is 10 mm.
