@@ -119,14 +119,14 @@ namespace SharedControls.Tests
                 }
                 Assert.Equal((uint)(N - 1), shown);
 
-                Rectangle full = zp.VisibleImageRectangle;
+                Rectangle full = zp.VisibleImagePixelRectangle;
                 ic.ZoomIn();
-                Rectangle zoomed = zp.VisibleImageRectangle;
+                Rectangle zoomed = zp.VisibleImagePixelRectangle;
                 Assert.True(zoomed.Width < full.Width && zoomed.Height < full.Height);
                 ic.PanRight();
-                Assert.True(zp.VisibleImageRectangle.X > zoomed.X);
+                Assert.True(zp.VisibleImagePixelRectangle.X > zoomed.X);
                 ic.ResetZoom();
-                Assert.Equal(full, zp.VisibleImageRectangle);
+                Assert.Equal(full, zp.VisibleImagePixelRectangle);
             }
         }
 
@@ -187,7 +187,8 @@ namespace SharedControls.Tests
                 // Motion of the ROI's content across the recording, frame against frame 0.
                 var wx = new float[N];
                 var wy = new float[N];
-                using (Bitmap reference = FrameBitmap(0))
+                using (Bitmap first = FrameBitmap(0))
+                using (Bitmap reference = first.Clone(r, first.PixelFormat))   // the ROI's patch of frame 0
                     for (int i = 0; i < N; i++)
                         using (Bitmap frame = FrameBitmap(i))
                         {
