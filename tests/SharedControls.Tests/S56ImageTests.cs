@@ -112,20 +112,21 @@ namespace SharedControls.Tests
                     if (ac == null)
                         continue;
                     ic.SetImage(ac._idx, ac._date, ac._bytes, rp.Width, rp.Height, 0, null, enFrameOrientation.Normal);
+                    zp.ForceImageUpdate();      // the frame is queued for the display's update timer; show it now
                     Assert.Equal(ac._idx, zp.CurrentFrameIndex);
                     Assert.Equal(Frame((int)ac._idx), ac._bytes);
                     shown = ac._idx;
                 }
                 Assert.Equal((uint)(N - 1), shown);
 
-                Rectangle full = zp.VisibleImageRectangle;
+                Rectangle full = zp.VisibleImagePixelRectangle;
                 ic.ZoomIn();
-                Rectangle zoomed = zp.VisibleImageRectangle;
+                Rectangle zoomed = zp.VisibleImagePixelRectangle;
                 Assert.True(zoomed.Width < full.Width && zoomed.Height < full.Height);
                 ic.PanRight();
-                Assert.True(zp.VisibleImageRectangle.X > zoomed.X);
+                Assert.True(zp.VisibleImagePixelRectangle.X > zoomed.X);
                 ic.ResetZoom();
-                Assert.Equal(full, zp.VisibleImageRectangle);
+                Assert.Equal(full, zp.VisibleImagePixelRectangle);
             }
         }
 
@@ -179,14 +180,15 @@ namespace SharedControls.Tests
 
                 var roi = new Roi(new Point(2, 2), new Size(SQ + 4, SQ + 4));
                 Assert.True(ac.AddROI(roi, true));
-                roi.AnchorImage = new PointF(15, 17);           // moved onto the square
+                roi.SetImageRectangle(new RectangleF(8, 10, SQ + 4, SQ + 4));   // moved onto the square
                 Rectangle r = Rectangle.Round(roi.ImageRectangle);
                 Assert.Equal(new Point(8, 10), r.Location);
 
                 // Motion of the ROI's content across the recording, frame against frame 0.
                 var wx = new float[N];
                 var wy = new float[N];
-                using (Bitmap reference = FrameBitmap(0))
+                using (Bitmap first = FrameBitmap(0))
+                using (Bitmap reference = first.Clone(r, first.PixelFormat))   // the ROI's patch of frame 0
                     for (int i = 0; i < N; i++)
                         using (Bitmap frame = FrameBitmap(i))
                         {
@@ -221,7 +223,9 @@ namespace SharedControls.Tests
                 var target = new Rectangle(8, 10, SQ + 4, SQ + 4);
                 Bitmap diag;
                 bool ok;
-                Rectangle found = ROIFinding.FindROI(search, reference, target, enRoiFindingType.Maximum, out diag, out ok);
+                Rectangle found;
+                using (Bitmap template = reference.Clone(target, reference.PixelFormat))   // the ROI's patch of the reference frame
+                    found = ROIFinding.FindROI(search, template, target, enRoiFindingType.Maximum, out diag, out ok);
                 diag?.Dispose();
                 Assert.True(ok);
                 Assert.Equal(new Rectangle(12, 10, SQ + 4, SQ + 4), found);
@@ -239,6 +243,7 @@ namespace SharedControls.Tests
                 ic.SetImage(0, T0, Frame(0), W, H, enFrameOrientation.Normal);
                 AnnotationContainer ac = ic.AnnotationContainer;
                 ac.RecProperties = rp;
+                ic.SetDefaultDistance(rp.Distance, rp.DistanceUnits);   // the recording's distance, as the host hands it over
                 ImageZoomPan zp = ic.GetImageZoomPan();
 
                 // A line across the square: SQ image pixels, which the user says is 10 mm.
