@@ -16,7 +16,7 @@ done
 dotnet build QUAVIREX.slnx -nologo -v:q -clp:NoSummary -m
 
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
-passed=0; failed=0; status=0
+passed=0; failed=0; skipped=0; status=0
 for dll in tests/*/bin/Debug/*.Tests.dll; do
   [ -f "$dll" ] || continue
   out=$(xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "$dll" -nologo -noshadow -parallel none 2>&1) || status=1
@@ -25,7 +25,7 @@ for dll in tests/*/bin/Debug/*.Tests.dll; do
   if [ -z "$line" ]; then echo "$out" | tail -20; failed=$((failed + 1)); status=1; continue; fi
   t=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/'); e=$(echo "$line" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
   f=$(echo "$line" | sed -E 's/.*Failed: ([0-9]+).*/\1/'); s=$(echo "$line" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')
-  passed=$((passed + t - f - s)); failed=$((failed + f + e))
+  passed=$((passed + t - f - s)); failed=$((failed + f + e)); skipped=$((skipped + s))
 done
-echo "$passed passed, $failed failed"
+echo "$passed passed, $failed failed, $skipped skipped"
 [ "$failed" -eq 0 ] && [ "$status" -eq 0 ]
