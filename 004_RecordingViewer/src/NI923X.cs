@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using NationalInstruments;
 using NationalInstruments.DAQmx;
+using Task = NationalInstruments.DAQmx.Task;
 
 using static RecordingViewer.ModalRevised.DaqHardware;
 
