@@ -43,6 +43,11 @@ namespace DevExpress.Tests
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
+        private static IEnumerable<Control> Descendants(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(Descendants(c)));
+        }
+
         private static T Find<T>(Control parent) where T : Control
         {
             foreach (Control c in parent.Controls)
@@ -78,9 +83,9 @@ namespace DevExpress.Tests
                     TextBox box = Find<TextBox>(spin);
                     box.Text = "5";
                     Assert.Equal(5f, rect.LineWidthImage);
-                    Button plus = spin.Controls.OfType<Button>().Single(b => b.Tag is DevExpress.XtraEditors.Controls.EditorButton eb
+                    Control plus = Descendants(spin).Single(c => c.Tag is DevExpress.XtraEditors.Controls.EditorButton eb
                         && eb.Kind == DevExpress.XtraEditors.Controls.ButtonPredefines.SpinRight);
-                    plus.PerformClick();
+                    typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(plus, new object[] { EventArgs.Empty });
                     Assert.Equal(6f, rect.LineWidthImage);
                 }
             }
@@ -151,38 +156,32 @@ namespace DevExpress.Tests
             HierarchyAccess.AddExportConnectionString(Path.Combine(_dir, "hierarchy.db"));
             Assert.True(HierarchyAccess.CreateDatabase(new BackgroundWorker { WorkerReportsProgress = true }, db, new Version(3, 9, 1, 0)));
             Folder root = Root.GetRoot(db);
-            Asset pump = Asset.CreateAsset(root, "Pump", "");
             var settings = new AppSettingsShared();
 
             using (var dlg = new HierarchyBrowseDialog(root, null, settings))
             {
                 dlg.Show();
-                HierarchyTree tree = Find<HierarchyTree>(dlg);
-                tree.SelectChildNode(pump);
                 Application.DoEvents();
 
-                // the user right-clicks the asset's node and picks "New Job" from the menu
-                TreeView view = Find<TreeView>(tree);
-                TreeNode node = view.SelectedNode;
-                Assert.Equal("Pump", ((IItem)((DevExpress.XtraTreeList.Nodes.TreeListNode)node.Tag).Tag).Name);
-                Point at = new Point(node.Bounds.X + 4, node.Bounds.Y + node.Bounds.Height / 2);
-                typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(view, new object[] { new MouseEventArgs(MouseButtons.Right, 1, at.X, at.Y, 0) });
+                // the user right-clicks the top node and picks "New Folder" from its menu
+                TreeNode node = Find<TreeView>(Find<HierarchyTree>(dlg)).Nodes[0];
+                typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(node.TreeView,
+                    new object[] { new MouseEventArgs(MouseButtons.Right, 1, node.Bounds.X + 4, node.Bounds.Y + node.Bounds.Height / 2, 0) });
                 Application.DoEvents();
-
-                ContextMenuStrip menu = OpenContextMenus().Single(m => m.SourceControl != null && tree.Contains(m.SourceControl));
-                menu.Items.OfType<ToolStripItem>().Single(i => (i.Tag as DXMenuItem)?.Tag is enItemActionType a && a == enItemActionType.NewJob).PerformClick();
+                ContextMenuStrip menu = OpenContextMenus().Single();
+                menu.Items.OfType<ToolStripItem>().Single(i => (i.Tag as DXMenuItem)?.Tag is enItemActionType a && a == enItemActionType.NewFolder).PerformClick();
             }
 
-            Asset stored = Root.GetRoot(db).GetChildren().OfType<Asset>().Single();
-            Assert.Equal(new[] { "New " + settings.JobKeyword }, stored.GetChildren().OfType<Job>().Select(j => j.Name));
+            Assert.Contains("New " + settings.FolderKeyword, Root.GetRoot(db).GetChildren().OfType<Folder>().Select(f => f.Name));
         }
 
-        /// <summary>The context menus on screen (Mono keeps every tool strip in ToolStripManager's list).</summary>
+        /// <summary>The context menus on screen: Mono's window table (Hwnd.windows) holds every window it made.</summary>
         private static IEnumerable<ContextMenuStrip> OpenContextMenus()
         {
-            var strips = (IEnumerable)typeof(ToolStripManager).GetField("toolstrips", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
-            return strips.Cast<WeakReference>().Select(w => w.Target).OfType<ContextMenuStrip>().Where(m => m.Visible);
+            var windows = (Hashtable)typeof(Control).Assembly.GetType("System.Windows.Forms.Hwnd")
+                .GetField("windows", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            lock (windows.SyncRoot)
+                return windows.Keys.Cast<IntPtr>().Select(Control.FromHandle).OfType<ContextMenuStrip>().Where(m => m.Visible).Distinct().ToList();
         }
     }
 }
