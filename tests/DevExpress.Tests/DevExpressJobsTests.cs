@@ -11,7 +11,6 @@ using DevExpress.Utils.Menu;
 using DevExpress.XtraCharts;
 using DevExpress.XtraEditors;
 using DevExpress.XtraGrid;
-using DevExpress.XtraTreeList;
 using Hierarchy;
 using LorraRex;
 using QUAVIREX.Common;
