@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -6,6 +7,7 @@ using System.Threading;
 using IxveTo.Sdk;
 using IxveToCameraServer;
 using MelvaLia;
+using QUAVIREX.Common;
 using Xunit;
 
 namespace MelvaLia.Tests
@@ -30,8 +32,8 @@ namespace MelvaLia.Tests
             }
         }
 
-        [Fact]
-        public void CameraInformationAndFirmwareStatusAreRead()
+        /// <summary>Starts the stand-in, lets the shim find its camera and activates it.</summary>
+        private static void WithActiveCamera(Action<IrisHSShim, CameraServer, string> job)
         {
             int[] ports = FreePorts((SocketType.Stream, ProtocolType.Tcp), (SocketType.Dgram, ProtocolType.Udp), (SocketType.Dgram, ProtocolType.Udp));
             Environment.SetEnvironmentVariable("IXVETO_SDK_GRPC_PORT", ports[0].ToString());
@@ -51,19 +53,45 @@ namespace MelvaLia.Tests
                     shim.GetAvailableCameras(out var handles, out var names, out var models, out var serials);
                     Assert.Single(handles);
                     Assert.NotNull(shim.ActivateCamera(handles[0], false, false));
-
-                    Assert.Equal("FASTEC", shim.CameraInfo.ManufacturerName);
-                    Assert.Equal(serials[0], shim.ActiveCameraSerialNumber);
-                    Assert.Equal("5.2.0", shim.GetVersion());
-                    var status = shim.GetFwStatus();
-                    Assert.True(status.CanReachCamera);
-                    Assert.Equal("5.2.0", status.CamVersion);
+                    job(shim, server, serials[0]);
                 }
                 finally
                 {
                     IrisHSShim.Release();
                 }
             }
+        }
+
+        [Fact]
+        public void CameraInformationAndFirmwareStatusAreRead()
+        {
+            WithActiveCamera((shim, server, serial) =>
+            {
+                Assert.Equal("FASTEC", shim.CameraInfo.ManufacturerName);
+                Assert.Equal(serial, shim.ActiveCameraSerialNumber);
+                Assert.Equal("5.2.0", shim.GetVersion());
+                var status = shim.GetFwStatus();
+                Assert.True(status.CanReachCamera);
+                Assert.Equal("5.2.0", status.CamVersion);
+            });
+        }
+
+        [Fact]
+        public void FramerateGainAndImageRectangleReachTheCamera()
+        {
+            WithActiveCamera((shim, server, serial) =>
+            {
+                Assert.True(shim.SetFramerate(1000f));
+                Assert.True(shim.SetAnalogGain(enAnalogGain.ag_4));
+                Assert.True(shim.SetImageRectangle(new Rectangle(64, 32, 320, 240)));
+
+                Assert.Equal(1000f, server.Camera.FrameRate);
+                Assert.Equal(new Rectangle(64, 32, 320, 240), new Rectangle(shim.Left, shim.Top, shim.Width, shim.Height));
+                shim.CurrentSettings();
+                Assert.Equal(1000f, shim.Framerate);
+                Assert.Equal(enAnalogGain.ag_4, shim.AnalogGain);
+                Assert.Equal(1280, shim.MaxWidth);
+            });
         }
     }
 }
