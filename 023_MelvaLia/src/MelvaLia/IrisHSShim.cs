@@ -222,7 +222,8 @@ namespace MelvaLia
         }
 
         /// <summary>
-        /// Set when the shim is used by the modal application (recordings are marked as modal).
+        /// Set when the shim is used by the modal application: its recordings are marked as
+        /// taken by the modal device.
         /// </summary>
         public bool IsModal { get; set; }
 
@@ -795,7 +796,7 @@ namespace MelvaLia
                     string.Format("{0}x{1}", MaxWidth, MaxHeight), "N/A", _cameraInfo.SerialNumber,
                     uProps.FocalLength, uProps.Distance, uProps.DistanceUnits, uProps.DistanceCalculated,
                     enLightingType.Continuous, enAcquisitionMode.Normal, uProps.AcquisitionType, uProps.UserDescription, uProps.LineFrequency,
-                    0, uProps.FrameOrientationRequested, enFrameOrientation.Normal, Framerate, AnalogGain, _cameraInfo.Binning, enAcquisitionDevice.Iris_MA,
+                    0, uProps.FrameOrientationRequested, enFrameOrientation.Normal, Framerate, AnalogGain, _cameraInfo.Binning, IsModal ? enAcquisitionDevice.Modal_MA : enAcquisitionDevice.Iris_MA,
                     uProps.AssetSpeed, 0d, 0d, 0d, 0d, enTimeUnit.Seconds, 0u, (byte)0, 0d, 0, 0, null, 0d, (Rectangle?)null,
                     enELensType.None, 0f, 0f, 0f, null);
                 if (uProps.ThresholdSetBy != 0)
