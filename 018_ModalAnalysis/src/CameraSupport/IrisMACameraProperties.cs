@@ -1,4 +1,4 @@
-using ModalAnalysis.MelvaLia;
+using MelvaLia;
 using QUAVIREX.CameraControls;
 using QUAVIREX.Common;
 using System;
