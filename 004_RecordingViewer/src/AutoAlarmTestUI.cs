@@ -1209,7 +1209,7 @@ namespace RecordingViewer
             textBoxMaxEigenRatio.ReadOnly = true;
             int calculationCount = Convert.ToInt32(textBoxCalcPasses.Text) < 0 ? 0 : Convert.ToInt32(textBoxCalcPasses.Text);
 
-            _autoAssetAlarm = new AutoAssetAlarm(_origDisplayBytes, _recProps, enObjectFindType.ClusterAndClassify, calculationCount, minEigenValue, maxEigenRatio);
+            _autoAssetAlarm = new AutoAssetAlarm(_origDisplayBytes, _recProps, enObjectFindType.ClusterAndClassify, calculationCount, 0, minEigenValue, maxEigenRatio);
             _imgIdx = 0;
         }
 
@@ -1358,10 +1358,10 @@ namespace RecordingViewer
                 {
                     if (uiObject.Segmentation.Label.Length == 0)
                     {
-                        var alarm = new ObjectAlarm(uiObject.Name, uiObject.Segmentation);
+                        var alarm = new ObjectAlarm((int)uiObject.ID, uiObject.Name, uiObject.Segmentation);
                         if (units == "Pipe")
                         {
-                            alarm.NewPipeAlarm(false, CompositeType.Maximum, 0);
+                            alarm.NewPipeAlarm();
                             calculatedAlarms.Add(alarm);
                         }
                     }
@@ -1369,7 +1369,7 @@ namespace RecordingViewer
                     {
                         if (units == uiObject.Segmentation.Label)
                         {
-                            var alarm = new ObjectAlarm(uiObject.Segmentation.Label, uiObject.Segmentation);
+                            var alarm = new ObjectAlarm((int)uiObject.ID, uiObject.Segmentation.Label, uiObject.Segmentation);
                             float alert;
                             // Alert level is picked from displacement or velocity, then from
                             // spectral or waveform.
@@ -1463,7 +1463,7 @@ namespace RecordingViewer
             Bitmap newDispImage = img.Clone(new Rectangle(0, 0, img.Width, img.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
             SegmentationStyle newStyle = new SegmentationStyle();
-            (AlarmType Type, float Value, AlarmMeasurement Settings, TorchSharp.torch.Tensor Tensor, Point) calculationResult = (AlarmType.None, 0, null, null, Point.Empty);
+            (AlarmType Type, float Value, AlarmMeasurement Settings) calculationResult = (AlarmType.None, 0, null);
             int i = 0, j = 0;
 
             // Walks list items and alarms in step. j advances only when an item's text starts with
@@ -1558,7 +1558,7 @@ namespace RecordingViewer
             // Objects whose result is none of Fault, Alert or LocalizedObject are left undrawn.
             for (int jj = 0; jj < _objectAlarms.Count; jj++)
             {
-                var alarmResult = _objectAlarms[jj].CalculateAlarm(_autoAssetAlarm.Map);
+                (AlarmType Type, float Value, AlarmMeasurement Settings) alarmResult = _objectAlarms[jj].CalculateAlarm(_autoAssetAlarm.Map);
 
                 if (alarmResult.Type == AlarmType.Fault) newStyle.Color = new Emgu.CV.Structure.Bgr(0, 0, 255);
                 else if (alarmResult.Type == AlarmType.Alert) newStyle.Color = new Emgu.CV.Structure.Bgr(0, 255, 255);

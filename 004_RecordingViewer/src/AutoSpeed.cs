@@ -1,6 +1,5 @@
 using IxveTo;
 using IxveTo.Sdk;
-using IxveTo.Shared;
 using Google.Protobuf;
 using ImageAccess;
 using System.Net.Http;
@@ -13,12 +12,8 @@ using QUAVIREX.AutoAssetAlarm;
 
 using Newtonsoft.Json;
 
-using static IxveTo.IxveToSegment.Types;
-using static IxveTo.IxveToSegment.Types.Settings.Types;
-using static IxveTo.IxveToSegment.Types.Settings.Types.PostProcessing.Types;
 using static System.Net.Mime.MediaTypeNames;
 
-using SegImage = QUAVIREX.Segmentation.SegmentationImage;
 using SegResult = QUAVIREX.Segmentation.SegmentationResult;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Json;

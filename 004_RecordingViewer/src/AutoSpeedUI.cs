@@ -263,7 +263,7 @@ namespace RecordingViewer
             // thread.
             Application.DoEvents();
 
-            _autoAssetAlarm = new AutoAssetAlarm(_origDisplayBytes, _recProps, enObjectFindType.Motion, 0, 0.0005f, 25f);
+            _autoAssetAlarm = new AutoAssetAlarm(_origDisplayBytes, _recProps, enObjectFindType.Motion, 0, 0, 0.0005f, 25f);
 
             // Start Stopwatch to measure how long it takes to complete segmentation
             var stopwatch = Stopwatch.StartNew();
@@ -514,8 +514,8 @@ namespace RecordingViewer
             // The result lists are indexed in the same order as the list view items loaded into
             // _tse above, so a list view index selects the matching waveform, spectrum, feature
             // and speed.
-            _tse.GetObjectWaveforms(ref _xWaveforms, ref _yWaveforms);
-            _tse.GetObjectSpectra(ref _xSpectra, ref _ySpectra, ref _AllSpectra);
+            _tse.GetObjectWaveforms(out _xWaveforms, out _yWaveforms);
+            _tse.GetObjectSpectra(out _xSpectra, out _ySpectra, out _AllSpectra);
             _objectFeatures = _tse.GetObjectFeatures();
             _turningSpeedRPM = _tse.GetTurningSpeedRPM();
 

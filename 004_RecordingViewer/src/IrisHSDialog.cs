@@ -1255,7 +1255,7 @@ namespace RecordingViewer
         {
             if (this.InvokeRequired)
             {
-                return this.Invoke(() => MessageBox.Show(this, message, title, MessageBoxButtons.YesNo, MessageBoxIcon.Question));
+                return (DialogResult)this.Invoke(() => MessageBox.Show(this, message, title, MessageBoxButtons.YesNo, MessageBoxIcon.Question));
             }
             return MessageBox.Show(this, message, title, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
         }

@@ -584,6 +584,26 @@ namespace RecordingViewer
         }
 
         //---------------------
+        private void chartY_ObjectSelected(object sender, HotTrackEventArgs e)
+        {
+            // A selected point of the Y chart shows its frame. Point i (at time i / frame rate)
+            // holds the displacement of frame i + 1, as UpdatDisplayedeImage marks it.
+            if (!(e.AdditionalObject is SeriesPoint point))
+            {
+                return;
+            }
+
+            int idx = (int)Math.Round(point.NumericalArgument * Convert.ToDouble(this.textBoxFrameRate.Text)) + 1;
+            if (idx > this._recProps.TotalNumImages - 1)
+            {
+                idx = (int)this._recProps.TotalNumImages - 1;
+            }
+
+            this._img_idx = (uint)idx;
+            this.UpdatDisplayedeImage();
+        }
+
+        //---------------------
         public static void DrawFeatures(PointF[] featuresArray, Image<Rgb, Byte> imageClr)
         {
             foreach (PointF pt in featuresArray)
