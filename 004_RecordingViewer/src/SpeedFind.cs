@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
@@ -142,8 +143,11 @@ namespace RecordingViewer
             int erosionIterations = 7;
 
             ProcessStartInfo start = new ProcessStartInfo();
-            start.FileName = "python.exe"; // Specify exe name.
-            start.Arguments = $"C:\\Users\\devuser\\source\\Workspaces\\MotionAmplification\\Main\\RecordingViewer\\automatic_shaft_inspection.py \"{this._strDirectory}\" {matchTolerance} {maxPixThreshold} {binaryClosingThreshold} {erosionIterations}"; // Specify arguments.
+            // The interpreter and the script come from the settings (appSettings PythonExe and
+            // SpeedFindScript); by default python3 and the script beside the program.
+            start.FileName = ConfigurationManager.AppSettings["PythonExe"] ?? "python3"; // Specify exe name.
+            string script = ConfigurationManager.AppSettings["SpeedFindScript"] ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "automatic_shaft_inspection.py");
+            start.Arguments = $"\"{script}\" \"{this._strDirectory}\" {matchTolerance} {maxPixThreshold} {binaryClosingThreshold} {erosionIterations}"; // Specify arguments.
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
             string teststring = "";
