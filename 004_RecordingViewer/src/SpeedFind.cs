@@ -144,8 +144,8 @@ namespace RecordingViewer
 
             ProcessStartInfo start = new ProcessStartInfo();
             // The interpreter and the script come from the settings (appSettings PythonExe and
-            // SpeedFindScript); by default python3 and the script beside the program.
-            start.FileName = ConfigurationManager.AppSettings["PythonExe"] ?? "python3"; // Specify exe name.
+            // SpeedFindScript); by default Debian's python3 and the script beside the program.
+            start.FileName = ConfigurationManager.AppSettings["PythonExe"] ?? "/usr/bin/python3"; // Specify exe name.
             string script = ConfigurationManager.AppSettings["SpeedFindScript"] ?? Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "automatic_shaft_inspection.py");
             start.Arguments = $"\"{script}\" \"{this._strDirectory}\" {matchTolerance} {maxPixThreshold} {binaryClosingThreshold} {erosionIterations}"; // Specify arguments.
             start.UseShellExecute = false;
