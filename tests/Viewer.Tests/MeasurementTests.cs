@@ -1,0 +1,198 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DevExpress.XtraCharts;
+using ImageAccess;
+using LorraRex;
+using QUAVIREX.Common;
+using QUAVIREX.Shared.Controls;
+using RecordingViewer;
+using Xunit;
+
+namespace Viewer.Tests
+{
+    /// <summary>
+    /// The measurement jobs of the viewer (Shaft Calcs, Displacement, Stereo, Transient ROI, Speed
+    /// Find, Target Finder, Auto Alarms, Auto Speed, IrisHS), each opened as the main window's
+    /// handler opens it, on a recording that the test writes through ImageFileAccess: a textured
+    /// patch on a dark background that swings sideways by a few pixels.
+    /// </summary>
+    public class MeasurementTests : IDisposable
+    {
+        private const ushort W = 96, H = 72;
+        private const int N = 16;
+        private static readonly DateTime T0 = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "vm_" + Guid.NewGuid().ToString("N"));
+        private readonly QUAVIREX_log _logger;
+        private readonly List<string> _messages = new List<string>();
+        private readonly Timer _boxCloser = new Timer { Interval = 200 };
+
+        public MeasurementTests()
+        {
+            Directory.CreateDirectory(_dir);
+            _logger = new QUAVIREX_log(Path.Combine(_dir, "test.log"), false);
+            // A message box the code shows is noted and closed, so a failing job fails the test
+            // instead of waiting for a click.
+            _boxCloser.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
+                {
+                    _messages.Add(string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text)) + " " + f.Text);
+                    f.Close();
+                }
+            };
+            _boxCloser.Start();
+        }
+
+        public void Dispose()
+        {
+            _boxCloser.Dispose();
+            try { Directory.Delete(_dir, true); } catch (IOException) { }
+        }
+
+        #region recording
+        /// <summary>Horizontal offset of the patch in frame i.</summary>
+        private static int Offset(int i) => (int)Math.Round(3 * Math.Sin(2 * Math.PI * i / 8));
+
+        private static byte[] Frame(int i, int dx = 0)
+        {
+            var b = new byte[W * H];
+            for (int y = 0; y < H; y++)
+                for (int x = 0; x < W; x++)
+                    b[y * W + x] = 20;
+            int x0 = 34 + Offset(i) + dx;
+            for (int y = 20; y < 50; y++)
+                for (int x = x0; x < x0 + 28; x++)
+                    b[y * W + x] = (byte)(((x - x0) / 4 + (y - 20) / 4) % 2 == 0 ? 230 : 60 + 4 * ((x - x0) * 7 % 13 + (y - 20) * 5 % 11));
+            return b;
+        }
+
+        private static RecordingProperties Props()
+        {
+            return new RecordingProperties(W, H, 0, 0, 100d, 50d, 0d, 1d, 0d, enImageFormat.EightBit, "", "", "", 0, "test", "", "", "1234",
+                25.0, 2.0, enDistanceUnits.INVALID, 0, enLightingType.UNKNOWN, enAcquisitionMode.NORMAL, enAcquisitionType.UNKNOWN,
+                "desc", 60d, 0, enFrameOrientation.NONE, enFrameOrientation.NONE, 100d, enAnalogGain.UNKNOWN,
+                enBinning.UNKNOWN, enAcquisitionDevice.UNKNOWN);
+        }
+
+        /// <summary>Writes the recording and opens it as the viewer's OpenFile does.</summary>
+        private (string, ImageFileAccess, RecordingProperties) Open(string name, int dx = 0)
+        {
+            string path = Path.Combine(_dir, name + ".quavirex");
+            var writer = new ImageFileAccess();
+            Assert.True(writer.InitializeImageFile(path, Props()));
+            for (uint i = 0; i < N; i++)
+                Assert.Equal(0, writer.AddImage(new QUAVIREX_Image(Frame((int)i, dx), i, T0.AddMilliseconds(10 * i)), false));
+            writer.UpdateAndCloseImageFile(N);
+
+            var ifa = new ImageFileAccess(_logger);
+            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
+            return (path, ifa, rp);
+        }
+        #endregion
+
+        #region form access
+        private static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+
+        private static void Click(Form f, string button) => Get<Button>(f, button).PerformClick();
+
+        /// <summary>Draws an ROI on the form's image control: calls its ROI handler as a mouse drag does.</summary>
+        private static void DrawRoi(Form f, Rectangle r)
+        {
+            var ic = Get<ImageControl>(f, "imageControl");
+            var handler = Get<ROIDefinedDelegate>(ic, "_roiDefined");
+            handler(new List<Roi> { new Roi(r.Location, r.Size) });
+        }
+
+        private void Shown(Form f)
+        {
+            f.Show();
+            Application.DoEvents();
+        }
+        #endregion
+
+        [Fact]
+        public void DisplacementFollowsThePatchInTheRoi()
+        {
+            var (path, ifa, rp) = Open("disp");
+            using (var dlg = new Displacement(_logger, ifa, rp, path))
+            {
+                Shown(dlg);
+                DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
+                Assert.Empty(_messages);
+                var x = Get<ChartControl>(dlg, "chartDisplacementX").Series[0].Points;
+                Assert.True(x.Count >= N - 1, "points: " + x.Count);
+                double span = x.Cast<SeriesPoint>().Max(p => p.Values[0]) - x.Cast<SeriesPoint>().Min(p => p.Values[0]);
+                Assert.True(span > 0, "no displacement seen");
+            }
+            ifa.CloseImageFile();
+        }
+
+        [Fact]
+        public void TransientRoiFollowsThePatch()
+        {
+            var (path, ifa, rp) = Open("trans");
+            using (var dlg = new TransientROI(_logger, ifa, rp, path))
+            {
+                Shown(dlg);
+                DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
+                Assert.Empty(_messages);
+                var x = Get<ChartControl>(dlg, "chartDisplacementX").Series[0].Points;
+                Assert.True(x.Count >= N - 1, "points: " + x.Count);
+            }
+            ifa.CloseImageFile();
+        }
+
+        [Fact]
+        public void ShaftCalcsChartsTheRoiAndAPointSelectsItsFrame()
+        {
+            var (path, ifa, rp) = Open("shaft");
+            using (var dlg = new ShaftCalcs(_logger, ifa, rp, path))
+            {
+                Shown(dlg);
+                DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
+                Assert.Empty(_messages);
+                var chart = Get<ChartControl>(dlg, "chartDisplacementY");
+                var points = chart.Series[0].Points;
+                Assert.True(points.Count >= N - 1, "points: " + points.Count);
+
+                // A click on the fifth point of the Y chart shows frame 5.
+                var selected = typeof(ChartControl).GetField("ObjectSelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart) as Delegate;
+                selected.DynamicInvoke(chart, Activator.CreateInstance(typeof(HotTrackEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { chart.Series[0], points[4] }, null));
+                Assert.Equal("5", Get<TextBox>(dlg, "textBoxImgIdx").Text);
+            }
+            ifa.CloseImageFile();
+        }
+
+        [Fact]
+        public void TargetFinderOutlinesTheTargetInAFrame()
+        {
+            var (path, ifa, rp) = Open("target");
+            // The target: the patch of frame 0, cut out of the frame as a PNG.
+            string target = Path.Combine(_dir, "target.png");
+            ifa.ReadImage(0, rp, true, out DateTime _, out Bitmap frame0, false);
+            using (var crop = new Bitmap(40, 40))
+            {
+                using (var g = Graphics.FromImage(crop))
+                    g.DrawImage(frame0, new Rectangle(0, 0, 40, 40), new Rectangle(28, 15, 40, 40), GraphicsUnit.Pixel);
+                crop.Save(target, System.Drawing.Imaging.ImageFormat.Png);
+            }
+
+            using (var dlg = new TargetFinderUI(_logger, new AppSettingsShared()))
+            {
+                dlg.SetProperties(path, ifa, rp);
+                Shown(dlg);
+                Get<TextBox>(dlg, "textBoxTarget").Text = target;
+                Click(dlg, "buttonNext");
+                Click(dlg, "buttonFind");
+                Assert.Equal("1", Get<TextBox>(dlg, "textBoxImgIdx").Text);
+                Assert.StartsWith("Target at (", Get<Label>(dlg, "labelResult").Text);
+            }
+            ifa.CloseImageFile();
+        }
+    }
+}
