@@ -2,6 +2,7 @@ using ImageAccess;
 using QUAVIREX.Common;
 using QUAVIREX.Shared.Controls;
 using LorraRex;
+using QUAVIREX.Calculations;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -436,8 +436,13 @@ namespace ImageAccess
             {
                 return BitmapToByteArray(bmp);
             }
-            using (Bitmap argb = bmp.Clone(new Rectangle(0, 0, bmp.Width, bmp.Height), PixelFormat.Format32bppArgb))
+            // Drawn into a new 32-bit bitmap: Mono's Clone keeps the source's pixel format.
+            using (Bitmap argb = new Bitmap(bmp.Width, bmp.Height, PixelFormat.Format32bppArgb))
             {
+                using (Graphics g = Graphics.FromImage(argb))
+                {
+                    g.DrawImage(bmp, new Rectangle(0, 0, bmp.Width, bmp.Height));
+                }
                 return BitmapToByteArray(argb);
             }
         }

@@ -30,7 +30,7 @@ namespace QUAVIREX.Calculations
             return res[0];
         }
 
-        public static void SetValue(this Mat mat, int row, int col, object value)
+        public static void SetValue(this Mat mat, int row, int col, dynamic value)
         {
             // The value is stored into a typed one-element array, so it must be assignable to the
             // depth's element type or the dynamic assignment throws.
@@ -38,7 +38,7 @@ namespace QUAVIREX.Calculations
             Marshal.Copy(v_cache, 0, (IntPtr)((long)mat.DataPointer + (row * mat.Cols + col) * mat.ElementSize), 1);
         }
 
-        private static dynamic CreateElement(DepthType depthType, object value)
+        private static dynamic CreateElement(DepthType depthType, dynamic value)
         {
             dynamic res = CreateElement(depthType);
 

@@ -41,7 +41,7 @@ namespace Viewer.Tests
             {
                 foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
                 {
-                    _messages.Add(string.Join(" ", f.Controls.Cast<Control>().Select(c => c.Text)) + " " + f.Text);
+                    _messages.Add(f.Text + ": " + string.Join(" ", f.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(fi => fi.FieldType == typeof(string)).Select(fi => fi.GetValue(f))));
                     f.Close();
                 }
             };
@@ -123,11 +123,11 @@ namespace Viewer.Tests
             {
                 Shown(dlg);
                 DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
-                Assert.Empty(_messages);
+                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
                 var x = Get<ChartControl>(dlg, "chartDisplacementX").Series[0].Points;
                 Assert.True(x.Count >= N - 1, "points: " + x.Count);
                 double span = x.Cast<SeriesPoint>().Max(p => p.Values[0]) - x.Cast<SeriesPoint>().Min(p => p.Values[0]);
-                Assert.True(span > 0, "no displacement seen");
+                Assert.True(span > 0, "no displacement seen: " + string.Join(",", x.Cast<SeriesPoint>().Select(p => p.Values[0])));
             }
             ifa.CloseImageFile();
         }
@@ -140,7 +140,7 @@ namespace Viewer.Tests
             {
                 Shown(dlg);
                 DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
-                Assert.Empty(_messages);
+                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
                 var x = Get<ChartControl>(dlg, "chartDisplacementX").Series[0].Points;
                 Assert.True(x.Count >= N - 1, "points: " + x.Count);
             }
@@ -155,7 +155,7 @@ namespace Viewer.Tests
             {
                 Shown(dlg);
                 DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
-                Assert.Empty(_messages);
+                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
                 var chart = Get<ChartControl>(dlg, "chartDisplacementY");
                 var points = chart.Series[0].Points;
                 Assert.True(points.Count >= N - 1, "points: " + points.Count);
