@@ -106,16 +106,41 @@ namespace Viewer.Tests
         #endregion
 
         #region form access
-        private static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
+        private static T Get<T>(object o, string field)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo fi = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (fi != null) return (T)fi.GetValue(o);
+            }
+            throw new MissingFieldException(o.GetType().Name, field);
+        }
 
         private static void Click(Form f, string button) => Get<Button>(f, button).PerformClick();
 
         /// <summary>Draws an ROI on the form's image control: calls its ROI handler as a mouse drag does.</summary>
-        private static void DrawRoi(Form f, Rectangle r)
+        private static void DrawRoi(Form f, Rectangle r, string control = "imageControl")
         {
-            var ic = Get<ImageControl>(f, "imageControl");
+            var ic = Get<ImageControl>(f, control);
             var handler = Get<ROIDefinedDelegate>(ic, "_roiDefined");
             handler(new List<Roi> { new Roi(r.Location, r.Size) });
+        }
+
+        /// <summary>Clicks a button that opens a file dialog and picks path in it, as a user types the name and presses Open.</summary>
+        private void PickFile(Form f, string button, FileDialog dialog, string path)
+        {
+            var t = new Timer { Interval = 100 };
+            t.Tick += (s, e) =>
+            {
+                var form = Get<Form>(dialog, "form");
+                if (form == null || !form.Visible) return;
+                t.Stop();
+                Get<ComboBox>(dialog, "fileNameComboBox").Text = path;
+                Get<Button>(dialog, "openSaveButton").PerformClick();
+            };
+            t.Start();
+            Click(f, button);
+            t.Dispose();
         }
 
         private void Shown(Form f)
@@ -141,6 +166,28 @@ namespace Viewer.Tests
                 Assert.True(span > 4 && span < 8, "peak to peak " + span);
             }
             ifa.CloseImageFile();
+        }
+
+        [Fact]
+        public void StereoTracksTheRoiInTheLeftAndRightRecordings()
+        {
+            var (left, ifaL, _) = Open("left");
+            var (right, ifaR, _) = Open("right", dx: 4);
+            ifaL.CloseImageFile();
+            ifaR.CloseImageFile();
+            using (var dlg = new StereoDisplacement(_logger))
+            {
+                Shown(dlg);
+                PickFile(dlg, "buttonLeftFile", Get<OpenFileDialog>(dlg, "_ofd"), left);
+                PickFile(dlg, "buttonRightFile", Get<OpenFileDialog>(dlg, "_ofd"), right);
+                Assert.Equal("right.quavirex", Get<TextBox>(dlg, "textBoxRightFile").Text);
+                DrawRoi(dlg, new Rectangle(30, 16, 36, 38), "_imageControlLeft");
+                DrawRoi(dlg, new Rectangle(34, 16, 36, 38), "_imageControlRight");
+                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
+                var x = Get<ChartControl>(dlg, "chartDispXLeft").Series[0].Points;
+                Assert.True(x.Count >= N - 1, "points: " + x.Count);
+                Assert.True(Get<ChartControl>(dlg, "chartDispXRight").Series[0].Points.Count >= N - 1);
+            }
         }
 
         [Fact]
