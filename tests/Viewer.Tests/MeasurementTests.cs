@@ -190,6 +190,58 @@ namespace Viewer.Tests
             }
         }
 
+        /// <summary>A 16-bit grey uncompressed TIFF, the layout of SpeedFind's frame files.</summary>
+        private static void WriteTiff16(string file, ushort[] data, int w, int h)
+        {
+            using (var bw = new BinaryWriter(File.Create(file)))
+            {
+                bw.Write(new byte[] { 0x49, 0x49, 42, 0 });
+                bw.Write(8);
+                var tags = new (ushort, ushort, int)[] { (256, 3, w), (257, 3, h), (258, 3, 16), (259, 3, 1), (262, 3, 1), (273, 4, 8 + 2 + 9 * 12 + 4), (277, 3, 1), (278, 3, h), (279, 4, w * h * 2) };
+                bw.Write((ushort)tags.Length);
+                foreach (var (tag, type, value) in tags)
+                {
+                    bw.Write(tag); bw.Write(type); bw.Write(1);
+                    if (type == 3) { bw.Write((ushort)value); bw.Write((ushort)0); } else bw.Write(value);
+                }
+                bw.Write(0);
+                foreach (ushort v in data) bw.Write(v);
+            }
+        }
+
+        [Fact]
+        public void SpeedFindScriptFindsTheMovingRegion()
+        {
+            var (path, ifa, rp) = Open("speed");
+            // The frames as SpeedFind's export leaves them (WPF's TIFF encoder does not run under
+            // Mono): <name>_tiffs/00000.tif ..., samples shifted up by 4 bits.
+            string tiffs = Path.Combine(_dir, "speed_tiffs");
+            Directory.CreateDirectory(tiffs);
+            for (int i = 0; i < N; i++)
+            {
+                ifa.ReadImage((uint)i, rp, out DateTime _, out ushort[] frame, false);
+                WriteTiff16(Path.Combine(tiffs, i.ToString("D5") + ".tif"), frame.Select(v => (ushort)(v << 4)).ToArray(), W, H);
+            }
+            ifa.CloseImageFile();
+
+            // The script and interpreter that SpeedFind runs, with its arguments.
+            var start = new System.Diagnostics.ProcessStartInfo("/usr/bin/python3",
+                $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "automatic_shaft_inspection.py")}\" \"{tiffs}\" 0.03 0.025 0.025 7")
+            { UseShellExecute = false, RedirectStandardOutput = true };
+            string output;
+            using (var p = System.Diagnostics.Process.Start(start))
+            {
+                output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+            }
+            var slc = Newtonsoft.Json.JsonConvert.DeserializeObject<ShaftLocationCollection>(output);
+            Assert.Equal("speed", slc.Recording);
+            Assert.True(File.Exists(Path.Combine(_dir, "speed", "speed.json")));
+            float[] xy = Assert.Single(slc.Coordinates);
+            Assert.InRange(xy[0], 40, 56);
+            Assert.InRange(xy[1], 28, 42);
+        }
+
         [Fact]
         public void TransientRoiFollowsThePatch()
         {
