@@ -242,6 +242,40 @@ namespace Viewer.Tests
             Assert.InRange(xy[1], 28, 42);
         }
 
+        [Fact(Skip = "blocked: 009 BitmapToMatMask converts the mask bitmap (8-bit indexed) from BGRA; the Emgu stand-in's Bitmap.ToMat gives one channel for indexed bitmaps")]
+        public void AutoSpeedFindsTheObjectWithTheSegmentationModel()
+        {
+            SegmentationModel.Install();
+            var (path, ifa, rp) = Open("autospeed");
+            using (var dlg = new AutoSpeedUI(_logger, new AppSettingsShared()))
+            {
+                dlg.SetProperties(path, ifa, rp);
+                Shown(dlg);
+                Click(dlg, "buttonFindObjects");
+                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
+                ListViewItem item = Assert.Single(Get<ListView>(dlg, "listViewObjects").Items.Cast<ListViewItem>());
+                Assert.Contains("pump", item.Text);
+            }
+            ifa.CloseImageFile();
+        }
+
+        [Fact(Skip = "blocked: Mono's System.Windows.Forms.DataVisualization throws NotImplementedException in Chart.BeginInit (AutoAlarmTestUI's designer)")]
+        public void AutoAlarmsFindsTheObjectWithTheSegmentationModel()
+        {
+            SegmentationModel.Install();
+            var (path, ifa, rp) = Open("autoalarm");
+            using (var dlg = new AutoAlarmTestUI(_logger, new AppSettingsShared()))
+            {
+                dlg.SetProperties(path, ifa, rp);
+                Shown(dlg);
+                Click(dlg, "buttonFindObjects");
+                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
+                ListViewItem item = Assert.Single(Get<ListView>(dlg, "listViewObjects").Items.Cast<ListViewItem>());
+                Assert.Contains("pump", item.Text);
+            }
+            ifa.CloseImageFile();
+        }
+
         [Fact]
         public void TransientRoiFollowsThePatch()
         {
