@@ -276,6 +276,61 @@ namespace Viewer.Tests
             ifa.CloseImageFile();
         }
 
+        private static int FreePort(System.Net.Sockets.SocketType type, System.Net.Sockets.ProtocolType protocol)
+        {
+            using (var socket = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, type, protocol))
+            {
+                socket.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
+                return ((System.Net.IPEndPoint)socket.LocalEndPoint).Port;
+            }
+        }
+
+        [Fact]
+        public void IrisHSFindsAndConnectsTheCameraServer()
+        {
+            // The client's settings point at the camera-server stand-in on loopback, as
+            // tests/IxveTo.Tests starts it.
+            int grpc = FreePort(System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
+            int discovery = FreePort(System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
+            Environment.SetEnvironmentVariable("IXVETO_SDK_GRPC_PORT", grpc.ToString());
+            Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_PORT", discovery.ToString());
+            Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_LOCAL_PORT", FreePort(System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp).ToString());
+            Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_TARGET_IP", System.Net.IPAddress.Loopback.ToString());
+            using (var server = new IxveToCameraServer.CameraServer(new IxveToCameraServer.CameraSettings { GrpcPort = grpc, DiscoveryPort = discovery }))
+            using (var dlg = new IrisHSDialog())
+            {
+                server.Start();
+                Shown(dlg);
+
+                // In the "Select Camera" list: the first camera found, then Connect.
+                var t = new Timer { Interval = 100 };
+                t.Tick += (s, e) =>
+                {
+                    Form select = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Select Camera");
+                    ListBox list = select?.Controls.OfType<ListBox>().First();
+                    if (list == null || list.Items.Count == 0) return;
+                    t.Stop();
+                    list.SelectedIndex = 0;
+                    select.Controls.OfType<Button>().First(b => b.Text == "Connect").PerformClick();
+                };
+                t.Start();
+                Click(dlg, "findCamerasButton");
+                t.Dispose();
+
+                var sw = System.Diagnostics.Stopwatch.StartNew();
+                while (!Get<Button>(dlg, "executeActionButton").Enabled && sw.Elapsed.TotalSeconds < 15)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
+                Assert.True(Get<Button>(dlg, "executeActionButton").Enabled, dlg.Text);
+                Assert.StartsWith("IrisHS Camera Client - ", dlg.Text);
+                Assert.EndsWith("127.0.0.1", dlg.Text);
+                Click(dlg, "disconnectCameraButton");
+            }
+        }
+
         [Fact]
         public void TransientRoiFollowsThePatch()
         {
