@@ -1,0 +1,397 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using DevExpress.XtraCharts;
+using ImageAccess;
+using LorraRex;
+using QUAVIREX.Common;
+using QUAVIREX.Shared.Controls;
+using RecordingViewer;
+using Xunit;
+
+namespace Viewer.Tests
+{
+    /// <summary>
+    /// The measurement jobs of the viewer (Shaft Calcs, Displacement, Stereo, Transient ROI, Speed
+    /// Find, Target Finder, Auto Alarms, Auto Speed, IrisHS), each opened as the main window's
+    /// handler opens it, on a recording that the test writes through ImageFileAccess: a textured
+    /// patch on a dark background that swings sideways by a few pixels.
+    /// </summary>
+    public class MeasurementTests : IDisposable
+    {
+        private const ushort W = 96, H = 72;
+        private const int N = 16;
+        private static readonly DateTime T0 = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "vm_" + Guid.NewGuid().ToString("N"));
+        private readonly QUAVIREX_log _logger;
+        private readonly List<string> _messages = new List<string>();
+        private readonly Timer _boxCloser = new Timer { Interval = 200 };
+
+        public MeasurementTests()
+        {
+            Directory.CreateDirectory(_dir);
+            _logger = new QUAVIREX_log(Path.Combine(_dir, "test.log"), false);
+            // A message box the code shows is noted and closed, so a failing job fails the test
+            // instead of waiting for a click.
+            _boxCloser.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
+                {
+                    _messages.Add(f.Text + ": " + string.Join(" ", f.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(fi => fi.FieldType == typeof(string)).Select(fi => fi.GetValue(f))));
+                    f.Close();
+                }
+            };
+            _boxCloser.Start();
+        }
+
+        public void Dispose()
+        {
+            _boxCloser.Dispose();
+            try { Directory.Delete(_dir, true); } catch (IOException) { }
+        }
+
+        #region recording
+        /// <summary>Horizontal offset of the patch in frame i.</summary>
+        private static int Offset(int i) => (int)Math.Round(3 * Math.Sin(2 * Math.PI * i / 8));
+
+        private static byte[] Frame(int i, int dx = 0)
+        {
+            var b = new byte[W * H];
+            for (int y = 0; y < H; y++)
+                for (int x = 0; x < W; x++)
+                    b[y * W + x] = 20;
+            int x0 = 34 + Offset(i) + dx;
+            for (int y = 20; y < 50; y++)
+                for (int x = x0; x < x0 + 28; x++)
+                    b[y * W + x] = (byte)(((x - x0) / 4 + (y - 20) / 4) % 2 == 0 ? 230 : 60 + 4 * ((x - x0) * 7 % 13 + (y - 20) * 5 % 11));
+            return b;
+        }
+
+        private static RecordingProperties Props()
+        {
+            return new RecordingProperties(W, H, 0, 0, 100d, 50d, 0d, 1d, 0d, enImageFormat.EightBit, "", "", "", 0, "test", "", "", "1234",
+                25.0, 2.0, enDistanceUnits.INVALID, 0, enLightingType.UNKNOWN, enAcquisitionMode.NORMAL, enAcquisitionType.UNKNOWN,
+                "desc", 60d, 0, enFrameOrientation.NONE, enFrameOrientation.NONE, 100d, enAnalogGain.UNKNOWN,
+                enBinning.UNKNOWN, enAcquisitionDevice.UNKNOWN);
+        }
+
+        /// <summary>Writes the recording and opens it as the viewer's OpenFile does.</summary>
+        /// <summary>A shaft's lower edge: bright above row 36 + Offset(i), dark below.</summary>
+        private static byte[] ShaftFrame(int i)
+        {
+            var b = new byte[W * H];
+            for (int y = 0; y < H; y++)
+                for (int x = 0; x < W; x++)
+                    b[y * W + x] = y < 36 + Offset(i) ? (byte)(180 + (x * 7 % 11)) : (byte)30;
+            return b;
+        }
+
+        private (string, ImageFileAccess, RecordingProperties) Open(string name, int dx = 0, Func<int, byte[]> frame = null)
+        {
+            string path = Path.Combine(_dir, name + ".quavirex");
+            var writer = new ImageFileAccess();
+            Assert.True(writer.InitializeImageFile(path, Props()));
+            for (uint i = 0; i < N; i++)
+                Assert.Equal(0, writer.AddImage(new QUAVIREX_Image(frame != null ? frame((int)i) : Frame((int)i, dx), i, T0.AddMilliseconds(10 * i)), false));
+            writer.UpdateAndCloseImageFile(N);
+
+            var ifa = new ImageFileAccess(_logger);
+            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
+            return (path, ifa, rp);
+        }
+        #endregion
+
+        #region form access
+        private static T Get<T>(object o, string field)
+        {
+            for (Type t = o.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo fi = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (fi != null) return (T)fi.GetValue(o);
+            }
+            throw new MissingFieldException(o.GetType().Name, field);
+        }
+
+        private static void Click(Form f, string button) => Get<Button>(f, button).PerformClick();
+
+        /// <summary>Draws an ROI on the form's image control: calls its ROI handler as a mouse drag does.</summary>
+        private static void DrawRoi(Form f, Rectangle r, string control = "imageControl")
+        {
+            var ic = Get<ImageControl>(f, control);
+            var handler = Get<ROIDefinedDelegate>(ic, "_roiDefined");
+            handler(new List<Roi> { new Roi(r.Location, r.Size) });
+        }
+
+        /// <summary>Clicks a button that opens a file dialog and picks path in it, as a user types the name and presses Open.</summary>
+        private void PickFile(Form f, string button, FileDialog dialog, string path)
+        {
+            var t = new Timer { Interval = 100 };
+            t.Tick += (s, e) =>
+            {
+                var form = Get<Form>(dialog, "form");
+                if (form == null || !form.Visible) return;
+                t.Stop();
+                Get<ComboBox>(dialog, "fileNameComboBox").Text = path;
+                Get<Button>(dialog, "openSaveButton").PerformClick();
+            };
+            t.Start();
+            Click(f, button);
+            t.Dispose();
+        }
+
+        private void Shown(Form f)
+        {
+            f.Show();
+            Application.DoEvents();
+        }
+        #endregion
+
+        [Fact]
+        public void DisplacementFollowsThePatchInTheRoi()
+        {
+            var (path, ifa, rp) = Open("disp");
+            using (var dlg = new Displacement(_logger, ifa, rp, path))
+            {
+                Shown(dlg);
+                Get<ComboBox>(dlg, "comboDisplayUnits").SelectedIndex = 1;     // pixels
+                DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
+                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
+                var x = Get<ChartControl>(dlg, "chartDisplacementX").Series[0].Points;
+                Assert.True(x.Count >= N - 1, "points: " + x.Count);
+                double span = x.Cast<SeriesPoint>().Max(p => p.Values[0]) - x.Cast<SeriesPoint>().Min(p => p.Values[0]);
+                Assert.True(span > 4 && span < 8, "peak to peak " + span);
+            }
+            ifa.CloseImageFile();
+        }
+
+        [Fact]
+        public void StereoTracksTheRoiInTheLeftAndRightRecordings()
+        {
+            var (left, ifaL, _) = Open("left");
+            var (right, ifaR, _) = Open("right", dx: 4);
+            ifaL.CloseImageFile();
+            ifaR.CloseImageFile();
+            using (var dlg = new StereoDisplacement(_logger))
+            {
+                Shown(dlg);
+                PickFile(dlg, "buttonLeftFile", Get<OpenFileDialog>(dlg, "_ofd"), left);
+                PickFile(dlg, "buttonRightFile", Get<OpenFileDialog>(dlg, "_ofd"), right);
+                Assert.Equal("right.quavirex", Get<TextBox>(dlg, "textBoxRightFile").Text);
+                DrawRoi(dlg, new Rectangle(30, 16, 36, 38), "_imageControlLeft");
+                DrawRoi(dlg, new Rectangle(34, 16, 36, 38), "_imageControlRight");
+                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
+                var x = Get<ChartControl>(dlg, "chartDispXLeft").Series[0].Points;
+                Assert.True(x.Count >= N - 1, "points: " + x.Count);
+                Assert.True(Get<ChartControl>(dlg, "chartDispXRight").Series[0].Points.Count >= N - 1);
+            }
+        }
+
+        /// <summary>A 16-bit grey uncompressed TIFF, the layout of SpeedFind's frame files.</summary>
+        private static void WriteTiff16(string file, ushort[] data, int w, int h)
+        {
+            using (var bw = new BinaryWriter(File.Create(file)))
+            {
+                bw.Write(new byte[] { 0x49, 0x49, 42, 0 });
+                bw.Write(8);
+                var tags = new (ushort, ushort, int)[] { (256, 3, w), (257, 3, h), (258, 3, 16), (259, 3, 1), (262, 3, 1), (273, 4, 8 + 2 + 9 * 12 + 4), (277, 3, 1), (278, 3, h), (279, 4, w * h * 2) };
+                bw.Write((ushort)tags.Length);
+                foreach (var (tag, type, value) in tags)
+                {
+                    bw.Write(tag); bw.Write(type); bw.Write(1);
+                    if (type == 3) { bw.Write((ushort)value); bw.Write((ushort)0); } else bw.Write(value);
+                }
+                bw.Write(0);
+                foreach (ushort v in data) bw.Write(v);
+            }
+        }
+
+        [Fact]
+        public void SpeedFindScriptFindsTheMovingRegion()
+        {
+            var (path, ifa, rp) = Open("speed");
+            // The frames as SpeedFind's export leaves them (WPF's TIFF encoder does not run under
+            // Mono): <name>_tiffs/00000.tif ..., samples shifted up by 4 bits.
+            string tiffs = Path.Combine(_dir, "speed_tiffs");
+            Directory.CreateDirectory(tiffs);
+            for (int i = 0; i < N; i++)
+            {
+                ifa.ReadImage((uint)i, rp, out DateTime _, out ushort[] frame, false);
+                WriteTiff16(Path.Combine(tiffs, i.ToString("D5") + ".tif"), frame.Select(v => (ushort)(v << 4)).ToArray(), W, H);
+            }
+            ifa.CloseImageFile();
+
+            // The script and interpreter that SpeedFind runs, with its arguments.
+            var start = new System.Diagnostics.ProcessStartInfo("/usr/bin/python3",
+                $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "automatic_shaft_inspection.py")}\" \"{tiffs}\" 0.03 0.025 0.025 7")
+            { UseShellExecute = false, RedirectStandardOutput = true };
+            string output;
+            using (var p = System.Diagnostics.Process.Start(start))
+            {
+                output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+            }
+            var slc = Newtonsoft.Json.JsonConvert.DeserializeObject<ShaftLocationCollection>(output);
+            Assert.Equal("speed", slc.Recording);
+            Assert.True(File.Exists(Path.Combine(_dir, "speed", "speed.json")));
+            float[] xy = Assert.Single(slc.Coordinates);
+            Assert.InRange(xy[0], 40, 56);
+            Assert.InRange(xy[1], 28, 42);
+        }
+
+        [Fact(Skip = "blocked: 009 BitmapToMatMask converts the mask bitmap (8-bit indexed) from BGRA; the Emgu stand-in's Bitmap.ToMat gives one channel for indexed bitmaps")]
+        public void AutoSpeedFindsTheObjectWithTheSegmentationModel()
+        {
+            SegmentationModel.Install();
+            var (path, ifa, rp) = Open("autospeed");
+            using (var dlg = new AutoSpeedUI(_logger, new AppSettingsShared()))
+            {
+                dlg.SetProperties(path, ifa, rp);
+                Shown(dlg);
+                Click(dlg, "buttonFindObjects");
+                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
+                ListViewItem item = Assert.Single(Get<ListView>(dlg, "listViewObjects").Items.Cast<ListViewItem>());
+                Assert.Contains("pump", item.Text);
+            }
+            ifa.CloseImageFile();
+        }
+
+        [Fact(Skip = "blocked: Mono's System.Windows.Forms.DataVisualization throws NotImplementedException in Chart.BeginInit (AutoAlarmTestUI's designer)")]
+        public void AutoAlarmsFindsTheObjectWithTheSegmentationModel()
+        {
+            SegmentationModel.Install();
+            var (path, ifa, rp) = Open("autoalarm");
+            using (var dlg = new AutoAlarmTestUI(_logger, new AppSettingsShared()))
+            {
+                dlg.SetProperties(path, ifa, rp);
+                Shown(dlg);
+                Click(dlg, "buttonFindObjects");
+                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
+                ListViewItem item = Assert.Single(Get<ListView>(dlg, "listViewObjects").Items.Cast<ListViewItem>());
+                Assert.Contains("pump", item.Text);
+            }
+            ifa.CloseImageFile();
+        }
+
+        private static int FreePort(System.Net.Sockets.SocketType type, System.Net.Sockets.ProtocolType protocol)
+        {
+            using (var socket = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, type, protocol))
+            {
+                socket.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Loopback, 0));
+                return ((System.Net.IPEndPoint)socket.LocalEndPoint).Port;
+            }
+        }
+
+        [Fact]
+        public void IrisHSFindsAndConnectsTheCameraServer()
+        {
+            // The client's settings point at the camera-server stand-in on loopback, as
+            // tests/IxveTo.Tests starts it.
+            int grpc = FreePort(System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
+            int discovery = FreePort(System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
+            Environment.SetEnvironmentVariable("IXVETO_SDK_GRPC_PORT", grpc.ToString());
+            Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_PORT", discovery.ToString());
+            Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_LOCAL_PORT", FreePort(System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp).ToString());
+            Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_TARGET_IP", System.Net.IPAddress.Loopback.ToString());
+            using (var server = new IxveToCameraServer.CameraServer(new IxveToCameraServer.CameraSettings { GrpcPort = grpc, DiscoveryPort = discovery }))
+            using (var dlg = new IrisHSDialog())
+            {
+                server.Start();
+                Shown(dlg);
+
+                // In the "Select Camera" list: the first camera found, then Connect.
+                var t = new Timer { Interval = 100 };
+                t.Tick += (s, e) =>
+                {
+                    Form select = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Select Camera");
+                    ListBox list = select?.Controls.OfType<ListBox>().First();
+                    if (list == null || list.Items.Count == 0) return;
+                    t.Stop();
+                    list.SelectedIndex = 0;
+                    select.Controls.OfType<Button>().First(b => b.Text == "Connect").PerformClick();
+                };
+                t.Start();
+                Click(dlg, "findCamerasButton");
+                t.Dispose();
+
+                var sw = System.Diagnostics.Stopwatch.StartNew();
+                while (!Get<Button>(dlg, "executeActionButton").Enabled && sw.Elapsed.TotalSeconds < 15)
+                {
+                    Application.DoEvents();
+                    System.Threading.Thread.Sleep(20);
+                }
+                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
+                Assert.True(Get<Button>(dlg, "executeActionButton").Enabled, dlg.Text);
+                Assert.StartsWith("IrisHS Camera Client - ", dlg.Text);
+                Assert.EndsWith("127.0.0.1", dlg.Text);
+                Click(dlg, "disconnectCameraButton");
+            }
+        }
+
+        [Fact]
+        public void TransientRoiFollowsThePatch()
+        {
+            var (path, ifa, rp) = Open("trans");
+            using (var dlg = new TransientROI(_logger, ifa, rp, path))
+            {
+                Shown(dlg);
+                DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
+                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
+                var x = Get<ChartControl>(dlg, "chartDisplacementX").Series[0].Points;
+                Assert.True(x.Count >= N - 1, "points: " + x.Count);
+            }
+            ifa.CloseImageFile();
+        }
+
+        [Fact(Skip = "blocked: ShaftDispCalcs writes Farneback's two-channel flow into an Image<Gray, float>; the Emgu stand-in converts it back to one channel and OpenCV refuses a 2-channel colour conversion")]
+        public void ShaftCalcsChartsTheRoiAndAPointSelectsItsFrame()
+        {
+            var (path, ifa, rp) = Open("shaft", frame: ShaftFrame);
+            using (var dlg = new ShaftCalcs(_logger, ifa, rp, path))
+            {
+                Shown(dlg);
+                DrawRoi(dlg, new Rectangle(20, 27, 56, 18));
+                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
+                var chart = Get<ChartControl>(dlg, "chartDisplacementY");
+                var points = chart.Series[0].Points;
+                Assert.True(points.Count >= N - 1, "points: " + points.Count);
+
+                // A click on the fifth point of the Y chart shows frame 5.
+                var selected = typeof(ChartControl).GetField("ObjectSelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart) as Delegate;
+                selected.DynamicInvoke(chart, Activator.CreateInstance(typeof(HotTrackEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { chart.Series[0], points[4] }, null));
+                Assert.Equal("5", Get<TextBox>(dlg, "textBoxImgIdx").Text);
+            }
+            ifa.CloseImageFile();
+        }
+
+        [Fact]
+        public void TargetFinderOutlinesTheTargetInAFrame()
+        {
+            var (path, ifa, rp) = Open("target");
+            // The target: the patch of frame 0, cut out of the frame as a PNG.
+            string target = Path.Combine(_dir, "target.png");
+            ifa.ReadImage(0, rp, true, out DateTime _, out Bitmap frame0, false);
+            using (var crop = new Bitmap(40, 40))
+            {
+                using (var g = Graphics.FromImage(crop))
+                    g.DrawImage(frame0, new Rectangle(0, 0, 40, 40), new Rectangle(28, 15, 40, 40), GraphicsUnit.Pixel);
+                crop.Save(target, System.Drawing.Imaging.ImageFormat.Png);
+            }
+
+            using (var dlg = new TargetFinderUI(_logger, new AppSettingsShared()))
+            {
+                dlg.SetProperties(path, ifa, rp);
+                Shown(dlg);
+                Get<TextBox>(dlg, "textBoxTarget").Text = target;
+                Click(dlg, "buttonNext");
+                Click(dlg, "buttonFind");
+                Assert.Equal("1", Get<TextBox>(dlg, "textBoxImgIdx").Text);
+                Assert.StartsWith("Target at (", Get<Label>(dlg, "labelResult").Text);
+            }
+            ifa.CloseImageFile();
+        }
+    }
+}
