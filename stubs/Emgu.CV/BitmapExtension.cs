@@ -60,7 +60,7 @@ namespace Emgu.CV
             return bmp;
         }
 
-        /// <summary>A Mat of the bitmap: 8 bpp indexed gives grey (through the palette), 24 bpp BGR, others BGRA.</summary>
+        /// <summary>A Mat of the bitmap: 24 bpp gives BGR, others (8 bpp indexed through its palette) BGRA.</summary>
         internal static OpenCvSharp.Mat BitmapToMat(Bitmap bitmap)
         {
             var rect = new Rectangle(0, 0, bitmap.Width, bitmap.Height);
@@ -69,13 +69,13 @@ namespace Emgu.CV
                 var bd = bitmap.LockBits(rect, ImageLockMode.ReadOnly, PixelFormat.Format8bppIndexed);
                 try
                 {
-                    var idx = new OpenCvSharp.Mat();
-                    using (var src = OpenCvSharp.Mat.FromPixelData(bitmap.Height, bitmap.Width, OpenCvSharp.MatType.CV_8UC1, bd.Scan0, bd.Stride)) src.CopyTo(idx);
+                    var bgra = new OpenCvSharp.Mat();
+                    using (var src = OpenCvSharp.Mat.FromPixelData(bitmap.Height, bitmap.Width, OpenCvSharp.MatType.CV_8UC1, bd.Scan0, bd.Stride)) OpenCvSharp.Cv2.Merge(new[] { src, src, src, src }, bgra);
                     var entries = bitmap.Palette.Entries;
-                    var lut = new byte[256];
-                    for (int i = 0; i < 256; i++) lut[i] = i < entries.Length ? (byte)((entries[i].R * 299 + entries[i].G * 587 + entries[i].B * 114) / 1000) : (byte)i;
-                    using (var l = OpenCvSharp.Mat.FromArray(lut)) OpenCvSharp.Cv2.LUT(idx, l, idx);
-                    return idx;
+                    var lut = new OpenCvSharp.Vec4b[256];
+                    for (int i = 0; i < 256; i++) lut[i] = i < entries.Length ? new OpenCvSharp.Vec4b(entries[i].B, entries[i].G, entries[i].R, entries[i].A) : new OpenCvSharp.Vec4b((byte)i, (byte)i, (byte)i, 255);
+                    using (var l = OpenCvSharp.Mat.FromArray(lut)) OpenCvSharp.Cv2.LUT(bgra, l, bgra);
+                    return bgra;
                 }
                 finally { bitmap.UnlockBits(bd); }
             }

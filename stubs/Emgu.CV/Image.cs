@@ -17,6 +17,7 @@ namespace Emgu.CV
         private Rectangle _roi = Rectangle.Empty;
         private OpenCvSharp.Mat _out;
         private IntPtr _outData;
+        private OpenCvSharp.Mat _otherChannels;
 
         private static readonly int Channels = default(TColor).Dimension;
         private static readonly DepthType DepthT = Arr.DepthOf(typeof(TDepth));
@@ -54,6 +55,8 @@ namespace Emgu.CV
             _array = new TDepth[rows, cols, Channels];
             _full = OpenCvSharp.Mat.FromPixelData(rows, cols, Arr.Type(DepthT, Channels), _array);
             _roi = Rectangle.Empty;
+            _otherChannels?.Dispose();
+            _otherChannels = null;
         }
 
         /// <summary>Takes the pixels of a Mat, converting colour by channel count and depth by value.</summary>
@@ -96,14 +99,16 @@ namespace Emgu.CV
         internal override OpenCvSharp.Mat CvIn() => View;
         internal override OpenCvSharp.Mat CvOut() { _out = View; _outData = _out.Data; return _out; }
 
-        /// <summary>When OpenCV reallocated the output (other size or type), the image takes the result over.</summary>
+        /// <summary>When OpenCV reallocated the output (other size or type), the image takes the result over; a result
+        /// with another channel count (Farneback's two-channel flow) is kept as it is and handed out through Mat.</summary>
         internal override void CvDone()
         {
             var o = _out;
             _out = null;
             if (o == null) return;
             bool inPlace = o.Data == _outData && o.Type() == Arr.Type(DepthT, Channels) && o.Rows == Height && o.Cols == Width;
-            if (!inPlace) using (var copy = o.Clone()) Adopt(copy);
+            if (!inPlace && o.Channels() != Channels) { var kept = o.Clone(); Alloc(kept.Rows, kept.Cols); _otherChannels = kept; }
+            else if (!inPlace) using (var copy = o.Clone()) Adopt(copy);
             if (o != _full) o.Dispose();
         }
         #endregion
@@ -140,7 +145,7 @@ namespace Emgu.CV
         }
 
         /// <summary>A Mat header sharing the pixels of the ROI.</summary>
-        public Mat Mat => new Mat(new OpenCvSharp.Mat(_full, Arr.Cv(ROI)));
+        public Mat Mat => new Mat(new OpenCvSharp.Mat(_otherChannels ?? _full, Arr.Cv(ROI)));
 
         public TColor this[int row, int col]
         {

@@ -78,7 +78,7 @@ namespace Calculations.Tests
             Assert.Equal("pump", pump.Label);
             Assert.Equal(0.95f, pump.Score, 3);
             Assert.Equal(new System.Drawing.Rectangle(8, 6, 10, 8), pump.BoundingBox);
-            Assert.Equal(80, CvInvoke.CountNonZero(pump.Mask.ToMat()));
+            Assert.Equal(80, CvInvoke.CountNonZero(SegmentationPredictor.BitmapToMatMask(pump.Mask)));
         }
     }
 }

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.Linq;
 using System.Threading.Tasks;
 using ImageAccess;
@@ -24,16 +23,12 @@ namespace Calculations.Tests
 
         private static double Spot(double x, double y, double cx, double cy) => 20 + 200 * Math.Exp(-((x - cx) * (x - cx) + (y - cy) * (y - cy)) / 18.0);
 
-        /// <summary>A mask bitmap (32 bpp, white inside rect) for a segmented object.</summary>
+        /// <summary>A segmented object as 009 makes it: a grey mask (white inside rect), kept as a bitmap.</summary>
         private static SegmentationResult Object(string label, Rectangle rect, int w, int h)
         {
-            var mask = new Bitmap(w, h, PixelFormat.Format32bppArgb);
-            using (var g = Graphics.FromImage(mask))
-            {
-                g.Clear(Color.Black);
-                g.FillRectangle(Brushes.White, rect);
-            }
-            return new SegmentationResult(label, 1, 0.9f, rect, mask);
+            var mask = new Emgu.CV.Image<Emgu.CV.Structure.Gray, byte>(w, h);
+            mask.Draw(rect, new Emgu.CV.Structure.Gray(255), -1);
+            return new SegmentationResult(label, 1, 0.9f, new[] { rect.Left, rect.Top, rect.Right, rect.Bottom }, mask.Mat);
         }
 
         [Fact]

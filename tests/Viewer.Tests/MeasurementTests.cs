@@ -242,7 +242,7 @@ namespace Viewer.Tests
             Assert.InRange(xy[1], 28, 42);
         }
 
-        [Fact(Skip = "blocked: 009 BitmapToMatMask converts the mask bitmap (8-bit indexed) from BGRA; the Emgu stand-in's Bitmap.ToMat gives one channel for indexed bitmaps")]
+        [Fact]
         public void AutoSpeedFindsTheObjectWithTheSegmentationModel()
         {
             SegmentationModel.Install();
@@ -346,7 +346,7 @@ namespace Viewer.Tests
             ifa.CloseImageFile();
         }
 
-        [Fact(Skip = "blocked: ShaftDispCalcs writes Farneback's two-channel flow into an Image<Gray, float>; the Emgu stand-in converts it back to one channel and OpenCV refuses a 2-channel colour conversion")]
+        [Fact]
         public void ShaftCalcsChartsTheRoiAndAPointSelectsItsFrame()
         {
             var (path, ifa, rp) = Open("shaft", frame: ShaftFrame);
