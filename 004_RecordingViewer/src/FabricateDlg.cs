@@ -74,7 +74,7 @@ namespace RecordingViewer
                 int val = recImage[loc];
                 data[i] = val;
 
-                float time = (float)i / _recProps.Framerate;
+                float time = (float)(i / _recProps.Framerate);
                 series1.Points.Add(new SeriesPoint(time, new double[] { val }));
 
                 if (val > maxPixVal)
@@ -126,7 +126,7 @@ namespace RecordingViewer
             float locPeakFreq = 0f, locPeakAmp = 0f;
             // peakBin carries the coarse maximum in and is passed by ref, so it may come back
             // moved. When the search fails, maxFreq keeps the coarse bin frequency.
-            bool peakSearch = _pu.PeakLocate(ref peakBin, true, _spec, freqStep, 0f, ref locPeakFreq, ref locPeakAmp);
+            bool peakSearch = _pu.PeakLocate(ref peakBin, true, _spec, freqStep, 0f, out locPeakFreq, out locPeakAmp);
             // If Min/Max freq, try to find peak in FFT, use highest peak found
             if (peakSearch)
             {

@@ -1,6 +1,7 @@
 using ImageAccess;
 using LorraRex;
 using LorraRex.Convert;
+using QUAVIREX.Calculations.Filtering;
 using System;
 using System.Drawing;
 using System.IO;

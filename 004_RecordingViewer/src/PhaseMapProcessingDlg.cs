@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Threading;
 using System.Threading.Tasks;
 using QUAVIREX.Common;
-using QUAVIREXImage;
 
 namespace RecordingViewer
 {

@@ -93,17 +93,17 @@ namespace RecordingViewer
             {
                 // get the cursor position and display it in the overlay
                 string[] sNames = { "", "" };
-                _plot.GetAxisCursInfoFormat(PlotAxis.X, ref sNames[0]);
-                _plot.GetAxisCursInfoFormat(PlotAxis.Y, ref sNames[1]);
+                _plot.GetAxisCursInfoFormat(PlotAxis.X, out sNames[0]);
+                _plot.GetAxisCursInfoFormat(PlotAxis.Y, out sNames[1]);
 
                 string[] sTitles = { string.Empty, string.Empty, string.Empty };
                 object[] oCursTransf = { null, null, null };
                 object[] oCursTransfRef = { null, null, null };
                 string[] sTitleStrings = { string.Empty, string.Empty, string.Empty };
                 string[] sUnitStrings = { string.Empty, string.Empty, string.Empty };
-                _plot.GetCoordinateNames(ref sTitles);
-                _plot.GetCursorTransf(ref oCursTransf[0], ref oCursTransf[1], ref oCursTransf[2]);
-                _plot.GetReferenceCursorTransf(ref oCursTransfRef[0], ref oCursTransfRef[1], ref oCursTransfRef[2]);
+                _plot.GetCoordinateNames(out sTitles);
+                _plot.GetCursorTransf(out oCursTransf[0], out oCursTransf[1], out oCursTransf[2]);
+                _plot.GetReferenceCursorTransf(out oCursTransfRef[0], out oCursTransfRef[1], out oCursTransfRef[2]);
                 // The X coordinate of the cursor is the frequency, kept so SelectedFrequency
                 // follows the last cursor move.
                 if (oCursTransf[0] != null)
@@ -113,12 +113,12 @@ namespace RecordingViewer
                 lines = 0;
                 if (oCursTransf[0] != null)
                 {
-                    _plot.GetCoordinateStrings(oCursTransf, ref sUnitStrings);
+                    _plot.GetCoordinateStrings(oCursTransf, out sUnitStrings);
                     // Two lines are written: coordinate titles, then the cursor values.
                     lines += 2;
                     if (oCursTransfRef[0] != null)
                     {
-                        _plot.GetCoordinateStrings(oCursTransfRef, ref sTitleStrings);
+                        _plot.GetCoordinateStrings(oCursTransfRef, out sTitleStrings);
                         // Room for four more lines is made when a reference cursor exists, but
                         // only the first two lines are filled below, so those entries stay null.
                         lines += +4;

@@ -296,6 +296,9 @@ namespace Emgu.CV
         public void Draw(Rectangle rect, TColor color, int thickness = 1, LineType lineType = LineType.EightConnected, int shift = 0)
             => OpenCvSharp.Cv2.Rectangle(View, Arr.Cv(rect), Arr.Cv(color.MCvScalar), thickness, (OpenCvSharp.LineTypes)lineType, shift);
 
+        public void Draw(CircleF circle, TColor color, int thickness = 1, LineType lineType = LineType.EightConnected, int shift = 0)
+            => OpenCvSharp.Cv2.Circle(View, new OpenCvSharp.Point((int)System.Math.Round(circle.Center.X), (int)System.Math.Round(circle.Center.Y)), (int)System.Math.Round(circle.Radius), Arr.Cv(color.MCvScalar), thickness, (OpenCvSharp.LineTypes)lineType, shift);
+
         /// <summary>Per channel minimum and maximum of the ROI with their locations.</summary>
         public void MinMax(out double[] minValues, out double[] maxValues, out Point[] minLocations, out Point[] maxLocations)
         {
