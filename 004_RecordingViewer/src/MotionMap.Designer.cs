@@ -87,7 +87,7 @@ namespace RecordingViewer
             this.panelInputLabel = new System.Windows.Forms.Panel();
             this.label4 = new System.Windows.Forms.Label();
             this.panel4 = new System.Windows.Forms.Panel();
-            this.spectrumPlotSimple1 = new RecordingViewer.SpectrumPlotMM();
+            this.spectrumPlotSimple1 = new global::RecordingViewer.SpectrumPlotMM();
             this.panelImageControl = new System.Windows.Forms.Panel();
             this.panel3 = new System.Windows.Forms.Panel();
             this.toolTip = new System.Windows.Forms.ToolTip(this.components);
