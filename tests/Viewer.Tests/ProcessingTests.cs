@@ -1,0 +1,263 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using ImageAccess;
+using LorraRex;
+using QUAVIREX.Common;
+using RecordingViewer;
+using Xunit;
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute { }
+}
+
+namespace Viewer.Tests
+{
+    /// <summary>
+    /// The processing jobs of the viewer (issue 21, V2), each opened as the main window's handler
+    /// opens it, on a recording the test writes; dialogs and message boxes are answered as a user
+    /// would.
+    /// </summary>
+    public class ProcessingTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "vp_" + Guid.NewGuid().ToString("N"));
+        private readonly QUAVIREX_log _logger;
+        private static readonly DateTime T0 = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+        private const ushort W = 32, H = 24;
+        private const int N = 64;
+        private const double Fps = 100;
+
+        public ProcessingTests()
+        {
+            Directory.CreateDirectory(_dir);
+            _logger = new QUAVIREX_log(Path.Combine(_dir, "Debug.log"), true);
+        }
+
+        public void Dispose() { if (Environment.GetEnvironmentVariable("KEEPREC") != null) { Directory.CreateDirectory("/tmp/dbgrec"); foreach (var f in Directory.GetFiles(_dir)) File.Copy(f, "/tmp/dbgrec/" + Path.GetFileName(f), true); foreach (var f in Directory.GetFiles(Path.Combine(_dir, "rec"))) { Directory.CreateDirectory("/tmp/dbgrec/rec"); File.Copy(f, "/tmp/dbgrec/rec/" + Path.GetFileName(f), true); } } try { Directory.Delete(_dir, true); } catch (IOException) { } }
+
+        #region recording
+
+        private static RecordingProperties Props(ushort w, ushort h)
+        {
+            return new RecordingProperties(w, h, 0, 0, Fps, 50d, 0d, 1d, 0d, enImageFormat.Raw_12, "", "", "", 0, "test", "", "", "1234",
+                25.0, 2.0, enDistanceUnits.INVALID, 0, enLightingType.UNKNOWN, enAcquisitionMode.NORMAL, enAcquisitionType.UNKNOWN,
+                "desc", 60d, 0, enFrameOrientation.NONE, enFrameOrientation.NONE, 100d, enAnalogGain.UNKNOWN,
+                enBinning.UNKNOWN, enAcquisitionDevice.UNKNOWN);
+        }
+
+        /// <summary>
+        /// A 12-bit recording of overlapping rectangles whose pixels swing at 10 Hz (amplitude 20 grey
+        /// levels of 8 bits) and whose frames alternate in brightness by 10; when withReference, the
+        /// mean frame is written as the MA reference frame.
+        /// </summary>
+        private string Write(bool withReference = false, ushort w = W, ushort h = H)
+        {
+            string path = Path.Combine(_dir, "rec.quavirex");
+            var ifa = new ImageFileAccess();
+            Assert.True(ifa.InitializeImageFile(path, Props(w, h)));
+            var sum = new double[w * h];
+            var rnd = new Random(5);
+            var texture = new int[w * h];
+            for (int r = 0; r < w * h / 40; r++)
+            {
+                int x0 = rnd.Next(w), y0 = rnd.Next(h), rw = rnd.Next(2, 12), rh = rnd.Next(2, 12), v = rnd.Next(-60, 60);
+                for (int y = y0; y < Math.Min(h, y0 + rh); y++)
+                    for (int x = x0; x < Math.Min(w, x0 + rw); x++)
+                        texture[y * w + x] += v;
+            }
+            for (uint i = 0; i < N; i++)
+            {
+                var words = new ushort[w * h];
+                double s = 20 * Math.Sin(2 * Math.PI * 10 * i / Fps) + (i % 2 == 0 ? 5 : -5);
+                for (int p = 0; p < words.Length; p++)
+                {
+                    words[p] = (ushort)((Math.Max(40, Math.Min(200, 120 + texture[p])) + s) * 16);
+                    sum[p] += words[p];
+                }
+                var bytes = LorraRex.Convert.ConvertImageData.ConvertWordsSixteenToBytesTwelve(w, h, words);
+                Assert.Equal(0, ifa.AddImage(new QUAVIREX_Image(bytes, i, T0.AddMilliseconds(1000 / Fps * i)), false));
+            }
+            ifa.UpdateAndCloseImageFile(N);
+            if (withReference)
+            {
+                var reference = sum.Select(v => (ushort)Math.Round(v / N)).ToArray();
+                var wr = new ImageFileAccess();
+                Assert.Equal(0, wr.OpenImageFile(path, out _));
+                Assert.Equal(0, wr.WriteReferenceFrame(reference, (uint)reference.Length, 0, N - 1, true));
+                wr.CloseImageFile();
+            }
+            return path;
+        }
+
+        /// <summary>The recording opened as the main window's OpenFile opens it.</summary>
+        private ImageFileAccess Open(string path, out RecordingProperties recProps)
+        {
+            var ifa = new ImageFileAccess(_logger);
+            Assert.Equal(0, ifa.OpenImageFile(path, out recProps));
+            return ifa;
+        }
+
+        private static int Frames(string path)
+        {
+            var ifa = new ImageFileAccess();
+            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
+            ifa.CloseImageFile();
+            return (int)rp.TotalNumImages;
+        }
+
+        #endregion recording
+
+        #region tests
+
+        [Fact]
+        public void StabilizeWritesTheStabilizedRecording()
+        {
+            string path = Write(w: 160, h: 120);
+            var ifaIn = Open(path, out var rp);
+            var texts = Ui.Run(() => Stabilization.StabilizeFrames(rp, path, ifaIn, new ImageFileAccess()), f => DialogResult.OK);
+            Assert.Contains("Stabilization complete.", texts);
+            Assert.Equal(N, Frames(Path.Combine(_dir, "rec_stab.quavirex")));
+        }
+
+        [Fact]
+        public void FlickerWritesTheEvenedRecordingAndShowsTheComparison()
+        {
+            string path = Write();
+            var ifaIn = Open(path, out var rp);
+            int compared = 0;
+            var texts = Ui.Run(() => Flicker.RemoveFlicker(rp, path, ifaIn, new ImageFileAccess()),
+                f => f is FlickerCompare && ++compared == 2 ? DialogResult.Cancel : DialogResult.OK);
+            Assert.Equal(2, compared);
+            Assert.Contains("Flicker reduction complete.", texts);
+            // The frames alternate by 10 grey levels: the corrected ones do not.
+            var ifa = Open(Path.Combine(_dir, "rec_flk.quavirex"), out var rpOut);
+            ifa.ReadImage(0, rpOut, out DateTime _, out ushort[] a, false);
+            ifa.ReadImage(1, rpOut, out DateTime _, out ushort[] b, false);
+            ifa.CloseImageFile();
+            Assert.InRange(Math.Abs(a.Average(v => (double)v) - b.Average(v => (double)v)) / 16, 0, 1);
+        }
+
+        #endregion tests
+    }
+
+    /// <summary>
+    /// One UI thread with a message loop for every window of the run. Run starts a handler on it
+    /// and, until the handler returns, answers each modal form that shows (message boxes with OK,
+    /// others as answer says, null leaving the form alone); it returns the message box texts.
+    /// </summary>
+    internal static class Ui
+    {
+        private static readonly Control s_ui = Start();
+
+        [DllImport("libdl.so.2")]
+        private static extern IntPtr dlopen(string file, int mode);
+
+        /// <summary>
+        /// Mono opens P/Invoke libraries RTLD_GLOBAL and OpenCvSharp's native library brings its own
+        /// FFmpeg and GTK 3: as the program does, a window and DBAccess come first.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void LoadOrder()
+        {
+            new Control().Dispose();
+            dlopen(Path.Combine(Path.GetDirectoryName(typeof(Ui).Assembly.Location), "libDBAccess.so"), 0x102);
+        }
+
+        private static Control Start()
+        {
+            Control marshal = null;
+            var ready = new ManualResetEventSlim();
+            var ui = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                marshal = new Control();
+                marshal.CreateControl();
+                ready.Set();
+                Application.Run();
+            });
+            ui.IsBackground = true;
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            ready.Wait();
+            return marshal;
+        }
+
+        internal static T Invoke<T>(Func<T> f) => (T)s_ui.Invoke(f);
+
+        internal static void Invoke(Action a) => s_ui.Invoke(a);
+
+        internal static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>Clicks a button of a form without waiting (the click may open a modal form).</summary>
+        internal static void Click(Form form, string button)
+        {
+            form.BeginInvoke(new Action(() => Field<Button>(form, button).PerformClick()));
+        }
+
+        internal static List<string> Run(Action handler, Func<Form, DialogResult?> answer, int seconds = 120)
+        {
+            var texts = new List<string>();
+            var left = new HashSet<Form>();
+            Exception error = null;
+            var done = new ManualResetEventSlim();
+            s_ui.BeginInvoke(new Action(() =>
+            {
+                try { handler(); }
+                catch (Exception ex) { error = ex; }
+                finally { done.Set(); }
+            }));
+            DateTime deadline = DateTime.Now.AddSeconds(seconds);
+            while (!done.Wait(100))
+            {
+                Assert.True(DateTime.Now < deadline, "timed out; message boxes: " + string.Join(" | ", texts) + "; forms: " +
+                    Invoke(() => string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " '" + f.Text + "' " + f.Visible + " " + f.Modal))));
+                Invoke(() =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        // A form shown again (ShowDialog resets DialogResult) is answered again.
+                        if (!f.Visible || !f.Modal)
+                        {
+                            left.Remove(f);
+                            continue;
+                        }
+                        if (left.Contains(f) || f.DialogResult != DialogResult.None)
+                        {
+                            continue;
+                        }
+                        var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string;
+                        DialogResult? result = text != null ? DialogResult.OK : answer(f);
+                        if (text != null)
+                        {
+                            texts.Add(text);
+                        }
+                        if (result != null)
+                        {
+                            f.DialogResult = result.Value;
+                        }
+                        else
+                        {
+                            left.Add(f);
+                        }
+                    }
+                });
+            }
+            if (error != null)
+            {
+                throw new Exception("the handler threw; message boxes: " + string.Join(" | ", texts), error);
+            }
+            return texts;
+        }
+    }
+}
