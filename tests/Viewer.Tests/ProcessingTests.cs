@@ -133,7 +133,7 @@ namespace Viewer.Tests
             string path = Write();
             var ifaIn = Open(path, out var rp);
             int compared = 0;
-            var texts = Ui.Run(() => Flicker.RemoveFlicker(rp, path, ifaIn, new ImageFileAccess()),
+            var texts = Ui.Run(() => Flicker.RemoveFlicker(rp, path, ifaIn, new ImageFileAccess()), seconds: 20, answer:
                 f => f is FlickerCompare && ++compared == 2 ? DialogResult.Cancel : DialogResult.OK);
             Assert.Equal(2, compared);
             Assert.Contains("Flicker reduction complete.", texts);
@@ -143,6 +143,57 @@ namespace Viewer.Tests
             ifa.ReadImage(1, rpOut, out DateTime _, out ushort[] b, false);
             ifa.CloseImageFile();
             Assert.InRange(Math.Abs(a.Average(v => (double)v) - b.Average(v => (double)v)) / 16, 0, 1);
+        }
+
+        /// <summary>Mean over the pixels of frame a minus frame b.</summary>
+        private static double MeanDiff(ImageFileAccess ifa, RecordingProperties rp, uint a, uint b)
+        {
+            ifa.ReadImage(a, rp, out DateTime _, out ushort[] wa, false);
+            ifa.ReadImage(b, rp, out DateTime _, out ushort[] wb, false);
+            return wa.Zip(wb, (x, y) => (double)x - y).Average();
+        }
+
+        [Fact]
+        public void FilterKeepsTheMotionAboveTheCutoffAmplifiedAndSavesIt()
+        {
+            string path = Write(withReference: true);
+            var ifaIn = Open(path, out var rp);
+            FreqBasedFiltering fbf = null;
+            // As buttonFilter_Click, then Calculate (high-pass 20 Hz, factor 10) and Save.
+            var texts = Ui.Run(() =>
+            {
+                fbf = new FreqBasedFiltering(_logger);
+                fbf.Show();
+                fbf.SetProperties(ifaIn, rp, path);
+                Ui.Field<Button>(fbf, "buttonRecalculate").PerformClick();
+                Ui.Field<Button>(fbf, "buttonSave").PerformClick();
+            }, f => null);
+            Ui.Invoke(() => fbf.Close());
+            Assert.StartsWith("Filtering Complete - 64 Images", texts[0]);
+            Assert.Equal("Save complete.", texts[1]);
+            // The frames alternate by 10 grey levels (160 in 12 bits) at 50 Hz, beside a 10 Hz swing
+            // that the high-pass removes: amplified ten times, the alternation is 1600.
+            var ifa = Open(Path.Combine(_dir, "rec_filt.quavirex"), out var rpOut);
+            Assert.Equal((uint)N, rpOut.TotalNumImages);
+            Assert.InRange(MeanDiff(ifa, rpOut, 0, 1), 1300, 1700);
+            Assert.InRange(MeanDiff(ifa, rpOut, 2, 4), -100, 100);
+            ifa.CloseImageFile();
+        }
+
+        [Fact]
+        public void FilterOnARecordingWithoutReferenceFrameAsksForMA()
+        {
+            string path = Write();
+            var ifaIn = Open(path, out var rp);
+            FreqBasedFiltering fbf = null;
+            var texts = Ui.Run(() =>
+            {
+                fbf = new FreqBasedFiltering(_logger);
+                fbf.Show();
+                fbf.SetProperties(ifaIn, rp, path);
+            }, f => null);
+            Assert.Equal(new[] { "Please amplify with MA before accessing filtering functionality." }, texts);
+            Assert.True(Ui.Invoke(() => fbf.IsDisposed));
         }
 
         #endregion tests
@@ -208,7 +259,7 @@ namespace Viewer.Tests
         internal static List<string> Run(Action handler, Func<Form, DialogResult?> answer, int seconds = 120)
         {
             var texts = new List<string>();
-            var left = new HashSet<Form>();
+            var handled = new HashSet<Form>();
             Exception error = null;
             var done = new ManualResetEventSlim();
             s_ui.BeginInvoke(new Action(() =>
@@ -226,16 +277,13 @@ namespace Viewer.Tests
                 {
                     foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                     {
-                        // A form shown again (ShowDialog resets DialogResult) is answered again.
-                        if (!f.Visible || !f.Modal)
-                        {
-                            left.Remove(f);
-                            continue;
-                        }
-                        if (left.Contains(f) || f.DialogResult != DialogResult.None)
+                        if (!f.Visible || !f.Modal || handled.Contains(f))
                         {
                             continue;
                         }
+                        // A form shown again (Flicker reuses its dialog) is handled again.
+                        handled.Add(f);
+                        f.VisibleChanged += (s, e) => { if (!((Form)s).Visible) handled.Remove((Form)s); };
                         var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string;
                         DialogResult? result = text != null ? DialogResult.OK : answer(f);
                         if (text != null)
@@ -245,10 +293,6 @@ namespace Viewer.Tests
                         if (result != null)
                         {
                             f.DialogResult = result.Value;
-                        }
-                        else
-                        {
-                            left.Add(f);
                         }
                     }
                 });
