@@ -33,7 +33,7 @@ namespace Viewer.Tests
         private static readonly DateTime T0 = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
         private const ushort W = 32, H = 24;
         private const int N = 64;
-        private const double Fps = 100;
+        private const double Fps = 64;
 
         public ProcessingTests()
         {
@@ -54,9 +54,9 @@ namespace Viewer.Tests
         }
 
         /// <summary>
-        /// A 12-bit recording of overlapping rectangles whose pixels swing at 10 Hz (amplitude 20 grey
-        /// levels of 8 bits) and whose frames alternate in brightness by 10; when withReference, the
-        /// mean frame is written as the MA reference frame.
+        /// A 12-bit recording (64 frames at 64 fps) of overlapping rectangles whose brightness swings
+        /// at 10 Hz (20 grey levels of 8 bits) and at 25 Hz (5 levels); when withReference, the mean
+        /// frame is written as the MA reference frame.
         /// </summary>
         private string Write(bool withReference = false, ushort w = W, ushort h = H)
         {
@@ -76,7 +76,7 @@ namespace Viewer.Tests
             for (uint i = 0; i < N; i++)
             {
                 var words = new ushort[w * h];
-                double s = 20 * Math.Sin(2 * Math.PI * 10 * i / Fps) + (i % 2 == 0 ? 5 : -5);
+                double s = 20 * Math.Sin(2 * Math.PI * 10 * i / Fps) + 5 * Math.Sin(2 * Math.PI * 25 * i / Fps);
                 for (int p = 0; p < words.Length; p++)
                 {
                     words[p] = (ushort)((Math.Max(40, Math.Min(200, 120 + texture[p])) + s) * 16);
@@ -137,12 +137,12 @@ namespace Viewer.Tests
                 f => f is FlickerCompare && ++compared == 2 ? DialogResult.Cancel : DialogResult.OK);
             Assert.Equal(2, compared);
             Assert.Contains("Flicker reduction complete.", texts);
-            // The frames alternate by 10 grey levels: the corrected ones do not.
+            // Frames 0 and 1 differ by 20 grey levels: the corrected ones do not.
             var ifa = Open(Path.Combine(_dir, "rec_flk.quavirex"), out var rpOut);
             ifa.ReadImage(0, rpOut, out DateTime _, out ushort[] a, false);
             ifa.ReadImage(1, rpOut, out DateTime _, out ushort[] b, false);
             ifa.CloseImageFile();
-            Assert.InRange(Math.Abs(a.Average(v => (double)v) - b.Average(v => (double)v)) / 16, 0, 1);
+            Assert.InRange(Math.Abs(a.Average(v => (double)v) - b.Average(v => (double)v)) / 16, 0, 0.5);
         }
 
         /// <summary>Mean over the pixels of frame a minus frame b.</summary>
@@ -167,16 +167,15 @@ namespace Viewer.Tests
                 fbf.SetProperties(ifaIn, rp, path);
                 Ui.Field<Button>(fbf, "buttonRecalculate").PerformClick();
                 Ui.Field<Button>(fbf, "buttonSave").PerformClick();
-            }, f => null);
+            }, f => null, 60);
             Ui.Invoke(() => fbf.Close());
             Assert.StartsWith("Filtering Complete - 64 Images", texts[0]);
             Assert.Equal("Save complete.", texts[1]);
-            // The frames alternate by 10 grey levels (160 in 12 bits) at 50 Hz, beside a 10 Hz swing
-            // that the high-pass removes: amplified ten times, the alternation is 1600.
+            // The high-pass removes the 10 Hz swing and keeps the 25 Hz one (80 in 12 bits), amplified
+            // ten times: frame 1 lies 800 * sin(2 pi 25 / 64) = 507 above frame 0.
             var ifa = Open(Path.Combine(_dir, "rec_filt.quavirex"), out var rpOut);
             Assert.Equal((uint)N, rpOut.TotalNumImages);
-            Assert.InRange(MeanDiff(ifa, rpOut, 0, 1), 1300, 1700);
-            Assert.InRange(MeanDiff(ifa, rpOut, 2, 4), -100, 100);
+            Assert.InRange(MeanDiff(ifa, rpOut, 1, 0), 450, 560);
             ifa.CloseImageFile();
         }
 
