@@ -195,6 +195,78 @@ namespace Viewer.Tests
             Assert.True(Ui.Invoke(() => fbf.IsDisposed));
         }
 
+        [Fact]
+        public void LiveMAAmplifiesTheFrameAfterTheReferencePeriod()
+        {
+            string path = Write();
+            var ifaIn = Open(path, out var rp);
+            LiveMADlg dlg = null;
+            Ui.Run(() =>
+            {
+                dlg = new LiveMADlg(rp, ifaIn, _logger);
+                dlg.Shown += (s, e) =>
+                {
+                    // 64 fps and 10 Hz: the reference is built over 3 * 6 frames.
+                    Ui.Field<TextBox>(dlg, "textBoxFramerate").Text = "64";
+                    Ui.Field<Button>(dlg, "buttonCalc").PerformClick();
+                    Ui.Field<Button>(dlg, "buttonNext").PerformClick();
+                    dlg.Close();
+                };
+                dlg.ShowDialog();
+            }, f => null);
+            Assert.Equal("19", Ui.Field<Label>(dlg, "labelFrameNum").Text);
+            Assert.NotNull(Ui.Field<PictureBox>(dlg, "pictureBoxResult").Image);
+        }
+
+        [Fact]
+        public void AverageMAWritesTheMeanFrameAsReference()
+        {
+            string path = Write();
+            var ifaIn = Open(path, out var rp);
+            Ui.Run(() =>
+            {
+                var dlg = new AverageMADlg(rp, ifaIn, _logger);
+                dlg.Shown += (s, e) =>
+                {
+                    Ui.Field<Button>(dlg, "buttonCalc").PerformClick();
+                    dlg.Close();
+                };
+                dlg.ShowDialog();
+            }, f => null);
+            ifaIn.CloseImageFile();
+            // The reference is the mean over the 64 frames: frame 0 minus its swing (0 at frame 0).
+            var ifa = Open(path, out var rp2);
+            var reference = ifa.GetReferenceFrame(rp2, out uint start, out uint stop);
+            ifa.ReadImage(0, rp2, out DateTime _, out ushort[] frame0, false);
+            ifa.CloseImageFile();
+            Assert.Equal((W * H, 0u, (uint)N - 1), (reference.Length, start, stop));
+            Assert.InRange(reference.Zip(frame0, (r, f) => Math.Abs(r - f)).Max(), 0, 16);
+        }
+
+        [Fact]
+        public void LightChangePlotsTheMeanLevelOfEveryFrame()
+        {
+            string path = Write();
+            var ifaIn = Open(path, out var rp);
+            LightLevelDlg dlg = null;
+            int points = 0;
+            Ui.Run(() =>
+            {
+                dlg = new LightLevelDlg(rp, ifaIn);
+                dlg.Shown += (s, e) =>
+                {
+                    Ui.Field<TextBox>(dlg, "textFrameInterval").Text = "2";
+                    Ui.Field<Button>(dlg, "buttonCalc").PerformClick();
+                    var plot = Ui.Field<QUAVIREX.Shared.Controls.CustomPlot>(dlg, "plot");
+                    plot.Refresh();
+                    points = plot.VisiblePointCount;
+                    dlg.Close();
+                };
+                dlg.ShowDialog();
+            }, f => null);
+            Assert.Equal(N / 2, points);
+        }
+
         #endregion tests
     }
 
