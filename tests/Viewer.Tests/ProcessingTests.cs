@@ -267,6 +267,81 @@ namespace Viewer.Tests
             Assert.Equal(N / 2, points);
         }
 
+        [Fact]
+        public void TopFreqsFindsTheStrongestSwing()
+        {
+            string path = Write();
+            var ifaIn = Open(path, out var rp);
+            double[] samples = null;
+            bool shown = false;
+            // As buttonTopFreqs_Click.
+            Ui.Run(() =>
+            {
+                var freqDlg = new FreqsOfInterestProcessingDlg(_logger);
+                freqDlg.Process(ifaIn, rp);
+                samples = freqDlg.GetSummedOutputArray();
+                var resultsDlg = new TopFreqResultsDlg();
+                resultsDlg.SetData(samples, rp.Framerate / (2.0 * samples.Length));
+                resultsDlg.ShowDialog();
+            }, f => f is TopFreqResultsDlg && (shown = true) ? DialogResult.OK : (DialogResult?)null);
+            Assert.True(shown);
+            // 64 fps over 32 bins: 1 Hz a bin, the 10 Hz swing in bin 10.
+            Assert.Equal(10, Array.IndexOf(samples, samples.Skip(2).Max()));
+        }
+
+        [Fact]
+        public void PhaseMapComputesEveryPixelsSpectrum()
+        {
+            string path = Write(withReference: true);
+            var ifaIn = Open(path, out var rp);
+            PhaseMapDlg dlg = null;
+            Ui.Run(() =>
+            {
+                dlg = new PhaseMapDlg(rp, ifaIn);
+                dlg.Shown += (s, e) =>
+                {
+                    Ui.Field<Button>(dlg, "buttonCalc").PerformClick();
+                    dlg.Close();
+                };
+                dlg.ShowDialog();
+            }, f => null);
+            var amp = Ui.Field<float[][]>(dlg, "_specAmpArray");
+            Assert.Equal(W * H, amp.Length);
+            Assert.Equal(10, Array.IndexOf(amp[0], amp[0].Skip(1).Max()));
+            Assert.NotNull(Ui.Field<PictureBox>(dlg, "pictureBoxResult").Image);
+        }
+
+        [Fact]
+        public void HdrRebuildsTheRecordingFromTheChosenFrequency()
+        {
+            string path = Write();
+            var ifaIn = Open(path, out var rp);
+            string freq = null;
+            Ui.Run(() =>
+            {
+                var dlg = new FabricateDlg(ifaIn, rp, path);
+                dlg.Shown += (s, e) =>
+                {
+                    // The waveform of pixel (0, 0), its peak frequency added, the length of the original.
+                    Ui.Field<Button>(dlg, "buttonDisplay").PerformClick();
+                    freq = Ui.Field<TextBox>(dlg, "textBoxFreq").Text;
+                    Ui.Field<Button>(dlg, "buttonAddFreq").PerformClick();
+                    Ui.Field<CheckBox>(dlg, "checkBoxSimple").Checked = true;
+                    Ui.Field<Button>(dlg, "buttonFab").PerformClick();
+                    dlg.Close();
+                };
+                dlg.ShowDialog();
+            }, f => null);
+            Assert.Equal("10.00", freq);
+            var ifa = Open(Path.Combine(_dir, "rec_hdr.quavirex"), out var rpOut);
+            Assert.Equal((uint)N, rpOut.TotalNumImages);
+            Assert.NotNull(ifa.GetReferenceFrame(rpOut, out _, out _));
+            // Only the 10 Hz swing (320 in 12 bits) is left: frame 8 lies 320 above frame 0 (the 25 Hz
+            // swing would add 57).
+            Assert.InRange(MeanDiff(ifa, rpOut, 8, 0), 295, 345);
+            ifa.CloseImageFile();
+        }
+
         #endregion tests
     }
 
