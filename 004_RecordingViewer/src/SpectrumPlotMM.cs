@@ -20,6 +20,30 @@ namespace RecordingViewer
             set { _selectedFrequency = value; }
         }
 
+        /// <summary>
+        /// A spectrum plot (frequency X axis, positive Y axis) filling the control, with the cursor
+        /// overlay that OvlyCursorNotificationCatcher fills.
+        /// </summary>
+        public SpectrumPlotMM()
+        {
+            InitializeComponent();
+            _plot = new CustomPlot();
+            _plot.Dock = DockStyle.Fill;
+            _plot.BeginUpdate();
+            QuavirexPlotSetup.SetupSpectrumPlot(_plot, null);
+            _ovlyCursor = new MeasurementOverlay("cursor");
+            _ovlyCursor.SetText(1, new string[] { " " });
+            _ovlyCursor.SkipLines = 1;
+            _ovlyCursor.PaneBottom = true;
+            _ovlyCursor.TextAlignment = StringAlignment.Near;
+            _ovlyCursor.SizingString = "AMP - X / AMP - Y";
+            _ovlyCursor.NotifyCallback = new MeasurementOverlayNotifyDelegate(OvlyCursorNotificationCatcher);
+            _ovlyCursor.NotifyFilter = MeasurementOverlay.OverlayUpdates.Cursor | MeasurementOverlay.OverlayUpdates.RefCursor;
+            _plot.AddMeasurementOverlay(OverlayPaneType.Right, _ovlyCursor);
+            _plot.EndUpdate();
+            Controls.Add(_plot);
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && components != null)

@@ -342,6 +342,29 @@ namespace Viewer.Tests
             ifa.CloseImageFile();
         }
 
+        [Fact]
+        public void MotionMapFindsTheFrequencyOfTheLargestMotion()
+        {
+            string path = Write(w: 64, h: 48);
+            var ifaIn = Open(path, out var rp);
+            string freq = null;
+            // As buttonMotionMap_Click, then Calculate.
+            var texts = Ui.Run(() =>
+            {
+                var mmDlg = new MotionMap(_logger);
+                mmDlg.SetProperties(ifaIn, rp);
+                mmDlg.Shown += (s, e) =>
+                {
+                    Ui.Field<Button>(mmDlg, "buttonRecalculate").PerformClick();
+                    freq = Ui.Field<TextBox>(mmDlg, "textBoxSetFrequency").Text;
+                    mmDlg.Close();
+                };
+                mmDlg.ShowDialog();
+            }, f => null);
+            // The map's bins are about 1 Hz wide.
+            Assert.InRange(double.Parse(freq), 9.5, 10.5);
+        }
+
         #endregion tests
     }
 
