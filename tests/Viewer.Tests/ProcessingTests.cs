@@ -41,7 +41,7 @@ namespace Viewer.Tests
             _logger = new QUAVIREX_log(Path.Combine(_dir, "Debug.log"), true);
         }
 
-        public void Dispose() { if (Environment.GetEnvironmentVariable("KEEPREC") != null) { Directory.CreateDirectory("/tmp/dbgrec"); foreach (var f in Directory.GetFiles(_dir)) File.Copy(f, "/tmp/dbgrec/" + Path.GetFileName(f), true); foreach (var f in Directory.GetFiles(Path.Combine(_dir, "rec"))) { Directory.CreateDirectory("/tmp/dbgrec/rec"); File.Copy(f, "/tmp/dbgrec/rec/" + Path.GetFileName(f), true); } } try { Directory.Delete(_dir, true); } catch (IOException) { } }
+        public void Dispose() { try { Directory.Delete(_dir, true); } catch (IOException) { } }
 
         #region recording
 
@@ -133,7 +133,7 @@ namespace Viewer.Tests
             string path = Write();
             var ifaIn = Open(path, out var rp);
             int compared = 0;
-            var texts = Ui.Run(() => Flicker.RemoveFlicker(rp, path, ifaIn, new ImageFileAccess()), seconds: 20, answer:
+            var texts = Ui.Run(() => Flicker.RemoveFlicker(rp, path, ifaIn, new ImageFileAccess()),
                 f => f is FlickerCompare && ++compared == 2 ? DialogResult.Cancel : DialogResult.OK);
             Assert.Equal(2, compared);
             Assert.Contains("Flicker reduction complete.", texts);
@@ -167,7 +167,7 @@ namespace Viewer.Tests
                 fbf.SetProperties(ifaIn, rp, path);
                 Ui.Field<Button>(fbf, "buttonRecalculate").PerformClick();
                 Ui.Field<Button>(fbf, "buttonSave").PerformClick();
-            }, f => null, 60);
+            }, f => null);
             Ui.Invoke(() => fbf.Close());
             Assert.StartsWith("Filtering Complete - 64 Images", texts[0]);
             Assert.Equal("Save complete.", texts[1]);
