@@ -20,6 +20,30 @@ namespace RecordingViewer
             set { _selectedFrequency = value; }
         }
 
+        /// <summary>
+        /// A spectrum plot (frequency X axis, positive Y axis) filling the control, with the cursor
+        /// overlay that OvlyCursorNotificationCatcher fills.
+        /// </summary>
+        public SpectrumPlotMM()
+        {
+            InitializeComponent();
+            _plot = new CustomPlot();
+            _plot.Dock = DockStyle.Fill;
+            _plot.BeginUpdate();
+            QuavirexPlotSetup.SetupSpectrumPlot(_plot, null);
+            _ovlyCursor = new MeasurementOverlay("cursor");
+            _ovlyCursor.SetText(1, new string[] { " " });
+            _ovlyCursor.SkipLines = 1;
+            _ovlyCursor.PaneBottom = true;
+            _ovlyCursor.TextAlignment = StringAlignment.Near;
+            _ovlyCursor.SizingString = "AMP - X / AMP - Y";
+            _ovlyCursor.NotifyCallback = new MeasurementOverlayNotifyDelegate(OvlyCursorNotificationCatcher);
+            _ovlyCursor.NotifyFilter = MeasurementOverlay.OverlayUpdates.Cursor | MeasurementOverlay.OverlayUpdates.RefCursor;
+            _plot.AddMeasurementOverlay(OverlayPaneType.Right, _ovlyCursor);
+            _plot.EndUpdate();
+            Controls.Add(_plot);
+        }
+
         protected override void Dispose(bool disposing)
         {
             if (disposing && components != null)
@@ -93,17 +117,17 @@ namespace RecordingViewer
             {
                 // get the cursor position and display it in the overlay
                 string[] sNames = { "", "" };
-                _plot.GetAxisCursInfoFormat(PlotAxis.X, ref sNames[0]);
-                _plot.GetAxisCursInfoFormat(PlotAxis.Y, ref sNames[1]);
+                _plot.GetAxisCursInfoFormat(PlotAxis.X, out sNames[0]);
+                _plot.GetAxisCursInfoFormat(PlotAxis.Y, out sNames[1]);
 
                 string[] sTitles = { string.Empty, string.Empty, string.Empty };
                 object[] oCursTransf = { null, null, null };
                 object[] oCursTransfRef = { null, null, null };
                 string[] sTitleStrings = { string.Empty, string.Empty, string.Empty };
                 string[] sUnitStrings = { string.Empty, string.Empty, string.Empty };
-                _plot.GetCoordinateNames(ref sTitles);
-                _plot.GetCursorTransf(ref oCursTransf[0], ref oCursTransf[1], ref oCursTransf[2]);
-                _plot.GetReferenceCursorTransf(ref oCursTransfRef[0], ref oCursTransfRef[1], ref oCursTransfRef[2]);
+                _plot.GetCoordinateNames(out sTitles);
+                _plot.GetCursorTransf(out oCursTransf[0], out oCursTransf[1], out oCursTransf[2]);
+                _plot.GetReferenceCursorTransf(out oCursTransfRef[0], out oCursTransfRef[1], out oCursTransfRef[2]);
                 // The X coordinate of the cursor is the frequency, kept so SelectedFrequency
                 // follows the last cursor move.
                 if (oCursTransf[0] != null)
@@ -113,12 +137,12 @@ namespace RecordingViewer
                 lines = 0;
                 if (oCursTransf[0] != null)
                 {
-                    _plot.GetCoordinateStrings(oCursTransf, ref sUnitStrings);
+                    _plot.GetCoordinateStrings(oCursTransf, out sUnitStrings);
                     // Two lines are written: coordinate titles, then the cursor values.
                     lines += 2;
                     if (oCursTransfRef[0] != null)
                     {
-                        _plot.GetCoordinateStrings(oCursTransfRef, ref sTitleStrings);
+                        _plot.GetCoordinateStrings(oCursTransfRef, out sTitleStrings);
                         // Room for four more lines is made when a reference cursor exists, but
                         // only the first two lines are filled below, so those entries stay null.
                         lines += +4;

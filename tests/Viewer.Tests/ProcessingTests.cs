@@ -1,0 +1,476 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using ImageAccess;
+using LorraRex;
+using QUAVIREX.Common;
+using RecordingViewer;
+using Xunit;
+
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute { }
+}
+
+namespace Viewer.Tests
+{
+    /// <summary>
+    /// The processing jobs of the viewer (issue 21, V2), each opened as the main window's handler
+    /// opens it, on a recording the test writes; dialogs and message boxes are answered as a user
+    /// would.
+    /// </summary>
+    public class ProcessingTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "vp_" + Guid.NewGuid().ToString("N"));
+        private readonly QUAVIREX_log _logger;
+        private static readonly DateTime T0 = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+        private const ushort W = 32, H = 24;
+        private const int N = 64;
+        private const double Fps = 64;
+
+        public ProcessingTests()
+        {
+            Directory.CreateDirectory(_dir);
+            _logger = new QUAVIREX_log(Path.Combine(_dir, "Debug.log"), true);
+        }
+
+        public void Dispose() { try { Directory.Delete(_dir, true); } catch (IOException) { } }
+
+        #region recording
+
+        private static RecordingProperties Props(ushort w, ushort h)
+        {
+            return new RecordingProperties(w, h, 0, 0, Fps, 50d, 0d, 1d, 0d, enImageFormat.Raw_12, "", "", "", 0, "test", "", "", "1234",
+                25.0, 2.0, enDistanceUnits.INVALID, 0, enLightingType.UNKNOWN, enAcquisitionMode.NORMAL, enAcquisitionType.UNKNOWN,
+                "desc", 60d, 0, enFrameOrientation.NONE, enFrameOrientation.NONE, 100d, enAnalogGain.UNKNOWN,
+                enBinning.UNKNOWN, enAcquisitionDevice.UNKNOWN);
+        }
+
+        /// <summary>
+        /// A 12-bit recording (64 frames at 64 fps) of overlapping rectangles whose brightness swings
+        /// at 10 Hz (20 grey levels of 8 bits) and at 25 Hz (5 levels); when withReference, the mean
+        /// frame is written as the MA reference frame.
+        /// </summary>
+        private string Write(bool withReference = false, ushort w = W, ushort h = H)
+        {
+            string path = Path.Combine(_dir, "rec.quavirex");
+            var ifa = new ImageFileAccess();
+            Assert.True(ifa.InitializeImageFile(path, Props(w, h)));
+            var sum = new double[w * h];
+            var rnd = new Random(5);
+            var texture = new int[w * h];
+            for (int r = 0; r < w * h / 40; r++)
+            {
+                int x0 = rnd.Next(w), y0 = rnd.Next(h), rw = rnd.Next(2, 12), rh = rnd.Next(2, 12), v = rnd.Next(-60, 60);
+                for (int y = y0; y < Math.Min(h, y0 + rh); y++)
+                    for (int x = x0; x < Math.Min(w, x0 + rw); x++)
+                        texture[y * w + x] += v;
+            }
+            for (uint i = 0; i < N; i++)
+            {
+                var words = new ushort[w * h];
+                double s = 20 * Math.Sin(2 * Math.PI * 10 * i / Fps) + 5 * Math.Sin(2 * Math.PI * 25 * i / Fps);
+                for (int p = 0; p < words.Length; p++)
+                {
+                    words[p] = (ushort)((Math.Max(40, Math.Min(200, 120 + texture[p])) + s) * 16);
+                    sum[p] += words[p];
+                }
+                var bytes = LorraRex.Convert.ConvertImageData.ConvertWordsSixteenToBytesTwelve(w, h, words);
+                Assert.Equal(0, ifa.AddImage(new QUAVIREX_Image(bytes, i, T0.AddMilliseconds(1000 / Fps * i)), false));
+            }
+            ifa.UpdateAndCloseImageFile(N);
+            if (withReference)
+            {
+                var reference = sum.Select(v => (ushort)Math.Round(v / N)).ToArray();
+                var wr = new ImageFileAccess();
+                Assert.Equal(0, wr.OpenImageFile(path, out _));
+                Assert.Equal(0, wr.WriteReferenceFrame(reference, (uint)reference.Length, 0, N - 1, true));
+                wr.CloseImageFile();
+            }
+            return path;
+        }
+
+        /// <summary>The recording opened as the main window's OpenFile opens it.</summary>
+        private ImageFileAccess Open(string path, out RecordingProperties recProps)
+        {
+            var ifa = new ImageFileAccess(_logger);
+            Assert.Equal(0, ifa.OpenImageFile(path, out recProps));
+            return ifa;
+        }
+
+        private static int Frames(string path)
+        {
+            var ifa = new ImageFileAccess();
+            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
+            ifa.CloseImageFile();
+            return (int)rp.TotalNumImages;
+        }
+
+        #endregion recording
+
+        #region tests
+
+        [Fact]
+        public void StabilizeWritesTheStabilizedRecording()
+        {
+            string path = Write(w: 160, h: 120);
+            var ifaIn = Open(path, out var rp);
+            var texts = Ui.Run(() => Stabilization.StabilizeFrames(rp, path, ifaIn, new ImageFileAccess()), f => DialogResult.OK);
+            Assert.Contains("Stabilization complete.", texts);
+            Assert.Equal(N, Frames(Path.Combine(_dir, "rec_stab.quavirex")));
+        }
+
+        [Fact]
+        public void FlickerWritesTheEvenedRecordingAndShowsTheComparison()
+        {
+            string path = Write();
+            var ifaIn = Open(path, out var rp);
+            int compared = 0;
+            var texts = Ui.Run(() => Flicker.RemoveFlicker(rp, path, ifaIn, new ImageFileAccess()),
+                f => f is FlickerCompare && ++compared == 2 ? DialogResult.Cancel : DialogResult.OK);
+            Assert.Equal(2, compared);
+            Assert.Contains("Flicker reduction complete.", texts);
+            // Frames 0 and 1 differ by 20 grey levels: the corrected ones do not.
+            var ifa = Open(Path.Combine(_dir, "rec_flk.quavirex"), out var rpOut);
+            ifa.ReadImage(0, rpOut, out DateTime _, out ushort[] a, false);
+            ifa.ReadImage(1, rpOut, out DateTime _, out ushort[] b, false);
+            ifa.CloseImageFile();
+            Assert.InRange(Math.Abs(a.Average(v => (double)v) - b.Average(v => (double)v)) / 16, 0, 0.5);
+        }
+
+        /// <summary>Mean over the pixels of frame a minus frame b.</summary>
+        private static double MeanDiff(ImageFileAccess ifa, RecordingProperties rp, uint a, uint b)
+        {
+            ifa.ReadImage(a, rp, out DateTime _, out ushort[] wa, false);
+            ifa.ReadImage(b, rp, out DateTime _, out ushort[] wb, false);
+            return wa.Zip(wb, (x, y) => (double)x - y).Average();
+        }
+
+        [Fact]
+        public void FilterKeepsTheMotionAboveTheCutoffAmplifiedAndSavesIt()
+        {
+            string path = Write(withReference: true);
+            var ifaIn = Open(path, out var rp);
+            FreqBasedFiltering fbf = null;
+            // As buttonFilter_Click, then Calculate (high-pass 20 Hz, factor 10) and Save.
+            var texts = Ui.Run(() =>
+            {
+                fbf = new FreqBasedFiltering(_logger);
+                fbf.Show();
+                fbf.SetProperties(ifaIn, rp, path);
+                Ui.Field<Button>(fbf, "buttonRecalculate").PerformClick();
+                Ui.Field<Button>(fbf, "buttonSave").PerformClick();
+            }, f => null);
+            Ui.Invoke(() => fbf.Close());
+            Assert.StartsWith("Filtering Complete - 64 Images", texts[0]);
+            Assert.Equal("Save complete.", texts[1]);
+            // The high-pass removes the 10 Hz swing and keeps the 25 Hz one (80 in 12 bits), amplified
+            // ten times: frame 1 lies 800 * sin(2 pi 25 / 64) = 507 above frame 0.
+            var ifa = Open(Path.Combine(_dir, "rec_filt.quavirex"), out var rpOut);
+            Assert.Equal((uint)N, rpOut.TotalNumImages);
+            Assert.InRange(MeanDiff(ifa, rpOut, 1, 0), 450, 560);
+            ifa.CloseImageFile();
+        }
+
+        [Fact]
+        public void FilterOnARecordingWithoutReferenceFrameAsksForMA()
+        {
+            string path = Write();
+            var ifaIn = Open(path, out var rp);
+            FreqBasedFiltering fbf = null;
+            var texts = Ui.Run(() =>
+            {
+                fbf = new FreqBasedFiltering(_logger);
+                fbf.Show();
+                fbf.SetProperties(ifaIn, rp, path);
+            }, f => null);
+            Assert.Equal(new[] { "Please amplify with MA before accessing filtering functionality." }, texts);
+            Assert.True(Ui.Invoke(() => fbf.IsDisposed));
+        }
+
+        [Fact]
+        public void LiveMAAmplifiesTheFrameAfterTheReferencePeriod()
+        {
+            string path = Write();
+            var ifaIn = Open(path, out var rp);
+            LiveMADlg dlg = null;
+            Ui.Run(() =>
+            {
+                dlg = new LiveMADlg(rp, ifaIn, _logger);
+                dlg.Shown += (s, e) =>
+                {
+                    // 64 fps and 10 Hz: the reference is built over 3 * 6 frames.
+                    Ui.Field<TextBox>(dlg, "textBoxFramerate").Text = "64";
+                    Ui.Field<Button>(dlg, "buttonCalc").PerformClick();
+                    Ui.Field<Button>(dlg, "buttonNext").PerformClick();
+                    dlg.Close();
+                };
+                dlg.ShowDialog();
+            }, f => null);
+            Assert.Equal("19", Ui.Field<Label>(dlg, "labelFrameNum").Text);
+            Assert.NotNull(Ui.Field<PictureBox>(dlg, "pictureBoxResult").Image);
+        }
+
+        [Fact]
+        public void AverageMAWritesTheMeanFrameAsReference()
+        {
+            string path = Write();
+            var ifaIn = Open(path, out var rp);
+            Ui.Run(() =>
+            {
+                var dlg = new AverageMADlg(rp, ifaIn, _logger);
+                dlg.Shown += (s, e) =>
+                {
+                    Ui.Field<Button>(dlg, "buttonCalc").PerformClick();
+                    dlg.Close();
+                };
+                dlg.ShowDialog();
+            }, f => null);
+            ifaIn.CloseImageFile();
+            // The reference is the mean over the 64 frames: frame 0 minus its swing (0 at frame 0).
+            var ifa = Open(path, out var rp2);
+            var reference = ifa.GetReferenceFrame(rp2, out uint start, out uint stop);
+            ifa.ReadImage(0, rp2, out DateTime _, out ushort[] frame0, false);
+            ifa.CloseImageFile();
+            Assert.Equal((W * H, 0u, (uint)N - 1), (reference.Length, start, stop));
+            Assert.InRange(reference.Zip(frame0, (r, f) => Math.Abs(r - f)).Max(), 0, 16);
+        }
+
+        [Fact]
+        public void LightChangePlotsTheMeanLevelOfEveryFrame()
+        {
+            string path = Write();
+            var ifaIn = Open(path, out var rp);
+            LightLevelDlg dlg = null;
+            int points = 0;
+            Ui.Run(() =>
+            {
+                dlg = new LightLevelDlg(rp, ifaIn);
+                dlg.Shown += (s, e) =>
+                {
+                    Ui.Field<TextBox>(dlg, "textFrameInterval").Text = "2";
+                    Ui.Field<Button>(dlg, "buttonCalc").PerformClick();
+                    var plot = Ui.Field<QUAVIREX.Shared.Controls.CustomPlot>(dlg, "plot");
+                    plot.Refresh();
+                    points = plot.VisiblePointCount;
+                    dlg.Close();
+                };
+                dlg.ShowDialog();
+            }, f => null);
+            Assert.Equal(N / 2, points);
+        }
+
+        [Fact]
+        public void TopFreqsFindsTheStrongestSwing()
+        {
+            string path = Write();
+            var ifaIn = Open(path, out var rp);
+            double[] samples = null;
+            bool shown = false;
+            // As buttonTopFreqs_Click.
+            Ui.Run(() =>
+            {
+                var freqDlg = new FreqsOfInterestProcessingDlg(_logger);
+                freqDlg.Process(ifaIn, rp);
+                samples = freqDlg.GetSummedOutputArray();
+                var resultsDlg = new TopFreqResultsDlg();
+                resultsDlg.SetData(samples, rp.Framerate / (2.0 * samples.Length));
+                resultsDlg.ShowDialog();
+            }, f => f is TopFreqResultsDlg && (shown = true) ? DialogResult.OK : (DialogResult?)null);
+            Assert.True(shown);
+            // 64 fps over 32 bins: 1 Hz a bin, the 10 Hz swing in bin 10.
+            Assert.Equal(10, Array.IndexOf(samples, samples.Skip(2).Max()));
+        }
+
+        [Fact]
+        public void PhaseMapComputesEveryPixelsSpectrum()
+        {
+            string path = Write(withReference: true);
+            var ifaIn = Open(path, out var rp);
+            PhaseMapDlg dlg = null;
+            Ui.Run(() =>
+            {
+                dlg = new PhaseMapDlg(rp, ifaIn);
+                dlg.Shown += (s, e) =>
+                {
+                    Ui.Field<Button>(dlg, "buttonCalc").PerformClick();
+                    dlg.Close();
+                };
+                dlg.ShowDialog();
+            }, f => null);
+            var amp = Ui.Field<float[][]>(dlg, "_specAmpArray");
+            Assert.Equal(W * H, amp.Length);
+            Assert.Equal(10, Array.IndexOf(amp[0], amp[0].Skip(1).Max()));
+            Assert.NotNull(Ui.Field<PictureBox>(dlg, "pictureBoxResult").Image);
+        }
+
+        [Fact]
+        public void HdrRebuildsTheRecordingFromTheChosenFrequency()
+        {
+            string path = Write();
+            var ifaIn = Open(path, out var rp);
+            string freq = null;
+            Ui.Run(() =>
+            {
+                var dlg = new FabricateDlg(ifaIn, rp, path);
+                dlg.Shown += (s, e) =>
+                {
+                    // The waveform of pixel (0, 0), its peak frequency added, the length of the original.
+                    Ui.Field<Button>(dlg, "buttonDisplay").PerformClick();
+                    freq = Ui.Field<TextBox>(dlg, "textBoxFreq").Text;
+                    Ui.Field<Button>(dlg, "buttonAddFreq").PerformClick();
+                    Ui.Field<CheckBox>(dlg, "checkBoxSimple").Checked = true;
+                    Ui.Field<Button>(dlg, "buttonFab").PerformClick();
+                    dlg.Close();
+                };
+                dlg.ShowDialog();
+            }, f => null);
+            Assert.Equal("10.00", freq);
+            var ifa = Open(Path.Combine(_dir, "rec_hdr.quavirex"), out var rpOut);
+            Assert.Equal((uint)N, rpOut.TotalNumImages);
+            Assert.NotNull(ifa.GetReferenceFrame(rpOut, out _, out _));
+            // Only the 10 Hz swing (320 in 12 bits) is left: frame 8 lies 320 above frame 0 (the 25 Hz
+            // swing would add 57).
+            Assert.InRange(MeanDiff(ifa, rpOut, 8, 0), 295, 345);
+            ifa.CloseImageFile();
+        }
+
+        [Fact]
+        public void MotionMapFindsTheFrequencyOfTheLargestMotion()
+        {
+            string path = Write(w: 64, h: 48);
+            var ifaIn = Open(path, out var rp);
+            string freq = null;
+            // As buttonMotionMap_Click, then Calculate.
+            var texts = Ui.Run(() =>
+            {
+                var mmDlg = new MotionMap(_logger);
+                mmDlg.SetProperties(ifaIn, rp);
+                mmDlg.Shown += (s, e) =>
+                {
+                    Ui.Field<Button>(mmDlg, "buttonRecalculate").PerformClick();
+                    freq = Ui.Field<TextBox>(mmDlg, "textBoxSetFrequency").Text;
+                    mmDlg.Close();
+                };
+                mmDlg.ShowDialog();
+            }, f => null);
+            // The map's bins are about 1 Hz wide.
+            Assert.InRange(double.Parse(freq), 9.5, 10.5);
+        }
+
+        #endregion tests
+    }
+
+    /// <summary>
+    /// One UI thread with a message loop for every window of the run. Run starts a handler on it
+    /// and, until the handler returns, answers each modal form that shows (message boxes with OK,
+    /// others as answer says, null leaving the form alone); it returns the message box texts.
+    /// </summary>
+    internal static class Ui
+    {
+        private static readonly Control s_ui = Start();
+
+        [DllImport("libdl.so.2")]
+        private static extern IntPtr dlopen(string file, int mode);
+
+        /// <summary>
+        /// Mono opens P/Invoke libraries RTLD_GLOBAL and OpenCvSharp's native library brings its own
+        /// FFmpeg and GTK 3: as the program does, a window and DBAccess come first.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void LoadOrder()
+        {
+            new Control().Dispose();
+            dlopen(Path.Combine(Path.GetDirectoryName(typeof(Ui).Assembly.Location), "libDBAccess.so"), 0x102);
+        }
+
+        private static Control Start()
+        {
+            Control marshal = null;
+            var ready = new ManualResetEventSlim();
+            var ui = new Thread(() =>
+            {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                marshal = new Control();
+                marshal.CreateControl();
+                ready.Set();
+                Application.Run();
+            });
+            ui.IsBackground = true;
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            ready.Wait();
+            return marshal;
+        }
+
+        internal static T Invoke<T>(Func<T> f) => (T)s_ui.Invoke(f);
+
+        internal static void Invoke(Action a) => s_ui.Invoke(a);
+
+        internal static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>Clicks a button of a form without waiting (the click may open a modal form).</summary>
+        internal static void Click(Form form, string button)
+        {
+            form.BeginInvoke(new Action(() => Field<Button>(form, button).PerformClick()));
+        }
+
+        internal static List<string> Run(Action handler, Func<Form, DialogResult?> answer, int seconds = 120)
+        {
+            var texts = new List<string>();
+            var handled = new HashSet<Form>();
+            Exception error = null;
+            var done = new ManualResetEventSlim();
+            s_ui.BeginInvoke(new Action(() =>
+            {
+                try { handler(); }
+                catch (Exception ex) { error = ex; }
+                finally { done.Set(); }
+            }));
+            DateTime deadline = DateTime.Now.AddSeconds(seconds);
+            while (!done.Wait(100))
+            {
+                Assert.True(DateTime.Now < deadline, "timed out; message boxes: " + string.Join(" | ", texts) + "; forms: " +
+                    Invoke(() => string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " '" + f.Text + "' " + f.Visible + " " + f.Modal))));
+                Invoke(() =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (!f.Visible || !f.Modal || handled.Contains(f))
+                        {
+                            continue;
+                        }
+                        // A form shown again (Flicker reuses its dialog) is handled again.
+                        handled.Add(f);
+                        f.VisibleChanged += (s, e) => { if (!((Form)s).Visible) handled.Remove((Form)s); };
+                        var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string;
+                        DialogResult? result = text != null ? DialogResult.OK : answer(f);
+                        if (text != null)
+                        {
+                            texts.Add(text);
+                        }
+                        if (result != null)
+                        {
+                            f.DialogResult = result.Value;
+                        }
+                    }
+                });
+            }
+            if (error != null)
+            {
+                throw new Exception("the handler threw; message boxes: " + string.Join(" | ", texts), error);
+            }
+            return texts;
+        }
+    }
+}
