@@ -19,7 +19,7 @@ runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.
 passed=0; failed=0; skipped=0; status=0
 for dll in tests/*/bin/Debug/*.Tests.dll; do
   [ -f "$dll" ] || continue
-  out=$(xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "$dll" -nologo -noshadow -parallel none 2>&1) || status=1
+  out=$(timeout 1200 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "$dll" -nologo -noshadow -parallel none 2>&1) || status=1
   echo "$out" | grep -E '^\s*\[FAIL\]|Total:' || true
   line=$(echo "$out" | grep -E 'Total: [0-9]+' | tail -1)
   if [ -z "$line" ]; then echo "$out" | tail -20; failed=$((failed + 1)); status=1; continue; fi

@@ -13,6 +13,12 @@ using QUAVIREX.Common;
 using RecordingViewer;
 using Xunit;
 
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
+    internal sealed class ModuleInitializerAttribute : Attribute { }
+}
+
 namespace Viewer.Tests
 {
     /// <summary>
@@ -370,6 +376,20 @@ namespace Viewer.Tests
     internal static class Ui
     {
         private static readonly Control s_ui = Start();
+
+        [DllImport("libdl.so.2")]
+        private static extern IntPtr dlopen(string file, int mode);
+
+        /// <summary>
+        /// Mono opens P/Invoke libraries RTLD_GLOBAL and OpenCvSharp's native library brings its own
+        /// FFmpeg and GTK 3: as the program does, a window and DBAccess come first.
+        /// </summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void LoadOrder()
+        {
+            new Control().Dispose();
+            dlopen(Path.Combine(Path.GetDirectoryName(typeof(Ui).Assembly.Location), "libDBAccess.so"), 0x102);
+        }
 
         private static Control Start()
         {
