@@ -509,7 +509,7 @@ namespace RecordingViewer
                 // none of the current recording.
                 switch (stitchType)
                 {
-                    case StitchingOptions.StitchType.emStitchNumFrames:
+                    case enStitchingType.OneRecording:
                         {
                             var stitchingDlg = new StitchingDlg();
 
@@ -685,7 +685,7 @@ namespace RecordingViewer
         {
             HttpClient httpClient = new HttpClient();
 
-            Stream stream = await httpClient.GetStreamAsync("https://updates.example/Software+Update+Test/latest+version+-+test.txt");
+            Stream stream = await httpClient.GetStreamAsync(Properties.Settings.Default.UpdateServer + "Software+Update+Test/latest+version+-+test.txt");
 
             String line1 = String.Empty, line2 = String.Empty, line3 = String.Empty;
 
