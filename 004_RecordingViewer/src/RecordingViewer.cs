@@ -502,6 +502,7 @@ namespace RecordingViewer
         private void buttonCancel_Click(object sender, EventArgs e)
         {
             _processThread.CancelAsync();
+            this.DialogResult = DialogResult.Cancel;   // Mono ends a modal loop on DialogResult, not on Hide
             this.Hide();
          }
 

@@ -250,6 +250,7 @@ namespace RecordingViewer
             // Cancel and OK share this button; after completion CancelAsync has no effect and only
             // Hide closes the dialog.
             _processThread.CancelAsync();
+            DialogResult = System.Windows.Forms.DialogResult.Cancel;   // Mono ends a modal loop on DialogResult, not on Hide
             Hide();
 		}
 
