@@ -1,0 +1,134 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using ImageAccess;
+using QUAVIREX.Common;
+using Xunit;
+
+namespace Viewer.Tests
+{
+    /// <summary>
+    /// Runs a test body on an STA thread with the Windows Forms synchronization context (as the
+    /// viewer's UI thread), drives modal dialogs from a timer inside their loop, reaches the forms'
+    /// designer controls by name, and writes the small recordings the tests open.
+    /// </summary>
+    internal static class Ui
+    {
+        public static readonly DateTime T0 = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
+
+        private static Control _ui;
+
+        /// <summary>
+        /// One UI thread for all tests (Mono's Windows Forms keeps one), running a message loop;
+        /// each body runs inside it, as a handler of the viewer does.
+        /// </summary>
+        public static void Run(Action body)
+        {
+            if (_ui == null)
+            {
+                var ready = new ManualResetEventSlim();
+                var thread = new Thread(() =>
+                {
+                    _ui = new Control();
+                    _ui.CreateControl();
+                    var unused = _ui.Handle;
+                    ready.Set();
+                    Application.Run();
+                }) { IsBackground = true };
+                thread.SetApartmentState(ApartmentState.STA);
+                thread.Start();
+                ready.Wait();
+            }
+            Exception error = null;
+            var done = new ManualResetEventSlim();
+            _ui.BeginInvoke(new Action(() =>
+            {
+                try { body(); }
+                catch (Exception ex) { error = ex; }
+                finally { done.Set(); }
+            }));
+            Assert.True(done.Wait(TimeSpan.FromMinutes(1)), "UI thread timed out");
+            if (error != null) throw new Exception("UI thread failed", error);
+        }
+
+        /// <summary>
+        /// Once a visible form of type T is open and cond holds for it, act runs on it (from a
+        /// timer, so inside a modal loop).
+        /// </summary>
+        public static void When<T>(Func<T, bool> cond, Action<T> act) where T : Form
+        {
+            var timer = new System.Windows.Forms.Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (form != null && cond(form))
+                {
+                    timer.Stop();
+                    act(form);
+                }
+            };
+            timer.Start();
+        }
+
+        public static TControl Ctl<TControl>(Control form, string name) where TControl : Control
+            => (TControl)form.Controls.Find(name, true).Single();
+
+        public static void Click(Control form, string name) => Ctl<Button>(form, name).PerformClick();
+
+        public static object Field(object obj, string name)
+            => obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(obj);
+
+        public static void SetField(object obj, string name, object value)
+            => obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(obj, value);
+
+        public static object Call(object obj, string name, params object[] args)
+            => obj.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(obj, args);
+
+        public static RecordingProperties Props(ushort w, ushort h, enImageFormat format, double framerate = 50d)
+        {
+            return new RecordingProperties(w, h, 0, 0, framerate, framerate / 2, 0d, 1d, 0d, format, "", "", "", 0, "test", "", "", "1234",
+                25.0, 2.0, enDistanceUnits.INVALID, 0, enLightingType.UNKNOWN, enAcquisitionMode.NORMAL, enAcquisitionType.UNKNOWN,
+                "viewer test", 60d, 0, enFrameOrientation.NONE, enFrameOrientation.NONE, 100d, enAnalogGain.UNKNOWN,
+                enBinning.UNKNOWN, enAcquisitionDevice.UNKNOWN);
+        }
+
+        /// <summary>
+        /// The 12-bit value of pixel p in frame i, as the tests write it: 8-bit recordings keep its
+        /// upper eight bits.
+        /// </summary>
+        public static ushort Value(int p, uint i, int w) => (ushort)((((p % w) * 37 + (p / w) * 101 + (int)i * 64) * 2654435761L >> 7) & 0xFFF);
+
+        /// <summary>
+        /// Writes n frames (20 ms apart at 50 fps, or at the given times in ms) and closes the recording.
+        /// </summary>
+        public static string Write(string dir, string name, ushort w, ushort h, int n, enImageFormat format, double[] timesMs = null, int xOffset = 0)
+        {
+            string path = Path.Combine(dir, name + ".quavirex");
+            var ifa = new ImageFileAccess();
+            Assert.True(ifa.InitializeImageFile(path, Props(w, h, format)));
+            for (uint i = 0; i < n; i++)
+            {
+                DateTime when = T0.AddMilliseconds(timesMs != null ? timesMs[i] : 20 * i);
+                QUAVIREX_Image img;
+                if (format == enImageFormat.SixteenBit)
+                {
+                    var words = new ushort[w * h];
+                    for (int p = 0; p < words.Length; p++) words[p] = Value(p / w * (w + xOffset) + p % w + xOffset, i, w + xOffset);
+                    img = new QUAVIREX_Image(words, i, when);
+                }
+                else
+                {
+                    var bytes = new byte[w * h];
+                    for (int p = 0; p < bytes.Length; p++) bytes[p] = (byte)(Value(p / w * (w + xOffset) + p % w + xOffset, i, w + xOffset) >> 4);
+                    img = new QUAVIREX_Image(bytes, i, when);
+                }
+                Assert.Equal(0, ifa.AddImage(img, false));
+            }
+            ifa.UpdateAndCloseImageFile((uint)n);
+            return path;
+        }
+    }
+}
