@@ -94,14 +94,22 @@ namespace Viewer.Tests
                 new ExportTimes().PerformExport(ifa, rp, path);
                 ifa.CloseImageFile();
             });
-            Assert.Equal(new[] { "0,0,", "1,20,", "2,45,", "3,60," }, File.ReadAllLines(Path.Combine(_dir, "Export", "rec.csv")));
+            string[] rows = File.ReadAllLines(Path.Combine(_dir, "Export", "rec.csv"));
+            double[] expected = { 0, 20, 45, 60 };
+            Assert.Equal(4, rows.Length);
+            for (int i = 0; i < 4; i++)
+            {
+                string[] cells = rows[i].Split(',');
+                Assert.Equal(i.ToString(), cells[0]);
+                Assert.Equal(expected[i], double.Parse(cells[1]), 2);   // the recording keeps microseconds
+            }
         }
 
         [Fact]
         public void ExportVideoIsLosslessAndTestVideoDecodesItBackIdentical()
         {
             const ushort w = 64, h = 48;
-            string path = Ui.Write(_dir, "rec", w, h, 6, enImageFormat.SixteenBit);
+            string path = Ui.Write(_dir, "rec", w, h, 6, enImageFormat.TwelveBit);   // TestVideo writes its recording 12-bit packed
             string result = null;
             Ui.Run(() =>
             {
@@ -273,7 +281,7 @@ namespace Viewer.Tests
         [Fact]
         public void ScanTimesFindsADroppedFrame()
         {
-            string path = Ui.Write(_dir, "rec", 8, 6, 6, enImageFormat.EightBit, new double[] { 0, 20, 40, 80, 100, 120 });
+            string path = Ui.Write(_dir, "rec", 8, 6, 6, enImageFormat.EightBit, new double[] { 0, 10, 20, 40, 50, 60 });
             string text = null;
             Ui.Run(() =>
             {
@@ -291,7 +299,7 @@ namespace Viewer.Tests
                 stForm.ShowDialog();
                 ifa.CloseImageFile();
             });
-            Assert.Contains("Max: 40.000 ms", text);
+            Assert.Contains("Max: 20.000 ms", text);
             Assert.Contains("Frame drops: 1", text);
         }
 

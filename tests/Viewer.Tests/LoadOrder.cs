@@ -22,7 +22,7 @@ namespace Viewer.Tests
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Init()
         {
-            new System.Windows.Forms.Control().Dispose();
+            Ui.Start();         // Windows Forms' first control, on the tests' one UI thread (Mono's sync context posts to the thread of the first)
             dlopen(Path.Combine(Path.GetDirectoryName(typeof(LoadOrder).Assembly.Location), "libDBAccess.so"), 0x102);   // RTLD_NOW | RTLD_GLOBAL
         }
     }

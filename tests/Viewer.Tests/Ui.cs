@@ -25,23 +25,24 @@ namespace Viewer.Tests
         /// One UI thread for all tests (Mono's Windows Forms keeps one), running a message loop;
         /// each body runs inside it, as a handler of the viewer does.
         /// </summary>
+        public static void Start()
+        {
+            var ready = new ManualResetEventSlim();
+            var thread = new Thread(() =>
+            {
+                _ui = new Control();
+                _ui.CreateControl();
+                var unused = _ui.Handle;
+                ready.Set();
+                Application.Run();
+            }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.Wait();
+        }
+
         public static void Run(Action body)
         {
-            if (_ui == null)
-            {
-                var ready = new ManualResetEventSlim();
-                var thread = new Thread(() =>
-                {
-                    _ui = new Control();
-                    _ui.CreateControl();
-                    var unused = _ui.Handle;
-                    ready.Set();
-                    Application.Run();
-                }) { IsBackground = true };
-                thread.SetApartmentState(ApartmentState.STA);
-                thread.Start();
-                ready.Wait();
-            }
             Exception error = null;
             var done = new ManualResetEventSlim();
             _ui.BeginInvoke(new Action(() =>
@@ -118,6 +119,12 @@ namespace Viewer.Tests
                     var words = new ushort[w * h];
                     for (int p = 0; p < words.Length; p++) words[p] = Value(p / w * (w + xOffset) + p % w + xOffset, i, w + xOffset);
                     img = new QUAVIREX_Image(words, i, when);
+                }
+                else if (format == enImageFormat.TwelveBit)
+                {
+                    var words = new ushort[w * h];
+                    for (int p = 0; p < words.Length; p++) words[p] = Value(p, i, w);
+                    img = new QUAVIREX_Image(LorraRex.Convert.ConvertImageData.ConvertWordsSixteenToBytesTwelve(w, h, words), i, when);
                 }
                 else
                 {
