@@ -89,7 +89,9 @@ namespace RecordingViewer
             if (_writeQUAVIREX)
             {
                 string fullPathOut = Path.Combine(_strDirectory, _strDirectory + ".quavirex");
-                bCreatedQUAVIREXFile = _imageFileAccess_Out.InitializeImageFile(fullPathOut, _recProps, false);
+                // The decoded frames are added 12-bit packed, so the header says 12-bit whatever the source.
+                var recPropsOut = new RecordingProperties(_recProps) { ImageFormat = QUAVIREX.Common.enImageFormat.TwelveBit };
+                bCreatedQUAVIREXFile = _imageFileAccess_Out.InitializeImageFile(fullPathOut, recPropsOut, false);
             }
 
             timer.Start();

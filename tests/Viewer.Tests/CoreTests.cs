@@ -109,7 +109,7 @@ namespace Viewer.Tests
         public void ExportVideoIsLosslessAndTestVideoDecodesItBackIdentical()
         {
             const ushort w = 64, h = 48;
-            string path = Ui.Write(_dir, "rec", w, h, 6, enImageFormat.TwelveBit);   // TestVideo writes its recording 12-bit packed
+            string path = Ui.Write(_dir, "rec", w, h, 6, enImageFormat.SixteenBit);
             string result = null;
             Ui.Run(() =>
             {

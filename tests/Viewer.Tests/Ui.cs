@@ -120,12 +120,6 @@ namespace Viewer.Tests
                     for (int p = 0; p < words.Length; p++) words[p] = Value(p / w * (w + xOffset) + p % w + xOffset, i, w + xOffset);
                     img = new QUAVIREX_Image(words, i, when);
                 }
-                else if (format == enImageFormat.TwelveBit)
-                {
-                    var words = new ushort[w * h];
-                    for (int p = 0; p < words.Length; p++) words[p] = Value(p, i, w);
-                    img = new QUAVIREX_Image(LorraRex.Convert.ConvertImageData.ConvertWordsSixteenToBytesTwelve(w, h, words), i, when);
-                }
                 else
                 {
                     var bytes = new byte[w * h];
