@@ -11,11 +11,8 @@ namespace System.Runtime.CompilerServices
 namespace Viewer.Tests
 {
     /// <summary>
-    /// Loads the native libraries in the order the programs do, before any test runs. Mono opens
-    /// every P/Invoke library RTLD_GLOBAL, and OpenCvSharp's native library carries its own FFmpeg
-    /// and links GTK 3: loaded first (as the ROI-finding test can), it takes over DBAccess's FFmpeg
-    /// calls and meets Windows Forms' GTK 2 in one process. The programs open a window and a
-    /// recording before any OpenCV call; so does this.
+    /// Loads the native libraries in the order the viewer does (see tests/SharedControls.Tests/LoadOrder.cs):
+    /// Windows Forms and libDBAccess before any OpenCV call.
     /// </summary>
     internal static class LoadOrder
     {
@@ -25,7 +22,7 @@ namespace Viewer.Tests
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Init()
         {
-            new System.Windows.Forms.Control().Dispose();    // Windows Forms' X11 driver (GTK 2 desktop colours)
+            Ui.Start();         // Windows Forms' first control, on the tests' one UI thread (Mono's sync context posts to the thread of the first)
             dlopen(Path.Combine(Path.GetDirectoryName(typeof(LoadOrder).Assembly.Location), "libDBAccess.so"), 0x102);   // RTLD_NOW | RTLD_GLOBAL
         }
     }
