@@ -1,5 +1,4 @@
 using System.Runtime.InteropServices;
-using System.Text.Json;
 using System.Drawing;
 using Emgu.CV.Structure;
 using ImageAccess;

@@ -1,4 +1,3 @@
-using RecordingViewer.Modal;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -876,7 +876,7 @@ namespace RecordingViewer.ModalRevised
         {
             ModalRecord record = _mdc.ModalRecordList[_recordIdx];
             DaqStream daqStream = record.DaqStream;
-            OpticalTriaxFile triax = record.OpticalTriaxList[_sensorIdx];
+            OpticalTriax triax = record.OpticalTriaxList[_sensorIdx];
 
             int numRecords = _mdc.ModalRecordList.Count();
             int samples = record.DaqStream.Stimulus.Length;
