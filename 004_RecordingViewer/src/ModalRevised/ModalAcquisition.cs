@@ -5,7 +5,7 @@ namespace RecordingViewer.ModalRevised
     /// <summary>
     /// Acquisition either still in progress or finished.
     /// </summary>
-    public enum ModalAcqState { Running, Complete };
+    public enum ModalAcqState { Running, Complete, Active = Running };
 
     /// <summary>
     /// Allows you to change AcquisitionWindow changes

@@ -357,7 +357,7 @@ namespace RecordingViewer.ModalRevised
             this.numExpWindowPercent.Name = "numExpWindowPercent";
             this.numExpWindowPercent.Size = new Size(47, 20);
             this.numExpWindowPercent.TabIndex = 2;
-            this.numExpWindowPercent.TextAlign = HorizontalAlignment.Center;
+            this.numExpWindowPercent.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
             // 
             // plotView1
             // 
@@ -434,7 +434,7 @@ namespace RecordingViewer.ModalRevised
             this.numForceWinPercent.Name = "numForceWinPercent";
             this.numForceWinPercent.Size = new Size(47, 20);
             this.numForceWinPercent.TabIndex = 12;
-            this.numForceWinPercent.TextAlign = HorizontalAlignment.Center;
+            this.numForceWinPercent.TextAlign = System.Windows.Forms.HorizontalAlignment.Center;
             this.numForceWinPercent.Value = new decimal(new int[] { 1, 0, 0, 0 });
             // 
             // ModalWindowDlg
