@@ -168,7 +168,7 @@ namespace RecordingViewer.ModalRevised
         {
             byte[] image = new byte[_frfHeight* _frfWidth];
 
-            _frfMapCalcs.GetFrfAtIndex( _binIndex, _scale, out image );
+            _frfMapCalcs.GetFrfAtIndex( _binIndex, _scale, image );
 
             Image<Gray, byte> image2 = new Image<Gray, byte>( _frfWidth, _frfHeight );
             image2.Bytes = image;

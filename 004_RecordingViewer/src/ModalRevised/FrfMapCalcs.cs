@@ -41,7 +41,7 @@ namespace RecordingViewer.ModalRevised
         /// code still uses it.
         /// </summary>
         [DllImport("ModalCalcLib.dll", EntryPoint = "RenderCube")]
-        private static extern void RenderCube(nint frfMapCalcsPointer, callback cb);
+        private static extern int RenderCube(nint frfMapCalcsPointer, callback cb);
 
         [DllImport("ModalCalcLib.dll", EntryPoint = "CloseCube")]
         private static extern int CloseCube(nint frfMapCalcsPointer);
@@ -92,7 +92,7 @@ namespace RecordingViewer.ModalRevised
         /// frame must be allocated by the caller with the size the native reader writes, which is
         /// width×height from GetCubeDims. The out modifier here does not allocate the array.
         /// </summary>
-        public unsafe void GetFrfAtIndex(int index, float scale, out byte[] frame)
+        public unsafe void GetFrfAtIndex(int index, float scale, byte[] frame)
         {
             // Pins the managed buffer so the native side can write into it without the array being
             // moved.
