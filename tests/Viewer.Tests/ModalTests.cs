@@ -1,0 +1,100 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using LorraRex;
+using QUAVIREX.Shared.Controls;
+using RecordingViewer;
+using Xunit;
+
+namespace Viewer.Tests
+{
+    /// <summary>
+    /// The Modal job (button 27) on the simulated Grasshopper3 (FLYCAP_SIM_USB_CAMERAS) and the
+    /// simulated DT9837A, whose hammer channel strikes every half second. ModalAnalysisDlg is opened
+    /// as RecordingViewer's buttonModal_Click opens it, with %userprofile% in a temporary folder.
+    /// </summary>
+    public class ModalTests : IDisposable
+    {
+        private readonly string _home = Path.Combine(Path.GetTempPath(), "modal_" + Guid.NewGuid().ToString("N"));
+        private readonly string _oldHome = Environment.GetEnvironmentVariable("userprofile");
+
+        public ModalTests()
+        {
+            Directory.CreateDirectory(_home);
+            Environment.SetEnvironmentVariable("userprofile", _home);
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("userprofile", _oldHome);
+            Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", null);
+            try { Directory.Delete(_home, true); } catch (IOException) { }
+        }
+
+        private static bool PumpUntil(Func<bool> done, int seconds)
+        {
+            Stopwatch watch = Stopwatch.StartNew();
+            while (!done() && watch.Elapsed.TotalSeconds < seconds)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(20);
+            }
+            return done();
+        }
+
+        [Fact]
+        public void Modal_AcquiresAHit_ComputesTheRoiDisplacement_AndWritesTheRecordingAndTheModalFile()
+        {
+            Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", "1");
+            // The worker's completion comes back on the window's thread, as under the program's message loop.
+            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+            using (ModalAnalysisDlg dlg = new ModalAnalysisDlg(new QUAVIREX_log("Debug.log", true)))
+            {
+                dlg.Show();
+                Assert.Equal(ModalAnalysisDlg.RunState.Disabled, dlg.runState);    // "Draw ROI to Begin"
+
+                // An ROI drawn on the live view, as the image control reports a finished drawing.
+                ImageControl imageControl = dlg.Controls.Find("panelImageControl", true)[0].Controls.OfType<ImageControl>().Single();
+                Assert.True(PumpUntil(() => imageControl.IsRawImageValid, 10), "live view");
+                Assert.True(imageControl.AnnotationContainer.AddROI(new Roi(new Point(900, 500), new Size(64, 64)), true));
+                imageControl.GetImageZoomPan().UpdateRoiData();
+                Assert.Equal(ModalAnalysisDlg.RunState.Stopped, dlg.runState);
+
+                Button start = (Button)dlg.Controls.Find("btnStart", true)[0];
+                Exception fault = null;
+                Application.ThreadException += (s, e) => fault = e.Exception;
+                start.PerformClick();
+                Assert.True(PumpUntil(() => dlg.Controls.Find("labelCount", true).Length > 0 && dlg.Controls.Find("labelCount", true)[0].Text == "Count: 1", 120), "one hit acquired, run state " + dlg.runState + " " + fault);
+
+                string session = dlg.Controls.Find("tbSessionName", true)[0].Text;
+                string folder = Path.Combine(_home, "Documents", "QUAVIREX", "ModalRecordings", session);
+                Assert.True(File.Exists(Path.Combine(folder, session + "_001.quavirex")));
+                string rmf = Path.Combine(folder, session + "_001.rmf");
+                Assert.True(File.Exists(rmf));
+
+                // The modal file holds the four DAQ channels and the ROI's displacement at the DAQ rate.
+                ModalFileAccess mfa = new ModalFileAccess();
+                mfa.OpenModalFile(rmf);
+                double[] stimulus = mfa.ReadDaqData(0);
+                double[] roi = mfa.ReadRoiData(0);
+                mfa.CloseModalFile();
+                Assert.True(stimulus.Max() > 0.9, "the hammer strike is in the stimulus channel");
+                Assert.Equal(stimulus.Length, roi.Length);
+                dlg.Close();
+            }
+        }
+
+        [Fact]
+        public void Modal_WithoutACamera_ClosesItself()
+        {
+            using (ModalAnalysisDlg dlg = new ModalAnalysisDlg(new QUAVIREX_log("Debug.log", true)))
+            {
+                dlg.Show();
+                Assert.True(PumpUntil(() => !dlg.Visible, 10));
+            }
+        }
+    }
+}
