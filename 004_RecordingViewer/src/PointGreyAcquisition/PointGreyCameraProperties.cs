@@ -7,14 +7,12 @@ namespace QUAVIREX_PointGrey_Acquisition
     /// Settings of one Point Grey camera as the camera accepted them: rate, shutter and gain with
     /// their property limits, the Format7 window and its steps, and the pixel format.
     /// </summary>
-    public class PointGreyCameraProperties
+    public class PointGreyCameraProperties : QUAVIREX_Acquisition.CameraProperties
     {
         private int _camIndex;
         private int _tachIndex;
         private float _framerateRequested;
-        private float _framerateSet;
         private CameraPropertyInfo _framerateInfo;
-        private float _shutter;
         private CameraPropertyInfo _shutterInfo;
         private float _gain;
         private CameraPropertyInfo _gainInfo;
@@ -41,9 +39,9 @@ namespace QUAVIREX_PointGrey_Acquisition
             _camIndex = cameraIndex;
             _tachIndex = tachIndex;
             _framerateRequested = framerate;
-            _framerateSet = framerate;
+            FramerateSet = framerate;
             _framerateInfo = framerateInfo;
-            _shutter = shutter;
+            Shutter = shutter;
             _shutterInfo = shutterInfo;
             _gain = gain;
             _gainInfo = gainInfo;
@@ -62,16 +60,14 @@ namespace QUAVIREX_PointGrey_Acquisition
             _minHeightOverride = minHeightOverride;
         }
 
-        public float Framerate { get { return _framerateSet; } }
+        public float Framerate { get { return FramerateSet; } }
         public float FramerateRequested { get { return _framerateRequested; } set { _framerateRequested = value; } }
-        public float FramerateSet { get { return _framerateSet; } set { _framerateSet = value; } }
         /// <summary>Highest rate the camera allows at the current window.</summary>
         public float FMax { get { return _framerateInfo.absMax; } }
-        public float Shutter { get { return _shutter; } set { _shutter = value; } }
         /// <summary>Longest shutter (ms) the camera allows at the current rate.</summary>
         public float ShutterMax { get { return _shutterInfo.absMax; } }
         /// <summary>Shutter as a percentage of its maximum.</summary>
-        public float ShutterPercentage { get { return _shutterInfo.absMax > 0 ? 100f * _shutter / _shutterInfo.absMax : 0; } }
+        public float ShutterPercentage { get { return _shutterInfo.absMax > 0 ? 100f * Shutter / _shutterInfo.absMax : 0; } }
         public float Gain { get { return _gain; } set { _gain = value; } }
         public ushort Width { get { return _width; } }
         public ushort Height { get { return _height; } }
