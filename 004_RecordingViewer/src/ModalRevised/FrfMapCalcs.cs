@@ -90,7 +90,7 @@ namespace RecordingViewer.ModalRevised
 
         /// <summary>
         /// frame must be allocated by the caller with the size the native reader writes, which is
-        /// width×height from GetCubeDims. The out modifier here does not allocate the array.
+        /// width×height from GetCubeDims.
         /// </summary>
         public unsafe void GetFrfAtIndex(int index, float scale, byte[] frame)
         {
