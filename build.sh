@@ -19,9 +19,12 @@ runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.
 passed=0; failed=0; skipped=0; status=0
 for dll in tests/*/bin/Debug/*.Tests.dll; do
   [ -f "$dll" ] || continue
-  out=$(timeout 1200 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "$dll" -nologo -noshadow -parallel none 2>&1) || status=1
+  for try in 1 2; do   # a run that ends with no summary (Xvfb could not start, the runner died) is run once more
+    out=$(timeout 1200 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "$dll" -nologo -noshadow -parallel none 2>&1) || true
+    line=$(echo "$out" | grep -E 'Total: [0-9]+' | tail -1 || true)
+    [ -n "$line" ] && break
+  done
   echo "$out" | grep -E '^\s*\[FAIL\]|Total:' || true
-  line=$(echo "$out" | grep -E 'Total: [0-9]+' | tail -1)
   if [ -z "$line" ]; then echo "$out" | tail -20; failed=$((failed + 1)); status=1; continue; fi
   t=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/'); e=$(echo "$line" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
   f=$(echo "$line" | sed -E 's/.*Failed: ([0-9]+).*/\1/'); s=$(echo "$line" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')

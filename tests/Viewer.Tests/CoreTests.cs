@@ -47,7 +47,7 @@ namespace Viewer.Tests
             return words;
         }
 
-        [Theory(Skip = "RecordingViewer.2.cs is out of the build until the other helpers' job forms compile (FreqBasedFiltering, MotionMap, Flicker, Stabilization, ShaftCalcs, FabricateDlg, PhaseMapDlg, StereoDisplacement, ModalAnalysisDlg, SpeedFind, IrisHSDialog, AutoAlarmTestUI, AutoSpeedUI, TargetFinderUI)")]
+        [Theory]
         [InlineData(enImageFormat.EightBit)]
         [InlineData(enImageFormat.SixteenBit)]
         public void MainWindowOpensReadsStepsAndPlaysARecording(enImageFormat format)
