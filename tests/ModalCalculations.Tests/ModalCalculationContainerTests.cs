@@ -67,5 +67,20 @@ namespace ModalCalculations.Tests
             Assert.InRange(mode.dampingfactor, 100 * Zeta * 0.75, 100 * Zeta * 1.25);
             Assert.InRange(calc.FRFReconstructed.Max(), mag.Max() * 0.75, mag.Max() * 1.25);
         }
+
+        [Fact]
+        public void ResampledSineKeepsFrequencyAndAmplitude()
+        {
+            // 40 Hz at 1000 Hz for 250 samples (10 whole periods), upsampled 4 times to 4000 Hz.
+            float[] input = Enumerable.Range(0, 250).Select(i => (float)(2 * Math.Sin(2 * Math.PI * 40 * i / 1000.0))).ToArray();
+
+            float[] output = ModalCalculationContainer.ResampleData(4, 1000, 4000, input);
+
+            Assert.Equal(1000, output.Length);
+            for (int i = 0; i < output.Length; i++)
+            {
+                Assert.InRange(output[i], 2 * Math.Sin(2 * Math.PI * 40 * i / 4000.0) - 1e-3, 2 * Math.Sin(2 * Math.PI * 40 * i / 4000.0) + 1e-3);
+            }
+        }
     }
 }
