@@ -42,5 +42,32 @@ namespace MelvaLia.Tests
                 dlg.Close();
             }
         }
+
+        [Fact]
+        public void ProgressDialogShowsProgressAndRestart()
+        {
+            using (var dlg = new IrisHSFirmwareUpdateProgressDlg(null, null))
+            {
+                dlg.Show();
+                Application.DoEvents();
+                var download = (ProgressBar)dlg.Controls.Find("progressBarDownload", true).Single();
+                var install = (ProgressBar)dlg.Controls.Find("progressBarInstalling", true).Single();
+
+                // As 018 reports them: 1 of 3 downloaded rounds up to 34 %, then the finished
+                // install, which means the camera restarts.
+                dlg.DownloadProgress = 34;
+                Assert.Equal(34, download.Value);
+                dlg.InstallProgress = 100;
+                dlg.CameraRestarting();
+                Application.DoEvents();
+                Assert.Equal(100, download.Value);
+                Assert.Equal(100, install.Value);
+                var spinner = Assert.Single(dlg.OwnedForms);
+                Assert.Contains("Waiting for Camera Restart", Texts(spinner));
+
+                dlg.Close();
+                Assert.True(spinner.IsDisposed);
+            }
+        }
     }
 }
