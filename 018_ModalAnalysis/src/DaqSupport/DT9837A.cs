@@ -1,6 +1,5 @@
 using System;
 using System.Windows.Forms;
-using ModalAnalysis.Controls;
 using OpenLayers.Base;
 using LorraRex;
 using System.Linq;

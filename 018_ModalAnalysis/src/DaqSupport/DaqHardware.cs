@@ -1,4 +1,3 @@
-using ModalAnalysis.ModalDataCollector;
 using QUAVIREX.Modal.Structs;
 using LorraRex;
 using System;
