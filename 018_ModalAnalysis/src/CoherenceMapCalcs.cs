@@ -52,9 +52,9 @@ namespace ModalAnalysis
 
         public void GetFrfAtIndex(int index, float scale, out byte[] frame)
         {
-            // frame is null here, so fixed yields a null pointer and ReadFRFMap receives no
-            // buffer; the out value stays null.
-            frame = null;
+            // The native reader writes width*height bytes of the open cube's bin into the frame.
+            GetCubeDims(out int width, out int height, out int numBins);
+            frame = new byte[width * height];
             unsafe
             {
                 fixed (byte* pFrame = frame)

@@ -2,11 +2,12 @@ namespace QUAVIREX.Modal.Structs
 {
     /// <summary>
     /// The acquisition device a project uses. IRIS_MA stands for "no usable DAQ device": the
-    /// camera alone acquires.
+    /// camera alone acquires; DaqInitDlg calls the same state NONE.
     /// </summary>
     public enum DaqHW
     {
         IRIS_MA = 0,
+        NONE = IRIS_MA,
         NI923X_3X,
         QUAVIREX_2108
     }
