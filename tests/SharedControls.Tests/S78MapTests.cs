@@ -85,18 +85,19 @@ namespace SharedControls.Tests
             return bytes;
         }
 
-        /// <summary>The square as the segmented object of a prediction mask.</summary>
+        /// <summary>The square and a margin (the alarm map is 16 times coarser) as the segmented object of a prediction mask.</summary>
         private static SegmentedObject SquareObject()
         {
+            var box = Rectangle.Inflate(Square, 8, 8);
             var mask = new Bitmap(W, H, PixelFormat.Format8bppIndexed);
             var data = mask.LockBits(new Rectangle(0, 0, W, H), ImageLockMode.WriteOnly, mask.PixelFormat);
             var bytes = new byte[data.Stride * H];
-            for (int y = Square.Top; y < Square.Bottom; y++)
-                for (int x = Square.Left; x < Square.Right; x++)
+            for (int y = box.Top; y < box.Bottom; y++)
+                for (int x = box.Left; x < box.Right; x++)
                     bytes[y * data.Stride + x] = 255;
             System.Runtime.InteropServices.Marshal.Copy(bytes, 0, data.Scan0, bytes.Length);
             mask.UnlockBits(data);
-            var prediction = new SegmentationResult("motor", 0, 1f, Square, mask);
+            var prediction = new SegmentationResult("motor", 0, 1f, box, mask);
             return new SegmentedObject(0, "motor", 0f, Color.Blue, true, new List<SegmentationResult> { prediction }, new List<PointF>(), new List<PointF>())
             { AssetType = enAssetType.Motor, AssetSpeed = 600 };
         }
@@ -124,17 +125,19 @@ namespace SharedControls.Tests
             MotionMapCalculator.Release();
         }
 
-        [Fact(Skip = "blocked: AlarmEvaluationManager.CalculateBasis builds an AutoAssetAlarm, whose constructor loads 009's embedded MaskRCNN model, which is not in the tree")]
+        [Fact]
         public void AlarmLimitFromTheEditorFiresAboveTheObjectsMotionOnlyWhenPassed()
         {
+            Viewer.Tests.SegmentationModel.Install();
             string path = WriteRecording("alarm");
             var ifa = Open(path, out RecordingProperties rp);
-            var prefs = new MotionMapPrefs(_log, enMotMapSpecType.Peak, enMotMapSpecType.Peak, enAmplitudeUnits.Displacement, enAlarmEvalParamType.WaveformPeak);
-            Color Evaluate(double limit)
+            var prefs = new MotionMapPrefs(_log, enMotMapSpecType.Peak, enMotMapSpecType.Peak, enAmplitudeUnits.Displacement, enAlarmEvalParamType.WaveformPeak)
+            { ActiveArea = AlarmEvaluationManager.ALL_OBJECTS };
+            Color Evaluate(double alert, double fault)
             {
                 var source = SquareObject();
-                source.AlarmLimits_WfrmDisp = new SegmentedObjectAlarmLimits(limit, limit * 2);
-                source.AlarmLimits_WfrmVel = new SegmentedObjectAlarmLimits(limit, limit * 2);
+                source.AlarmLimits_WfrmDisp = new SegmentedObjectAlarmLimits(alert, fault);
+                source.AlarmLimits_WfrmVel = new SegmentedObjectAlarmLimits(alert, fault);
                 var target = SquareObject();
                 var editor = new AlarmLimitEditor(_settings);
                 editor.SetContext(source);
@@ -151,9 +154,11 @@ namespace SharedControls.Tests
                 return c;
             }
 
-            Color passed = Evaluate(1e-9);   // far below the square's motion
-            Color quiet = Evaluate(1e3);     // far above it
-            Assert.NotEqual(quiet, passed);
+            // the square's peak motion on the alarm map is about 54
+            Color fault = Evaluate(5, 10), alert = Evaluate(30, 100), quiet = Evaluate(100, 200);
+            Assert.True(fault.A > 0 && fault.R > 100 && fault.G < 50, fault.ToString());                    // red
+            Assert.True(alert.A > 0 && alert.R > 100 && alert.G > 100 && alert.B < 50, alert.ToString());   // yellow
+            Assert.True(quiet.A > 0 && quiet.G > 100 && quiet.R < 50, quiet.ToString());                    // green
         }
 
         [Fact]
