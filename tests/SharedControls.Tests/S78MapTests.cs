@@ -252,16 +252,29 @@ namespace SharedControls.Tests
         [Fact]
         public void FrequencyFilterKeepsTheChosenBand()
         {
-            var rp = Props();                       // 100 fps; 200 samples: 0.5 Hz per line
-            var filters = new List<FilterDefinition> { new FilterDefinition(enFilterType.LowPass, 0f, 20f) };
-            Assert.True(FilterUtility.CalculateLinesToInclude(rp, filters, 200, out bool[] lines));
-            Assert.True(lines[20]);                 // 10 Hz kept by a 20 Hz low pass
-            Assert.False(lines[60]);                // 30 Hz removed
+            // frames 0..59 (60 samples at 100 fps): the edge's 10 Hz motion and its 30 Hz harmonic on whole lines
+            string path = WriteRecording("filt"), filtered = Path.Combine(_dir, "filtered.quavirex");
+            var ifa = Open(path, out RecordingProperties rp);
+            double[] Edge(ImageFileAccess f, RecordingProperties p) =>
+                Enumerable.Range(0, 60).Select(i => (double)ReadFrame(f, p, (uint)i)[20 * W + Square.Left]).ToArray();
+            double Amp(double[] x, double hz) => 2.0 / x.Length * Math.Abs(x.Select((v, i) => v * new System.Numerics.Complex(
+                Math.Cos(2 * Math.PI * hz * i / 100), -Math.Sin(2 * Math.PI * hz * i / 100))).Aggregate((u, v) => u + v).Magnitude);
+            double[] before = Edge(ifa, rp);
 
-            filters = new List<FilterDefinition> { new FilterDefinition(enFilterType.HighPass, 20f, 0f) };
-            Assert.True(FilterUtility.CalculateLinesToInclude(rp, filters, 200, out lines));
-            Assert.False(lines[20]);
-            Assert.True(lines[60]);
+            var band = new List<FilterDefinition> { new FilterDefinition(enFilterType.BandPass, 5f, 15f) };
+            using (var dlg = new FilterCalculations(_log))
+            {
+                Assert.Equal(DialogResult.No, dlg.PerformFiltering(rp, ifa, filtered,          // a band above Nyquist leaves nothing
+                    new List<FilterDefinition> { new FilterDefinition(enFilterType.HighPass, 60f, 0f) }, false, null, true, 0, 59));
+                Assert.Equal(DialogResult.OK, dlg.PerformFiltering(rp, ifa, filtered, band, false, null, true, 0, 59));
+            }
+            var fIfa = Open(filtered, out RecordingProperties frp);
+            Assert.Equal(60u, frp.TotalNumImages);
+            double[] after = Edge(fIfa, frp);
+            fIfa.CloseImageFile();
+
+            Assert.InRange(Amp(after, 10), 0.9 * Amp(before, 10), 1.1 * Amp(before, 10));    // in band: kept
+            Assert.True(Amp(before, 30) > 10 && Amp(after, 30) < 2, $"30 Hz: {Amp(before, 30)} -> {Amp(after, 30)}");  // out of band: removed
         }
 
         [Fact]
