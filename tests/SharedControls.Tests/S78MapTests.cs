@@ -9,6 +9,7 @@ using Hierarchy;
 using ImageAccess;
 using LorraRex;
 using QUAVIREX.AutoAssetAlarm;
+using QUAVIREX.Calculations;
 using QUAVIREX.Common;
 using QUAVIREX.Common.ComplexTriggers;
 using QUAVIREX.Segmentation;
@@ -217,35 +218,58 @@ namespace SharedControls.Tests
         {
             string path = WriteRecording("exp");
             var ifa = Open(path, out RecordingProperties rp);
-            string gifFile = Path.Combine(_dir, "exp.gif"), mp4File = Path.Combine(_dir, "exp.mp4");
-            var gif = new GifExport(_log);
-            var mp4 = new MP4_Storage();
-            Assert.Equal(0, gif.InitializeExport(gifFile, 25, 8, enExportVideoBitrate.High, enExportVideoSize.Vga360, 1.0));
-            Assert.Equal(0, mp4.InitializeExport(mp4File, 640, 360, 25, 1500000, false));
-            for (uint i = 0; i < 8; i++)
+            _settings.VideoDirectory = _dir;
+            foreach (var ext in new[] { enExportExtension.Mp4, enExportExtension.GIF })
             {
-                // the recording's frame, grey to BGRA, in the top-left corner of the export frame
-                byte[] grey = ReadFrame(ifa, rp, i), bgra = new byte[640 * 360 * 4];
-                for (int y = 0; y < H; y++)
-                    for (int x = 0; x < W; x++)
-                        for (int c = 0; c < 3; c++)
-                            bgra[(y * 640 + x) * 4 + c] = grey[y * W + x];
-                Assert.Equal(0, gif.AddFrame(bgra));
-                Assert.Equal(0, mp4.AddFrame(bgra));
-            }
-            gif.FinalizeExport();
-            mp4.FinalizeExport();
+                // as 018's Analysis_Video opens it: amplified against each frame itself, 25 fps, frames 0..8
+                var ev = new ExportVideo(_log, null, new ImageControl(_log, null, null, "test").AnnotationContainer, _settings);
+                uint speed = 25;
+                ev.InitExport(null, ifa, rp, new ProcessMeanOcv(_log, ifa), null, 0, N - 1, 5.0, 0, null, ref speed, "",
+                    0, 8, new Rectangle(0, 0, W, H), false, new Size(W, H), null, null);
+                ev.ExportRegion = new Rectangle(0, 0, W, H);
+                ev.SetActiveROIs(new List<Roi>());
+                ev.BuildAuxBitmaps(enExportVideoSize.Vga360);
+                ev.PerformExport(Path.Combine(_dir, "exp.mp4"), enExportType.Video, enOrientation.Portrait, false, null, enPlotType.Wave,
+                    enPlotLayout.Single, enOrientation.Portrait, false, false, false, enExportVideoSize.Vga360, enExportVideoBitrate.High,
+                    false, false, false, ext, new List<Roi>());
+                Assert.Equal(DialogResult.OK, ev.DialogResult);
+                ev.GetVideoTargets(out Rectangle tgt, out Rectangle unused);
 
-            Assert.True(new FileInfo(mp4File).Length > 0);
-            using (var img = Image.FromFile(gifFile))
-            {
-                var dim = new FrameDimension(img.FrameDimensionsList[0]);
-                Assert.Equal(8, img.GetFrameCount(dim));
-                img.SelectActiveFrame(dim, 3);
-                var bmp = new Bitmap(img);
-                byte[] expected = Frame(3);
-                foreach (var p in new[] { new Point(2, 2), new Point(Square.Left + 8, Square.Top + 8) })
-                    Assert.InRange((int)bmp.GetPixel(p.X, p.Y).R, expected[p.Y * W + p.X] - 12, expected[p.Y * W + p.X] + 12);
+                // the exported frames decoded back (MP4 through 017's MP4_Import, GIF through System.Drawing)
+                var frames = new List<Func<int, int, int>>();
+                if (ext == enExportExtension.Mp4)
+                {
+                    var mp4 = new MP4_Import();
+                    Assert.Equal(0, mp4.InitializeImport(ev.GetExportFile(), out int w, out int h, out long hns, out long dur, out bool seek));
+                    Assert.Equal(640, w);
+                    while (true)
+                    {
+                        int[] bgra = new int[w * h];
+                        if (mp4.ReadFrame(out long ts, ref bgra) != 0) break;
+                        frames.Add((x, y) => (bgra[y * w + x] >> 16) & 0xFF);
+                    }
+                    mp4.ReleaseVideoInput();
+                }
+                else
+                    using (var gif = Image.FromFile(ev.GetExportFile()))
+                    {
+                        var dim = new FrameDimension(gif.FrameDimensionsList[0]);
+                        for (int i = 0; i < gif.GetFrameCount(dim); i++)
+                        {
+                            gif.SelectActiveFrame(dim, i);
+                            var bmp = new Bitmap(gif);
+                            frames.Add((x, y) => bmp.GetPixel(x, y).R);
+                        }
+                    }
+                Assert.Equal(8, frames.Count);
+                for (int i = 0; i < 8; i++)
+                {
+                    byte[] expected = Frame(i);
+                    // the still background, the square and its moving edge, at their places in the scaled video
+                    foreach (var p in new[] { new Point(4, 4), new Point(Square.Left + 8, Square.Top + 8), new Point(Square.Left, Square.Top + 8) })
+                        Assert.InRange(frames[i](tgt.X + (2 * p.X + 1) * tgt.Width / (2 * W), tgt.Y + (2 * p.Y + 1) * tgt.Height / (2 * H)),
+                            expected[p.Y * W + p.X] - 24, expected[p.Y * W + p.X] + 24);
+                }
             }
         }
 
