@@ -163,26 +163,51 @@ namespace SharedControls.Tests
         }
 
         [Fact]
-        public void LogicRulesNestAndCollapseAsTheLibraryBuildsThem()
+        public void LogicBlockTakesItsRulesFromItsInputs()
         {
             var sensor = new ExternalSensor("probe", "", 1, Guid.NewGuid(), new Asset("pump", "", 1, Guid.NewGuid(), 0, 1), 0, "sn", "mf", enSensorType.External);
-            var meas = new LogicMeasurement(sensor, new Measurement(Guid.NewGuid(), "Vel", QUAVIREX.Common.enCalculationType.Spectrum, 5, 500, "mm/s"));
+            sensor.TriggerMeasurements.Add(new Measurement(Guid.NewGuid(), "Vel", QUAVIREX.Common.enCalculationType.Spectrum, 5, 500, "mm/s"));
             var lc = new LogicContainer();
-            lc.AddToExistingBlock(lc.ContainerLogicBlock, meas, enSimpleTriggerMathOperator.GreaterThan, 1);
-            LogicBlock first = lc.ContainerLogicBlock;
-            lc.OutermostAdd(meas, enSimpleTriggerMathOperator.LessThan, 9);
+            lc.AddToExistingBlock(lc.ContainerLogicBlock, new LogicMeasurement(sensor, sensor.TriggerMeasurements[0]), enSimpleTriggerMathOperator.GreaterThan, 1);
+            var deleted = new List<ILogicEntity>();
+            using (var form = new Form { Size = new Size(1000, 400) })
+            {
+                var blc = new LogicControlLibrary.BooleanLogicContainer(le => 7.5f, (s, t) => { }, (s, t) => { }, (e, t) => deleted.Add(e)) { Dock = DockStyle.Fill };
+                blc.SetSensors(new List<SensorBase> { sensor });
+                form.Controls.Add(blc);
+                form.Show();
+                blc.LoadLogic(lc, enLogicContainerType.Singular);
 
-            // And[ And[a > 1], b < 9 ]
-            var root = lc.ContainerLogicBlock.GetListEntities();
-            Assert.Same(first, root[0]);
-            Assert.Equal(9, ((LogicElement)root[1]).TriggerValue);
-            Assert.Equal(enComplexTriggerLogicOperator.And, lc.ContainerLogicBlock.LogicOperator);
+                // Add Rule: the first sensor's first measurement > 10, beside the first rule
+                All(blc).OfType<Button>().First(b => b.Text == "Add Rule").PerformClick();
+                List<ILogicEntity> rules = lc.ContainerLogicBlock.GetListEntities();
+                Assert.Equal(2, rules.Count);
+                var added = (LogicElement)rules[1];
+                Assert.Equal(enSimpleTriggerMathOperator.GreaterThan, added.MathOperator);
+                Assert.Equal(10, added.TriggerValue);
 
-            // removing the first group leaves b < 9 as the root's only rule
-            lc.RemoveLogicBlock(first);
-            Assert.Single(lc.ContainerLogicBlock.GetListEntities());
-            Assert.Equal(enSimpleTriggerMathOperator.LessThan, ((LogicElement)lc.ContainerLogicBlock.GetListEntities()[0]).MathOperator);
+                // the AND/OR switch: on combines the rules with OR, off with AND
+                var toggle = All(blc).OfType<DevExpress.XtraEditors.ToggleSwitch>().First();
+                toggle.EditValue = true;
+                Assert.Equal(enComplexTriggerLogicOperator.Or, lc.ContainerLogicBlock.LogicOperator);
+                toggle.EditValue = false;
+                Assert.Equal(enComplexTriggerLogicOperator.And, lc.ContainerLogicBlock.LogicOperator);
+
+                // the second row's operator and its acquired value become the rule's
+                Control row = All(blc).OfType<LogicControlLibrary.BooleanLogicRow>().Last();
+                All(row).OfType<ComboBox>().Single(c => c.Name == "comboBoxOperator").SelectedIndex = (int)enSimpleTriggerMathOperator.LessThan;
+                All(row).OfType<Button>().Single(b => b.Text == "Acquire Data").PerformClick();
+                Assert.Equal(enSimpleTriggerMathOperator.LessThan, added.MathOperator);
+                Assert.Equal(7.5, added.TriggerValue, 3);
+
+                // Delete on the first row removes its rule and tells the host
+                All(blc).OfType<LogicControlLibrary.BooleanLogicRow>().First().Controls.OfType<Button>().Single(b => b.Text == "Delete").PerformClick();
+                Assert.Same(added, Assert.Single(lc.ContainerLogicBlock.GetListEntities()));
+                Assert.IsType<LogicElement>(Assert.Single(deleted));
+            }
         }
+
+        private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
 
         [Fact]
         public void RotateAndTrimWriteNewRecordingsTurnedAndCut()

@@ -338,8 +338,9 @@ namespace LogicControlLibrary
         private void BooleanLogicBlock_Resize(object sender, EventArgs e)
         {
             // LayoutControls changes the height of nested blocks, which raises Resize again. This
-            // flag stops that from recursing.
-            if (this._processing)
+            // flag stops that from recursing. Mono scales the control inside InitializeComponent, before
+            // the constructor has made the buttons and child list: nothing to lay out yet.
+            if (this._processing || this.listDynamicControls == null)
             {
                 return;
             }
