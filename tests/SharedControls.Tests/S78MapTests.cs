@@ -9,6 +9,7 @@ using Hierarchy;
 using ImageAccess;
 using LorraRex;
 using QUAVIREX.AutoAssetAlarm;
+using QUAVIREX.Calculations;
 using QUAVIREX.Common;
 using QUAVIREX.Common.ComplexTriggers;
 using QUAVIREX.Segmentation;
@@ -85,18 +86,19 @@ namespace SharedControls.Tests
             return bytes;
         }
 
-        /// <summary>The square as the segmented object of a prediction mask.</summary>
+        /// <summary>The square and a margin (the alarm map is 16 times coarser) as the segmented object of a prediction mask.</summary>
         private static SegmentedObject SquareObject()
         {
+            var box = Rectangle.Inflate(Square, 8, 8);
             var mask = new Bitmap(W, H, PixelFormat.Format8bppIndexed);
             var data = mask.LockBits(new Rectangle(0, 0, W, H), ImageLockMode.WriteOnly, mask.PixelFormat);
             var bytes = new byte[data.Stride * H];
-            for (int y = Square.Top; y < Square.Bottom; y++)
-                for (int x = Square.Left; x < Square.Right; x++)
+            for (int y = box.Top; y < box.Bottom; y++)
+                for (int x = box.Left; x < box.Right; x++)
                     bytes[y * data.Stride + x] = 255;
             System.Runtime.InteropServices.Marshal.Copy(bytes, 0, data.Scan0, bytes.Length);
             mask.UnlockBits(data);
-            var prediction = new SegmentationResult("motor", 0, 1f, Square, mask);
+            var prediction = new SegmentationResult("motor", 0, 1f, box, mask);
             return new SegmentedObject(0, "motor", 0f, Color.Blue, true, new List<SegmentationResult> { prediction }, new List<PointF>(), new List<PointF>())
             { AssetType = enAssetType.Motor, AssetSpeed = 600 };
         }
@@ -124,17 +126,19 @@ namespace SharedControls.Tests
             MotionMapCalculator.Release();
         }
 
-        [Fact(Skip = "blocked: AlarmEvaluationManager.CalculateBasis builds an AutoAssetAlarm, whose constructor loads 009's embedded MaskRCNN model, which is not in the tree")]
+        [Fact]
         public void AlarmLimitFromTheEditorFiresAboveTheObjectsMotionOnlyWhenPassed()
         {
+            Viewer.Tests.SegmentationModel.Install();
             string path = WriteRecording("alarm");
             var ifa = Open(path, out RecordingProperties rp);
-            var prefs = new MotionMapPrefs(_log, enMotMapSpecType.Peak, enMotMapSpecType.Peak, enAmplitudeUnits.Displacement, enAlarmEvalParamType.WaveformPeak);
-            Color Evaluate(double limit)
+            var prefs = new MotionMapPrefs(_log, enMotMapSpecType.Peak, enMotMapSpecType.Peak, enAmplitudeUnits.Displacement, enAlarmEvalParamType.WaveformPeak)
+            { ActiveArea = AlarmEvaluationManager.ALL_OBJECTS };
+            Color Evaluate(double alert, double fault)
             {
                 var source = SquareObject();
-                source.AlarmLimits_WfrmDisp = new SegmentedObjectAlarmLimits(limit, limit * 2);
-                source.AlarmLimits_WfrmVel = new SegmentedObjectAlarmLimits(limit, limit * 2);
+                source.AlarmLimits_WfrmDisp = new SegmentedObjectAlarmLimits(alert, fault);
+                source.AlarmLimits_WfrmVel = new SegmentedObjectAlarmLimits(alert, fault);
                 var target = SquareObject();
                 var editor = new AlarmLimitEditor(_settings);
                 editor.SetContext(source);
@@ -151,32 +155,59 @@ namespace SharedControls.Tests
                 return c;
             }
 
-            Color passed = Evaluate(1e-9);   // far below the square's motion
-            Color quiet = Evaluate(1e3);     // far above it
-            Assert.NotEqual(quiet, passed);
+            // the square's peak motion on the alarm map is about 54
+            Color fault = Evaluate(5, 10), alert = Evaluate(30, 100), quiet = Evaluate(100, 200);
+            Assert.True(fault.A > 0 && fault.R > 100 && fault.G < 50, fault.ToString());                    // red
+            Assert.True(alert.A > 0 && alert.R > 100 && alert.G > 100 && alert.B < 50, alert.ToString());   // yellow
+            Assert.True(quiet.A > 0 && quiet.G > 100 && quiet.R < 50, quiet.ToString());                    // green
         }
 
         [Fact]
-        public void LogicRulesNestAndCollapseAsTheLibraryBuildsThem()
+        public void LogicBlockTakesItsRulesFromItsInputs()
         {
             var sensor = new ExternalSensor("probe", "", 1, Guid.NewGuid(), new Asset("pump", "", 1, Guid.NewGuid(), 0, 1), 0, "sn", "mf", enSensorType.External);
-            var meas = new LogicMeasurement(sensor, new Measurement(Guid.NewGuid(), "Vel", QUAVIREX.Common.enCalculationType.Spectrum, 5, 500, "mm/s"));
+            sensor.TriggerMeasurements.Add(new Measurement(Guid.NewGuid(), "Vel", QUAVIREX.Common.enCalculationType.Spectrum, 5, 500, "mm/s"));
             var lc = new LogicContainer();
-            lc.AddToExistingBlock(lc.ContainerLogicBlock, meas, enSimpleTriggerMathOperator.GreaterThan, 1);
-            LogicBlock first = lc.ContainerLogicBlock;
-            lc.OutermostAdd(meas, enSimpleTriggerMathOperator.LessThan, 9);
+            lc.AddToExistingBlock(lc.ContainerLogicBlock, new LogicMeasurement(sensor, sensor.TriggerMeasurements[0]), enSimpleTriggerMathOperator.GreaterThan, 1);
+            var deleted = new List<ILogicEntity>();
+            using (var form = new Form { Size = new Size(1000, 400) })
+            {
+                var blc = new LogicControlLibrary.BooleanLogicContainer(le => 7.5f, (s, t) => { }, (s, t) => { }, (e, t) => deleted.Add(e)) { Dock = DockStyle.Fill };
+                blc.SetSensors(new List<SensorBase> { sensor });
+                form.Controls.Add(blc);
+                form.Show();
+                blc.LoadLogic(lc, enLogicContainerType.Singular);
 
-            // And[ And[a > 1], b < 9 ]
-            var root = lc.ContainerLogicBlock.GetListEntities();
-            Assert.Same(first, root[0]);
-            Assert.Equal(9, ((LogicElement)root[1]).TriggerValue);
-            Assert.Equal(enComplexTriggerLogicOperator.And, lc.ContainerLogicBlock.LogicOperator);
+                // Add Rule: the first sensor's first measurement > 10, beside the first rule
+                All(blc).OfType<Button>().First(b => b.Text == "Add Rule").PerformClick();
+                List<ILogicEntity> rules = lc.ContainerLogicBlock.GetListEntities();
+                Assert.Equal(2, rules.Count);
+                var added = (LogicElement)rules[1];
+                Assert.Equal(enSimpleTriggerMathOperator.GreaterThan, added.MathOperator);
+                Assert.Equal(10, added.TriggerValue);
 
-            // removing the first group leaves b < 9 as the root's only rule
-            lc.RemoveLogicBlock(first);
-            Assert.Single(lc.ContainerLogicBlock.GetListEntities());
-            Assert.Equal(enSimpleTriggerMathOperator.LessThan, ((LogicElement)lc.ContainerLogicBlock.GetListEntities()[0]).MathOperator);
+                // the AND/OR switch: on combines the rules with OR, off with AND
+                var toggle = All(blc).OfType<DevExpress.XtraEditors.ToggleSwitch>().First();
+                toggle.EditValue = true;
+                Assert.Equal(enComplexTriggerLogicOperator.Or, lc.ContainerLogicBlock.LogicOperator);
+                toggle.EditValue = false;
+                Assert.Equal(enComplexTriggerLogicOperator.And, lc.ContainerLogicBlock.LogicOperator);
+
+                // the second row's operator and its acquired value become the rule's
+                Control row = All(blc).OfType<LogicControlLibrary.BooleanLogicRow>().Last();
+                All(row).OfType<ComboBox>().Single(c => c.Name == "comboBoxOperator").SelectedIndex = (int)enSimpleTriggerMathOperator.LessThan;
+                All(row).OfType<Button>().Single(b => b.Text == "Acquire Data").PerformClick();
+                Assert.Equal(enSimpleTriggerMathOperator.LessThan, added.MathOperator);
+                Assert.Equal(7.5, added.TriggerValue, 3);
+
+                // Delete on the first row removes its rule and tells the host
+                All(blc).OfType<LogicControlLibrary.BooleanLogicRow>().First().Controls.OfType<Button>().Single(b => b.Text == "Delete").PerformClick();
+                Assert.Same(added, Assert.Single(lc.ContainerLogicBlock.GetListEntities()));
+                Assert.IsType<LogicElement>(Assert.Single(deleted));
+            }
         }
+
+        private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
 
         [Fact]
         public void RotateAndTrimWriteNewRecordingsTurnedAndCut()
@@ -212,51 +243,87 @@ namespace SharedControls.Tests
         {
             string path = WriteRecording("exp");
             var ifa = Open(path, out RecordingProperties rp);
-            string gifFile = Path.Combine(_dir, "exp.gif"), mp4File = Path.Combine(_dir, "exp.mp4");
-            var gif = new GifExport(_log);
-            var mp4 = new MP4_Storage();
-            Assert.Equal(0, gif.InitializeExport(gifFile, 25, 8, enExportVideoBitrate.High, enExportVideoSize.Vga360, 1.0));
-            Assert.Equal(0, mp4.InitializeExport(mp4File, 640, 360, 25, 1500000, false));
-            for (uint i = 0; i < 8; i++)
+            _settings.VideoDirectory = _dir;
+            foreach (var ext in new[] { enExportExtension.Mp4, enExportExtension.GIF })
             {
-                // the recording's frame, grey to BGRA, in the top-left corner of the export frame
-                byte[] grey = ReadFrame(ifa, rp, i), bgra = new byte[640 * 360 * 4];
-                for (int y = 0; y < H; y++)
-                    for (int x = 0; x < W; x++)
-                        for (int c = 0; c < 3; c++)
-                            bgra[(y * 640 + x) * 4 + c] = grey[y * W + x];
-                Assert.Equal(0, gif.AddFrame(bgra));
-                Assert.Equal(0, mp4.AddFrame(bgra));
-            }
-            gif.FinalizeExport();
-            mp4.FinalizeExport();
+                // as 018's Analysis_Video opens it: amplified against each frame itself, 25 fps, frames 0..8
+                var ev = new ExportVideo(_log, null, new ImageControl(_log, null, null, "test").AnnotationContainer, _settings);
+                uint speed = 25;
+                ev.InitExport(null, ifa, rp, new ProcessMeanOcv(_log, ifa), null, 0, N - 1, 5.0, 0, null, ref speed, "",
+                    0, 8, new Rectangle(0, 0, W, H), false, new Size(W, H), null, null);
+                ev.ExportRegion = new Rectangle(0, 0, W, H);
+                ev.SetActiveROIs(new List<Roi>());
+                ev.BuildAuxBitmaps(enExportVideoSize.Vga360);
+                ev.PerformExport(Path.Combine(_dir, "exp.mp4"), enExportType.Video, enOrientation.Portrait, false, null, enPlotType.Wave,
+                    enPlotLayout.Single, enOrientation.Portrait, false, false, false, enExportVideoSize.Vga360, enExportVideoBitrate.High,
+                    false, false, false, ext, new List<Roi>());
+                Assert.Equal(DialogResult.OK, ev.DialogResult);
+                ev.GetVideoTargets(out Rectangle tgt, out Rectangle unused);
 
-            Assert.True(new FileInfo(mp4File).Length > 0);
-            using (var img = Image.FromFile(gifFile))
-            {
-                var dim = new FrameDimension(img.FrameDimensionsList[0]);
-                Assert.Equal(8, img.GetFrameCount(dim));
-                img.SelectActiveFrame(dim, 3);
-                var bmp = new Bitmap(img);
-                byte[] expected = Frame(3);
-                foreach (var p in new[] { new Point(2, 2), new Point(Square.Left + 8, Square.Top + 8) })
-                    Assert.InRange((int)bmp.GetPixel(p.X, p.Y).R, expected[p.Y * W + p.X] - 12, expected[p.Y * W + p.X] + 12);
+                // the exported frames decoded back (MP4 through 017's MP4_Import, GIF through System.Drawing)
+                var frames = new List<Func<int, int, int>>();
+                if (ext == enExportExtension.Mp4)
+                {
+                    var mp4 = new MP4_Import();
+                    Assert.Equal(0, mp4.InitializeImport(ev.GetExportFile(), out int w, out int h, out long hns, out long dur, out bool seek));
+                    Assert.Equal(640, w);
+                    while (true)
+                    {
+                        int[] bgra = new int[w * h];
+                        if (mp4.ReadFrame(out long ts, ref bgra) != 0) break;
+                        frames.Add((x, y) => (bgra[y * w + x] >> 16) & 0xFF);
+                    }
+                    mp4.ReleaseVideoInput();
+                }
+                else
+                    using (var gif = Image.FromFile(ev.GetExportFile()))
+                    {
+                        var dim = new FrameDimension(gif.FrameDimensionsList[0]);
+                        for (int i = 0; i < gif.GetFrameCount(dim); i++)
+                        {
+                            gif.SelectActiveFrame(dim, i);
+                            var bmp = new Bitmap(gif);
+                            frames.Add((x, y) => bmp.GetPixel(x, y).R);
+                        }
+                    }
+                Assert.Equal(8, frames.Count);
+                for (int i = 0; i < 8; i++)
+                {
+                    byte[] expected = Frame(i);
+                    // the still background, the square and its moving edge, at their places in the scaled video
+                    foreach (var p in new[] { new Point(4, 4), new Point(Square.Left + 8, Square.Top + 8), new Point(Square.Left, Square.Top + 8) })
+                        Assert.InRange(frames[i](tgt.X + (2 * p.X + 1) * tgt.Width / (2 * W), tgt.Y + (2 * p.Y + 1) * tgt.Height / (2 * H)),
+                            expected[p.Y * W + p.X] - 24, expected[p.Y * W + p.X] + 24);
+                }
             }
         }
 
         [Fact]
         public void FrequencyFilterKeepsTheChosenBand()
         {
-            var rp = Props();                       // 100 fps; 200 samples: 0.5 Hz per line
-            var filters = new List<FilterDefinition> { new FilterDefinition(enFilterType.LowPass, 0f, 20f) };
-            Assert.True(FilterUtility.CalculateLinesToInclude(rp, filters, 200, out bool[] lines));
-            Assert.True(lines[20]);                 // 10 Hz kept by a 20 Hz low pass
-            Assert.False(lines[60]);                // 30 Hz removed
+            // frames 0..59 (60 samples at 100 fps): the edge's 10 Hz motion and its 30 Hz harmonic on whole lines
+            string path = WriteRecording("filt"), filtered = Path.Combine(_dir, "filtered.quavirex");
+            var ifa = Open(path, out RecordingProperties rp);
+            double[] Edge(ImageFileAccess f, RecordingProperties p) =>
+                Enumerable.Range(0, 60).Select(i => (double)ReadFrame(f, p, (uint)i)[20 * W + Square.Left]).ToArray();
+            double Amp(double[] x, double hz) => 2.0 / x.Length * Math.Abs(x.Select((v, i) => v * new System.Numerics.Complex(
+                Math.Cos(2 * Math.PI * hz * i / 100), -Math.Sin(2 * Math.PI * hz * i / 100))).Aggregate((u, v) => u + v).Magnitude);
+            double[] before = Edge(ifa, rp);
 
-            filters = new List<FilterDefinition> { new FilterDefinition(enFilterType.HighPass, 20f, 0f) };
-            Assert.True(FilterUtility.CalculateLinesToInclude(rp, filters, 200, out lines));
-            Assert.False(lines[20]);
-            Assert.True(lines[60]);
+            var band = new List<FilterDefinition> { new FilterDefinition(enFilterType.BandPass, 5f, 15f) };
+            using (var dlg = new FilterCalculations(_log))
+            {
+                Assert.Equal(DialogResult.No, dlg.PerformFiltering(rp, ifa, filtered,          // a band above Nyquist leaves nothing
+                    new List<FilterDefinition> { new FilterDefinition(enFilterType.HighPass, 60f, 0f) }, false, null, true, 0, 59));
+                Assert.Equal(DialogResult.OK, dlg.PerformFiltering(rp, ifa, filtered, band, false, null, true, 0, 59));
+            }
+            var fIfa = Open(filtered, out RecordingProperties frp);
+            Assert.Equal(60u, frp.TotalNumImages);
+            double[] after = Edge(fIfa, frp);
+            fIfa.CloseImageFile();
+
+            Assert.InRange(Amp(after, 10), 0.9 * Amp(before, 10), 1.1 * Amp(before, 10));    // in band: kept
+            Assert.True(Amp(before, 30) > 10 && Amp(after, 30) < 2, $"30 Hz: {Amp(before, 30)} -> {Amp(after, 30)}");  // out of band: removed
         }
 
         [Fact]
