@@ -12,9 +12,9 @@ namespace QUAVIREX.Common
         MP4,
         [EnumMember]
         GIF,
-        // names that callers use: an alias shares its member's value, the others have their own
+        // names that callers use share the value of the member they name
         [EnumMember]
-        KeepMp4 = 2,
+        KeepMp4 = MP4,
         [EnumMember]
         Mp4 = MP4,
     }
