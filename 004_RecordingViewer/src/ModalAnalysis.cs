@@ -183,7 +183,7 @@ namespace RecordingViewer
 
             _modalPlotDlg = new ModalPlotDlgOld();
             double[] visibleImageNeeded = new double[18000];
-            Array.Clear(visibleImageNeeded);
+            Array.Clear(visibleImageNeeded, 0, visibleImageNeeded.Length);
             visibleImageNeeded[1]  = 0.5;
             visibleImageNeeded[2]  = 1;
             visibleImageNeeded[3]  = 0.5;
@@ -614,7 +614,7 @@ namespace RecordingViewer
                   QUAVIREX.Common.enImageFormat.RAW12, camInfo.driverName, camInfo.firmwareBuildTime, camInfo.firmwareVersion,
                   camInfo.iidcVersion, camInfo.modelName, camInfo.sensorInfo,
                   camInfo.sensorResolution, camInfo.serialNumber.ToString(), _focalLength, _distance, _distanceUnits,
-                  _imageControl.AnnotationContainer.DefaultDistanceStateByte, QUAVIREX.Common.enLightingType.White, QUAVIREX.Common.enAcquisitionMode.Video,
+                  _imageControl.AnnotationContainer.DefaultDistanceCalculatedByte, QUAVIREX.Common.enLightingType.White, QUAVIREX.Common.enAcquisitionMode.Video,
                   QUAVIREX.Common.enAcquisitionType.NonSegmented, string.Empty, 60, 0, _frameOrientation,
                   QUAVIREX.Common.enFrameOrientation.Original, 0,
                   QUAVIREX.Common.enAnalogGain.MinusZeroPointOneDb, QUAVIREX.Common.enBinning.One, QUAVIREX.Common.enAcquisitionDevice.LowSpeed
@@ -865,12 +865,12 @@ namespace RecordingViewer
 
             // 12-bit raw data is converted to 8 bits, because Image<Gray, Byte> holds one byte per
             // pixel of width × height.
-            _tmpImage.Bytes = _cameraProps.BitsPerPixel == 8 ? _lwImage[0]._bytes : LorraRex.Convert.ConvertImageData.ConvertBytesTwelveToBytesEight(_cameraProps.Width, _cameraProps.Height, _lwImage[0]._bytes);
+            _tmpImage.Bytes = _cameraProps.ImageFormat == enImageFormat.Raw_8 ? _lwImage[0]._bytes : LorraRex.Convert.ConvertImageData.ConvertBytesTwelveToBytesEight(_cameraProps.Width, _cameraProps.Height, _lwImage[0]._bytes);
             _fullImageLeft = _tmpImage.ToBitmap();
 
             if (numImgs > 1)
             {
-                _tmpImage.Bytes = _cameraProps.BitsPerPixel == 8 ? _lwImage[1]._bytes : LorraRex.Convert.ConvertImageData.ConvertBytesTwelveToBytesEight(_cameraProps.Width, _cameraProps.Height, _lwImage[1]._bytes);
+                _tmpImage.Bytes = _cameraProps.ImageFormat == enImageFormat.Raw_8 ? _lwImage[1]._bytes : LorraRex.Convert.ConvertImageData.ConvertBytesTwelveToBytesEight(_cameraProps.Width, _cameraProps.Height, _lwImage[1]._bytes);
                 _fullImageRight = _tmpImage.ToBitmap();
             }
             else
@@ -1233,14 +1233,14 @@ namespace RecordingViewer
                 // Resampling from the frame rate to the DAQ rate gives the displacement the same
                 // sample spacing as the analog channels. Example: 396 frames at 120 Hz become
                 // about 19800 samples at 6000 Hz.
-                _displacementResampled = Array.ConvertAll(ResampleData(fs, fsDaq, cordsX), x => (double)x);
+                _displacementResampled = Array.ConvertAll(ModalRevised.ModalCalcDisplacement.ResampleData(fs, fsDaq, cordsX), x => (double)x);
                 // The sign is inverted so that displacement follows the analog sign convention.
                 // Both X and Y are treated the same way.
                 _displacementResampled = ScaleArray(_displacementResampled, -1);
                 dispListX.Add(_displacementResampled);
 
                 float[] cordsY = Array.ConvertAll(_amplitudeY, x => (float)x);
-                _displacementResampled = Array.ConvertAll(ResampleData(fs, fsDaq, cordsY), x => (double)x);
+                _displacementResampled = Array.ConvertAll(ModalRevised.ModalCalcDisplacement.ResampleData(fs, fsDaq, cordsY), x => (double)x);
                 _displacementResampled = ScaleArray(_displacementResampled, -1);
                 dispListY.Add(_displacementResampled);
 
@@ -1324,7 +1324,7 @@ namespace RecordingViewer
         private void StopOutput()
         {
             for (int i = aoutSS.BufferQueue.QueuedCount; i > 0; --i)
-                aoutSS.BufferQueue.DequeueBuffer();
+                aoutSS.BufferQueue.FreeAllQueuedBuffers();
 
             if (aoutSS.IsRunning )
                 aoutSS.Stop();
@@ -1334,7 +1334,7 @@ namespace RecordingViewer
         private void StopInput()
         {
             for (int i = ainSS.BufferQueue.QueuedCount; i > 0; --i)
-                ainSS.BufferQueue.DequeueBuffer();
+                ainSS.BufferQueue.FreeAllQueuedBuffers();
 
             if (ainSS.IsRunning)
                 ainSS.Stop();
@@ -1409,7 +1409,7 @@ namespace RecordingViewer
         {
             if (InvokeRequired)
             {
-                Invoke(new PreTriggerBufferDoneHandler(HandlePretriggerBufferDone), new object[] { sender, bufferDoneData });
+                Invoke(new BufferDoneHandler(HandlePretriggerBufferDone), new object[] { sender, bufferDoneData });
                 return;
             }
 
@@ -1454,11 +1454,11 @@ namespace RecordingViewer
                     double[] channel0 = oldBuffer.GetDataAsVolts(ainSS.ChannelList[(int)ChannelId.AI0]);
                     double[] channel1 = oldBuffer.GetDataAsVolts(ainSS.ChannelList[(int)ChannelId.AI1]);
                     double[] channel2 = oldBuffer.GetDataAsVolts(ainSS.ChannelList[(int)ChannelId.AI2]);
-                    uint[] tach = oldBuffer.GetDataAsRawUInt32(ainSS.ChannelList[(int)ChannelId.AI3]);
+                    uint[] tach = Array.ConvertAll(oldBuffer.GetDataAsVolts(ainSS.ChannelList[(int)ChannelId.AI3]), v => (uint)v);
                     // The tach and frame-sync channels are read as raw 32-bit values, not volts. A
                     // value with the top bit set means no edge in that sample, as used by
                     // CountTachs.
-                    uint[] frameSync = oldBuffer.GetDataAsRawUInt32(ainSS.ChannelList[(int)ChannelId.AI3 + 1]);
+                    uint[] frameSync = Array.ConvertAll(oldBuffer.GetDataAsVolts(ainSS.ChannelList[(int)ChannelId.AI3 + 1]), v => (uint)v);
 
 
                     circBufferCh0.Add(channel0);
@@ -1562,14 +1562,16 @@ namespace RecordingViewer
                     aoutSS.Config();
                 }
                
-                ((AnalogSubsystem)(aoutSS)).SynchronousBufferDone = true;
-                ((AnalogSubsystem)(ainSS)).SynchronousBufferDone = true;
-                aoutSS.Start();
-                ainSS.Start();
+                aoutSS.SynchronousBufferDone = true;
+                ainSS.SynchronousBufferDone = true;
+                (simstartSS = masterDevice.SimultaneousStart).AddSubsystem(aoutSS);
+                simstartSS.AddSubsystem(ainSS);
+                simstartSS.PreStart();
+                simstartSS.Start();
 
                 _isActive = true;
 
-                Console.WriteLine("State = {0}", ainSS.State);
+                Console.WriteLine("State = {0}", ainSS.IsRunning);
 
                 SetButtonState(RunState.Armed);
         }
@@ -1942,7 +1944,7 @@ namespace RecordingViewer
                 supportedChannelInfo.SensorGain = modalDaq.ChannelProps[index].Sensitivity;
                 supportedChannelInfo.SensorOffset = modalDaq.ChannelProps[index].Offset;
                 ChannelListEntry channelListEntry = new ChannelListEntry(supportedChannelInfo);
-                channelListEntry.Gain = (modalDaq.ChannelProps[index].GainSetting == GainSetting.One) ? 1 : 10;
+                channelListEntry.Gain = (modalDaq.ChannelProps[index].GainSetting == GainSetting.Gain1) ? 1 : 10;
                 ainSS.ChannelList.Add(channelListEntry);
             }
             
@@ -1964,10 +1966,10 @@ namespace RecordingViewer
             // The output clock runs at _divider (100) times the frame-sync rate, so every sync
             // period is drawn with about 100 samples. The requested rate is capped so that 100
             // times it still fits under the device clock maximum.
-            if (desiredFreq * _divider > aoutSS.Clock.MaxFrequency)
+            if (desiredFreq * _divider > _maxSampleRate)
             {
                 // We need to give some headroom for the final phased frequency controlled by device.
-                desiredFreq = aoutSS.Clock.MaxFrequency / _divider;
+                desiredFreq = _maxSampleRate / _divider;
             }
             aoutSS.Clock.Frequency = desiredFreq*_divider;
             // SetWaveFreq also sets _samplesPerChannel, which sizes outputBuffer on the next
@@ -2003,9 +2005,9 @@ namespace RecordingViewer
             // Both subsystems run continuous double-buffered. Input buffers keep coming only while
             // HandleBufferDone requeues them, and output keeps going only while
             // HandleOutBufferDone requeues its buffer.
-            ainSS.SynchronizationMode = SynchronizationModes.RealTime;
-            ainSS.DataFlow = DataFlow.ContinuousDoubleBuffered;
-            aoutSS.DataFlow = DataFlow.ContinuousDoubleBuffered;
+            ainSS.SynchronizationMode = SynchronizationModes.None;
+            ainSS.DataFlow = DataFlow.Continuous;
+            aoutSS.DataFlow = DataFlow.Continuous;
 
             // Set our Pretrigger source for frame sync.
             ainSS.Trigger.TriggerType = modalDaq.TachProps.StartTrigger.Type;
@@ -2019,10 +2021,10 @@ namespace RecordingViewer
             ainSS.ReferenceTrigger.Level = (double) modalDaq.TachProps.RefTrigger.Level;         
             ainSS.ReferenceTrigger.PostTriggerScanCount = modalDaq.TachProps.PostTriggerSamples;
             ainSS.ReferenceTrigger.TriggerType = modalDaq.TachProps.RefTrigger.Type; 
-            aoutSS.Trigger.PreTriggerSource = TriggerType.SwStart;
+            aoutSS.Trigger.PreTriggerSource = TriggerType.Software;
 
-            ((AnalogSubsystem)ainSS).SynchronousBufferDone = false;
-            ((AnalogSubsystem)aoutSS).SynchronousBufferDone = false;
+            ainSS.SynchronousBufferDone = false;
+            aoutSS.SynchronousBufferDone = false;
             try
             {
                 ainSS.Config();   // verify our settings are valid for the device
@@ -2055,7 +2057,7 @@ namespace RecordingViewer
                 // Values are compared as text, so only the strings "AC" and "1" select AC coupling
                 // and gain 1. Anything else gives DC and gain 10.
                 modalDaq.ChannelProps[i].CouplingType = ((dataGridView1.Rows[i].Cells[(int)GridCol.Coupling].Value.ToString() == "AC") ? CouplingType.AC : CouplingType.DC);
-                modalDaq.ChannelProps[i].GainSetting = ((dataGridView1.Rows[i].Cells[(int)GridCol.Gain].Value.ToString() == "1") ? GainSetting.One : GainSetting.Ten);
+                modalDaq.ChannelProps[i].GainSetting = ((dataGridView1.Rows[i].Cells[(int)GridCol.Gain].Value.ToString() == "1") ? GainSetting.Gain1 : GainSetting.Gain10);
                 modalDaq.ChannelProps[i].Enable = Convert.ToBoolean(dataGridView1.Rows[i].Cells[(int)GridCol.Enable].Value);
                 modalDaq.ChannelProps[i].Iepe = Convert.ToBoolean(dataGridView1.Rows[i].Cells[(int)GridCol.IEPE].Value);
             }
@@ -2063,9 +2065,9 @@ namespace RecordingViewer
             // Other controls
             modalDaq.BufferSize = (int)numSamplesPerBuffer.Value;
             modalDaq.SampleRate = (double)numSampleRate.Value;
-            modalDaq.TachProps.StartTrigger.Type =  TriggerType.SwStart;
+            modalDaq.TachProps.StartTrigger.Type =  TriggerType.Software;
 
-            modalDaq.TachProps.RefTrigger.Type = ReferenceTriggerType.Falling;
+            modalDaq.TachProps.RefTrigger.Type = ReferenceTriggerType.ThresholdNeg;
             modalDaq.TachProps.RefTrigger.Level = (double)numTriggerLvl.Value;
             modalDaq.TachProps.RefTrigger.Chan = 0;
             modalDaq.TachProps.PostTriggerSamples = GetSamples();

@@ -6,7 +6,7 @@ namespace RecordingViewer.ModalRevised
         /// Resamples a waveform recorded at inRate to outRate through the native resampler. The
         /// result holds input.Length * outRate / inRate samples (the rates are taken as whole Hz).
         /// </summary>
-        private unsafe float[] ResampleData(float inRate, float outRate, float[] input)
+        internal static unsafe float[] ResampleData(float inRate, float outRate, float[] input)
         {
             float[] output = new float[(int)((long)input.Length * (int)outRate / (int)inRate)];
 
