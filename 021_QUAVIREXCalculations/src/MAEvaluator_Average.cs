@@ -148,6 +148,10 @@ namespace QUAVIREX.Calculations
                         ConvertImageData.ConvertBytesEightToWordsSixteen((UInt16)_width, (UInt16)_height,
                             frameBytes, _frm_16.DataPointer);
                     }
+                    else if (_imageFormat == enImageFormat.SixteenBit)
+                    {
+                        System.Runtime.InteropServices.Marshal.Copy(frameBytes, 0, _frm_16.DataPointer, frameBytes.Length);
+                    }
                     _frm_16.ConvertTo(_frm_32, DepthType.Cv32S);
                     CvInvoke.Add(_sum_32, _frm_32, _sum_32, null, DepthType.Cv32S);
                 }
@@ -169,7 +173,7 @@ namespace QUAVIREX.Calculations
                     fixed (ushort* pt = frameBytes)
                     {
                         IntPtr ptr = (IntPtr)pt;
-                        im = new Image<Gray, UInt16>(_width, _height, _width, ptr);
+                        im = new Image<Gray, UInt16>(_width, _height, _width * 2, ptr);
                     }
                 }
 
