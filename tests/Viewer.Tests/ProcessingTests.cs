@@ -218,22 +218,43 @@ namespace Viewer.Tests
             Assert.NotNull(Ui.Field<PictureBox>(dlg, "pictureBoxResult").Image);
         }
 
-        [Fact]
-        public void AverageMAWritesTheMeanFrameAsReference()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void AverageMAWritesTheMeanFrameAsReference(bool sixteen)
         {
             string path = Write();
+            if (sixteen)
+            {
+                // The same frames as a 16-bit recording.
+                var src = Open(path, out var rp12);
+                var ifa16 = new ImageFileAccess();
+                Assert.True(ifa16.InitializeImageFile(path = Path.Combine(_dir, "rec16.quavirex"), new RecordingProperties(Props(W, H)) { ImageFormat = enImageFormat.SixteenBit }));
+                for (uint i = 0; i < N; i++)
+                {
+                    src.ReadImage(i, rp12, out DateTime t, out ushort[] words, false);
+                    Assert.Equal(0, ifa16.AddImage(new QUAVIREX_Image(words, i, t), false));
+                }
+                ifa16.UpdateAndCloseImageFile(N);
+                src.CloseImageFile();
+            }
             var ifaIn = Open(path, out var rp);
+            string frameShown = null;
             Ui.Run(() =>
             {
                 var dlg = new AverageMADlg(rp, ifaIn, _logger);
                 dlg.Shown += (s, e) =>
                 {
                     Ui.Field<Button>(dlg, "buttonCalc").PerformClick();
+                    // Next amplifies frame 1 against the mean.
+                    Ui.Field<Button>(dlg, "buttonNext").PerformClick();
+                    frameShown = Ui.Field<Label>(dlg, "labelFrameNum").Text;
                     dlg.Close();
                 };
                 dlg.ShowDialog();
             }, f => null);
             ifaIn.CloseImageFile();
+            Assert.Equal("1", frameShown);
             // The reference is the mean over the 64 frames: frame 0 minus its swing (0 at frame 0).
             var ifa = Open(path, out var rp2);
             var reference = ifa.GetReferenceFrame(rp2, out uint start, out uint stop);
