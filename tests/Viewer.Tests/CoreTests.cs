@@ -75,8 +75,7 @@ namespace Viewer.Tests
                 Assert.Equal("1", Ui.Ctl<TextBox>(form, "textBoxImageToRead").Text);
 
                 Ui.Click(form, "buttonPlay");
-                var until = DateTime.Now.AddSeconds(10);
-                while (Ui.Ctl<TextBox>(form, "textBoxImageToRead").Text != "5" && DateTime.Now < until) Application.DoEvents();
+                Ui.PumpUntil(() => Ui.Ctl<TextBox>(form, "textBoxImageToRead").Text == "5", 10);
                 Assert.Equal("5", Ui.Ctl<TextBox>(form, "textBoxImageToRead").Text);
                 bmp = (Bitmap)Ui.Ctl<PictureBox>(form, "pictureBoxImage").Image;
                 Assert.Equal(Ui.Value(2 * w + 3, 4, w) >> 4, bmp.GetPixel(3, 2).R);
@@ -266,8 +265,8 @@ namespace Viewer.Tests
                 var multiple = new StitchMultiple();
                 multiple.Show();
                 // The two browse buttons: what they do once their file dialog returns a recording
-                Assert.Equal(0, ((ImageFileAccess)Ui.Field(multiple, "_imageFileAccess_1")).OpenImageFile(left, out RecordingProperties rp1));
-                Assert.Equal(0, ((ImageFileAccess)Ui.Field(multiple, "_imageFileAccess_2")).OpenImageFile(right, out RecordingProperties rp2));
+                Assert.Equal(0, Ui.Field<ImageFileAccess>(multiple, "_imageFileAccess_1").OpenImageFile(left, out RecordingProperties rp1));
+                Assert.Equal(0, Ui.Field<ImageFileAccess>(multiple, "_imageFileAccess_2").OpenImageFile(right, out RecordingProperties rp2));
                 Ui.SetField(multiple, "_recProps_1", rp1);
                 Ui.SetField(multiple, "_recProps_2", rp2);
                 Ui.Click(multiple, "buttonProcess");
@@ -349,8 +348,7 @@ namespace Viewer.Tests
                     dlg.Show();
                     Assert.Equal(UpdateServer.UpdateServer.Version, Ui.Ctl<Label>(dlg, "labelLatestVersion").Text);
                     Ui.Click(dlg, "buttonDownload");
-                    var until = DateTime.Now.AddSeconds(20);
-                    while (Ui.Ctl<Label>(dlg, "labelDownloadedFile").Text != downloaded && DateTime.Now < until) Application.DoEvents();
+                    Ui.PumpUntil(() => Ui.Ctl<Label>(dlg, "labelDownloadedFile").Text == downloaded, 20);
                     Assert.Equal(downloaded, Ui.Ctl<Label>(dlg, "labelDownloadedFile").Text);
                     dlg.Close();
                 });

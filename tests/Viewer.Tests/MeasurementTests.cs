@@ -25,32 +25,17 @@ namespace Viewer.Tests
     {
         private const ushort W = 96, H = 72;
         private const int N = 16;
-        private static readonly DateTime T0 = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "vm_" + Guid.NewGuid().ToString("N"));
         private readonly QUAVIREX_log _logger;
-        private readonly List<string> _messages = new List<string>();
-        private readonly Timer _boxCloser = new Timer { Interval = 200 };
 
         public MeasurementTests()
         {
             Directory.CreateDirectory(_dir);
             _logger = new QUAVIREX_log(Path.Combine(_dir, "test.log"), false);
-            // A message box the code shows is noted and closed, so a failing job fails the test
-            // instead of waiting for a click.
-            _boxCloser.Tick += (s, e) =>
-            {
-                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name.Contains("MessageBox")).ToList())
-                {
-                    _messages.Add(f.Text + ": " + string.Join(" ", f.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic).Where(fi => fi.FieldType == typeof(string)).Select(fi => fi.GetValue(f))));
-                    f.Close();
-                }
-            };
-            _boxCloser.Start();
         }
 
         public void Dispose()
         {
-            _boxCloser.Dispose();
             try { Directory.Delete(_dir, true); } catch (IOException) { }
         }
 
@@ -71,14 +56,6 @@ namespace Viewer.Tests
             return b;
         }
 
-        private static RecordingProperties Props()
-        {
-            return new RecordingProperties(W, H, 0, 0, 100d, 50d, 0d, 1d, 0d, enImageFormat.EightBit, "", "", "", 0, "test", "", "", "1234",
-                25.0, 2.0, enDistanceUnits.INVALID, 0, enLightingType.UNKNOWN, enAcquisitionMode.NORMAL, enAcquisitionType.UNKNOWN,
-                "desc", 60d, 0, enFrameOrientation.NONE, enFrameOrientation.NONE, 100d, enAnalogGain.UNKNOWN,
-                enBinning.UNKNOWN, enAcquisitionDevice.UNKNOWN);
-        }
-
         /// <summary>Writes the recording and opens it as the viewer's OpenFile does.</summary>
         /// <summary>A shaft's lower edge: bright above row 36 + Offset(i), dark below.</summary>
         private static byte[] ShaftFrame(int i)
@@ -94,9 +71,9 @@ namespace Viewer.Tests
         {
             string path = Path.Combine(_dir, name + ".quavirex");
             var writer = new ImageFileAccess();
-            Assert.True(writer.InitializeImageFile(path, Props()));
+            Assert.True(writer.InitializeImageFile(path, Ui.Props(W, H, enImageFormat.EightBit, 100d)));
             for (uint i = 0; i < N; i++)
-                Assert.Equal(0, writer.AddImage(new QUAVIREX_Image(frame != null ? frame((int)i) : Frame((int)i, dx), i, T0.AddMilliseconds(10 * i)), false));
+                Assert.Equal(0, writer.AddImage(new QUAVIREX_Image(frame != null ? frame((int)i) : Frame((int)i, dx), i, Ui.T0.AddMilliseconds(10 * i)), false));
             writer.UpdateAndCloseImageFile(N);
 
             var ifa = new ImageFileAccess(_logger);
@@ -106,23 +83,11 @@ namespace Viewer.Tests
         #endregion
 
         #region form access
-        private static T Get<T>(object o, string field)
-        {
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo fi = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                if (fi != null) return (T)fi.GetValue(o);
-            }
-            throw new MissingFieldException(o.GetType().Name, field);
-        }
-
-        private static void Click(Form f, string button) => Get<Button>(f, button).PerformClick();
-
         /// <summary>Draws an ROI on the form's image control: calls its ROI handler as a mouse drag does.</summary>
         private static void DrawRoi(Form f, Rectangle r, string control = "imageControl")
         {
-            var ic = Get<ImageControl>(f, control);
-            var handler = Get<ROIDefinedDelegate>(ic, "_roiDefined");
+            var ic = Ui.Field<ImageControl>(f, control);
+            var handler = Ui.Field<ROIDefinedDelegate>(ic, "_roiDefined");
             handler(new List<Roi> { new Roi(r.Location, r.Size) });
         }
 
@@ -132,14 +97,14 @@ namespace Viewer.Tests
             var t = new Timer { Interval = 100 };
             t.Tick += (s, e) =>
             {
-                var form = Get<Form>(dialog, "form");
+                var form = Ui.Field<Form>(dialog, "form");
                 if (form == null || !form.Visible) return;
                 t.Stop();
-                Get<ComboBox>(dialog, "fileNameComboBox").Text = path;
-                Get<Button>(dialog, "openSaveButton").PerformClick();
+                Ui.Field<ComboBox>(dialog, "fileNameComboBox").Text = path;
+                Ui.Field<Button>(dialog, "openSaveButton").PerformClick();
             };
             t.Start();
-            Click(f, button);
+            Ui.Click(f, button);
             t.Dispose();
         }
 
@@ -154,17 +119,20 @@ namespace Viewer.Tests
         public void DisplacementFollowsThePatchInTheRoi()
         {
             var (path, ifa, rp) = Open("disp");
-            using (var dlg = new Displacement(_logger, ifa, rp, path))
+            Ui.Run(() =>
             {
-                Shown(dlg);
-                Get<ComboBox>(dlg, "comboDisplayUnits").SelectedIndex = 1;     // pixels
-                DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
-                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
-                var x = Get<ChartControl>(dlg, "chartDisplacementX").Series[0].Points;
-                Assert.True(x.Count >= N - 1, "points: " + x.Count);
-                double span = x.Cast<SeriesPoint>().Max(p => p.Values[0]) - x.Cast<SeriesPoint>().Min(p => p.Values[0]);
-                Assert.True(span > 4 && span < 8, "peak to peak " + span);
-            }
+                using (var dlg = new Displacement(_logger, ifa, rp, path))
+                {
+                    Shown(dlg);
+                    Ui.Field<ComboBox>(dlg, "comboDisplayUnits").SelectedIndex = 1;     // pixels
+                    DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
+                    Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
+                    var x = Ui.Field<ChartControl>(dlg, "chartDisplacementX").Series[0].Points;
+                    Assert.True(x.Count >= N - 1, "points: " + x.Count);
+                    double span = x.Cast<SeriesPoint>().Max(p => p.Values[0]) - x.Cast<SeriesPoint>().Min(p => p.Values[0]);
+                    Assert.True(span > 4 && span < 8, "peak to peak " + span);
+                }
+            });
             ifa.CloseImageFile();
         }
 
@@ -175,19 +143,22 @@ namespace Viewer.Tests
             var (right, ifaR, _) = Open("right", dx: 4);
             ifaL.CloseImageFile();
             ifaR.CloseImageFile();
-            using (var dlg = new StereoDisplacement(_logger))
+            Ui.Run(() =>
             {
-                Shown(dlg);
-                PickFile(dlg, "buttonLeftFile", Get<OpenFileDialog>(dlg, "_ofd"), left);
-                PickFile(dlg, "buttonRightFile", Get<OpenFileDialog>(dlg, "_ofd"), right);
-                Assert.Equal("right.quavirex", Get<TextBox>(dlg, "textBoxRightFile").Text);
-                DrawRoi(dlg, new Rectangle(30, 16, 36, 38), "_imageControlLeft");
-                DrawRoi(dlg, new Rectangle(34, 16, 36, 38), "_imageControlRight");
-                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
-                var x = Get<ChartControl>(dlg, "chartDispXLeft").Series[0].Points;
-                Assert.True(x.Count >= N - 1, "points: " + x.Count);
-                Assert.True(Get<ChartControl>(dlg, "chartDispXRight").Series[0].Points.Count >= N - 1);
-            }
+                using (var dlg = new StereoDisplacement(_logger))
+                {
+                    Shown(dlg);
+                    PickFile(dlg, "buttonLeftFile", Ui.Field<OpenFileDialog>(dlg, "_ofd"), left);
+                    PickFile(dlg, "buttonRightFile", Ui.Field<OpenFileDialog>(dlg, "_ofd"), right);
+                    Assert.Equal("right.quavirex", Ui.Field<TextBox>(dlg, "textBoxRightFile").Text);
+                    DrawRoi(dlg, new Rectangle(30, 16, 36, 38), "_imageControlLeft");
+                    DrawRoi(dlg, new Rectangle(34, 16, 36, 38), "_imageControlRight");
+                    Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
+                    var x = Ui.Field<ChartControl>(dlg, "chartDispXLeft").Series[0].Points;
+                    Assert.True(x.Count >= N - 1, "points: " + x.Count);
+                    Assert.True(Ui.Field<ChartControl>(dlg, "chartDispXRight").Series[0].Points.Count >= N - 1);
+                }
+            });
         }
 
         /// <summary>A 16-bit grey uncompressed TIFF, the layout of SpeedFind's frame files.</summary>
@@ -247,15 +218,18 @@ namespace Viewer.Tests
         {
             SegmentationModel.Install();
             var (path, ifa, rp) = Open("autospeed");
-            using (var dlg = new AutoSpeedUI(_logger, new AppSettingsShared()))
+            Ui.Run(() =>
             {
-                dlg.SetProperties(path, ifa, rp);
-                Shown(dlg);
-                Click(dlg, "buttonFindObjects");
-                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
-                ListViewItem item = Assert.Single(Get<ListView>(dlg, "listViewObjects").Items.Cast<ListViewItem>());
-                Assert.Contains("pump", item.Text);
-            }
+                using (var dlg = new AutoSpeedUI(_logger, new AppSettingsShared()))
+                {
+                    dlg.SetProperties(path, ifa, rp);
+                    Shown(dlg);
+                    Ui.Click(dlg, "buttonFindObjects");
+                    Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
+                    ListViewItem item = Assert.Single(Ui.Field<ListView>(dlg, "listViewObjects").Items.Cast<ListViewItem>());
+                    Assert.Contains("pump", item.Text);
+                }
+            });
             ifa.CloseImageFile();
         }
 
@@ -264,15 +238,18 @@ namespace Viewer.Tests
         {
             SegmentationModel.Install();
             var (path, ifa, rp) = Open("autoalarm");
-            using (var dlg = new AutoAlarmTestUI(_logger, new AppSettingsShared()))
+            Ui.Run(() =>
             {
-                dlg.SetProperties(path, ifa, rp);
-                Shown(dlg);
-                Click(dlg, "buttonFindObjects");
-                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
-                ListViewItem item = Assert.Single(Get<ListView>(dlg, "listViewObjects").Items.Cast<ListViewItem>());
-                Assert.Contains("pump", item.Text);
-            }
+                using (var dlg = new AutoAlarmTestUI(_logger, new AppSettingsShared()))
+                {
+                    dlg.SetProperties(path, ifa, rp);
+                    Shown(dlg);
+                    Ui.Click(dlg, "buttonFindObjects");
+                    Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
+                    ListViewItem item = Assert.Single(Ui.Field<ListView>(dlg, "listViewObjects").Items.Cast<ListViewItem>());
+                    Assert.Contains("pump", item.Text);
+                }
+            });
             ifa.CloseImageFile();
         }
 
@@ -296,53 +273,54 @@ namespace Viewer.Tests
             Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_PORT", discovery.ToString());
             Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_LOCAL_PORT", FreePort(System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp).ToString());
             Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_TARGET_IP", System.Net.IPAddress.Loopback.ToString());
-            using (var server = new IxveToCameraServer.CameraServer(new IxveToCameraServer.CameraSettings { GrpcPort = grpc, DiscoveryPort = discovery }))
-            using (var dlg = new IrisHSDialog())
+            Ui.Run(() =>
             {
-                server.Start();
-                Shown(dlg);
-
-                // In the "Select Camera" list: the first camera found, then Connect.
-                var t = new Timer { Interval = 100 };
-                t.Tick += (s, e) =>
+                using (var server = new IxveToCameraServer.CameraServer(new IxveToCameraServer.CameraSettings { GrpcPort = grpc, DiscoveryPort = discovery }))
+                using (var dlg = new IrisHSDialog())
                 {
-                    Form select = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Select Camera");
-                    ListBox list = select?.Controls.OfType<ListBox>().First();
-                    if (list == null || list.Items.Count == 0) return;
-                    t.Stop();
-                    list.SelectedIndex = 0;
-                    select.Controls.OfType<Button>().First(b => b.Text == "Connect").PerformClick();
-                };
-                t.Start();
-                Click(dlg, "findCamerasButton");
-                t.Dispose();
+                    server.Start();
+                    Shown(dlg);
 
-                var sw = System.Diagnostics.Stopwatch.StartNew();
-                while (!Get<Button>(dlg, "executeActionButton").Enabled && sw.Elapsed.TotalSeconds < 15)
-                {
-                    Application.DoEvents();
-                    System.Threading.Thread.Sleep(20);
+                    // In the "Select Camera" list: the first camera found, then Connect.
+                    var t = new Timer { Interval = 100 };
+                    t.Tick += (s, e) =>
+                    {
+                        Form select = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "Select Camera");
+                        ListBox list = select?.Controls.OfType<ListBox>().First();
+                        if (list == null || list.Items.Count == 0) return;
+                        t.Stop();
+                        list.SelectedIndex = 0;
+                        select.Controls.OfType<Button>().First(b => b.Text == "Connect").PerformClick();
+                    };
+                    t.Start();
+                    Ui.Click(dlg, "findCamerasButton");
+                    t.Dispose();
+
+                    Ui.PumpUntil(() => Ui.Field<Button>(dlg, "executeActionButton").Enabled, 15);
+                    Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
+                    Assert.True(Ui.Field<Button>(dlg, "executeActionButton").Enabled, dlg.Text);
+                    Assert.StartsWith("IrisHS Camera Client - ", dlg.Text);
+                    Assert.EndsWith("127.0.0.1", dlg.Text);
+                    Ui.Click(dlg, "disconnectCameraButton");
                 }
-                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
-                Assert.True(Get<Button>(dlg, "executeActionButton").Enabled, dlg.Text);
-                Assert.StartsWith("IrisHS Camera Client - ", dlg.Text);
-                Assert.EndsWith("127.0.0.1", dlg.Text);
-                Click(dlg, "disconnectCameraButton");
-            }
+            });
         }
 
         [Fact]
         public void TransientRoiFollowsThePatch()
         {
             var (path, ifa, rp) = Open("trans");
-            using (var dlg = new TransientROI(_logger, ifa, rp, path))
+            Ui.Run(() =>
             {
-                Shown(dlg);
-                DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
-                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
-                var x = Get<ChartControl>(dlg, "chartDisplacementX").Series[0].Points;
-                Assert.True(x.Count >= N - 1, "points: " + x.Count);
-            }
+                using (var dlg = new TransientROI(_logger, ifa, rp, path))
+                {
+                    Shown(dlg);
+                    DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
+                    Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
+                    var x = Ui.Field<ChartControl>(dlg, "chartDisplacementX").Series[0].Points;
+                    Assert.True(x.Count >= N - 1, "points: " + x.Count);
+                }
+            });
             ifa.CloseImageFile();
         }
 
@@ -350,20 +328,23 @@ namespace Viewer.Tests
         public void ShaftCalcsChartsTheRoiAndAPointSelectsItsFrame()
         {
             var (path, ifa, rp) = Open("shaft", frame: ShaftFrame);
-            using (var dlg = new ShaftCalcs(_logger, ifa, rp, path))
+            Ui.Run(() =>
             {
-                Shown(dlg);
-                DrawRoi(dlg, new Rectangle(20, 27, 56, 18));
-                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
-                var chart = Get<ChartControl>(dlg, "chartDisplacementY");
-                var points = chart.Series[0].Points;
-                Assert.True(points.Count >= N - 1, "points: " + points.Count);
+                using (var dlg = new ShaftCalcs(_logger, ifa, rp, path))
+                {
+                    Shown(dlg);
+                    DrawRoi(dlg, new Rectangle(20, 27, 56, 18));
+                    Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
+                    var chart = Ui.Field<ChartControl>(dlg, "chartDisplacementY");
+                    var points = chart.Series[0].Points;
+                    Assert.True(points.Count >= N - 1, "points: " + points.Count);
 
-                // A click on the fifth point of the Y chart shows frame 5.
-                var selected = typeof(ChartControl).GetField("ObjectSelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart) as Delegate;
-                selected.DynamicInvoke(chart, Activator.CreateInstance(typeof(HotTrackEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { chart.Series[0], points[4] }, null));
-                Assert.Equal("5", Get<TextBox>(dlg, "textBoxImgIdx").Text);
-            }
+                    // A click on the fifth point of the Y chart shows frame 5.
+                    var selected = typeof(ChartControl).GetField("ObjectSelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart) as Delegate;
+                    selected.DynamicInvoke(chart, Activator.CreateInstance(typeof(HotTrackEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { chart.Series[0], points[4] }, null));
+                    Assert.Equal("5", Ui.Field<TextBox>(dlg, "textBoxImgIdx").Text);
+                }
+            });
             ifa.CloseImageFile();
         }
 
@@ -381,16 +362,19 @@ namespace Viewer.Tests
                 crop.Save(target, System.Drawing.Imaging.ImageFormat.Png);
             }
 
-            using (var dlg = new TargetFinderUI(_logger, new AppSettingsShared()))
+            Ui.Run(() =>
             {
-                dlg.SetProperties(path, ifa, rp);
-                Shown(dlg);
-                Get<TextBox>(dlg, "textBoxTarget").Text = target;
-                Click(dlg, "buttonNext");
-                Click(dlg, "buttonFind");
-                Assert.Equal("1", Get<TextBox>(dlg, "textBoxImgIdx").Text);
-                Assert.StartsWith("Target at (", Get<Label>(dlg, "labelResult").Text);
-            }
+                using (var dlg = new TargetFinderUI(_logger, new AppSettingsShared()))
+                {
+                    dlg.SetProperties(path, ifa, rp);
+                    Shown(dlg);
+                    Ui.Field<TextBox>(dlg, "textBoxTarget").Text = target;
+                    Ui.Click(dlg, "buttonNext");
+                    Ui.Click(dlg, "buttonFind");
+                    Assert.Equal("1", Ui.Field<TextBox>(dlg, "textBoxImgIdx").Text);
+                    Assert.StartsWith("Target at (", Ui.Field<Label>(dlg, "labelResult").Text);
+                }
+            });
             ifa.CloseImageFile();
         }
     }

@@ -34,83 +34,64 @@ namespace Viewer.Tests
             try { Directory.Delete(_home, true); } catch (IOException) { }
         }
 
-        private static bool PumpUntil(Func<bool> done, int seconds)
-        {
-            Stopwatch watch = Stopwatch.StartNew();
-            while (!done() && watch.Elapsed.TotalSeconds < seconds)
-            {
-                Application.DoEvents();
-                System.Threading.Thread.Sleep(20);
-            }
-            return done();
-        }
-
         [Fact(Skip = "blocked: the simulated camera makes frames only on software triggers, and the simulated DT9837A's frame clock output and sync input are not wired to it, so the hit's frames never reach GS3Camera's buffer (\"The number of frames is not sufficient...\")")]
         public void Modal_AcquiresAHit_ComputesTheRoiDisplacement_AndWritesTheRecordingAndTheModalFile()
         {
-            Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", "1");
-            // The worker's completion comes back on the window's thread, as under the program's message loop.
-            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-            using (ModalAnalysisDlg dlg = new ModalAnalysisDlg(new QUAVIREX_log("Debug.log", true)))
+            Ui.Run(() =>
             {
-                dlg.Show();
-                Assert.Equal(ModalAnalysisDlg.RunState.Disabled, dlg.runState);    // "Draw ROI to Begin"
+                Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", "1");
+                // The worker's completion comes back on the window's thread, as under the program's message loop.
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                using (ModalAnalysisDlg dlg = new ModalAnalysisDlg(new QUAVIREX_log("Debug.log", true)))
+                {
+                    dlg.Show();
+                    Assert.Equal(ModalAnalysisDlg.RunState.Disabled, dlg.runState);    // "Draw ROI to Begin"
 
-                // An ROI drawn on the live view, as the image control reports a finished drawing.
-                ImageControl imageControl = dlg.Controls.Find("panelImageControl", true)[0].Controls.OfType<ImageControl>().Single();
-                Assert.True(PumpUntil(() => imageControl.IsRawImageValid, 10), "live view");
-                Assert.True(imageControl.AnnotationContainer.AddROI(new Roi(new Point(900, 500), new Size(64, 64)), true));
-                imageControl.GetImageZoomPan().UpdateRoiData();
-                Assert.Equal(ModalAnalysisDlg.RunState.Stopped, dlg.runState);
+                    // An ROI drawn on the live view, as the image control reports a finished drawing.
+                    ImageControl imageControl = dlg.Controls.Find("panelImageControl", true)[0].Controls.OfType<ImageControl>().Single();
+                    Assert.True(Ui.PumpUntil(() => imageControl.IsRawImageValid, 10), "live view");
+                    Assert.True(imageControl.AnnotationContainer.AddROI(new Roi(new Point(900, 500), new Size(64, 64)), true));
+                    imageControl.GetImageZoomPan().UpdateRoiData();
+                    Assert.Equal(ModalAnalysisDlg.RunState.Stopped, dlg.runState);
 
-                Button start = (Button)dlg.Controls.Find("btnStart", true)[0];
-                Exception fault = null;
-                Application.ThreadException += (s, e) => fault = e.Exception;
-                start.PerformClick();
-                Assert.True(PumpUntil(() => dlg.Controls.Find("labelCount", true).Length > 0 && dlg.Controls.Find("labelCount", true)[0].Text == "Count: 1", 120), "one hit acquired, run state " + dlg.runState + " " + fault);
+                    Button start = (Button)dlg.Controls.Find("btnStart", true)[0];
+                    Exception fault = null;
+                    Application.ThreadException += (s, e) => fault = e.Exception;
+                    start.PerformClick();
+                    Assert.True(Ui.PumpUntil(() => dlg.Controls.Find("labelCount", true).Length > 0 && dlg.Controls.Find("labelCount", true)[0].Text == "Count: 1", 120), "one hit acquired, run state " + dlg.runState + " " + fault);
 
-                string session = dlg.Controls.Find("tbSessionName", true)[0].Text;
-                string folder = Path.Combine(_home, "Documents", "QUAVIREX", "ModalRecordings", session);
-                Assert.True(File.Exists(Path.Combine(folder, session + "_001.quavirex")));
-                string rmf = Path.Combine(folder, session + "_001.rmf");
-                Assert.True(File.Exists(rmf));
+                    string session = dlg.Controls.Find("tbSessionName", true)[0].Text;
+                    string folder = Path.Combine(_home, "Documents", "QUAVIREX", "ModalRecordings", session);
+                    Assert.True(File.Exists(Path.Combine(folder, session + "_001.quavirex")));
+                    string rmf = Path.Combine(folder, session + "_001.rmf");
+                    Assert.True(File.Exists(rmf));
 
-                // The modal file holds the four DAQ channels and the ROI's displacement at the DAQ rate.
-                ModalFileAccess mfa = new ModalFileAccess();
-                mfa.OpenModalFile(rmf);
-                double[] stimulus = mfa.ReadDaqData(0);
-                double[] roi = mfa.ReadRoiData(0);
-                mfa.CloseModalFile();
-                Assert.True(stimulus.Max() > 0.9, "the hammer strike is in the stimulus channel");
-                Assert.Equal(stimulus.Length, roi.Length);
-                dlg.Close();
-            }
+                    // The modal file holds the four DAQ channels and the ROI's displacement at the DAQ rate.
+                    ModalFileAccess mfa = new ModalFileAccess();
+                    mfa.OpenModalFile(rmf);
+                    double[] stimulus = mfa.ReadDaqData(0);
+                    double[] roi = mfa.ReadRoiData(0);
+                    mfa.CloseModalFile();
+                    Assert.True(stimulus.Max() > 0.9, "the hammer strike is in the stimulus channel");
+                    Assert.Equal(stimulus.Length, roi.Length);
+                    dlg.Close();
+                }
+            }, seconds: 180);
         }
 
         [Fact]
         public void Modal_WithoutACamera_SaysSoAndClosesItself()
         {
-            // No simulated camera on the bus: GS3Camera.Init reports it and the dialog closes on Load.
-            Form messageBox = null;
-            using (Timer answer = new Timer { Interval = 200 })
-            using (ModalAnalysisDlg dlg = new ModalAnalysisDlg(new QUAVIREX_log("Debug.log", true)))
+            // No simulated camera on the bus: GS3Camera.Init reports it (the message box is answered
+            // by Ui.Run) and the dialog closes on Load.
+            Ui.Run(() =>
             {
-                answer.Tick += (s, e) =>
+                using (ModalAnalysisDlg dlg = new ModalAnalysisDlg(new QUAVIREX_log("Debug.log", true)))
                 {
-                    foreach (Form form in Application.OpenForms)
-                    {
-                        if (form != dlg && form.GetType().Name == "MessageBoxForm")
-                        {
-                            messageBox = form;
-                            form.Close();
-                            return;
-                        }
-                    }
-                };
-                answer.Start();
-                dlg.Show();
-                Assert.True(PumpUntil(() => messageBox != null && !dlg.Visible, 20));
-            }
+                    dlg.Show();
+                    Assert.True(Ui.PumpUntil(() => Ui.Messages.Count > 0 && !dlg.Visible, 20));
+                }
+            });
         }
     }
 }

@@ -1,23 +1,13 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using System.Runtime.InteropServices;
-using System.Threading;
 using System.Windows.Forms;
 using ImageAccess;
 using LorraRex;
 using QUAVIREX.Common;
 using RecordingViewer;
 using Xunit;
-
-namespace System.Runtime.CompilerServices
-{
-    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
-    internal sealed class ModuleInitializerAttribute : Attribute { }
-}
 
 namespace Viewer.Tests
 {
@@ -30,7 +20,6 @@ namespace Viewer.Tests
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "vp_" + Guid.NewGuid().ToString("N"));
         private readonly QUAVIREX_log _logger;
-        private static readonly DateTime T0 = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
         private const ushort W = 32, H = 24;
         private const int N = 64;
         private const double Fps = 64;
@@ -45,14 +34,6 @@ namespace Viewer.Tests
 
         #region recording
 
-        private static RecordingProperties Props(ushort w, ushort h)
-        {
-            return new RecordingProperties(w, h, 0, 0, Fps, 50d, 0d, 1d, 0d, enImageFormat.Raw_12, "", "", "", 0, "test", "", "", "1234",
-                25.0, 2.0, enDistanceUnits.INVALID, 0, enLightingType.UNKNOWN, enAcquisitionMode.NORMAL, enAcquisitionType.UNKNOWN,
-                "desc", 60d, 0, enFrameOrientation.NONE, enFrameOrientation.NONE, 100d, enAnalogGain.UNKNOWN,
-                enBinning.UNKNOWN, enAcquisitionDevice.UNKNOWN);
-        }
-
         /// <summary>
         /// A 12-bit recording (64 frames at 64 fps) of overlapping rectangles whose brightness swings
         /// at 10 Hz (20 grey levels of 8 bits) and at 25 Hz (5 levels); when withReference, the mean
@@ -62,7 +43,7 @@ namespace Viewer.Tests
         {
             string path = Path.Combine(_dir, "rec.quavirex");
             var ifa = new ImageFileAccess();
-            Assert.True(ifa.InitializeImageFile(path, Props(w, h)));
+            Assert.True(ifa.InitializeImageFile(path, Ui.Props(w, h, enImageFormat.Raw_12, Fps)));
             var sum = new double[w * h];
             var rnd = new Random(5);
             var texture = new int[w * h];
@@ -83,7 +64,7 @@ namespace Viewer.Tests
                     sum[p] += words[p];
                 }
                 var bytes = LorraRex.Convert.ConvertImageData.ConvertWordsSixteenToBytesTwelve(w, h, words);
-                Assert.Equal(0, ifa.AddImage(new QUAVIREX_Image(bytes, i, T0.AddMilliseconds(1000 / Fps * i)), false));
+                Assert.Equal(0, ifa.AddImage(new QUAVIREX_Image(bytes, i, Ui.T0.AddMilliseconds(1000 / Fps * i)), false));
             }
             ifa.UpdateAndCloseImageFile(N);
             if (withReference)
@@ -366,111 +347,5 @@ namespace Viewer.Tests
         }
 
         #endregion tests
-    }
-
-    /// <summary>
-    /// One UI thread with a message loop for every window of the run. Run starts a handler on it
-    /// and, until the handler returns, answers each modal form that shows (message boxes with OK,
-    /// others as answer says, null leaving the form alone); it returns the message box texts.
-    /// </summary>
-    internal static class Ui
-    {
-        private static readonly Control s_ui = Start();
-
-        [DllImport("libdl.so.2")]
-        private static extern IntPtr dlopen(string file, int mode);
-
-        /// <summary>
-        /// Mono opens P/Invoke libraries RTLD_GLOBAL and OpenCvSharp's native library brings its own
-        /// FFmpeg and GTK 3: as the program does, a window and DBAccess come first.
-        /// </summary>
-        [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void LoadOrder()
-        {
-            new Control().Dispose();
-            dlopen(Path.Combine(Path.GetDirectoryName(typeof(Ui).Assembly.Location), "libDBAccess.so"), 0x102);
-        }
-
-        private static Control Start()
-        {
-            Control marshal = null;
-            var ready = new ManualResetEventSlim();
-            var ui = new Thread(() =>
-            {
-                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-                marshal = new Control();
-                marshal.CreateControl();
-                ready.Set();
-                Application.Run();
-            });
-            ui.IsBackground = true;
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
-            ready.Wait();
-            return marshal;
-        }
-
-        internal static T Invoke<T>(Func<T> f) => (T)s_ui.Invoke(f);
-
-        internal static void Invoke(Action a) => s_ui.Invoke(a);
-
-        internal static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        /// <summary>Clicks a button of a form without waiting (the click may open a modal form).</summary>
-        internal static void Click(Form form, string button)
-        {
-            form.BeginInvoke(new Action(() => Field<Button>(form, button).PerformClick()));
-        }
-
-        internal static List<string> Run(Action handler, Func<Form, DialogResult?> answer, int seconds = 120)
-        {
-            var texts = new List<string>();
-            var handled = new HashSet<Form>();
-            Exception error = null;
-            var done = new ManualResetEventSlim();
-            s_ui.BeginInvoke(new Action(() =>
-            {
-                try { handler(); }
-                catch (Exception ex) { error = ex; }
-                finally { done.Set(); }
-            }));
-            DateTime deadline = DateTime.Now.AddSeconds(seconds);
-            while (!done.Wait(100))
-            {
-                Assert.True(DateTime.Now < deadline, "timed out; message boxes: " + string.Join(" | ", texts) + "; forms: " +
-                    Invoke(() => string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " '" + f.Text + "' " + f.Visible + " " + f.Modal))));
-                Invoke(() =>
-                {
-                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
-                    {
-                        if (!f.Visible || !f.Modal || handled.Contains(f))
-                        {
-                            continue;
-                        }
-                        // A form shown again (Flicker reuses its dialog) is handled again.
-                        handled.Add(f);
-                        f.VisibleChanged += (s, e) => { if (!((Form)s).Visible) handled.Remove((Form)s); };
-                        var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string;
-                        DialogResult? result = text != null ? DialogResult.OK : answer(f);
-                        if (text != null)
-                        {
-                            texts.Add(text);
-                        }
-                        if (result != null)
-                        {
-                            f.DialogResult = result.Value;
-                        }
-                    }
-                });
-            }
-            if (error != null)
-            {
-                throw new Exception("the handler threw; message boxes: " + string.Join(" | ", texts), error);
-            }
-            return texts;
-        }
     }
 }

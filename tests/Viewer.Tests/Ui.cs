@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -11,9 +12,10 @@ using Xunit;
 namespace Viewer.Tests
 {
     /// <summary>
-    /// Runs a test body on an STA thread with the Windows Forms synchronization context (as the
-    /// viewer's UI thread), drives modal dialogs from a timer inside their loop, reaches the forms'
-    /// designer controls by name, and writes the small recordings the tests open.
+    /// Runs a test body on the one UI thread with the Windows Forms synchronization context (as the
+    /// viewer's UI thread), answers the modal forms it shows (message boxes with OK, others from a
+    /// timer inside their loop or as the test's answer says), reaches the forms' designer controls
+    /// and fields by name, and writes the small recordings the tests open.
     /// </summary>
     internal static class Ui
     {
@@ -21,15 +23,19 @@ namespace Viewer.Tests
 
         private static Control _ui;
 
+        /// <summary>The texts of the message boxes answered in the current Run.</summary>
+        public static List<string> Messages { get; private set; } = new List<string>();
+
         /// <summary>
-        /// One UI thread for all tests (Mono's Windows Forms keeps one), running a message loop;
-        /// each body runs inside it, as a handler of the viewer does.
+        /// One UI thread for all tests (Mono's Windows Forms keeps one; its sync context posts to the
+        /// thread that made it), running a message loop; each body runs inside it, as a handler of the viewer does.
         /// </summary>
         public static void Start()
         {
             var ready = new ManualResetEventSlim();
             var thread = new Thread(() =>
             {
+                SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                 _ui = new Control();
                 _ui.CreateControl();
                 var unused = _ui.Handle;
@@ -41,8 +47,15 @@ namespace Viewer.Tests
             ready.Wait();
         }
 
-        public static void Run(Action body)
+        /// <summary>
+        /// Runs body on the UI thread and, until it returns, answers each modal form that shows:
+        /// message boxes with OK (their texts go to Messages, which it returns), others as answer
+        /// says (null leaves the form alone). Fails after the given seconds.
+        /// </summary>
+        public static List<string> Run(Action body, Func<Form, DialogResult?> answer = null, int seconds = 60)
         {
+            var texts = Messages = new List<string>();
+            var handled = new HashSet<Form>();
             Exception error = null;
             var done = new ManualResetEventSlim();
             _ui.BeginInvoke(new Action(() =>
@@ -51,8 +64,61 @@ namespace Viewer.Tests
                 catch (Exception ex) { error = ex; }
                 finally { done.Set(); }
             }));
-            Assert.True(done.Wait(TimeSpan.FromMinutes(1)), "UI thread timed out");
-            if (error != null) throw new Exception("UI thread failed", error);
+            DateTime deadline = DateTime.Now.AddSeconds(seconds);
+            IAsyncResult poll = null;
+            while (!done.Wait(100))
+            {
+                Assert.True(DateTime.Now < deadline, "UI thread timed out; message boxes: " + string.Join(" | ", texts) + "; forms: " +
+                    string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " '" + f.Text + "'")));
+                if (poll != null && !poll.IsCompleted)
+                {
+                    continue;   // the UI thread is busy (not pumping)
+                }
+                poll = _ui.BeginInvoke(new Action(() =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    {
+                        if (!f.Visible || !f.Modal || handled.Contains(f))
+                        {
+                            continue;
+                        }
+                        // A form shown again (Flicker reuses its dialog) is handled again.
+                        handled.Add(f);
+                        f.VisibleChanged += (s, e) => { if (!((Form)s).Visible) handled.Remove((Form)s); };
+                        var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string;
+                        DialogResult? result = text != null ? DialogResult.OK : answer?.Invoke(f);
+                        if (text != null)
+                        {
+                            texts.Add(text);
+                        }
+                        if (result != null)
+                        {
+                            f.DialogResult = result.Value;
+                        }
+                    }
+                }));
+            }
+            if (error != null)
+            {
+                throw new Exception("UI thread failed; message boxes: " + string.Join(" | ", texts), error);
+            }
+            return texts;
+        }
+
+        public static T Invoke<T>(Func<T> f) => (T)_ui.Invoke(f);
+
+        public static void Invoke(Action a) => _ui.Invoke(a);
+
+        /// <summary>Pumps the UI thread's messages until done holds or the seconds pass; returns done.</summary>
+        public static bool PumpUntil(Func<bool> done, int seconds)
+        {
+            var until = DateTime.Now.AddSeconds(seconds);
+            while (!done() && DateTime.Now < until)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            return done();
         }
 
         /// <summary>
@@ -79,8 +145,16 @@ namespace Viewer.Tests
 
         public static void Click(Control form, string name) => Ctl<Button>(form, name).PerformClick();
 
-        public static object Field(object obj, string name)
-            => obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(obj);
+        /// <summary>A field of obj, declared in its class or a base class.</summary>
+        public static T Field<T>(object obj, string name)
+        {
+            for (Type t = obj.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo fi = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                if (fi != null) return (T)fi.GetValue(obj);
+            }
+            throw new MissingFieldException(obj.GetType().Name, name);
+        }
 
         public static void SetField(object obj, string name, object value)
             => obj.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(obj, value);
