@@ -70,8 +70,7 @@ namespace Viewer.Tests
         private (string, ImageFileAccess, RecordingProperties) Open(string name, int dx = 0, Func<int, byte[]> frame = null)
         {
             string path = Path.Combine(_dir, name + ".quavirex");
-            var writer = new ImageFileAccess();
-            Assert.True(writer.InitializeImageFile(path, Ui.Props(W, H, enImageFormat.EightBit, 100d)));
+            var writer = Ui.Create(path, Ui.Props(W, H, enImageFormat.EightBit, 100d));
             for (uint i = 0; i < N; i++)
                 Assert.Equal(0, writer.AddImage(new QUAVIREX_Image(frame != null ? frame((int)i) : Frame((int)i, dx), i, Ui.T0.AddMilliseconds(10 * i)), false));
             writer.UpdateAndCloseImageFile(N);

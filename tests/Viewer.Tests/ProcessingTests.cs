@@ -42,8 +42,7 @@ namespace Viewer.Tests
         private string Write(bool withReference = false, ushort w = W, ushort h = H)
         {
             string path = Path.Combine(_dir, "rec.quavirex");
-            var ifa = new ImageFileAccess();
-            Assert.True(ifa.InitializeImageFile(path, Ui.Props(w, h, enImageFormat.Raw_12, Fps)));
+            var ifa = Ui.Create(path, Ui.Props(w, h, enImageFormat.Raw_12, Fps));
             var sum = new double[w * h];
             var rnd = new Random(5);
             var texture = new int[w * h];
@@ -72,7 +71,7 @@ namespace Viewer.Tests
                 var reference = sum.Select(v => (ushort)Math.Round(v / N)).ToArray();
                 var wr = new ImageFileAccess();
                 Assert.Equal(0, wr.OpenImageFile(path, out _));
-                Assert.Equal(0, wr.WriteReferenceFrame(reference, (uint)reference.Length, 0, N - 1, true));
+                Assert.Equal(0, Ui.Quiet(() => wr.WriteReferenceFrame(reference, (uint)reference.Length, 0, N - 1, true)));
                 wr.CloseImageFile();
             }
             return path;

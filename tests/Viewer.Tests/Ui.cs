@@ -68,8 +68,11 @@ namespace Viewer.Tests
             IAsyncResult poll = null;
             while (!done.Wait(100))
             {
-                Assert.True(DateTime.Now < deadline, "UI thread timed out; message boxes: " + string.Join(" | ", texts) + "; forms: " +
-                    string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " '" + f.Text + "'")));
+                if (DateTime.Now > deadline)
+                {
+                    Assert.Fail("UI thread timed out; message boxes: " + string.Join(" | ", texts) + "; forms: " +
+                        string.Join(" | ", Application.OpenForms.Cast<Form>().Select(f => f.GetType().Name + " '" + f.Text + "'")));
+                }
                 if (poll != null && !poll.IsCompleted)
                 {
                     continue;   // the UI thread is busy (not pumping)
@@ -171,6 +174,28 @@ namespace Viewer.Tests
         }
 
         /// <summary>
+        /// Runs a DBAccess call that takes a structure by value (a recording's header, a reference
+        /// frame's) after a collection. Mono's P/Invoke wrapper copies such a structure after the
+        /// thread has left managed code, and a collection that another thread starts at that moment
+        /// aborts the run ("Cannot transition thread ... from STATE_BLOCKING with STATE_POLL",
+        /// dotnet/macios#7742); with the finalizers run and the nursery empty, none starts then.
+        /// </summary>
+        public static T Quiet<T>(Func<T> call)
+        {
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            return call();
+        }
+
+        /// <summary>A new recording (its header written by Quiet).</summary>
+        public static ImageFileAccess Create(string path, RecordingProperties rp)
+        {
+            var ifa = new ImageFileAccess();
+            Assert.True(Quiet(() => ifa.InitializeImageFile(path, rp)));
+            return ifa;
+        }
+
+        /// <summary>
         /// The 12-bit value of pixel p in frame i, as the tests write it: 8-bit recordings keep its
         /// upper eight bits.
         /// </summary>
@@ -182,8 +207,7 @@ namespace Viewer.Tests
         public static string Write(string dir, string name, ushort w, ushort h, int n, enImageFormat format, double[] timesMs = null, int xOffset = 0)
         {
             string path = Path.Combine(dir, name + ".quavirex");
-            var ifa = new ImageFileAccess();
-            Assert.True(ifa.InitializeImageFile(path, Props(w, h, format)));
+            var ifa = Create(path, Props(w, h, format));
             for (uint i = 0; i < n; i++)
             {
                 DateTime when = T0.AddMilliseconds(timesMs != null ? timesMs[i] : 20 * i);
