@@ -3,7 +3,7 @@
 # Prints the closing line "N passed, N failed" summed over all test assemblies; exits non-zero when a test fails.
 set -euo pipefail
 cd "$(dirname "$0")"
-export userprofile="$HOME" USERPROFILE="$HOME" MONO_IOMAP=all
+export userprofile="$HOME" USERPROFILE="$HOME" MONO_IOMAP=all MONO_THREADS_SUSPEND=preemptive
 
 # The product's own native libraries (and the native stand-ins) into native/build/lib.
 for dir in native/*/ stubs/*/; do

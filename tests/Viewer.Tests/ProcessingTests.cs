@@ -208,8 +208,7 @@ namespace Viewer.Tests
             {
                 // The same frames as a 16-bit recording.
                 var src = Open(path, out var rp12);
-                var ifa16 = new ImageFileAccess();
-                Assert.True(ifa16.InitializeImageFile(path = Path.Combine(_dir, "rec16.quavirex"), new RecordingProperties(Props(W, H)) { ImageFormat = enImageFormat.SixteenBit }));
+                var ifa16 = Ui.Create(path = Path.Combine(_dir, "rec16.quavirex"), Ui.Props(W, H, enImageFormat.SixteenBit, Fps));
                 for (uint i = 0; i < N; i++)
                 {
                     src.ReadImage(i, rp12, out DateTime t, out ushort[] words, false);
