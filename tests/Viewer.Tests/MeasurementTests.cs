@@ -259,20 +259,23 @@ namespace Viewer.Tests
             ifa.CloseImageFile();
         }
 
-        [Fact(Skip = "blocked: Mono's System.Windows.Forms.DataVisualization throws NotImplementedException in Chart.BeginInit (AutoAlarmTestUI's designer)")]
+        [Fact]
         public void AutoAlarmsFindsTheObjectWithTheSegmentationModel()
         {
             SegmentationModel.Install();
             var (path, ifa, rp) = Open("autoalarm");
-            using (var dlg = new AutoAlarmTestUI(_logger, new AppSettingsShared()))
+            Ui.Run(() =>
             {
-                dlg.SetProperties(path, ifa, rp);
-                Shown(dlg);
-                Click(dlg, "buttonFindObjects");
-                Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
-                ListViewItem item = Assert.Single(Get<ListView>(dlg, "listViewObjects").Items.Cast<ListViewItem>());
-                Assert.Contains("pump", item.Text);
-            }
+                using (var dlg = new AutoAlarmTestUI(_logger, new AppSettingsShared()))
+                {
+                    dlg.SetProperties(path, ifa, rp);
+                    Shown(dlg);
+                    Click(dlg, "buttonFindObjects");
+                    Assert.True(_messages.Count == 0, string.Join(" | ", _messages));
+                    ListViewItem item = Assert.Single(Get<ListView>(dlg, "listViewObjects").Items.Cast<ListViewItem>());
+                    Assert.Contains("pump", item.Text);
+                }
+            });
             ifa.CloseImageFile();
         }
 
