@@ -164,9 +164,9 @@ namespace System.Windows.Forms.DataVisualization.Charting
                 step = (m <= 1 ? 1 : m <= 2 ? 2 : m <= 5 ? 5 : 10) * power;
             }
             // Auto ends lie on the step beyond the data, so no point sits on the plot's border.
-            if (double.IsNaN(axis.Minimum))
+            if (double.IsNaN(axis.Minimum) && values.Count > 0)
                 min = (Math.Ceiling(min / step) - 1) * step;
-            if (double.IsNaN(axis.Maximum))
+            if (double.IsNaN(axis.Maximum) && values.Count > 0)
                 max = Math.Max((Math.Floor(max / step) + 1) * step, min + step);
             return (min, max, step);
         }
