@@ -959,7 +959,7 @@ namespace RecordingViewer
 
             System.Drawing.Bitmap overlay = mapSlice.AsBitmap();
             Rectangle combodispSize = new Rectangle(0, 0, mapSlice.Width, mapSlice.Height);
-            System.Drawing.Bitmap combo = _autoAssetAlarm.Image.Clone(new Rectangle(0, 0, mapSlice.Width, mapSlice.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            System.Drawing.Bitmap combo = new System.Drawing.Bitmap(_autoAssetAlarm.Image).Clone(new Rectangle(0, 0, mapSlice.Width, mapSlice.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
             using (Graphics g = Graphics.FromImage(combo))
             {
@@ -1281,7 +1281,7 @@ namespace RecordingViewer
                 return;
 
             Bitmap img = _autoAssetAlarm.Image;
-            Bitmap newDispImage = img.Clone(new Rectangle(0, 0, img.Width, img.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            Bitmap newDispImage = new Bitmap(img).Clone(new Rectangle(0, 0, img.Width, img.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
             if (listViewObjects.SelectedItems.Count > 0)
             {
@@ -1460,7 +1460,7 @@ namespace RecordingViewer
             if (selIndex < 0) return;
 
             Bitmap img = _autoAssetAlarm.Image;
-            Bitmap newDispImage = img.Clone(new Rectangle(0, 0, img.Width, img.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            Bitmap newDispImage = new Bitmap(img).Clone(new Rectangle(0, 0, img.Width, img.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
             SegmentationStyle newStyle = new SegmentationStyle();
             (AlarmType Type, float Value, AlarmMeasurement Settings) calculationResult = (AlarmType.None, 0, null);

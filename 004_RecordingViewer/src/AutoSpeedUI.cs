@@ -310,7 +310,7 @@ namespace RecordingViewer
             Bitmap displayImage = _autoAssetAlarm.Image;
 
             // Clone to ensure we can dispose of this flattened image
-            Bitmap image = displayImage.Clone(new Rectangle(0, 0, displayImage.Width, displayImage.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
+            Bitmap image = new Bitmap(displayImage).Clone(new Rectangle(0, 0, displayImage.Width, displayImage.Height), System.Drawing.Imaging.PixelFormat.Format32bppArgb);
 
             var maskStyle = new SegmentationStyle();
             maskStyle.Color = new Emgu.CV.Structure.Bgr(0, 0, 255);

@@ -232,7 +232,7 @@ namespace Viewer.Tests
             ifa.CloseImageFile();
         }
 
-        [Fact(Skip = "blocked: Mono's System.Windows.Forms.DataVisualization throws NotImplementedException in Chart.BeginInit (AutoAlarmTestUI's designer)")]
+        [Fact]
         public void AutoAlarmsFindsTheObjectWithTheSegmentationModel()
         {
             SegmentationModel.Install();
@@ -247,6 +247,7 @@ namespace Viewer.Tests
                     Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
                     ListViewItem item = Assert.Single(Ui.Field<ListView>(dlg, "listViewObjects").Items.Cast<ListViewItem>());
                     Assert.Contains("pump", item.Text);
+
                 }
             });
             ifa.CloseImageFile();
