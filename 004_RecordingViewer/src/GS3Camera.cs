@@ -184,7 +184,7 @@ namespace RecordingViewer
             _imageFileAccess_In = new ImageFileAccess();
 
             //Fill in the recording propertyies
-            _recProps.ImageFormat = (format == 0 ? QUAVIREX.Common.enImageFormat.ENUM_IMAGE_FORMAT_COLOR : QUAVIREX.Common.enImageFormat.ENUM_IMAGE_FORMAT_MONO8);
+            _recProps.ImageFormat = (format == 0 ? QUAVIREX.Common.enImageFormat.ENUM_IMAGE_FORMAT_MONO8 : QUAVIREX.Common.enImageFormat.ENUM_IMAGE_FORMAT_COLOR);
             _recProps.ActualFramerate = _frameRate;
             _recProps.Framerate = _frameRate;
             // Fmax is set to half the frame rate, which is the Nyquist limit for the sampling

@@ -2,8 +2,12 @@
 // bus whose cameras are counted from the environment (FLYCAP_SIM_USB_CAMERAS USB3 Grasshopper3
 // cameras, FLYCAP_SIM_GIGE_CAMERAS GigE cameras; none when unset). Each camera keeps its settings
 // (properties, Format7, trigger, strobes, configuration, GVCP registers, IP configuration) and
-// delivers synthetic frames with time stamps, free-running at its FrameRate property or one per
-// software trigger.
+// delivers synthetic frames with time stamps, free-running at its FrameRate property or, with the
+// trigger on, one per software trigger and one per edge of the trigger polarity on its trigger input
+// GPIO3. GPIO3 is cabled to the frame clock output of the simulated DT9837A board (stand-in
+// OpenLayers.Base, loaded in the same process): the cable is a multicast Action<long, bool> (time in
+// Stopwatch ticks, new level) kept in the AppDomain's data under TriggerCableName, to which every
+// camera adds its input and which the board calls on each change of its output's TTL level.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -196,8 +200,16 @@ namespace FlyCapture2Managed
         private readonly Queue<double> m_triggers = new Queue<double>();
         private uint m_frameCounter;
 
+        internal const string TriggerCableName = "SimulatedBench.FrameClockCable";
+        private const uint TriggerInputPin = 3;
+
         internal SimulatedCamera(uint serialNumber, bool isGigE, int index)
         {
+            lock (AppDomain.CurrentDomain)
+            {
+                Delegate cable = AppDomain.CurrentDomain.GetData(TriggerCableName) as Delegate;
+                AppDomain.CurrentDomain.SetData(TriggerCableName, Delegate.Combine(cable, new Action<long, bool>(OnTriggerInput)));
+            }
             SerialNumber = serialNumber;
             IsGigE = isGigE;
             Guid = new ManagedMELREMEXGuid { value0 = serialNumber, value1 = isGigE ? 3u : 2u, value2 = 0x5eed, value3 = (uint)index };
@@ -617,14 +629,32 @@ namespace FlyCapture2Managed
             {
                 if (m_capturing && m_trigger.onOff)
                 {
-                    if (m_triggers.Count >= m_config.numBuffers)
-                    {
-                        m_triggers.Dequeue();
-                    }
-                    m_triggers.Enqueue(Now);
-                    Monitor.PulseAll(Sync);
+                    QueueTrigger(Now);
                 }
             }
+        }
+
+        // A level change on GPIO3 at the time in Stopwatch ticks: the edge of the trigger polarity
+        // (1 rising, 0 falling) takes a frame when the trigger is on with GPIO3 as its source.
+        private void OnTriggerInput(long ticks, bool high)
+        {
+            lock (Sync)
+            {
+                if (m_capturing && m_trigger.onOff && m_trigger.source == TriggerInputPin && high == (m_trigger.polarity == 1))
+                {
+                    QueueTrigger(Now - (double)(Stopwatch.GetTimestamp() - ticks) / Stopwatch.Frequency);
+                }
+            }
+        }
+
+        private void QueueTrigger(double time)
+        {
+            if (m_triggers.Count >= m_config.numBuffers)
+            {
+                m_triggers.Dequeue();
+            }
+            m_triggers.Enqueue(time);
+            Monitor.PulseAll(Sync);
         }
 
         // Waits for the next frame (the oldest buffered one, or the newest with DropFrames) within

@@ -85,6 +85,14 @@ namespace OpenLayers.Base
             }
         }
 
+        internal OlBuffer Peek()
+        {
+            lock (_queue)
+            {
+                return _queue.Count > 0 ? _queue.Peek() : null;
+            }
+        }
+
         internal OlBuffer Take()
         {
             lock (_queue)

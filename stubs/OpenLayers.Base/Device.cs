@@ -1,7 +1,8 @@
 // Stand-in for OpenLayers.Base.Device: one simulated DT9837A board with an analog input subsystem
 // (8 channels: 4 IEPE inputs, tachometer, phase channels, output readback), an analog output subsystem
-// (1 channel, +/-10 V), the simultaneous start of both, and its diagnostic registers (a simulated
-// EEPROM that keeps what is written and reads 0 where nothing was).
+// (1 channel, +/-10 V, cabled to the simulated cameras' trigger input), the simultaneous start of both,
+// and its diagnostic registers (a simulated EEPROM that keeps what is written and reads 0 where nothing
+// was).
 using System.Collections.Generic;
 
 namespace OpenLayers.Base
@@ -39,6 +40,9 @@ namespace OpenLayers.Base
             }
             return _aout ?? (_aout = new AnalogOutputSubsystem(this));
         }
+
+        /// <summary>The output subsystem, once the code has asked for it.</summary>
+        internal AnalogOutputSubsystem Output { get { return _aout; } }
 
         /// <summary>Reads a register of size bytes at address.</summary>
         public uint DiagReadReg(uint address, uint size)

@@ -1,7 +1,8 @@
 // Stand-in for OpenLayers.Base.SubsystemBase: the settings every simulated subsystem stores, its
 // channel list and buffer queue, and the run loop. Once started, the loop takes one queued buffer at a
-// time, waits until the clock has produced (or consumed) its scans, lets the subclass fill it, and
-// raises BufferDoneEvent; an empty queue raises QueueDoneEvent and ends the run, Stop ends it at once
+// time, hands it to the subclass (Begin), waits until the clock has produced (or consumed) its scans
+// while the subclass keeps pace with the clock (Pace), lets the subclass fill it, and raises
+// BufferDoneEvent; an empty queue raises QueueDoneEvent and ends the run, Stop ends it at once
 // and raises QueueStoppedEvent.
 using System;
 using System.Diagnostics;
@@ -46,6 +47,9 @@ namespace OpenLayers.Base
         public bool SynchronousBufferDone { get; set; }
         public bool IsRunning { get { return _running; } }
 
+        /// <summary>Stopwatch ticks at scan 0 of the current run.</summary>
+        internal long StartTicks { get; private set; }
+
         /// <summary>
         /// Checks the settings as the board would: a channel in the list and a clock above zero.
         /// </summary>
@@ -79,6 +83,7 @@ namespace OpenLayers.Base
                     throw new OlException(this + " is already running");
                 }
                 _running = true;
+                StartTicks = Stopwatch.GetTimestamp() - startClock.ElapsedTicks;
                 _thread = new Thread(() => Run(startClock)) { IsBackground = true, Name = ToString() };
                 _thread.Start();
             }
@@ -118,18 +123,37 @@ namespace OpenLayers.Base
                 int channels = ChannelList.Count;
                 int scans = buffer.BufferSizeInSamples / channels;
                 double due = (scansDone + scans) / Clock.Frequency;
+                Begin(buffer, scansDone, scans, channels);
                 while (_running && startClock.Elapsed.TotalSeconds < due)
                 {
-                    Thread.Sleep(Math.Max(1, Math.Min(20, (int)((due - startClock.Elapsed.TotalSeconds) * 1000))));
+                    double now = startClock.Elapsed.TotalSeconds;
+                    double next = Math.Min(due, Pace(now));
+                    Thread.Sleep(Math.Max(1, Math.Min(20, (int)((next - now) * 1000))));
                 }
                 if (!_running)
                 {
                     return;
                 }
+                Pace(due);
                 Transfer(buffer, scansDone, scans, channels);
                 scansDone += scans;
                 BufferDoneEvent?.Invoke(this, new BufferDoneEventArgs(this, buffer));
             }
+        }
+
+        /// <summary>
+        /// Called when the board takes the buffer whose first scan is firstScan.
+        /// </summary>
+        internal virtual void Begin(OlBuffer buffer, long firstScan, int scans, int channels)
+        {
+        }
+
+        /// <summary>
+        /// Does what falls due up to the time (seconds since scan 0); returns when the next thing falls due.
+        /// </summary>
+        internal virtual double Pace(double until)
+        {
+            return double.MaxValue;
         }
 
         /// <summary>
