@@ -45,7 +45,7 @@ namespace Viewer.Tests
             return done();
         }
 
-        [Fact(Skip = "blocked: the simulated camera makes frames only on software triggers, and the simulated DT9837A's frame clock output and sync input are not wired to it, so the hit's frames never reach GS3Camera's buffer (\"The number of frames is not sufficient...\")")]
+        [Fact]
         public void Modal_AcquiresAHit_ComputesTheRoiDisplacement_AndWritesTheRecordingAndTheModalFile()
         {
             Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", "1");
@@ -72,8 +72,10 @@ namespace Viewer.Tests
                 string session = dlg.Controls.Find("tbSessionName", true)[0].Text;
                 string folder = Path.Combine(_home, "Documents", "QUAVIREX", "ModalRecordings", session);
                 Assert.True(File.Exists(Path.Combine(folder, session + "_001.quavirex")));
+                // The recording's displacement is computed after the count shows; the modal file follows it.
                 string rmf = Path.Combine(folder, session + "_001.rmf");
-                Assert.True(File.Exists(rmf));
+                Assert.True(PumpUntil(() => File.Exists(rmf), 300), "modal file written " + fault);
+                PumpUntil(() => false, 2);
 
                 // The modal file holds the four DAQ channels and the ROI's displacement at the DAQ rate.
                 ModalFileAccess mfa = new ModalFileAccess();
@@ -82,7 +84,8 @@ namespace Viewer.Tests
                 double[] roi = mfa.ReadRoiData(0);
                 mfa.CloseModalFile();
                 Assert.True(stimulus.Max() > 0.9, "the hammer strike is in the stimulus channel");
-                Assert.Equal(stimulus.Length, roi.Length);
+                // One ROI value per DAQ sample; the frame before the DAQ's window is saved too, as the reference.
+                Assert.InRange(roi.Length, stimulus.Length, stimulus.Length + 6000 / 120);
                 dlg.Close();
             }
         }
