@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Daq.Tests
 {
-    // The simulated boards strike the hammer (channel 0) with a 1 V half-sine at 0.1 s and every half
+    // The simulated boards strike the hammer (channel 0) with a 1 V half-sine (the NI chassis first at 0.1 s, the DT9837A at 1 s) and every half
     // second after, and put a 0.5 V sine on the other channels.
     public class DaqAcquisitionTests
     {

@@ -30,15 +30,19 @@ namespace Viewer.Tests
         {
             Environment.SetEnvironmentVariable("userprofile", _oldHome);
             Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", null);
+            // The viewer ends after the dialog (buttonModal_Click closes it), and its live-view timer with it.
+            ((System.Timers.Timer)typeof(ModalAnalysisDlg).GetField("_refreshTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null))?.Stop();
+            new FlyCapture2Managed.ManagedBusManager().RescanBus();     // the camera unplugged
             try { Directory.Delete(_home, true); } catch (IOException) { }
         }
 
-        [Fact(Skip = "blocked: the simulated camera makes frames only on software triggers, and the simulated DT9837A's frame clock output and sync input are not wired to it, so the hit's frames never reach GS3Camera's buffer (\"The number of frames is not sufficient...\")")]
+        [Fact]
         public void Modal_AcquiresAHit_ComputesTheRoiDisplacement_AndWritesTheRecordingAndTheModalFile()
         {
             Ui.Run(() =>
             {
                 Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", "1");
+                new FlyCapture2Managed.ManagedBusManager().RescanBus();     // the camera plugged in
                 // The worker's completion comes back on the window's thread, as under the program's message loop.
                 System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                 using (ModalAnalysisDlg dlg = new ModalAnalysisDlg(new QUAVIREX_log("Debug.log", true)))
@@ -62,8 +66,10 @@ namespace Viewer.Tests
                     string session = dlg.Controls.Find("tbSessionName", true)[0].Text;
                     string folder = Path.Combine(_home, "Documents", "QUAVIREX", "ModalRecordings", session);
                     Assert.True(File.Exists(Path.Combine(folder, session + "_001.quavirex")));
+                    // The recording's displacement is computed after the count shows; the modal file follows it.
                     string rmf = Path.Combine(folder, session + "_001.rmf");
-                    Assert.True(File.Exists(rmf));
+                    Assert.True(Ui.PumpUntil(() => File.Exists(rmf), 300), "modal file written " + fault);
+                    Ui.PumpUntil(() => false, 2);
 
                     // The modal file holds the four DAQ channels and the ROI's displacement at the DAQ rate.
                     ModalFileAccess mfa = new ModalFileAccess();
@@ -72,10 +78,13 @@ namespace Viewer.Tests
                     double[] roi = mfa.ReadRoiData(0);
                     mfa.CloseModalFile();
                     Assert.True(stimulus.Max() > 0.9, "the hammer strike is in the stimulus channel");
-                    Assert.Equal(stimulus.Length, roi.Length);
+                    // One ROI value per DAQ sample; the frame before the DAQ's window is saved too, as the reference.
+                    Assert.InRange(roi.Length, stimulus.Length, stimulus.Length + 6000 / 120);
                     dlg.Close();
+                    // The viewer ends after the dialog, and the camera's grab loop with it.
+                    Ui.Field<System.ComponentModel.BackgroundWorker>(Ui.Field<object>(dlg, "gS3Camera"), "m_grabThread").CancelAsync();
                 }
-            }, seconds: 180);
+            }, seconds: 480);
         }
 
         [Fact]
