@@ -71,7 +71,7 @@ namespace QUAVIREX.AutoAssetAlarm
         /// </summary>
         None,
         // names that callers use: an alias shares its member's value, the others have their own
-        LocalizedObject = 4,
+        LocalizedObject = Normal,
         OK = Normal,
     }
 

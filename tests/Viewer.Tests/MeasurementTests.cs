@@ -226,7 +226,7 @@ namespace Viewer.Tests
                     Ui.Click(dlg, "buttonFindObjects");
                     Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
                     ListViewItem item = Assert.Single(Ui.Field<ListView>(dlg, "listViewObjects").Items.Cast<ListViewItem>());
-                    Assert.Contains("pump", item.Text);
+                    Assert.Contains("Pump", item.Text);
                 }
             });
             ifa.CloseImageFile();
@@ -236,7 +236,12 @@ namespace Viewer.Tests
         public void AutoAlarmsFindsTheObjectWithTheSegmentationModel()
         {
             SegmentationModel.Install();
-            var (path, ifa, rp) = Open("autoalarm");
+            // A bright plate (the model's mask) with a coarse pattern, vibrating diagonally.
+            var (path, ifa, rp) = Open("autoalarm", frame: i => Enumerable.Range(0, W * H).Select(p =>
+            {
+                int x = p % W - Offset(i), y = p / W - Offset(i);
+                return (byte)(x < 8 || x >= 88 || y < 8 || y >= 64 ? 20 : 190 + 50 * Math.Sin(x / 10.0) * Math.Cos(y / 8.0));
+            }).ToArray());
             Ui.Run(() =>
             {
                 using (var dlg = new AutoAlarmTestUI(_logger, new AppSettingsShared()))
@@ -246,8 +251,23 @@ namespace Viewer.Tests
                     Ui.Click(dlg, "buttonFindObjects");
                     Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
                     ListViewItem item = Assert.Single(Ui.Field<ListView>(dlg, "listViewObjects").Items.Cast<ListViewItem>());
-                    Assert.Contains("pump", item.Text);
+                    Assert.Contains("Pump", item.Text);
 
+                    // A pump with the editor's suggested limits; the motion map, then the selected object's alarm.
+                    item.Selected = true;
+                    Ui.Ctl<ComboBox>(dlg, "comboBoxType").SelectedIndex = 1;
+                    Ui.Click(dlg, "buttonCalcAlarms");
+                    Ui.Click(dlg, "buttonRecalculate");
+                    Ui.Click(dlg, "buttonCalculateAlarms");
+                    Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
+                    var chart = Ui.Field<System.Windows.Forms.DataVisualization.Charting.Chart>(dlg, "chartAlarmData");
+                    Assert.NotEmpty(chart.Series["MeasurementData"].Points);
+                    Assert.Equal(2, chart.Series["Threshold"].Points.Count);
+                    double statistic = chart.Series["StatisticValue"].Points[0].YValues[0];
+                    Assert.StartsWith($"{statistic:n3} / ", Ui.Ctl<TextBox>(dlg, "textBoxCalculatedStatistic").Text);
+                    // above the fault limit: the object is drawn red
+                    Color c = ((Bitmap)Ui.Field<PictureBox>(dlg, "_playbackImage").Image).GetPixel(48, 36);
+                    Assert.True(c.R > 2 * c.G, c.ToString());
                 }
             });
             ifa.CloseImageFile();

@@ -13,7 +13,7 @@ namespace Viewer.Tests
 {
     /// <summary>
     /// The small segmentation model of tests/Calculations.Tests (an ONNX Mask R-CNN stand-in: one
-    /// detection of class 1, "pump", whose mask is the brightest channel of each pixel), handed to
+    /// detection of class 1, "Pump", whose mask is the brightest channel of each pixel), handed to
     /// 009's own loading code the way a ResourceManager allows: a satellite resource assembly
     /// (culture "en") with the embedded model's names, beside the test.
     /// </summary>
@@ -78,7 +78,7 @@ namespace Viewer.Tests
             AssemblyBuilder ab = AppDomain.CurrentDomain.DefineDynamicAssembly(name, AssemblyBuilderAccess.Save, dir);
             ModuleBuilder mb = ab.DefineDynamicModule(name.Name, name.Name + ".dll");
             IResourceWriter rw = mb.DefineResource("QUAVIREX.Segmentation.Properties.Resources.en.resources", "", ResourceAttributes.Public);
-            byte[] meta = Encoding.UTF8.GetBytes("{\"classes\": [\"background\", \"pump\"]}");
+            byte[] meta = Encoding.UTF8.GetBytes("{\"classes\": [\"background\", \"Pump\"]}");
             rw.AddResource("mask_rcnn_quavirex", TinyMaskRcnn());
             rw.AddResource("mask_rcnn_quavirex_metadata", meta);
             rw.AddResource("mask_rcnn_quavirex_pipes", TinyMaskRcnn());
