@@ -2,7 +2,11 @@
  * (timeBeginPeriod, timeEndPeriod, timeSetEvent, timeKillEvent). Each timer set by timeSetEvent runs
  * on its own thread and calls the callback every `delay` ms (TIME_PERIODIC) or once (TIME_ONESHOT),
  * on absolute deadlines so that ticks don't drift. Linux sleeps are already fine-grained, so the
- * period calls only report success. */
+ * period calls only report success.
+ * It also stands in for the waveOut calls that NAudio's WaveOutEvent makes for 004's Modal shaker
+ * (waveOutOpen ... waveOutClose): one simulated output device that "plays" each written buffer in
+ * real time at the format's byte rate on its own thread, then marks the header done (WHDR_DONE) and,
+ * when opened with CALLBACK_FUNCTION, calls the callback with WOM_DONE. */
 #include <errno.h>
 #include <pthread.h>
 #include <stdint.h>
@@ -118,4 +122,244 @@ int timeKillEvent(int id)
     pthread_join(t->thread, NULL);
     free(t);
     return TIMERR_NOERROR;
+}
+
+/* ---- waveOut: the simulated output device ---- */
+
+#define MMSYSERR_NOERROR 0
+#define MMSYSERR_INVALHANDLE 5
+#define WAVERR_STILLPLAYING 33
+#define WAVE_FORMAT_QUERY 0x1
+#define CALLBACK_TYPEMASK 0x70000
+#define CALLBACK_FUNCTION 0x30000
+#define WHDR_DONE 0x1
+#define WHDR_PREPARED 0x2
+#define WHDR_INQUEUE 0x10
+#define WOM_OPEN 0x3BB
+#define WOM_CLOSE 0x3BC
+#define WOM_DONE 0x3BD
+#define TIME_BYTES 4
+
+#pragma pack(push, 2)
+typedef struct
+{
+    uint16_t formatTag;
+    uint16_t channels;
+    uint32_t samplesPerSec;
+    uint32_t avgBytesPerSec;
+    uint16_t blockAlign;
+    uint16_t bitsPerSample;
+    uint16_t extraSize;
+} WaveFormat;
+#pragma pack(pop)
+
+typedef struct WaveHdr
+{
+    char *data;
+    uint32_t bufferLength;
+    uint32_t bytesRecorded;
+    intptr_t user;
+    uint32_t flags;
+    uint32_t loops;
+    struct WaveHdr *next;
+    intptr_t reserved;
+} WaveHdr;
+
+typedef struct
+{
+    uint32_t type;
+    uint32_t value;
+    uint32_t pad[2];
+} MmTime;
+
+typedef void (*WaveProc)(void *hwo, int msg, intptr_t instance, intptr_t p1, intptr_t p2);
+
+typedef struct
+{
+    uint32_t byteRate;
+    WaveProc proc;
+    intptr_t instance;
+    pthread_mutex_t lock;
+    pthread_cond_t wake;
+    WaveHdr *head, *tail;   /* the queue; head is playing since `started` */
+    struct timespec started;
+    uint64_t played;        /* bytes of the finished buffers */
+    int closing;
+    pthread_t thread;
+} WaveOut;
+
+static void Done(WaveOut *w, WaveHdr *h)
+{
+    h->flags = (h->flags & ~WHDR_INQUEUE) | WHDR_DONE;
+    if (w->proc != NULL)
+    {
+        w->proc(w, WOM_DONE, w->instance, (intptr_t)h, 0);
+    }
+}
+
+static void *PlayThread(void *arg)
+{
+    WaveOut *w = (WaveOut *)arg;
+    pthread_mutex_lock(&w->lock);
+    while (!w->closing)
+    {
+        if (w->head == NULL)
+        {
+            pthread_cond_wait(&w->wake, &w->lock);
+            continue;
+        }
+        WaveHdr *h = w->head;
+        struct timespec due = w->started;
+        uint64_t ns = (uint64_t)h->bufferLength * 1000000000ULL / w->byteRate;
+        due.tv_sec += (time_t)(ns / 1000000000ULL);
+        due.tv_nsec += (long)(ns % 1000000000ULL);
+        due.tv_sec += due.tv_nsec / 1000000000L;
+        due.tv_nsec %= 1000000000L;
+        if (pthread_cond_timedwait(&w->wake, &w->lock, &due) != ETIMEDOUT || w->head != h)
+        {
+            continue;   /* reset or closed meanwhile */
+        }
+        w->head = h->next;
+        if (w->head == NULL)
+        {
+            w->tail = NULL;
+        }
+        w->played += h->bufferLength;
+        w->started = due;
+        pthread_mutex_unlock(&w->lock);
+        Done(w, h);
+        pthread_mutex_lock(&w->lock);
+    }
+    pthread_mutex_unlock(&w->lock);
+    return NULL;
+}
+
+int waveOutOpen(WaveOut **hwo, int device, const WaveFormat *format, intptr_t callback, intptr_t instance, int flags)
+{
+    (void)device;
+    if (format == NULL || format->avgBytesPerSec == 0)
+    {
+        return MMSYSERR_INVALPARAM;
+    }
+    if (flags & WAVE_FORMAT_QUERY)
+    {
+        return MMSYSERR_NOERROR;
+    }
+    WaveOut *w = (WaveOut *)calloc(1, sizeof(WaveOut));
+    w->byteRate = format->avgBytesPerSec;
+    w->proc = (flags & CALLBACK_TYPEMASK) == CALLBACK_FUNCTION ? (WaveProc)callback : NULL;
+    w->instance = instance;
+    pthread_mutex_init(&w->lock, NULL);
+    pthread_condattr_t attr;
+    pthread_condattr_init(&attr);
+    pthread_condattr_setclock(&attr, CLOCK_MONOTONIC);
+    pthread_cond_init(&w->wake, &attr);
+    pthread_create(&w->thread, NULL, PlayThread, w);
+    *hwo = w;
+    if (w->proc != NULL)
+    {
+        w->proc(w, WOM_OPEN, w->instance, 0, 0);
+    }
+    return MMSYSERR_NOERROR;
+}
+
+int waveOutPrepareHeader(WaveOut *w, WaveHdr *h, int size)
+{
+    (void)w; (void)size;
+    h->flags = (h->flags & ~WHDR_DONE) | WHDR_PREPARED;
+    return MMSYSERR_NOERROR;
+}
+
+int waveOutUnprepareHeader(WaveOut *w, WaveHdr *h, int size)
+{
+    (void)w; (void)size;
+    if (h->flags & WHDR_INQUEUE)
+    {
+        return WAVERR_STILLPLAYING;
+    }
+    h->flags &= ~WHDR_PREPARED;
+    return MMSYSERR_NOERROR;
+}
+
+int waveOutWrite(WaveOut *w, WaveHdr *h, int size)
+{
+    (void)size;
+    pthread_mutex_lock(&w->lock);
+    h->flags = (h->flags & ~WHDR_DONE) | WHDR_INQUEUE;
+    h->next = NULL;
+    if (w->tail == NULL)
+    {
+        w->head = h;
+        clock_gettime(CLOCK_MONOTONIC, &w->started);
+    }
+    else
+    {
+        w->tail->next = h;
+    }
+    w->tail = h;
+    pthread_cond_signal(&w->wake);
+    pthread_mutex_unlock(&w->lock);
+    return MMSYSERR_NOERROR;
+}
+
+int waveOutReset(WaveOut *w)
+{
+    pthread_mutex_lock(&w->lock);
+    WaveHdr *h = w->head;
+    w->head = w->tail = NULL;
+    w->played = 0;
+    pthread_cond_signal(&w->wake);
+    pthread_mutex_unlock(&w->lock);
+    while (h != NULL)
+    {
+        WaveHdr *next = h->next;
+        Done(w, h);
+        h = next;
+    }
+    return MMSYSERR_NOERROR;
+}
+
+int waveOutGetPosition(WaveOut *w, MmTime *t, int size)
+{
+    (void)size;
+    struct timespec now;
+    clock_gettime(CLOCK_MONOTONIC, &now);
+    pthread_mutex_lock(&w->lock);
+    uint64_t bytes = w->played;
+    if (w->head != NULL)
+    {
+        int64_t ns = (int64_t)(now.tv_sec - w->started.tv_sec) * 1000000000LL + (now.tv_nsec - w->started.tv_nsec);
+        uint64_t cur = ns > 0 ? (uint64_t)ns * w->byteRate / 1000000000ULL : 0;
+        bytes += cur < w->head->bufferLength ? cur : w->head->bufferLength;
+    }
+    pthread_mutex_unlock(&w->lock);
+    t->type = TIME_BYTES;
+    t->value = (uint32_t)bytes;
+    return MMSYSERR_NOERROR;
+}
+
+int waveOutClose(WaveOut *w)
+{
+    if (w == NULL)
+    {
+        return MMSYSERR_INVALHANDLE;
+    }
+    pthread_mutex_lock(&w->lock);
+    if (w->head != NULL)
+    {
+        pthread_mutex_unlock(&w->lock);
+        return WAVERR_STILLPLAYING;
+    }
+    w->closing = 1;
+    pthread_cond_signal(&w->wake);
+    pthread_mutex_unlock(&w->lock);
+    pthread_join(w->thread, NULL);
+    if (w->proc != NULL)
+    {
+        w->proc(w, WOM_CLOSE, w->instance, 0, 0);
+    }
+    pthread_cond_destroy(&w->wake);
+    pthread_mutex_destroy(&w->lock);
+    free(w);
+    return MMSYSERR_NOERROR;
 }

@@ -88,6 +88,47 @@ namespace Viewer.Tests
         }
 
         [Fact]
+        public void Modal_Shaker_ListsTheTwoPlaybackDevices_AndPlaysTheSignalToItsEnd()
+        {
+            // A 0.5 s, 16 kHz sine as the shaker signal, as if chosen with "Select Signal".
+            string wav = Path.Combine(_home, "signal.wav");
+            using (var writer = new NAudio.Wave.WaveFileWriter(wav, new NAudio.Wave.WaveFormat(16000, 16, 1)))
+            {
+                for (int i = 0; i < 8000; i++)
+                {
+                    writer.WriteSample((float)Math.Sin(i * 0.1));
+                }
+            }
+            Ui.Run(() =>
+            {
+                Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", "1");
+                new FlyCapture2Managed.ManagedBusManager().RescanBus();     // the camera plugged in
+                // PlaybackStopped comes back on the window's thread, as under the program's message loop.
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                using (ModalAnalysisDlg dlg = new ModalAnalysisDlg(new QUAVIREX_log("Debug.log", true)))
+                {
+                    dlg.Show();
+                    Ui.Ctl<ComboBox>(dlg, "cbExcitationMode").SelectedItem = "Shaker";
+                    ComboBox devices = Ui.Ctl<ComboBox>(dlg, "cbPlaybackDev");
+                    Assert.Equal(new[] { "Primary Sound Driver", "Speakers (Simulated Shaker Amplifier)" }, devices.Items.Cast<string>());
+                    Assert.Equal(1, devices.SelectedIndex);
+
+                    Ui.SetField(dlg, "_filePath", wav);
+                    Button play = Ui.Ctl<Button>(dlg, "btnPlay");
+                    play.Enabled = true;
+                    play.PerformClick();
+                    Assert.Equal("Stop", play.Text);
+                    // PlaybackStopped sets the button back once the half second has been played.
+                    Assert.True(Ui.PumpUntil(() => play.Text == "Play", 10), "playback stopped");
+                    Assert.Null(Ui.Field<object>(dlg, "audioFile"));
+                    Ui.Field<NAudio.Wave.WaveOutEvent>(dlg, "outputDevice").Dispose();
+                    dlg.Close();
+                    Ui.Field<System.ComponentModel.BackgroundWorker>(Ui.Field<object>(dlg, "gS3Camera"), "m_grabThread").CancelAsync();
+                }
+            });
+        }
+
+        [Fact]
         public void Modal_WithoutACamera_SaysSoAndClosesItself()
         {
             // No simulated camera on the bus: GS3Camera.Init reports it (the message box is answered
