@@ -138,7 +138,6 @@ int timeKillEvent(int id)
 #define WOM_OPEN 0x3BB
 #define WOM_CLOSE 0x3BC
 #define WOM_DONE 0x3BD
-#define TIME_BYTES 4
 
 #pragma pack(push, 2)
 typedef struct
@@ -165,13 +164,6 @@ typedef struct WaveHdr
     intptr_t reserved;
 } WaveHdr;
 
-typedef struct
-{
-    uint32_t type;
-    uint32_t value;
-    uint32_t pad[2];
-} MmTime;
-
 typedef void (*WaveProc)(void *hwo, int msg, intptr_t instance, intptr_t p1, intptr_t p2);
 
 typedef struct
@@ -183,7 +175,6 @@ typedef struct
     pthread_cond_t wake;
     WaveHdr *head, *tail;   /* the queue; head is playing since `started` */
     struct timespec started;
-    uint64_t played;        /* bytes of the finished buffers */
     int closing;
     pthread_t thread;
 } WaveOut;
@@ -224,7 +215,6 @@ static void *PlayThread(void *arg)
         {
             w->tail = NULL;
         }
-        w->played += h->bufferLength;
         w->started = due;
         pthread_mutex_unlock(&w->lock);
         Done(w, h);
@@ -307,7 +297,6 @@ int waveOutReset(WaveOut *w)
     pthread_mutex_lock(&w->lock);
     WaveHdr *h = w->head;
     w->head = w->tail = NULL;
-    w->played = 0;
     pthread_cond_signal(&w->wake);
     pthread_mutex_unlock(&w->lock);
     while (h != NULL)
@@ -316,25 +305,6 @@ int waveOutReset(WaveOut *w)
         Done(w, h);
         h = next;
     }
-    return MMSYSERR_NOERROR;
-}
-
-int waveOutGetPosition(WaveOut *w, MmTime *t, int size)
-{
-    (void)size;
-    struct timespec now;
-    clock_gettime(CLOCK_MONOTONIC, &now);
-    pthread_mutex_lock(&w->lock);
-    uint64_t bytes = w->played;
-    if (w->head != NULL)
-    {
-        int64_t ns = (int64_t)(now.tv_sec - w->started.tv_sec) * 1000000000LL + (now.tv_nsec - w->started.tv_nsec);
-        uint64_t cur = ns > 0 ? (uint64_t)ns * w->byteRate / 1000000000ULL : 0;
-        bytes += cur < w->head->bufferLength ? cur : w->head->bufferLength;
-    }
-    pthread_mutex_unlock(&w->lock);
-    t->type = TIME_BYTES;
-    t->value = (uint32_t)bytes;
     return MMSYSERR_NOERROR;
 }
 
