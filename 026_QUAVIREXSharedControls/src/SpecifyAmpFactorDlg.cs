@@ -6,7 +6,8 @@ namespace QUAVIREX.Shared.Controls
 {
     /// <summary>
     /// Asks for an amplification factor as a whole number within the slider's current limits; OK
-    /// keeps the dialog open until the entry lies within those limits.
+    /// keeps the dialog open until the entry lies within those limits. SpecifyPlaybackSpeedDlg asks
+    /// for its quantity the same way.
     /// </summary>
     public class SpecifyAmpFactorDlg : Form
     {
@@ -19,13 +20,19 @@ namespace QUAVIREX.Shared.Controls
 
         private int _min;
         private int _max;
+        private readonly string _quantity;
         #endregion CLASS_DATA_MEMBERS
 
 
         #region Constructor...
-        public SpecifyAmpFactorDlg(bool touchUIMode)
+        public SpecifyAmpFactorDlg(bool touchUIMode) : this(touchUIMode, "Specify Amplification Factor", "Amplification factor")
         {
-            Text = "Specify Amplification Factor";
+        }
+
+        protected SpecifyAmpFactorDlg(bool touchUIMode, string title, string quantity)
+        {
+            Text = title;
+            _quantity = quantity;
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             MaximizeBox = false;
@@ -53,7 +60,7 @@ namespace QUAVIREX.Shared.Controls
         {
             _min = min;
             _max = max;
-            _labelAmpFactor.Text = "Amplification factor (" + min + " - " + max + "):";
+            _labelAmpFactor.Text = _quantity + " (" + min + " - " + max + "):";
             _ampFactorTextBox.Minimum = min;
             _ampFactorTextBox.Maximum = max;
             _ampFactorTextBox.Value = ampFactor;
@@ -75,7 +82,7 @@ namespace QUAVIREX.Shared.Controls
             int value = _ampFactorTextBox.Value;
             if (value < _min || value > _max)
             {
-                MessageBox.Show("The amplification factor must be between " + _min + " and " + _max + ".", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show("The " + _quantity.ToLower() + " must be between " + _min + " and " + _max + ".", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 e.Cancel = true;
             }
         }

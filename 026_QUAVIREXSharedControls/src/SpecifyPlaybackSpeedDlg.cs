@@ -1,7 +1,3 @@
-using System;
-using System.Drawing;
-using System.Windows.Forms;
-
 namespace QUAVIREX.Shared.Controls
 {
     /// <summary>
@@ -9,42 +5,11 @@ namespace QUAVIREX.Shared.Controls
     /// recordings without a standard rate) within the given limits; OK keeps the dialog open until
     /// the entry lies within those limits.
     /// </summary>
-    public class SpecifyPlaybackSpeedDlg : Form
+    public class SpecifyPlaybackSpeedDlg : SpecifyAmpFactorDlg
     {
-        #region CLASS_DATA_MEMBERS...
-
-        private Label _labelPlaybackSpeed;
-        private Int32TextBox _playbackSpeedTextBox;
-        private Button _buttonOK;
-        private Button _buttonCancel;
-
-        private int _min;
-        private int _max;
-        #endregion CLASS_DATA_MEMBERS
-
-
         #region Constructor...
-        public SpecifyPlaybackSpeedDlg(bool touchUIMode)
+        public SpecifyPlaybackSpeedDlg(bool touchUIMode) : base(touchUIMode, "Specify Playback Speed", "Playback speed")
         {
-            Text = "Specify Playback Speed";
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            StartPosition = FormStartPosition.CenterParent;
-            MaximizeBox = false;
-            MinimizeBox = false;
-            ShowInTaskbar = false;
-            if (touchUIMode)
-                Font = new Font("Segoe UI", 14.25F);
-
-            int rowHeight = touchUIMode ? 40 : 28;
-            _labelPlaybackSpeed = new Label { AutoSize = true, Location = new Point(12, 15) };
-            _playbackSpeedTextBox = new Int32TextBox { Location = new Point(12, 15 + rowHeight), Size = new Size(touchUIMode ? 150 : 100, rowHeight - 4), TextAlign = HorizontalAlignment.Right, AllowNegative = false, TabIndex = 0 };
-            _buttonOK = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(12, 25 + 2 * rowHeight), Size = new Size(touchUIMode ? 110 : 75, rowHeight), TabIndex = 1 };
-            _buttonCancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(_buttonOK.Right + 10, _buttonOK.Top), Size = _buttonOK.Size, TabIndex = 2 };
-            Controls.AddRange(new Control[] { _labelPlaybackSpeed, _playbackSpeedTextBox, _buttonOK, _buttonCancel });
-            AcceptButton = _buttonOK;
-            CancelButton = _buttonCancel;
-            ClientSize = new Size(Math.Max(_buttonCancel.Right + 12, touchUIMode ? 360 : 240), _buttonOK.Bottom + 12);
-            FormClosing += SpecifyPlaybackSpeedDlg_FormClosing;
         }
         #endregion Constructor
 
@@ -52,34 +17,13 @@ namespace QUAVIREX.Shared.Controls
         #region PUBLIC_METHODS...
         public void SetPlaybackSpeed(int playbackSpeed, int min, int max)
         {
-            _min = min;
-            _max = max;
-            _labelPlaybackSpeed.Text = "Playback speed (" + min + " - " + max + "):";
-            _playbackSpeedTextBox.Minimum = min;
-            _playbackSpeedTextBox.Maximum = max;
-            _playbackSpeedTextBox.Value = playbackSpeed;
+            SetAmpFactor(playbackSpeed, min, max);
         }
 
         public int GetPlaybackSpeed()
         {
-            return _playbackSpeedTextBox.Value;
+            return GetAmpFactor();
         }
         #endregion PUBLIC_METHODS
-
-
-        #region PRIVATE_METHODS...
-        private void SpecifyPlaybackSpeedDlg_FormClosing(object sender, FormClosingEventArgs e)
-        {
-            if (DialogResult != DialogResult.OK)
-                return;
-
-            int value = _playbackSpeedTextBox.Value;
-            if (value < _min || value > _max)
-            {
-                MessageBox.Show("The playback speed must be between " + _min + " and " + _max + ".", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                e.Cancel = true;
-            }
-        }
-        #endregion PRIVATE_METHODS
     }
 }
