@@ -1,5 +1,7 @@
 #!/usr/bin/env bash
 # Builds everything (native/, stubs/, the 27 parts) and runs every test assembly under Mono.
+# Test assemblies run in the runner's own AppDomain (-noappdomain): threads a test leaves running (named-pipe
+# workers) then end with the process instead of holding up an AppDomain unload.
 # Prints the closing line "N passed, N failed" summed over all test assemblies; exits non-zero when a test fails.
 set -euo pipefail
 cd "$(dirname "$0")"
@@ -20,7 +22,7 @@ passed=0; failed=0; skipped=0; status=0
 for dll in tests/*/bin/Debug/*.Tests.dll; do
   [ -f "$dll" ] || continue
   for try in 1 2; do   # a run that ends with no summary (Xvfb could not start, the runner died) is run once more
-    out=$(timeout 1200 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "$dll" -nologo -noshadow -parallel none 2>&1) || true
+    out=$(timeout 1200 xvfb-run -a -s "-screen 0 1280x1024x24" mono "$runner" "$dll" -nologo -noshadow -noappdomain -parallel none 2>&1) || true
     line=$(echo "$out" | grep -E 'Total: [0-9]+' | tail -1 || true)
     [ -n "$line" ] && break
   done

@@ -196,7 +196,7 @@ namespace Viewer.Tests
 
             // The script and interpreter that SpeedFind runs, with its arguments.
             var start = new System.Diagnostics.ProcessStartInfo("/usr/bin/python3",
-                $"\"{Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "automatic_shaft_inspection.py")}\" \"{tiffs}\" 0.03 0.025 0.025 7")
+                $"\"{Path.Combine(Path.GetDirectoryName(typeof(MeasurementTests).Assembly.Location), "automatic_shaft_inspection.py")}\" \"{tiffs}\" 0.03 0.025 0.025 7")
             { UseShellExecute = false, RedirectStandardOutput = true };
             string output;
             using (var p = System.Diagnostics.Process.Start(start))
