@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows.Forms;
 using DevExpress.Utils;
 using DevExpress.XtraBars.Docking2010.Views;
@@ -234,21 +235,21 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
             Manager?.RaiseDocumentActivate(doc);
         }
 
-        /// <summary>Brings forward the document that shows the control.</summary>
+        /// <summary>Brings forward the document that shows the control: a loaded document, else the first unloaded one
+        /// (the one named for the control first) whose QueryControl gives it; the other documents stay unloaded.</summary>
         public void ActivateDocument(Control control)
         {
-            if (_tabs == null) return;
-            foreach (BaseDocument d in Documents) EnsureControl(d);
-            for (int i = 0; i < _order.Count; i++)
+            if (_tabs == null || control == null) return;
+            BaseDocument doc = _order.FirstOrDefault(d => d.Control == control);
+            foreach (BaseDocument d in _order.Where(d => d.Control == null).OrderBy(d => d.ControlName == control.Name ? 0 : 1).ToList())
             {
-                BaseDocument d = _order[i];
-                if (d.Control == control || (control != null && d.ControlName == control.Name))
-                {
-                    _tabs.SelectedIndex = i;
-                    OnSelected();
-                    return;
-                }
+                if (doc != null) break;
+                EnsureControl(d);
+                if (d.Control == control) doc = d;
             }
+            if (doc == null) return;
+            _tabs.SelectedIndex = _order.IndexOf(doc);
+            OnSelected();
         }
     }
 }

@@ -235,9 +235,17 @@ namespace DevExpress.XtraTreeList
             for (TreeListNode p = destinationNode; p != null; p = p.ParentNode) if (p == sourceNode) return;
             bool focused = _focused == sourceNode;
             TreeListNodes from = sourceNode.ParentNode != null ? sourceNode.ParentNode.Nodes : Nodes;
-            from.Remove(sourceNode);
+            from.Detach(sourceNode);
             (destinationNode != null ? destinationNode.Nodes : Nodes).Attach(sourceNode);
             if (focused) FocusedNode = sourceNode;
+        }
+
+        /// <summary>A node leaves the tree: it and its children leave the selection and the focus.</summary>
+        internal void Forget(TreeListNode node)
+        {
+            Selection.Remove(node);
+            if (_focused == node) _focused = null;
+            foreach (TreeListNode child in node.Nodes) Forget(child);
         }
 
         /// <summary>Adds the node to the selection.</summary>

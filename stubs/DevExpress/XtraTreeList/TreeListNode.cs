@@ -142,14 +142,20 @@ namespace DevExpress.XtraTreeList.Nodes
 
         public void Remove(TreeListNode node)
         {
-            if (!_list.Remove(node)) return;
-            _tree.Selection.Remove(node);
+            if (Detach(node)) _tree.Forget(node);
+        }
+
+        /// <summary>Takes the node out of this collection, keeping its selection (a move).</summary>
+        internal bool Detach(TreeListNode node)
+        {
+            if (!_list.Remove(node)) return false;
             node.TreeNode.Remove();
+            return true;
         }
 
         public void Clear()
         {
-            foreach (TreeListNode n in _list) _tree.Selection.Remove(n);
+            foreach (TreeListNode n in _list) _tree.Forget(n);
             _list.Clear();
             _treeNodes.Clear();
         }
