@@ -101,6 +101,14 @@ public partial class ModalSaveFileDlg : Form
     }
 
     /// <summary>
+    /// The typed name is the one that closing checks and GetFilename returns.
+    /// </summary>
+    private void textBoxFile_TextChanged(object sender, EventArgs e)
+    {
+        this._fileName = this.textBoxFile.Text;
+    }
+
+    /// <summary>
     /// Check if path contains only characters that are platform independent of
     /// known path types and is rooted.
     /// </summary>

@@ -701,9 +701,9 @@ namespace QUAVIREX.Modal.Calculations
             }
 
 
-            // The spacing spreads fs/2 over fftLen bins. With fs = 1000 and 1000-sample records,
-            // fftLen is 501 and the step is about 0.998 Hz.
-            double freqStep = fs / 2.0 / fftLen;
+            // Bin j of a len-point transform lies at j * fs / len: 1 Hz for fs = 1000 and
+            // 1000-sample records.
+            double freqStep = fs / len;
             for (int j = 0; j < fftLen; j++)
             {
                 freqsV[j] = j * freqStep;
@@ -804,7 +804,7 @@ namespace QUAVIREX.Modal.Calculations
             retCOH = Vector<Complex>.op_DotDivide(Vector<Complex>.op_DotDivide(Vector<Complex>.op_DotHat(Vector<Complex>.Abs(polarSum2), 2), aayFreqV), aahFreqV);
             
 
-            double freqStep = fs / 2.0 / fftLen;
+            double freqStep = fs / len;
 
 
             Vector<double> freqsV = Vector<double>.Build.Dense(fftLen);

@@ -16,6 +16,9 @@ namespace QUAVIREX.Modal.Calculations
         /// </summary>
         public static Vector<Complex> Convert(Vector<Complex> data, enAmplitudeUnits source, enAmplitudeUnits desired, double deltaFreq)
         {
+            if (source == desired)
+                return data;
+
             switch (source)
             {
                 case enAmplitudeUnits.Displacement:

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace QUAVIREX.Modal.Structs
@@ -5,6 +6,7 @@ namespace QUAVIREX.Modal.Structs
     /// <summary>
     /// The project's DAQ device: its channels, and how many inputs it has.
     /// </summary>
+    [Serializable]
     public class DaqDevice
     {
         public List<DaqChannel> Channels { get; set; } = new List<DaqChannel>();
