@@ -12,7 +12,7 @@ public class IrisHSFirmwareUpdateAvailableDlg : Form
 {
     private System.ComponentModel.IContainer components;
     private PictureBox picBoxWarning;
-    private Label labelMessage;
+    protected Label labelMessage;
     private Button buttonOK;
     private Button buttonCancel;
 

@@ -1,6 +1,5 @@
 using System;
 using Communications = CommunicationsLibrary;
-using Hierarchy = QUAVIREX.Shared.Controls.Hierarchy;
 using Structs = QUAVIREX.Modal.Structs;
 
 using QUAVIREX.Shared.Controls;
@@ -32,7 +31,7 @@ namespace ModalAnalysis
             _rspd = rspd;
         }
 
-        public bool FileCreated(QUAVIREX.Shared.Controls.Hierarchy.IItem context)
+        public bool FileCreated(Hierarchy.IItem context)
         {
             Communications.TransportData td = new Communications.TransportData(String.Empty, Communications.enRequestType.FILE_CREATED, context.Id);
             return SendMessage(td);

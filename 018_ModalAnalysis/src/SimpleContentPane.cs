@@ -4,7 +4,6 @@ using QUAVIREX.Modal.Structs;
 using DevExpress.XtraBars;
 using ImageAccess;
 using QUAVIREX.Common.UI.Events;
-using TaskType = QUAVIREX.Licensing.TaskType;
 
 namespace ModalAnalysis
 {

@@ -127,7 +127,7 @@ namespace ModalAnalysis.Tests
         /// An impact project with two samples of a location that moves by the resonator's response
         /// to the force, the DAQ as the project's NI device reports it, no windows.
         /// </summary>
-        private (ModalProjectStruct project, MeasurementLocationStruct loc) AcquiredProject()
+        internal (ModalProjectStruct project, MeasurementLocationStruct loc) AcquiredProject()
         {
             ModalProjectStruct project = NewImpactProject("frf");
             project.ActualFramerate = Fps;

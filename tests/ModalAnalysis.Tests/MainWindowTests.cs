@@ -1,0 +1,215 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Numerics;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using CommunicationsLibrary;
+using ImageAccess;
+using QUAVIREX.Common;
+using QUAVIREX.Modal.Structs;
+using Viewer.Tests;
+using Xunit;
+using Orientation = QUAVIREX.Modal.Structs.Orientation;
+
+namespace ModalAnalysis.Tests
+{
+    /// <summary>
+    /// The main window's jobs, each through the program's own classes as the window joins them:
+    /// the UFF export of Options, the renaming of File, and the messages of the explorer program
+    /// over its named pipes (the test plays the explorer's side).
+    /// </summary>
+    public class MainWindowTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "mmf_" + Guid.NewGuid().ToString("N"));
+
+        public MainWindowTests()
+        {
+            Directory.CreateDirectory(_dir);
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(_dir, true); } catch (IOException) { }
+        }
+
+        /// <summary>
+        /// The explorer program's side of the pipes: it serves Modal_to_Explorer and writes to
+        /// Explorer_to_Modal.
+        /// </summary>
+        private class ExplorerSide : BaseCommInterface
+        {
+            public readonly BlockingCollection<TransportData> Received = new BlockingCollection<TransportData>();
+            public ExplorerSide() : base("Modal_to_Explorer", "Explorer_to_Modal", null, null) { }
+            public override void AnnounceMessages(TransportData td) { Received.Add(td); }
+            public bool Send(enRequestType type, string message, Guid context) { return SendMessage(new TransportData(message, type, context)); }
+        }
+
+        private static bool Within(int seconds, Func<bool> done)
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            while (!done() && sw.Elapsed.TotalSeconds < seconds)
+                Thread.Sleep(100);
+            return done();
+        }
+
+        [Fact]
+        public void ExportUff_WritesEachDerivedMeasurementsFrfAndCoherenceAsUff58Records()
+        {
+            using (ModalProjectTests model = new ModalProjectTests())
+            {
+                var (project, loc) = model.AcquiredProject();
+                AppSettingsModal settings = new AppSettingsModal { SaveImageDirectory = _dir };
+                ExportDlg dlg = null;
+                Ui.Run(() =>
+                {
+                    dlg = new ExportDlg(settings, project, true);
+                    Assert.Equal(DialogResult.OK, dlg.ShowDialog());
+                    Task export = dlg.ExportAsync();
+                    Assert.True(Ui.PumpUntil(() => export.IsCompleted, 30));
+                    export.Wait();
+                }, f => DialogResult.OK);
+
+                Assert.Equal(_dir, dlg.ExportDirectory);
+                string[] lines = File.ReadAllLines(Path.Combine(_dir, "frf.uff"));
+                List<int> starts = Enumerable.Range(0, lines.Length).Where(i => lines[i] == "    -1" && i + 1 < lines.Length && lines[i + 1].Trim() == "58").ToList();
+                List<DerivedMeasurement> dms = project.GetDerivedMeasurements();
+                Assert.Equal(2 * dms.Count, starts.Count);
+
+                // The first record: the FRF of the first derived measurement, the location's
+                // response (node 2) over the hammer's force (node 1), complex from 0 Hz.
+                DerivedMeasurement dm = dms[0];
+                int s = starts[0];
+                Assert.Equal(dm.Name, lines[s + 3].Trim());
+                string[] function = lines[s + 7].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                Assert.Equal(new[] { "4", "1", "0", "0" }, function.Take(4));
+                Assert.Equal(loc.Name, function[4]);
+                Assert.Equal((loc.Index + 1).ToString(), function[5]);
+                Assert.Equal(dm.Numerator.Orientation == Orientation.X ? "1" : "2", function[6]);
+                Assert.Equal("1", function[8]);
+                var (magnitude, deltaFreq, form, units) = project.GetFRFMagnitude(dm, false, true);
+                var (phase, _, _) = project.GetFRFPhase(dm, false, true);
+                string[] format = lines[s + 8].Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                Assert.Equal(new[] { "6", magnitude.Length.ToString(), "1" }, format.Take(3));
+                Assert.Equal(deltaFreq, double.Parse(format[4]), 6);
+                Assert.Contains(units, lines[s + 10]);
+
+                // Two complex values a line, each as its real and imaginary parts.
+                int peak = Array.IndexOf(magnitude, magnitude.Max());
+                string row = lines[s + 13 + peak / 2].Substring(peak % 2 * 40, 40);
+                Complex value = new Complex(double.Parse(row.Substring(0, 20)), double.Parse(row.Substring(20)));
+                Assert.Equal(magnitude[peak], value.Magnitude, 6);
+                Assert.Equal(phase[peak], value.Phase * 180 / Math.PI, 4);
+
+                // Then its coherence, real, six values a line.
+                s = starts[1];
+                Assert.StartsWith("    6", lines[s + 7]);
+                var (coherence, _) = project.GetCoherence(dm, true);
+                Assert.Equal(coherence[peak], float.Parse(lines[s + 13 + peak / 6].Substring(peak % 6 * 13, 13)), 4);
+            }
+        }
+
+        /// <summary>
+        /// A saved project with two recordings named after it, as Acquire names its samples.
+        /// </summary>
+        private ModalProjectStruct SavedProjectWithRecordings(string name)
+        {
+            ModalTemplate template = new ModalTemplate();
+            template.SetDefaults(InputMode.Impact, enUnitSystem.Metric, 60);
+            ModalProjectStruct project = new ModalProjectStruct(Path.Combine(_dir, name + ".mdl"), template, new AppSettingsModal(), null);
+            project.Save(null);
+            for (int i = 1; i <= 2; i++)
+            {
+                string recording = Ui.Write(project.RecordingDirectory, name + "_00" + i, 8, 6, 3, enImageFormat.EightBit);
+                project.ModalTemplate.ModalDataContainer.Add(new ModalRecord(DateTime.Today, new DaqStream(), Path.GetFileName(recording)));
+            }
+            project.Save(null);
+            return project;
+        }
+
+        [Fact]
+        public void RenameProject_MovesItsFileFolderAndRecordings_OrLeavesThemAllWhenARecordingIsInUse()
+        {
+            ModalProjectStruct project = SavedProjectWithRecordings("beam");
+            string newFile = Path.Combine(_dir, "plate.mdl");
+
+            ModalProjectStruct renamed = ModalHelpers.RenameProject(project, newFile, new AppSettingsModal(), null, out List<string> oldIds, out List<string> newIds);
+
+            Assert.False(File.Exists(project.FileName));
+            Assert.False(Directory.Exists(project.RecordingDirectory));
+            Assert.Equal(newFile, renamed.FileName);
+            Assert.Equal(new[] { Path.Combine(project.RecordingDirectory, "beam_001.quavirex"), Path.Combine(project.RecordingDirectory, "beam_002.quavirex") }, oldIds.OrderBy(x => x));
+            Assert.Equal(new[] { Path.Combine(_dir, "plate", "plate_001.quavirex"), Path.Combine(_dir, "plate", "plate_002.quavirex") }, newIds.OrderBy(x => x));
+            ModalProjectStruct opened = new ModalProjectStruct(newFile, new AppSettingsModal(), null, false);
+            Assert.Equal("plate", opened.ModalTemplate.Name);
+            Assert.Equal(newIds.OrderBy(x => x), opened.GetAssociatedRecordings());
+            foreach (string recording in opened.GetAssociatedRecordings())
+            {
+                ImageFileAccess ifa = new ImageFileAccess();
+                Assert.Equal((byte)0, ifa.OpenImageFile(recording, out RecordingProperties props));
+                Assert.Equal(3u, props.TotalNumImages);
+                ifa.CloseImageFile();
+            }
+
+            // A recording that another program holds stops the rename, and what was renamed
+            // before it gets its name back.
+            ModalProjectStruct held = SavedProjectWithRecordings("held");
+            using (new FileStream(held.GetAssociatedRecordings()[1], FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                Assert.ThrowsAny<IOException>(() => ModalHelpers.RenameProject(held, Path.Combine(_dir, "other.mdl"), new AppSettingsModal(), null, out _, out _));
+            }
+            Assert.True(File.Exists(held.FileName));
+            Assert.False(File.Exists(Path.Combine(_dir, "other.mdl")));
+            Assert.All(held.GetAssociatedRecordings(), r => Assert.True(File.Exists(r)));
+            Assert.Equal(2, Directory.GetFiles(held.RecordingDirectory, "*.quavirex").Length);
+        }
+
+        [Fact]
+        public void ExplorerMessages_OverThePipes_OpenAndCreateProjectsAndCarryHierarchyChanges()
+        {
+            // The pipes' BackgroundWorkers never end; without this, xunit's context would wait for them.
+            SynchronizationContext.SetSynchronizationContext(null);
+            var opened = new BlockingCollection<Guid>();
+            var created = new BlockingCollection<Tuple<Guid, InputMode>>();
+            var changed = new BlockingCollection<Guid>();
+            CommEvents.OpenModalProjectDelegate open = g => opened.Add(g);
+            CommEvents.NewModalProjectDelegate create = (g, m) => created.Add(Tuple.Create(g, m));
+            CommEvents.Instance.OpenModalProjectEvent += open;
+            CommEvents.Instance.NewModalProjectEvent += create;
+            try
+            {
+                CommInterface_Explorer modal = new CommInterface_Explorer(null, g => changed.Add(g), null, null);
+                ExplorerSide explorer = new ExplorerSide();
+                Assert.True(Within(15, () => explorer.IsClientConnected() && modal.IsClientConnected()));
+
+                Guid project = Guid.NewGuid(), container = Guid.NewGuid(), item = Guid.NewGuid();
+                Assert.True(explorer.Send(enRequestType.OPEN_PROJECT_REQUESTED, string.Empty, project));
+                Assert.True(opened.TryTake(out Guid openedId, 15000));
+                Assert.Equal(project, openedId);
+
+                Assert.True(explorer.Send(enRequestType.OPEN_NEW_PROJECT_REQUESTED, "Impact", container));
+                Assert.True(created.TryTake(out var request, 15000));
+                Assert.Equal(Tuple.Create(container, InputMode.Impact), request);
+
+                Assert.True(explorer.Send(enRequestType.HIERARCHY_CHANGED, string.Empty, item));
+                Assert.True(changed.TryTake(out Guid changedId, 15000));
+                Assert.Equal(item, changedId);
+
+                // A hierarchy change made here goes to the explorer.
+                CommEvents.Instance.NotifyHierarchyChanged(container);
+                Assert.True(explorer.Received.TryTake(out TransportData td, 15000));
+                Assert.Equal(enRequestType.HIERARCHY_CHANGED, td.RequestType);
+                Assert.Equal(container, td.MessageContext);
+            }
+            finally
+            {
+                CommEvents.Instance.OpenModalProjectEvent -= open;
+                CommEvents.Instance.NewModalProjectEvent -= create;
+            }
+        }
+    }
+}
