@@ -16,7 +16,6 @@ using DevExpress.XtraEditors;
 
 using QUAVIREX.Common.UI;
 using QUAVIREX.Common;
-using QUAVIREX.Fastec;
 using QUAVIREX.Licensing;
 using QUAVIREX.Shared.Controls;
 using QUAVIREX.Modal.Structs;
@@ -133,7 +132,7 @@ namespace ModalAnalysis
 
             // The process list includes this process, so more than one entry means another
             // instance is already running.
-            if (System.Diagnostics.Process.GetProcessesByName(System.Diagnostics.Process.GetCurrentProcess().ProcessName).Length > 1)
+            if (System.Diagnostics.Process.GetProcessesByName(System.Diagnostics.Process.GetCurrentProcess().ProcessName).Length > 1 || OtherMonoCopyRunning())
             {
                 MessageBox.Show(this, QUAVIREX.Shared.Controls.Properties.Resources.ID_OneInstanceModal, QUAVIREX.Shared.Controls.Properties.Resources.ID_LaunchError, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 throw new DuplicateInstanceException();
@@ -180,6 +179,31 @@ namespace ModalAnalysis
 
             Hierarchy_ModalNode = HC.GetDefaultUnassignedModalContainer(Hierarchy_Company);
 
+        }
+
+        /// <summary>
+        /// Under Mono every other managed program reads by its runtime's process name, so a copy of
+        /// this program is told by the program that its command line runs (the first argument
+        /// after the runtime's options).
+        /// </summary>
+        private static bool OtherMonoCopyRunning()
+        {
+            if (Type.GetType("Mono.Runtime") == null)
+                return false;
+            string program = Path.GetFileName(typeof(MainModalForm).Assembly.Location);
+            int self = Process.GetCurrentProcess().Id;
+            return Process.GetProcesses().Any(p =>
+            {
+                try
+                {
+                    string run = File.ReadAllText("/proc/" + p.Id + "/cmdline").Split('\0').Skip(1).FirstOrDefault(a => !a.StartsWith("-"));
+                    return p.Id != self && run != null && string.Equals(Path.GetFileName(run), program, StringComparison.OrdinalIgnoreCase);
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            });
         }
 
         protected void ForceRecalculation(object sender, EventArgs e)
@@ -555,7 +579,7 @@ namespace ModalAnalysis
 
                 if (res == DialogResult.OK)
                 {
-                    eulaDlg.GetEulaAccepted(ref eulaAccepted, ref dontShowAgain);
+                    eulaDlg.GetEulaAccepted(out eulaAccepted, out dontShowAgain);
                 }
 
                 // Cancelling or rejecting the EULA closes the app. Only an accepted dialog with
@@ -2423,6 +2447,24 @@ namespace ModalAnalysis
             // An invalid or unauthorized licence only prompts. False is returned only when there
             // is no active camera.
             return true;
+        }
+
+        /// <summary>
+        /// Help > Camera License Info, and the prompt of an invalid or unauthorized camera licence:
+        /// the licence that the Iris MA camera reports.
+        /// </summary>
+        private void OnCameraLicenseInfo(object sender, EventArgs e)
+        {
+            IrisHSShim shim = _feedMgr?.FeedMA?.Shim;
+            if (shim?.ActiveCamera == null)
+            {
+                return;
+            }
+
+            IrisHSLicenseInfo license = shim.GetCameraLicenseInfo();
+            string message = "Model: " + license.ServerModel + "\nSerial number: " + license.ServerSerial + "\nUUID: " + license.ServerUUID +
+                "\nLicense: " + license.ServerLicInfo + "\nValid: " + (license.IsValid ? "Yes" : "No") + "\nAuthorized: " + (license.IsAuthorized ? "Yes" : "No");
+            MessageBox.Show(this, message, "Camera License Info", MessageBoxButtons.OK, (license.IsValid && license.IsAuthorized) ? MessageBoxIcon.Information : MessageBoxIcon.Warning);
         }
 
         private void ExitAppCleanly()
