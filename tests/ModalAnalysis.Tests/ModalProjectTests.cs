@@ -214,6 +214,13 @@ namespace ModalAnalysis.Tests
             // The curve fit of the stability analysis finds the resonator.
             ModeShape mode = Assert.Single(project.ModeShapes, m => Math.Abs(m.CenterFrequency - F0) < 1);
             Assert.InRange(mode.DampingFactor, 100 * Zeta * 0.8, 100 * Zeta * 1.2);
+
+            // The samples travel in the project file: opened again, it gives the same FRF.
+            project.Save(null);
+            var opened = new ModalProjectStruct(project.FileName, Settings(), null, true);
+            DerivedMeasurement reopened = opened.GetDerivedMeasurements().Single(x => x.Id == dm.Id);
+            Assert.NotNull(reopened.CalcContainer);
+            Assert.Equal(magnitude[peak], opened.GetFRFMagnitude(reopened, false, false).magnitude[peak], 9);
         }
 
         [Fact]

@@ -85,9 +85,9 @@ namespace QUAVIREX.Modal.Structs
         /// <summary>
         /// A new project of the given kind: a half-second sample (10 % before the trigger, a
         /// 20 N / 5 lbf hammer trigger), 5 averages, Fmax at the line frequency (a frame rate of
-        /// twice it), a 20 % force window (the trigger falls at 10 %) and an exponential
-        /// window to 10 % for impacts, and the
-        /// force input (and shaker signal) on DAQ channel 0 for the kinds that measure a force.
+        /// twice it), for impacts a 20 % force window (past the trigger at 10 %) and an
+        /// exponential window to 10 %, and the force input (and the shaker signal) on DAQ channel
+        /// 0 for the kinds that measure a force, the reference accelerometer on channel 1.
         /// </summary>
         public void SetDefaults(InputMode inputMode, enUnitSystem unitSystem, int lineFreq)
         {
@@ -109,19 +109,24 @@ namespace QUAVIREX.Modal.Structs
             DataAcquisitionConfiguration.TriggerLevel = unitSystem == enUnitSystem.US ? 5.0 : 20.0;
             DataAcquisitionConfiguration.NumberOfAverages = 5;
             DataAcquisitionConfiguration.StimulusChannelNumber = measuresForce ? 0 : -1;
-            DataAcquisitionConfiguration.ReferenceChannelNumber = -1;
+            DataAcquisitionConfiguration.ReferenceChannelNumber = 1;
 
+            // Channel 0 takes the force, channel 1 the reference accelerometer once it is enabled
+            // (a MOTION_REFERENCE location); the channels are indexed by their numbers.
             DaqDevice = new DaqDevice();
             MeasurementLocations = new List<MeasurementLocationStruct>();
+            DaqChannel force = new DaqChannel(Guid.NewGuid().ToString(), "Force", 0, ChannelType.AVAILABLE);
+            force.SetDefaults(measuresForce ? ChannelType.INPUT : ChannelType.AVAILABLE, unitSystem, inputMode);
+            DaqDevice.Channels.Add(force);
+            DaqChannel reference = new DaqChannel(Guid.NewGuid().ToString(), "Reference", 1, ChannelType.AVAILABLE);
+            reference.SetDefaults(ChannelType.AVAILABLE, unitSystem, inputMode);
+            DaqDevice.Channels.Add(reference);
+            DaqDevice.NumberOfChannels = DaqDevice.Channels.Count;
             if (measuresForce)
             {
-                DaqChannel force = new DaqChannel(Guid.NewGuid().ToString(), "Force", 0, ChannelType.AVAILABLE);
-                force.SetDefaults(ChannelType.INPUT, unitSystem, inputMode);
-                DaqDevice.Channels.Add(force);
                 MeasurementLocations.Add(new MeasurementLocationStruct(Guid.NewGuid().ToString(),
                     inputMode == InputMode.Impact ? "Hammer" : "Force", ItemType.Input, AcquisitionType));
             }
-            DaqDevice.NumberOfChannels = DaqDevice.Channels.Count;
 
             WindowProperties = new WindowProperties();
             WindowProperties.InputWindowType = inputMode == InputMode.Impact ? InputWindowType.USER_DEFINED : InputWindowType.POWER_CONSTRAINT;
