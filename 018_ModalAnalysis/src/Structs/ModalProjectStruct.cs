@@ -31,7 +31,7 @@ namespace QUAVIREX.Modal.Structs
         /// Version of the calculations; a project calculated with an older one is recalculated
         /// when it is opened.
         /// </summary>
-        public static int CurrentCalculationVersion = 1;
+        public const int CurrentCalculationVersion = 1;
 
         public const int MAX_MLOC_NAME_LEN = 32;
 
