@@ -884,8 +884,13 @@ namespace StereoCalibrator.CameraSupport {
         // decodes and sends images to all subscribers
         private unsafe void GrabLoop() {
             _grabThreadCtl.Active = true;
-            // Raises the whole process priority while grabbing so frames are read without delay.
-            Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.High;
+            // Raises the whole process priority while grabbing so frames are read without delay; where the
+            // user may not raise it (Mono off Windows, without privilege) the grab runs at normal priority.
+            try {
+                Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.High;
+            }
+            catch ( System.ComponentModel.Win32Exception ) {
+            }
 
             try {
                 while ( true ) {
@@ -1191,6 +1196,21 @@ namespace StereoCalibrator.CameraSupport {
 
             frProp.absValue = absVal;
             _cameraArray[camIdx].SetProperty( frProp ); //restore framerate
+        }
+
+        // sets the frame rate on every camera and returns the rate that camera 0 took; with adjustForMatch
+        // the other cameras are set to that rate, so that the pair runs at one rate
+        public override float UpdateCameraFramerate( float framerateVal, bool adjustForMatch = false ) {
+            float rate = framerateVal;
+            for ( int i = 0; i < _cameraArray.Length; i++ ) {
+                CameraProperty frProp = _cameraArray[i].GetProperty( PropertyType.FrameRate );
+                frProp.absValue = rate;
+                _cameraArray[i].SetProperty( frProp );
+                UpdateCameraProperties( i );
+                if ( adjustForMatch )
+                    rate = _cameraProps[i].FramerateSet;
+            }
+            return _cameraProps[0].FramerateSet;
         }
 
         public override void UpdateCameraShutter( float shutterVal ) {
