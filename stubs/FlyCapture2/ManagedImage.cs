@@ -1,6 +1,6 @@
 // Stand-in for the image calls of the camera maker's wrapper (the other half of 015's partial
 // ManagedImage): an unmanaged pixel buffer that RetrieveBuffer fills with a synthetic frame (a
-// gradient that moves with the frame counter) plus its size, format and time stamp.
+// gradient that moves with the frame counter, or SimulatedChessboard's board) plus its size, format and time stamp.
 using System;
 using System.Runtime.InteropServices;
 
@@ -55,6 +55,10 @@ namespace FlyCapture2Managed
             timeStamp = stamp;
 
             byte* p = (byte*)m_buffer;
+            if (SimulatedChessboard.Draw(p, geometry, stride))
+            {
+                return;
+            }
             uint shift = frameCounter * 4;
             for (uint y = 0; y < rows; y++)
             {
