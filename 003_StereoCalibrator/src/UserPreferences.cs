@@ -34,7 +34,8 @@ namespace StereoCalibrator
                     textBoxRootFolder.Focus();
                     e.Cancel = true;
                 }
-                _appSettings.CalibrationRootDirectory = textBoxRootFolder.Text;
+                else
+                    _appSettings.CalibrationRootDirectory = textBoxRootFolder.Text;
             }
         }
 
