@@ -1,0 +1,143 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+using FlyCapture2Managed;
+using QUAVIREX.Common;
+using StereoCalibrator;
+using Viewer.Tests;
+using Xunit;
+
+namespace StereoCalibrator.Tests
+{
+    /// <summary>
+    /// The stereo calibrator's main window as Program starts it, on the simulated USB cameras, with
+    /// %userprofile% and the settings folder in a temporary folder.
+    /// </summary>
+    public class MainWindowTests : IDisposable
+    {
+        private readonly string _home = Path.Combine(Path.GetTempPath(), "stcal_" + Guid.NewGuid().ToString("N"));
+
+        public MainWindowTests()
+        {
+            Directory.CreateDirectory(_home);
+            Environment.SetEnvironmentVariable("userprofile", _home);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(_home, "data"));
+        }
+
+        public void Dispose()
+        {
+            Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", null);
+            Environment.SetEnvironmentVariable("FLYCAP_SIM_CHESSBOARD", null);
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", null);
+            new ManagedBusManager().RescanBus();
+            try { Directory.Delete(_home, true); } catch (IOException) { }
+        }
+
+        private static string Text(Form form, string label) => Ui.Ctl<Label>(form, label).Text;
+
+        private static Image Picture(Form form, string pictureBox) => Ui.Ctl<PictureBox>(form, pictureBox).Image;
+
+        /// <summary>
+        /// On the UI thread: opens the main window with the given cameras on the bus and pumps until
+        /// shown holds.
+        /// </summary>
+        private static Form Open(int cameras, Func<Form, bool> shown)
+        {
+            Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", cameras.ToString());
+            new ManagedBusManager().RescanBus();
+            MainStCalForm form = new MainStCalForm();
+            form.Show();
+            Assert.True(Ui.PumpUntil(() => shown(form), 30), "status: " + Text(form, "labelStatus"));
+            return form;
+        }
+
+        private static void WithWindow(int cameras, Func<Form, bool> shown, Action<Form> check)
+        {
+            Ui.Run(() =>
+            {
+                Form form = Open(cameras, shown);
+                try { check(form); }
+                finally { form.Close(); }
+            });
+        }
+
+        [Fact]
+        public void TwoCameras_ShowTheLiveLeftAndRightImages()
+        {
+            WithWindow(2, f => Picture(f, "pictureBoxLeft") != null && Picture(f, "pictureBoxRight") != null, form =>
+            {
+                Assert.Equal("Stereo pair: left camera 17000001, right camera 17000002.", Text(form, "labelStatus"));
+                Assert.Equal(new Size(1920, 1080), Picture(form, "pictureBoxRight").Size);
+                Image first = Picture(form, "pictureBoxLeft");
+                Assert.True(Ui.PumpUntil(() => Picture(form, "pictureBoxLeft") != first, 10), "a next frame");
+            });
+        }
+
+        [Theory]
+        [InlineData(1, "One camera (17000001): a stereo pair needs two.")]
+        [InlineData(0, "No camera found.")]
+        public void OneOrNoCamera_SaysSo(int cameras, string status)
+        {
+            WithWindow(cameras, f => Text(f, "labelStatus") != "" && (cameras == 0 || Picture(f, "pictureBoxLeft") != null), form =>
+            {
+                Assert.Equal(status, Text(form, "labelStatus"));
+                Assert.Null(Picture(form, "pictureBoxRight"));
+            });
+        }
+
+        [Fact]
+        public void Chessboard_FoundOnBothImages_AndNotOnAPictureWithoutOne()
+        {
+            Environment.SetEnvironmentVariable("FLYCAP_SIM_CHESSBOARD", "10x7");
+            // The settings' board of 10 x 7 squares: 9 x 6 inner corners on each image.
+            WithWindow(2, f => Text(f, "labelLeft") == "Left camera: 54 corners" && Text(f, "labelRight") == "Right camera: 54 corners", form =>
+            {
+                Environment.SetEnvironmentVariable("FLYCAP_SIM_CHESSBOARD", null);
+                Assert.True(Ui.PumpUntil(() => Text(form, "labelLeft") == "Left camera: no chessboard" &&
+                                               Text(form, "labelRight") == "Right camera: no chessboard", 30), Text(form, "labelLeft"));
+            });
+        }
+
+        [Fact]
+        public void Preferences_RootFolderKeptAfterARestart_AndAMissingFolderRefused()
+        {
+            string root = Directory.CreateDirectory(Path.Combine(_home, "Calibrations")).FullName;
+            string shown = null;
+            int opened = 0;
+            var messages = Ui.Run(() =>
+            {
+                for (int start = 0; start < 2; start++)
+                {
+                    Form form = Open(0, f => Text(f, "labelStatus") != "");
+                    if (start == 1)
+                    {
+                        // OK with a missing folder (from a timer: the refusal's message box waits inside
+                        // the click), then Cancel once the message has been answered.
+                        Ui.When<UserPreferences>(dlg => true, dlg =>
+                        {
+                            shown = Ui.Ctl<TextBox>(dlg, "textBoxRootFolder").Text;
+                            Ui.Ctl<TextBox>(dlg, "textBoxRootFolder").Text = Path.Combine(_home, "missing");
+                            Ui.When<UserPreferences>(d => Ui.Messages.Count > 0 && Application.OpenForms.Count == 2, d => d.DialogResult = DialogResult.Cancel);
+                            Ui.Click(dlg, "buttonOK");
+                        });
+                    }
+                    Ui.Field<ToolStripMenuItem>(form, "optionsToolStripMenuItem").PerformClick();
+                    form.Close();
+                }
+            }, dlg =>
+            {
+                if (opened++ > 0)
+                    return null;
+                Ui.Ctl<TextBox>(dlg, "textBoxRootFolder").Text = root;
+                return DialogResult.OK;
+            });
+            Assert.Equal(root, shown);
+            Assert.Equal(new[] { "The specified root directory does not exist.  Please enter a valid directory." }, messages);
+
+            IAppSettings app = new AppSettingsStCal();
+            Assert.True(new AppSettingsIO(AppSettingsStCal.Filename).Load(ref app));
+            Assert.Equal(root, ((AppSettingsStCal)app).CalibrationRootDirectory);
+        }
+    }
+}
