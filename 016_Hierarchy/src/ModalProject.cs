@@ -1890,7 +1890,7 @@ namespace Hierarchy
             // currentQUAVIREXFiles.
             for(int i = 0; i < currentQUAVIREXFiles.Count; i++)
             {               
-               Recording recording = Recording.FindRecordingFromPath(currentQUAVIREXFiles[i]);
+               Recording recording = IsModalSample(currentQUAVIREXFiles[i], HierarchyAccess.DEFAULT_DB_KEY);
                 if ((recording is Recording) && (recording.Type == enItemType.Modal_Sample))
                 {
                     recording.LinkPath = newQUAVIREXFiles[i];

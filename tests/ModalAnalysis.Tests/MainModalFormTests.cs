@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
-using CommunicationsLibrary;
 using ModalAnalysis.ContentPanes;
 using QUAVIREX.Modal.Structs;
 using QUAVIREX.Shared.Controls;
@@ -28,8 +27,13 @@ namespace ModalAnalysis.Tests
         static MainModalFormTests()
         {
             Directory.CreateDirectory(Home);
+            // The named pipes' message workers of every window made hold a pool thread each for the
+            // process's life; the exports' awaits need free ones.
+            ThreadPool.SetMinThreads(200, 200);
             foreach (string name in new[] { "HOME", "userprofile", "USERPROFILE" })
                 Environment.SetEnvironmentVariable(name, Home);
+            // Mono reads the home folder once; the settings' folder follows XDG_DATA_HOME.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Home, ".local", "share"));
         }
 
         public MainModalFormTests()
@@ -87,7 +91,10 @@ namespace ModalAnalysis.Tests
             Ui.Run(() => new MainModalForm(null).Dispose());
 
             string program = typeof(MainModalForm).Assembly.Location;
-            Process copy = Process.Start(new ProcessStartInfo("mono", "\"" + program + "\"") { UseShellExecute = false });
+            ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + program + "\"") { UseShellExecute = false };
+            // Its named pipes (sockets in the temporary folder) apart from this process's.
+            start.EnvironmentVariables["TMPDIR"] = Directory.CreateDirectory(Path.Combine(Home, "copy_tmp")).FullName;
+            Process copy = Process.Start(start);
             try
             {
                 Thread.Sleep(3000);
@@ -163,38 +170,193 @@ namespace ModalAnalysis.Tests
             });
         }
 
-        /// <summary>The explorer program's side of its pipes.</summary>
-        private class ExplorerSide : BaseCommInterface
-        {
-            public ExplorerSide() : base("Modal_to_Explorer", "Explorer_to_Modal", null, null) { }
-            public override void AnnounceMessages(TransportData td) { }
-            public bool Send(enRequestType type, string message, Guid context) { return SendMessage(new TransportData(message, type, context)); }
-        }
-
         [Fact]
-        public void ExplorerMessage_OpenProjectByItsHierarchyId_IsKeptForTheStartAfterTheCheck()
+        public void ExplorerRequests_OpenAProjectByItsHierarchyIdAfterTheCheck_AndCreateAProjectOfTheirInputMode()
         {
-            SynchronizationContext.SetSynchronizationContext(null);
+            // CommInterface_Explorer raises these events for the explorer's messages (MainWindowTests
+            // plays that program's side of the pipes); the window takes them from pipe threads.
             string file = Path.Combine(_dir, "Frame.mdl");
             ModalTemplate template = new ModalTemplate();
             template.SetDefaults(InputMode.Impact, QUAVIREX.Common.enUnitSystem.Metric, 60);
             new ModalProjectStruct(file, template, new AppSettingsModal(), null).Save(null);
             MainModalForm form = Ui.Invoke(() => LoadedWindow());
-            // The program has one window: the windows of earlier tests no longer listen.
-            typeof(CommEvents).GetField("OpenModalProjectEvent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(CommEvents.Instance, null);
-            CommEvents.Instance.OpenModalProjectEvent += form.OnOpenModalProject;
             Guid id = Guid.NewGuid();
             Ui.Invoke(() => ((Hierarchy.ModalContainer)MainModalForm.Hierarchy_ModalNode).AddModalProject(file, id, true));
 
-            ExplorerSide explorer = new ExplorerSide();
-            Stopwatch sw = Stopwatch.StartNew();
-            while (!explorer.IsClientConnected() && sw.Elapsed.TotalSeconds < 15)
-                Thread.Sleep(100);
-            Assert.True(explorer.Send(enRequestType.OPEN_PROJECT_REQUESTED, string.Empty, id));
-            sw.Restart();
-            while (Ui.Field<string>(form, "_launchProjectFile") == null && sw.Elapsed.TotalSeconds < 15)
-                Thread.Sleep(100);
+            // Not shown yet: the project is kept for Shown, which opens it after the licence check.
+            System.Threading.Tasks.Task.Run(() => form.OnOpenModalProject(id)).Wait(15000);
             Assert.Equal(file, Ui.Field<string>(form, "_launchProjectFile"));
+
+            string shaker = Path.Combine(_dir, "Shaker test.mdl");
+            Ui.Run(() =>
+            {
+                var request = System.Threading.Tasks.Task.Run(() => form.OnNewModalProject(MainModalForm.Hierarchy_ModalNode.Id, InputMode.Shaker));
+                Assert.True(Ui.PumpUntil(() => request.IsCompleted, 30));
+            }, f =>
+            {
+                if (!(f is NewProjectDlg))
+                    return null;
+                Ui.Ctl<TextBox>(f, "textBoxName").Text = "Shaker test";
+                return Press(f, "buttonOK");
+            });
+            Assert.Equal(InputMode.Shaker, new ModalProjectStruct(shaker, new AppSettingsModal(), null, false).InputMode);
+            Assert.NotEqual(Guid.Empty, Hierarchy.ModalProject.FindModalProjectFromPath(shaker).Id);
+            Assert.IsType<Content_Configure>(form.CurrentContentPane);
+        }
+
+        /// <summary>Answers a dialog by pressing its button from the dialog's own loop.</summary>
+        private static DialogResult? Press(Form f, string button)
+        {
+            f.BeginInvoke(new Action(() => Ui.Click(f, button)));
+            return null;
+        }
+
+        [Fact]
+        public void SaveAndRename_RenamesTheFileFolderRecordingsAndHierarchyEntries()
+        {
+            string file = Path.Combine(_dir, "Beam.mdl");
+            ModalTemplate template = new ModalTemplate();
+            template.SetDefaults(InputMode.Impact, QUAVIREX.Common.enUnitSystem.Metric, 60);
+            ModalProjectStruct made = new ModalProjectStruct(file, template, new AppSettingsModal(), null);
+            made.Save(null);
+            string recording = Ui.Write(made.RecordingDirectory, "Beam_001", 8, 6, 3, QUAVIREX.Common.enImageFormat.EightBit);
+            made.ModalTemplate.ModalDataContainer.Add(new ModalRecord(DateTime.Today, new DaqStream(), "Beam_001.quavirex"));
+            made.Save(null);
+
+            MainModalForm form = null;
+            Hierarchy.ModalProject entry = null;
+            Ui.Run(() =>
+            {
+                form = LoadedWindow();
+                entry = ((Hierarchy.ModalContainer)MainModalForm.Hierarchy_ModalNode).AddModalProject(file, Guid.NewGuid(), true);
+                entry.AddSample(recording, Guid.NewGuid(), "Beam Sample");
+                Ui.Call(form, "OpenProjectByName", file);
+                Ui.Field<ModalProjectStruct>(form, "_currentProject").DataAcquisition.NumberOfAverages = 9;
+                Ui.Call(form, "saveCurrentProjectToolStripMenuItem_Click", form, EventArgs.Empty);
+                Assert.Equal(9, new ModalProjectStruct(file, new AppSettingsModal(), null, false).DataAcquisition.NumberOfAverages);
+
+                Ui.Call(form, "saveCurrentProjectAsToolStripMenuItem_Click", form, EventArgs.Empty);
+            }, f =>
+            {
+                if (!(f is ProjectSaveAsDlg))
+                    return null;
+                Ui.Ctl<TextBox>(f, "textBoxName").Text = "Girder";
+                return Press(f, "buttonOK");
+            });
+
+            string renamed = Path.Combine(_dir, "Girder.mdl"), renamedRecording = Path.Combine(_dir, "Girder", "Girder_001.quavirex");
+            Assert.False(File.Exists(file));
+            Assert.True(File.Exists(renamedRecording));
+            ModalProjectStruct current = Ui.Field<ModalProjectStruct>(form, "_currentProject");
+            Assert.Equal(renamed, current.FileName);
+            Assert.Equal(9, current.DataAcquisition.NumberOfAverages);
+            Assert.Equal(new[] { renamedRecording }, current.GetAssociatedRecordings());
+            Assert.StartsWith("Modal Amplified - Girder.mdl", form.Text);
+            Assert.Equal(entry.Id, Hierarchy.ModalProject.FindModalProjectFromPath(renamed).Id);
+            Assert.NotNull(Hierarchy.ModalProject.IsModalSample(renamedRecording, Hierarchy.HierarchyAccess.DEFAULT_DB_KEY));
+            Assert.Null(Hierarchy.ModalProject.IsModalSample(recording, Hierarchy.HierarchyAccess.DEFAULT_DB_KEY));
+        }
+
+        /// <summary>The model tests' acquired impact project, saved and opened in the window.</summary>
+        private MainModalForm WindowWithAcquiredProject(ModalProjectTests model, out ModalProjectStruct project)
+        {
+            var (acquired, loc) = model.AcquiredProject();
+            acquired.Save(null);
+            MainModalForm form = LoadedWindow();
+            Ui.Call(form, "OpenProjectByName", acquired.FileName);
+            project = Ui.Field<ModalProjectStruct>(form, "_currentProject");
+            return form;
+        }
+
+        [Fact]
+        public void UnitAndDisplayPreferences_ChangeTheUnitsOfTheProjectsData()
+        {
+            using (ModalProjectTests model = new ModalProjectTests())
+            {
+                ModalProjectStruct project = null;
+                double[] before = null;
+                Ui.Run(() =>
+                {
+                    MainModalForm form = WindowWithAcquiredProject(model, out project);
+                    Assert.Equal(AppState.Analyze, AppControl.Instance.CurrentAppState);
+                    before = project.GetFRFMagnitude(project.GetDerivedMeasurements()[0], false, false).magnitude;
+                    Ui.Call(form, "editSettingsToolStripMenuItem_Click", form, EventArgs.Empty);
+                }, f =>
+                {
+                    if (!(f is UnitPrefernceDlg))
+                        return null;
+                    Ui.Ctl<ComboBox>(f, "comboBoxUnitSystem").SelectedItem = QUAVIREX.Common.enUnitSystem.US;
+                    return Press(f, "buttonOK");
+                });
+
+                var (after, _, _, units) = project.GetFRFMagnitude(project.GetDerivedMeasurements()[0], false, false);
+                Assert.Equal("in/lbf", units);
+                int peak = Array.IndexOf(before, before.Max());
+                // The motion is given in inches; the force keeps the unit its sensitivity is given in.
+                Assert.Equal(1 / 25.4, after[peak] / before[peak], 6);
+            }
+        }
+
+        [Fact]
+        public void ActionPanel_SwitchesPanesAsTheAppStateAllows()
+        {
+            using (ModalProjectTests model = new ModalProjectTests())
+            {
+                Ui.Run(() =>
+                {
+                    MainModalForm form = WindowWithAcquiredProject(model, out ModalProjectStruct project);
+                    Button stability = Ui.Field<Button>(form, "buttonStability");
+                    Assert.True(stability.Enabled);
+                    Ui.Call(form, "buttonStability_Click", stability, EventArgs.Empty);
+                    Assert.IsType<Content_Stability>(form.CurrentContentPane);
+                    Ui.Call(form, "buttonAnalyze_Click", stability, EventArgs.Empty);
+                    Assert.IsType<Content_Analyze>(form.CurrentContentPane);
+                    Ui.Call(form, "buttonConfigure_Click", stability, EventArgs.Empty);
+                    Assert.IsType<Content_Configure>(form.CurrentContentPane);
+
+                    // Without acquired data only Configure and Acquire are offered.
+                    AppControl.Instance.NotifyStateChanged(AppState.Configure);
+                    Assert.False(stability.Enabled);
+                    Assert.False(Ui.Field<Button>(form, "buttonAnalyze").Enabled);
+                    Assert.True(Ui.Field<Button>(form, "buttonAcquire").Enabled);
+                });
+            }
+        }
+
+        [Fact]
+        public void Help_LicenseInformation_Agreement_About_AndAutoGenerateOption()
+        {
+            string status = null, about = null;
+            bool agreement = false;
+            Ui.Run(() =>
+            {
+                MainModalForm form = LoadedWindow();
+                Ui.Call(form, "manageLicenseToolStripMenuItem_Click", form, EventArgs.Empty);
+                Ui.Call(form, "viewLicenseAgreementToolStripMenuItem_Click", form, EventArgs.Empty);
+                Ui.Call(form, "aboutModalAnalysisToolStripMenuItem_Click", form, EventArgs.Empty);
+
+                bool auto = MainModalForm.GetAppSettingsModal().AutoGenerateDerivedMeasurements;
+                Ui.Call(form, "autoGenDerivedMeasToolStripMenuItem_Click", form, EventArgs.Empty);
+                QUAVIREX.Common.IAppSettings saved = new AppSettingsModal();
+                Assert.True(MainModalForm.GetAppSettingsModalIO().Load(ref saved), MainModalForm.GetAppSettingsModalIO().FilePath + " " + File.Exists(MainModalForm.GetAppSettingsModalIO().FilePath));
+                Assert.Equal(!auto, ((AppSettingsModal)saved).AutoGenerateDerivedMeasurements);
+            }, f =>
+            {
+                if (f is LicenseInfoDlg)
+                    status = Ui.Ctl<TextBox>(f, "textBoxStatus").Text;
+                else if (f is AppInfoDlg)
+                    about = Ui.Ctl<Label>(f, "labelTitle").Text;
+                else if (f is LicenseDlg)
+                    agreement = true;
+                else
+                    return null;
+                return DialogResult.OK;
+            });
+
+            Assert.Contains("Status: Invalid", status);
+            Assert.Equal("Modal Amplified", about);
+            Assert.True(agreement);
+            Assert.True(File.Exists(Path.Combine(Path.GetDirectoryName(typeof(MainModalForm).Assembly.Location), "UserManual.pdf")));
         }
     }
 }
