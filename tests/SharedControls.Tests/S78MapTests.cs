@@ -129,7 +129,6 @@ namespace SharedControls.Tests
         [Fact]
         public void AlarmLimitFromTheEditorFiresAboveTheObjectsMotionOnlyWhenPassed()
         {
-            Viewer.Tests.SegmentationModel.Install();
             string path = WriteRecording("alarm");
             var ifa = Open(path, out RecordingProperties rp);
             var prefs = new MotionMapPrefs(_log, enMotMapSpecType.Peak, enMotMapSpecType.Peak, enAmplitudeUnits.Displacement, enAlarmEvalParamType.WaveformPeak)

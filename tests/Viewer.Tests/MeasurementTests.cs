@@ -215,7 +215,6 @@ namespace Viewer.Tests
         [Fact]
         public void AutoSpeedFindsTheObjectWithTheSegmentationModel()
         {
-            SegmentationModel.Install();
             var (path, ifa, rp) = Open("autospeed");
             Ui.Run(() =>
             {
@@ -235,7 +234,6 @@ namespace Viewer.Tests
         [Fact]
         public void AutoAlarmsFindsTheObjectWithTheSegmentationModel()
         {
-            SegmentationModel.Install();
             // A bright plate (the model's mask) with a coarse pattern, vibrating diagonally.
             var (path, ifa, rp) = Open("autoalarm", frame: i => Enumerable.Range(0, W * H).Select(p =>
             {

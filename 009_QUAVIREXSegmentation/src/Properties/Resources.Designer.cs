@@ -1,5 +1,5 @@
-// The segmentation models (ONNX files and their JSON metadata) are embedded resources of the shipped
-// assembly; their files are not in the tree, so the lookups below find no resource until they are added.
+// The segmentation models (ONNX files and their JSON metadata) are embedded resources (Resources.resx): stand-in
+// models in the form the predictors read, not trained networks.
 namespace QUAVIREX.Segmentation.Properties
 {
     /// <summary>
