@@ -66,9 +66,9 @@ namespace RecordingViewer
             double fAverage = arData3.Average();
 
             QUAVIREX.Calculations.PeakUtil peakUtil = new QUAVIREX.Calculations.PeakUtil(null);
-            // PeakList works on the shifted array, so its coordinates start at zero rather than at
-            // bin 2 unlike the chart's frequency axis.
-            QUAVIREX.Calculations.Peak[] peaks = peakUtil.PeakList(10, arData3, (float)deltaFreq, 0.0f);
+            // PeakList works on the shifted array, whose first value is bin 2, as on the chart's
+            // frequency axis.
+            QUAVIREX.Calculations.Peak[] peaks = peakUtil.PeakList(10, arData3, (float)deltaFreq, (float)(2 * deltaFreq));
 
             this.listBoxResults.Items.Clear();
             // convert to freq

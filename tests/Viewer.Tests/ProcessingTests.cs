@@ -273,7 +273,7 @@ namespace Viewer.Tests
             string path = Write();
             var ifaIn = Open(path, out var rp);
             double[] samples = null;
-            bool shown = false;
+            string[] listed = null;
             // As buttonTopFreqs_Click.
             Ui.Run(() =>
             {
@@ -283,10 +283,16 @@ namespace Viewer.Tests
                 var resultsDlg = new TopFreqResultsDlg();
                 resultsDlg.SetData(samples, rp.Framerate / (2.0 * samples.Length));
                 resultsDlg.ShowDialog();
-            }, f => f is TopFreqResultsDlg && (shown = true) ? DialogResult.OK : (DialogResult?)null);
-            Assert.True(shown);
-            // 64 fps over 32 bins: 1 Hz a bin, the 10 Hz swing in bin 10.
+            }, f =>
+            {
+                if (!(f is TopFreqResultsDlg)) return null;
+                listed = Ui.Field<ListBox>(f, "listBoxResults").Items.Cast<string>().ToArray();
+                return DialogResult.OK;
+            });
+            // 64 fps over 32 bins: 1 Hz a bin, the 10 Hz swing in bin 10, listed first at 10 Hz, then the 25 Hz one.
             Assert.Equal(10, Array.IndexOf(samples, samples.Skip(2).Max()));
+            Assert.StartsWith("0) 10.00 Hz", listed[0]);
+            Assert.StartsWith("1) 25.00 Hz", listed[1]);
         }
 
         [Fact]
