@@ -75,6 +75,8 @@ public class FabricateProcessing : Form
 
         _ifa_out = new ImageFileAccess();
         _recPropsOut = new RecordingProperties(_recPropsIn, null);
+        // The frames are added 12-bit packed, so the header says 12-bit whatever the source.
+        _recPropsOut.ImageFormat = enImageFormat.TwelveBit;
         _recPropsOut.TotalNumImages = (UInt32)_newSamples;
         _recPropsOut.Framerate = newFramerate;
         _recPropsOut.ActualFramerate = newFramerate;
@@ -258,6 +260,8 @@ public class FabricateProcessing : Form
 
         _ifa_out = new ImageFileAccess();
         _recPropsOut = new RecordingProperties(_recPropsIn, null);
+        // The frames are added 12-bit packed, so the header says 12-bit whatever the source.
+        _recPropsOut.ImageFormat = enImageFormat.TwelveBit;
         _recPropsOut.TotalNumImages = (UInt32)_newSamples;
         _recPropsOut.Framerate = newFramerate;
         _recPropsOut.ActualFramerate = newFramerate;

@@ -43,8 +43,9 @@ namespace RecordingViewer
 
 			// read all frames first to determine the average light level of each frame
 			Emgu.CV.Structure.Gray[] avgLightLevels = new Emgu.CV.Structure.Gray[recProps.TotalNumImages];
-			// The output file is created before the frames are read.
-			imageFileAccess_Out.InitializeImageFile(outfile, recProps, false);
+			// The output file is created before the frames are read. Its frames are added 12-bit
+			// packed, so its header says 12-bit whatever the source.
+			imageFileAccess_Out.InitializeImageFile(outfile, new RecordingProperties(recProps) { ImageFormat = QUAVIREX.Common.enImageFormat.TwelveBit }, false);
 			imageFileAccess_In.SetMutextTimeout(10000);
 
 			Parallel.For(0, (int)recProps.TotalNumImages, (long idx, ParallelLoopState loopState) =>
@@ -152,7 +153,7 @@ namespace RecordingViewer
 
 			imageFileAccess_Out.UpdateAndCloseImageFile(recProps.TotalNumImages);
 			// get the new flicker compensated file
-			imageFileAccess_Out.OpenImageFile(outfile, out recProps);
+			imageFileAccess_Out.OpenImageFile(outfile, out RecordingProperties recPropsOut);
 
 
 			//now calculate the new mean from the corrected file
@@ -162,7 +163,7 @@ namespace RecordingViewer
 				byte[] imageBytes;
 				DateTime timestamp;
 				ushort[] imageWords;
-				imageFileAccess_Out.ReadImage(i, recProps, out timestamp, out imageWords, true, out imageBytes, false);
+				imageFileAccess_Out.ReadImage(i, recPropsOut, out timestamp, out imageWords, true, out imageBytes, false);
 
 				Image<Gray, ushort> im;
 				unsafe
@@ -199,7 +200,7 @@ namespace RecordingViewer
 				imageFileAccess_In.ReadImage(n, recProps, true, out timestamp, out origBmp, false);
 
 				Bitmap newBmp;
-				imageFileAccess_Out.ReadImage(n, recProps, true, out timestamp, out newBmp, false);
+				imageFileAccess_Out.ReadImage(n, recPropsOut, true, out timestamp, out newBmp, false);
 
 				fc.SetImages(origBmp, newBmp);
 				var result = fc.ShowDialog();

@@ -456,7 +456,8 @@ public partial class FreqBasedFiltering : Form
 
         int numFrames = (int)_recProps.TotalNumImages;
         var ifa = new ImageFileAccess();
-        ifa.InitializeImageFile(fullFileName, _recProps, false);
+        // The frames are added 12-bit packed, so the header says 12-bit whatever the source.
+        ifa.InitializeImageFile(fullFileName, new RecordingProperties(_recProps) { ImageFormat = QUAVIREX.Common.enImageFormat.TwelveBit }, false);
 
         var images = new QUAVIREX_Image[numFrames];
 

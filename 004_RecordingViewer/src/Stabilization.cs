@@ -227,10 +227,11 @@ namespace RecordingViewer
 
 
             // recProps is changed in place so the output header gets the cropped size. This must
-            // happen before InitializeImageFile.
+            // happen before InitializeImageFile. The frames are added 12-bit packed, so the header
+            // says 12-bit whatever the source.
             recProps.Width -= (UInt16)(leftTrim + rightTrim);
             recProps.Height -= (UInt16)(topTrim + bottomTrim);
-            imageFileAccess_Out.InitializeImageFile(filename_Stabilized_QUAVIREX, recProps);
+            imageFileAccess_Out.InitializeImageFile(filename_Stabilized_QUAVIREX, new RecordingProperties(recProps) { ImageFormat = QUAVIREX.Common.enImageFormat.TwelveBit });
 
             QUAVIREX_Image[] arImages = new QUAVIREX_Image[arrayImageStabilized.Length];
 

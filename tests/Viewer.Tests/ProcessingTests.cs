@@ -35,14 +35,15 @@ namespace Viewer.Tests
         #region recording
 
         /// <summary>
-        /// A 12-bit recording (64 frames at 64 fps) of overlapping rectangles whose brightness swings
-        /// at 10 Hz (20 grey levels of 8 bits) and at 25 Hz (5 levels); when withReference, the mean
-        /// frame is written as the MA reference frame.
+        /// A recording (64 frames at 64 fps; 12-bit unless told) of overlapping rectangles whose
+        /// brightness swings at 10 Hz (20 grey levels of 8 bits) and at 25 Hz (5 levels), or, with
+        /// shake, that swing sideways by up to 3 pixels instead; when withReference, the mean frame
+        /// is written as the MA reference frame.
         /// </summary>
-        private string Write(bool withReference = false, ushort w = W, ushort h = H)
+        private string Write(bool withReference = false, ushort w = W, ushort h = H, enImageFormat format = enImageFormat.Raw_12, bool shake = false)
         {
             string path = Path.Combine(_dir, "rec.quavirex");
-            var ifa = Ui.Create(path, Ui.Props(w, h, enImageFormat.Raw_12, Fps));
+            var ifa = Ui.Create(path, Ui.Props(w, h, format, Fps));
             var sum = new double[w * h];
             var rnd = new Random(5);
             var texture = new int[w * h];
@@ -56,14 +57,18 @@ namespace Viewer.Tests
             for (uint i = 0; i < N; i++)
             {
                 var words = new ushort[w * h];
-                double s = 20 * Math.Sin(2 * Math.PI * 10 * i / Fps) + 5 * Math.Sin(2 * Math.PI * 25 * i / Fps);
+                int dx = shake ? (int)Math.Round(3 * Math.Sin(2 * Math.PI * i / 8)) : 0;
+                double s = shake ? 0 : 20 * Math.Sin(2 * Math.PI * 10 * i / Fps) + 5 * Math.Sin(2 * Math.PI * 25 * i / Fps);
                 for (int p = 0; p < words.Length; p++)
                 {
-                    words[p] = (ushort)((Math.Max(40, Math.Min(200, 120 + texture[p])) + s) * 16);
+                    int x = Math.Max(0, Math.Min(w - 1, p % w - dx));
+                    words[p] = (ushort)((Math.Max(40, Math.Min(200, 120 + texture[p - p % w + x])) + s) * 16);
                     sum[p] += words[p];
                 }
-                var bytes = LorraRex.Convert.ConvertImageData.ConvertWordsSixteenToBytesTwelve(w, h, words);
-                Assert.Equal(0, ifa.AddImage(new QUAVIREX_Image(bytes, i, Ui.T0.AddMilliseconds(1000 / Fps * i)), false));
+                var img = format == enImageFormat.EightBit ? new QUAVIREX_Image(words.Select(v => (byte)(v >> 4)).ToArray(), i, Ui.T0.AddMilliseconds(1000 / Fps * i))
+                    : format == enImageFormat.SixteenBit ? new QUAVIREX_Image(words, i, Ui.T0.AddMilliseconds(1000 / Fps * i))
+                    : new QUAVIREX_Image(LorraRex.Convert.ConvertImageData.ConvertWordsSixteenToBytesTwelve(w, h, words), i, Ui.T0.AddMilliseconds(1000 / Fps * i));
+                Assert.Equal(0, ifa.AddImage(img, false));
             }
             ifa.UpdateAndCloseImageFile(N);
             if (withReference)
@@ -85,44 +90,64 @@ namespace Viewer.Tests
             return ifa;
         }
 
-        private static int Frames(string path)
-        {
-            var ifa = new ImageFileAccess();
-            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
-            ifa.CloseImageFile();
-            return (int)rp.TotalNumImages;
-        }
-
         #endregion recording
 
         #region tests
 
-        [Fact]
-        public void StabilizeWritesTheStabilizedRecording()
+        /// <summary>Mean absolute difference of frames a and b (12-bit words) inside a margin of 8 pixels.</summary>
+        private static double InnerDiff(ImageFileAccess ifa, RecordingProperties rp, uint a, uint b)
         {
-            string path = Write(w: 160, h: 120);
+            ifa.ReadImage(a, rp, out DateTime _, out ushort[] wa, false);
+            ifa.ReadImage(b, rp, out DateTime _, out ushort[] wb, false);
+            return Enumerable.Range(0, wa.Length).Where(p => p % rp.Width >= 8 && p % rp.Width < rp.Width - 8 && p / rp.Width >= 8 && p / rp.Width < rp.Height - 8)
+                .Average(p => Math.Abs(wa[p] - wb[p]));
+        }
+
+        [Theory]
+        [InlineData(enImageFormat.EightBit)]
+        [InlineData(enImageFormat.SixteenBit)]
+        public void StabilizeAlignsEveryFrameWithTheFirst(enImageFormat format)
+        {
+            string path = Write(w: 160, h: 120, format: format, shake: true);
             var ifaIn = Open(path, out var rp);
             var texts = Ui.Run(() => Stabilization.StabilizeFrames(rp, path, ifaIn, new ImageFileAccess()), f => DialogResult.OK);
             Assert.Contains("Stabilization complete.", texts);
-            Assert.Equal(N, Frames(Path.Combine(_dir, "rec_stab.quavirex")));
+            // Frame 2 lies 3 pixels right of frame 0; stabilised (12-bit words) it lies on frame 0, which is kept
+            // as its display values.
+            Assert.InRange(InnerDiff(ifaIn, rp, 2, 0), 200, 1000);
+            var ifa = Open(Path.Combine(_dir, "rec_stab.quavirex"), out var rpOut);
+            Assert.Equal((uint)N, rpOut.TotalNumImages);
+            Assert.InRange(InnerDiff(ifa, rpOut, 2, 0), 0, 40);
+            ifaIn.ReadImage(0, rp, out DateTime _, out ushort[] _, true, out byte[] display);
+            ifa.ReadImage(0, rpOut, out DateTime _, out ushort[] output, false);
+            ifa.CloseImageFile();
+            Assert.Equal(display.Select(v => v << 4), output.Select(v => (int)v));
         }
 
-        [Fact]
-        public void FlickerWritesTheEvenedRecordingAndShowsTheComparison()
+        [Theory]
+        [InlineData(enImageFormat.EightBit)]
+        [InlineData(enImageFormat.SixteenBit)]
+        public void FlickerWritesTheEvenedRecordingAndShowsTheComparison(enImageFormat format)
         {
-            string path = Write();
+            string path = Write(format: format);
             var ifaIn = Open(path, out var rp);
             int compared = 0;
             var texts = Ui.Run(() => Flicker.RemoveFlicker(rp, path, ifaIn, new ImageFileAccess()),
                 f => f is FlickerCompare && ++compared == 2 ? DialogResult.Cancel : DialogResult.OK);
             Assert.Equal(2, compared);
             Assert.Contains("Flicker reduction complete.", texts);
-            // Frames 0 and 1 differ by 20 grey levels: the corrected ones do not.
+            // Frames 0 and 1 differ by 20 grey levels: the corrected ones lie on the mean level of all frames.
+            double level = Enumerable.Range(0, N).Average(i =>
+            {
+                ifaIn.ReadImage((uint)i, rp, out DateTime _, out ushort[] words, false);
+                return words.Average(v => (double)v);
+            });
             var ifa = Open(Path.Combine(_dir, "rec_flk.quavirex"), out var rpOut);
             ifa.ReadImage(0, rpOut, out DateTime _, out ushort[] a, false);
             ifa.ReadImage(1, rpOut, out DateTime _, out ushort[] b, false);
             ifa.CloseImageFile();
-            Assert.InRange(Math.Abs(a.Average(v => (double)v) - b.Average(v => (double)v)) / 16, 0, 0.5);
+            Assert.InRange(Math.Abs(a.Average(v => (double)v) - level) / 16, 0, 0.5);
+            Assert.InRange(Math.Abs(b.Average(v => (double)v) - level) / 16, 0, 0.5);
         }
 
         /// <summary>Mean over the pixels of frame a minus frame b.</summary>
@@ -133,10 +158,12 @@ namespace Viewer.Tests
             return wa.Zip(wb, (x, y) => (double)x - y).Average();
         }
 
-        [Fact]
-        public void FilterKeepsTheMotionAboveTheCutoffAmplifiedAndSavesIt()
+        [Theory]
+        [InlineData(enImageFormat.EightBit)]
+        [InlineData(enImageFormat.SixteenBit)]
+        public void FilterKeepsTheMotionAboveTheCutoffAmplifiedAndSavesIt(enImageFormat format)
         {
-            string path = Write(withReference: true);
+            string path = Write(withReference: true, format: format);
             var ifaIn = Open(path, out var rp);
             FreqBasedFiltering fbf = null;
             // As buttonFilter_Click, then Calculate (high-pass 20 Hz, factor 10) and Save.
@@ -317,10 +344,12 @@ namespace Viewer.Tests
             Assert.NotNull(Ui.Field<PictureBox>(dlg, "pictureBoxResult").Image);
         }
 
-        [Fact]
-        public void HdrRebuildsTheRecordingFromTheChosenFrequency()
+        [Theory]
+        [InlineData(enImageFormat.EightBit)]
+        [InlineData(enImageFormat.SixteenBit)]
+        public void HdrRebuildsTheRecordingFromTheChosenFrequency(enImageFormat format)
         {
-            string path = Write();
+            string path = Write(format: format);
             var ifaIn = Open(path, out var rp);
             string freq = null;
             Ui.Run(() =>
