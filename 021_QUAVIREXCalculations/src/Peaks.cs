@@ -272,7 +272,10 @@ namespace QUAVIREX.Calculations
                 data1x = data1;
                 data2x = data2;
                 data3x = data3;
-                if (data3x == 0) return bRet;  //I don't think this will ever be triggered
+                // Nothing to process where the bin and its right neighbour are zero. A line with
+                // zero neighbours, as a motion that repeats exactly within the waveform gives, is a
+                // peak: dividing by its zero neighbour below gives no table fit, so it stays on its bin.
+                if (data3x == 0 && data2x == 0) return bRet;
                 // A flat run of three is taken as a peak; in harmonic mode the bins two out on
                 // each side must also be lower.
                 if (data1x == data2x && data3x == data2x)

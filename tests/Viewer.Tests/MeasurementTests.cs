@@ -212,10 +212,23 @@ namespace Viewer.Tests
             Assert.InRange(xy[1], 28, 42);
         }
 
-        [Fact]
-        public void AutoSpeedFindsTheObjectWithTheSegmentationModel()
+        /// <summary>
+        /// A bright disc (radius 30) turning at rpm, a dark marker near its rim, at 100 fps: the picture repeats
+        /// exactly at each turn (6000 frames a minute), and the 16 frames hold whole turns.
+        /// </summary>
+        private static Func<int, byte[]> Disc(int rpm) => i => Enumerable.Range(0, W * H).Select(p =>
         {
-            var (path, ifa, rp) = Open("autospeed");
+            double dx = p % W - W / 2, dy = p / W - H / 2, r = Math.Sqrt(dx * dx + dy * dy);
+            double a = Math.Atan2(dy, dx) - 2 * Math.PI * (rpm * i % 6000) / 6000, mx = r * Math.Cos(a), my = r * Math.Sin(a);
+            return (byte)(r > 30 ? 20 : mx > 16 && mx < 26 && Math.Abs(my) < 5 ? 25 : 200);
+        }).ToArray();
+
+        [Theory]
+        [InlineData(750)]
+        [InlineData(1500)]
+        public void AutoSpeedFindsTheDiscAndItsTurningSpeed(int rpm)
+        {
+            var (path, ifa, rp) = Open("autospeed", frame: Disc(rpm));
             Ui.Run(() =>
             {
                 using (var dlg = new AutoSpeedUI(_logger, new AppSettingsShared()))
@@ -223,9 +236,14 @@ namespace Viewer.Tests
                     dlg.SetProperties(path, ifa, rp);
                     Shown(dlg);
                     Ui.Click(dlg, "buttonFindObjects");
-                    Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
                     ListViewItem item = Assert.Single(Ui.Field<ListView>(dlg, "listViewObjects").Items.Cast<ListViewItem>());
                     Assert.Contains("Pump", item.Text);
+                    Ui.Click(dlg, "buttonCalculateSpeed");
+                    Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
+                    item.Selected = true;
+                    // 16 frames at 100 fps: 6.25 Hz (375 RPM) a bin, so the speed lies within half a bin.
+                    Assert.Equal("6.250", Ui.Ctl<TextBox>(dlg, "textBoxResolution").Text);
+                    Assert.InRange(double.Parse(Ui.Ctl<TextBox>(dlg, "textBoxTurningSpeedRPM").Text), rpm - 187.5, rpm + 187.5);
                 }
             });
             ifa.CloseImageFile();
