@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Drawing;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using ImageAccess;
 using LorraRex;
@@ -112,7 +113,10 @@ namespace SharedControls.Tests
                     if (ac == null)
                         continue;
                     ic.SetImage(ac._idx, ac._date, ac._bytes, rp.Width, rp.Height, 0, null, enFrameOrientation.Normal);
-                    zp.ForceImageUpdate();      // the frame is queued for the display's update timer; show it now
+                    zp.ForceImageUpdate();      // the frame is queued for the display's update thread; show it now
+                    // (the update thread may have taken it from the queue first: wait for its SetImage)
+                    for (var wait = Stopwatch.StartNew(); zp.CurrentFrameIndex != ac._idx && wait.ElapsedMilliseconds < 2000; )
+                        Thread.Sleep(5);
                     Assert.Equal(ac._idx, zp.CurrentFrameIndex);
                     Assert.Equal(Frame((int)ac._idx), ac._bytes);
                     shown = ac._idx;
