@@ -124,10 +124,10 @@ namespace RecordingViewer
             panelError.Visible = true;
             chartError.Visible = true;
 
-            // Runs both layout handlers once now that _recProps is set. Panel1's handler returns
-            // early while _recProps is null.
-            splitContainer_Panel1_Resize(null, null);
-            splitContainer_Panel2_Resize(null, null);
+            // Runs both layout handlers once the form loads, now that _recProps is set. Panel1's
+            // handler returns early while _recProps is null, and a SplitterPanel of Mono reports
+            // a width and height of 0 until its form is shown.
+            Load += (s, e) => { splitContainer_Panel1_Resize(null, null); splitContainer_Panel2_Resize(null, null); };
 
             // These indices match the designer item order. OnROIDefined reads the choices by
             // index, so reordering the items changes what is computed.

@@ -84,10 +84,10 @@ namespace RecordingViewer
             this.panelError.Visible = true;
             this.chartError.Visible = true;
 
-            // The layout handlers are called directly because the panel Resize events may fire
-            // before _recProps is set. Panel 1 skips layout until then.
-            this.splitContainer_Panel1_Resize(null, null);
-            this.splitContainer_Panel2_Resize(null, null);
+            // The layout handlers are called on Load because the panel Resize events may fire
+            // before _recProps is set (Panel 1 skips layout until then), and a SplitterPanel of
+            // Mono reports a width and height of 0 until its form is shown.
+            this.Load += (s, e) => { this.splitContainer_Panel1_Resize(null, null); this.splitContainer_Panel2_Resize(null, null); };
 
             this.comboBoxFeatureType.SelectedIndex = 0;
             this.comboBoxComparison.SelectedIndex = 0;

@@ -145,9 +145,9 @@ namespace RecordingViewer
             panelError.Visible = true;
             chartError.Visible = true;
 
-            // set up panel sizing
-            splitContainer_Panel1_Resize(null, null);
-            splitContainer_Panel2_Resize(null, null);
+            // set up panel sizing once the form loads (a SplitterPanel of Mono reports a width and
+            // height of 0 until its form is shown)
+            Load += (s, e) => { splitContainer_Panel1_Resize(null, null); splitContainer_Panel2_Resize(null, null); };
             // The default selection is "Best Single Corner", "Previous" and "Mils".
             comboBoxFeatureType.SelectedIndex = 1;
             comboBoxComparison.SelectedIndex = 1;

@@ -497,9 +497,9 @@ namespace QUAVIREX.Shared.Controls
                         return;
 
                     // Works on a copy so overlays and cropping never alter _rawImage. The copy is
-                    // always 32bppArgb.
+                    // always 32bppArgb (copied through new Bitmap first: libgdiplus ignores Clone's format).
                     if (_rawImage.PixelFormat != PixelFormat.Format32bppArgb)
-                        imgData = _rawImage.Clone(new Rectangle(0, 0, _rawImage.Width, _rawImage.Height), PixelFormat.Format32bppArgb);
+                        imgData = new Bitmap(_rawImage).Clone(new Rectangle(0, 0, _rawImage.Width, _rawImage.Height), PixelFormat.Format32bppArgb);
                     else
                     {
                         imgData = (Bitmap)_rawImage.Clone();
