@@ -305,7 +305,9 @@ namespace RecordingViewer
                 // Load the current image (raw image bits)
                 Image<Gray, byte> intermediateImage = new Image<Gray, byte>(_roiSize);
                 _imageFileAccess.ReadImageROI((uint)idx, _recProps, _roiPnt, _roiSize, true, out intermediateImage, false);
-                imageCurrentGray = intermediateImage;
+                // Only the reference band is compared with the reference image, as below.
+                intermediateImage.ROI = _referenceRoi;
+                imageCurrentGray = intermediateImage.Copy();
             }
             else
             {
