@@ -1,5 +1,5 @@
 // Stand-in for Emgu.CV.CvInvoke: the OpenCV functions that the suite calls, each handed on to OpenCvSharp's Cv2
-// with the same arguments (enum values are OpenCV's own numbers).
+// with the same arguments (enum values are OpenCV's own numbers); Imshow and WaitKey use Windows Forms windows instead.
 using System;
 using System.Drawing;
 using Emgu.CV.CvEnum;
@@ -217,9 +217,10 @@ namespace Emgu.CV
         public static Size GetTextSize(string text, FontFace fontFace, double fontScale, int thickness, ref int baseLine)
             => Arr.Sd(Cv2.GetTextSize(text, (OpenCvSharp.HersheyFonts)fontFace, fontScale, thickness, out baseLine));
 
-        public static void Imshow(string name, IInputArray image) => Cv2.ImShow(name, Arr.In(image));
+        /// <summary>Shows the image in a Windows Forms window of that name (see HighGuiWindows).</summary>
+        public static void Imshow(string name, IInputArray image) => HighGuiWindows.Show(name, BitmapExtension.MatToBitmap(Arr.In(image)));
 
-        public static int WaitKey(int delay = 0) => Cv2.WaitKey(delay);
+        public static int WaitKey(int delay = 0) => HighGuiWindows.WaitKey(delay);
 
         public static void Imdecode(byte[] buf, ImreadModes loadType, Mat dst)
         {
