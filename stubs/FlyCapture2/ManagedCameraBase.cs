@@ -137,7 +137,7 @@ namespace FlyCapture2Managed
             Format7ImageSettings geometry;
             uint frameCounter;
             double frameTime = device.WaitForFrame(out geometry, out frameCounter);
-            image.Fill(geometry, frameCounter, device.MakeTimeStamp(frameTime));
+            image.Fill(geometry, device.StopwatchTicks(frameTime), device.MakeTimeStamp(frameTime));
         }
     }
 }

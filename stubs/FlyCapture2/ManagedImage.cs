@@ -1,6 +1,6 @@
 // Stand-in for the image calls of the camera maker's wrapper (the other half of 015's partial
-// ManagedImage): an unmanaged pixel buffer that RetrieveBuffer fills with a synthetic frame (a
-// gradient that moves with the frame counter) plus its size, format and time stamp.
+// ManagedImage): an unmanaged pixel buffer that RetrieveBuffer fills with a synthetic frame (the
+// bench's target at the frame's time, SimulatedTarget.cs) plus its size, format and time stamp.
 using System;
 using System.Runtime.InteropServices;
 
@@ -39,7 +39,7 @@ namespace FlyCapture2Managed
             ReleaseUnmanaged();
         }
 
-        internal unsafe void Fill(Format7ImageSettings geometry, uint frameCounter, TimeStamp stamp)
+        internal unsafe void Fill(Format7ImageSettings geometry, long ticks, TimeStamp stamp)
         {
             uint size = geometry.width * geometry.height * SimulatedCamera.BitsPerPixel(geometry.pixelFormat) / 8;
             if (m_capacity < size)
@@ -54,16 +54,7 @@ namespace FlyCapture2Managed
             receivedDataSize = size;
             timeStamp = stamp;
 
-            byte* p = (byte*)m_buffer;
-            uint shift = frameCounter * 4;
-            for (uint y = 0; y < rows; y++)
-            {
-                byte* line = p + y * stride;
-                for (uint x = 0; x < stride; x++)
-                {
-                    line[x] = (byte)(x + y + shift);
-                }
-            }
+            SimulatedTarget.Draw((byte*)m_buffer, geometry, stride, ticks);
         }
 
         private void Destroy()

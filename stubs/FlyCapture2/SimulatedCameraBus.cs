@@ -7,7 +7,8 @@
 // GPIO3. GPIO3 is cabled to the frame clock output of the simulated DT9837A board (stand-in
 // OpenLayers.Base, loaded in the same process): the cable is a multicast Action<long, bool> (time in
 // Stopwatch ticks, new level) kept in the AppDomain's data under TriggerCableName, to which every
-// camera adds its input and which the board calls on each change of its output's TTL level.
+// camera adds its input and which the board calls on each change of its output's TTL level. The
+// frames show the bench's target (SimulatedTarget.cs), which rings after each strike of the board's hammer.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -210,6 +211,7 @@ namespace FlyCapture2Managed
                 Delegate cable = AppDomain.CurrentDomain.GetData(TriggerCableName) as Delegate;
                 AppDomain.CurrentDomain.SetData(TriggerCableName, Delegate.Combine(cable, new Action<long, bool>(OnTriggerInput)));
             }
+            SimulatedTarget.Connect();
             SerialNumber = serialNumber;
             IsGigE = isGigE;
             Guid = new ManagedMELREMEXGuid { value0 = serialNumber, value1 = isGigE ? 3u : 2u, value2 = 0x5eed, value3 = (uint)index };
@@ -710,6 +712,12 @@ namespace FlyCapture2Managed
                 frameCounter = m_frameCounter++;
                 return frameTime;
             }
+        }
+
+        // The Stopwatch time (as the bench's cables count it) of a camera time in seconds since power-up.
+        internal long StopwatchTicks(double cameraSeconds)
+        {
+            return Stopwatch.GetTimestamp() - m_clock.ElapsedTicks + (long)(cameraSeconds * Stopwatch.Frequency);
         }
 
         // Camera time stamp: wall-clock seconds plus the 128 s cycle counter (8000 cycles of 3072

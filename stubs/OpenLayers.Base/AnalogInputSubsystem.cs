@@ -2,7 +2,9 @@
 // buffer is filled, scan by scan, with the generated signal of every channel in the list at the time
 // of that scan (scan number / clock frequency); channel 7 reads back what the output subsystem played
 // then. Before the buffer is handed back, the output's frame clock has gone out on the cable up to the
-// buffer's last scan, so a camera has had every trigger the readback shows.
+// buffer's last scan, so a camera has had every trigger the readback shows. When the board takes a
+// buffer, the hammer strikes within it go out to the cameras' target (HammerCable.cs).
+using System;
 using System.Diagnostics;
 
 namespace OpenLayers.Base
@@ -17,6 +19,19 @@ namespace OpenLayers.Base
         }
 
         public ReferenceTrigger ReferenceTrigger { get; }
+
+        /// <summary>
+        /// The board takes a buffer: the hammer strikes that fall within its scans go out on the hammer cable.
+        /// </summary>
+        internal override void Begin(OlBuffer buffer, long firstScan, int scans, int channels)
+        {
+            double from = firstScan / Clock.Frequency, to = (firstScan + scans) / Clock.Frequency;
+            double first = Math.Max(0.0, Math.Ceiling((from - SimulatedSignal.StrikeStart) / SimulatedSignal.StrikePeriod));
+            for (double t = SimulatedSignal.StrikeStart + first * SimulatedSignal.StrikePeriod; t < to; t += SimulatedSignal.StrikePeriod)
+            {
+                HammerCable.Strike(StartTicks + (long)(t * Stopwatch.Frequency));
+            }
+        }
 
         internal override void Transfer(OlBuffer buffer, long firstScan, int scans, int channels)
         {

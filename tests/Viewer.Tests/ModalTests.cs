@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using LorraRex;
 using QUAVIREX.Shared.Controls;
 using RecordingViewer;
+using RecordingViewer.ModalRevised;
 using Xunit;
 
 namespace Viewer.Tests
@@ -53,7 +54,8 @@ namespace Viewer.Tests
                     // An ROI drawn on the live view, as the image control reports a finished drawing.
                     ImageControl imageControl = dlg.Controls.Find("panelImageControl", true)[0].Controls.OfType<ImageControl>().Single();
                     Assert.True(Ui.PumpUntil(() => imageControl.IsRawImageValid, 10), "live view");
-                    Assert.True(imageControl.AnnotationContainer.AddROI(new Roi(new Point(900, 500), new Size(64, 64)), true));
+                    // The ROI holds the bench's target, a bright square in the middle of the sensor.
+                    Assert.True(imageControl.AnnotationContainer.AddROI(new Roi(new Point(860, 480), new Size(200, 200)), true));
                     imageControl.GetImageZoomPan().UpdateRoiData();
                     Assert.Equal(ModalAnalysisDlg.RunState.Stopped, dlg.runState);
 
@@ -80,11 +82,37 @@ namespace Viewer.Tests
                     Assert.True(stimulus.Max() > 0.9, "the hammer strike is in the stimulus channel");
                     // One ROI value per DAQ sample; the frame before the DAQ's window is saved too, as the reference.
                     Assert.InRange(roi.Length, stimulus.Length, stimulus.Length + 6000 / 120);
+                    // The target rings at the bench's frequency after each strike: the ROI's displacement
+                    // and the review's FRF peak there.
+                    const double ring = 24.0;       // the target's frequency (README, stubs/FlyCapture2)
+                    Assert.InRange(PeakFrequency(roi, 6000, 5, 55), ring - 1, ring + 1);
+                    // Its first swing, in pixels: 4 px decaying with 0.1 s, a quarter period after the strike 3.6 px.
+                    Assert.InRange(roi.Max(r => Math.Abs(r)), 3.0, 4.0);
+                    var model = Ui.Field<OxyPlot.PlotModel>(Ui.Field<ModalPlotDlg>(dlg, "_mpd"), "_model");
+                    var frf = model.Series.OfType<OxyPlot.Series.LineSeries>().Single(l => l.Title == "X").Points.Where(pt => pt.X >= 5).ToList();
+                    Assert.InRange(frf.OrderByDescending(pt => pt.Y).First().X, ring - 1, ring + 1);
                     dlg.Close();
                     // The viewer ends after the dialog, and the camera's grab loop with it.
                     Ui.Field<System.ComponentModel.BackgroundWorker>(Ui.Field<object>(dlg, "gS3Camera"), "m_grabThread").CancelAsync();
                 }
             }, seconds: 480);
+        }
+
+        /// <summary>The frequency (Hz, between lo and hi) of the largest DFT magnitude of data sampled at rate.</summary>
+        private static double PeakFrequency(double[] data, double rate, double lo, double hi)
+        {
+            double mean = data.Average(), best = 0, at = 0;
+            for (double f = lo; f <= hi; f += 0.25)
+            {
+                double re = 0, im = 0;
+                for (int i = 0; i < data.Length; i++)
+                {
+                    re += (data[i] - mean) * Math.Cos(2 * Math.PI * f * i / rate);
+                    im += (data[i] - mean) * Math.Sin(2 * Math.PI * f * i / rate);
+                }
+                if (re * re + im * im > best) { best = re * re + im * im; at = f; }
+            }
+            return at;
         }
 
         [Fact]
