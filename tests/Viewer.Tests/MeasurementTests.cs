@@ -112,6 +112,28 @@ namespace Viewer.Tests
             f.Show();
             Application.DoEvents();
         }
+
+        /// <summary>
+        /// The form's image control shows the frame: it has the room for it and, drawn as on screen, it
+        /// shows the frame's level at the dark corner (5, 5), at (35, 21) and at (5, H - 5).
+        /// </summary>
+        private static void AssertShowsFrame(Form f, byte[] frame, string control = "imageControl")
+        {
+            var ic = Ui.Field<ImageControl>(f, control);
+            ImageZoomPan izp = ic.GetImageZoomPan();
+            Assert.True(Ui.PumpUntil(() => ic.IsRawImageValid, 5), "no frame");
+            Ui.PumpUntil(() => false, 1);
+            Assert.True(ic.Width >= W && ic.Height >= H, "image control " + ic.Size);
+            using (var shown = new Bitmap(izp.Width, izp.Height))
+            {
+                izp.DrawToBitmap(shown, new Rectangle(Point.Empty, izp.Size));
+                foreach (Point p in new[] { new Point(5, 5), new Point(35, 21), new Point(5, H - 5) })
+                {
+                    PointF at = izp.RawImageToScreen(new PointF(p.X + 0.5f, p.Y + 0.5f)).Value;
+                    Assert.InRange(shown.GetPixel((int)at.X, (int)at.Y).R, frame[p.Y * W + p.X] - 12, frame[p.Y * W + p.X] + 12);
+                }
+            }
+        }
         #endregion
 
         [Fact]
@@ -123,23 +145,30 @@ namespace Viewer.Tests
                 using (var dlg = new Displacement(_logger, ifa, rp, path))
                 {
                     Shown(dlg);
+                    AssertShowsFrame(dlg, Frame(0));
                     Ui.Field<ComboBox>(dlg, "comboDisplayUnits").SelectedIndex = 1;     // pixels
                     DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
                     Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
                     var x = Ui.Field<ChartControl>(dlg, "chartDisplacementX").Series[0].Points;
                     Assert.True(x.Count >= N - 1, "points: " + x.Count);
+                    // The patch swings from 3 px left to 3 px right.
                     double span = x.Cast<SeriesPoint>().Max(p => p.Values[0]) - x.Cast<SeriesPoint>().Min(p => p.Values[0]);
-                    Assert.True(span > 4 && span < 8, "peak to peak " + span);
+                    Assert.InRange(span, 5.9, 6.1);
                 }
             });
             ifa.CloseImageFile();
         }
 
+        /// <summary>
+        /// The first commit's image controls of Stereo take no ROI (enROIMode.None): the job loads and
+        /// shows both recordings, and its match (button1) finds the right recording's shift, shows the
+        /// matched pair and puts the shift in the offset fields.
+        /// </summary>
         [Fact]
-        public void StereoTracksTheRoiInTheLeftAndRightRecordings()
+        public void StereoShowsBothRecordingsAndTheMatchFindsTheRightOnesShift()
         {
             var (left, ifaL, _) = Open("left");
-            var (right, ifaR, _) = Open("right", dx: 4);
+            var (right, ifaR, _) = Open("right", dx: -2);
             ifaL.CloseImageFile();
             ifaR.CloseImageFile();
             Ui.Run(() =>
@@ -150,12 +179,19 @@ namespace Viewer.Tests
                     PickFile(dlg, "buttonLeftFile", Ui.Field<OpenFileDialog>(dlg, "_ofd"), left);
                     PickFile(dlg, "buttonRightFile", Ui.Field<OpenFileDialog>(dlg, "_ofd"), right);
                     Assert.Equal("right.quavirex", Ui.Field<TextBox>(dlg, "textBoxRightFile").Text);
-                    DrawRoi(dlg, new Rectangle(30, 16, 36, 38), "_imageControlLeft");
-                    DrawRoi(dlg, new Rectangle(34, 16, 36, 38), "_imageControlRight");
-                    Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
-                    var x = Ui.Field<ChartControl>(dlg, "chartDispXLeft").Series[0].Points;
-                    Assert.True(x.Count >= N - 1, "points: " + x.Count);
-                    Assert.True(Ui.Field<ChartControl>(dlg, "chartDispXRight").Series[0].Points.Count >= N - 1);
+                    AssertShowsFrame(dlg, Frame(0), "_imageControlLeft");
+                    AssertShowsFrame(dlg, Frame(1, -2), "_imageControlRight");     // the right side shows its frame 1
+
+                    Ui.Field<CheckBox>(dlg, "checkBoxManual").Checked = false;
+                    // The right ROI that the match then derives from the left one, never drawn, is empty:
+                    // its tracking fails (OpenCV refuses the empty image, or the tracker's message box).
+                    Record.Exception(() => Ui.Click(dlg, "button1"));
+                    Assert.Equal(-2m, Ui.Field<NumericUpDown>(dlg, "numXoffset").Value);
+                    Assert.Equal(0m, Ui.Field<NumericUpDown>(dlg, "numYoffset").Value);
+                    Form matches = Application.OpenForms.Cast<Form>().Single(f => f.Text == "Matches");
+                    Assert.Equal(new Size(2 * W, H), matches.Controls.OfType<PictureBox>().Single().Image.Size);
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Text == "Matches" || f.Text == "warped").ToList())
+                        f.Close();
                 }
             });
         }
@@ -335,6 +371,7 @@ namespace Viewer.Tests
                 using (var dlg = new TransientROI(_logger, ifa, rp, path))
                 {
                     Shown(dlg);
+                    AssertShowsFrame(dlg, Frame(0));
                     DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
                     Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
                     var x = Ui.Field<ChartControl>(dlg, "chartDisplacementX").Series[0].Points;
@@ -353,11 +390,16 @@ namespace Viewer.Tests
                 using (var dlg = new ShaftCalcs(_logger, ifa, rp, path))
                 {
                     Shown(dlg);
-                    DrawRoi(dlg, new Rectangle(20, 27, 56, 18));
+                    AssertShowsFrame(dlg, ShaftFrame(0));
+                    Ui.Field<ComboBox>(dlg, "comboDisplayUnits").SelectedIndex = 1;     // pixels
+                    // Taller than the band around the edge that the calculation compares.
+                    DrawRoi(dlg, new Rectangle(20, 10, 56, 52));
                     Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
                     var chart = Ui.Field<ChartControl>(dlg, "chartDisplacementY");
                     var points = chart.Series[0].Points;
                     Assert.True(points.Count >= N - 1, "points: " + points.Count);
+                    // The edge swings from 3 rows up to 3 rows down.
+                    Assert.InRange(double.Parse(Ui.Field<Label>(dlg, "labelPkPkY").Text), 5.9, 6.1);
 
                     // A click on the fifth point of the Y chart shows frame 5.
                     var selected = typeof(ChartControl).GetField("ObjectSelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart) as Delegate;
