@@ -497,9 +497,9 @@ namespace QUAVIREX.Shared.Controls
                         return;
 
                     // Works on a copy so overlays and cropping never alter _rawImage. The copy is
-                    // always 32bppArgb (copied through new Bitmap first: libgdiplus ignores Clone's format).
+                    // always 32bppArgb (drawn into a new Bitmap: libgdiplus ignores Clone's format).
                     if (_rawImage.PixelFormat != PixelFormat.Format32bppArgb)
-                        imgData = new Bitmap(_rawImage).Clone(new Rectangle(0, 0, _rawImage.Width, _rawImage.Height), PixelFormat.Format32bppArgb);
+                        imgData = new Bitmap(_rawImage);
                     else
                     {
                         imgData = (Bitmap)_rawImage.Clone();
