@@ -175,13 +175,13 @@ namespace ModalAnalysis
           // procDisp.
           if (!shiftOverlap) //If no shift overlap, get coverage info for display in DisplacementDisplay 
           {
-            stereoProcDisp.GetFeatureInfo(ref coverageType, ref coverageNum, ref coverageNumX, ref coverageGoodNum,
-              ref coveragePctOverThreshold, ref bestTrackingPtsGrp1, ref bestTrackingPtsGrp2);
+            stereoProcDisp.GetFeatureInfo(out coverageType, out coverageNum, out coverageNumX, out coverageGoodNum,
+              out coveragePctOverThreshold, out bestTrackingPtsGrp1, out bestTrackingPtsGrp2);
           }
           else //If shift overlap, get some coverage info for display in DisplacementDisplay
           {
-            procDisp.GetWaveform(ref wfrmX, ref wfrmY, ref errors, ref distance, ref history, ref distanceUnits);
-            procDisp.GetFeatureInfo(ref coverageType, ref coverageNum, ref coverageNumX);
+            procDisp.GetWaveform(out wfrmX, out wfrmY, out errors, out distance, out history, out distanceUnits);
+            procDisp.GetFeatureInfo(out coverageType, out coverageNum, out coverageNumX);
           }
         }
       }
@@ -217,8 +217,8 @@ namespace ModalAnalysis
         // is when PerformCalculationsAsync has been awaited.
         if (project.ModalTemplate.AcquisitionType != AcquisitionType.AI)
         {
-          procDisp.GetWaveform(ref wfrmX, ref wfrmY, ref errors, ref distance, ref history, ref distanceUnits);
-          procDisp.GetFeatureInfo(ref coverageType, ref coverageNum, ref coverageNumX);
+          procDisp.GetWaveform(out wfrmX, out wfrmY, out errors, out distance, out history, out distanceUnits);
+          procDisp.GetFeatureInfo(out coverageType, out coverageNum, out coverageNumX);
         }
       }
       else
@@ -240,7 +240,7 @@ namespace ModalAnalysis
       if (wfrmX == null || wfrmY == null || (project.IsStereo && wfrmZ == null))
         returnVal = enResult.invalid;
 
-      float sampleRateOut = recProps.EffectiveFramerate;
+      float sampleRateOut = (float)recProps.EffectiveFramerate;
 
       OpticalTriax newOpticalTriax = new OpticalTriax();
       newOpticalTriax.Timestamp = timestamp;
@@ -387,13 +387,13 @@ namespace ModalAnalysis
         {
           if (!shiftOverlap) //If no shift overlap, get coverage info for display in DisplacementDisplay 
           {
-            stereoProcDisp.GetFeatureInfo(ref coverageType, ref coverageNum, ref coverageNumX, ref coverageGoodNum,
-              ref coveragePctOverThreshold, ref bestTrackingPtsGrp1, ref bestTrackingPtsGrp2);
+            stereoProcDisp.GetFeatureInfo(out coverageType, out coverageNum, out coverageNumX, out coverageGoodNum,
+              out coveragePctOverThreshold, out bestTrackingPtsGrp1, out bestTrackingPtsGrp2);
           }
           else //If shift overlap, get some coverage info for display in DisplacementDisplay
           {
-            procDisp.GetWaveform(ref wfrmX, ref wfrmY, ref errors, ref distance, ref history, ref distanceUnits);
-            procDisp.GetFeatureInfo(ref coverageType, ref coverageNum, ref coverageNumX);
+            procDisp.GetWaveform(out wfrmX, out wfrmY, out errors, out distance, out history, out distanceUnits);
+            procDisp.GetFeatureInfo(out coverageType, out coverageNum, out coverageNumX);
           }
         }
       }
@@ -426,8 +426,8 @@ namespace ModalAnalysis
       {
         if (project.ModalTemplate.AcquisitionType != AcquisitionType.AI)
         {
-          procDisp.GetWaveform(ref wfrmX, ref wfrmY, ref errors, ref distance, ref history, ref distanceUnits);
-          procDisp.GetFeatureInfo(ref coverageType, ref coverageNum, ref coverageNumX);
+          procDisp.GetWaveform(out wfrmX, out wfrmY, out errors, out distance, out history, out distanceUnits);
+          procDisp.GetFeatureInfo(out coverageType, out coverageNum, out coverageNumX);
         }
       }
       else

@@ -8,8 +8,6 @@ using QUAVIREX.Common.UI;
 using QUAVIREX.Modal.Structs;
 using QUAVIREX.Shared.Controls;
 using LorraRex;
-using HierarchyAccess;
-using CommLib;
 using System.Windows.Forms;
 using System.Threading;
 using MathNet.Numerics.Statistics;
@@ -1432,6 +1430,87 @@ namespace ModalAnalysis.CameraSupport
                 _cameraHandle = IntPtr.Zero;
                 _shim.DeactivateCamera(false);
             }
+        }
+
+        /// <summary>
+        /// Initializes the found camera, takes it (ActivateFeed) and reports its properties to the
+        /// pane; frames then arrive through the live stream.
+        /// </summary>
+        public override bool InitializeFeed(bool resetCameraProperties, AppSettingsModal appSettingsModal, AppSettingsShared appSettingsShared)
+        {
+            if (!InitializeCameras(resetCameraProperties, appSettingsModal, appSettingsShared) || !ActivateFeed())
+            {
+                return false;
+            }
+            ImagePropertiesUpdate(0);
+            _grabImages = true;
+            return true;
+        }
+
+        public override void StopFeed()
+        {
+            _grabImages = false;
+            LiveDisable();
+        }
+
+        public override void RestartFeed(AppSettingsModal appSettingsModal, AppSettingsShared appSettingsShared)
+        {
+            _appSettingsShared = appSettingsShared;
+            RestartFeed(appSettingsModal);
+            _grabImages = true;
+            LiveEnable();
+        }
+
+        public override bool CameraValid
+        {
+            get { return HaveCamera; }
+        }
+
+        protected override void GetFullSensorSize(out ushort width, out ushort height)
+        {
+            width = _shim.MaxWidth;
+            height = _shim.MaxHeight;
+        }
+
+        protected override void GetDefaultSize(out ushort width, out ushort height)
+        {
+            GetDefaultROI(out width, out height, out _, out _);
+        }
+
+        public override bool GetCurrentCameraProperties(int camIdx, CameraProperties props)
+        {
+            return props != null && GetCurrentCameraProperties(camIdx) != null;
+        }
+
+        /// <summary>
+        /// The camera has no digital gain (GainSupported is false): nothing to set.
+        /// </summary>
+        public override void UpdateCameraGain(float gainVal)
+        {
+        }
+
+        public override bool FrameUpdateRequired(CameraProperties cp)
+        {
+            return _shim.Width != cp.Width || _shim.Height != cp.Height || _shim.Left != cp.Left || _shim.Top != cp.Top;
+        }
+
+        public override bool FramerateUpdateRequired(CameraProperties cp)
+        {
+            return _shim.Framerate != cp.FramerateSet;
+        }
+
+        /// <summary>
+        /// The frame rate is always the one set (the camera has no automatic rate).
+        /// </summary>
+        public override bool IsFramerateManual
+        {
+            get { return true; }
+        }
+
+        public override void SetExtFrameTriggerMode(bool enable)
+        {
+            SetExternalSyncIn(enable);
+            ModalFeed._extTrigEnabled = enable;
         }
 
         public override bool ActivateFeed()

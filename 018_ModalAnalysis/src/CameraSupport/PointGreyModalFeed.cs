@@ -1367,7 +1367,7 @@ namespace ModalAnalysis.CameraSupport
                                 if (fc2Ex.Type == ErrorType.TimeOut)
                                 {
                                     fc2Ex.Dispose();
-                                    if (_daqAcquire && (_daqAcqState == ModalFeed.ModalDaqAcqState.DataComplete || _daqAcqState == ModalFeed.ModalDaqAcqState.Stopped))
+                                    if (_daqAcquire && (_daqAcqState == ModalDaqAcqState.DataComplete || _daqAcqState == ModalDaqAcqState.Stopped))
                                     {
                                         _daqAcquire = false;
                                         _reqFrmTO = _pushFrmTO;
@@ -1703,12 +1703,12 @@ namespace ModalAnalysis.CameraSupport
             _bufferedFrames = (int)Math.Ceiling(duration * rate);
         }
 
-        public override void SetDaqAcqState(ModalFeed.ModalDaqAcqState state)
+        public override void SetDaqAcqState(ModalDaqAcqState state)
         {
             if (_daqAcqState != state)
             {
                 _daqAcqState = state;
-                if (_circFrameBuffer != null && _daqAcqState == ModalFeed.ModalDaqAcqState.Starting)
+                if (_circFrameBuffer != null && _daqAcqState == ModalDaqAcqState.Starting)
                 {
                     _daqStartup = true;
                     _daqLiveImagePushed = false;
@@ -1716,7 +1716,7 @@ namespace ModalAnalysis.CameraSupport
                     _reqFrmTO = _acqFrmTO;
                 }
 
-                if (_circFrameBuffer != null && _daqAcqState == ModalFeed.ModalDaqAcqState.Running)
+                if (_circFrameBuffer != null && _daqAcqState == ModalDaqAcqState.Running)
                 {
                     _daqAcquire = true;
                     _daqStartup = false;

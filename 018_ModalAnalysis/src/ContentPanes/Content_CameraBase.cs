@@ -524,7 +524,7 @@ namespace ModalAnalysis.ContentPanes
                     QUAVIREX.Calculations.AmplificationUtility.CalculateAmplifiedFrame(recProperties.Width, recProperties.Height,
                         data, null, 0, 0, _thresholdLow, _thresholdHigh, ampBytes);
 
-                    _imageControl.SetImage(0, imageTime, ampBytes, (uint)recProperties.Width, (uint)recProperties.Height, 0, data, enFrameOrientation.Normal);
+                    _imageControl.SetImage(0, imageTime, ampBytes, (ushort)recProperties.Width, (ushort)recProperties.Height, 0, data, enFrameOrientation.Normal);
                 }
 
                 if (loadThresholdInfo)
@@ -598,7 +598,7 @@ namespace ModalAnalysis.ContentPanes
 
         protected void ImageControl_ThresholdChanged(object sender)
         {
-            _imageControl.GetThresholdMapping(ref _thresholdLow, ref _thresholdHigh, ref _thresholdSetBy);
+            _imageControl.GetThresholdMapping(out _thresholdLow, out _thresholdHigh, out _thresholdSetBy);
             if (_feedMgr.Feed == null || !_feedMgr.Feed.IsActive || _project.HasStoredData)
             {
                 List<string> recordings = _project.GetAssociatedRecordings();
@@ -1355,7 +1355,7 @@ namespace ModalAnalysis.ContentPanes
                 {
                     shim.GetAnalogGainSetting();
                 }
-               enAnalogGain reqAnologGain = _project.ModalTemplate.AcquisitionProperties.AnalogGain;
+               enAnalogGain reqAnologGain = (enAnalogGain)_project.ModalTemplate.AcquisitionProperties.AnalogGain;
                 if (reqAnologGain != shim.CameraInfo.AnalogGain)
                 {
                     DoSetAnalogGainMA(reqAnologGain);
@@ -1460,7 +1460,7 @@ namespace ModalAnalysis.ContentPanes
         {
             if (_updateCamerasF_fmaxOnly)
             {
-                _feedMgr.Feed.UpdateCameraAnalogGain(_project.ModalTemplate.AcquisitionProperties.AnalogGain);
+                _feedMgr.Feed.UpdateCameraAnalogGain((enAnalogGain)_project.ModalTemplate.AcquisitionProperties.AnalogGain);
                 WaitForFOpCompletion(".DoUpdateCamerasForProjectF -  after _feedMgr.Feed.UpdateCameraAnalogGain");
             }
 
