@@ -40,7 +40,7 @@ namespace QUAVIREX.Common
 		Right = 29,
 		Serial = 30,
 		TRANSMITPATH = TransientPath,
-		Traditional = 31,
+		Traditional = Automatic,
 		Trans = TransientPath,
 		TransPath = TransientPath,
 		Trans_Path = TransientPath,
