@@ -1161,11 +1161,11 @@ namespace ModalAnalysis
                     {
                         if (_narrowMode)
                         {
-                            _ctxMenuMeasLocNarrow.Show(Cursor.Position);
+                            _ctxMenuMeasLocNarrow.Show(System.Windows.Forms.Cursor.Position);
                         }
                         else
                         {
-                            _ctxMenuMeasLoc.Show(Cursor.Position);
+                            _ctxMenuMeasLoc.Show(System.Windows.Forms.Cursor.Position);
                         }
                     }
                 }
@@ -1198,11 +1198,11 @@ namespace ModalAnalysis
                         {
                             if (_narrowMode)
                             {
-                                _ctxMenuMeasLocNarrow.Show(Cursor.Position);
+                                _ctxMenuMeasLocNarrow.Show(System.Windows.Forms.Cursor.Position);
                             }
                             else
                             {
-                                _ctxMenuMeasLoc.Show(Cursor.Position);
+                                _ctxMenuMeasLoc.Show(System.Windows.Forms.Cursor.Position);
                             }
                         }
                     }

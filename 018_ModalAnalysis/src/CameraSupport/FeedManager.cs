@@ -506,7 +506,7 @@ namespace ModalAnalysis.CameraSupport {
 		/// reattached; the stereo reset flag makes the next StereoActive assignment reload
 		/// calibration even if its value is unchanged.
 		/// </summary>
-		public void ReleaseCameras(ImageControl imageControl, Label labelPrompt, bool prompt = false, bool reset = false) {
+		public void ReleaseCameras(ImageControl imageControl, Label labelPrompt = null, bool prompt = false, bool reset = false) {
 			if (_feed == null) {
 				return;
 			}

@@ -11,7 +11,6 @@ using Emgu.CV;
 using Emgu.CV.Structure;
 using QUAVIREX.Common.UI;
 using QUAVIREX.Common;
-using QUAVIREX.FileUtilities;
 using QUAVIREX.Modal.Structs;
 using QUAVIREX.Calculations;
 using LorraRex;
@@ -19,7 +18,6 @@ using ModalAnalysis;
 using QUAVIREX.Shared.Controls;
 using ImageAccess;
 using IxveTo.Sdk;
-using Modal.Calculations;
 using MelvaLia;
 using ModalAnalysis.CameraSupport;
 using ModalAnalysis.DaqSupport;
@@ -494,7 +492,7 @@ namespace ModalAnalysis.ContentPanes
 
 				if (_imageControl != null && _imageControl.AnnotationContainer != null)
 				{
-					_imageControl.AnnotationContainer.ActivateAnnotation(null);
+					_imageControl.AnnotationContainer.ActivateAnnotation((Annotation)null);
 				}
 
 				ModalDisplacement.ProcessChangedMeasurementLocations(_project);
@@ -1569,7 +1567,7 @@ namespace ModalAnalysis.ContentPanes
 							{
 								if (_imageControl != null && _imageControl.AnnotationContainer != null)
 								{
-									_imageControl.AnnotationContainer.ActivateAnnotation(null);
+									_imageControl.AnnotationContainer.ActivateAnnotation((Annotation)null);
 								}
 
 								ModalDisplacement.ProcessChangedMeasurementLocations(_project);
@@ -3116,7 +3114,7 @@ namespace ModalAnalysis.ContentPanes
 						_rotateDlg = new RotateRecordingProcessing(_logger);
 						string[] rotInfo = new string[7];
 						enResult res = _rotateDlg.PerformRotate(_recProps, _imageFileAccess, _imageControl, tempFileNameDest, _recProps.FrameOrientationRequested,
-							ref rotInfo[0], ref rotInfo[1], ref rotInfo[2], ref rotInfo[3], ref rotInfo[4], ref rotInfo[5], ref rotInfo[6]);
+							out rotInfo[0], out rotInfo[1], out rotInfo[2], out rotInfo[3], out rotInfo[4], out rotInfo[5], out rotInfo[6]);
 
 						if (res == enResult.OK)
 						{
@@ -3892,7 +3890,7 @@ namespace ModalAnalysis.ContentPanes
                                 // because that recording is about to be closed/overwritten
                                 if (_imageControl != null && _imageControl.AnnotationContainer != null)
                                 {
-                                    _imageControl.AnnotationContainer.ActivateAnnotation(null);
+                                    _imageControl.AnnotationContainer.ActivateAnnotation((Annotation)null);
                                 }
 
                                 ModalDisplacement.ProcessChangedMeasurementLocations(_project);
@@ -4163,7 +4161,7 @@ namespace ModalAnalysis.ContentPanes
             {
                 if (_imageControl != null && _imageControl.AnnotationContainer != null)
                 {
-                    _imageControl.AnnotationContainer.ActivateAnnotation(null);
+                    _imageControl.AnnotationContainer.ActivateAnnotation((Annotation)null);
                 }
                 ModalDisplacement.ProcessChangedMeasurementLocations(_project);
             }
@@ -4266,6 +4264,44 @@ namespace ModalAnalysis.ContentPanes
         private void OnPlaybackStopped(object sender, StoppedEventArgs args)
         {
             // ignore at this time
+        }
+
+        /// <summary>
+        /// The cues of the acquisition's steps: the camera and DAQ armed, the trigger seen, all
+        /// averages collected.
+        /// </summary>
+        private enum enAcquisitionSound
+        {
+            Armed,
+            Triggered,
+            Ready
+        }
+
+        /// <summary>
+        /// With the project's sound effects on, plays the step's cue on the sound card: a short
+        /// tone, rising from Armed to Triggered, and a longer low one for Ready. Each cue has an
+        /// output of its own, disposed when it has played.
+        /// </summary>
+        private void PlayAcquisitionSound(enAcquisitionSound sound)
+        {
+            if (!_project.ModalTemplate.PlotProperties.AcquisitionSoundEffects)
+            {
+                return;
+            }
+
+            double frequency = sound == enAcquisitionSound.Armed ? 660 : sound == enAcquisitionSound.Triggered ? 880 : 440;
+            int milliseconds = sound == enAcquisitionSound.Ready ? 400 : 150;
+            ISampleProvider tone = new NAudio.Wave.SampleProviders.SignalGenerator(22050, 1)
+            {
+                Type = NAudio.Wave.SampleProviders.SignalGeneratorType.Sin,
+                Frequency = frequency,
+                Gain = 0.25
+            }.Take(TimeSpan.FromMilliseconds(milliseconds));
+
+            WaveOutEvent cue = new WaveOutEvent();
+            cue.PlaybackStopped += (sender, args) => cue.Dispose();
+            cue.Init(tone);
+            cue.Play();
         }
 
         #endregion

@@ -16,7 +16,6 @@ using MelvaLia;
 using ModalAnalysis.CameraSupport;
 using ModalAnalysis.DaqSupport;
 using NAudio.Wave;
-using CommLib;
 
 namespace ModalAnalysis.ContentPanes
 {
@@ -772,7 +771,7 @@ namespace ModalAnalysis.ContentPanes
                 {
                     // Deactivating the annotation ends any edit in progress before the measurement
                     // locations are processed.
-                    _imageControl.AnnotationContainer.ActivateAnnotation(null);
+                    _imageControl.AnnotationContainer.ActivateAnnotation((Annotation)null);
                 }
 
                 ModalDisplacement.ProcessChangedMeasurementLocations(_project);
@@ -2513,8 +2512,8 @@ namespace ModalAnalysis.ContentPanes
                     // for display.
                     if (idx == 0 && diff.TotalMilliseconds > LIVE_UPDATE_INTERVAL)
                     {
-                        _currWidth = (int)width;
-                        _currHeight = (int)height;
+                        _currWidth = width;
+                        _currHeight = height;
 
                         // stereo display *requires* "center frame" processing is on:  see camera support
                         if (_project.ModalTemplate.AcquisitionType == AcquisitionType.STEREO &&
@@ -2607,8 +2606,8 @@ namespace ModalAnalysis.ContentPanes
                     {
                         if (_imageControl.SaturationEnabled)
                         {
-                            _currWidth = (int)width;
-                            _currHeight = (int)height;
+                            _currWidth = width;
+                            _currHeight = height;
 
                             if (_bufferQueued[_visibleCameraIndex])
                             {
@@ -3552,7 +3551,7 @@ namespace ModalAnalysis.ContentPanes
         {
             if (_mhbd == null)
             {
-                _mhbd = new QUAVIREX.Shared.Controls.ModalHierarchyBrowseDialog(MainModalForm.Hierarchy_Company, MainModalForm.Hierarchy_ModalNode, _appSettingsShared);
+                _mhbd = new QUAVIREX.Shared.Controls.ModalHierarchyBrowseDialog(MainModalForm.Hierarchy_Company, MainModalForm.Hierarchy_ModalNode, _appSettingsShared, false);
                 _mhbd.HierarchyItemCreated += HierarchyItemCreated;
                 _mhbd.HierarchyItemChanged += HierarchyChanged;
             }
