@@ -213,7 +213,7 @@ namespace QUAVIREX.Common
         [EnumMemberAttribute()]
         StereoHDR3 = 66,
         [EnumMemberAttribute()]
-        StereoMEA = 67,
+        StereoMEA = Stereo,
         [EnumMemberAttribute()]
         Stereo_Tmprl = 68,
         [EnumMemberAttribute()]

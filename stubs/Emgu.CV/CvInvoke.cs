@@ -196,6 +196,29 @@ namespace Emgu.CV
 
         public static void DrawChessboardCorners(IInputOutputArray image, Size patternSize, IInputArray corners, bool patternWasFound)
             => Cv2.DrawChessboardCorners(Arr.Out(image), Arr.Cv(patternSize), ((VectorOfPointF)corners).Cv, patternWasFound);
+
+        public static void StereoRectify(IInputArray cameraMatrix1, IInputArray distCoeffs1, IInputArray cameraMatrix2, IInputArray distCoeffs2, Size imageSize,
+            IInputArray r, IInputArray t, IOutputArray r1, IOutputArray r2, IOutputArray p1, IOutputArray p2, IOutputArray q,
+            StereoRectifyType flags, double alpha, Size newImageSize, ref Rectangle validPixRoi1, ref Rectangle validPixRoi2)
+        {
+            Cv2.StereoRectify(Arr.InA(cameraMatrix1), Arr.InA(distCoeffs1), Arr.InA(cameraMatrix2), Arr.InA(distCoeffs2), Arr.Cv(imageSize), Arr.InA(r), Arr.InA(t),
+                Arr.Out(r1), Arr.Out(r2), Arr.Out(p1), Arr.Out(p2), Arr.Out(q), (OpenCvSharp.StereoRectificationFlags)flags, alpha, Arr.Cv(newImageSize),
+                out OpenCvSharp.Rect roi1, out OpenCvSharp.Rect roi2);
+            validPixRoi1 = Arr.Sd(roi1);
+            validPixRoi2 = Arr.Sd(roi2);
+            Arr.Done(r1); Arr.Done(r2); Arr.Done(p1); Arr.Done(p2); Arr.Done(q);
+        }
+
+        public static void InitUndistortRectifyMap(IInputArray cameraMatrix, IInputArray distCoeffs, IInputArray r, IInputArray newCameraMatrix, Size size,
+            DepthType depthType, int channels, IOutputArray map1, IOutputArray map2)
+        {
+            Cv2.InitUndistortRectifyMap(Arr.InA(cameraMatrix), Arr.InA(distCoeffs), Arr.InA(r), Arr.InA(newCameraMatrix), Arr.Cv(size), Arr.Type(depthType, channels),
+                Arr.Out(map1), Arr.Out(map2));
+            Arr.Done(map1); Arr.Done(map2);
+        }
+
+        public static void Remap(IInputArray src, IOutputArray dst, IInputArray map1, IInputArray map2, Inter interpolation, BorderType borderMode = BorderType.Constant, MCvScalar borderValue = default(MCvScalar))
+        { Cv2.Remap(Arr.InA(src), Arr.Out(dst), Arr.InA(map1), Arr.InA(map2), (OpenCvSharp.InterpolationFlags)interpolation, (OpenCvSharp.BorderTypes)borderMode, Arr.Cv(borderValue)); Arr.Done(dst); }
         #endregion
 
         #region drawing and display

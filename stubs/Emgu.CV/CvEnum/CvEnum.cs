@@ -6,6 +6,8 @@ namespace Emgu.CV.CvEnum
 {
     public enum DepthType { Default = -1, Cv8U = 0, Cv8S = 1, Cv16U = 2, Cv16S = 3, Cv32S = 4, Cv32F = 5, Cv64F = 6 }
 
+    public enum StereoRectifyType { Default = 0, CalibZeroDisparity = 1024 }
+
     public enum ColorConversion
     {
         Bgra2Bgr = 1, Rgba2Rgb = 1, Bgr2Bgra = 0, Rgb2Rgba = 0, Bgr2Rgba = 2, Rgba2Bgr = 3, Bgr2Rgb = 4, Rgb2Bgr = 4,
