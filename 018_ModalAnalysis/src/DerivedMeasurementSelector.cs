@@ -110,7 +110,7 @@ namespace ModalAnalysis
                     _contextMenu.Items.Add(showAllZ);
                 }
 
-                _contextMenu.Show(Cursor.Position);
+                _contextMenu.Show(System.Windows.Forms.Cursor.Position);
             }
         }
 

@@ -91,6 +91,15 @@ namespace ModalAnalysis
     FS_2560x252 = 9
   }
 
+  /// <summary>
+  /// Icons of the modal buttons, as indexes into the image provider's strips.
+  /// </summary>
+  public enum StandardModalResourceIcon
+  {
+    IDI_AUTO_GEN = 70,
+    IDI_AUTO_GEN_PRESSED = 71
+  }
+
   public enum enPlotState
   {
     Expanded = 0,

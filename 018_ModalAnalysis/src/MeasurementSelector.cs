@@ -5,6 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using QUAVIREX.Modal.Structs;
+using Orientation = QUAVIREX.Modal.Structs.Orientation;
 
 namespace ModalAnalysis
 {

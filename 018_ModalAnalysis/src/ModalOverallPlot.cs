@@ -339,15 +339,15 @@ namespace ModalAnalysis
             if (oInfo is NotifyInfoCursor)
             {
                 string[] axisFormats = new string[2];
-                this.GetAxisCursInfoFormat(PlotAxis.XAxis, ref axisFormats[0]);
-                this.GetAxisCursInfoFormat(PlotAxis.YAxis, ref axisFormats[1]);
+                this.GetAxisCursInfoFormat(PlotAxis.XAxis, out axisFormats[0]);
+                this.GetAxisCursInfoFormat(PlotAxis.YAxis, out axisFormats[1]);
 
                 string[] coordinateNames = new string[3] { string.Empty, string.Empty, string.Empty };
                 object[] cursorLocation = new object[3];
                 string[] locationTags = new string[3] { string.Empty, string.Empty, string.Empty };
 
-                this.GetCoordinateNames(ref coordinateNames);
-                this.GetCursorTransf(ref cursorLocation[0], ref cursorLocation[1], ref cursorLocation[2]);
+                this.GetCoordinateNames(out coordinateNames);
+                this.GetCursorTransf(out cursorLocation[0], out cursorLocation[1], out cursorLocation[2]);
 
                 lines = 0;
 
@@ -355,7 +355,7 @@ namespace ModalAnalysis
                 // With no cursor position, lines stays 0 and an empty text array is returned.
                 if (cursorLocation[0] != null)
                 {
-                    this.GetCoordinateStrings(cursorLocation, ref locationTags);
+                    this.GetCoordinateStrings(cursorLocation, out locationTags);
                     lines += 2;
                 }
                 text = new string[lines];

@@ -8,6 +8,7 @@ using System.IO;
 
 using QUAVIREX.Shared.Controls;
 using QUAVIREX.Modal.Structs;
+using ImageFormat = System.Drawing.Imaging.ImageFormat;
 
 namespace ModalAnalysis
 {
@@ -31,7 +32,7 @@ namespace ModalAnalysis
             _acquire = acquire;
 
             // BUTTONS
-            buttonExpand = MainModalForm.GetImageProvider().BuildButton(46, 46, 48);
+            buttonExpand = MainModalForm.GetImageProvider().BuildButton(46, 46, 48, enButtonSize.Small);
             buttonExpand.Click += new System.EventHandler(buttonExpand_Click);
             // A plot starts expanded (_expanded is true), so only the collapse button shows at
             // first.
@@ -39,12 +40,12 @@ namespace ModalAnalysis
             toolTip.SetToolTip(buttonExpand, Properties.Resources.ID_Expand);
             panelHeader.Controls.Add(buttonExpand);
 
-            buttonCollapse = MainModalForm.GetImageProvider().BuildButton(45, 45, 47);
+            buttonCollapse = MainModalForm.GetImageProvider().BuildButton(45, 45, 47, enButtonSize.Small);
             buttonCollapse.Click += new System.EventHandler(buttonCollapse_Click);
             toolTip.SetToolTip(buttonCollapse, Properties.Resources.ID_Collapse);
             panelHeader.Controls.Add(buttonCollapse);
 
-            buttonClose = MainModalForm.GetImageProvider().BuildButton(265, 265, 266);
+            buttonClose = MainModalForm.GetImageProvider().BuildButton(265, 265, 266, enButtonSize.Small);
             buttonClose.Click += new System.EventHandler(buttonClose_Click);
             toolTip.SetToolTip(buttonClose, Properties.Resources.ID_Remove);
             panelHeader.Controls.Add(buttonClose);
@@ -96,6 +97,32 @@ namespace ModalAnalysis
                 _derivedMeasTraceColors.Add(Color.FromArgb(226, 76, 76));
                 _derivedMeasTraceColors.Add(Color.FromArgb(36, 90, 142));
             }
+        }
+        /// <summary>
+        /// What every plot's constructor shares: the plot in the plot panel with the cursor
+        /// readout that the derived class formats, and the selector in the selector panel.
+        /// </summary>
+        protected void SetupPlot(string xLabel, string[] coordinateNames, MeasurementOverlayNotifyDelegate cursorCatcher, Control selector)
+        {
+            QuavirexPlotSetup.SetupXYPlot(_plot);
+            _plot.SetCoordinateNames(coordinateNames);
+            _plot.XAxisLabel = xLabel;
+            _plot.Dock = DockStyle.Fill;
+            panelPlot.Controls.Add(_plot);
+
+            _ovlyCursor = new MeasurementOverlay("cursor");
+            _ovlyCursor.SetText(1, " ");
+            _ovlyCursor.SkipLines = 1;
+            _ovlyCursor.PaneBottom = true;
+            _ovlyCursor.TextAlignment = StringAlignment.Near;
+            _ovlyCursor.SizingString = "AMP - X / AMP - Y";
+            _ovlyCursor.NotifyCallback = cursorCatcher;
+            _ovlyCursor.NotifyFilter = MeasurementOverlay.OverlayUpdates.Cursor | MeasurementOverlay.OverlayUpdates.RefCursor;
+            _plot.AddMeasurementOverlay(OverlayPaneType.Right, _ovlyCursor);
+            _plot.EnableMeasurementOverlay(MeasurementOverlays.All);
+
+            selector.Dock = DockStyle.Fill;
+            panelSelector.Controls.Add(selector);
         }
         #endregion CONSTRUCTOR / DESTRUCTOR
 

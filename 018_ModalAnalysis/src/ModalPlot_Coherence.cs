@@ -20,6 +20,28 @@ namespace ModalAnalysis
         private DerivedMeasurementSelector _dms;
         private bool _showAligned;
 
+        /// <summary>
+        /// The coherence of the derived measurements picked in its selector; while acquiring, of
+        /// the one picked over the samples so far.
+        /// </summary>
+        public ModalPlot_Coherence(LorraRex.QUAVIREX_log logger, ChangePlotStateDelegate cpsd, ModalProjectStruct project, bool acquire = false)
+            : base(logger, cpsd, project, acquire)
+        {
+            InitializeComponent();
+
+            _listDisplayedDerivedMeasurements = new List<DerivedMeasurement>();
+
+            _dms = new DerivedMeasurementSelector(OnDerivedMeasSelected, !acquire);
+            SetupPlot(QUAVIREX.Shared.Controls.Properties.Resources.Frequency, new[] { "Freq", "Coh" }, OvlyCursorNotificationCatcher, _dms);
+
+            _ovlyCohVals = new MeasurementOverlay("cohVals");
+            _ovlyCohVals.SetText(1, " ");
+            _ovlyCohVals.NotifyCallback = OvlyCohValsNotificationCatcher;
+            _ovlyCohVals.NotifyFilter = MeasurementOverlay.OverlayUpdates.Data;
+            _plot.AddMeasurementOverlay(OverlayPaneType.Right, _ovlyCohVals);
+            _dms.Populate(project);
+        }
+
         #region DerivedMeasurements display
         /// <summary>
         /// Syncs the plot with the new selection. Measurements that stay selected are taken out of
@@ -203,14 +225,14 @@ namespace ModalAnalysis
             {
                 string[] strCursInfo = new string[2];
 
-                _plot.GetAxisCursInfoFormat(PlotAxis.X, ref strCursInfo[0]);
-                _plot.GetAxisCursInfoFormat(PlotAxis.Y1, ref strCursInfo[1]);
+                _plot.GetAxisCursInfoFormat(PlotAxis.X, out strCursInfo[0]);
+                _plot.GetAxisCursInfoFormat(PlotAxis.Y1, out strCursInfo[1]);
 
                 string[] strCoordNames = new string[3] { string.Empty, string.Empty, string.Empty };
                 object[] coord = new object[3];
                 string[] strCoords = new string[3] { string.Empty, string.Empty, string.Empty };
-                _plot.GetCoordinateNames(ref strCoordNames);
-                _plot.GetCursorTransf(ref coord[0], ref coord[1], ref coord[2]);
+                _plot.GetCoordinateNames(out strCoordNames);
+                _plot.GetCursorTransf(out coord[0], out coord[1], out coord[2]);
 
                 lines = 0;
 
@@ -220,7 +242,7 @@ namespace ModalAnalysis
                 // an empty array and no lines.
                 if (coord[0] != null)
                 {
-                    _plot.GetCoordinateStrings(coord, ref strCoords);
+                    _plot.GetCoordinateStrings(coord, out strCoords);
                     lines = lines + 2;
                 }
 

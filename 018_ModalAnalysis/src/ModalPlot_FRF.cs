@@ -19,6 +19,26 @@ namespace ModalAnalysis
     /// </summary>
     public class ModalPlot_FRF : ModalPlot_Base
     {
+        #region Constructor
+
+        /// <summary>
+        /// The FRF magnitude of the derived measurements picked in its selector, in the project's
+        /// dB preference; while acquiring, of the one picked, latest sample over the average.
+        /// </summary>
+        public ModalPlot_FRF(LorraRex.QUAVIREX_log logger, ChangePlotStateDelegate cpsd, ModalProjectStruct project, bool acquire = false)
+            : base(logger, cpsd, project, acquire)
+        {
+            InitializeComponent();
+
+            _listDisplayedDerivedMeasurements = new List<DerivedMeasurement>();
+            _decibelMode = project.ShowFreqPlotsInDb;
+
+            _dms = new DerivedMeasurementSelector(OnDerivedMeasSelected, !acquire);
+            SetupPlot(QUAVIREX.Shared.Controls.Properties.Resources.Frequency, new[] { "Freq", "Mag" }, OvlyCursorNotificationCatcher, _dms);
+            _dms.Populate(project);
+        }
+        #endregion
+
         #region Properties
 
         /// <summary>
@@ -276,8 +296,8 @@ namespace ModalAnalysis
                 string[] strFormat = new string[2] { string.Empty, string.Empty };
 
                 // get the cursor's cordinate formats
-                _plot.GetAxisCursInfoFormat(PlotAxis.X, ref strFormat[0]);
-                _plot.GetAxisCursInfoFormat(PlotAxis.Y, ref strFormat[1]);
+                _plot.GetAxisCursInfoFormat(PlotAxis.X, out strFormat[0]);
+                _plot.GetAxisCursInfoFormat(PlotAxis.Y, out strFormat[1]);
 
                 // get the xMin... from the currently selected data
                 // get current axes' Units and Scales
@@ -286,15 +306,15 @@ namespace ModalAnalysis
                 object[] oTransfs = new object[3];
                 string[] strValues = new string[3] { string.Empty, string.Empty, string.Empty };
 
-                _plot.GetCoordinateNames(ref strNames);
-                _plot.GetCursorTransf(ref oTransfs[0], ref oTransfs[1], ref oTransfs[2]);
+                _plot.GetCoordinateNames(out strNames);
+                _plot.GetCursorTransf(out oTransfs[0], out oTransfs[1], out oTransfs[2]);
 
                 // allocate memory for strings
                 lines = 0;
                 lines = 0;
                 if (oTransfs[0] != null)
                 {
-                    _plot.GetCoordinateStrings(oTransfs, ref strValues);
+                    _plot.GetCoordinateStrings(oTransfs, out strValues);
                     lines = lines + 2;    // this is not scaleable for at least the y axes.
                 }
                 text = new string[lines];

@@ -21,6 +21,24 @@ namespace ModalAnalysis
         private bool _unwrapPhase;
         private bool _showAligned;
 
+        /// <summary>
+        /// The FRF phase of the derived measurements picked in its selector, unwrapped as the
+        /// project prefers.
+        /// </summary>
+        public ModalPlot_Phase(LorraRex.QUAVIREX_log logger, ChangePlotStateDelegate cpsd, ModalProjectStruct project, bool acquire = false)
+            : base(logger, cpsd, project, acquire)
+        {
+            InitializeComponent();
+
+            _listDisplayedDerivedMeasurements = new List<DerivedMeasurement>();
+            _unwrapPhase = project.UnwrapPhasePlots;
+
+            _dms = new DerivedMeasurementSelector(OnDerivedMeasSelected, !acquire);
+            SetupPlot(QUAVIREX.Shared.Controls.Properties.Resources.Frequency, new[] { "Freq", "Phase" }, OvlyCursorNotificationCatcher, _dms);
+            _plot.YAxisLabel = "Phase (deg)";
+            _dms.Populate(project);
+        }
+
         #region DerivedMeasurements display
         /// <summary>
         /// Same selection sync as the coherence panel, except that deselected traces are always
@@ -176,14 +194,14 @@ namespace ModalAnalysis
             {
                 string[] strCursInfo = new string[2];
 
-                _plot.GetAxisCursInfoFormat(PlotAxis.X, ref strCursInfo[0]);
-                _plot.GetAxisCursInfoFormat(PlotAxis.Y1, ref strCursInfo[1]);
+                _plot.GetAxisCursInfoFormat(PlotAxis.X, out strCursInfo[0]);
+                _plot.GetAxisCursInfoFormat(PlotAxis.Y1, out strCursInfo[1]);
 
                 string[] strCoordNames = new string[3] { string.Empty, string.Empty, string.Empty };
                 object[] coord = new object[3];
                 string[] strCoords = new string[3] { string.Empty, string.Empty, string.Empty };
-                _plot.GetCoordinateNames(ref strCoordNames);
-                _plot.GetCursorTransf(ref coord[0], ref coord[1], ref coord[2]);
+                _plot.GetCoordinateNames(out strCoordNames);
+                _plot.GetCursorTransf(out coord[0], out coord[1], out coord[2]);
 
                 lines = 0;
 
@@ -192,7 +210,7 @@ namespace ModalAnalysis
                 // With no cursor coordinate the overlay gets zero lines.
                 if (coord[0] != null)
                 {
-                    _plot.GetCoordinateStrings(coord, ref strCoords);
+                    _plot.GetCoordinateStrings(coord, out strCoords);
                     lines = lines + 2;
                 }
 

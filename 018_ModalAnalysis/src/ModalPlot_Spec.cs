@@ -20,6 +20,26 @@ namespace ModalAnalysis
     /// </summary>
     public class ModalPlot_Spec : ModalPlot_Base
     {
+        #region Constructor
+
+        /// <summary>
+        /// A spectrum of the measurements picked in its selector (several at once, one while
+        /// acquiring), in the project's dB preference.
+        /// </summary>
+        public ModalPlot_Spec(LorraRex.QUAVIREX_log logger, ChangePlotStateDelegate cpsd, ModalProjectStruct project, bool acquire = false)
+            : base(logger, cpsd, project, acquire)
+        {
+            InitializeComponent();
+
+            _listDisplayedMeasurements = new List<MeasurementStruct>();
+            _decibelMode = project.ShowFreqPlotsInDb;
+
+            _mlc = new MeasurementSelector(OnMeasurmentSelected, !acquire);
+            SetupPlot(QUAVIREX.Shared.Controls.Properties.Resources.Frequency, new[] { "Freq", "Amp" }, OvlyCursorNotificationCatcher, _mlc);
+            _mlc.Populate(project);
+        }
+        #endregion
+
         #region Properties
 
         /// <summary>
@@ -232,8 +252,8 @@ namespace ModalAnalysis
                 string[] strFormat = new string[2] { string.Empty, string.Empty };
 
                 // get the cursor's cordinate formats
-                _plot.GetAxisCursInfoFormat(PlotAxis.X, ref strFormat[0]);
-                _plot.GetAxisCursInfoFormat(PlotAxis.Y, ref strFormat[1]);
+                _plot.GetAxisCursInfoFormat(PlotAxis.X, out strFormat[0]);
+                _plot.GetAxisCursInfoFormat(PlotAxis.Y, out strFormat[1]);
 
                 // get the xMin... from the currently selected data
                 // get current axes' Units and Scales
@@ -242,8 +262,8 @@ namespace ModalAnalysis
                 object[] oTransfs = new object[3];
                 string[] strValues = new string[3] { string.Empty, string.Empty, string.Empty };
 
-                _plot.GetCoordinateNames(ref strNames);
-                _plot.GetCursorTransf(ref oTransfs[0], ref oTransfs[1], ref oTransfs[2]);
+                _plot.GetCoordinateNames(out strNames);
+                _plot.GetCursorTransf(out oTransfs[0], out oTransfs[1], out oTransfs[2]);
 
                 // allocate memory for strings
                 lines = 0;
@@ -252,7 +272,7 @@ namespace ModalAnalysis
                 // GetCursorOvlyText adds is shown.
                 if (oTransfs[0] != null)
                 {
-                    _plot.GetCoordinateStrings(oTransfs, ref strValues);
+                    _plot.GetCoordinateStrings(oTransfs, out strValues);
                     lines = lines + 2;    // this is not scaleable for at least the y axes.
                 }
                 text = new string[lines];

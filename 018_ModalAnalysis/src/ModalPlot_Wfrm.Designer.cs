@@ -9,6 +9,7 @@ using System.Windows.Forms;
 using QUAVIREX.Shared.Controls;
 using QUAVIREX.Modal.Structs;
 using QUAVIREX.Common;
+using Orientation = QUAVIREX.Modal.Structs.Orientation;
 
 namespace ModalAnalysis
 {
@@ -29,6 +30,31 @@ namespace ModalAnalysis
         bool _showSync;
         IContainer components;
         #endregion private members
+
+        #region constructor
+        /// <summary>
+        /// The waveforms of the measurements picked in its selector (several at once, one while
+        /// acquiring, with the earlier samples behind the latest), and their largest peak to peak.
+        /// </summary>
+        public ModalPlot_Wfrm(LorraRex.QUAVIREX_log logger, ChangePlotStateDelegate cpsd, ModalProjectStruct project, bool acquire = false)
+            : base(logger, cpsd, project, acquire)
+        {
+            InitializeComponent();
+
+            _listDisplayedMeasurements = new List<MeasurementStruct>();
+
+            _mlc = new MeasurementSelector(OnMeasurmentSelected, !acquire);
+            SetupPlot(QUAVIREX.Shared.Controls.Properties.Resources.Time, new[] { "Time", "Amp" }, OvlyCursorNotificationCatcher, _mlc);
+            _plot.AutoScaleYAxisToXAxisRange = true;
+
+            _ovlyMaxPkPk = new MeasurementOverlay("maxPkPk");
+            _ovlyMaxPkPk.SetText(2, "Max Pk-Pk:", " ");
+            _ovlyMaxPkPk.TextAlignment = StringAlignment.Near;
+            _ovlyMaxPkPk.SizingString = "Max Pk-Pk:X";
+            _plot.AddMeasurementOverlay(OverlayPaneType.UPPER_LEFT, _ovlyMaxPkPk);
+            _mlc.Populate(project);
+        }
+        #endregion constructor
 
         #region event handlers
         public event EventHandler MeasurementSelectionChanged;
@@ -376,14 +402,14 @@ namespace ModalAnalysis
             {
                 // format of the cursor information readout
                 string[] sCursFormat = { string.Empty, string.Empty };
-                _plot.GetAxisCursInfoFormat(PlotAxis.X_AXIS, ref sCursFormat[0]);
-                _plot.GetAxisCursInfoFormat(PlotAxis.Y_AXIS, ref sCursFormat[1]);
+                _plot.GetAxisCursInfoFormat(PlotAxis.X_AXIS, out sCursFormat[0]);
+                _plot.GetAxisCursInfoFormat(PlotAxis.Y_AXIS, out sCursFormat[1]);
 
                 string[] sCoordinateNames = { string.Empty, string.Empty, string.Empty };
                 object[] oCursorCoords = new object[3];
                 string[] sCoordinateStrings = { string.Empty, string.Empty, string.Empty };
-                _plot.GetCoordinateNames(ref sCoordinateNames);
-                _plot.GetCursorTransf(ref oCursorCoords[0], ref oCursorCoords[1], ref oCursorCoords[2]);
+                _plot.GetCoordinateNames(out sCoordinateNames);
+                _plot.GetCursorTransf(out oCursorCoords[0], out oCursorCoords[1], out oCursorCoords[2]);
                 lines = 0;
                 lines = 0;
 
@@ -393,7 +419,7 @@ namespace ModalAnalysis
                 // sDisplay[0] = "The cursor is at Time = 12.98, which corresponds to Amplitude = 0.67"
                 if (oCursorCoords[0] != null)
                 {
-                    _plot.GetCoordinateStrings(oCursorCoords, ref sCoordinateStrings);
+                    _plot.GetCoordinateStrings(oCursorCoords, out sCoordinateStrings);
 
                     lines += 2;
                 }

@@ -353,13 +353,13 @@ namespace ModalAnalysis
               string.Empty,
               string.Empty
         };
-        GetCoordinateNames(ref strArray);
-        GetCursorTransf(ref objArray[0], ref objArray[1], ref objArray[2]);
+        GetCoordinateNames(out strArray);
+        GetCursorTransf(out objArray[0], out objArray[1], out objArray[2]);
         lines = 0;
         lines = 0;
         if (objArray[0] != null)
         {
-          GetCoordinateStrings(objArray, ref strArray2);
+          GetCoordinateStrings(objArray, out strArray2);
           lines += 2;
         }
         text = new string[lines];

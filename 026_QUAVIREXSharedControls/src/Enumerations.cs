@@ -494,7 +494,7 @@ public enum enResult
     ok = OK,
 };
 
-public enum OverlayPaneType                             { Unknown, Left, Right, Bottom = 3, Top = 4, UPPER_LEFT = 5 };
+public enum OverlayPaneType                             { Unknown, Left, Right, Bottom = 3, Top = 4, UPPER_LEFT = Left };
 
 public enum AnnotationMenuAction
 {

@@ -60,12 +60,12 @@ namespace QUAVIREX.Shared.Controls
 			YY_AxisMinTick = 12,
 			YY_AxisMaxTick = 13,
 			// names that callers use: an alias shares its member's value, the others have their own
-			Background = 14,
+			Background = DataArea,
 			ID_PLOT_CLICK_TYPE_OVERLAY = 15,
 			ID_PLOT_CLICK_TYPE_X_AXIS = X_Axis,
 			ID_PLOT_CLICK_TYPE_Y_AXIS = Y_Axis,
 			None = Inactive,
-			Plot = 16,
+			Plot = DataArea,
 			Target = 17,
 			Xlabel = 18,
 		}
