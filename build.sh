@@ -26,7 +26,8 @@ for dll in tests/*/bin/Debug/*.Tests.dll; do
     line=$(echo "$out" | grep -E 'Total: [0-9]+' | tail -1 || true)
     [ -n "$line" ] && break
   done
-  echo "$out" | grep -E '\[FAIL\]|Total:' || true
+  echo "$out" | grep -E -A2 '\[FAIL\]' | grep -v -E '^--$|Stack Trace:' || true   # a failing test with its message
+  echo "$out" | grep -E 'Total:' || true
   if [ -z "$line" ]; then echo "$out" | tail -20; failed=$((failed + 1)); status=1; continue; fi
   t=$(echo "$line" | sed -E 's/.*Total: ([0-9]+).*/\1/'); e=$(echo "$line" | sed -E 's/.*Errors: ([0-9]+).*/\1/')
   f=$(echo "$line" | sed -E 's/.*Failed: ([0-9]+).*/\1/'); s=$(echo "$line" | sed -E 's/.*Skipped: ([0-9]+).*/\1/')
