@@ -633,7 +633,7 @@ namespace ModalAnalysis
                     throw new Exception("Analysis_Video.OnCurrentStereoInfoRequest - Project has no associated recordings");
                 }
                 ImageFileAccess access = new ImageFileAccess();
-                if (access.OpenImageFile(assocRecNames[0], out RecordingProperties rp) == ImageFileErrorCode.NoError)
+                if (access.OpenImageFile(assocRecNames[0], out RecordingProperties rp) == (int)FileError.NoError)
                 {
                     if ((rp == null) || (rp.TotalNumImages == 0) || (rp.IsStereo == false))
                         throw new Exception("Content_Acquire.OnCurrentStereoInfoRequest - Invalid recording");
@@ -655,14 +655,14 @@ namespace ModalAnalysis
                     // owns them.
                     ResetCurrentStereoImage();
 
-                    if (access.ReadImagePair(idx, rp, true, out DateTime timestampL, out DateTime timestampR, out Image<Gray, byte> imgL, out Image<Gray, byte> imgR) != ImageFileErrorCode.NoError)
+                    if (access.ReadImagePair(idx, rp, true, out DateTime timestampL, out DateTime timestampR, out Image<Gray, byte> imgL, out Image<Gray, byte> imgR) != (int)FileError.NoError)
                     {
                         access.CloseImageFile();
                         return false;
                     }
 
                     Image<Gray, byte> imgThR = null;
-                    if (access.ReadImagePairChan(enStereoChannel.Right, idx, rp, false, out timestampR, out imgThR) != ImageFileErrorCode.NoError)
+                    if (access.ReadImagePairChan(enStereoChannel.Right, idx, rp, false, out timestampR, out imgThR) != (int)FileError.NoError)
                     {
                         access.CloseImageFile();
                         return false;

@@ -239,7 +239,7 @@ namespace ModalAnalysis
 			PointF? gridAnchor = null;
 			SizeF gridSize = SizeF.Empty;
 			
-			_imageControl.GetGridState(ref gridEnabled, ref gridColor, ref gridAnchor, ref gridSize);
+			_imageControl.GetGridState(out gridEnabled, out gridColor, out gridAnchor, out gridSize);
 	
 			// Settings are stored only once the grid has an anchor and a size. The stored grid
 			// size is the width and height averaged and converted to screen units.
@@ -392,7 +392,7 @@ namespace ModalAnalysis
 			// Clear out any active annotations
 			if (_imageControl != null && _imageControl.AnnotationContainer != null)
 			{
-				_imageControl.AnnotationContainer.ActivateAnnotation(null);
+				_imageControl.AnnotationContainer.ActivateAnnotation((Annotation)null);
 			}
 
 			if (_project.MeasurementLocations.Count > 0)
@@ -2383,12 +2383,12 @@ namespace ModalAnalysis
 						// The pair is read into the cache fields. The right channel is then read a
 						// second time into the threshold image. Any read failure closes the file
 						// and returns false.
-						if (accessL.ReadImagePair(_imgIdx, rProps, true, out _, out DateTime date, out _currStImgL, out _currStImgR) != (int)ErrorsNReturns.NoError)
+						if (accessL.ReadImagePair(_imgIdx, rProps, true, out _, out DateTime date, out _currStImgL, out _currStImgR) != (int)FileError.NoError)
 						{
 							accessL.CloseImageFile();
 							return false;
 						}
-						if (accessL.ReadImagePairChan(enStereoChannel.Right, _imgIdx, rProps, false, out date, out _currStImgThR) != (int)ErrorsNReturns.NoError)
+						if (accessL.ReadImagePairChan(enStereoChannel.Right, _imgIdx, rProps, false, out date, out _currStImgThR) != (int)FileError.NoError)
 						{
 							accessL.CloseImageFile();
 							return false;
@@ -2444,7 +2444,7 @@ namespace ModalAnalysis
 
 			if (_imageControl != null && _imageControl.AnnotationContainer != null)
 			{
-				_imageControl.AnnotationContainer.ActivateAnnotation(null);
+				_imageControl.AnnotationContainer.ActivateAnnotation((Annotation)null);
 			}
 			SaveAnalysisSettings();
 			SaveAnnotations();
@@ -2511,7 +2511,7 @@ namespace ModalAnalysis
 		{
 			if (_project != null && _imageControl != null && _imageControl.AnnotationContainer != null)
 			{
-				_imageControl.AnnotationContainer.ActivateAnnotation(null);
+				_imageControl.AnnotationContainer.ActivateAnnotation((Annotation)null);
 				if (CurrentRecPathValid && _recProps != null)
 				{
 					string baseDir = Path.GetDirectoryName(_currentRecPath);
@@ -2827,7 +2827,7 @@ namespace ModalAnalysis
 		{
 			int thresholdLow = 0, thresholdHigh = 0;
 			ThresholdSetMode thresholdSetMode = ThresholdSetMode.NoneSet;
-			_imageControl.GetThresholdMapping(ref thresholdLow, ref thresholdHigh, ref thresholdSetMode);
+			_imageControl.GetThresholdMapping(out thresholdLow, out thresholdHigh, out thresholdSetMode);
 			if (_inLoadFile == false)
 			{
 				_recProps.Threshold_Low = thresholdLow;

@@ -673,7 +673,9 @@ namespace ModalAnalysis
         /// </summary>
         private void DerivedMeasurementSelector_Resize(object sender, EventArgs e)
         {
-            if (_multiSelect == false)
+            // Mono scales the control inside InitializeComponent, before the constructor has made
+            // the list view and the auto-generate button.
+            if (_multiSelect == false && buttonAutoGen != null)
             {
                 _listViewDerivedMeasurements.Size = new System.Drawing.Size(ClientSize.Width, ClientSize.Height - 35);
                 PositionAddButton();

@@ -276,7 +276,10 @@ namespace ModalAnalysis
         private void panelHeader_Resize(object sender, EventArgs e)
         {
             // Expand and collapse share one slot 54 px from the right edge, and only one of them
-            // is visible at a time. Close sits 27 px from the right edge.
+            // is visible at a time. Close sits 27 px from the right edge. Mono scales the control
+            // inside InitializeComponent, before the constructor has made the buttons.
+            if (buttonClose == null)
+                return;
             var x = panelHeader.ClientSize.Width - 54;
             var y = 1;
             buttonExpand.Location = new System.Drawing.Point(x, y);

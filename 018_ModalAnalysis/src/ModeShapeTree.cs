@@ -5,7 +5,6 @@ namespace ModalAnalysis
 	using DevExpress.XtraTreeList.Columns;
 	using DevExpress.XtraTreeList.Nodes;
 	using DevExpress.XtraTreeList.ViewInfo;
-	using QUAVIREX.Shared.Controls.General;
 	using QUAVIREX.Modal.Calculations;
 	using QUAVIREX.Modal.Structs;
 	using LorraRex;

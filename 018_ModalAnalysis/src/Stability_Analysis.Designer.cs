@@ -171,6 +171,9 @@ namespace ModalAnalysis
 			// 
 			// tabControl
 			// 
+			this.tabControl.Controls.Add(this.tabPageStability);
+			this.tabControl.Controls.Add(this.tabPageCamera);
+			this.tabControl.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.tabControl.Location = new System.Drawing.Point(0, 0);
 			this.tabControl.Name = "tabControl";
 			this.tabControl.SelectedIndex = 0;
@@ -180,10 +183,12 @@ namespace ModalAnalysis
 			// 
 			// tabPageStability
 			// 
+			this.tabPageStability.Controls.Add(this.splitContModes);
 			this.tabPageStability.Location = new System.Drawing.Point(0, 0);
 			this.tabPageStability.Name = "tabPageStability";
 			this.tabPageStability.Size = new System.Drawing.Size(200, 100);
 			this.tabPageStability.TabIndex = 0;
+			this.tabPageStability.Text = "Stability";
 			// 
 			// tabPageCamera
 			// 
@@ -191,6 +196,7 @@ namespace ModalAnalysis
 			this.tabPageCamera.Name = "tabPageCamera";
 			this.tabPageCamera.Size = new System.Drawing.Size(200, 100);
 			this.tabPageCamera.TabIndex = 0;
+			this.tabPageCamera.Text = "Camera";
 			// 
 			// panelRight
 			// 
@@ -260,7 +266,7 @@ namespace ModalAnalysis
 			this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.BackColor = System.Drawing.SystemColors.ControlDarkDark;
-			this.Controls.Add(this.splitContModes);
+			this.Controls.Add(this.tabControl);
 			this.Controls.Add(this.splitterLeft);
 			this.Controls.Add(this.splitterRight);
 			this.Name = "Stability_Analysis";

@@ -10,6 +10,7 @@ using QUAVIREX.Modal.Calculations;
 using QUAVIREX.Modal.Structs;
 using QUAVIREX.Shared.Controls;
 using LorraRex;
+using ImageFormat = System.Drawing.Imaging.ImageFormat;
 
 namespace ModalAnalysis
 {
@@ -23,6 +24,7 @@ namespace ModalAnalysis
 		private StabilityOptionsDisplay _sod;
 		private ModalStabilityPlot _plot;
 		private ModalOverallPlot _plotOverall;
+		private Stability_CameraDisplay _camera;
 
 		#endregion
 
@@ -83,6 +85,11 @@ namespace ModalAnalysis
 
 			_mspl = new ModalStabilityPlotLegend();
 			panelPlot.Controls.Add(_mspl);
+
+			// The camera tab shows the project's recording with its measurement locations.
+			_camera = new Stability_CameraDisplay(_parentForm);
+			_camera.Dock = DockStyle.Fill;
+			tabPageCamera.Controls.Add(_camera);
 
 			// The singleton manager holds these handlers, so Cleanup must be called to detach them
 			// when this control is discarded.
@@ -364,6 +371,7 @@ namespace ModalAnalysis
 			}
 
 			_sod.Populate(_currentProject);
+			_camera.LoadProject(_currentProject);
 
 			if (_currentProject.PlotProperties.ShowStabilityPlotSymbols)
 			{
@@ -976,6 +984,11 @@ namespace ModalAnalysis
 		public void SaveSelectedMeasurements()
 		{
 			_dmd.SaveSelectedMeasurements();
+		}
+
+		public void OnMeasLocSettingsRequest()
+		{
+			_camera.MeasLocEP.OnMeasLocSettings(this, null);
 		}
 
 		#endregion

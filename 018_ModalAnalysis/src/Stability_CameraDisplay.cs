@@ -271,7 +271,7 @@ namespace ModalAnalysis
 		public void CompleteMLocMoves()
 		{
 			if ((_imageControl != null) && (_imageControl.AnnotationContainer != null))
-				_imageControl.AnnotationContainer.ActivateAnnotation(null);
+				_imageControl.AnnotationContainer.ActivateAnnotation((Annotation)null);
 		}
 
 		/// <summary>
@@ -323,7 +323,7 @@ namespace ModalAnalysis
 						0,
 						_thresholdLow, _thresholdHigh,
 						amplifiedImage, true);
-					_imageControl.SetImage(0, ts, amplifiedImage, recProps.Width, recProps.Height, (ushort)0, image);
+					_imageControl.SetImage(0, ts, amplifiedImage, recProps.Width, recProps.Height, (ushort)0, image, enFrameOrientation.Normal);
 				}
 				if (loadThresholdInfo)
 					if (recProps.Threshold_SetBy != ThresholdSetMode.None)

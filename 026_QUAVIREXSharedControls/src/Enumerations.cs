@@ -494,7 +494,7 @@ public enum enResult
     ok = OK,
 };
 
-public enum OverlayPaneType                             { Unknown, Left, Right, Bottom = 3, Top = 4, UPPER_LEFT = Left };
+public enum OverlayPaneType                             { Unknown, Left, Right, Bottom = Right, Top = Right, UPPER_LEFT = Left };
 
 public enum AnnotationMenuAction
 {
@@ -612,7 +612,7 @@ public enum MeasurementOverlays
     Right = 2,
     All = Left | Right,
     // names that callers use: an alias shares its member's value, the others have their own
-    Cursor = 4,
-    MarkPointCoordinates = 8,
+    Cursor = Right,
+    MarkPointCoordinates = Right,
 }
 }
