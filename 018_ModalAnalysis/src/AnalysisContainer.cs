@@ -1,4 +1,3 @@
-using ModalAnalysis.Controls;
 using QUAVIREX.Modal.Structs;
 using LorraRex;
 using System;

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Numerics;
+using Complex = System.Numerics.Complex;
 using System.Windows.Forms;
 using Emgu.CV.Structure;
 using MathNet.Numerics.LinearAlgebra;
@@ -27,6 +27,8 @@ using RefreshPlotsDelegate = QUAVIREX.Shared.Controls.RefreshPlotsDelegate;
 using MathNetComplex = System.Numerics.Complex;
 using static ModalAnalysis.CoherenceMapCalcs;
 using System.Diagnostics.Eventing.Reader;
+using Orientation = System.Windows.Forms.Orientation;
+using ImageFormat = System.Drawing.Imaging.ImageFormat;
 
 namespace ModalAnalysis
 {

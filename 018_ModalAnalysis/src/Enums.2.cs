@@ -23,7 +23,8 @@ namespace ModalAnalysis
     Unspecified = 0,
     Restart = 1,
     Reconfig = 2,
-    Clone = 3
+    Clone = 3,
+    CommitOverwrite = 4
   }
 
   /// <summary>

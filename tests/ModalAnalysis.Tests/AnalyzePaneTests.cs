@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using QUAVIREX.Modal.Structs;
+using Viewer.Tests;
 using Xunit;
 using static ModalAnalysis.Tests.RingingBench;
 
@@ -36,96 +37,105 @@ namespace ModalAnalysis.Tests
         [Fact]
         public void Spectrum_OfAPickedMeasurement_PeaksAtTheRingingFrequency_InDbWhenPreferred()
         {
-            var pane = new Analysis_Spectrum(null);
-            using (Form form = Show(pane))
+            Ui.Run(() =>
             {
-                pane.UpdateDisplay(_project);
-                Application.DoEvents();
-                var plot = (ModalPlot_Spec)pane.GetPlotList().Single();
-                MeasurementSelector selector = Field<MeasurementSelector>(plot, "_mlc");
+                var pane = new Analysis_Spectrum(null);
+                using (Form form = Show(pane))
+                {
+                    pane.UpdateDisplay(_project);
+                    Application.DoEvents();
+                    var plot = (ModalPlot_Spec)pane.GetPlotList().Single();
+                    MeasurementSelector selector = Field<MeasurementSelector>(plot, "_mlc");
 
-                Check(selector, "P1X");
-                Check(selector, "P2X");
-                var p1 = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(plot, "_plot"), "P1X");
-                var p2 = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(plot, "_plot"), "P2X");
-                Assert.InRange(PeakAt(p1), F0 - DeltaFreq, F0 + DeltaFreq);
-                // The second location moves twice as far.
-                Assert.Equal(2 * p1.y.Max(), p2.y.Max(), 3);
+                    Check(selector, "P1X");
+                    Check(selector, "P2X");
+                    var p1 = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(plot, "_plot"), "P1X");
+                    var p2 = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(plot, "_plot"), "P2X");
+                    Assert.InRange(PeakAt(p1), F0 - DeltaFreq, F0 + DeltaFreq);
+                    // The second location moves twice as far.
+                    Assert.Equal(2 * p1.y.Max(), p2.y.Max(), 3);
 
-                // Options > Unit and Display Preferences: the plots follow the project's dB setting.
-                _settings.ShowFreqPlotsInDb = true;
-                _project.SetUnitPreferences(_settings);
-                plot.UnitPreferencesChanged();
-                var db = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(plot, "_plot"), "P1X");
-                Assert.Equal(PeakAt(p1), PeakAt(db));
-                Assert.Equal(20 * Math.Log10(p1.y.Max()), db.y.Max(), 2);
-                pane.Cleanup();
-            }
+                    // Options > Unit and Display Preferences: the plots follow the project's dB setting.
+                    _settings.ShowFreqPlotsInDb = true;
+                    _project.SetUnitPreferences(_settings);
+                    plot.UnitPreferencesChanged();
+                    var db = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(plot, "_plot"), "P1X");
+                    Assert.Equal(PeakAt(p1), PeakAt(db));
+                    Assert.Equal(20 * Math.Log10(p1.y.Max()), db.y.Max(), 2);
+                    pane.Cleanup();
+                }
+            });
         }
 
         [Fact]
         public void FrfPhaseAndCoherence_OfAPickedDerivedMeasurement_ShowTheModeAtTheRingingFrequency()
         {
-            DerivedMeasurement dm = _project.GetDerivedMeasurements().Single(x => x.Numerator.Name == "P1X");
-            var frfPane = new Analysis_FRF(null, false);
-            var phasePane = new Analysis_Phase(null);
-            var cohPane = new Analysis_Coherence(null, false);
-            using (Form form = Show(new TableLayoutPanel { Controls = { frfPane, phasePane, cohPane } }))
+            Ui.Run(() =>
             {
-                frfPane.UpdateDisplay(_project);
-                phasePane.UpdateDisplay(_project);
-                cohPane.UpdateDisplay(_project);
-                Application.DoEvents();
-                ModalPlot_Base frf = frfPane.GetPlotList().Single(), phase = phasePane.GetPlotList().Single(), coh = cohPane.GetPlotList().Single();
-                foreach (ModalPlot_Base plot in new[] { frf, phase, coh })
-                    Check(Field<DerivedMeasurementSelector>(plot, "_dms"), dm.Name);
+                DerivedMeasurement dm = _project.GetDerivedMeasurements().Single(x => x.Numerator.Name == "P1X");
+                var frfPane = new Analysis_FRF(null, false);
+                var phasePane = new Analysis_Phase(null);
+                var cohPane = new Analysis_Coherence(null, false);
+                using (Form form = Show(new TableLayoutPanel { Controls = { frfPane, phasePane, cohPane } }))
+                {
+                    frfPane.UpdateDisplay(_project);
+                    phasePane.UpdateDisplay(_project);
+                    cohPane.UpdateDisplay(_project);
+                    Application.DoEvents();
+                    ModalPlot_Base frf = frfPane.GetPlotList().Single(), phase = phasePane.GetPlotList().Single(), coh = cohPane.GetPlotList().Single();
+                    foreach (ModalPlot_Base plot in new[] { frf, phase, coh })
+                        Check(Field<DerivedMeasurementSelector>(plot, "_dms"), dm.Name);
 
-                var magnitude = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(frf, "_plot"), dm.Name);
-                double peak = PeakAt(magnitude);
-                Assert.InRange(peak, F0 - DeltaFreq, F0 + DeltaFreq);
-                Assert.Equal("Compliance mm/N", Field<QUAVIREX.Shared.Controls.CustomPlot>(frf, "_plot").YAxisLabel);
+                    var magnitude = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(frf, "_plot"), dm.Name);
+                    double peak = PeakAt(magnitude);
+                    Assert.InRange(peak, F0 - DeltaFreq, F0 + DeltaFreq);
+                    Assert.Equal("Compliance mm/N", Field<QUAVIREX.Shared.Controls.CustomPlot>(frf, "_plot").YAxisLabel);
 
-                // Displacement over force lags by about a quarter turn at the resonance, as the
-                // mode's response at that frequency does.
-                var angle = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(phase, "_plot"), dm.Name);
-                double expected = Response(peak).Phase * 180 / Math.PI;
-                Assert.InRange(angle.y[Array.IndexOf(angle.x, peak)], expected - 3, expected + 3);
+                    // Displacement over force lags by about a quarter turn at the resonance, as the
+                    // mode's response at that frequency does.
+                    var angle = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(phase, "_plot"), dm.Name);
+                    double expected = Response(peak).Phase * 180 / Math.PI;
+                    Assert.InRange(angle.y[Array.IndexOf(angle.x, peak)], expected - 3, expected + 3);
 
-                // The response is the force's alone: coherent wherever it moves.
-                var coherence = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(coh, "_plot"), dm.Name);
-                Assert.InRange(coherence.y[Array.IndexOf(coherence.x, peak)], 0.99, 1.01);
+                    // The response is the force's alone: coherent wherever it moves.
+                    var coherence = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(coh, "_plot"), dm.Name);
+                    Assert.InRange(coherence.y[Array.IndexOf(coherence.x, peak)], 0.99, 1.01);
 
-                // Unpicked, the FRF's trace goes.
-                Field<DerivedMeasurementSelector>(frf, "_dms").Controls.OfType<CheckBox>().Single(c => c.Checked && c.Tag is DerivedMeasurement).Checked = false;
-                Assert.Null(Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(frf, "_plot"), dm.Name).y);
-            }
+                    // Unpicked, the FRF's trace goes.
+                    Field<DerivedMeasurementSelector>(frf, "_dms").Controls.OfType<CheckBox>().Single(c => c.Checked && c.Tag is DerivedMeasurement).Checked = false;
+                    Assert.Null(Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(frf, "_plot"), dm.Name).y);
+                }
+            });
         }
 
         [Fact]
         public void Waveform_OfAPickedMeasurement_IsItsMotionInTheLastSample_AndEachSampleOnRequest()
         {
-            var pane = new Analysis_Waveform(null, false);
-            object shown = null;
-            pane.MeasurementSelectionChanged += (s, e) => shown = s;
-            using (Form form = Show(pane))
+            Ui.Run(() =>
             {
-                pane.UpdateDisplay(_project);
-                Application.DoEvents();
-                var plot = (ModalPlot_Wfrm)pane.GetPlotList().Single();
-                Check(Field<MeasurementSelector>(plot, "_mlc"), "P2X");
-                Assert.Same(plot, shown);
-                Assert.Equal("P2X", plot.DisplayedMeasurements.Single().Name);
+                var pane = new Analysis_Waveform(null, false);
+                object shown = null;
+                pane.MeasurementSelectionChanged += (s, e) => shown = s;
+                using (Form form = Show(pane))
+                {
+                    pane.UpdateDisplay(_project);
+                    Application.DoEvents();
+                    var plot = (ModalPlot_Wfrm)pane.GetPlotList().Single();
+                    Check(Field<MeasurementSelector>(plot, "_mlc"), "P2X");
+                    Assert.Same(plot, shown);
+                    Assert.Equal("P2X", plot.DisplayedMeasurements.Single().Name);
 
-                MeasurementStruct p2x = _project.GetMeasurements().Single(m => m.Name == "P2X");
-                var trace = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(plot, "_plot"), "P2X");
-                Assert.Equal(_project.GetWaveform(p2x, Samples - 1, false, false).data.Select(v => (double)v), trace.y);
-                Assert.Equal(1 / Fps, trace.x[1] - trace.x[0], 6);
+                    MeasurementStruct p2x = _project.GetMeasurements().Single(m => m.Name == "P2X");
+                    var trace = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(plot, "_plot"), "P2X");
+                    Assert.Equal(_project.GetWaveform(p2x, Samples - 1, false, false).data.Select(v => (double)v), trace.y);
+                    Assert.Equal(1 / Fps, trace.x[1] - trace.x[0], 6);
 
-                plot.CurrentSample = 1;
-                trace = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(plot, "_plot"), "P2X");
-                Assert.Equal(_project.GetWaveform(p2x, 0, false, false).data.Select(v => (double)v), trace.y);
-                Assert.NotEqual(_project.GetWaveform(p2x, 1, false, false).data.Select(v => (double)v), trace.y);
-            }
+                    plot.CurrentSample = 1;
+                    trace = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(plot, "_plot"), "P2X");
+                    Assert.Equal(_project.GetWaveform(p2x, 0, false, false).data.Select(v => (double)v), trace.y);
+                    Assert.NotEqual(_project.GetWaveform(p2x, 1, false, false).data.Select(v => (double)v), trace.y);
+                }
+            });
         }
     }
 }
