@@ -581,7 +581,7 @@ namespace ModalAnalysis
             }
             else
             {
-                Bitmap overlay = _mmc.BuildExternOverlay(_frfWidth, _frfHeight, _mapValues, ref _mapMmtc, MainModalForm.AppId, _mapLabelShift);
+                Bitmap overlay = _mmc.BuildExternOverlay(_frfWidth, _frfHeight, _mapValues, out _mapMmtc, MainModalForm.AppId, _mapLabelShift);
                 _imageControl.SetExternalOverlay(overlay);
               
             }
@@ -1300,7 +1300,7 @@ namespace ModalAnalysis
                 _mapValues = DoubleToFloat(mapData);
 
                 //The image overlay.
-                Bitmap mapImage = _mmc.BuildExternOverlay(_frfWidth, _frfHeight, _mapValues, ref _mapMmtc, MainModalForm.AppId, _mapLabelShift);
+                Bitmap mapImage = _mmc.BuildExternOverlay(_frfWidth, _frfHeight, _mapValues, out _mapMmtc, MainModalForm.AppId, _mapLabelShift);
 
                 //Testing code.
                 if (_useDemoData)

@@ -815,6 +815,11 @@ namespace ModalAnalysis
 			
 		private void panelPlaybackControls_Resize(object sender, EventArgs e)
 		{
+			// Mono scales the pane inside InitializeComponent, before the constructor has made
+			// the buttons.
+			if (buttonExport == null)
+				return;
+
 			// The export button sits in the right edge of the region.
 			buttonExport.Location = new Point(panelPlaybackControls.Width - buttonExport.Width - BUTTON_RSEP, 
 				buttonExport.Location.Y);

@@ -231,7 +231,8 @@ namespace QUAVIREX.Shared.Controls
 			}
 			else
             {
-				DialogResult = DialogResult.OK;
+				// The filtered recording is complete once it is committed.
+				DialogResult = _filterOptimized.CommitHdrFilter() ? DialogResult.OK : DialogResult.Cancel;
 			}
 
 			Hide();

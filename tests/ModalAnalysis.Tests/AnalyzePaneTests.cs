@@ -23,7 +23,7 @@ namespace ModalAnalysis.Tests
         {
             Directory.CreateDirectory(_dir);
             Directory.CreateDirectory(Path.Combine(Environment.ExpandEnvironmentVariables("%userprofile%"), "Documents", "QUAVIREX"));
-            _settings = MainFormSettings();
+            _settings = MainFormSettings(_dir);
             _project = AcquiredProject(_dir, _settings);
         }
 

@@ -1,0 +1,201 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using DevExpress.XtraTreeList;
+using ModalAnalysis.ContentPanes;
+using QUAVIREX.Modal.Calculations;
+using QUAVIREX.Modal.Structs;
+using QUAVIREX.Shared.Controls;
+using Viewer.Tests;
+using Xunit;
+using static ModalAnalysis.Tests.RingingBench;
+
+namespace ModalAnalysis.Tests
+{
+    /// <summary>
+    /// The Analyze and Stability panes as the main window shows them after the licence check, on
+    /// a project acquired through the model whose response rings at F0, with the camera's
+    /// recordings of each sample.
+    /// </summary>
+    public class PaneTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "panes_" + Guid.NewGuid().ToString("N"));
+        private readonly AppSettingsModal _settings;
+        private readonly ModalProjectStruct _project;
+
+        public PaneTests()
+        {
+            Directory.CreateDirectory(_dir);
+            Directory.CreateDirectory(Path.Combine(Environment.ExpandEnvironmentVariables("%userprofile%"), "Documents", "QUAVIREX"));
+            _settings = MainFormSettings(_dir);
+            _project = AcquiredProject(_dir, _settings);
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(_dir, true); } catch (IOException) { }
+        }
+
+        private static double DeltaFreq => Fps / Frames;
+
+        [Fact]
+        public void AnalyzePane_HostsItsTabsInTheTabbedView_EachTabShowingTheProject()
+        {
+            Ui.Run(() =>
+            {
+                using (var form = new Form { Width = 1200, Height = 800 })
+                {
+                    ModalDisplacement.MainWindowForm = form;
+                    var pane = new Content_Analyze(null, form) { Dock = DockStyle.Fill };
+                    form.Controls.Add(pane);
+                    form.Show();
+                    pane.LoadProject(_project);
+                    Application.DoEvents();
+
+                    TabControl tabs = All(pane).OfType<TabControl>().Single();
+                    Assert.Equal(new[] { "Recordings", "Waveform", "Spectrum", "FRF", "Coherence", "Phase", "Coherence Map" },
+                        tabs.TabPages.Cast<TabPage>().Select(p => p.Text));
+                    // The recordings tab is brought forward with the project's first recording.
+                    Assert.IsType<Analysis_Video>(tabs.SelectedTab.Controls.Cast<Control>().Single());
+
+                    tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => p.Text == "FRF");
+                    Application.DoEvents();
+                    var frfPane = Assert.IsType<Analysis_FRF>(tabs.SelectedTab.Controls.Cast<Control>().Single());
+                    Assert.Same(frfPane, pane.AnalysisContainer.CurrentControl);
+                    ModalPlot_Base frf = frfPane.GetPlotList().Single();
+                    DerivedMeasurement dm = _project.GetDerivedMeasurements().Single(x => x.Numerator.Name == "P2X");
+                    Check(Field<DerivedMeasurementSelector>(frf, "_dms"), dm.Name);
+                    Assert.InRange(PeakAt(Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(frf, "_plot"), dm.Name)), F0 - DeltaFreq, F0 + DeltaFreq);
+
+                    Assert.True(pane.ChangingContext());
+                    pane.Cleanup();
+                }
+            });
+        }
+
+        [Fact]
+        public void StabilityPane_DiagramOfAPickedMeasurement_HasItsStablePoleAtTheRingingFrequency_OptionsRecalculate()
+        {
+            DerivedMeasurement dm = _project.GetDerivedMeasurements().Single(x => x.Numerator.Name == "P1X");
+            Ui.Run(() =>
+            {
+                using (var form = new Form { Width = 1200, Height = 800 })
+                {
+                    ModalDisplacement.MainWindowForm = form;
+                    var pane = new Content_Stability(null, form) { Dock = DockStyle.Fill };
+                    form.Controls.Add(pane);
+                    form.Show();
+                    pane.LoadProject(_project);
+                    Application.DoEvents();
+                    var stability = Field<Stability_Analysis>(pane, "_stabilityAnalysis");
+
+                    // The measurement is picked in the list on the left.
+                    CheckedListBox list = All(Field<DerivedMeasurementDisplay>(stability, "_dmd")).OfType<CheckedListBox>().Single();
+                    list.SetItemChecked(list.Items.IndexOf(dm), true);
+                    Application.DoEvents();
+
+                    var plot = Field<ModalStabilityPlot>(stability, "_plot");
+                    var frf = (Data2Num)plot.GetData(0);
+                    float[] x = Enumerable.Range(0, frf.Points).Select(i => Point(frf, i).x).ToArray();
+                    float[] y = Enumerable.Range(0, frf.Points).Select(i => Point(frf, i).y).ToArray();
+                    Assert.InRange(x[Array.IndexOf(y, y.Max())], F0 - DeltaFreq, F0 + DeltaFreq);
+
+                    // The stable poles (squares, the third symbol trace after the FRF) stand at F0
+                    // from some model order up; the mode found is marked there.
+                    var stable = (Data2Num)plot.GetData(3);
+                    Assert.True(stable.Points > 1);
+                    Assert.All(Enumerable.Range(0, stable.Points), i => Assert.InRange(Point(stable, i).x, F0 - 0.5, F0 + 0.5));
+                    CalculatedModeShape mode = Assert.Single(dm.CalcContainer.CalculatedModeShapes);
+                    Assert.InRange(mode.frequency, F0 - 0.5, F0 + 0.5);
+
+                    // The overall plot shows the curve fit, its peak at the mode.
+                    var overall = Field<ModalOverallPlot>(stability, "_plotOverall");
+                    var recon = (Data2Num)overall.GetData(0);
+                    float[] rx = Enumerable.Range(0, recon.Points).Select(i => Point(recon, i).x).ToArray();
+                    float[] ry = Enumerable.Range(0, recon.Points).Select(i => Point(recon, i).y).ToArray();
+                    Assert.InRange(rx[Array.IndexOf(ry, ry.Max())], F0 - 2 * DeltaFreq, F0 + 2 * DeltaFreq);
+
+                    // Options: a lower highest model order is recalculated into the diagram.
+                    int topOrder = Enumerable.Range(0, stable.Points).Max(i => (int)Point(stable, i).y);
+                    var options = Field<StabilityOptionsDisplay>(stability, "_sod");
+                    Ui.When<StabilityOptionsDisplay>(f => true, f =>
+                    {
+                        Ui.Ctl<NumericUpDown>(f, "numericMaxOrder").Value = topOrder - 4;
+                        Ui.Click(f, "buttonOK");
+                    });
+                    Ui.Call(stability, "OnStabilityOptions", null, EventArgs.Empty);
+                    Assert.Equal(topOrder - 4, (int)_project.StabilityProperties.MaxOrder);
+                    stable = (Data2Num)plot.GetData(3);
+                    Assert.True(Enumerable.Range(0, stable.Points).Max(i => (int)Point(stable, i).y) <= topOrder - 4);
+
+                    // The mode-shape tree lists the project's mode at F0, shown in the measurement;
+                    // picking it selects its marker.
+                    TreeList tree = All(Field<ModeShapeTree>(stability, "_msd")).OfType<TreeList>().Single();
+                    var node = tree.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>().Single();
+                    ModeShape shape = (ModeShape)node.Tag;
+                    Assert.InRange(shape.CenterFrequency, F0 - 0.5, F0 + 0.5);
+
+                    Assert.True(pane.ChangingContext());
+                    pane.Cleanup();
+                }
+            });
+        }
+
+        [Fact]
+        public void RecordingsTab_FiltersTheRecordingAtAMode_PlaysItAmplified_AndExportsItsVideo()
+        {
+            Ui.Run(() =>
+            {
+                using (var form = new Form { Width = 1200, Height = 800 })
+                {
+                    ModalDisplacement.MainWindowForm = form;
+                    HierarchyEntry(_project);
+                    var video = new Analysis_Video(form);
+                    form.Controls.Add(video);
+                    video.Dock = DockStyle.Fill;
+                    form.Show();
+                    video.UpdateDisplay(_project);
+                    Application.DoEvents();
+
+                    ListView modes = Ui.Ctl<ListView>(video, "listViewFrequencies");
+                    Assert.Equal(2, modes.Items.Count);
+                    ModeShape mode = (ModeShape)modes.Items[1].Tag;
+                    Assert.InRange(mode.CenterFrequency, F0 - 0.5, F0 + 0.5);
+
+                    // Picking the mode filters the first sample's recording at it and shows that.
+                    modes.Items[1].Selected = true;
+                    Application.DoEvents();
+                    string filtered = _project.GetFilteredRecording(mode);
+                    Assert.True(File.Exists(filtered));
+                    Assert.Equal(filtered, Field<string>(video, "_currentRecPath"));
+                    // Each location's motion in the filtered recording: the second moves twice
+                    // as far as the first, as the mode shape has it.
+                    double[] swing = _project.MeasurementLocations.Where(l => l.ItemType == ItemType.Optical)
+                        .Select(l => mode.FilteredOpticalTriaxes[l.Id].wfrmX).Select(x => (double)(x.Max() - x.Min())).ToArray();
+                    Assert.InRange(swing[1] / swing[0], 1.6, 2.4);
+
+                    // Play runs through the filtered recording's frames.
+                    uint start = Field<uint>(video, "_imgIdx");
+                    Ui.Call(video, "buttonPlay_Click", null, EventArgs.Empty);
+                    Assert.True(Ui.PumpUntil(() => Field<uint>(video, "_imgIdx") != start, 20));
+                    Ui.Call(video, "buttonPause_Click", null, EventArgs.Empty);
+
+                    // Export: the video of the amplified recording goes to the videos folder.
+                    Ui.When<ExportSpecification>(f => true, f => Ui.Click(f, "buttonOK"));
+                    Ui.When<ExportComplete>(f => true, f => f.DialogResult = DialogResult.OK);
+                    Ui.Call(video, "buttonExport_Click", null, EventArgs.Empty);
+                    string exported = Directory.GetFiles(_settings.VideoDirectory, Path.GetFileNameWithoutExtension(filtered) + "_exp*.mp4").Single();
+                    Assert.True(new FileInfo(exported).Length > 0);
+                    video.Cleanup();
+                }
+            });
+        }
+
+        private static (float x, float y) Point(Data2Num data, int i)
+        {
+            data.GetPoint(i, false, out object x, out object y, out object z, out bool nan);
+            return (Convert.ToSingle(x), Convert.ToSingle(y));
+        }
+    }
+}
