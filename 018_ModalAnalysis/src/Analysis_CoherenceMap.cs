@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 using System.Linq;
-using System.Numerics;
+using Complex = System.Numerics.Complex;
 using System.Windows.Forms;
 using Emgu.CV.Structure;
 using MathNet.Numerics.LinearAlgebra;
@@ -27,6 +27,8 @@ using RefreshPlotsDelegate = QUAVIREX.Shared.Controls.RefreshPlotsDelegate;
 using MathNetComplex = System.Numerics.Complex;
 using static ModalAnalysis.CoherenceMapCalcs;
 using System.Diagnostics.Eventing.Reader;
+using Orientation = System.Windows.Forms.Orientation;
+using ImageFormat = System.Drawing.Imaging.ImageFormat;
 
 namespace ModalAnalysis
 {
@@ -579,7 +581,7 @@ namespace ModalAnalysis
             }
             else
             {
-                Bitmap overlay = _mmc.BuildExternOverlay(_frfWidth, _frfHeight, _mapValues, ref _mapMmtc, MainModalForm.AppId, _mapLabelShift);
+                Bitmap overlay = _mmc.BuildExternOverlay(_frfWidth, _frfHeight, _mapValues, out _mapMmtc, MainModalForm.AppId, _mapLabelShift);
                 _imageControl.SetExternalOverlay(overlay);
               
             }
@@ -633,7 +635,7 @@ namespace ModalAnalysis
                     throw new Exception("Analysis_Video.OnCurrentStereoInfoRequest - Project has no associated recordings");
                 }
                 ImageFileAccess access = new ImageFileAccess();
-                if (access.OpenImageFile(assocRecNames[0], out RecordingProperties rp) == ImageFileErrorCode.NoError)
+                if (access.OpenImageFile(assocRecNames[0], out RecordingProperties rp) == (int)FileError.NoError)
                 {
                     if ((rp == null) || (rp.TotalNumImages == 0) || (rp.IsStereo == false))
                         throw new Exception("Content_Acquire.OnCurrentStereoInfoRequest - Invalid recording");
@@ -655,14 +657,14 @@ namespace ModalAnalysis
                     // owns them.
                     ResetCurrentStereoImage();
 
-                    if (access.ReadImagePair(idx, rp, true, out DateTime timestampL, out DateTime timestampR, out Image<Gray, byte> imgL, out Image<Gray, byte> imgR) != ImageFileErrorCode.NoError)
+                    if (access.ReadImagePair(idx, rp, true, out DateTime timestampL, out DateTime timestampR, out Image<Gray, byte> imgL, out Image<Gray, byte> imgR) != (int)FileError.NoError)
                     {
                         access.CloseImageFile();
                         return false;
                     }
 
                     Image<Gray, byte> imgThR = null;
-                    if (access.ReadImagePairChan(enStereoChannel.Right, idx, rp, false, out timestampR, out imgThR) != ImageFileErrorCode.NoError)
+                    if (access.ReadImagePairChan(enStereoChannel.Right, idx, rp, false, out timestampR, out imgThR) != (int)FileError.NoError)
                     {
                         access.CloseImageFile();
                         return false;
@@ -1298,7 +1300,7 @@ namespace ModalAnalysis
                 _mapValues = DoubleToFloat(mapData);
 
                 //The image overlay.
-                Bitmap mapImage = _mmc.BuildExternOverlay(_frfWidth, _frfHeight, _mapValues, ref _mapMmtc, MainModalForm.AppId, _mapLabelShift);
+                Bitmap mapImage = _mmc.BuildExternOverlay(_frfWidth, _frfHeight, _mapValues, out _mapMmtc, MainModalForm.AppId, _mapLabelShift);
 
                 //Testing code.
                 if (_useDemoData)

@@ -23,7 +23,8 @@ namespace ModalAnalysis
     Unspecified = 0,
     Restart = 1,
     Reconfig = 2,
-    Clone = 3
+    Clone = 3,
+    CommitOverwrite = 4
   }
 
   /// <summary>
@@ -89,6 +90,15 @@ namespace ModalAnalysis
     FS_2560x448 = 7,
     FS_2560x360 = 8,
     FS_2560x252 = 9
+  }
+
+  /// <summary>
+  /// Icons of the modal buttons, as indexes into the image provider's strips.
+  /// </summary>
+  public enum StandardModalResourceIcon
+  {
+    IDI_AUTO_GEN = 70,
+    IDI_AUTO_GEN_PRESSED = 71
   }
 
   public enum enPlotState
