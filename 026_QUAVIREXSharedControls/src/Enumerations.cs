@@ -37,7 +37,7 @@ public enum enButtonSize
     ExtraLarge, 
     Separator, 
     // names that callers use: an alias shares its member's value, the others have their own
-    ICON24 = 5,
+    ICON24 = Small,
     XSmall = 6,
     standard = 7,
     tiny = 8,

@@ -5,6 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
+using System.Reflection;
+using ModalAnalysis.CameraSupport;
 using ModalAnalysis.ContentPanes;
 using QUAVIREX.Modal.Structs;
 using QUAVIREX.Shared.Controls;
@@ -46,10 +48,23 @@ namespace ModalAnalysis.Tests
             try { Directory.Delete(_dir, true); } catch (IOException) { }
         }
 
+        /// <summary>
+        /// The program has one window: the windows of earlier tests (and their panes) stop
+        /// listening to the program's singletons before a new one is made.
+        /// </summary>
+        private static MainModalForm NewWindow(string[] args)
+        {
+            foreach (object single in new object[] { FeedManager.Instance, AppControl.Instance, CommEvents.Instance, MeasLocChangeManager.Instance })
+                foreach (FieldInfo field in single.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+                        field.SetValue(single, null);
+            return new MainModalForm(args);
+        }
+
         /// <summary>The window behind the licence check: made and loaded, not shown.</summary>
         private MainModalForm LoadedWindow(string[] args = null)
         {
-            MainModalForm form = new MainModalForm(args);
+            MainModalForm form = NewWindow(args);
             IntPtr handle = form.Handle;
             Ui.Call(form, "MainModalForm_Load", form, EventArgs.Empty);
             MainModalForm.GetAppSettingsModal().ModalProjectDirectory = _dir;
@@ -65,7 +80,7 @@ namespace ModalAnalysis.Tests
                 DateTime made = default(DateTime);
                 Ui.Run(() =>
                 {
-                    form = new MainModalForm(null);
+                    form = NewWindow(null);
                     made = Ui.Field<DateTime>(Ui.Field<object>(form, "_licenseManager"), "_lastLicenseValidationTime");
                     Thread.Sleep(20);
                     form.Show();
@@ -88,7 +103,7 @@ namespace ModalAnalysis.Tests
         public void Start_ASecondCopyOfTheProgramIsRefused_OtherMonoProgramsAreNot()
         {
             // This test runs in a Mono program of its own (the test runner).
-            Ui.Run(() => new MainModalForm(null).Dispose());
+            Ui.Run(() => NewWindow(null).Dispose());
 
             string program = typeof(MainModalForm).Assembly.Location;
             ProcessStartInfo start = new ProcessStartInfo("mono", "\"" + program + "\"") { UseShellExecute = false };
@@ -99,7 +114,7 @@ namespace ModalAnalysis.Tests
             {
                 Thread.Sleep(3000);
                 Assert.False(copy.HasExited);
-                var messages = Ui.Run(() => Assert.Throws<DuplicateInstanceException>(() => new MainModalForm(null)));
+                var messages = Ui.Run(() => Assert.Throws<DuplicateInstanceException>(() => NewWindow(null)));
                 Assert.Equal(new[] { QUAVIREX.Shared.Controls.Properties.Resources.ID_OneInstanceModal }, messages);
             }
             finally
@@ -155,7 +170,7 @@ namespace ModalAnalysis.Tests
                 // The command line's project is kept for Shown, which opens it after the check.
                 MainModalForm form = LoadedWindow(new[] { file });
                 Assert.Equal(file, Ui.Field<string>(form, "_launchProjectFile"));
-                Assert.Null(Ui.Field<string>(new MainModalForm(new[] { file + ".txt" }), "_launchProjectFile"));
+                Assert.Null(Ui.Field<string>(NewWindow(new[] { file + ".txt" }), "_launchProjectFile"));
                 Ui.Call(form, "OpenProjectByName", file);
                 Assert.Equal(file, Ui.Field<ModalProjectStruct>(form, "_currentProject").FileName);
                 Assert.StartsWith("Modal Amplified - Plate.mdl", form.Text);

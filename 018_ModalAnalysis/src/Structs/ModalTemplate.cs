@@ -97,7 +97,7 @@ namespace QUAVIREX.Modal.Structs
 
             AcquisitionProperties = new AcquisitionProperties();
             AcquisitionProperties.CameraType = CameraType.Unset;
-            AcquisitionProperties.FrameOrientation = FrameOrientation.Identity;
+            AcquisitionProperties.FrameOrientation = FrameOrientation.Normal;
             AcquisitionProperties.GainPercent = 0;
             AcquisitionProperties.BrightnessPercent = 50;
             AcquisitionProperties.Fmax_Value = lineFreq;
