@@ -39,6 +39,9 @@ namespace QUAVIREX.Shared.Controls
             else
             {
                 InitializeComponent();
+                // Mono scales the controls inside InitializeComponent after the resize handler has
+                // placed them at the scaled size: place them again at the final size.
+                EULADlg_Resize(this, System.EventArgs.Empty);
             }
 
             // Setting this after the layout is built is enough, because it is first read in
