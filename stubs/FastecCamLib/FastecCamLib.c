@@ -326,10 +326,23 @@ static int take(queue_t *q, posted_t *out)
     return 1;
 }
 
+typedef struct { FI_CB cb; int ev; void *data; } call_t;
+
+static void *call_thread(void *arg)
+{
+    call_t *c = (call_t *)arg;
+    c->cb(c->ev, &g_client, &g_camera, c->data, g_cookie);
+    return NULL;
+}
+
+/* Each event is delivered on a short-lived thread of its own and waited for: Mono keeps a native
+ * thread that has once called into managed code and waits for it when the program ends, so the
+ * library thread itself never calls the client (the maker's library does not hold a program open). */
 static void emit(int ev, void *data)
 {
-    FI_CB cb = g_cb;
-    if (cb) cb(ev, &g_client, &g_camera, data, g_cookie);
+    call_t c = { g_cb, ev, data };
+    pthread_t t;
+    if (c.cb && pthread_create(&t, NULL, call_thread, &c) == 0) pthread_join(t, NULL);
 }
 
 static void release_all(queue_t *q, int ev)
@@ -497,6 +510,14 @@ static void stop_library(void)
     g_live.count = g_play.count = g_down.count = 0;
     g_release_live.count = g_release_play.count = g_release_down.count = 0;
     pthread_mutex_unlock(&g_lock);
+    if (was && !pthread_equal(pthread_self(), g_thread)) pthread_join(g_thread, NULL);
+}
+
+/* The program may end without FI_shutdown: the library thread ends before the library is unloaded. */
+__attribute__((destructor)) static void unload_library(void)
+{
+    int was = g_running;
+    g_running = 0;
     if (was && !pthread_equal(pthread_self(), g_thread)) pthread_join(g_thread, NULL);
 }
 
