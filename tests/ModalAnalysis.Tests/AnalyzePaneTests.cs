@@ -13,27 +13,8 @@ namespace ModalAnalysis.Tests
     /// The Analyze pane's plot tabs on a project whose response rings at F0: what a user picks in
     /// a tab's selector is plotted from the project, with the tab's options.
     /// </summary>
-    public class AnalyzePaneTests : IDisposable
+    public class AnalyzePaneTests : RingingProject
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "analyze_" + Guid.NewGuid().ToString("N"));
-        private readonly AppSettingsModal _settings;
-        private readonly ModalProjectStruct _project;
-
-        public AnalyzePaneTests()
-        {
-            Directory.CreateDirectory(_dir);
-            Directory.CreateDirectory(Path.Combine(Environment.ExpandEnvironmentVariables("%userprofile%"), "Documents", "QUAVIREX"));
-            _settings = MainFormSettings(_dir);
-            _project = AcquiredProject(_dir, _settings);
-        }
-
-        public void Dispose()
-        {
-            try { Directory.Delete(_dir, true); } catch (IOException) { }
-        }
-
-        private static double DeltaFreq => Fps / Frames;
-
         [Fact]
         public void Spectrum_OfAPickedMeasurement_PeaksAtTheRingingFrequency_InDbWhenPreferred()
         {

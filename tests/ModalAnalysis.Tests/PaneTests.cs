@@ -18,27 +18,8 @@ namespace ModalAnalysis.Tests
     /// a project acquired through the model whose response rings at F0, with the camera's
     /// recordings of each sample.
     /// </summary>
-    public class PaneTests : IDisposable
+    public class PaneTests : RingingProject
     {
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "panes_" + Guid.NewGuid().ToString("N"));
-        private readonly AppSettingsModal _settings;
-        private readonly ModalProjectStruct _project;
-
-        public PaneTests()
-        {
-            Directory.CreateDirectory(_dir);
-            Directory.CreateDirectory(Path.Combine(Environment.ExpandEnvironmentVariables("%userprofile%"), "Documents", "QUAVIREX"));
-            _settings = MainFormSettings(_dir);
-            _project = AcquiredProject(_dir, _settings);
-        }
-
-        public void Dispose()
-        {
-            try { Directory.Delete(_dir, true); } catch (IOException) { }
-        }
-
-        private static double DeltaFreq => Fps / Frames;
-
         [Fact]
         public void AnalyzePane_HostsItsTabsInTheTabbedView_EachTabShowingTheProject()
         {
@@ -189,6 +170,58 @@ namespace ModalAnalysis.Tests
                     Assert.True(new FileInfo(exported).Length > 0);
                     video.Cleanup();
                 }
+            });
+        }
+
+        [Fact]
+        public void CoherenceMapTab_MapsTheSamplesCoherenceAtTheModesFrequency_KeptWhenTheProjectIsOpenedAgain()
+        {
+            Ui.Run(() =>
+            {
+                HierarchyEntry(_project);
+                // The main window behind the licence check, loaded with its panes.
+                MainModalForm main = new MainModalForm(null);
+                IntPtr handle = main.Handle;
+                Ui.Call(main, "MainModalForm_Load", main, EventArgs.Empty);
+                ModalProjectStruct project = _project;
+                for (int open = 0; open < 2; open++)
+                {
+                    // The project in its Analyze pane, as the action panel's button shows it once
+                    // the project is open.
+                    Ui.SetField(main, "_currentProject", project);
+                    Ui.Call(main, "UpdateContentPane", enPrimaryActionType.Analyze, true);
+                    var analyze = Assert.IsType<Content_Analyze>(main.CurrentContentPane);
+                    TabControl tabs = All(analyze).OfType<TabControl>().Single();
+                    // The window is not shown (its Shown handler makes the licence check): its tabs
+                    // are made here as showing them would.
+                    IntPtr tabsHandle = tabs.Handle;
+                    tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => p.Text == "Coherence Map");
+                    Application.DoEvents();
+                    var map = Assert.IsType<Analysis_CoherenceMap>(analyze.AnalysisContainer.CurrentControl);
+
+                    // The spectral cubes of the samples' recordings are made once, beside them.
+                    foreach (string recording in project.GetAssociatedRecordings())
+                        Assert.NotEmpty(Directory.GetFiles(Path.ChangeExtension(recording, null), "*.fft"));
+                    ComboBox frequency = Ui.Ctl<ComboBox>(map, "comboFrequency");
+                    if (open == 0)
+                        frequency.SelectedItem = frequency.Items.Cast<object>().Single(i => Math.Abs(float.Parse(i.ToString().Split(' ')[0]) - F0) < 0.5);
+                    Assert.InRange(float.Parse(frequency.Text.Split(' ')[0]), F0 - 0.5, F0 + 0.5);
+
+                    // Where the spots move the pixels follow the blows; the still background has none.
+                    float[] values = Field<float[]>(map, "_mapValues");
+                    int spot = SpotIndex(1);
+                    Assert.InRange(values.Skip(spot - 4 * Width).Take(9 * Width).Max(), 0.9f, 1.0f);
+                    Assert.Equal(0f, values[0]);
+
+                    // Leaving the pane keeps the map's settings in the project, saved with it.
+                    Assert.True(analyze.ChangingContext());
+                    project = new ModalProjectStruct(_project.FileName, _settings, null, true);
+                    project.CalculateAllDerivedMeasData();
+                }
+                main.Dispose();
+                // The window's feeds registered the Fastec library and nothing releases it; the
+                // stand-in's library thread would keep this process from ending.
+                FastecImaging.Fastec.FI_shutdown();
             });
         }
 

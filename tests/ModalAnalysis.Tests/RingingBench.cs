@@ -29,6 +29,9 @@ namespace ModalAnalysis.Tests
         private const double PixelsPerUnit = 2;
         private static int SpotX(int index) => 32 * index - 16;
 
+        /// <summary>The pixel index of a location's spot at rest.</summary>
+        public static int SpotIndex(int index) => SpotY * Width + SpotX(index);
+
         /// <summary>
         /// The settings, image provider and ROI colours that MainModalForm holds for its panes.
         /// </summary>
@@ -85,6 +88,7 @@ namespace ModalAnalysis.Tests
             project.DataAcquisition.AnalysisSampleRate = Fps * Upsample;
             project.DaqDevice.Channels[0].Sensitivity = MilliVoltsPerNewton;
             project.DataAcquisition.TriggerLevel = 5;
+            project.ModalTemplate.AcquisitionProperties.FrameOrientation = FrameOrientation.Normal;
 
             var locations = new List<MeasurementLocationStruct>();
             for (int index = 1; index <= 2; index++)
@@ -205,6 +209,32 @@ namespace ModalAnalysis.Tests
                 }
             }
             throw new ArgumentException("no row " + name);
+        }
+    }
+
+    /// <summary>
+    /// A test class's fixture: the bench's project, made anew for each test in a folder of its own
+    /// with the main window's settings.
+    /// </summary>
+    public abstract class RingingProject : IDisposable
+    {
+        protected readonly string _dir = Path.Combine(Path.GetTempPath(), "ringing_" + Guid.NewGuid().ToString("N"));
+        protected readonly AppSettingsModal _settings;
+        protected readonly ModalProjectStruct _project;
+
+        protected RingingProject()
+        {
+            Directory.CreateDirectory(_dir);
+            Directory.CreateDirectory(Path.Combine(Environment.ExpandEnvironmentVariables("%userprofile%"), "Documents", "QUAVIREX"));
+            _settings = RingingBench.MainFormSettings(_dir);
+            _project = RingingBench.AcquiredProject(_dir, _settings);
+        }
+
+        protected static double DeltaFreq => RingingBench.Fps / RingingBench.Frames;
+
+        public void Dispose()
+        {
+            try { Directory.Delete(_dir, true); } catch (IOException) { }
         }
     }
 }
