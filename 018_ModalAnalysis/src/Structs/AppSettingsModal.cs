@@ -53,10 +53,10 @@ namespace QUAVIREX.Modal.Structs
         public enUnitMode UnitModeDisplacement { get; set; } = enUnitMode.PeakToPeak;
         public enUnitMode UnitModeVelocity { get; set; } = enUnitMode.Rms;
         public enUnitMode UnitModeAcceleration { get; set; } = enUnitMode.Peak;
-        public enAmplitudeUnits UnitsDispWaveform { get; set; } = enAmplitudeUnits.mm;
-        public enAmplitudeUnits UnitsDispSpectrum { get; set; } = enAmplitudeUnits.mm;
-        public enAmplitudeUnits UnitsAccelWaveform { get; set; } = enAmplitudeUnits.Gs;
-        public enAmplitudeUnits UnitsAccelSpectrum { get; set; } = enAmplitudeUnits.Gs;
+        public enAmplitudeUnits UnitsDispWaveform { get; set; } = enAmplitudeUnits.Metric;
+        public enAmplitudeUnits UnitsDispSpectrum { get; set; } = enAmplitudeUnits.Metric;
+        public enAmplitudeUnits UnitsAccelWaveform { get; set; } = enAmplitudeUnits.Metric;
+        public enAmplitudeUnits UnitsAccelSpectrum { get; set; } = enAmplitudeUnits.Metric;
         public bool ShowFreqPlotsInDb { get; set; }
         public bool UnwrapPhasePlots { get; set; }
         public string CoherenceMapPrefsXml { get; set; }
