@@ -331,27 +331,29 @@ namespace QUAVIREX.Common
         Standard,
         [EnumMemberAttribute()]
         LongTerm,
-        // names that callers use: an alias shares its member's value, the others have their own
+        // names that callers use: an alias shares its member's value, the others have their own;
+        // 018's Configure pane maps its acquisition-type items to SINGLE 1 and Stereo 2 (index + 1),
+        // and shows UNKNOWN (0) as no selection
         [EnumMemberAttribute()]
-        AI = 2,
+        AI = 3,
         [EnumMemberAttribute()]
-        Geometry = 3,
+        Geometry = 4,
         [EnumMemberAttribute()]
         MonoCam = SINGLE,
         [EnumMemberAttribute()]
-        Operational = 4,
+        Operational = 5,
         [EnumMemberAttribute()]
-        SINGLE = 5,
+        SINGLE = 1,
         [EnumMemberAttribute()]
         STEREO = Stereo,
         [EnumMemberAttribute()]
-        Stereo = 6,
+        Stereo = 2,
         [EnumMemberAttribute()]
         StereoCam = Stereo,
         [EnumMemberAttribute()]
         TypeStereo = Stereo,
         [EnumMemberAttribute()]
-        UNKNOWN = 7,
+        UNKNOWN = 0,
     }
 
     /// <summary>

@@ -54,9 +54,9 @@ namespace QUAVIREX.Common
         FanStop = 10,
         // names that callers use: an alias shares its member's value, the others have their own
         [EnumMemberAttribute()]
-        ACQ_STATE_PROJCONFIGURING = 11,
+        ACQ_STATE_PROJCONFIGURING = Ready,
         [EnumMemberAttribute()]
-        NotInitialized = 12,
+        NotInitialized = Disconnected,
     }
 
     /// <summary>

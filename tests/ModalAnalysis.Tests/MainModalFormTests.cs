@@ -315,11 +315,14 @@ namespace ModalAnalysis.Tests
         [Fact]
         public void ActionPanel_SwitchesPanesAsTheAppStateAllows()
         {
-            using (ModalProjectTests model = new ModalProjectTests())
             {
                 Ui.Run(() =>
                 {
-                    MainModalForm form = WindowWithAcquiredProject(model, out ModalProjectStruct project);
+                    // A project whose recordings are on disk: the Stability pane shows the first one.
+                    MainModalForm form = LoadedWindow();
+                    ModalProjectStruct acquired = RingingBench.AcquiredProject(_dir, MainModalForm.GetAppSettingsModal());
+                    acquired.Save(null);
+                    Ui.Call(form, "OpenProjectByName", acquired.FileName);
                     Button stability = Ui.Field<Button>(form, "buttonStability");
                     Assert.True(stability.Enabled);
                     Ui.Call(form, "buttonStability_Click", stability, EventArgs.Empty);
