@@ -53,30 +53,27 @@ namespace ModalAnalysis
 			return _specified;
 		}
 
-		private void AddModeShapeDlg_FormClosing(object sender, FormClosingEventArgs e)
+		private void buttonOK_Click(object sender, EventArgs e)
 		{
-			if (e.CloseReason == CloseReason.ApplicationExitCall || DialogResult != DialogResult.OK)
-				return;
-
 			double min = _minTextBox.Value;
 			double max = _maxTextBox.Value;
 
 			if (max <= min)
 			{
 				MessageBox.Show(this, "The maximum frequency must be above the minimum frequency.", "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-				e.Cancel = true;
 				return;
 			}
 
 			if (min <= 0 || max > _project.ActualFmax)
 			{
 				MessageBox.Show(this, labelRange.Text, "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-				e.Cancel = true;
 				return;
 			}
 
 			_specified = new ModeShape((min + max) / 2.0, 0.0, min, max, ModeShapeSource.UserDefined);
 			_project.ModeShapes.Add(_specified);
+			DialogResult = DialogResult.OK;
+			Close();
 		}
 
 		#region Windows Form Designer generated code
@@ -111,12 +108,12 @@ namespace ModalAnalysis
 			// 
 			// buttonOK
 			// 
-			this.buttonOK.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.buttonOK.Location = new System.Drawing.Point(101, 100);
 			this.buttonOK.Name = "buttonOK";
 			this.buttonOK.Size = new System.Drawing.Size(75, 23);
 			this.buttonOK.TabIndex = 2;
 			this.buttonOK.Text = "OK";
+			this.buttonOK.Click += new System.EventHandler(this.buttonOK_Click);
 			// 
 			// buttonCancel
 			// 
@@ -144,7 +141,6 @@ namespace ModalAnalysis
 			this.ShowInTaskbar = false;
 			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
 			this.Text = "Add Mode Shape";
-			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.AddModeShapeDlg_FormClosing);
 			this.ResumeLayout(false);
 			this.PerformLayout();
 		}

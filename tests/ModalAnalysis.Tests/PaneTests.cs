@@ -213,6 +213,21 @@ namespace ModalAnalysis.Tests
                     Assert.InRange(values.Skip(spot - 4 * Width).Take(9 * Width).Max(), 0.9f, 1.0f);
                     Assert.Equal(0f, values[0]);
 
+                    // The map is saved as an image among the other files, under the name asked for.
+                    if (open == 0)
+                    {
+                        string saved = Path.Combine(MainModalForm.GetAppSettingsShared().OtherFilesDirectory, "ringing map " + Guid.NewGuid().ToString("N") + ".png");
+                        Ui.When<SaveFileDlg>(f => true, f =>
+                        {
+                            Ui.Ctl<TextBox>(f, "textBoxFile").Text = Path.GetFileNameWithoutExtension(saved);
+                            Ui.Click(f, "buttonOK");
+                        });
+                        Ui.Call(map, "Save_Click", null, EventArgs.Empty);
+                        using (var image = System.Drawing.Image.FromFile(saved))
+                            Assert.Equal(System.Drawing.Imaging.ImageFormat.Png, image.RawFormat);
+                        File.Delete(saved);
+                    }
+
                     // Leaving the pane keeps the map's settings in the project, saved with it.
                     Assert.True(analyze.ChangingContext());
                     project = new ModalProjectStruct(_project.FileName, _settings, null, true);
@@ -222,6 +237,62 @@ namespace ModalAnalysis.Tests
                 // The window's feeds registered the Fastec library and nothing releases it; the
                 // stand-in's library thread would keep this process from ending.
                 FastecImaging.Fastec.FI_shutdown();
+            });
+        }
+
+        [Fact]
+        public void RecordingsTab_ModeShapeAddedByHand_AnEmptyOrOutOfRangeBandRefused_HdrOptimizedFilterAtIt()
+        {
+            Ui.Run(() =>
+            {
+                using (var form = new Form { Width = 1200, Height = 800 })
+                {
+                    ModalDisplacement.MainWindowForm = form;
+                    HierarchyEntry(_project);
+                    var video = new Analysis_Video(form) { Dock = DockStyle.Fill };
+                    form.Controls.Add(video);
+                    form.Show();
+                    video.UpdateDisplay(_project);
+
+                    // The frequency list's Add: a band whose top is not above its bottom, then one
+                    // past Fmax (100 Hz) are refused, and the dialog stays; then 30-34 Hz is taken.
+                    var bands = new[] { (30f, 25f), (90f, 120f), (30f, 34f) };
+                    int step = 0;
+                    var timer = new Timer { Interval = 50 };
+                    timer.Tick += (s, e) =>
+                    {
+                        AddModeShapeDlg dlg = Application.OpenForms.OfType<AddModeShapeDlg>().FirstOrDefault(f => f.Visible);
+                        if (dlg == null || step >= bands.Length || Ui.Messages.Count != step)
+                            return;
+                        Ui.Ctl<FloatTextBox>(dlg, "textBoxMin").Value = bands[step].Item1;
+                        Ui.Ctl<FloatTextBox>(dlg, "textBoxMax").Value = bands[step].Item2;
+                        step++;
+                        Ui.Click(dlg, "buttonOK");
+                    };
+                    timer.Start();
+                    Ui.Call(video, "OnAddFrequency", null, EventArgs.Empty);
+                    timer.Stop();
+                    Assert.Equal(3, step);
+                    Assert.Equal(new[] { "The maximum frequency must be above the minimum frequency.", "The band must lie between 0 and 100.00 Hz." }, Ui.Messages);
+                    ModeShape byHand = _project.ModeShapes.Single(m => m.Source == ModeShapeSource.UserDefined);
+                    Assert.Equal(32.0, byHand.CenterFrequency, 3);
+                    Assert.Equal("32.00 Hz (User Defined)", Ui.Ctl<ListView>(video, "listViewFrequencies").Items.Cast<ListViewItem>().Last().Text.Trim());
+
+                    // HDR optimization: the recording filtered at the mode over the length whose
+                    // spectrum has the mode on one of its lines.
+                    ModeShape mode = _project.ModeShapes.Single(m => Math.Abs(m.CenterFrequency - F0) < 0.5);
+                    int optimized = 0;
+                    Ui.When<Analysis_Controls.HDR_Optimization>(f => true, f =>
+                    {
+                        optimized = f.GetOptimizedLength();
+                        f.DialogResult = DialogResult.OK;
+                    });
+                    Assert.True(video.FilterAndLoadRecording(_project.GetAssociatedRecordings()[0], mode, true));
+                    Assert.True(optimized > 0);
+                    Assert.Equal(0, optimized * (int)F0 % (int)Fps);
+                    Assert.True(File.Exists(_project.GetFilteredRecording(mode)));
+                    video.Cleanup();
+                }
             });
         }
 

@@ -88,7 +88,6 @@ namespace ModalAnalysis.Tests
             project.DataAcquisition.AnalysisSampleRate = Fps * Upsample;
             project.DaqDevice.Channels[0].Sensitivity = MilliVoltsPerNewton;
             project.DataAcquisition.TriggerLevel = 5;
-            project.ModalTemplate.AcquisitionProperties.FrameOrientation = FrameOrientation.Normal;
 
             var locations = new List<MeasurementLocationStruct>();
             for (int index = 1; index <= 2; index++)
