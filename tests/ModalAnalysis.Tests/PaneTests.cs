@@ -110,12 +110,35 @@ namespace ModalAnalysis.Tests
                     stable = (Data2Num)plot.GetData(3);
                     Assert.True(Enumerable.Range(0, stable.Points).Max(i => (int)Point(stable, i).y) <= topOrder - 4);
 
-                    // The mode-shape tree lists the project's mode at F0, shown in the measurement;
-                    // picking it selects its marker.
-                    TreeList tree = All(Field<ModeShapeTree>(stability, "_msd")).OfType<TreeList>().Single();
+                    // The mode-shape tree lists the project's mode at F0; picking it there marks
+                    // its pole in the diagram.
+                    var msd = Field<ModeShapeTree>(stability, "_msd");
+                    TreeList tree = All(msd).OfType<TreeList>().Single();
                     var node = tree.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>().Single();
                     ModeShape shape = (ModeShape)node.Tag;
                     Assert.InRange(shape.CenterFrequency, F0 - 0.5, F0 + 0.5);
+                    TreeView view = All(tree).OfType<TreeView>().Single();
+                    TreeNode row = view.Nodes[0];
+                    var click = new MouseEventArgs(MouseButtons.Left, 1, row.Bounds.X + 4, row.Bounds.Y + row.Bounds.Height / 2, 0);
+                    foreach (string handler in new[] { "OnMouseDown", "OnMouseClick" })
+                        typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(view, new object[] { click });
+                    Assert.Same(shape, Field<ModeShape>(stability, "_selectedModeShape"));
+                    Assert.Equal(System.Drawing.Color.Black, Field<MarkerOverlay>(plot, "_selectedMarkerOverlay").MarkerColor);
+
+                    // Synch: every derived measurement in which the mode was found is picked.
+                    list.SetItemChecked(list.Items.IndexOf(dm), false);
+                    Ui.Click(msd, "buttonAddModeShape");
+                    Assert.Equal(_project.GetDerivedMeasurements().Where(d => d.CalcContainer.CalculatedModeShapes.Count > 0).Select(d => d.Name).OrderBy(n => n),
+                        list.CheckedItems.Cast<DerivedMeasurement>().Select(d => d.Name).OrderBy(n => n));
+
+                    // The camera tab: the project's recording with its measurement locations.
+                    TabControl tabs = All(stability).OfType<TabControl>().Single();
+                    tabs.SelectedIndex = 1;
+                    Application.DoEvents();
+                    var camera = (Stability_CameraDisplay)tabs.SelectedTab.Controls.Cast<Control>().Single();
+                    var image = Field<ImageControl>(camera, "_imageControl");
+                    Assert.True(image.IsRawImageValid);
+                    Assert.Equal(new[] { "P1", "P2" }, image.GetROIs().Select(r => ((MeasurementLocationStruct)r.Tag).Name).OrderBy(n => n));
 
                     Assert.True(pane.ChangingContext());
                     pane.Cleanup();
