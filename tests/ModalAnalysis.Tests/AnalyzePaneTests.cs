@@ -82,11 +82,32 @@ namespace ModalAnalysis.Tests
                     var coherence = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(coh, "_plot"), dm.Name);
                     Assert.InRange(coherence.y[Array.IndexOf(coherence.x, peak)], 0.99, 1.01);
 
+                    // The plots' menus: the FRF in decibels, the phase unwrapped.
+                    Menu(frf, "Decibel").PerformClick();
+                    var frfDb = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(frf, "_plot"), dm.Name);
+                    Assert.Equal(20 * Math.Log10(magnitude.y.Max()), frfDb.y.Max(), 2);
+                    Menu(phase, "Unwrap Phase").PerformClick();
+                    var unwrapped = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(phase, "_plot"), dm.Name);
+                    Assert.Equal(_project.GetFRFPhase(dm, true, false).phase.Skip(1).Select(v => (double)(float)v), unwrapped.y);
+                    Assert.NotEqual(angle.y, unwrapped.y);
+
                     // Unpicked, the FRF's trace goes.
                     Field<DerivedMeasurementSelector>(frf, "_dms").Controls.OfType<CheckBox>().Single(c => c.Checked && c.Tag is DerivedMeasurement).Checked = false;
                     Assert.Null(Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(frf, "_plot"), dm.Name).y);
                 }
             });
+        }
+
+        /// <summary>
+        /// An item of the menu a plot opens when its data area is right-clicked.
+        /// </summary>
+        private static ToolStripMenuItem Menu(ModalPlot_Base plot, string text)
+        {
+            var args = new object[] { plot, System.Drawing.PointF.Empty, QUAVIREX.Shared.Controls.QuavirexPlot.PlotClickType.DataArea, new ContextMenuStrip() };
+            plot.GetType().GetMethod("_plot_RightClicked", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(plot, args);
+            var menu = (ContextMenuStrip)args[3];
+            menu.Show(plot, System.Drawing.Point.Empty);
+            return menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Text == text);
         }
 
         [Fact]

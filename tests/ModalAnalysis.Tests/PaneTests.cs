@@ -190,7 +190,14 @@ namespace ModalAnalysis.Tests
                     Ui.When<ExportComplete>(f => true, f => f.DialogResult = DialogResult.OK);
                     Ui.Call(video, "buttonExport_Click", null, EventArgs.Empty);
                     string exported = Directory.GetFiles(_settings.VideoDirectory, Path.GetFileNameWithoutExtension(filtered) + "_exp*.mp4").Single();
-                    Assert.True(new FileInfo(exported).Length > 0);
+                    var recProps = Field<ImageAccess.RecordingProperties>(video, "_recProps");
+                    var mp4 = new ImageAccess.MP4_Import();
+                    Assert.Equal(0, mp4.InitializeImport(exported, out int w, out int h, out long hns, out long duration, out bool seek));
+                    int frames = 0;
+                    for (int[] bgra = new int[w * h]; mp4.ReadFrame(out long ts, ref bgra) == 0; frames++) { }
+                    mp4.ReleaseVideoInput();
+                    // The video holds the export span's frames of the filtered recording.
+                    Assert.Equal(recProps.ExportEndFrame - recProps.ExportStartFrame, frames);
                     video.Cleanup();
                 }
             });
