@@ -98,6 +98,48 @@ namespace ModalAnalysis.Tests
             });
         }
 
+        [Fact]
+        public void DerivedMeasurementAdded_InAnFrfSelector_ARatioOfAMeasurementToItselfOrTwiceTheSameRefused()
+        {
+            DerivedMeasurement existing = _project.GetDerivedMeasurements().First();
+            MeasurementStruct p1y = _project.GetMeasurements().Single(m => m.Name == "P1Y");
+            MeasurementStruct p2x = _project.GetMeasurements().Single(m => m.Name == "P2X");
+            var pairs = new[] { (p2x, p2x), (existing.Numerator, existing.Denominator), (p1y, p2x) };
+            Ui.Run(() =>
+            {
+                var pane = new Analysis_FRF(null, false);
+                using (Form form = Show(pane))
+                {
+                    pane.UpdateDisplay(_project);
+                    ModalPlot_Base plot = pane.GetPlotList().Single();
+                    var selector = Field<DerivedMeasurementSelector>(plot, "_dms");
+                    int step = 0;
+                    var timer = new Timer { Interval = 50 };
+                    timer.Tick += (s, e) =>
+                    {
+                        AddDerivedMeasDlg dlg = Application.OpenForms.OfType<AddDerivedMeasDlg>().FirstOrDefault(f => f.Visible);
+                        if (dlg == null || step >= pairs.Length || Ui.Messages.Count != step)
+                            return;
+                        Ui.Ctl<ComboBox>(dlg, "comboNumerator").SelectedItem = pairs[step].Item1;
+                        Ui.Ctl<ComboBox>(dlg, "comboDenominator").SelectedItem = pairs[step].Item2;
+                        step++;
+                        Ui.Click(dlg, "buttonOK");
+                    };
+                    timer.Start();
+                    Ui.Click(selector, "buttonAddMeas");
+                    timer.Stop();
+
+                    Assert.Equal(new[] { "The numerator and the denominator of a derived measurement must differ.", "A derived measurement with this name already exists." }, Ui.Messages);
+                    DerivedMeasurement added = _project.GetDerivedMeasurements().Single(d => d.Name == "P1Y/P2X");
+                    // The selectors list it, and picked, its FRF is plotted (a response over a
+                    // response of the same mode: flat through the mode, 0.3 / 2 at every line).
+                    Check(selector, added.Name);
+                    var ratio = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(plot, "_plot"), added.Name);
+                    Assert.InRange(ratio.y[Array.IndexOf(ratio.x, ratio.x.OrderBy(f => Math.Abs(f - F0)).First())], 0.14, 0.16);
+                }
+            });
+        }
+
         /// <summary>
         /// An item of the menu a plot opens when its data area is right-clicked.
         /// </summary>
