@@ -110,12 +110,35 @@ namespace ModalAnalysis.Tests
                     stable = (Data2Num)plot.GetData(3);
                     Assert.True(Enumerable.Range(0, stable.Points).Max(i => (int)Point(stable, i).y) <= topOrder - 4);
 
-                    // The mode-shape tree lists the project's mode at F0, shown in the measurement;
-                    // picking it selects its marker.
-                    TreeList tree = All(Field<ModeShapeTree>(stability, "_msd")).OfType<TreeList>().Single();
+                    // The mode-shape tree lists the project's mode at F0; picking it there marks
+                    // its pole in the diagram.
+                    var msd = Field<ModeShapeTree>(stability, "_msd");
+                    TreeList tree = All(msd).OfType<TreeList>().Single();
                     var node = tree.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>().Single();
                     ModeShape shape = (ModeShape)node.Tag;
                     Assert.InRange(shape.CenterFrequency, F0 - 0.5, F0 + 0.5);
+                    TreeView view = All(tree).OfType<TreeView>().Single();
+                    TreeNode row = view.Nodes[0];
+                    var click = new MouseEventArgs(MouseButtons.Left, 1, row.Bounds.X + 4, row.Bounds.Y + row.Bounds.Height / 2, 0);
+                    foreach (string handler in new[] { "OnMouseDown", "OnMouseClick" })
+                        typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(view, new object[] { click });
+                    Assert.Same(shape, Field<ModeShape>(stability, "_selectedModeShape"));
+                    Assert.Equal(System.Drawing.Color.Black, Field<MarkerOverlay>(plot, "_selectedMarkerOverlay").MarkerColor);
+
+                    // Synch: every derived measurement in which the mode was found is picked.
+                    list.SetItemChecked(list.Items.IndexOf(dm), false);
+                    Ui.Click(msd, "buttonAddModeShape");
+                    Assert.Equal(_project.GetDerivedMeasurements().Where(d => d.CalcContainer.CalculatedModeShapes.Count > 0).Select(d => d.Name).OrderBy(n => n),
+                        list.CheckedItems.Cast<DerivedMeasurement>().Select(d => d.Name).OrderBy(n => n));
+
+                    // The camera tab: the project's recording with its measurement locations.
+                    TabControl tabs = All(stability).OfType<TabControl>().Single();
+                    tabs.SelectedIndex = 1;
+                    Application.DoEvents();
+                    var camera = (Stability_CameraDisplay)tabs.SelectedTab.Controls.Cast<Control>().Single();
+                    var image = Field<ImageControl>(camera, "_imageControl");
+                    Assert.True(image.IsRawImageValid);
+                    Assert.Equal(new[] { "P1", "P2" }, image.GetROIs().Select(r => ((MeasurementLocationStruct)r.Tag).Name).OrderBy(n => n));
 
                     Assert.True(pane.ChangingContext());
                     pane.Cleanup();
@@ -167,7 +190,14 @@ namespace ModalAnalysis.Tests
                     Ui.When<ExportComplete>(f => true, f => f.DialogResult = DialogResult.OK);
                     Ui.Call(video, "buttonExport_Click", null, EventArgs.Empty);
                     string exported = Directory.GetFiles(_settings.VideoDirectory, Path.GetFileNameWithoutExtension(filtered) + "_exp*.mp4").Single();
-                    Assert.True(new FileInfo(exported).Length > 0);
+                    var recProps = Field<ImageAccess.RecordingProperties>(video, "_recProps");
+                    var mp4 = new ImageAccess.MP4_Import();
+                    Assert.Equal(0, mp4.InitializeImport(exported, out int w, out int h, out long hns, out long duration, out bool seek));
+                    int frames = 0;
+                    for (int[] bgra = new int[w * h]; mp4.ReadFrame(out long ts, ref bgra) == 0; frames++) { }
+                    mp4.ReleaseVideoInput();
+                    // The video holds the export span's frames of the filtered recording.
+                    Assert.Equal(recProps.ExportEndFrame - recProps.ExportStartFrame, frames);
                     video.Cleanup();
                 }
             });
@@ -213,6 +243,21 @@ namespace ModalAnalysis.Tests
                     Assert.InRange(values.Skip(spot - 4 * Width).Take(9 * Width).Max(), 0.9f, 1.0f);
                     Assert.Equal(0f, values[0]);
 
+                    // The map is saved as an image among the other files, under the name asked for.
+                    if (open == 0)
+                    {
+                        string saved = Path.Combine(MainModalForm.GetAppSettingsShared().OtherFilesDirectory, "ringing map " + Guid.NewGuid().ToString("N") + ".png");
+                        Ui.When<SaveFileDlg>(f => true, f =>
+                        {
+                            Ui.Ctl<TextBox>(f, "textBoxFile").Text = Path.GetFileNameWithoutExtension(saved);
+                            Ui.Click(f, "buttonOK");
+                        });
+                        Ui.Call(map, "Save_Click", null, EventArgs.Empty);
+                        using (var image = System.Drawing.Image.FromFile(saved))
+                            Assert.Equal(System.Drawing.Imaging.ImageFormat.Png, image.RawFormat);
+                        File.Delete(saved);
+                    }
+
                     // Leaving the pane keeps the map's settings in the project, saved with it.
                     Assert.True(analyze.ChangingContext());
                     project = new ModalProjectStruct(_project.FileName, _settings, null, true);
@@ -222,6 +267,62 @@ namespace ModalAnalysis.Tests
                 // The window's feeds registered the Fastec library and nothing releases it; the
                 // stand-in's library thread would keep this process from ending.
                 FastecImaging.Fastec.FI_shutdown();
+            });
+        }
+
+        [Fact]
+        public void RecordingsTab_ModeShapeAddedByHand_AnEmptyOrOutOfRangeBandRefused_HdrOptimizedFilterAtIt()
+        {
+            Ui.Run(() =>
+            {
+                using (var form = new Form { Width = 1200, Height = 800 })
+                {
+                    ModalDisplacement.MainWindowForm = form;
+                    HierarchyEntry(_project);
+                    var video = new Analysis_Video(form) { Dock = DockStyle.Fill };
+                    form.Controls.Add(video);
+                    form.Show();
+                    video.UpdateDisplay(_project);
+
+                    // The frequency list's Add: a band whose top is not above its bottom, then one
+                    // past Fmax (100 Hz) are refused, and the dialog stays; then 30-34 Hz is taken.
+                    var bands = new[] { (30f, 25f), (90f, 120f), (30f, 34f) };
+                    int step = 0;
+                    var timer = new Timer { Interval = 50 };
+                    timer.Tick += (s, e) =>
+                    {
+                        AddModeShapeDlg dlg = Application.OpenForms.OfType<AddModeShapeDlg>().FirstOrDefault(f => f.Visible);
+                        if (dlg == null || step >= bands.Length || Ui.Messages.Count != step)
+                            return;
+                        Ui.Ctl<FloatTextBox>(dlg, "textBoxMin").Value = bands[step].Item1;
+                        Ui.Ctl<FloatTextBox>(dlg, "textBoxMax").Value = bands[step].Item2;
+                        step++;
+                        Ui.Click(dlg, "buttonOK");
+                    };
+                    timer.Start();
+                    Ui.Call(video, "OnAddFrequency", null, EventArgs.Empty);
+                    timer.Stop();
+                    Assert.Equal(3, step);
+                    Assert.Equal(new[] { "The maximum frequency must be above the minimum frequency.", "The band must lie between 0 and 100.00 Hz." }, Ui.Messages);
+                    ModeShape byHand = _project.ModeShapes.Single(m => m.Source == ModeShapeSource.UserDefined);
+                    Assert.Equal(32.0, byHand.CenterFrequency, 3);
+                    Assert.Equal("32.00 Hz (User Defined)", Ui.Ctl<ListView>(video, "listViewFrequencies").Items.Cast<ListViewItem>().Last().Text.Trim());
+
+                    // HDR optimization: the recording filtered at the mode over the length whose
+                    // spectrum has the mode on one of its lines.
+                    ModeShape mode = _project.ModeShapes.Single(m => Math.Abs(m.CenterFrequency - F0) < 0.5);
+                    int optimized = 0;
+                    Ui.When<Analysis_Controls.HDR_Optimization>(f => true, f =>
+                    {
+                        optimized = f.GetOptimizedLength();
+                        f.DialogResult = DialogResult.OK;
+                    });
+                    Assert.True(video.FilterAndLoadRecording(_project.GetAssociatedRecordings()[0], mode, true));
+                    Assert.True(optimized > 0);
+                    Assert.Equal(0, optimized * (int)F0 % (int)Fps);
+                    Assert.True(File.Exists(_project.GetFilteredRecording(mode)));
+                    video.Cleanup();
+                }
             });
         }
 
