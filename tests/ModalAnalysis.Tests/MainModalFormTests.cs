@@ -50,13 +50,14 @@ namespace ModalAnalysis.Tests
 
         /// <summary>
         /// The program has one window: the windows of earlier tests (and their panes) stop
-        /// listening to the program's singletons before a new one is made.
+        /// listening to the program's singletons before a new one is made; their explorer links keep
+        /// forwarding hierarchy changes, as any of them may hold the explorer's one pipe.
         /// </summary>
         private static MainModalForm NewWindow(string[] args)
         {
             foreach (object single in new object[] { FeedManager.Instance, AppControl.Instance, CommEvents.Instance, MeasLocChangeManager.Instance })
                 foreach (FieldInfo field in single.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-                    if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.Name != "HierarchyChangedEvent")
                         field.SetValue(single, null);
             return new MainModalForm(args);
         }

@@ -200,9 +200,15 @@ namespace ModalAnalysis.Tests
                 Assert.True(created.TryTake(out var request, 15000));
                 Assert.Equal(Tuple.Create(container, InputMode.Impact), request);
 
-                // A hierarchy change made here goes to the explorer.
-                CommEvents.Instance.NotifyHierarchyChanged(container);
-                Assert.True(explorer.Received.TryTake(out TransportData td, 15000));
+                // A hierarchy change made here goes to the explorer (once a link to it is up: one made
+                // before is dropped, as the code sends only over a connected pipe).
+                TransportData td = null;
+                for (int i = 0; i < 15 && td == null; i++)
+                {
+                    CommEvents.Instance.NotifyHierarchyChanged(container);
+                    explorer.Received.TryTake(out td, 1000);
+                }
+                Assert.NotNull(td);
                 Assert.Equal(enRequestType.HIERARCHY_CHANGED, td.RequestType);
                 Assert.Equal(container, td.MessageContext);
             }
