@@ -113,21 +113,13 @@ namespace ModalAnalysis.Tests
                     pane.UpdateDisplay(_project);
                     ModalPlot_Base plot = pane.GetPlotList().Single();
                     var selector = Field<DerivedMeasurementSelector>(plot, "_dms");
-                    int step = 0;
-                    var timer = new Timer { Interval = 50 };
-                    timer.Tick += (s, e) =>
+                    Func<int> steps = AnswerInTurn<AddDerivedMeasDlg>(pairs.Length, (dlg, step) =>
                     {
-                        AddDerivedMeasDlg dlg = Application.OpenForms.OfType<AddDerivedMeasDlg>().FirstOrDefault(f => f.Visible);
-                        if (dlg == null || step >= pairs.Length || Ui.Messages.Count != step)
-                            return;
                         Ui.Ctl<ComboBox>(dlg, "comboNumerator").SelectedItem = pairs[step].Item1;
                         Ui.Ctl<ComboBox>(dlg, "comboDenominator").SelectedItem = pairs[step].Item2;
-                        step++;
-                        Ui.Click(dlg, "buttonOK");
-                    };
-                    timer.Start();
+                    });
                     Ui.Click(selector, "buttonAddMeas");
-                    timer.Stop();
+                    Assert.Equal(pairs.Length, steps());
 
                     Assert.Equal(new[] { "The numerator and the denominator of a derived measurement must differ.", "A derived measurement with this name already exists." }, Ui.Messages);
                     DerivedMeasurement added = _project.GetDerivedMeasurements().Single(d => d.Name == "P1Y/P2X");

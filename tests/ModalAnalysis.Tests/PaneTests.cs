@@ -287,22 +287,13 @@ namespace ModalAnalysis.Tests
                     // The frequency list's Add: a band whose top is not above its bottom, then one
                     // past Fmax (100 Hz) are refused, and the dialog stays; then 30-34 Hz is taken.
                     var bands = new[] { (30f, 25f), (90f, 120f), (30f, 34f) };
-                    int step = 0;
-                    var timer = new Timer { Interval = 50 };
-                    timer.Tick += (s, e) =>
+                    Func<int> steps = AnswerInTurn<AddModeShapeDlg>(bands.Length, (dlg, step) =>
                     {
-                        AddModeShapeDlg dlg = Application.OpenForms.OfType<AddModeShapeDlg>().FirstOrDefault(f => f.Visible);
-                        if (dlg == null || step >= bands.Length || Ui.Messages.Count != step)
-                            return;
                         Ui.Ctl<FloatTextBox>(dlg, "textBoxMin").Value = bands[step].Item1;
                         Ui.Ctl<FloatTextBox>(dlg, "textBoxMax").Value = bands[step].Item2;
-                        step++;
-                        Ui.Click(dlg, "buttonOK");
-                    };
-                    timer.Start();
+                    });
                     Ui.Call(video, "OnAddFrequency", null, EventArgs.Empty);
-                    timer.Stop();
-                    Assert.Equal(3, step);
+                    Assert.Equal(bands.Length, steps());
                     Assert.Equal(new[] { "The maximum frequency must be above the minimum frequency.", "The band must lie between 0 and 100.00 Hz." }, Ui.Messages);
                     ModeShape byHand = _project.ModeShapes.Single(m => m.Source == ModeShapeSource.UserDefined);
                     Assert.Equal(32.0, byHand.CenterFrequency, 3);

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using QUAVIREX.Common;
 using QUAVIREX.Modal.Structs;
 using QUAVIREX.Shared.Controls;
+using Viewer.Tests;
 
 namespace ModalAnalysis.Tests
 {
@@ -177,6 +178,29 @@ namespace ModalAnalysis.Tests
 
         public static double PeakAt((double[] y, double[] x) trace)
             => trace.x[Array.IndexOf(trace.y, trace.y.Max())];
+
+        /// <summary>
+        /// Answers a dialog that stays open while what it is given is refused: once the message of
+        /// each refusal has been answered, the next step fills it in and presses its OK. Returns
+        /// how many steps have been taken.
+        /// </summary>
+        public static Func<int> AnswerInTurn<T>(int steps, Action<T, int> fill) where T : Form
+        {
+            int step = 0;
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                T dlg = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
+                if (dlg == null || step >= steps || Ui.Messages.Count != step)
+                    return;
+                fill(dlg, step++);
+                if (step == steps)
+                    timer.Stop();
+                Ui.Click(dlg, "buttonOK");
+            };
+            timer.Start();
+            return () => step;
+        }
 
         /// <summary>A control and all the controls inside it.</summary>
         public static IEnumerable<Control> All(Control c)
