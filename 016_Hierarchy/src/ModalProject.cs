@@ -344,10 +344,11 @@ namespace Hierarchy
 
                     string cmdQuery = string.Empty;
 
-                    // The parent's own parent type decides the query. Under an Unknown grandparent
-                    // the projects with no container are listed; otherwise the parent is cast to
-                    // ModalContainer and must be one, or the query text becomes empty.
-                    if (parent.Parent.Type != enItemType.Unknown)
+                    // The parent's own parent type decides the query. Under an Unknown grandparent,
+                    // or the company (whose projects are added with no container), the projects
+                    // with no container are listed; otherwise the parent is cast to ModalContainer
+                    // and must be one, or the query text becomes empty.
+                    if (parent.Parent.Type != enItemType.Unknown && parent.Parent.Type != enItemType.Company)
                     {
                         cmdQuery = $"SELECT * FROM ModalProjects WHERE ParentModalContainerId = {(parent as ModalContainer).TableId}";
                     }

@@ -63,7 +63,7 @@ namespace ModalAnalysis.Tests
         }
 
         /// <summary>The window behind the licence check: made and loaded, not shown.</summary>
-        private MainModalForm LoadedWindow(string[] args = null)
+        internal MainModalForm LoadedWindow(string[] args = null)
         {
             MainModalForm form = NewWindow(args);
             IntPtr handle = form.Handle;
