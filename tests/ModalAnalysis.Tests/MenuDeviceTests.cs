@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.IO.Pipes;
+using System.Threading.Tasks;
 using System.Windows.Forms;
+using CommunicationsLibrary;
 using ModalAnalysis.ContentPanes;
 using QUAVIREX.Modal.Structs;
 using QUAVIREX.Shared.Controls;
@@ -10,9 +13,8 @@ using Xunit;
 namespace ModalAnalysis.Tests
 {
     /// <summary>
-    /// The main window's menu jobs on the options, the hierarchy, the Iris MA camera and the
-    /// amplification program's pipe, each behind the licence check as MainModalFormTests makes
-    /// the window.
+    /// The main window's jobs on the options, the hierarchy and the amplification program's
+    /// pipe, each behind the licence check as MainModalFormTests makes the window.
     /// </summary>
     public class MenuDeviceTests : IDisposable
     {
@@ -86,6 +88,42 @@ namespace ModalAnalysis.Tests
             Assert.Equal("Pt", ((AppSettingsShared)saved).ModalRoiNamePrefix);
             Assert.Equal(enRoiNamingScheme.Letter, ((AppSettingsShared)saved).ModalRoiNamingScheme);
             Assert.Equal("PtA", image.AnnotationContainer.NextRoiDisplayName(null));
+        }
+    
+        [Fact]
+        public void AmplificationProgram_SaysItLeaves_TheWindowsLinkTakesUpItsNextStart()
+        {
+            // The program's side: a window's CommInterface_MA (the windows of earlier tests keep
+            // theirs: the amplification program's pipe takes one client, whichever link comes).
+            Ui.Invoke(() => _main.LoadedWindow());
+
+            // The amplification program serves Modal_to_Amplification, which a link joins with its
+            // status check; leaving, it says so over Amplification_to_Modal and closes.
+            using (NamedPipeServerStream amplification = AmplificationPipe())
+            {
+                Assert.True(Joined(amplification));
+                using (var toModal = new NamedPipeClientStream(".", "Amplification_to_Modal", PipeDirection.InOut))
+                {
+                    toModal.Connect(15000);
+                    new StreamString(toModal).WriteString(TransportData.Serialize(new TransportData(string.Empty, enRequestType.CLIENT_DISCONNECTED, Guid.Empty)));
+                }
+            }
+
+            // Started again, it is joined again.
+            using (NamedPipeServerStream again = AmplificationPipe())
+            {
+                Assert.True(Joined(again));
+            }
+        }
+
+        private static NamedPipeServerStream AmplificationPipe()
+            => new NamedPipeServerStream("Modal_to_Amplification", PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+
+        /// <summary>A Modal link connects within 30 s and sends its status check.</summary>
+        private static bool Joined(NamedPipeServerStream amplification)
+        {
+            Task wait = amplification.WaitForConnectionAsync();
+            return wait.Wait(30000) && TransportData.Deserialize(new StreamString(amplification).ReadString()).Message == CommStrings.STATUS_CHECK;
         }
     }
 }
