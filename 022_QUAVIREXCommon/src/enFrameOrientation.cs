@@ -20,11 +20,11 @@ namespace QUAVIREX.Common
 		[EnumMember]
 		ENUM_FRAME_ORIENTATION_NORMAL = Standard,
 		[EnumMember]
-		Flipped180 = 4,
+		Flipped180 = Rotate_180,
 		[EnumMember]
-		FlippedDiagonal = 5,
+		FlippedDiagonal = Rotate_270,
 		[EnumMember]
-		FlippedHorizontal = 6,
+		FlippedHorizontal = Rotate_90,
 		[EnumMember]
 		NONE = Standard,
 		[EnumMember]

@@ -1,0 +1,189 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using ModalAnalysis.CameraSupport;
+using ModalAnalysis.ContentPanes;
+using ModalAnalysis.DaqSupport;
+using QUAVIREX.Modal.Structs;
+using QUAVIREX.Shared.Controls;
+using Viewer.Tests;
+using Xunit;
+using static ModalAnalysis.Tests.RingingBench;
+
+namespace ModalAnalysis.Tests
+{
+    /// <summary>
+    /// The Configure pane as the main window shows it after the licence check, for a new project,
+    /// on the simulated bench: Point Grey USB cameras (FLYCAP_SIM_USB_CAMERAS, read again at each
+    /// rescan of the bus) and the DT9837A.
+    /// </summary>
+    public class ConfigurePaneTests : IDisposable
+    {
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "configure_" + Guid.NewGuid().ToString("N"));
+
+        public ConfigurePaneTests()
+        {
+            Directory.CreateDirectory(_dir);
+            Directory.CreateDirectory(Path.Combine(Environment.ExpandEnvironmentVariables("%userprofile%"), "Documents", "QUAVIREX"));
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(_dir, true); } catch (IOException) { }
+        }
+
+        /// <summary>
+        /// Plugs one simulated camera into the bus, or unplugs it. A camera unplugged while its
+        /// feed runs stops that feed after a while (the grab thread that sees the camera gone
+        /// waits for itself to end); the next pane searches the bus only once it has.
+        /// </summary>
+        private static void Camera(bool plugged)
+        {
+            Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", plugged ? "1" : "0");
+            new FlyCapture2Managed.ManagedBusManager().RescanBus();
+            if (!plugged)
+                Assert.True(Ui.PumpUntil(() => FeedManager.Instance.Feed == null || !FeedManager.Instance.Feed.IsActive, 60), "feed stopped");
+        }
+
+        /// <summary>
+        /// The main window behind the licence check (made and loaded, not shown; the singletons'
+        /// listeners of earlier windows cleared), with a new project of the input mode opened in
+        /// its Configure pane, with the camera plugged in or not.
+        /// </summary>
+        private Content_Configure Open(InputMode mode, bool camera, out MainModalForm main, out ModalProjectStruct project)
+        {
+            Camera(camera);
+            foreach (object single in new object[] { FeedManager.Instance, AppControl.Instance, CommEvents.Instance, MeasLocChangeManager.Instance })
+                foreach (FieldInfo field in single.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.Name != "HierarchyChangedEvent")
+                        field.SetValue(single, null);
+            main = new MainModalForm(null);
+            IntPtr handle = main.Handle;
+            Ui.Call(main, "MainModalForm_Load", main, EventArgs.Empty);
+            MainModalForm.GetAppSettingsModal().ModalProjectDirectory = _dir;
+            ModalTemplate template = new ModalTemplate();
+            template.SetDefaults(mode, QUAVIREX.Common.enUnitSystem.Metric, 60);
+            string file = Path.Combine(_dir, "Beam.mdl");
+            new ModalProjectStruct(file, template, new AppSettingsModal(), null).Save(null);
+            Ui.Call(main, "OpenProjectByName", file);
+            project = Ui.Field<ModalProjectStruct>(main, "_currentProject");
+            // The window is not shown (its Shown handler makes the licence check): the pane's
+            // handle, which takes the camera's frames, is made here as showing it would.
+            IntPtr paneHandle = ((Control)main.CurrentContentPane).Handle;
+            return Assert.IsType<Content_Configure>(main.CurrentContentPane);
+        }
+
+        /// <summary>The project as saved on leaving the pane, read back from its file.</summary>
+        private static ModalTemplate Saved(Content_Configure pane, MainModalForm main, ModalProjectStruct project)
+        {
+            Assert.True(pane.ChangingContext());
+            main.Dispose();
+            return new ModalProjectStruct(project.FileName, new AppSettingsModal(), null, false).ModalTemplate;
+        }
+
+        /// <summary>Types into a text box of the pane and presses Enter, as a user does.</summary>
+        private static void Type(Control pane, string box, string text, string handler)
+        {
+            TextBox tb = Ui.Ctl<TextBox>(pane, box);
+            tb.Text = text;
+            Ui.Call(pane, handler, tb, new KeyPressEventArgs('1'));
+            Ui.Call(pane, handler, tb, new KeyPressEventArgs((char)Keys.Return));
+        }
+
+        private static bool Shown(Control c) => Ui.Field<bool>(c, "is_visible");
+
+        [Fact]
+        public void Camera_FoundAndConnected_LiveViewShowsTheTarget()
+        {
+            Ui.Run(() =>
+            {
+                Content_Configure pane = Open(InputMode.Impact, true, out MainModalForm main, out ModalProjectStruct project);
+                Assert.IsType<PointGreyModalFeed>(FeedManager.Instance.Feed);
+                Assert.Equal(1u, FeedManager.Instance.Feed.CamerasFound);
+                Assert.Equal(CameraType.PointGrey, project.CameraType);
+                var image = Field<ImageControl>(pane, "_imageControl");
+                Assert.True(Ui.PumpUntil(() => image.IsRawImageValid, 30), "live view");
+                Assert.True(Shown(image));
+                Assert.False(Shown(Ui.Ctl<Label>(pane, "labelFullImage")));
+                // The bench's target, a bright square in the middle of the sensor, on a dark field.
+                var frame = image.GetCurrentFrameImage();
+                Assert.InRange(frame.Data[frame.Height / 2, frame.Width / 2, 0], 200, 240);
+                Assert.InRange(frame.Data[10, 10, 0], 10, 40);
+                Saved(pane, main, project);
+            });
+        }
+
+        [Fact]
+        public void NoCamera_TheSearchGivesUp_NoCameraConnected()
+        {
+            Ui.Run(() =>
+            {
+                Content_Configure pane = Open(InputMode.Impact, false, out MainModalForm main, out ModalProjectStruct project);
+                Assert.True(FeedManager.Instance.Feed == null || FeedManager.Instance.Feed.CamerasFound == 0);
+                Label label = Ui.Ctl<Label>(pane, "labelFullImage");
+                Assert.Equal("No Camera Connected", label.Text);
+                Assert.True(Shown(label));
+                Assert.False(Shown(Field<ImageControl>(pane, "_imageControl")));
+                Saved(pane, main, project);
+            });
+        }
+
+        [Fact]
+        public void CameraSettings_ReachTheCamera_AndTheTemplateSavedOnLeavingThePane()
+        {
+            Ui.Run(() =>
+            {
+                Content_Configure pane = Open(InputMode.Impact, true, out MainModalForm main, out ModalProjectStruct project);
+                var feed = FeedManager.Instance.Feed;
+
+                // Fmax: the rates the DAQ offers; 100 Hz asks the camera for 200 frames a second.
+                ComboBox fmax = Ui.Ctl<ComboBox>(pane, "comboFmax");
+                fmax.SelectedItem = fmax.Items.Cast<Content_Configure.FmaxComboItem>().Single(i => i.Value == 100);
+                Assert.True(Ui.PumpUntil(() => Math.Abs(feed.GetCurrentCameraProperties(0).FramerateSet - project.ActualFramerate) < 1, 20), "frame rate");
+                Assert.Equal("200", Ui.Ctl<Label>(pane, "labelFramerateValue").Text);
+                string narrow = Ui.Ctl<Label>(pane, "labelFrameSizeValue").Text;
+                // The wide format: another frame size for the same rate.
+                Ui.Ctl<CheckBox>(pane, "checkBoxWideFormat").Checked = true;
+                Assert.True(project.WideImageFormat);
+
+                // Brightness and gain go to the camera.
+                Type(pane, "textBoxBrightness", "70", "textBoxBrightness_KeyPress");
+                Type(pane, "textBoxGain", "12", "textBoxGain_KeyPress");
+                CameraProperties camera = feed.GetCurrentCameraProperties(0);
+                // The camera's shutter (the pane maps its range onto 0-100 %).
+                Assert.Equal(70f, (float)Ui.Call(pane, "EfsShutterToPercent", camera.Shutter), 0);
+                Assert.Equal(12f, camera.Gain, 0);
+                // A gain past the camera's range is refused with the camera's limits.
+                Type(pane, "textBoxGain", "99", "textBoxGain_KeyPress");
+
+                // Distance, lens, rotation, analog gain and the window types.
+                Type(pane, "textBoxDistance", "4.5", "textBoxDistance_KeyPress");
+                Ui.Ctl<ComboBox>(pane, "comboDistanceUnits").SelectedIndex = 0;
+                ComboBox lens = Ui.Ctl<ComboBox>(pane, "comboFocalLength");
+                lens.SelectedItem = lens.Items.OfType<LensInfo>().Single(l => l.FocalLength == 25f);
+                Ui.Ctl<ComboBox>(pane, "comboBoxRotation").SelectedIndex = 2;
+                Ui.Ctl<ComboBox>(pane, "comboAlgGain").SelectedIndex = 1;
+                Ui.Ctl<ComboBox>(pane, "comboInputWindowType").SelectedItem = InputWindowType.USER_DEFINED;
+                Ui.Ctl<ComboBox>(pane, "comboResponseWindowType").SelectedItem = OutputWindowType.EXPONENTIAL;
+                Type(pane, "textBoxAverages", "7", "textBoxAverages_KeyPress");
+
+                ModalTemplate saved = Saved(pane, main, project);
+                Assert.Equal(new[] { QUAVIREX.Shared.Controls.Properties.Resources.ID_GainError + "0.0 and 24.0." }, Ui.Messages);
+                Assert.Equal(100, saved.AcquisitionProperties.Fmax_Value);
+                Assert.True(saved.AcquisitionProperties.WideImageFormat);
+                Assert.Equal(70, saved.AcquisitionProperties.BrightnessPercent, 0);
+                Assert.Equal(12, saved.AcquisitionProperties.GainPercent, 0);
+                Assert.Equal(AnalogGain.GainOne, saved.AcquisitionProperties.AnalogGain);
+                Assert.Equal(FrameOrientation.Rotate180, saved.AcquisitionProperties.FrameOrientation);
+                Assert.Equal(4.5, saved.DefaultDistance, 3);
+                Assert.Equal(DistanceUnit.English, saved.DistanceUnit);
+                Assert.Equal(25, saved.FocalLength);
+                Assert.Equal(InputWindowType.USER_DEFINED, saved.WindowProperties.InputWindowType);
+                Assert.Equal(OutputWindowType.EXPONENTIAL, saved.WindowProperties.OutputWindowType);
+                Assert.Equal(7, saved.DataAcquisitionConfiguration.NumberOfAverages);
+            });
+        }
+    }
+}
