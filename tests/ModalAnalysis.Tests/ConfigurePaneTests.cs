@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -19,8 +20,14 @@ namespace ModalAnalysis.Tests
     /// on the simulated bench: Point Grey USB cameras (FLYCAP_SIM_USB_CAMERAS, read again at each
     /// rescan of the bus) and the DT9837A.
     /// </summary>
-    public class ConfigurePaneTests : IDisposable
+    public class ConfigurePaneTests : IDisposable, IClassFixture<ConfigurePaneTests.Unplugged>
     {
+        /// <summary>The camera unplugged after the class's tests, its feed stopped.</summary>
+        public class Unplugged : IDisposable
+        {
+            public void Dispose() => Ui.Run(() => Camera(false));
+        }
+
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "configure_" + Guid.NewGuid().ToString("N"));
 
         public ConfigurePaneTests()
@@ -183,6 +190,105 @@ namespace ModalAnalysis.Tests
                 Assert.Equal(InputWindowType.USER_DEFINED, saved.WindowProperties.InputWindowType);
                 Assert.Equal(OutputWindowType.EXPONENTIAL, saved.WindowProperties.OutputWindowType);
                 Assert.Equal(7, saved.DataAcquisitionConfiguration.NumberOfAverages);
+            });
+        }
+
+        [Fact]
+        public void InputSensors_ReferenceAccelerometer_HammerAndShakerSettings_ReachTheTemplate()
+        {
+            Ui.Run(() =>
+            {
+                // Impact: the reference accelerometer, added as a location on the DAQ's channel 1.
+                Content_Configure pane = Open(InputMode.Impact, true, out MainModalForm main, out ModalProjectStruct project);
+                Ui.Ctl<TextBox>(pane, "textAccelerometerID").Text = "Ref";
+                Ui.Ctl<CheckBox>(pane, "checkBoxEnableRefAccel").Checked = true;
+                Assert.Equal(ItemType.MOTION_REFERENCE, project.MeasurementLocations[project.ReferenceMeasLocIndex].ItemType);
+                Assert.Equal(ChannelType.REFERENCE, project.DaqDevice.Channels[1].ChannelType);
+                Ui.When<AccelConfigDlg>(f => true, f =>
+                {
+                    Ui.Ctl<FloatTextBox>(f, "textBoxSensitivity").Value = 98.5f;
+                    Ui.Click(f, "buttonOK");
+                });
+                Ui.Call(pane, "buttonAccelerometerInfo_Click", null, EventArgs.Empty);
+                // The hammer: a sensitivity of 0 is refused and the dialog stays; then 2.25 mV/N,
+                // triggering at 30 N.
+                Func<int> steps = AnswerInTurn<HammerConfigDlg>(2, (f, step) =>
+                {
+                    Ui.Ctl<FloatTextBox>(f, "textBoxSensitivity").Value = step == 0 ? 0f : 2.25f;
+                    Ui.Ctl<FloatTextBox>(f, "textBoxTriggerLevel").Value = 30f;
+                });
+                Ui.Call(pane, "buttonInputSensorInfo_Click", null, EventArgs.Empty);
+                Assert.Equal(2, steps());
+                Assert.Equal(new[] { "Invalid sensitivity specified." }, Ui.Messages);
+                ModalTemplate saved = Saved(pane, main, project);
+                Assert.Equal("Ref", saved.MeasurementLocations.Single(l => l.ItemType == ItemType.MOTION_REFERENCE).Name);
+                Assert.Equal(98.5, saved.DaqDevice.Channels[1].Sensitivity, 3);
+                Assert.Equal(2.25, saved.DaqDevice.Channels[0].Sensitivity, 3);
+                Assert.Equal(30, saved.DataAcquisitionConfiguration.TriggerLevel, 3);
+
+                // Shaker: a signal file of one's own is refused while none is given; the built-in
+                // noise signal is taken, and its length becomes the sample duration.
+                pane = Open(InputMode.Shaker, true, out main, out project);
+                Assert.Equal(new[] { "Primary Sound Driver", "Speakers (Simulated Shaker Amplifier)" }, pane.AudioPlaybackDevices);
+                Ui.Messages.Clear();
+                steps = AnswerInTurn<ShakerConfigDlg>(2, (f, step) =>
+                {
+                    Ui.Ctl<CheckBox>(f, "checkBoxUserDefined").Checked = step == 0;
+                    if (step == 1)
+                        Ui.Ctl<ComboBox>(f, "comboBoxExcitationFile").SelectedIndex = 3;
+                });
+                Ui.Call(pane, "buttonInputSensorInfo_Click", null, EventArgs.Empty);
+                Assert.Equal(2, steps());
+                Assert.Equal(new[] { "Please identify an exitation file." }, Ui.Messages);
+                saved = Saved(pane, main, project);
+                Assert.False(saved.ShakerProperties.UserDefinedFile);
+                Assert.Equal(enExcitationResource.NOISE, saved.ShakerProperties.ExcitationResource);
+                Assert.Equal(2.0, saved.DataAcquisitionConfiguration.SampleDuration, 3);
+            });
+        }
+
+        [Fact]
+        public void MeasurementLocations_DrawnOnTheLiveImage_RenamedAndRemoved_WithTheDaqFound()
+        {
+            Ui.Run(() =>
+            {
+                Content_Configure pane = Open(InputMode.Impact, true, out MainModalForm main, out ModalProjectStruct project);
+                // The DAQ is looked for when the pane loads the project: the bench's NI cDAQ, tried
+                // before the DT9837A.
+                Assert.Equal(DaqHW.NI923X_3X, DaqHardware.Instance.DaqHwType);
+                var image = Field<ImageControl>(pane, "_imageControl");
+                Assert.True(Ui.PumpUntil(() => image.IsRawImageValid, 30), "live view");
+
+                // A drag across the target on the live image makes a location of its square.
+                ImageZoomPan view = image.GetImageZoomPan();
+                PointF from = view.RawImageToScreen(new PointF(900, 470)).Value, to = view.RawImageToScreen(new PointF(1020, 590)).Value;
+                Ui.Call(view, "ImageZoomPan_MouseDown", view, new MouseEventArgs(MouseButtons.Left, 1, (int)from.X, (int)from.Y, 0));
+                for (int i = 1; i <= 4; i++)
+                    Ui.Call(view, "ImageZoomPan_MouseMove", view, new MouseEventArgs(MouseButtons.Left, 0, (int)(from.X + (to.X - from.X) * i / 4), (int)(from.Y + (to.Y - from.Y) * i / 4), 0));
+                Ui.Call(view, "ImageZoomPan_MouseUp", view, new MouseEventArgs(MouseButtons.Left, 1, (int)to.X, (int)to.Y, 0));
+                MeasurementLocationStruct loc = project.MeasurementLocations.Single(l => l.ItemType == ItemType.OpticalItem);
+                RectSurrogate roi = loc.GetDisplayROI(ImageSourceType.LiveVideo);
+                Assert.InRange(roi.X, 895, 905);
+                Assert.InRange(roi.Width, 110, 130);
+                Assert.Equal(loc, Assert.Single(image.GetROIs()).Tag);
+
+                // Renamed in the editor beside the image: the location and its ROI take the name.
+                var editor = Field<MeasLocEditorPanel>(pane, "_measLocEditor");
+                int index = project.MeasurementLocations.IndexOf(loc);
+                TextBox name = Ui.Ctl<TextBox>(editor, "nm_" + index);
+                name.Text = "Tip";
+                Ui.Call(editor, "name_KeyPress", name, new KeyPressEventArgs((char)Keys.Return));
+                Assert.Equal("Tip", loc.Name);
+                Assert.Equal("Tip", Assert.Single(image.GetROIs()).DisplayName);
+
+                // Removed from its icon's menu: the location and its ROI are gone.
+                Ui.Call(editor, "PIcon_MouseClick", Ui.Ctl<Panel>(editor, "ic_" + index), new MouseEventArgs(MouseButtons.Right, 1, 2, 2, 0));
+                var menu = Field<ContextMenuStrip>(editor, "_ctxMenuMeasLoc");
+                menu.Items.Cast<ToolStripItem>().Single(m => m.Text == "Remove").PerformClick();
+                menu.Close();
+                Assert.DoesNotContain(project.MeasurementLocations, l => l.ItemType == ItemType.OpticalItem);
+                Assert.Empty(image.GetROIs());
+                Assert.DoesNotContain(Saved(pane, main, project).MeasurementLocations, l => l.ItemType == ItemType.OpticalItem);
             });
         }
     }
