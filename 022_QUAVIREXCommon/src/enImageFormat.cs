@@ -75,11 +75,11 @@ namespace QUAVIREX.Common
 		[EnumMember]
 		Mono12 = Raw_12,
 		[EnumMember]
-		Mono12BitBiDir = 10,
+		Mono12BitBiDir = Raw_12,
 		[EnumMember]
 		Mono8 = Raw_8,
 		[EnumMember]
-		Mono8BitBiDir = 11,
+		Mono8BitBiDir = Raw_8,
 		[EnumMember]
 		Monochrome12 = Raw_12,
 		[EnumMember]

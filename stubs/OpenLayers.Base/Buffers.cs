@@ -1,7 +1,8 @@
 // Stand-in for OpenLayers.Base.OlBuffer and BufferQueue: a buffer of interleaved samples (one per
 // channel in the list, scan after scan) kept as volts, and the queue of buffers a subsystem works
-// through. GetDataAsVolts returns one channel's samples, scaled by the sensor gain and offset the code
-// set on that channel.
+// through. GetDataAsVolts returns one channel's samples in volts (times the channel's amplifier gain);
+// the callers scale volts to their sensor's units themselves (the DT9837A classes divide the force by
+// the hammer's V/N and compare their trigger level in volts).
 using System.Collections.Generic;
 
 namespace OpenLayers.Base
@@ -34,7 +35,7 @@ namespace OpenLayers.Base
             var volts = new double[ValidSamples / channels];
             for (int s = 0; s < volts.Length; s++)
             {
-                volts[s] = Data[s * channels + position] * entry.Gain * entry.Info.SensorGain + entry.Info.SensorOffset;
+                volts[s] = Data[s * channels + position] * entry.Gain;
             }
             return volts;
         }

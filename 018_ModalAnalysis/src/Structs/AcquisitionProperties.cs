@@ -11,7 +11,7 @@ namespace QUAVIREX.Modal.Structs
     public class AcquisitionProperties
     {
         public CameraType CameraType { get; set; }
-        public FrameOrientation FrameOrientation { get; set; } = FrameOrientation.Normal;
+        public FrameOrientation FrameOrientation { get; set; } = FrameOrientation.Identity;
         public bool WideImageFormat { get; set; }
         public AnalogGain AnalogGain { get; set; }
         public double GainPercent { get; set; }

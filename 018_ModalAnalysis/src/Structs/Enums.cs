@@ -157,7 +157,9 @@ namespace QUAVIREX.Modal.Structs
     /// <summary>
     /// Rotation or flip of the camera image. The rotation helpers and the flip helpers switch over
     /// different names, so each name within a switch has its own value; Normal is NotRotated, and a
-    /// 180° flip is the 180° rotation.
+    /// 180° flip is the 180° rotation. The image as the camera gives it is Identity, what both
+    /// helpers map the common unrotated orientation to (FlippedVertical in the flip helpers); a
+    /// recording's enFrameOrientation is the value less one.
     /// </summary>
     public enum FrameOrientation
     {
@@ -168,7 +170,7 @@ namespace QUAVIREX.Modal.Structs
         Rotate180 = 3,
         Flipped180 = Rotate180,
         RotateCounterClockwise = 4,
-        FlippedVertical = 5,
+        FlippedVertical = Identity,
         FlippedHorizontal = 6,
         FlippedDiagonal = 7
     }

@@ -97,7 +97,7 @@ namespace QUAVIREX.Modal.Structs
 
             AcquisitionProperties = new AcquisitionProperties();
             AcquisitionProperties.CameraType = CameraType.Unset;
-            AcquisitionProperties.FrameOrientation = FrameOrientation.Normal;
+            AcquisitionProperties.FrameOrientation = FrameOrientation.Identity;
             AcquisitionProperties.GainPercent = 0;
             AcquisitionProperties.BrightnessPercent = 50;
             AcquisitionProperties.Fmax_Value = lineFreq;
@@ -112,7 +112,7 @@ namespace QUAVIREX.Modal.Structs
             DataAcquisitionConfiguration.ReferenceChannelNumber = 1;
 
             // Channel 0 takes the force, channel 1 the reference accelerometer once it is enabled
-            // (a MOTION_REFERENCE location); the channels are indexed by their numbers.
+            // (a MOTION_REFERENCE location), of the four; the channels are indexed by their numbers.
             DaqDevice = new DaqDevice();
             MeasurementLocations = new List<MeasurementLocationStruct>();
             DaqChannel force = new DaqChannel(Guid.NewGuid().ToString(), "Force", 0, ChannelType.AVAILABLE);
@@ -121,6 +121,14 @@ namespace QUAVIREX.Modal.Structs
             DaqChannel reference = new DaqChannel(Guid.NewGuid().ToString(), "Reference", 1, ChannelType.AVAILABLE);
             reference.SetDefaults(ChannelType.AVAILABLE, unitSystem, inputMode);
             DaqDevice.Channels.Add(reference);
+            // The boards' other two inputs stay free; DaqHardware takes them as the DT9837A's
+            // auxiliary channels.
+            for (int number = 2; number < 4; number++)
+            {
+                DaqChannel spare = new DaqChannel(Guid.NewGuid().ToString(), "Aux " + (number - 1), number, ChannelType.AVAILABLE);
+                spare.SetDefaults(ChannelType.AVAILABLE, unitSystem, inputMode);
+                DaqDevice.Channels.Add(spare);
+            }
             DaqDevice.NumberOfChannels = DaqDevice.Channels.Count;
             if (measuresForce)
             {
