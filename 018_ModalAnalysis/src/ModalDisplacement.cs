@@ -622,6 +622,8 @@ namespace ModalAnalysis
         project.MeasurementLocationChanged();
 
         MeasLocChangeManager.Instance.ClearChangeList();
+        // the plots show the new data
+        MeasLocChangeManager.Instance.NotifyMeasLocChanged();
 
         // Marks the project as calculated with the current calculation version once the changes
         // have been applied.
