@@ -106,8 +106,8 @@ namespace QUAVIREX.Shared.Controls
         /// </summary>
         public void CloseWithResult(DialogResult result)
         {
-            DialogResult = result;
             _controlledClose = true;
+            DialogResult = result;
 
             try
             {

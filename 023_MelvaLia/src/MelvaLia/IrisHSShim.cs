@@ -289,12 +289,18 @@ namespace MelvaLia
         }
 
         /// <summary>
-        /// Live frames come from the camera as JPEG images.
+        /// Live frames come from the camera as JPEG images of its monochrome sensor; they are
+        /// handed on as 8-bit grey bitmaps, as the panes take them.
         /// </summary>
         private void OnFrameReceived(ImageData imageData)
         {
             if (LiveFrame == null) return;
-            Image img = Image.FromStream(new MemoryStream(imageData.ImageData_.ToByteArray()));
+            Bitmap img = (Bitmap)Image.FromStream(new MemoryStream(imageData.ImageData_.ToByteArray()));
+            if (img.PixelFormat != System.Drawing.Imaging.PixelFormat.Format8bppIndexed)
+            {
+                using (Bitmap decoded = img)
+                    img = ImageFileAccess.BuildBitmap((ushort)decoded.Width, (ushort)decoded.Height, ImageFileAccess.ImageIntensitiesBuffered(decoded));
+            }
             LiveFrame(this, img);
         }
 
@@ -844,17 +850,16 @@ namespace MelvaLia
         #region Capture directory
 
         /// <summary>
-        /// Whether files in the camera's captures directory (on its media share) can be
-        /// written and deleted: a small file is written there and removed again.
+        /// Whether the camera's captures directory can be used: the camera reports it on a
+        /// storage layout that its share exposes, and lists the recordings stored there. The
+        /// recordings are taken over the camera server (DoProcessNewRecording), not the share.
         /// </summary>
         public bool IsCaptureDirectoryAccessible()
         {
             try
             {
-                string probe = Path.Combine(_activeCamera.GetRecordingPath(), "quavirex_access_check.tmp");
-                File.WriteAllText(probe, "QUAVIREX");
-                File.Delete(probe);
-                return true;
+                _activeCamera.GetRecordingPath();
+                return _activeCamera.ListStoredRecordingsAsync().Result != null;
             }
             catch (Exception ex)
             {

@@ -1,0 +1,141 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Windows.Forms;
+using IxveToCameraServer;
+using ModalAnalysis.CameraSupport;
+using ModalAnalysis.ContentPanes;
+using QUAVIREX.Common;
+using QUAVIREX.Modal.Structs;
+using QUAVIREX.Shared.Controls;
+using Viewer.Tests;
+using Xunit;
+
+namespace ModalAnalysis.Tests
+{
+    /// <summary>
+    /// The main window's devices other than the Point Grey cameras, behind the licence check: the
+    /// Iris MA network camera (the camera-server stand-in, found on this machine through the
+    /// client's address settings), the Fastec camera, the NI DAQ and the shaker's sound card.
+    /// </summary>
+    public class CameraDeviceTests : IDisposable
+    {
+        private readonly string _dir;
+
+        static CameraDeviceTests()
+        {
+            // The main window's tests' home for the user's folders, one for the process.
+            RuntimeHelpers.RunClassConstructor(typeof(MainModalFormTests).TypeHandle);
+        }
+
+        public CameraDeviceTests()
+        {
+            _dir = Path.Combine(Environment.GetEnvironmentVariable("userprofile"), "devices_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_dir);
+            // No Point Grey camera on the bus: it would be polled first.
+            Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", null);
+            new FlyCapture2Managed.ManagedBusManager().RescanBus();
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(_dir, true); } catch (IOException) { }
+        }
+
+        /// <summary>The window behind the licence check, as MainModalFormTests makes it.</summary>
+        private static MainModalForm LoadedWindow(string dir)
+        {
+            foreach (object single in new object[] { FeedManager.Instance, AppControl.Instance, CommEvents.Instance, MeasLocChangeManager.Instance })
+                foreach (FieldInfo field in single.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.Name != "HierarchyChangedEvent")
+                        field.SetValue(single, null);
+            MainModalForm form = new MainModalForm(null);
+            IntPtr handle = form.Handle;
+            Ui.Call(form, "MainModalForm_Load", form, EventArgs.Empty);
+            MainModalForm.GetAppSettingsModal().ModalProjectDirectory = dir;
+            return form;
+        }
+
+        private string NewProject(string name, InputMode mode)
+        {
+            ModalTemplate template = new ModalTemplate();
+            template.SetDefaults(mode, enUnitSystem.Metric, 60);
+            string file = Path.Combine(_dir, name + ".mdl");
+            new ModalProjectStruct(file, template, new AppSettingsModal(), null).Save(null);
+            return file;
+        }
+
+        /// <summary>Free loopback ports, all bound at once so that no two are the same.</summary>
+        private static int[] FreePorts(params SocketType[] kinds)
+        {
+            var sockets = kinds.Select(k => new Socket(AddressFamily.InterNetwork, k, k == SocketType.Stream ? ProtocolType.Tcp : ProtocolType.Udp)).ToList();
+            try
+            {
+                sockets.ForEach(s => s.Bind(new IPEndPoint(IPAddress.Loopback, 0)));
+                return sockets.Select(s => ((IPEndPoint)s.LocalEndPoint).Port).ToArray();
+            }
+            finally
+            {
+                sockets.ForEach(s => s.Dispose());
+            }
+        }
+
+        /// <summary>
+        /// The camera-server stand-in, on ports that the client's settings name, found at this
+        /// machine's address.
+        /// </summary>
+        private static CameraServer StartIrisServer()
+        {
+            int[] ports = FreePorts(SocketType.Stream, SocketType.Dgram, SocketType.Dgram);
+            Environment.SetEnvironmentVariable("IXVETO_SDK_GRPC_PORT", ports[0].ToString());
+            Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_PORT", ports[1].ToString());
+            Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_LOCAL_PORT", ports[2].ToString());
+            Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_TARGET_IP", IPAddress.Loopback.ToString());
+            // The firmware server: a folder on this machine offering the camera's own version.
+            string firmware = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "iris_fw_" + Guid.NewGuid().ToString("N"))).FullName;
+            File.WriteAllText(Path.Combine(firmware, IxveTo.Sdk.IrisMA.FIRMWARE_MANIFEST_FILE_NAME),
+                "{\"history\":[{\"version\":\"5.2.0\",\"api_level\":4,\"build_date\":\"2025-01-15T10:00:00Z\",\"channel\":\"stable\",\"url\":\"iris-ixveto_5.2.0.tar.xz\"}]}");
+            Environment.SetEnvironmentVariable(IxveTo.Sdk.IrisMA.FirmwareUpdateServerSetting, firmware);
+            // The client reads its ports once: when the window's feeds touched it first, it keeps those.
+            var server = new CameraServer(new CameraSettings { GrpcPort = IxveTo.Sdk.IrisMA.GRPC_PORT, DiscoveryPort = IxveTo.Sdk.IrisMA.GIGE_SERVER_UDP_PORT });
+            server.Start();
+            return server;
+        }
+
+        [Fact]
+        public void IrisMA_FoundAndConnectedInConfigure_LiveFramesShown()
+        {
+            string file = NewProject("Iris", InputMode.Impact);
+            using (CameraServer server = StartIrisServer())
+            {
+                Ui.Run(() =>
+                {
+                    MainModalForm form = LoadedWindow(_dir);
+                    try
+                    {
+                        // Opening the project shows Configure, which looks for the cameras.
+                        Ui.Call(form, "OpenProjectByName", file);
+                        var configure = Assert.IsType<Content_Configure>(form.CurrentContentPane);
+                        IrisMAModalFeed feed = FeedManager.Instance.FeedMA;
+                        Assert.NotNull(feed);
+                        Assert.True(feed.IsActive);
+                        Assert.Equal(1u, feed.CamerasFound);
+                        Assert.Equal(CameraType.IrisMA, Ui.Field<ModalProjectStruct>(form, "_currentProject").CameraType);
+                        ImageControl image = RingingBench.All(configure).OfType<ImageControl>().First();
+                        // The camera's live frames are shown.
+                        Assert.True(Ui.PumpUntil(() => image.GetCurrentImage() != null, 30), "live frames");
+                    }
+                    finally
+                    {
+                        FeedManager.Release();
+                        form.Dispose();
+                    }
+                }, seconds: 120);
+            }
+        }
+    }
+}
