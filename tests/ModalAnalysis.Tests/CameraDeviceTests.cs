@@ -88,7 +88,7 @@ namespace ModalAnalysis.Tests
         /// The camera-server stand-in, on ports that the client's settings name, found at this
         /// machine's address.
         /// </summary>
-        private static CameraServer StartIrisServer()
+        internal static CameraServer StartIrisServer()
         {
             int[] ports = FreePorts(SocketType.Stream, SocketType.Dgram, SocketType.Dgram);
             Environment.SetEnvironmentVariable("IXVETO_SDK_GRPC_PORT", ports[0].ToString());

@@ -1,10 +1,14 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.IO.Pipes;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using CommunicationsLibrary;
+using IxveToCameraServer;
+using ModalAnalysis.CameraSupport;
 using ModalAnalysis.ContentPanes;
+using QUAVIREX.CameraControls;
 using QUAVIREX.Modal.Structs;
 using QUAVIREX.Shared.Controls;
 using Viewer.Tests;
@@ -13,15 +17,24 @@ using Xunit;
 namespace ModalAnalysis.Tests
 {
     /// <summary>
-    /// The main window's jobs on the options, the hierarchy and the amplification program's
-    /// pipe, each behind the licence check as MainModalFormTests makes the window.
+    /// The main window's jobs on the options, the hierarchy, the Iris MA camera and the
+    /// amplification program's pipe, each behind the licence check as MainModalFormTests makes
+    /// the window.
     /// </summary>
     public class MenuDeviceTests : IDisposable
     {
         private readonly MainModalFormTests _main = new MainModalFormTests();
 
+        /// <summary>
+        /// The windows made here stop listening to the program's singletons: later tests that make
+        /// no window would reach them, and their projects go with the folder.
+        /// </summary>
         public void Dispose()
         {
+            foreach (object single in new object[] { FeedManager.Instance, AppControl.Instance, CommEvents.Instance, MeasLocChangeManager.Instance })
+                foreach (System.Reflection.FieldInfo field in single.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.Name != "HierarchyChangedEvent")
+                        field.SetValue(single, null);
             _main.Dispose();
         }
 
@@ -124,6 +137,64 @@ namespace ModalAnalysis.Tests
         {
             Task wait = amplification.WaitForConnectionAsync();
             return wait.Wait(30000) && TransportData.Deserialize(new StreamString(amplification).ReadString()).Message == CommStrings.STATUS_CHECK;
+        }
+    
+        [Fact]
+        public void IrisMACamera_HelpShowsItsFirmwareStatusAndLicence_CameraPowerShutsItDownAndCloses()
+        {
+            // No Point Grey camera on the bus: it would be polled first.
+            Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", null);
+            new FlyCapture2Managed.ManagedBusManager().RescanBus();
+            using (CameraServer server = CameraDeviceTests.StartIrisServer())
+            {
+                MainModalForm form = null;
+                try
+                {
+                    // A new project's Configure pane finds the camera; the window checks its
+                    // firmware and its licence (the stand-in has none) and offers Camera Power.
+                    var connected = Ui.Run(() =>
+                    {
+                        form = _main.LoadedWindow();
+                        Ui.Call(form, "OpenProjectByName", SavedProject("Iris"));
+                        Assert.True(Ui.PumpUntil(() => Ui.Field<Button>(form, "buttonPowerDown").Enabled, 60));
+                    }, null, 120);
+                    Assert.Equal("Camera license is either not valid or not authorized. Please check your license status.", connected.First());
+
+                    string[] status = null;
+                    Ui.Run(() => Ui.Call(form, "cameraFirmwareStatusToolStripMenuItem_Click", form, EventArgs.Empty), f =>
+                    {
+                        if (!(f is IrisHSFirmwareUpdateStatusDlg))
+                            return null;
+                        status = new[] { "lblUpdateNeeded", "txtCamVersion", "txtCurrVersion" }.Select(n => f.Controls.Find(n, true).Single().Text).ToArray();
+                        return DialogResult.Cancel;
+                    });
+                    Assert.Equal(new[] { "No Update Required", "5.2.0", "5.2.0" }, status);
+
+                    var licence = Ui.Run(() => Ui.Call(form, "cameraLicenseInfoToolStripMenuItem_Click", form, EventArgs.Empty));
+                    Assert.StartsWith("Model: HS5Q-1000\nSerial number: IX00001", Assert.Single(licence));
+                    Assert.EndsWith("Valid: No\nAuthorized: No", licence[0]);
+
+                    // Camera Power asks first; Yes powers the camera down and closes the program.
+                    MelvaLia.IrisHSShim shim = FeedManager.Instance.FeedMA.Shim;
+                    Ui.Invoke(() =>
+                    {
+                        Ui.When<Form>(f => f.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance) != null,
+                            f => f.DialogResult = DialogResult.Yes);
+                        Ui.Call(form, "buttonPowerDown_Click", form, EventArgs.Empty);
+                    });
+                    Assert.True(shim.IsPowerDown);
+                    Assert.Null(shim.ActiveCamera);
+                    Assert.True(form.IsDisposed);
+                }
+                finally
+                {
+                    Ui.Invoke(() =>
+                    {
+                        FeedManager.Release();
+                        form?.Dispose();
+                    });
+                }
+            }
         }
     }
 }
