@@ -255,10 +255,15 @@ namespace IxveToCameraServer
         public override Task<JsonResponse> TriggerCapture(Empty request, ServerCallContext context)
             => Task.FromResult(_camera.Trigger() ? Ok() : Json(new JObject { ["status"] = "32774" }));
 
-        /// <summary>Saves the chosen range of the last recording as a further stored recording.</summary>
+        /// <summary>
+        /// Saves the chosen range of the last recording as a further stored recording. The call
+        /// returns at once; the camera announces the stored recording when its store is done
+        /// (half a second and a millisecond a frame here).
+        /// </summary>
         public override Task<JsonResponse> TriggerManualSave(TriggerManualSaveRequest request, ServerCallContext context)
         {
-            _camera.SaveFrames((uint)Math.Max(1, request.EndFrameIndex - request.StartFrameIndex + 1));
+            uint frames = (uint)Math.Max(1, request.EndFrameIndex - request.StartFrameIndex + 1);
+            Task.Delay(500 + (int)Math.Min(frames, 10000)).ContinueWith(t => _camera.SaveFrames(frames));
             return Task.FromResult(Ok());
         }
 

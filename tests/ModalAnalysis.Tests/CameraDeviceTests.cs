@@ -117,6 +117,10 @@ namespace ModalAnalysis.Tests
                     MainModalForm form = LoadedWindow(_dir);
                     try
                     {
+                        // The window is not shown (its Shown handler makes the licence check): the
+                        // pane's handle, which takes the camera's frames, is made as showing it would.
+                        foreach (string pane in new[] { "_contentConfigure", "_contentAcquire" })
+                            Assert.NotEqual(IntPtr.Zero, Ui.Field<Control>(form, pane).Handle);
                         // Opening the project shows Configure, which looks for the cameras.
                         Ui.Call(form, "OpenProjectByName", file);
                         var configure = Assert.IsType<Content_Configure>(form.CurrentContentPane);
@@ -125,13 +129,16 @@ namespace ModalAnalysis.Tests
                         Assert.True(feed.IsActive);
                         Assert.Equal(1u, feed.CamerasFound);
                         Assert.Equal(CameraType.IrisMA, Ui.Field<ModalProjectStruct>(form, "_currentProject").CameraType);
-                        ImageControl image = RingingBench.All(configure).OfType<ImageControl>().First();
+                        var image = Ui.Field<ImageControl>(configure, "_imageControl");
                         // The camera's live frames are shown.
                         Assert.True(Ui.PumpUntil(() => image.GetCurrentImage() != null, 30), "live frames");
+                        // The pane found the NI DAQ (the chassis is tried first).
+                        Assert.Equal(DaqHW.NI923X_3X, ModalAnalysis.DaqSupport.DaqHardware.Instance.DaqHwType);
                     }
                     finally
                     {
                         FeedManager.Release();
+                        ModalAnalysis.DaqSupport.DaqHardware.Instance.Dispose();
                         form.Dispose();
                     }
                 }, seconds: 120);

@@ -46,7 +46,8 @@ namespace QUAVIREX.Modal.Structs
 
     /// <summary>
     /// The camera a project was configured with. FeedManager names a high-speed Fastec FastecHS and
-    /// the frame-size tables call it Fastec; a mono Iris MA is IrisMA, IRIS_MA or Iris_MA_Mono.
+    /// the frame-size tables call it Fastec; a mono Iris MA is IrisMA, IRIS_MA or Iris_MA_Mono, and
+    /// PhantomSlow in the frame-size tables (whose table follows the camera's speed mode).
     /// </summary>
     public enum CameraType
     {
@@ -66,7 +67,7 @@ namespace QUAVIREX.Modal.Structs
         PDV3,
         PDV4,
         Phantom,
-        PhantomSlow
+        PhantomSlow = IRIS_MA
     }
 
     /// <summary>
