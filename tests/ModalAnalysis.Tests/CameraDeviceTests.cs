@@ -43,6 +43,7 @@ namespace ModalAnalysis.Tests
 
         public void Dispose()
         {
+            Environment.SetEnvironmentVariable(IxveTo.Sdk.IrisMA.FirmwareUpdateServerSetting, null);
             try { Directory.Delete(_dir, true); } catch (IOException) { }
         }
 
@@ -85,22 +86,29 @@ namespace ModalAnalysis.Tests
         }
 
         /// <summary>
-        /// The camera-server stand-in, on ports that the client's settings name, found at this
-        /// machine's address.
+        /// The Iris MA client's settings, before any window's feeds start its discovery (it reads
+        /// its ports once): free loopback ports, and the camera sought at this machine's address.
         /// </summary>
-        private static CameraServer StartIrisServer()
+        [ModuleInitializer]
+        internal static void IrisSettings()
         {
             int[] ports = FreePorts(SocketType.Stream, SocketType.Dgram, SocketType.Dgram);
             Environment.SetEnvironmentVariable("IXVETO_SDK_GRPC_PORT", ports[0].ToString());
             Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_PORT", ports[1].ToString());
             Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_LOCAL_PORT", ports[2].ToString());
             Environment.SetEnvironmentVariable("IXVETO_SDK_DISCOVERY_TARGET_IP", IPAddress.Loopback.ToString());
+        }
+
+        /// <summary>
+        /// The camera-server stand-in, on the ports that the client's settings name.
+        /// </summary>
+        private CameraServer StartIrisServer()
+        {
             // The firmware server: a folder on this machine offering the camera's own version.
-            string firmware = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "iris_fw_" + Guid.NewGuid().ToString("N"))).FullName;
+            string firmware = Directory.CreateDirectory(Path.Combine(_dir, "firmware")).FullName;
             File.WriteAllText(Path.Combine(firmware, IxveTo.Sdk.IrisMA.FIRMWARE_MANIFEST_FILE_NAME),
                 "{\"history\":[{\"version\":\"5.2.0\",\"api_level\":4,\"build_date\":\"2025-01-15T10:00:00Z\",\"channel\":\"stable\",\"url\":\"iris-ixveto_5.2.0.tar.xz\"}]}");
             Environment.SetEnvironmentVariable(IxveTo.Sdk.IrisMA.FirmwareUpdateServerSetting, firmware);
-            // The client reads its ports once: when the window's feeds touched it first, it keeps those.
             var server = new CameraServer(new CameraSettings { GrpcPort = IxveTo.Sdk.IrisMA.GRPC_PORT, DiscoveryPort = IxveTo.Sdk.IrisMA.GIGE_SERVER_UDP_PORT });
             server.Start();
             return server;
