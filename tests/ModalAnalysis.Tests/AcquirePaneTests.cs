@@ -50,7 +50,8 @@ namespace ModalAnalysis.Tests
 
         /// <summary>
         /// The main window behind the licence check with an impact project at Fmax 90 Hz (180
-        /// frames a second, a rate of the DT9837A's alone) and a location on the target, opened in Configure and taken to Acquire.
+        /// frames a second, a rate of the DT9837A's alone) and a location on the target, opened in
+        /// Configure and taken to Acquire.
         /// </summary>
         private (MainModalForm main, Content_Acquire pane, ModalProjectStruct project) AcquirePane(Action<ModalProjectStruct> setup = null)
         {
@@ -107,6 +108,7 @@ namespace ModalAnalysis.Tests
                 var (main, pane, project) = AcquirePane();
                 // The first click turns the live view's threshold mapping off, and the popup that
                 // says so ends it; asked not to show again, it stays away from then on.
+                MainModalForm.GetAppSettingsModal().DispThresholdOffMsg = true;
                 Ui.Call(pane, "buttonCollectNextSample_Click", null, EventArgs.Empty);
                 THoldOffPopup popup = Application.OpenForms.OfType<THoldOffPopup>().Single();
                 Ui.Ctl<CheckBox>(popup, "checkBoxDontShow").Checked = true;
