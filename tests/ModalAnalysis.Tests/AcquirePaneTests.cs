@@ -128,6 +128,8 @@ namespace ModalAnalysis.Tests
                 Assert.True(File.Exists(Path.Combine(project.RecordingDirectory, record.RecordingFileName)));
                 Assert.InRange(record.DaqStream.Data[project.DataAcquisition.StimulusChannelNumber].Max(), 400, 500);
                 Assert.True(record.DaqStream.Sync.Max() > 1);
+                MeasurementStruct hammer = project.MeasurementLocations.Single(l => l.Name == "Hammer").Measurements.Single();
+                Assert.InRange(project.GetWaveform(hammer, 0, false, true).data.Max(), 400, 500);
                 Assert.NotNull(project.MeasurementLocations.Single(l => l.Name == "T").OpticalTriaxes.Single().X);
 
                 // The project's FRF of the location's sideways motion over the hammer peaks where

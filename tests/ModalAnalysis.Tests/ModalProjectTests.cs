@@ -91,22 +91,22 @@ namespace ModalAnalysis.Tests
 
         /// <summary>
         /// Acquires one sample as the Acquire pane stores it: the force (N, per frame) held over
-        /// each frame's ADC samples as the load cell's volts from the first sync pulse on, the
+        /// each frame's ADC samples (in N, as the DAQ classes give it) from the first sync pulse on, the
         /// sync pulse at every frame, and the location's motion (mm per frame) as its optical triax.
         /// </summary>
         private static void AddSample(ModalProjectStruct project, MeasurementLocationStruct loc, double[] forceN, double[] responseMm, string recording)
         {
             int length = SyncStart + (forceN.Length + 1) * Upsample;
-            double[] volts = new double[length];
+            double[] newtons = new double[length];
             double[] sync = new double[length];
             for (int i = SyncStart; i < length; i++)
             {
                 int frame = (i - SyncStart) / Upsample;
-                volts[i] = (frame < forceN.Length ? forceN[frame] : 0) * MilliVoltsPerNewton / 1000.0;
+                newtons[i] = frame < forceN.Length ? forceN[frame] : 0;
                 sync[i] = (i - SyncStart) % Upsample < Upsample / 2 ? 5.0 : 0.0;
             }
             var stream = new DaqStream { Sync = sync };
-            stream.Data.Add(project.DataAcquisition.StimulusChannelNumber, volts);
+            stream.Data.Add(project.DataAcquisition.StimulusChannelNumber, newtons);
             var record = new ModalRecord(DateTime.Today, stream, recording);
             project.ModalTemplate.ModalDataContainer.Add(record);
             project.DaqSampleAlignment(record);

@@ -14,7 +14,7 @@ namespace ModalAnalysis.Tests
 {
     /// <summary>
     /// An impact project acquired through the model as the Acquire pane stores it: each sample a
-    /// hammer blow (the load cell's volts over the DAQ's frames, with the camera's sync pulse) and
+    /// hammer blow (the load cell's force over the DAQ's frames, with the camera's sync pulse) and
     /// two locations whose motion is the structure's response, a single mode ringing at F0. The
     /// panes are then shown as the main window shows them after the licence check, with the
     /// settings it loads.
@@ -107,16 +107,16 @@ namespace ModalAnalysis.Tests
                 double[] force = Enumerable.Range(0, Frames).Select(n => n >= 20 && n < 23 ? 60 + 20 * rnd.NextDouble() : 0.0).ToArray();
                 // The DAQ starts two samples before the camera's first frame pulse rises.
                 int length = 2 + (Frames + 1) * Upsample;
-                double[] volts = new double[length];
+                double[] newtons = new double[length];
                 double[] sync = new double[length];
                 for (int i = 2; i < length; i++)
                 {
                     int frame = (i - 2) / Upsample;
-                    volts[i] = (frame < Frames ? force[frame] : 0) * MilliVoltsPerNewton / 1000.0;
+                    newtons[i] = frame < Frames ? force[frame] : 0;
                     sync[i] = (i - 2) % Upsample < Upsample / 2 ? 5.0 : 0.0;
                 }
                 var stream = new DaqStream { Sync = sync };
-                stream.Data.Add(project.DataAcquisition.StimulusChannelNumber, volts);
+                stream.Data.Add(project.DataAcquisition.StimulusChannelNumber, newtons);
                 var record = new ModalRecord(DateTime.Today.AddMinutes(sample), stream, "ringing_" + sample + ".quavirex");
                 project.ModalTemplate.ModalDataContainer.Add(record);
                 project.DaqSampleAlignment(record);

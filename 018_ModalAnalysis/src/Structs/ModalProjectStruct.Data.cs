@@ -45,20 +45,16 @@ namespace QUAVIREX.Modal.Structs
         }
 
         /// <summary>
-        /// A sample's DAQ channel in engineering units (volts over the channel's mV/unit), null
-        /// when the sample has no such channel.
+        /// A sample's DAQ channel in engineering units, as the DAQ classes give them (N or lbf, g),
+        /// null when the sample has no such channel.
         /// </summary>
         private double[] DaqRecord(int sample, int channel)
         {
             DaqStream stream = Records[sample].DaqStream;
-            double[] volts;
-            if (channel < 0 || stream == null || stream.Data == null || !stream.Data.TryGetValue(channel, out volts) || volts == null)
+            double[] units;
+            if (channel < 0 || stream == null || stream.Data == null || !stream.Data.TryGetValue(channel, out units) || units == null)
                 return null;
-
-            DaqChannel daqChannel = DaqDevice.Channels.FirstOrDefault(x => x.ChannelNumber == channel);
-            double perVolt = daqChannel != null && daqChannel.Sensitivity > 0 ? 1000.0 / daqChannel.Sensitivity : 1.0;
-            double offset = daqChannel != null ? daqChannel.Offset : 0.0;
-            return volts.Select(v => (v - offset) * perVolt).ToArray();
+            return units;
         }
 
         /// <summary>
