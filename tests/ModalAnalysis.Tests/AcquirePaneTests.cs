@@ -105,9 +105,15 @@ namespace ModalAnalysis.Tests
         {
             Ui.Run(() =>
             {
-                var (main, pane, project) = AcquirePane();
-                // The first click turns the live view's threshold mapping off, and the popup that
-                // says so ends it; asked not to show again, it stays away from then on.
+                // The live view mapped to a threshold set by the user.
+                var (main, pane, project) = AcquirePane(p =>
+                {
+                    p.ModalTemplate.AcquisitionProperties.ThresholdSetBy = (int)LorraRex.ThresholdSetMode.User;
+                    p.ModalTemplate.AcquisitionProperties.ThresholdLow = 100;
+                    p.ModalTemplate.AcquisitionProperties.ThresholdHigh = 3000;
+                });
+                // The first click turns the threshold mapping off, and the popup that says so ends
+                // it; asked not to show again, it stays away from then on.
                 MainModalForm.GetAppSettingsModal().DispThresholdOffMsg = true;
                 Ui.Call(pane, "buttonCollectNextSample_Click", null, EventArgs.Empty);
                 THoldOffPopup popup = Application.OpenForms.OfType<THoldOffPopup>().Single();
