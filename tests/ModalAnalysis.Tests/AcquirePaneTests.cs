@@ -55,6 +55,8 @@ namespace ModalAnalysis.Tests
         /// </summary>
         private (MainModalForm main, Content_Acquire pane, ModalProjectStruct project) AcquirePane(Action<ModalProjectStruct> setup = null)
         {
+            // The window's program starts with no camera feed of its own.
+            FeedManager.Release();
             foreach (object single in new object[] { FeedManager.Instance, AppControl.Instance, CommEvents.Instance, MeasLocChangeManager.Instance })
                 foreach (FieldInfo field in single.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
                     if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.Name != "HierarchyChangedEvent")
