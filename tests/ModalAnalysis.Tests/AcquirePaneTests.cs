@@ -50,10 +50,13 @@ namespace ModalAnalysis.Tests
 
         /// <summary>
         /// The main window behind the licence check with an impact project at Fmax 90 Hz (180
-        /// frames a second, a rate of the DT9837A's alone) and a location on the target, opened in Configure and taken to Acquire.
+        /// frames a second, a rate of the DT9837A's alone) and a location on the target, opened in
+        /// Configure and taken to Acquire.
         /// </summary>
         private (MainModalForm main, Content_Acquire pane, ModalProjectStruct project) AcquirePane(Action<ModalProjectStruct> setup = null)
         {
+            // The window's program starts with no camera feed of its own.
+            FeedManager.Release();
             foreach (object single in new object[] { FeedManager.Instance, AppControl.Instance, CommEvents.Instance, MeasLocChangeManager.Instance })
                 foreach (FieldInfo field in single.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
                     if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.Name != "HierarchyChangedEvent")
@@ -104,9 +107,16 @@ namespace ModalAnalysis.Tests
         {
             Ui.Run(() =>
             {
-                var (main, pane, project) = AcquirePane();
-                // The first click turns the live view's threshold mapping off, and the popup that
-                // says so ends it; asked not to show again, it stays away from then on.
+                // The live view mapped to a threshold set by the user.
+                var (main, pane, project) = AcquirePane(p =>
+                {
+                    p.ModalTemplate.AcquisitionProperties.ThresholdSetBy = (int)LorraRex.ThresholdSetMode.User;
+                    p.ModalTemplate.AcquisitionProperties.ThresholdLow = 100;
+                    p.ModalTemplate.AcquisitionProperties.ThresholdHigh = 3000;
+                });
+                // The first click turns the threshold mapping off, and the popup that says so ends
+                // it; asked not to show again, it stays away from then on.
+                MainModalForm.GetAppSettingsModal().DispThresholdOffMsg = true;
                 Ui.Call(pane, "buttonCollectNextSample_Click", null, EventArgs.Empty);
                 THoldOffPopup popup = Application.OpenForms.OfType<THoldOffPopup>().Single();
                 Ui.Ctl<CheckBox>(popup, "checkBoxDontShow").Checked = true;
@@ -126,6 +136,8 @@ namespace ModalAnalysis.Tests
                 Assert.True(File.Exists(Path.Combine(project.RecordingDirectory, record.RecordingFileName)));
                 Assert.InRange(record.DaqStream.Data[project.DataAcquisition.StimulusChannelNumber].Max(), 400, 500);
                 Assert.True(record.DaqStream.Sync.Max() > 1);
+                MeasurementStruct hammer = project.MeasurementLocations.Single(l => l.Name == "Hammer").Measurements.Single();
+                Assert.InRange(project.GetWaveform(hammer, 0, false, true).data.Max(), 400, 500);
                 Assert.NotNull(project.MeasurementLocations.Single(l => l.Name == "T").OpticalTriaxes.Single().X);
 
                 // The project's FRF of the location's sideways motion over the hammer peaks where
