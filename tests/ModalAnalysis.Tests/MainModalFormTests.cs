@@ -169,9 +169,9 @@ namespace ModalAnalysis.Tests
             Ui.Run(() =>
             {
                 // The command line's project is kept for Shown, which opens it after the check.
+                Assert.Null(Ui.Field<string>(NewWindow(new[] { file + ".txt" }), "_launchProjectFile"));
                 MainModalForm form = LoadedWindow(new[] { file });
                 Assert.Equal(file, Ui.Field<string>(form, "_launchProjectFile"));
-                Assert.Null(Ui.Field<string>(NewWindow(new[] { file + ".txt" }), "_launchProjectFile"));
                 Ui.Call(form, "OpenProjectByName", file);
                 Assert.Equal(file, Ui.Field<ModalProjectStruct>(form, "_currentProject").FileName);
                 Assert.StartsWith("Modal Amplified - Plate.mdl", form.Text);
