@@ -170,7 +170,7 @@ namespace ModalAnalysis.Tests
                 Ui.Ctl<ComboBox>(pane, "comboDistanceUnits").SelectedIndex = 0;
                 ComboBox lens = Ui.Ctl<ComboBox>(pane, "comboFocalLength");
                 lens.SelectedItem = lens.Items.OfType<LensInfo>().Single(l => l.FocalLength == 25f);
-                Ui.Ctl<ComboBox>(pane, "comboBoxRotation").SelectedIndex = 2;
+                Ui.Ctl<ComboBox>(pane, "comboBoxRotation").SelectedIndex = 1;
                 Ui.Ctl<ComboBox>(pane, "comboAlgGain").SelectedIndex = 1;
                 Ui.Ctl<ComboBox>(pane, "comboInputWindowType").SelectedItem = InputWindowType.USER_DEFINED;
                 Ui.Ctl<ComboBox>(pane, "comboResponseWindowType").SelectedItem = OutputWindowType.EXPONENTIAL;
@@ -183,7 +183,9 @@ namespace ModalAnalysis.Tests
                 Assert.Equal(70, saved.AcquisitionProperties.BrightnessPercent, 0);
                 Assert.Equal(12, saved.AcquisitionProperties.GainPercent, 0);
                 Assert.Equal(AnalogGain.GainOne, saved.AcquisitionProperties.AnalogGain);
-                Assert.Equal(FrameOrientation.Rotate180, saved.AcquisitionProperties.FrameOrientation);
+                // 90 degrees clockwise, as the Acquire pane takes it for the recordings.
+                Assert.Equal(FrameOrientation.RotateClockwise, saved.AcquisitionProperties.FrameOrientation);
+                Assert.Equal(QUAVIREX.Common.enFrameOrientation.Rotate_90, ModalHelpers.ToCommonFrameOrientation(saved.AcquisitionProperties.FrameOrientation));
                 Assert.Equal(4.5, saved.DefaultDistance, 3);
                 Assert.Equal(DistanceUnit.English, saved.DistanceUnit);
                 Assert.Equal(25, saved.FocalLength);

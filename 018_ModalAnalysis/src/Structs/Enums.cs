@@ -171,8 +171,8 @@ namespace QUAVIREX.Modal.Structs
         Flipped180 = Rotate180,
         RotateCounterClockwise = 4,
         FlippedVertical = Identity,
-        FlippedHorizontal = 6,
-        FlippedDiagonal = 7
+        FlippedHorizontal = RotateClockwise,
+        FlippedDiagonal = RotateCounterClockwise
     }
 
     /// <summary>
