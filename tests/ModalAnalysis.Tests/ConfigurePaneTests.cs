@@ -18,16 +18,10 @@ namespace ModalAnalysis.Tests
     /// <summary>
     /// The Configure pane as the main window shows it after the licence check, for a new project,
     /// on the simulated bench: Point Grey USB cameras (FLYCAP_SIM_USB_CAMERAS, read again at each
-    /// rescan of the bus) and the DT9837A.
+    /// rescan of the bus) and the DAQ (the NI cDAQ, which the code tries before the DT9837A).
     /// </summary>
-    public class ConfigurePaneTests : IDisposable, IClassFixture<ConfigurePaneTests.Unplugged>
+    public class ConfigurePaneTests : IDisposable
     {
-        /// <summary>The camera unplugged after the class's tests, its feed stopped.</summary>
-        public class Unplugged : IDisposable
-        {
-            public void Dispose() => Ui.Run(() => Camera(false));
-        }
-
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "configure_" + Guid.NewGuid().ToString("N"));
 
         public ConfigurePaneTests()
@@ -38,20 +32,23 @@ namespace ModalAnalysis.Tests
 
         public void Dispose()
         {
+            // The program's camera feeds and DAQ end with it (the next window makes its own); the
+            // window's feeds registered the Fastec library, whose thread would keep the process up.
+            Ui.Invoke(() =>
+            {
+                FeedManager.Release();
+                DaqHardware.Instance.Dispose();
+                FastecImaging.Fastec.FI_shutdown();
+            });
+            Camera(false);
             try { Directory.Delete(_dir, true); } catch (IOException) { }
         }
 
-        /// <summary>
-        /// Plugs one simulated camera into the bus, or unplugs it. A camera unplugged while its
-        /// feed runs stops that feed after a while (the grab thread that sees the camera gone
-        /// waits for itself to end); the next pane searches the bus only once it has.
-        /// </summary>
+        /// <summary>Plugs one simulated camera into the bus, or unplugs it.</summary>
         private static void Camera(bool plugged)
         {
-            Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", plugged ? "1" : "0");
+            Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", plugged ? "1" : null);
             new FlyCapture2Managed.ManagedBusManager().RescanBus();
-            if (!plugged)
-                Assert.True(Ui.PumpUntil(() => FeedManager.Instance.Feed == null || !FeedManager.Instance.Feed.IsActive, 60), "feed stopped");
         }
 
         /// <summary>
