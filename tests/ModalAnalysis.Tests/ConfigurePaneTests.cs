@@ -18,16 +18,10 @@ namespace ModalAnalysis.Tests
     /// <summary>
     /// The Configure pane as the main window shows it after the licence check, for a new project,
     /// on the simulated bench: Point Grey USB cameras (FLYCAP_SIM_USB_CAMERAS, read again at each
-    /// rescan of the bus) and the DT9837A.
+    /// rescan of the bus) and the DAQ (the NI cDAQ, which the code tries before the DT9837A).
     /// </summary>
-    public class ConfigurePaneTests : IDisposable, IClassFixture<ConfigurePaneTests.Unplugged>
+    public class ConfigurePaneTests : IDisposable
     {
-        /// <summary>The camera unplugged after the class's tests, its feed stopped.</summary>
-        public class Unplugged : IDisposable
-        {
-            public void Dispose() => Ui.Run(() => Camera(false));
-        }
-
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "configure_" + Guid.NewGuid().ToString("N"));
 
         public ConfigurePaneTests()
@@ -38,20 +32,23 @@ namespace ModalAnalysis.Tests
 
         public void Dispose()
         {
+            // The program's camera feeds and DAQ end with it (the next window makes its own); the
+            // window's feeds registered the Fastec library, whose thread would keep the process up.
+            Ui.Invoke(() =>
+            {
+                FeedManager.Release();
+                DaqHardware.Instance.Dispose();
+                FastecImaging.Fastec.FI_shutdown();
+            });
+            Camera(false);
             try { Directory.Delete(_dir, true); } catch (IOException) { }
         }
 
-        /// <summary>
-        /// Plugs one simulated camera into the bus, or unplugs it. A camera unplugged while its
-        /// feed runs stops that feed after a while (the grab thread that sees the camera gone
-        /// waits for itself to end); the next pane searches the bus only once it has.
-        /// </summary>
+        /// <summary>Plugs one simulated camera into the bus, or unplugs it.</summary>
         private static void Camera(bool plugged)
         {
-            Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", plugged ? "1" : "0");
+            Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", plugged ? "1" : null);
             new FlyCapture2Managed.ManagedBusManager().RescanBus();
-            if (!plugged)
-                Assert.True(Ui.PumpUntil(() => FeedManager.Instance.Feed == null || !FeedManager.Instance.Feed.IsActive, 60), "feed stopped");
         }
 
         /// <summary>
@@ -170,7 +167,7 @@ namespace ModalAnalysis.Tests
                 Ui.Ctl<ComboBox>(pane, "comboDistanceUnits").SelectedIndex = 0;
                 ComboBox lens = Ui.Ctl<ComboBox>(pane, "comboFocalLength");
                 lens.SelectedItem = lens.Items.OfType<LensInfo>().Single(l => l.FocalLength == 25f);
-                Ui.Ctl<ComboBox>(pane, "comboBoxRotation").SelectedIndex = 2;
+                Ui.Ctl<ComboBox>(pane, "comboBoxRotation").SelectedIndex = 1;
                 Ui.Ctl<ComboBox>(pane, "comboAlgGain").SelectedIndex = 1;
                 Ui.Ctl<ComboBox>(pane, "comboInputWindowType").SelectedItem = InputWindowType.USER_DEFINED;
                 Ui.Ctl<ComboBox>(pane, "comboResponseWindowType").SelectedItem = OutputWindowType.EXPONENTIAL;
@@ -183,7 +180,9 @@ namespace ModalAnalysis.Tests
                 Assert.Equal(70, saved.AcquisitionProperties.BrightnessPercent, 0);
                 Assert.Equal(12, saved.AcquisitionProperties.GainPercent, 0);
                 Assert.Equal(AnalogGain.GainOne, saved.AcquisitionProperties.AnalogGain);
-                Assert.Equal(FrameOrientation.Rotate180, saved.AcquisitionProperties.FrameOrientation);
+                // 90 degrees clockwise, as the Acquire pane takes it for the recordings.
+                Assert.Equal(FrameOrientation.RotateClockwise, saved.AcquisitionProperties.FrameOrientation);
+                Assert.Equal(QUAVIREX.Common.enFrameOrientation.Rotate_90, ModalHelpers.ToCommonFrameOrientation(saved.AcquisitionProperties.FrameOrientation));
                 Assert.Equal(4.5, saved.DefaultDistance, 3);
                 Assert.Equal(DistanceUnit.English, saved.DistanceUnit);
                 Assert.Equal(25, saved.FocalLength);
