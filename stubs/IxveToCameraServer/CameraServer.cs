@@ -52,8 +52,10 @@ namespace IxveToCameraServer
             _discovery = null;
             Camera.Dispose();
             // Kill cancels every call at once and frees the port; the native server sometimes takes
-            // seconds more to report itself finished, which nobody needs to wait for.
-            _server?.KillAsync().Wait(TimeSpan.FromSeconds(2));
+            // seconds more to report itself finished, which nobody needs to wait for. Killed while a
+            // client's live stream is ending, it may report its own state as invalid: it is stopped.
+            try { _server?.KillAsync().Wait(TimeSpan.FromSeconds(2)); }
+            catch (AggregateException e) when (e.InnerException is InvalidOperationException) { }
             _server = null;
         }
     }
