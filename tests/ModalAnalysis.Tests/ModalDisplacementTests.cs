@@ -43,6 +43,11 @@ namespace ModalAnalysis.Tests
             var loc = new MeasurementLocationStruct(Guid.NewGuid().ToString(), "Tip", 1, project.ModalTemplate.AcquisitionType,
                 new RectangleF(30, 18, 36, 28), ImageSourceType.LiveVideo, new Size(96, 64), FrameOrientation.Identity, 10, DistanceUnit.English);
             project.MeasurementLocations.Add(loc);
+            // No window of an earlier test listens (the program has one); their changes are gone.
+            foreach (var field in typeof(MeasLocChangeManager).GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
+                if (typeof(Delegate).IsAssignableFrom(field.FieldType))
+                    field.SetValue(MeasLocChangeManager.Instance, null);
+            MeasLocChangeManager.Instance.ClearChangeList();
             MeasLocChangeManager.Instance.UpdateChangeList(new MeasLocChange(loc, enMeasLocChangeType.Added));
 
             Ui.Run(() =>
