@@ -47,8 +47,36 @@ namespace ModalAnalysis.Tests
         private class ExplorerSide : BaseCommInterface
         {
             public readonly BlockingCollection<TransportData> Received = new BlockingCollection<TransportData>();
-            public ExplorerSide() : base("Modal_to_Explorer", "Explorer_to_Modal", null, null) { }
-            public override void AnnounceMessages(TransportData td) { Received.Add(td); }
+
+            /// <summary>
+            /// Modal_to_Explorer is served with an instance for every link that joins: the links of
+            /// earlier tests' windows, alive in this process, join it too, and the program's one
+            /// instance would take whichever came first.
+            /// </summary>
+            public ExplorerSide() : base("Explorer_test_unused", "Explorer_to_Modal", null, null)
+            {
+                new Thread(() =>
+                {
+                    while (true)
+                    {
+                        var pipe = new System.IO.Pipes.NamedPipeServerStream("Modal_to_Explorer", System.IO.Pipes.PipeDirection.InOut,
+                            System.IO.Pipes.NamedPipeServerStream.MaxAllowedServerInstances, System.IO.Pipes.PipeTransmissionMode.Byte);
+                        pipe.WaitForConnection();
+                        new Thread(() =>
+                        {
+                            try
+                            {
+                                StreamString ss = new StreamString(pipe);
+                                while (pipe.IsConnected)
+                                    AnnounceMessages(TransportData.Deserialize(ss.ReadString()));
+                            }
+                            catch (Exception) { }
+                        }) { IsBackground = true }.Start();
+                    }
+                }) { IsBackground = true }.Start();
+            }
+
+            public override void AnnounceMessages(TransportData td) { if (td.Message != CommStrings.STATUS_CHECK) Received.Add(td); }
             public bool Send(enRequestType type, string message, Guid context) { return SendMessage(new TransportData(message, type, context)); }
         }
 
