@@ -57,11 +57,7 @@ namespace ModalAnalysis.Tests
         {
             // The window's program starts with no camera feed of its own.
             FeedManager.Release();
-            foreach (object single in new object[] { FeedManager.Instance, AppControl.Instance, CommEvents.Instance, MeasLocChangeManager.Instance })
-                foreach (FieldInfo field in single.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.Name != "HierarchyChangedEvent")
-                        field.SetValue(single, null);
-            var main = new MainModalForm(null);
+            var main = MainModalFormTests.NewWindow(null);
             IntPtr handle = main.Handle;
             Ui.Call(main, "MainModalForm_Load", main, EventArgs.Empty);
             AppSettingsModal settings = MainModalForm.GetAppSettingsModal();

@@ -50,11 +50,7 @@ namespace ModalAnalysis.Tests
         /// <summary>The window behind the licence check, as MainModalFormTests makes it.</summary>
         private static MainModalForm LoadedWindow(string dir)
         {
-            foreach (object single in new object[] { FeedManager.Instance, AppControl.Instance, CommEvents.Instance, MeasLocChangeManager.Instance })
-                foreach (FieldInfo field in single.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.Name != "HierarchyChangedEvent")
-                        field.SetValue(single, null);
-            MainModalForm form = new MainModalForm(null);
+            MainModalForm form = MainModalFormTests.NewWindow(null);
             IntPtr handle = form.Handle;
             Ui.Call(form, "MainModalForm_Load", form, EventArgs.Empty);
             MainModalForm.GetAppSettingsModal().ModalProjectDirectory = dir;

@@ -59,11 +59,7 @@ namespace ModalAnalysis.Tests
         private Content_Configure Open(InputMode mode, bool camera, out MainModalForm main, out ModalProjectStruct project)
         {
             Camera(camera);
-            foreach (object single in new object[] { FeedManager.Instance, AppControl.Instance, CommEvents.Instance, MeasLocChangeManager.Instance })
-                foreach (FieldInfo field in single.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
-                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.Name != "HierarchyChangedEvent")
-                        field.SetValue(single, null);
-            main = new MainModalForm(null);
+            main = MainModalFormTests.NewWindow(null);
             IntPtr handle = main.Handle;
             Ui.Call(main, "MainModalForm_Load", main, EventArgs.Empty);
             MainModalForm.GetAppSettingsModal().ModalProjectDirectory = _dir;

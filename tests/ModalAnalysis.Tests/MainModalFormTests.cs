@@ -53,13 +53,18 @@ namespace ModalAnalysis.Tests
         /// listening to the program's singletons before a new one is made; their explorer links keep
         /// forwarding hierarchy changes, as any of them may hold the explorer's one pipe.
         /// </summary>
-        private static MainModalForm NewWindow(string[] args)
+        internal static MainModalForm NewWindow(string[] args)
+        {
+            StopListening();
+            return new MainModalForm(args);
+        }
+
+        internal static void StopListening()
         {
             foreach (object single in new object[] { FeedManager.Instance, AppControl.Instance, CommEvents.Instance, MeasLocChangeManager.Instance })
                 foreach (FieldInfo field in single.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic))
                     if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.Name != "HierarchyChangedEvent")
                         field.SetValue(single, null);
-            return new MainModalForm(args);
         }
 
         /// <summary>The window behind the licence check: made and loaded, not shown.</summary>

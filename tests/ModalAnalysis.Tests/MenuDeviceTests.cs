@@ -31,10 +31,7 @@ namespace ModalAnalysis.Tests
         /// </summary>
         public void Dispose()
         {
-            foreach (object single in new object[] { FeedManager.Instance, AppControl.Instance, CommEvents.Instance, MeasLocChangeManager.Instance })
-                foreach (System.Reflection.FieldInfo field in single.GetType().GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic))
-                    if (typeof(Delegate).IsAssignableFrom(field.FieldType) && field.Name != "HierarchyChangedEvent")
-                        field.SetValue(single, null);
+            MainModalFormTests.StopListening();
             _main.Dispose();
         }
 
