@@ -98,12 +98,19 @@ namespace NationalInstruments.DAQmx
     public class AOChannelCollection
     {
         readonly List<AOChannel> _channels = new List<AOChannel>();
+        readonly Task _task;
+
+        internal AOChannelCollection(Task task)
+        {
+            _task = task;
+        }
 
         public int Count { get { return _channels.Count; } }
 
         public AOChannel CreateVoltageChannel(string physicalChannelName, string nameToAssignChannel, double minimumValue, double maximumValue, AOVoltageUnits units)
         {
             SimulatedChassis.Resolve(physicalChannelName, "ao", 2);
+            SimulatedChassis.OutputWired(_task, physicalChannelName);
             var channel = new AOChannel(physicalChannelName, nameToAssignChannel);
             _channels.Add(channel);
             return channel;
@@ -112,14 +119,20 @@ namespace NationalInstruments.DAQmx
 
     public class COChannel
     {
-        internal COChannel(string physicalName, string name)
+        internal COChannel(string physicalName, string name, string source, int lowTicks, int highTicks)
         {
             PhysicalName = physicalName;
             VirtualName = name;
+            Source = source;
+            LowTicks = lowTicks;
+            HighTicks = highTicks;
         }
 
         public string PhysicalName { get; }
         public string VirtualName { get; }
+        internal string Source { get; }
+        internal int LowTicks { get; }
+        internal int HighTicks { get; }
     }
 
     public class COChannelCollection
@@ -128,11 +141,13 @@ namespace NationalInstruments.DAQmx
 
         public int Count { get { return _channels.Count; } }
 
+        public COChannel this[int index] { get { return _channels[index]; } }
+
         public COChannel CreatePulseChannelTicks(string counter, string nameToAssignChannel, string sourceTerminal, COPulseIdleState idleState,
             int initialDelay, int lowTicks, int highTicks)
         {
             SimulatedChassis.Resolve(counter, "ctr", 4);
-            var channel = new COChannel(counter, nameToAssignChannel);
+            var channel = new COChannel(counter, nameToAssignChannel, sourceTerminal, lowTicks, highTicks);
             _channels.Add(channel);
             return channel;
         }

@@ -18,6 +18,9 @@ namespace NationalInstruments.DAQmx
         public WriteRegenerationMode WriteRegenerationMode { get; set; }
         public int OutputBufferSize { get; private set; }
 
+        /// <summary>The samples last written to a single output channel, played from the task's start.</summary>
+        internal double[] Written { get; set; }
+
         public void ConfigureOutputBuffer(int samplesPerChannel)
         {
             OutputBufferSize = samplesPerChannel;

@@ -98,14 +98,13 @@ namespace NationalInstruments.DAQmx
 
         static double[,] Generate(Task task, long first, int samples)
         {
-            double rate = task.Timing.SampleClockRate;
             var data = new double[task.AIChannels.Count, samples];
             for (int c = 0; c < task.AIChannels.Count; c++)
             {
                 AIChannel channel = task.AIChannels[c];
                 for (int s = 0; s < samples; s++)
                 {
-                    data[c, s] = channel.Scale(SimulatedChassis.Volts(channel.Number, (first + s) / rate));
+                    data[c, s] = channel.Scale(SimulatedChassis.Volts(task, channel.Number, first + s));
                 }
             }
             return data;
@@ -142,13 +141,12 @@ namespace NationalInstruments.DAQmx
             _stream = stream;
         }
 
-        /// <summary>The edges counted since the task started: the simulated tachometer's pulses.</summary>
+        /// <summary>The edges counted since the task started (SimulatedChassis.Edges).</summary>
         public uint ReadSingleSampleUInt32()
         {
             Task task = _stream.Task;
             CIChannel channel = task.CIChannels[0];
-            Stopwatch run = task.RunClock;
-            uint edges = run == null ? 0u : (uint)(run.Elapsed.TotalSeconds * SimulatedChassis.TachRate);
+            uint edges = SimulatedChassis.Edges(task.RunClock);
             return channel.Direction == CICountEdgesCountDirection.Down ? channel.InitialCount - edges : channel.InitialCount + edges;
         }
     }

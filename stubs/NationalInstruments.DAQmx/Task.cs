@@ -19,7 +19,7 @@ namespace NationalInstruments.DAQmx
         {
             Name = name;
             AIChannels = new AIChannelCollection();
-            AOChannels = new AOChannelCollection();
+            AOChannels = new AOChannelCollection(this);
             COChannels = new COChannelCollection();
             CIChannels = new CIChannelCollection();
             Timing = new Timing();
@@ -72,14 +72,21 @@ namespace NationalInstruments.DAQmx
                 {
                     Stream.Restart();
                     _clock = Stopwatch.StartNew();
+                    StartTicks = Stopwatch.GetTimestamp();
                 }
             }
+            SimulatedChassis.Started(this);
         }
 
         public void Stop()
         {
+            SimulatedChassis.Stopping(this);
             lock (_lock)
             {
+                if (_clock != null)
+                {
+                    StopTicks = Stopwatch.GetTimestamp();
+                }
                 _clock = null;
             }
         }
@@ -87,7 +94,14 @@ namespace NationalInstruments.DAQmx
         public void Dispose()
         {
             Stop();
+            SimulatedChassis.Disposed(this);
         }
+
+        /// <summary>The time (Stopwatch ticks) of the last start.</summary>
+        internal long StartTicks { get; private set; }
+
+        /// <summary>The time (Stopwatch ticks) of the last stop.</summary>
+        internal long StopTicks { get; private set; }
 
         internal Stopwatch RunClock
         {

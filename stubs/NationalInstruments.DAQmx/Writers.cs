@@ -2,7 +2,7 @@
 // task's output buffer; when the buffer has no room it waits for the running sample clock to drain it
 // (a synchronous write to a stopped task with a full buffer throws). An asynchronous write completes,
 // and calls back on a worker thread, once its samples are in the buffer; it is dropped if the task
-// stops first. The values themselves go nowhere.
+// stops first. The last samples a single-channel writer wrote are kept for the bench (SimulatedChassis).
 using System;
 using System.Diagnostics;
 using System.Threading;
@@ -98,6 +98,7 @@ namespace NationalInstruments.DAQmx
         public void WriteMultiSample(bool autoStart, double[] data)
         {
             OutputBuffer.Write(_stream, data.Length, false);
+            _stream.Written = data;
             if (autoStart)
             {
                 _stream.Task.Start();

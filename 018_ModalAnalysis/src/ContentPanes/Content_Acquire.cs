@@ -4187,7 +4187,7 @@ namespace ModalAnalysis.ContentPanes
             ShakerProperties shake = _project.ModalTemplate.ShakerProperties;
 
             // NI USB only supports one analog Daq per hw device, so we either have an ouput-only or a daq-only system
-            if (_daqHW.DaqHwType == DaqHW.NiDaqMxUsb)
+            if (_daqHW.DaqHwType == DaqHW.NI923X_3X)
             {
                 if (shake.UserDefinedFile)
                 {
@@ -4225,8 +4225,8 @@ namespace ModalAnalysis.ContentPanes
                     outputDevice.PlaybackStopped += OnPlaybackStopped;
                 }
 
-                // Load the indicated media - the reader must stay open while it is played
-                AudioFileReader reader = new AudioFileReader(shake.ExcitationFile);
+                // Load the indicated media (a built-in signal is extracted, as for the DAQ output) - the reader must stay open while it is played
+                AudioFileReader reader = new AudioFileReader(shake.UserDefinedFile ? shake.ExcitationFile : _project.ExtractShakerExcitationResource());
                 outputDevice.NumberOfBuffers = 4;
                 outputDevice.DesiredLatency = 1000;
                 outputDevice.Init(reader);
