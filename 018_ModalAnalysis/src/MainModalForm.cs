@@ -1186,8 +1186,13 @@ namespace ModalAnalysis
             try
             {
                 // The manual opens through the PDF file association; any failure only shows a
-                // message.
-                Process.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, HELP_FILE));
+                // message. Mono's shell execute on Linux gives up on a document before it tries the
+                // desktop's opener, so there the opener is started by name.
+                string helpFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, HELP_FILE);
+                if (LorraRex.PlatformHelper.IsLinux())
+                    Process.Start("xdg-open", "\"" + helpFile + "\"");
+                else
+                    Process.Start(helpFile);
             }
             catch (Exception ex)
             {

@@ -348,13 +348,21 @@ namespace ModalAnalysis.Tests
         }
 
         [Fact]
-        public void Help_LicenseInformation_Agreement_About_AndAutoGenerateOption()
+        public void Help_ViewHelp_LicenseInformation_Agreement_About_AndAutoGenerateOption()
         {
             string status = null, about = null;
             bool agreement = false;
-            Ui.Run(() =>
+            // The desktop's opener, here one that writes down the document it is asked to open.
+            string opener = Path.Combine(Path.GetTempPath(), "opener_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(opener);
+            File.WriteAllText(Path.Combine(opener, "xdg-open"), "#!/bin/sh\necho \"$1\" > \"$(dirname \"$0\")/opened\"\n");
+            Process.Start("chmod", "+x " + Path.Combine(opener, "xdg-open")).WaitForExit();
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", opener + ":" + path);
+            var messages = Ui.Run(() =>
             {
                 MainModalForm form = LoadedWindow();
+                Ui.Call(form, "viewHelpToolStripMenuItem_Click", form, EventArgs.Empty);
                 Ui.Call(form, "manageLicenseToolStripMenuItem_Click", form, EventArgs.Empty);
                 Ui.Call(form, "viewLicenseAgreementToolStripMenuItem_Click", form, EventArgs.Empty);
                 Ui.Call(form, "aboutModalAnalysisToolStripMenuItem_Click", form, EventArgs.Empty);
@@ -377,6 +385,11 @@ namespace ModalAnalysis.Tests
                 return DialogResult.OK;
             });
 
+            Environment.SetEnvironmentVariable("PATH", path);
+            string opened = Path.Combine(opener, "opened");
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(opened) && new FileInfo(opened).Length > 0, 10000), string.Join(" | ", messages));
+            Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "UserManual.pdf"), File.ReadAllText(opened).Trim());
+            Directory.Delete(opener, true);
             Assert.Contains("Status: Invalid", status);
             Assert.Equal("Modal Amplified", about);
             Assert.True(agreement);
