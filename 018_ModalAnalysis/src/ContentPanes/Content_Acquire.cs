@@ -4225,8 +4225,8 @@ namespace ModalAnalysis.ContentPanes
                     outputDevice.PlaybackStopped += OnPlaybackStopped;
                 }
 
-                // Load the indicated media (a built-in signal is extracted, as for the DAQ output) - the reader must stay open while it is played
-                AudioFileReader reader = new AudioFileReader(shake.UserDefinedFile ? shake.ExcitationFile : _project.ExtractShakerExcitationResource());
+                // Load the indicated media (a built-in signal not yet extracted is, as for the DAQ output) - the reader must stay open while it is played
+                AudioFileReader reader = new AudioFileReader(shake.UserDefinedFile || File.Exists(shake.ExcitationFile) ? shake.ExcitationFile : _project.ExtractShakerExcitationResource());
                 outputDevice.NumberOfBuffers = 4;
                 outputDevice.DesiredLatency = 1000;
                 outputDevice.Init(reader);
