@@ -112,11 +112,18 @@ namespace NationalInstruments.DAQmx
 
     public class COChannel
     {
-        internal COChannel(string physicalName, string name)
+        internal COChannel(string physicalName, string name, string sourceTerminal = "", int lowTicks = 0, int highTicks = 0)
         {
             PhysicalName = physicalName;
             VirtualName = name;
+            SourceTerminal = sourceTerminal;
+            LowTicks = lowTicks;
+            HighTicks = highTicks;
         }
+
+        internal string SourceTerminal { get; }
+        internal int LowTicks { get; }
+        internal int HighTicks { get; }
 
         public string PhysicalName { get; }
         public string VirtualName { get; }
@@ -132,10 +139,12 @@ namespace NationalInstruments.DAQmx
             int initialDelay, int lowTicks, int highTicks)
         {
             SimulatedChassis.Resolve(counter, "ctr", 4);
-            var channel = new COChannel(counter, nameToAssignChannel);
+            var channel = new COChannel(counter, nameToAssignChannel, sourceTerminal, lowTicks, highTicks);
             _channels.Add(channel);
             return channel;
         }
+
+        internal COChannel this[int index] { get { return _channels[index]; } }
     }
 
     public class CIChannel

@@ -105,7 +105,7 @@ namespace NationalInstruments.DAQmx
                 AIChannel channel = task.AIChannels[c];
                 for (int s = 0; s < samples; s++)
                 {
-                    data[c, s] = channel.Scale(SimulatedChassis.Volts(channel.Number, (first + s) / rate));
+                    data[c, s] = channel.Scale(SimulatedChassis.FrameClockVolts(task, channel.Number, first + s) ?? SimulatedChassis.Volts(channel.Number, (first + s) / rate));
                 }
             }
             return data;
@@ -142,13 +142,16 @@ namespace NationalInstruments.DAQmx
             _stream = stream;
         }
 
-        /// <summary>The edges counted since the task started: the simulated tachometer's pulses.</summary>
+        /// <summary>
+        /// The edges counted since the task started: the frame clock's pulses while one runs, else
+        /// the simulated tachometer's.
+        /// </summary>
         public uint ReadSingleSampleUInt32()
         {
             Task task = _stream.Task;
             CIChannel channel = task.CIChannels[0];
             Stopwatch run = task.RunClock;
-            uint edges = run == null ? 0u : (uint)(run.Elapsed.TotalSeconds * SimulatedChassis.TachRate);
+            uint edges = SimulatedChassis.FrameClockEdges() ?? (run == null ? 0u : (uint)(run.Elapsed.TotalSeconds * SimulatedChassis.TachRate));
             return channel.Direction == CICountEdgesCountDirection.Down ? channel.InitialCount - edges : channel.InitialCount + edges;
         }
     }

@@ -3,7 +3,10 @@
 // gives the signal each input measures, in volts at time t since the task started: ai0, the hammer,
 // fires a 5 ms half-sine strike of 1 V every half second (the first at 0.1 s) and is 0 V between
 // strikes; every other input carries a 0.5 V sine of 10 Hz times (channel + 1); the tachometer turns
-// at 20 pulses a second. With QUAVIREX_DAQ_NODEVICE=1 in the environment no module is present.
+// at 20 pulses a second. A counter output timed by the analog input's sample clock is the cameras'
+// frame clock: on the bench it is wired to ai2 (5 V high, 0 V low) and to the edge counter, which then
+// counts its rising edges instead of the tachometer's. With QUAVIREX_DAQ_NODEVICE=1 in the environment
+// no module is present.
 using System;
 using System.Linq;
 
@@ -36,6 +39,85 @@ namespace NationalInstruments.DAQmx
                 throw new DaqException("Physical channel does not exist on this device: " + physicalChannel, -200170);
             }
             return number;
+        }
+
+        const int FrameClockInput = 2;
+        static readonly object FrameClockLock = new object();
+        static Task _sampleClock;           // the running analog input task, whose clock times the frame clock
+        static COChannel _frameClock;       // the frame clock's pulse channel, armed or running; null when none
+        static double _frameClockEnd = double.MaxValue;   // the sample at which it stopped
+
+        /// <summary>A task has started: an analog input's clock, or a frame clock armed on it.</summary>
+        internal static void Started(Task task)
+        {
+            lock (FrameClockLock)
+            {
+                if (task.AIChannels.Count > 0)
+                {
+                    _sampleClock = task;
+                }
+                if (task.COChannels.Count > 0 && task.COChannels[0].SourceTerminal.EndsWith("ai/SampleClock"))
+                {
+                    _frameClock = task.COChannels[0];
+                    _frameClockEnd = double.MaxValue;
+                }
+            }
+        }
+
+        /// <summary>A task has stopped: a frame clock stops at the sample its clock has reached.</summary>
+        internal static void Stopped(Task task)
+        {
+            Task clock;
+            lock (FrameClockLock)
+            {
+                if (_frameClock == null || task.COChannels.Count == 0 || task.COChannels[0] != _frameClock)
+                {
+                    return;
+                }
+                clock = _sampleClock;
+            }
+            System.Diagnostics.Stopwatch run = clock?.RunClock;
+            double end = run == null ? 0 : Math.Max(0, clock.SamplesClocked(run));
+            lock (FrameClockLock)
+            {
+                _frameClockEnd = end;
+            }
+        }
+
+        /// <summary>The frame clock's volts on ai2 at the given sample of its clock; null when not wired.</summary>
+        internal static double? FrameClockVolts(Task task, int channel, long sample)
+        {
+            lock (FrameClockLock)
+            {
+                if (channel != FrameClockInput || _frameClock == null || task != _sampleClock)
+                {
+                    return null;
+                }
+                int period = _frameClock.LowTicks + _frameClock.HighTicks;
+                return sample < _frameClockEnd && sample % period >= _frameClock.LowTicks ? 5.0 : 0.0;
+            }
+        }
+
+        /// <summary>The frame clock's rising edges so far (it starts low); null when none is armed.</summary>
+        internal static uint? FrameClockEdges()
+        {
+            Task clock;
+            COChannel frameClock;
+            double end;
+            lock (FrameClockLock)
+            {
+                clock = _sampleClock;
+                frameClock = _frameClock;
+                end = _frameClockEnd;
+            }
+            if (frameClock == null)
+            {
+                return null;
+            }
+            System.Diagnostics.Stopwatch run = clock?.RunClock;
+            double samples = end != double.MaxValue ? end : run == null ? 0 : Math.Max(0, clock.SamplesClocked(run));
+            int period = frameClock.LowTicks + frameClock.HighTicks;
+            return samples <= frameClock.LowTicks ? 0u : (uint)((samples - frameClock.LowTicks - 1) / period) + 1;
         }
 
         internal static double Volts(int channel, double t)

@@ -68,20 +68,27 @@ namespace NationalInstruments.DAQmx
             Control(TaskAction.Verify);
             lock (_lock)
             {
-                if (_clock == null)
+                if (_clock != null)
                 {
-                    Stream.Restart();
-                    _clock = Stopwatch.StartNew();
+                    return;
                 }
+                Stream.Restart();
+                _clock = Stopwatch.StartNew();
             }
+            SimulatedChassis.Started(this);
         }
 
         public void Stop()
         {
             lock (_lock)
             {
+                if (_clock == null)
+                {
+                    return;
+                }
                 _clock = null;
             }
+            SimulatedChassis.Stopped(this);
         }
 
         public void Dispose()

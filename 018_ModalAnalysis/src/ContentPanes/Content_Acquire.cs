@@ -1854,8 +1854,12 @@ namespace ModalAnalysis.ContentPanes
 				if (!shimMA.FansEnabled)
 				{
 					_fanStopReqTime = DateTime.MinValue;
-					// For MA with fans already off, the method returns without starting the DAQ
-					// thread or changing state.
+					// The fans are already off, so the DAQ starts with no settling delay.
+					_startDaqAcqThread.Start();
+					Invoke(new Action(() =>
+					{
+						SetRunState(RunState.FanStopped);
+					}));
 					return;
 				}
 
