@@ -1951,7 +1951,12 @@ namespace ModalAnalysis.ContentPanes
 
 				Invoke(new Action(() =>
 				{
-					SetRunState(RunState.FanStopped);
+					// A sample that the DAQ, started 2.5 s ago, has already taken further (triggered,
+					// awaiting download) keeps its state.
+					if (_runState == RunState.FanStopWait)
+					{
+						SetRunState(RunState.FanStopped);
+					}
 				}));
 			}
 		}
