@@ -19,7 +19,7 @@ namespace NationalInstruments.DAQmx
         {
             Name = name;
             AIChannels = new AIChannelCollection();
-            AOChannels = new AOChannelCollection();
+            AOChannels = new AOChannelCollection(this);
             COChannels = new COChannelCollection();
             CIChannels = new CIChannelCollection();
             Timing = new Timing();
@@ -68,33 +68,40 @@ namespace NationalInstruments.DAQmx
             Control(TaskAction.Verify);
             lock (_lock)
             {
-                if (_clock != null)
+                if (_clock == null)
                 {
-                    return;
+                    Stream.Restart();
+                    _clock = Stopwatch.StartNew();
+                    StartTicks = Stopwatch.GetTimestamp();
                 }
-                Stream.Restart();
-                _clock = Stopwatch.StartNew();
             }
             SimulatedChassis.Started(this);
         }
 
         public void Stop()
         {
+            SimulatedChassis.Stopping(this);
             lock (_lock)
             {
-                if (_clock == null)
+                if (_clock != null)
                 {
-                    return;
+                    StopTicks = Stopwatch.GetTimestamp();
                 }
                 _clock = null;
             }
-            SimulatedChassis.Stopped(this);
         }
 
         public void Dispose()
         {
             Stop();
+            SimulatedChassis.Disposed(this);
         }
+
+        /// <summary>The time (Stopwatch ticks) of the last start.</summary>
+        internal long StartTicks { get; private set; }
+
+        /// <summary>The time (Stopwatch ticks) of the last stop.</summary>
+        internal long StopTicks { get; private set; }
 
         internal Stopwatch RunClock
         {
