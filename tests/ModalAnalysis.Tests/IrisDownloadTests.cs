@@ -38,8 +38,10 @@ namespace ModalAnalysis.Tests
 
         public void Dispose()
         {
+            string firmware = Environment.GetEnvironmentVariable(IxveTo.Sdk.IrisMA.FirmwareUpdateServerSetting);
             Environment.SetEnvironmentVariable(IxveTo.Sdk.IrisMA.FirmwareUpdateServerSetting, null);
-            try { Directory.Delete(_dir, true); } catch (IOException) { }
+            foreach (string dir in new[] { _dir, firmware }.Where(d => d != null))
+                try { Directory.Delete(dir, true); } catch (IOException) { }
         }
 
         private static string State(Content_Acquire pane) => Ui.Field<object>(pane, "_runState").ToString();
