@@ -1854,8 +1854,12 @@ namespace ModalAnalysis.ContentPanes
 				if (!shimMA.FansEnabled)
 				{
 					_fanStopReqTime = DateTime.MinValue;
-					// For MA with fans already off, the method returns without starting the DAQ
-					// thread or changing state.
+					// The fans are already off, so the DAQ starts with no settling delay.
+					_startDaqAcqThread.Start();
+					Invoke(new Action(() =>
+					{
+						SetRunState(RunState.FanStopped);
+					}));
 					return;
 				}
 
@@ -1947,7 +1951,12 @@ namespace ModalAnalysis.ContentPanes
 
 				Invoke(new Action(() =>
 				{
-					SetRunState(RunState.FanStopped);
+					// A sample that the DAQ, started 2.5 s ago, has already taken further (triggered,
+					// awaiting download) keeps its state.
+					if (_runState == RunState.FanStopWait)
+					{
+						SetRunState(RunState.FanStopped);
+					}
 				}));
 			}
 		}
