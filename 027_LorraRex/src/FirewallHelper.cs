@@ -30,6 +30,12 @@ namespace LorraRex
             int blockingRules = 0;
             string protocols = string.Empty;
 
+            // Linux has no Windows Firewall rule set, so no inbound rule blocks the program.
+            if (PlatformHelper.IsLinux())
+            {
+                return true;
+            }
+
             dynamic firewallPolicy = Activator.CreateInstance(
                                             Type.GetTypeFromProgID("HNetCfg.FwPolicy2"));
 
