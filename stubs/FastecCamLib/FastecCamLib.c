@@ -8,7 +8,9 @@
  * its simulated memory, and fills the buffers the client posts with FI_live / FI_play /
  * FI_download: live and playback frames as JPEG images it draws, download frames in the format
  * the download setup asks for (packed raw pixels behind a 16-byte header, or JPEG). The media
- * query and the save request are the two JSON calls.
+ * query and the save request are the two JSON calls. The camera's model (an HS5 has a larger
+ * sensor) and the host adapter it is reached through are settings: FASTEC_SIM_MODEL (default
+ * TS5-H) and FASTEC_SIM_ADAPTER (default lo), read at FI_register.
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -143,8 +145,10 @@ typedef void (*FI_CB)(int32_t ev, void *cli_h, void *cam_h, void *cb_data, void 
 
 #define VER_MAJ 2
 #define VER_MIN 6
-#define SENSOR_W 1280u
-#define SENSOR_H 1024u
+/* the sensor: an HS5's 2560 x 2048 (the frame sizes that 018 asks of an HS5), another model's 1280 x 1024 */
+static uint32_t g_sensor_w = 1280u, g_sensor_h = 1024u;
+#define SENSOR_W g_sensor_w
+#define SENSOR_H g_sensor_h
 #define MEMORY_BYTES (256u * 1024u * 1024u)  /* simulated image memory */
 #define MAX_POSTED 512
 
@@ -182,6 +186,7 @@ static int g_down_active;
 static double g_last_live;
 
 static void set_str(char *dst, size_t n, const char *s) { memset(dst, 0, n); strncpy(dst, s, n - 1); }
+static const char *setting(const char *name, const char *fallback) { const char *v = getenv(name); return v && *v ? v : fallback; }
 static double now_s(void) { struct timespec t; clock_gettime(CLOCK_MONOTONIC, &t); return t.tv_sec + t.tv_nsec * 1e-9; }
 static int bits_of(uint32_t bit_mode) { return bit_mode == 0x100u ? 12 : (bit_mode >= 0x20u ? 10 : 8); }
 
@@ -196,14 +201,16 @@ static void reset_camera(void)
 {
     memset(&g_info, 0, sizeof g_info);
     g_info.ver_maj = VER_MAJ; g_info.ver_min = VER_MIN;
-    set_str(g_info.adapter_name, sizeof g_info.adapter_name, "lo");
+    set_str(g_info.adapter_name, sizeof g_info.adapter_name, setting("FASTEC_SIM_ADAPTER", "lo"));
     set_str(g_info.device_version, sizeof g_info.device_version, "2.6.1");
     set_str(g_info.manufacturer_info, sizeof g_info.manufacturer_info, "Simulated high-speed camera");
     set_str(g_info.manufacturer_name, sizeof g_info.manufacturer_name, "Fastec Imaging");
-    set_str(g_info.model_name, sizeof g_info.model_name, "TS5-H");
+    set_str(g_info.model_name, sizeof g_info.model_name, setting("FASTEC_SIM_MODEL", "TS5-H"));
     set_str(g_info.serial_number, sizeof g_info.serial_number, "TS5-000123");
     set_str(g_info.user_defined_name, sizeof g_info.user_defined_name, "TS5-000123");
     g_info.camera_saves_allowed = 1;
+    int hs5 = strncmp(g_info.model_name, "HS5", 3) == 0;
+    g_sensor_w = hs5 ? 2560u : 1280u; g_sensor_h = hs5 ? 2048u : 1024u;
 
     memset(&g_cap, 0, sizeof g_cap);
     g_cap.ver_maj = VER_MAJ; g_cap.ver_min = VER_MIN;
