@@ -502,9 +502,9 @@ namespace QUAVIREX.Common
         Playback = 8,
         Record = Recording,
         Recording = 9,
-        SnapshotInactive = 10,
-        SnapshotPostTrigger = 11,
-        SnapshotPreTrigger = 12,
+        SnapshotInactive = Playback,
+        SnapshotPostTrigger = Record,
+        SnapshotPreTrigger = Arm,
     }
 
     /// <summary>
