@@ -149,7 +149,9 @@ typedef void (*FI_CB)(int32_t ev, void *cli_h, void *cam_h, void *cb_data, void 
 static uint32_t g_sensor_w = 1280u, g_sensor_h = 1024u;
 #define SENSOR_W g_sensor_w
 #define SENSOR_H g_sensor_h
-#define MEMORY_BYTES (256u * 1024u * 1024u)  /* simulated image memory */
+/* simulated image memory (frames are drawn on the fly, none is held): an HS5's 16 GB, another model's 256 MB */
+static uint64_t g_memory_bytes = 256ull * 1024u * 1024u;
+#define MEMORY_BYTES g_memory_bytes
 #define MAX_POSTED 512
 
 /* One posted stream buffer header (the client's pinned FI_READ_STREAM). */
@@ -211,6 +213,7 @@ static void reset_camera(void)
     g_info.camera_saves_allowed = 1;
     int hs5 = strncmp(g_info.model_name, "HS5", 3) == 0;
     g_sensor_w = hs5 ? 2560u : 1280u; g_sensor_h = hs5 ? 2048u : 1024u;
+    g_memory_bytes = (hs5 ? 16384ull : 256ull) * 1024u * 1024u;
 
     memset(&g_cap, 0, sizeof g_cap);
     g_cap.ver_maj = VER_MAJ; g_cap.ver_min = VER_MIN;

@@ -5,6 +5,7 @@ using System.Net.NetworkInformation;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using ModalAnalysis.CameraSupport;
+using ImageAccess;
 using ModalAnalysis.ContentPanes;
 using QUAVIREX.Common;
 using QUAVIREX.Modal.Structs;
@@ -111,5 +112,50 @@ namespace ModalAnalysis.Tests
                 main.Dispose();
             }, seconds: 120);
         }
+
+        [Fact]
+        public void Fastec_CollectSample_DownloadRecording_WritesTheFramesAskedFor()
+        {
+            Ui.Run(() =>
+            {
+                var (main, configure) = Configure();
+                FastecModalFeed feed = FeedManager.Instance.FeedF;
+                Settle(feed);
+                MainModalForm.GetAppSettingsModal().DispThresholdOffMsg = false;
+                Ui.Call(main, "buttonAcquire_Click", null, EventArgs.Empty);
+                var pane = Assert.IsType<Content_Acquire>(main.CurrentContentPane);
+                Assert.True(Ui.PumpUntil(() => Ui.Field<ModalFrameSize>(pane, "_currMfs") != null, 60), "acquire's frame size");
+                Settle(feed);
+                // The user previews the impact before the recording comes down.
+                Ui.Field<DevExpress.XtraEditors.ToggleSwitch>(pane, "toggleSwitchPreviewImpact").IsOn = true;
+                Ui.Call(pane, "buttonCollectNextSample_Click", null, EventArgs.Empty);
+                Assert.True(Ui.PumpUntil(() => State(pane) == "PreDownload", 90), State(pane) + "; " + string.Join(" | ", Ui.Messages));
+                Ui.Call(pane, "buttonDownloadRecording_Click", null, EventArgs.Empty);
+                Assert.True(Ui.PumpUntil(() => State(pane) == "Ready" && Ui.Field<int>(pane, "_acqAvgSampleCount") == 1, 240),
+                    State(pane) + "; " + string.Join(" | ", Ui.Messages));
+
+                // The recording holds the frames the pane asked for (start to stop, both in) that the camera recorded.
+                var project = Ui.Field<ModalProjectStruct>(main, "_currentProject");
+                var asked = Ui.Field<QUAVIREX.Common.UI.UserRecProps>(Ui.Field<object>(pane, "_downloadDlg"), "_userProps");
+                long expected = Math.Min(asked.Start + asked.NumFrames, (long)feed.ActualCameraFrames - 1) - asked.Start + 1;
+                Assert.True(expected > 0, "frames " + asked.Start + " + " + asked.NumFrames + " of " + feed.ActualCameraFrames);
+                string recording = Path.Combine(project.RecordingDirectory, project.ModalTemplate.ModalDataContainer.Single().RecordingFileName);
+                var ifa = new ImageFileAccess();
+                Assert.Equal((byte)0, ifa.OpenImageFile(recording, out RecordingProperties props));
+                try
+                {
+                    Assert.Equal(expected, (long)props.TotalNumImages);
+                    Assert.Equal((byte)0, ifa.ReadImage(props.TotalNumImages - 1, props, true, out DateTime time, out System.Drawing.Bitmap image));
+                    image.Dispose();
+                }
+                finally
+                {
+                    ifa.CloseImageFile();
+                }
+                main.Dispose();
+            }, seconds: 420);
+        }
+
+        private static string State(Content_Acquire pane) => Ui.Field<object>(pane, "_runState").ToString();
     }
 }
