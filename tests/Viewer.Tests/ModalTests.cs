@@ -91,6 +91,37 @@ namespace Viewer.Tests
                     var model = Ui.Field<OxyPlot.PlotModel>(Ui.Field<ModalPlotDlg>(dlg, "_mpd"), "_model");
                     var frf = model.Series.OfType<OxyPlot.Series.LineSeries>().Single(l => l.Title == "X").Points.Where(pt => pt.X >= 5).ToList();
                     Assert.InRange(frf.OrderByDescending(pt => pt.Y).First().X, ring - 1, ring + 1);
+
+                    // The review's Plot choices draw what they name, for the stimulus and back for the
+                    // response: Time the record's samples over seconds (the stimulus's hammer strike),
+                    // Bode their spectrum in Hz up to half the frame rate.
+                    ModalPlotDlg review = Ui.Field<ModalPlotDlg>(dlg, "_mpd");
+                    ComboBox signal = Ui.Ctl<ComboBox>(review, "cbSignalType"), plot = Ui.Ctl<ComboBox>(review, "cbPlotType");
+                    foreach (string type in new[] { "Stimulus", "Response" })
+                    {
+                        signal.SelectedItem = type;
+                        Assert.Equal(type == "Stimulus" ? new[] { "Time", "Bode" } : new[] { "FRF Compliance", "Time", "Bode", "Coherence" }, plot.Items.Cast<string>());
+                        foreach (string name in new[] { "Time", "Bode" })
+                        {
+                            plot.SelectedItem = name;
+                            model = Ui.Field<OxyPlot.PlotModel>(review, "_model");
+                            var points = model.Series.OfType<OxyPlot.Series.LineSeries>().Single(l => l.Title == "1").Points;
+                            string axis = model.Axes.Single(x => x.Position == OxyPlot.Axes.AxisPosition.Bottom).Title;
+                            if (name == "Time")
+                            {
+                                Assert.Equal("secs", axis);
+                                Assert.Equal(type == "Stimulus" ? stimulus.Length : roi.Length, points.Count);
+                                Assert.Equal(1.0 / 6000, points[1].X - points[0].X, 9);
+                                if (type == "Stimulus")
+                                    Assert.Equal(stimulus.Max(), points.Max(pt => pt.Y), 6);
+                            }
+                            else
+                            {
+                                Assert.Equal("Hz", axis);
+                                Assert.InRange(points.Last().X, 59, 60);      // the last bin below half the camera's 120 fps
+                            }
+                        }
+                    }
                     dlg.Close();
                     // The viewer ends after the dialog, and the camera's grab loop with it.
                     Ui.Field<System.ComponentModel.BackgroundWorker>(Ui.Field<object>(dlg, "gS3Camera"), "m_grabThread").CancelAsync();

@@ -54,7 +54,8 @@ namespace RecordingViewer.ModalRevised
 
         /// <summary>
         /// The order must match _plotNames and the cbPlotType items, because
-        /// CbPlotType_SelectedIndexChanged casts SelectedIndex straight to this enum.
+        /// CbPlotType_SelectedIndexChanged casts SelectedIndex to this enum; the stimulus items
+        /// (Time, Bode) start one later, so it adds one to their index.
         /// </summary>
         private enum eModalPlotType
         {
@@ -1017,8 +1018,8 @@ namespace RecordingViewer.ModalRevised
 
         void CbPlotType_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // This cast assumes the combo holds all four entries in enum order.
-            _eModalPlotType = (eModalPlotType)cbPlotType.SelectedIndex;
+            // The response combo holds all four entries in enum order, the stimulus combo Time and Bode.
+            _eModalPlotType = (eModalPlotType)(cbPlotType.SelectedIndex + (_eSignalType == eSignalType.Stimulus ? 1 : 0));
 
             if (_eModalPlotType == eModalPlotType.Bode || _eModalPlotType == eModalPlotType.FRF)
             {
