@@ -112,7 +112,7 @@ namespace RecordingViewer
             _imageControlLeft.AllowAnnotations = true;
             _imageControlLeft.AllowGrid(true);
             _imageControlLeft.Dock = DockStyle.Fill;
-            _imageControlLeft.EnableROI(enROIMode.None, true);
+            _imageControlLeft.EnableROI(enROIMode.Rectangle, true);
             panelImageControlLeft.Controls.Add(_imageControlLeft);
 
             _imageControlRight = new ImageControl(_logger, OnROIDefinedRight, null, string.Empty, false);

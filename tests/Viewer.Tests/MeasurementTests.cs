@@ -43,16 +43,16 @@ namespace Viewer.Tests
         /// <summary>Horizontal offset of the patch in frame i.</summary>
         private static int Offset(int i) => (int)Math.Round(3 * Math.Sin(2 * Math.PI * i / 8));
 
-        private static byte[] Frame(int i, int dx = 0)
+        private static byte[] Frame(int i, int dx = 0, int w = W)
         {
-            var b = new byte[W * H];
+            var b = new byte[w * H];
             for (int y = 0; y < H; y++)
-                for (int x = 0; x < W; x++)
-                    b[y * W + x] = 20;
+                for (int x = 0; x < w; x++)
+                    b[y * w + x] = 20;
             int x0 = 34 + Offset(i) + dx;
             for (int y = 20; y < 50; y++)
                 for (int x = x0; x < x0 + 28; x++)
-                    b[y * W + x] = (byte)(((x - x0) / 4 + (y - 20) / 4) % 2 == 0 ? 230 : 60 + 4 * ((x - x0) * 7 % 13 + (y - 20) * 5 % 11));
+                    b[y * w + x] = (byte)(((x - x0) / 4 + (y - 20) / 4) % 2 == 0 ? 230 : 60 + 4 * ((x - x0) * 7 % 13 + (y - 20) * 5 % 11));
             return b;
         }
 
@@ -67,12 +67,12 @@ namespace Viewer.Tests
             return b;
         }
 
-        private (string, ImageFileAccess, RecordingProperties) Open(string name, int dx = 0, Func<int, byte[]> frame = null)
+        private (string, ImageFileAccess, RecordingProperties) Open(string name, int dx = 0, Func<int, byte[]> frame = null, int w = W)
         {
             string path = Path.Combine(_dir, name + ".quavirex");
-            var writer = Ui.Create(path, Ui.Props(W, H, enImageFormat.EightBit, 100d));
+            var writer = Ui.Create(path, Ui.Props((ushort)w, H, enImageFormat.EightBit, 100d));
             for (uint i = 0; i < N; i++)
-                Assert.Equal(0, writer.AddImage(new QUAVIREX_Image(frame != null ? frame((int)i) : Frame((int)i, dx), i, Ui.T0.AddMilliseconds(10 * i)), false));
+                Assert.Equal(0, writer.AddImage(new QUAVIREX_Image(frame != null ? frame((int)i) : Frame((int)i, dx, w), i, Ui.T0.AddMilliseconds(10 * i)), false));
             writer.UpdateAndCloseImageFile(N);
 
             var ifa = new ImageFileAccess(_logger);
@@ -121,16 +121,17 @@ namespace Viewer.Tests
         {
             var ic = Ui.Field<ImageControl>(f, control);
             ImageZoomPan izp = ic.GetImageZoomPan();
+            int w = frame.Length / H;
             Assert.True(Ui.PumpUntil(() => ic.IsRawImageValid, 5), "no frame");
             Ui.PumpUntil(() => false, 1);
-            Assert.True(ic.Width >= W && ic.Height >= H, "image control " + ic.Size);
+            Assert.True(ic.Width >= w && ic.Height >= H, "image control " + ic.Size);
             using (var shown = new Bitmap(izp.Width, izp.Height))
             {
                 izp.DrawToBitmap(shown, new Rectangle(Point.Empty, izp.Size));
                 foreach (Point p in new[] { new Point(5, 5), new Point(35, 21), new Point(5, H - 5) })
                 {
                     PointF at = izp.RawImageToScreen(new PointF(p.X + 0.5f, p.Y + 0.5f)).Value;
-                    Assert.InRange(shown.GetPixel((int)at.X, (int)at.Y).R, frame[p.Y * W + p.X] - 12, frame[p.Y * W + p.X] + 12);
+                    Assert.InRange(shown.GetPixel((int)at.X, (int)at.Y).R, frame[p.Y * w + p.X] - 12, frame[p.Y * w + p.X] + 12);
                 }
             }
         }
@@ -160,15 +161,22 @@ namespace Viewer.Tests
         }
 
         /// <summary>
-        /// The first commit's image controls of Stereo take no ROI (enROIMode.None): the job loads and
-        /// shows both recordings, and its match (button1) finds the right recording's shift, shows the
-        /// matched pair and puts the shift in the offset fields.
+        /// Stereo on a pair of known disparity d: the right recording's patch lies d px left of the
+        /// left one's (the frames are wider than the others, so that the match's ORB features, kept
+        /// 31 px from each border, hold the whole patch in both). An ROI drawn on the left image (a
+        /// drag on its image control) tracks the left recording; the match (button1) finds the right
+        /// one's shift, places the right ROI there and tracks it. The disparity is d in every frame
+        /// and the stereo distance the dialog's formula, baseline * focal length / (pixel size * d),
+        /// from mm and µm to m.
         /// </summary>
-        [Fact]
-        public void StereoShowsBothRecordingsAndTheMatchFindsTheRightOnesShift()
+        [Theory]
+        [InlineData(10)]
+        [InlineData(24)]
+        public void StereoShowsBothRecordingsAndTheMatchFindsTheRightOnesShift(int d)
         {
-            var (left, ifaL, _) = Open("left");
-            var (right, ifaR, _) = Open("right", dx: -2);
+            const int w = 128, dr = -2;     // the right patch's frame 1 puts a bright square at (35, 21)
+            var (left, ifaL, _) = Open("left", dx: dr + d, w: w);
+            var (right, ifaR, _) = Open("right", dx: dr, w: w);
             ifaL.CloseImageFile();
             ifaR.CloseImageFile();
             Ui.Run(() =>
@@ -179,19 +187,36 @@ namespace Viewer.Tests
                     PickFile(dlg, "buttonLeftFile", Ui.Field<OpenFileDialog>(dlg, "_ofd"), left);
                     PickFile(dlg, "buttonRightFile", Ui.Field<OpenFileDialog>(dlg, "_ofd"), right);
                     Assert.Equal("right.quavirex", Ui.Field<TextBox>(dlg, "textBoxRightFile").Text);
-                    AssertShowsFrame(dlg, Frame(0), "_imageControlLeft");
-                    AssertShowsFrame(dlg, Frame(1, -2), "_imageControlRight");     // the right side shows its frame 1
+                    AssertShowsFrame(dlg, Frame(0, dr + d, w), "_imageControlLeft");
+                    AssertShowsFrame(dlg, Frame(1, dr, w), "_imageControlRight");     // the right side shows its frame 1
+
+                    // The left ROI, dragged across the left patch (34 + dr + d .. 62 + dr + d, 20 .. 50).
+                    ImageZoomPan view = Ui.Field<ImageControl>(dlg, "_imageControlLeft").GetImageZoomPan();
+                    PointF from = view.RawImageToScreen(new PointF(30 + dr + d, 16)).Value, to = view.RawImageToScreen(new PointF(66 + dr + d, 54)).Value;
+                    Ui.Call(view, "ImageZoomPan_MouseDown", view, new MouseEventArgs(MouseButtons.Left, 1, (int)from.X, (int)from.Y, 0));
+                    for (int i = 1; i <= 4; i++)
+                        Ui.Call(view, "ImageZoomPan_MouseMove", view, new MouseEventArgs(MouseButtons.Left, 0, (int)(from.X + (to.X - from.X) * i / 4), (int)(from.Y + (to.Y - from.Y) * i / 4), 0));
+                    Ui.Call(view, "ImageZoomPan_MouseUp", view, new MouseEventArgs(MouseButtons.Left, 1, (int)to.X, (int)to.Y, 0));
 
                     Ui.Field<CheckBox>(dlg, "checkBoxManual").Checked = false;
-                    // The right ROI that the match then derives from the left one, never drawn, is empty:
-                    // its tracking fails (OpenCV refuses the empty image, or the tracker's message box).
-                    Record.Exception(() => Ui.Click(dlg, "button1"));
-                    Assert.Equal(-2m, Ui.Field<NumericUpDown>(dlg, "numXoffset").Value);
+                    Ui.Click(dlg, "button1");
+                    Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
+                    Assert.Equal(-d, (int)Ui.Field<NumericUpDown>(dlg, "numXoffset").Value);
                     Assert.Equal(0m, Ui.Field<NumericUpDown>(dlg, "numYoffset").Value);
                     Form matches = Application.OpenForms.Cast<Form>().Single(f => f.Text == "Matches");
-                    Assert.Equal(new Size(2 * W, H), matches.Controls.OfType<PictureBox>().Single().Image.Size);
+                    Assert.Equal(new Size(2 * w, H), matches.Controls.OfType<PictureBox>().Single().Image.Size);
                     foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Text == "Matches" || f.Text == "warped").ToList())
                         f.Close();
+
+                    // The distance shows in mils (the default units), the disparity chart in pixels.
+                    double baseline = (double)Ui.Field<NumericUpDown>(dlg, "numBaseline").Value, focal = (double)Ui.Field<NumericUpDown>(dlg, "numFocalLength").Value;
+                    double pixel = (double)Ui.Field<NumericUpDown>(dlg, "numPixelSize").Value;
+                    double distance = double.Parse(Ui.Field<TextBox>(dlg, "textBoxStereoDistance").Text);
+                    Ui.Field<ComboBox>(dlg, "comboDisplayUnits").SelectedIndex = 1;     // pixels
+                    var disparity = Ui.Field<ChartControl>(dlg, "chartDisparity").Series[0].Points.Cast<SeriesPoint>().Select(p => p.Values[0]).ToList();
+                    Assert.Equal(N, disparity.Count);
+                    Assert.All(disparity, v => Assert.InRange(v, d - 0.05, d + 0.05));
+                    Assert.Equal(baseline * focal / (pixel / 1000 * d) / 1000, distance, 9);     // 86.177 m for 10 px, 35.907 m for 24 px
                 }
             });
         }
