@@ -134,8 +134,20 @@ namespace ModalAnalysis.Tests
                         Assert.Equal(1u, feed.CamerasFound);
                         Assert.Equal(CameraType.IrisMA, Ui.Field<ModalProjectStruct>(form, "_currentProject").CameraType);
                         var image = Ui.Field<ImageControl>(configure, "_imageControl");
-                        // The camera's live frames are shown.
-                        Assert.True(Ui.PumpUntil(() => image.GetCurrentImage() != null, 30), "live frames");
+                        // The camera's live frames are shown, of the size the pane asks of it: at
+                        // Fmax 60 (120 frames a second) 2560 x 2048, the first of the slow table.
+                        Assert.True(Ui.PumpUntil(() => image.GetCurrentImage()?.Size == new System.Drawing.Size(2560, 2048), 30),
+                            "live frames of 2560 x 2048: " + image.GetCurrentImage()?.Size);
+                        // The server's picture: a gradient from black at the left to grey (128) at
+                        // the right, and a white bar a sixteenth of the width wide, top to bottom.
+                        var frame = image.GetCurrentFrameImage();
+                        int y = frame.Height / 2;
+                        var bar = Enumerable.Range(0, frame.Width).Where(x => frame.Data[y, x, 0] > 192).ToList();
+                        Assert.InRange(bar.Count, frame.Width / 16 - 2, frame.Width / 16 + 2);
+                        Assert.Equal(bar.Count - 1, bar.Last() - bar.First());
+                        Assert.InRange(frame.Data[frame.Height - 1, bar.First() + bar.Count / 2, 0], 240, 255);
+                        foreach (int x in Enumerable.Range(0, 16).Select(i => i * frame.Width / 16 + frame.Width / 32).Where(x => x < bar.First() - 8 || x > bar.Last() + 8))
+                            Assert.InRange(frame.Data[y, x, 0], 128 * x / frame.Width - 4, 128 * x / frame.Width + 4);
                         // The pane found the NI DAQ (the chassis is tried first).
                         Assert.Equal(DaqHW.NI923X_3X, ModalAnalysis.DaqSupport.DaqHardware.Instance.DaqHwType);
                     }

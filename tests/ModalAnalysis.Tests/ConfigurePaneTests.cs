@@ -143,10 +143,15 @@ namespace ModalAnalysis.Tests
                 fmax.SelectedItem = fmax.Items.Cast<Content_Configure.FmaxComboItem>().Single(i => i.Value == 100);
                 Assert.True(Ui.PumpUntil(() => Math.Abs(feed.GetCurrentCameraProperties(0).FramerateSet - project.ActualFramerate) < 1, 20), "frame rate");
                 Assert.Equal("200", Ui.Ctl<Label>(pane, "labelFramerateValue").Text);
+                // The largest frame that reaches 200 frames a second (1280 x 720 goes up to 206).
                 string narrow = Ui.Ctl<Label>(pane, "labelFrameSizeValue").Text;
-                // The wide format: another frame size for the same rate.
+                Assert.Equal("1280x720", narrow);
+                // The wide format: another frame size for the same rate, the sensor's full width
+                // kept (1920 x 540, up to 224; 1920 x 720 reaches only 180), asked of the camera.
                 Ui.Ctl<CheckBox>(pane, "checkBoxWideFormat").Checked = true;
                 Assert.True(project.WideImageFormat);
+                Assert.Equal("1920x540", Ui.Ctl<Label>(pane, "labelFrameSizeValue").Text);
+                Assert.Equal(new Rectangle(0, 330, 1920, 540), feed.GetCurrentCameraProperties(0).ImageRectangle);
 
                 // Brightness and gain go to the camera.
                 Type(pane, "textBoxBrightness", "70", "textBoxBrightness_KeyPress");

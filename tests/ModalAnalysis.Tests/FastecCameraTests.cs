@@ -109,6 +109,22 @@ namespace ModalAnalysis.Tests
                 var image = Ui.Field<ImageControl>(configure, "_imageControl");
                 Assert.True(Ui.PumpUntil(() => image.IsRawImageValid, 30), "live view");
                 Settle(feed);
+                // Of the size the pane asked for: at Fmax 60 (120 frames a second) 2560 x 1440.
+                Assert.True(Ui.PumpUntil(() => image.GetCurrentImage()?.Size == new System.Drawing.Size(2560, 1440), 30),
+                    "live frames of 2560 x 1440: " + image.GetCurrentImage()?.Size);
+                var frame = image.GetCurrentFrameImage();
+                // The stand-in's picture of frame n: a diagonal gradient from 40 at the top left to
+                // 200 at the bottom right, a bar of 250 sixteen columns wide from column 7 n, and
+                // n's bits as black blocks 32 columns wide along the top 16 rows.
+                int n = Enumerable.Range(0, 16).Sum(b => frame.Data[8, 32 * b + 16, 0] < 20 ? 1 << b : 0);
+                int bar = n * 7 % frame.Width;
+                Assert.InRange(frame.Data[frame.Height / 2, Math.Min(bar + 8, frame.Width - 1), 0], 216, 255);
+                foreach (int y in new[] { frame.Height / 4, frame.Height * 3 / 4 })
+                    foreach (int x in Enumerable.Range(0, 16).Select(i => i * frame.Width / 16 + frame.Width / 32).Where(x => Math.Abs(x - bar - 8) > 24))
+                    {
+                        int drawn = (x + y) * 160 / (frame.Width + frame.Height) + 40;
+                        Assert.InRange(frame.Data[y, x, 0], drawn - 4, drawn + 4);
+                    }
                 main.Dispose();
             }, seconds: 120);
         }
