@@ -148,7 +148,9 @@ namespace ModalAnalysis.Tests
                 Assert.Equal("1280x720", narrow);
                 // The wide format: another frame size for the same rate, the sensor's full width
                 // kept (1920 x 540, up to 224; 1920 x 720 reaches only 180), asked of the camera.
-                Ui.Ctl<CheckBox>(pane, "checkBoxWideFormat").Checked = true;
+                CheckBox wide = Ui.Ctl<CheckBox>(pane, "checkBoxWideFormat");
+                Assert.True(Shown(wide));
+                wide.Checked = true;
                 Assert.True(project.WideImageFormat);
                 Assert.Equal("1920x540", Ui.Ctl<Label>(pane, "labelFrameSizeValue").Text);
                 Assert.Equal(new Rectangle(0, 330, 1920, 540), feed.GetCurrentCameraProperties(0).ImageRectangle);

@@ -47,7 +47,8 @@ namespace QUAVIREX.Modal.Structs
     /// <summary>
     /// The camera a project was configured with. FeedManager names a high-speed Fastec FastecHS and
     /// the frame-size tables call it Fastec; a mono Iris MA is IrisMA, IRIS_MA or Iris_MA_Mono, and
-    /// PhantomSlow in the frame-size tables (whose table follows the camera's speed mode).
+    /// PhantomSlow in the frame-size tables (whose table follows the camera's speed mode); the
+    /// Configure pane names a Point Grey camera Analog (its lens set and wide format).
     /// </summary>
     public enum CameraType
     {
@@ -57,12 +58,12 @@ namespace QUAVIREX.Modal.Structs
         Iris_MA_Mono = IRIS_MA,
         Iris_MA_Stereo,
         PointGrey,
+        Analog = PointGrey,
         PointGreyColor,
         Fastec,
         FastecHS = Fastec,
         FastecIL,
         Fastec_3D,
-        Analog,
         PDV2,
         PDV3,
         PDV4,
