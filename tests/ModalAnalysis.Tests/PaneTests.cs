@@ -25,124 +25,111 @@ namespace ModalAnalysis.Tests
         {
             Ui.Run(() =>
             {
-                using (var form = new Form { Width = 1200, Height = 800 })
-                {
-                    ModalDisplacement.MainWindowForm = form;
-                    var pane = new Content_Analyze(null, form) { Dock = DockStyle.Fill };
-                    form.Controls.Add(pane);
-                    form.Show();
-                    pane.LoadProject(_project);
-                    Application.DoEvents();
+                MainModalForm main = Window("buttonAnalyze_Click", out ModalProjectStruct project);
+                var pane = Assert.IsType<Content_Analyze>(main.CurrentContentPane);
 
-                    TabControl tabs = All(pane).OfType<TabControl>().Single();
-                    Assert.Equal(new[] { "Recordings", "Waveform", "Spectrum", "FRF", "Coherence", "Phase", "Coherence Map" },
-                        tabs.TabPages.Cast<TabPage>().Select(p => p.Text));
-                    // The recordings tab is brought forward with the project's first recording.
-                    Assert.IsType<Analysis_Video>(tabs.SelectedTab.Controls.Cast<Control>().Single());
+                TabControl tabs = All(pane).OfType<TabControl>().Single();
+                Assert.Equal(new[] { "Recordings", "Waveform", "Spectrum", "FRF", "Coherence", "Phase", "Coherence Map" },
+                    tabs.TabPages.Cast<TabPage>().Select(p => p.Text));
+                // The recordings tab is brought forward with the project's first recording.
+                Assert.IsType<Analysis_Video>(tabs.SelectedTab.Controls.Cast<Control>().Single());
 
-                    tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => p.Text == "FRF");
-                    Application.DoEvents();
-                    var frfPane = Assert.IsType<Analysis_FRF>(tabs.SelectedTab.Controls.Cast<Control>().Single());
-                    Assert.Same(frfPane, pane.AnalysisContainer.CurrentControl);
-                    ModalPlot_Base frf = frfPane.GetPlotList().Single();
-                    DerivedMeasurement dm = _project.GetDerivedMeasurements().Single(x => x.Numerator.Name == "P2X");
-                    Check(Field<DerivedMeasurementSelector>(frf, "_dms"), dm.Name);
-                    Assert.InRange(PeakAt(Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(frf, "_plot"), dm.Name)), F0 - DeltaFreq, F0 + DeltaFreq);
+                var frfPane = Assert.IsType<Analysis_FRF>(AnalysisTab<object>(main, "FRF"));
+                Assert.Same(frfPane, tabs.SelectedTab.Controls.Cast<Control>().Single());
+                ModalPlot_Base frf = frfPane.GetPlotList().Single();
+                DerivedMeasurement dm = project.GetDerivedMeasurements().Single(x => x.Numerator.Name == "P2X");
+                Check(Field<DerivedMeasurementSelector>(frf, "_dms"), dm.Name);
+                Assert.InRange(PeakAt(Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(frf, "_plot"), dm.Name)), F0 - DeltaFreq, F0 + DeltaFreq);
 
-                    Assert.True(pane.ChangingContext());
-                    pane.Cleanup();
-                }
+                Assert.True(pane.ChangingContext());
+                pane.Cleanup();
             });
         }
 
         [Fact]
         public void StabilityPane_DiagramOfAPickedMeasurement_HasItsStablePoleAtTheRingingFrequency_OptionsRecalculate()
         {
-            DerivedMeasurement dm = _project.GetDerivedMeasurements().Single(x => x.Numerator.Name == "P1X");
             Ui.Run(() =>
             {
-                using (var form = new Form { Width = 1200, Height = 800 })
+                MainModalForm main = Window("buttonStability_Click", out ModalProjectStruct project);
+                DerivedMeasurement dm = project.GetDerivedMeasurements().Single(x => x.Numerator.Name == "P1X");
+                var pane = Assert.IsType<Content_Stability>(main.CurrentContentPane);
+                var stability = Field<Stability_Analysis>(pane, "_stabilityAnalysis");
+
+                // The measurement is picked in the list on the left.
+                CheckedListBox list = All(Field<DerivedMeasurementDisplay>(stability, "_dmd")).OfType<CheckedListBox>().Single();
+                list.SetItemChecked(list.Items.IndexOf(dm), true);
+                Application.DoEvents();
+
+                var plot = Field<ModalStabilityPlot>(stability, "_plot");
+                var frf = (Data2Num)plot.GetData(0);
+                float[] x = Enumerable.Range(0, frf.Points).Select(i => Point(frf, i).x).ToArray();
+                float[] y = Enumerable.Range(0, frf.Points).Select(i => Point(frf, i).y).ToArray();
+                Assert.InRange(x[Array.IndexOf(y, y.Max())], F0 - DeltaFreq, F0 + DeltaFreq);
+
+                // The stable poles (squares, the third symbol trace after the FRF) stand at F0
+                // from some model order up; the mode found is marked there.
+                var stable = (Data2Num)plot.GetData(3);
+                Assert.True(stable.Points > 1);
+                Assert.All(Enumerable.Range(0, stable.Points), i => Assert.InRange(Point(stable, i).x, F0 - 0.5, F0 + 0.5));
+                CalculatedModeShape mode = Assert.Single(dm.CalcContainer.CalculatedModeShapes);
+                Assert.InRange(mode.frequency, F0 - 0.5, F0 + 0.5);
+
+                // The overall plot shows the curve fit, its peak at the mode.
+                var overall = Field<ModalOverallPlot>(stability, "_plotOverall");
+                var recon = (Data2Num)overall.GetData(0);
+                float[] rx = Enumerable.Range(0, recon.Points).Select(i => Point(recon, i).x).ToArray();
+                float[] ry = Enumerable.Range(0, recon.Points).Select(i => Point(recon, i).y).ToArray();
+                Assert.InRange(rx[Array.IndexOf(ry, ry.Max())], F0 - 2 * DeltaFreq, F0 + 2 * DeltaFreq);
+
+                // Options: a lower highest model order is recalculated into the diagram.
+                int topOrder = Enumerable.Range(0, stable.Points).Max(i => (int)Point(stable, i).y);
+                var options = Field<StabilityOptionsDisplay>(stability, "_sod");
+                Ui.When<StabilityOptionsDisplay>(f => true, f =>
                 {
-                    ModalDisplacement.MainWindowForm = form;
-                    var pane = new Content_Stability(null, form) { Dock = DockStyle.Fill };
-                    form.Controls.Add(pane);
-                    form.Show();
-                    pane.LoadProject(_project);
-                    Application.DoEvents();
-                    var stability = Field<Stability_Analysis>(pane, "_stabilityAnalysis");
+                    Ui.Ctl<NumericUpDown>(f, "numericMaxOrder").Value = topOrder - 4;
+                    Ui.Click(f, "buttonOK");
+                });
+                Ui.Call(stability, "OnStabilityOptions", null, EventArgs.Empty);
+                Assert.Equal(topOrder - 4, (int)project.StabilityProperties.MaxOrder);
+                stable = (Data2Num)plot.GetData(3);
+                Assert.True(Enumerable.Range(0, stable.Points).Max(i => (int)Point(stable, i).y) <= topOrder - 4);
 
-                    // The measurement is picked in the list on the left.
-                    CheckedListBox list = All(Field<DerivedMeasurementDisplay>(stability, "_dmd")).OfType<CheckedListBox>().Single();
-                    list.SetItemChecked(list.Items.IndexOf(dm), true);
-                    Application.DoEvents();
+                // The mode-shape tree lists the project's mode at F0; picking it there marks
+                // its pole in the diagram.
+                var msd = Field<ModeShapeTree>(stability, "_msd");
+                TreeList tree = All(msd).OfType<TreeList>().Single();
+                var node = tree.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>().Single();
+                ModeShape shape = (ModeShape)node.Tag;
+                Assert.InRange(shape.CenterFrequency, F0 - 0.5, F0 + 0.5);
+                TreeView view = All(tree).OfType<TreeView>().Single();
+                TreeNode row = view.Nodes[0];
+                var click = new MouseEventArgs(MouseButtons.Left, 1, row.Bounds.X + 4, row.Bounds.Y + row.Bounds.Height / 2, 0);
+                foreach (string handler in new[] { "OnMouseDown", "OnMouseClick" })
+                    typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(view, new object[] { click });
+                Assert.Same(shape, Field<ModeShape>(stability, "_selectedModeShape"));
+                Assert.Equal(System.Drawing.Color.Black, Field<MarkerOverlay>(plot, "_selectedMarkerOverlay").MarkerColor);
 
-                    var plot = Field<ModalStabilityPlot>(stability, "_plot");
-                    var frf = (Data2Num)plot.GetData(0);
-                    float[] x = Enumerable.Range(0, frf.Points).Select(i => Point(frf, i).x).ToArray();
-                    float[] y = Enumerable.Range(0, frf.Points).Select(i => Point(frf, i).y).ToArray();
-                    Assert.InRange(x[Array.IndexOf(y, y.Max())], F0 - DeltaFreq, F0 + DeltaFreq);
+                // Synch: every derived measurement in which the mode was found is picked.
+                list.SetItemChecked(list.Items.IndexOf(dm), false);
+                // The window is not shown (its Shown handler makes the licence check): its enabled
+                // button is pressed through its handler.
+                Assert.True(Ui.Ctl<Button>(msd, "buttonAddModeShape").Enabled);
+                Ui.Call(msd, "buttonAddModeShape_Click", null, EventArgs.Empty);
+                Assert.Equal(project.GetDerivedMeasurements().Where(d => d.CalcContainer.CalculatedModeShapes.Count > 0).Select(d => d.Name).OrderBy(n => n),
+                    list.CheckedItems.Cast<DerivedMeasurement>().Select(d => d.Name).OrderBy(n => n));
 
-                    // The stable poles (squares, the third symbol trace after the FRF) stand at F0
-                    // from some model order up; the mode found is marked there.
-                    var stable = (Data2Num)plot.GetData(3);
-                    Assert.True(stable.Points > 1);
-                    Assert.All(Enumerable.Range(0, stable.Points), i => Assert.InRange(Point(stable, i).x, F0 - 0.5, F0 + 0.5));
-                    CalculatedModeShape mode = Assert.Single(dm.CalcContainer.CalculatedModeShapes);
-                    Assert.InRange(mode.frequency, F0 - 0.5, F0 + 0.5);
+                // The camera tab: the project's recording with its measurement locations.
+                TabControl tabs = All(stability).OfType<TabControl>().Single();
+                tabs.SelectedIndex = 1;
+                Application.DoEvents();
+                var camera = (Stability_CameraDisplay)tabs.SelectedTab.Controls.Cast<Control>().Single();
+                var image = Field<ImageControl>(camera, "_imageControl");
+                Assert.True(image.IsRawImageValid);
+                Assert.Equal(new[] { "P1", "P2" }, image.GetROIs().Select(r => ((MeasurementLocationStruct)r.Tag).Name).OrderBy(n => n));
 
-                    // The overall plot shows the curve fit, its peak at the mode.
-                    var overall = Field<ModalOverallPlot>(stability, "_plotOverall");
-                    var recon = (Data2Num)overall.GetData(0);
-                    float[] rx = Enumerable.Range(0, recon.Points).Select(i => Point(recon, i).x).ToArray();
-                    float[] ry = Enumerable.Range(0, recon.Points).Select(i => Point(recon, i).y).ToArray();
-                    Assert.InRange(rx[Array.IndexOf(ry, ry.Max())], F0 - 2 * DeltaFreq, F0 + 2 * DeltaFreq);
-
-                    // Options: a lower highest model order is recalculated into the diagram.
-                    int topOrder = Enumerable.Range(0, stable.Points).Max(i => (int)Point(stable, i).y);
-                    var options = Field<StabilityOptionsDisplay>(stability, "_sod");
-                    Ui.When<StabilityOptionsDisplay>(f => true, f =>
-                    {
-                        Ui.Ctl<NumericUpDown>(f, "numericMaxOrder").Value = topOrder - 4;
-                        Ui.Click(f, "buttonOK");
-                    });
-                    Ui.Call(stability, "OnStabilityOptions", null, EventArgs.Empty);
-                    Assert.Equal(topOrder - 4, (int)_project.StabilityProperties.MaxOrder);
-                    stable = (Data2Num)plot.GetData(3);
-                    Assert.True(Enumerable.Range(0, stable.Points).Max(i => (int)Point(stable, i).y) <= topOrder - 4);
-
-                    // The mode-shape tree lists the project's mode at F0; picking it there marks
-                    // its pole in the diagram.
-                    var msd = Field<ModeShapeTree>(stability, "_msd");
-                    TreeList tree = All(msd).OfType<TreeList>().Single();
-                    var node = tree.Nodes.Cast<DevExpress.XtraTreeList.Nodes.TreeListNode>().Single();
-                    ModeShape shape = (ModeShape)node.Tag;
-                    Assert.InRange(shape.CenterFrequency, F0 - 0.5, F0 + 0.5);
-                    TreeView view = All(tree).OfType<TreeView>().Single();
-                    TreeNode row = view.Nodes[0];
-                    var click = new MouseEventArgs(MouseButtons.Left, 1, row.Bounds.X + 4, row.Bounds.Y + row.Bounds.Height / 2, 0);
-                    foreach (string handler in new[] { "OnMouseDown", "OnMouseClick" })
-                        typeof(Control).GetMethod(handler, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(view, new object[] { click });
-                    Assert.Same(shape, Field<ModeShape>(stability, "_selectedModeShape"));
-                    Assert.Equal(System.Drawing.Color.Black, Field<MarkerOverlay>(plot, "_selectedMarkerOverlay").MarkerColor);
-
-                    // Synch: every derived measurement in which the mode was found is picked.
-                    list.SetItemChecked(list.Items.IndexOf(dm), false);
-                    Ui.Click(msd, "buttonAddModeShape");
-                    Assert.Equal(_project.GetDerivedMeasurements().Where(d => d.CalcContainer.CalculatedModeShapes.Count > 0).Select(d => d.Name).OrderBy(n => n),
-                        list.CheckedItems.Cast<DerivedMeasurement>().Select(d => d.Name).OrderBy(n => n));
-
-                    // The camera tab: the project's recording with its measurement locations.
-                    TabControl tabs = All(stability).OfType<TabControl>().Single();
-                    tabs.SelectedIndex = 1;
-                    Application.DoEvents();
-                    var camera = (Stability_CameraDisplay)tabs.SelectedTab.Controls.Cast<Control>().Single();
-                    var image = Field<ImageControl>(camera, "_imageControl");
-                    Assert.True(image.IsRawImageValid);
-                    Assert.Equal(new[] { "P1", "P2" }, image.GetROIs().Select(r => ((MeasurementLocationStruct)r.Tag).Name).OrderBy(n => n));
-
-                    Assert.True(pane.ChangingContext());
-                    pane.Cleanup();
-                }
+                Assert.True(pane.ChangingContext());
+                pane.Cleanup();
             });
         }
 
@@ -151,55 +138,49 @@ namespace ModalAnalysis.Tests
         {
             Ui.Run(() =>
             {
-                using (var form = new Form { Width = 1200, Height = 800 })
-                {
-                    ModalDisplacement.MainWindowForm = form;
-                    HierarchyEntry(_project);
-                    var video = new Analysis_Video(form);
-                    form.Controls.Add(video);
-                    video.Dock = DockStyle.Fill;
-                    form.Show();
-                    video.UpdateDisplay(_project);
-                    Application.DoEvents();
+                MainModalForm main = Window("buttonAnalyze_Click", out ModalProjectStruct project);
+                var video = AnalysisTab<Analysis_Video>(main, "Recordings");
 
-                    ListView modes = Ui.Ctl<ListView>(video, "listViewFrequencies");
-                    Assert.Equal(2, modes.Items.Count);
-                    ModeShape mode = (ModeShape)modes.Items[1].Tag;
-                    Assert.InRange(mode.CenterFrequency, F0 - 0.5, F0 + 0.5);
+                ListView modes = Ui.Ctl<ListView>(video, "listViewFrequencies");
+                Assert.Equal(2, modes.Items.Count);
+                ModeShape mode = (ModeShape)modes.Items[1].Tag;
+                Assert.InRange(mode.CenterFrequency, F0 - 0.5, F0 + 0.5);
 
-                    // Picking the mode filters the first sample's recording at it and shows that.
-                    modes.Items[1].Selected = true;
-                    Application.DoEvents();
-                    string filtered = _project.GetFilteredRecording(mode);
-                    Assert.True(File.Exists(filtered));
-                    Assert.Equal(filtered, Field<string>(video, "_currentRecPath"));
-                    // Each location's motion in the filtered recording: the second moves twice
-                    // as far as the first, as the mode shape has it.
-                    double[] swing = _project.MeasurementLocations.Where(l => l.ItemType == ItemType.Optical)
-                        .Select(l => mode.FilteredOpticalTriaxes[l.Id].wfrmX).Select(x => (double)(x.Max() - x.Min())).ToArray();
-                    Assert.InRange(swing[1] / swing[0], 1.6, 2.4);
+                // Picking the mode filters the first sample's recording at it and shows that.
+                modes.Items[1].Selected = true;
+                Application.DoEvents();
+                string filtered = project.GetFilteredRecording(mode);
+                Assert.True(File.Exists(filtered));
+                Assert.Equal(filtered, Field<string>(video, "_currentRecPath"));
+                // Each location's motion in the filtered recording: the second moves twice
+                // as far as the first, as the mode shape has it.
+                double[] swing = project.MeasurementLocations.Where(l => l.ItemType == ItemType.Optical)
+                    .Select(l => mode.FilteredOpticalTriaxes[l.Id].wfrmX).Select(x => (double)(x.Max() - x.Min())).ToArray();
+                Assert.InRange(swing[1] / swing[0], 1.6, 2.4);
 
-                    // Play runs through the filtered recording's frames.
-                    uint start = Field<uint>(video, "_imgIdx");
-                    Ui.Call(video, "buttonPlay_Click", null, EventArgs.Empty);
-                    Assert.True(Ui.PumpUntil(() => Field<uint>(video, "_imgIdx") != start, 20));
-                    Ui.Call(video, "buttonPause_Click", null, EventArgs.Empty);
+                // Play runs through the filtered recording's frames.
+                uint start = Field<uint>(video, "_imgIdx");
+                Ui.Call(video, "buttonPlay_Click", null, EventArgs.Empty);
+                Assert.True(Ui.PumpUntil(() => Field<uint>(video, "_imgIdx") != start, 20));
+                Ui.Call(video, "buttonPause_Click", null, EventArgs.Empty);
 
-                    // Export: the video of the amplified recording goes to the videos folder.
-                    Ui.When<ExportSpecification>(f => true, f => Ui.Click(f, "buttonOK"));
-                    Ui.When<ExportComplete>(f => true, f => f.DialogResult = DialogResult.OK);
-                    Ui.Call(video, "buttonExport_Click", null, EventArgs.Empty);
-                    string exported = Directory.GetFiles(_settings.VideoDirectory, Path.GetFileNameWithoutExtension(filtered) + "_exp*.mp4").Single();
-                    var recProps = Field<ImageAccess.RecordingProperties>(video, "_recProps");
-                    var mp4 = new ImageAccess.MP4_Import();
-                    Assert.Equal(0, mp4.InitializeImport(exported, out int w, out int h, out long hns, out long duration, out bool seek));
-                    int frames = 0;
-                    for (int[] bgra = new int[w * h]; mp4.ReadFrame(out long ts, ref bgra) == 0; frames++) { }
-                    mp4.ReleaseVideoInput();
-                    // The video holds the export span's frames of the filtered recording.
-                    Assert.Equal(recProps.ExportEndFrame - recProps.ExportStartFrame, frames);
-                    video.Cleanup();
-                }
+                // Export: the video of the amplified recording goes to the videos folder.
+                Ui.When<ExportSpecification>(f => true, f => Ui.Click(f, "buttonOK"));
+                Ui.When<ExportComplete>(f => true, f => f.DialogResult = DialogResult.OK);
+                Ui.Call(video, "buttonExport_Click", null, EventArgs.Empty);
+                string exported = Directory.GetFiles(MainModalForm.GetAppSettingsModal().VideoDirectory, Path.GetFileNameWithoutExtension(filtered) + "_exp*.mp4").Single();
+                var recProps = Field<ImageAccess.RecordingProperties>(video, "_recProps");
+                var mp4 = new ImageAccess.MP4_Import();
+                Assert.Equal(0, mp4.InitializeImport(exported, out int w, out int h, out long hns, out long duration, out bool seek));
+                int frames = 0;
+                for (int[] bgra = new int[w * h]; mp4.ReadFrame(out long ts, ref bgra) == 0; frames++) { }
+                mp4.ReleaseVideoInput();
+                // The video holds the export span's frames of the filtered recording.
+                Assert.Equal(recProps.ExportEndFrame - recProps.ExportStartFrame, frames);
+                File.Delete(exported);
+                video.Cleanup();
+                // The export dialog, owned by the window, ends with it.
+                Field<ExportSpecification>(video, "_es").Dispose();
             });
         }
 
@@ -208,26 +189,11 @@ namespace ModalAnalysis.Tests
         {
             Ui.Run(() =>
             {
-                HierarchyEntry(_project);
-                // The main window behind the licence check, loaded with its panes.
-                MainModalForm main = new MainModalForm(null);
-                IntPtr handle = main.Handle;
-                Ui.Call(main, "MainModalForm_Load", main, EventArgs.Empty);
-                ModalProjectStruct project = _project;
+                MainModalForm main = Window("buttonAnalyze_Click", out ModalProjectStruct project);
                 for (int open = 0; open < 2; open++)
                 {
-                    // The project in its Analyze pane, as the action panel's button shows it once
-                    // the project is open.
-                    Ui.SetField(main, "_currentProject", project);
-                    Ui.Call(main, "UpdateContentPane", enPrimaryActionType.Analyze, true);
                     var analyze = Assert.IsType<Content_Analyze>(main.CurrentContentPane);
-                    TabControl tabs = All(analyze).OfType<TabControl>().Single();
-                    // The window is not shown (its Shown handler makes the licence check): its tabs
-                    // are made here as showing them would.
-                    IntPtr tabsHandle = tabs.Handle;
-                    tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => p.Text == "Coherence Map");
-                    Application.DoEvents();
-                    var map = Assert.IsType<Analysis_CoherenceMap>(analyze.AnalysisContainer.CurrentControl);
+                    var map = Assert.IsType<Analysis_CoherenceMap>(AnalysisTab<object>(main, "Coherence Map"));
 
                     // The spectral cubes of the samples' recordings are made once, beside them.
                     foreach (string recording in project.GetAssociatedRecordings())
@@ -258,15 +224,12 @@ namespace ModalAnalysis.Tests
                         File.Delete(saved);
                     }
 
-                    // Leaving the pane keeps the map's settings in the project, saved with it.
+                    // Leaving the pane keeps the map's settings in the project, saved with it when
+                    // the project is opened again.
                     Assert.True(analyze.ChangingContext());
-                    project = new ModalProjectStruct(_project.FileName, _settings, null, true);
-                    project.CalculateAllDerivedMeasData();
+                    if (open == 0)
+                        project = Open(main, project.FileName, "buttonAnalyze_Click");
                 }
-                main.Dispose();
-                // The window's feeds registered the Fastec library and nothing releases it; the
-                // stand-in's library thread would keep this process from ending.
-                FastecImaging.Fastec.FI_shutdown();
             });
         }
 
@@ -275,45 +238,38 @@ namespace ModalAnalysis.Tests
         {
             Ui.Run(() =>
             {
-                using (var form = new Form { Width = 1200, Height = 800 })
+                MainModalForm main = Window("buttonAnalyze_Click", out ModalProjectStruct project);
+                var video = AnalysisTab<Analysis_Video>(main, "Recordings");
+
+                // The frequency list's Add: a band whose top is not above its bottom, then one
+                // past Fmax (100 Hz) are refused, and the dialog stays; then 30-34 Hz is taken.
+                var bands = new[] { (30f, 25f), (90f, 120f), (30f, 34f) };
+                Func<int> steps = AnswerInTurn<AddModeShapeDlg>(bands.Length, (dlg, step) =>
                 {
-                    ModalDisplacement.MainWindowForm = form;
-                    HierarchyEntry(_project);
-                    var video = new Analysis_Video(form) { Dock = DockStyle.Fill };
-                    form.Controls.Add(video);
-                    form.Show();
-                    video.UpdateDisplay(_project);
+                    Ui.Ctl<FloatTextBox>(dlg, "textBoxMin").Value = bands[step].Item1;
+                    Ui.Ctl<FloatTextBox>(dlg, "textBoxMax").Value = bands[step].Item2;
+                });
+                Ui.Call(video, "OnAddFrequency", null, EventArgs.Empty);
+                Assert.Equal(bands.Length, steps());
+                Assert.Equal(new[] { "The maximum frequency must be above the minimum frequency.", "The band must lie between 0 and 100.00 Hz." }, Ui.Messages);
+                ModeShape byHand = project.ModeShapes.Single(m => m.Source == ModeShapeSource.UserDefined);
+                Assert.Equal(32.0, byHand.CenterFrequency, 3);
+                Assert.Equal("32.00 Hz (User Defined)", Ui.Ctl<ListView>(video, "listViewFrequencies").Items.Cast<ListViewItem>().Last().Text.Trim());
 
-                    // The frequency list's Add: a band whose top is not above its bottom, then one
-                    // past Fmax (100 Hz) are refused, and the dialog stays; then 30-34 Hz is taken.
-                    var bands = new[] { (30f, 25f), (90f, 120f), (30f, 34f) };
-                    Func<int> steps = AnswerInTurn<AddModeShapeDlg>(bands.Length, (dlg, step) =>
-                    {
-                        Ui.Ctl<FloatTextBox>(dlg, "textBoxMin").Value = bands[step].Item1;
-                        Ui.Ctl<FloatTextBox>(dlg, "textBoxMax").Value = bands[step].Item2;
-                    });
-                    Ui.Call(video, "OnAddFrequency", null, EventArgs.Empty);
-                    Assert.Equal(bands.Length, steps());
-                    Assert.Equal(new[] { "The maximum frequency must be above the minimum frequency.", "The band must lie between 0 and 100.00 Hz." }, Ui.Messages);
-                    ModeShape byHand = _project.ModeShapes.Single(m => m.Source == ModeShapeSource.UserDefined);
-                    Assert.Equal(32.0, byHand.CenterFrequency, 3);
-                    Assert.Equal("32.00 Hz (User Defined)", Ui.Ctl<ListView>(video, "listViewFrequencies").Items.Cast<ListViewItem>().Last().Text.Trim());
-
-                    // HDR optimization: the recording filtered at the mode over the length whose
-                    // spectrum has the mode on one of its lines.
-                    ModeShape mode = _project.ModeShapes.Single(m => Math.Abs(m.CenterFrequency - F0) < 0.5);
-                    int optimized = 0;
-                    Ui.When<Analysis_Controls.HDR_Optimization>(f => true, f =>
-                    {
-                        optimized = f.GetOptimizedLength();
-                        f.DialogResult = DialogResult.OK;
-                    });
-                    Assert.True(video.FilterAndLoadRecording(_project.GetAssociatedRecordings()[0], mode, true));
-                    Assert.True(optimized > 0);
-                    Assert.Equal(0, optimized * (int)F0 % (int)Fps);
-                    Assert.True(File.Exists(_project.GetFilteredRecording(mode)));
-                    video.Cleanup();
-                }
+                // HDR optimization: the recording filtered at the mode over the length whose
+                // spectrum has the mode on one of its lines.
+                ModeShape mode = project.ModeShapes.Single(m => Math.Abs(m.CenterFrequency - F0) < 0.5);
+                int optimized = 0;
+                Ui.When<Analysis_Controls.HDR_Optimization>(f => true, f =>
+                {
+                    optimized = f.GetOptimizedLength();
+                    f.DialogResult = DialogResult.OK;
+                });
+                Assert.True(video.FilterAndLoadRecording(project.GetAssociatedRecordings()[0], mode, true));
+                Assert.True(optimized > 0);
+                Assert.Equal(0, optimized * (int)F0 % (int)Fps);
+                Assert.True(File.Exists(project.GetFilteredRecording(mode)));
+                video.Cleanup();
             });
         }
 

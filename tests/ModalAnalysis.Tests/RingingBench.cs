@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using ModalAnalysis.ContentPanes;
 using QUAVIREX.Common;
 using QUAVIREX.Modal.Structs;
 using QUAVIREX.Shared.Controls;
@@ -151,16 +152,34 @@ namespace ModalAnalysis.Tests
         }
 
         /// <summary>
-        /// Shows a pane in a window of its own, as the main window's content panel does.
+        /// Opens a project file in the main window as a user opens it, then presses the action
+        /// panel's button of a pane; returns the project the window opened.
         /// </summary>
-        public static Form Show(Control pane)
+        public static ModalProjectStruct Open(MainModalForm main, string file, string button)
         {
-            var form = new Form { Width = 1000, Height = 700 };
-            pane.Dock = DockStyle.Fill;
-            form.Controls.Add(pane);
-            form.Show();
+            Ui.Call(main, "OpenProjectByName", file);
+            Ui.Call(main, button, main, EventArgs.Empty);
+            // The window is not shown (its Shown handler makes the licence check): the controls of
+            // the pane it hosts are made here as showing them would.
+            Control pane = (Control)main.CurrentContentPane;
+            foreach (Control control in new[] { pane }.Concat(All(pane)))
+            {
+                IntPtr made = control.Handle;
+            }
+            return Ui.Field<ModalProjectStruct>(main, "_currentProject");
+        }
+
+        /// <summary>
+        /// The pane of the main window's Analyze pane whose tab is brought forward, as a user
+        /// clicks it.
+        /// </summary>
+        public static T AnalysisTab<T>(MainModalForm main, string caption) where T : class
+        {
+            var analyze = (Content_Analyze)main.CurrentContentPane;
+            TabControl tabs = All(analyze).OfType<TabControl>().Single();
+            tabs.SelectedTab = tabs.TabPages.Cast<TabPage>().Single(p => p.Text == caption);
             Application.DoEvents();
-            return form;
+            return (T)analyze.AnalysisContainer.CurrentControl;
         }
 
         /// <summary>
@@ -253,10 +272,37 @@ namespace ModalAnalysis.Tests
             _project = RingingBench.AcquiredProject(_dir, _settings);
         }
 
+        private MainModalForm _main;
+
         protected static double DeltaFreq => RingingBench.Fps / RingingBench.Frames;
+
+        /// <summary>
+        /// The main window behind the licence check, made and loaded with its panes (not shown:
+        /// its Shown handler makes the check), with the project, saved and in the hierarchy,
+        /// opened in it and the action panel's button of a pane pressed. The window ends with
+        /// the test.
+        /// </summary>
+        protected MainModalForm Window(string button, out ModalProjectStruct project)
+        {
+            _project.Save(null);
+            _main = MainModalFormTests.NewWindow(null);
+            IntPtr handle = _main.Handle;
+            Ui.Call(_main, "MainModalForm_Load", _main, EventArgs.Empty);
+            RingingBench.HierarchyEntry(_project);
+            project = RingingBench.Open(_main, _project.FileName, button);
+            return _main;
+        }
 
         public void Dispose()
         {
+            if (_main != null)
+                Ui.Invoke(() =>
+                {
+                    _main.Dispose();
+                    // The window's feeds registered the Fastec library and nothing releases it;
+                    // the stand-in's library thread would keep this process from ending.
+                    FastecImaging.Fastec.FI_shutdown();
+                });
             try { Directory.Delete(_dir, true); } catch (IOException) { }
         }
     }
