@@ -136,7 +136,8 @@ namespace ModalAnalysis.Tests
                 Assert.True(record.DaqStream.Sync.Max() > 1);
                 MeasurementStruct hammer = project.MeasurementLocations.Single(l => l.Name == "Hammer").Measurements.Single();
                 Assert.InRange(project.GetWaveform(hammer, 0, false, true).data.Max(), 400, 500);
-                Assert.NotNull(project.MeasurementLocations.Single(l => l.Name == "T").OpticalTriaxes.Single().X);
+                // The location's motion over the sample's frames: the target ringing from the strike.
+                AssertRingsFromTheStrike(project, "T");
 
                 // The project's FRF of the location's sideways motion over the hammer peaks where
                 // the target rings, and so does the live FRF plot, on the first derived measurement

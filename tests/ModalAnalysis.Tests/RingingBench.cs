@@ -9,6 +9,7 @@ using QUAVIREX.Common;
 using QUAVIREX.Modal.Structs;
 using QUAVIREX.Shared.Controls;
 using Viewer.Tests;
+using Xunit;
 
 namespace ModalAnalysis.Tests
 {
@@ -178,6 +179,40 @@ namespace ModalAnalysis.Tests
 
         public static double PeakAt((double[] y, double[] x) trace)
             => trace.x[Array.IndexOf(trace.y, trace.y.Max())];
+
+        /// <summary>
+        /// Checks a location's sideways motion in a project's only sample, collected on the
+        /// simulated bench (a Grasshopper3 23S6M camera, 2 m from the target through a 50 mm
+        /// lens), against the target's: one value a frame (a rising edge of the DAQ record's
+        /// sync), still up to the frame in which the force starts (the hammer's strike, or the
+        /// shaker's drive, which sets the target ringing as a strike does), then the ring of 4 px
+        /// at the strike at 24 Hz, decaying with a time constant of 0.1 s.
+        /// </summary>
+        public static void AssertRingsFromTheStrike(ModalProjectStruct project, string location)
+        {
+            ModalRecord record = project.ModalTemplate.ModalDataContainer.Single();
+            MeasurementLocationStruct loc = project.MeasurementLocations.Single(l => l.Name == location);
+            // 021 gives mils: 0.93 x the distance x the pixel (5.918 um, 017's for the 23S6M) /
+            // the lens a pixel, 8.67 at 2 m; the modal data turns the sign.
+            double milsPerPixel = 0.93 * loc.Distance * 39370.08 * 5.91833e-3 / project.ModalTemplate.FocalLength;
+            double[] px = loc.OpticalTriaxes.Single().X.Select(x => -x / milsPerPixel).ToArray();
+            double[] sync = record.DaqStream.Sync;
+            Assert.Equal(Enumerable.Range(1, sync.Length - 1).Count(i => sync[i - 1] < sync.Max() / 2 && sync[i] >= sync.Max() / 2), px.Length);
+            MeasurementStruct input = project.MeasurementLocations.Single(l => l.ItemType == ItemType.Input).Measurements.Single();
+            int strike = Array.FindIndex(project.GetWaveform(input, 0, false, false).data, f => f != 0);
+            Assert.All(px.Take(strike + 1), x => Assert.InRange(x - px[0], -0.1, 0.1));
+            // The ring's first crest is 3.6 px (10 ms after the strike), its trough -2.9 px (31
+            // ms): 6.5 px apart, which frames 1/180 or 1/244 s apart catch to within 9 %. A
+            // period (1/24 s) later the swing is e^(-1/2.4) = 0.66 of that.
+            double period = project.ActualFramerate / 24.0;
+            double first = Swing(px.Skip(strike + 1), period), next = Swing(px.Skip(strike + 1 + (int)Math.Round(period)), period);
+            Assert.InRange(first, 5.8, 6.8);
+            Assert.InRange(next / first, 0.55, 0.77);
+        }
+
+        /// <summary>The peak-to-peak of a motion over one period of its ring.</summary>
+        private static double Swing(IEnumerable<double> px, double period)
+            => px.Take((int)Math.Ceiling(period)).Max() - px.Take((int)Math.Ceiling(period)).Min();
 
         /// <summary>
         /// Answers a dialog that stays open while what it is given is refused: once the message of

@@ -109,8 +109,9 @@ namespace ModalAnalysis.Tests
                 Assert.True(last < force.Length - 1);
                 Assert.True(record.DaqStream.Sync.Max() > 1);
 
-                // Measured and plotted: the location's motion, and the FRF and coherence plots.
-                Assert.NotNull(project.MeasurementLocations.Single(l => l.Name == "T").OpticalTriaxes.Single().X);
+                // The location's motion: the target, set ringing as the drive starts.
+                AssertRingsFromTheStrike(project, "T");
+                // Plotted: the FRF and coherence plots.
                 foreach (string plots in new[] { "_plotFrf", "_plotCoh" })
                     Assert.NotEmpty(Field<System.Collections.IList>(Field<QUAVIREX.Shared.Controls.CustomPlot>(Ui.Field<Analysis_Base>(pane, plots).GetPlotList().Single(), "_plot"), "dataSetList"));
                 main.Dispose();

@@ -2399,6 +2399,12 @@ namespace ModalAnalysis.ContentPanes
 						{
 							uiNewTriggerFrameNumber = uiTachCountFromData + (uint)nFrameDelta;
 						}
+						else if (_daqHW.DaqHwType == DaqHW.QUAVIREX_2108)
+						{
+							// The DT9837A reports no trigger index: counted back from the newest frame
+							// (0), past the frames after the record, the record's first sync pulse.
+							uiNewTriggerFrameNumber = uiTachCountFromData + (uint)nFrameDelta - 1;
+						}
 						else
 						{
 							uiNewTriggerFrameNumber = _feedMgr.FeedPG.FindTriggerPosition(trigIdx) + trigFrameInPre;
