@@ -133,7 +133,7 @@ namespace ModalAnalysis.Tests
                 ModalRecord record = project.ModalTemplate.ModalDataContainer.Single();
                 Assert.True(File.Exists(Path.Combine(project.RecordingDirectory, record.RecordingFileName)));
                 Assert.InRange(record.DaqStream.Data[project.DataAcquisition.StimulusChannelNumber].Max(), 400, 500);
-                Assert.True(record.DaqStream.Sync.Max() > 1);
+                Assert.Equal(3.3, record.DaqStream.Sync.Max(), 2);     // the frame clock's TTL, read back
                 MeasurementStruct hammer = project.MeasurementLocations.Single(l => l.Name == "Hammer").Measurements.Single();
                 Assert.InRange(project.GetWaveform(hammer, 0, false, true).data.Max(), 400, 500);
                 // The location's motion over the sample's frames: the target ringing from the strike.
@@ -149,9 +149,19 @@ namespace ModalAnalysis.Tests
                 Ui.Ctl<ComboBox>(pane, "comboPlotType").SelectedIndex = 1;
                 ModalPlot_Base frf = Ui.Field<Analysis_FRF>(pane, "_plotFrf").GetPlotList().Single();
                 Assert.InRange(PeakAt(Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(frf, "_plot"), dm.Name + "_inst")), Ring - deltaFreq, Ring + deltaFreq);
-                // The waveform and coherence plots show it too.
-                foreach (string plots in new[] { "_plotWfrm", "_plotCoh" })
-                    Assert.NotEmpty(Field<System.Collections.IList>(Field<QUAVIREX.Shared.Controls.CustomPlot>(Ui.Field<Analysis_Base>(pane, plots).GetPlotList().Single(), "_plot"), "dataSetList"));
+                // The coherence plot: one sample, whose cross spectrum's squared magnitude is the
+                // product of its autospectra: 1 at the ring as at every line.
+                var coherence = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(Ui.Field<Analysis_Base>(pane, "_plotCoh").GetPlotList().Single(), "_plot"), dm.Name);
+                Assert.InRange(coherence.y[(int)Math.Round(Ring / (coherence.x[1] - coherence.x[0]))], 0.99, 1.001);
+                // The waveform plot: the sample's force at the camera's rate, each frame the mean
+                // of its DAQ samples: the strike's 1.41 N s (444 N x 2/pi x 5 ms) in the frame it
+                // starts in and the next, 254.6 N summed over frames of 1/180 s.
+                var force = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(Ui.Field<Analysis_Base>(pane, "_plotWfrm").GetPlotList().Single(), "_plot"), "Hammer_inst");
+                Assert.Equal(project.GetWaveform(hammer, 0, false, false).data.Select(v => (double)v), force.y);
+                Assert.Equal(1 / 180.0, force.x[1] - force.x[0], 6);
+                int strike = record.DaqStream.TriggerFrame;
+                Assert.Equal(new[] { strike, strike + 1 }, Enumerable.Range(0, force.y.Length).Where(i => force.y[i] != 0));
+                Assert.InRange(force.y.Sum(), 250, 259);
                 main.Dispose();
             }, seconds: 180);
         }

@@ -20,6 +20,7 @@ namespace ModalAnalysis.Tests
     /// </summary>
     public class ShakerAcquireTests : IDisposable
     {
+        private const double Ring = 24.0;
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "shaker_" + Guid.NewGuid().ToString("N"));
 
         public ShakerAcquireTests()
@@ -107,13 +108,23 @@ namespace ModalAnalysis.Tests
                 double rate = project.DataAcquisition.AnalysisSampleRate;
                 Assert.InRange((last - first) / rate, 0.95 * 16000 / 51200.0, 16000 / 51200.0);
                 Assert.True(last < force.Length - 1);
-                Assert.True(record.DaqStream.Sync.Max() > 1);
+                Assert.Equal(5.0, record.DaqStream.Sync.Max(), 2);     // the frame clock's pulses on ai2
 
                 // The location's motion: the target, set ringing as the drive starts.
                 AssertRingsFromTheStrike(project, "T");
-                // Plotted: the FRF and coherence plots.
-                foreach (string plots in new[] { "_plotFrf", "_plotCoh" })
-                    Assert.NotEmpty(Field<System.Collections.IList>(Field<QUAVIREX.Shared.Controls.CustomPlot>(Ui.Field<Analysis_Base>(pane, plots).GetPlotList().Single(), "_plot"), "dataSetList"));
+                // Its FRF over the force, in the project and in the live plot, peaks at the ring,
+                // and the coherence of the one sample is 1 there as at every line. The chirp's
+                // 16000 samples at 51200 a second sweep from 32 Hz up: the force below that
+                // falls away, which draws the peak of motion over force up to two lines below.
+                DerivedMeasurement dm = project.GetDerivedMeasurements().First();
+                Assert.Equal("TX/Force", dm.Name);
+                var (magnitude, deltaFreq, form, units) = project.GetFRFMagnitude(dm, false, false);
+                double frfPeak = deltaFreq * Array.IndexOf(magnitude, magnitude.Skip(2).Max());
+                Assert.InRange(frfPeak, Ring - 2 * deltaFreq, Ring + deltaFreq);
+                var frf = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(Ui.Field<Analysis_Base>(pane, "_plotFrf").GetPlotList().Single(), "_plot"), dm.Name + "_inst");
+                Assert.InRange(PeakAt(frf), frfPeak - deltaFreq / 2, frfPeak + deltaFreq / 2);
+                var coherence = Trace(Field<QUAVIREX.Shared.Controls.CustomPlot>(Ui.Field<Analysis_Base>(pane, "_plotCoh").GetPlotList().Single(), "_plot"), dm.Name);
+                Assert.InRange(coherence.y[(int)Math.Round(Ring / deltaFreq)], 0.99, 1.001);
                 main.Dispose();
             }, seconds: 180);
         }
