@@ -92,7 +92,8 @@ namespace ModalAnalysis.Tests
         /// <summary>
         /// Acquires one sample as the Acquire pane stores it: the force (N, per frame) held over
         /// each frame's ADC samples (in N, as the DAQ classes give it) from the first sync pulse on, the
-        /// sync pulse at every frame, and the location's motion (mm per frame) as its optical triax.
+        /// sync pulse at every frame, and the location's motion (mm per frame) as its optical triax,
+        /// in mils as 021 gives it.
         /// </summary>
         private static void AddSample(ModalProjectStruct project, MeasurementLocationStruct loc, double[] forceN, double[] responseMm, string recording)
         {
@@ -110,7 +111,7 @@ namespace ModalAnalysis.Tests
             var record = new ModalRecord(DateTime.Today, stream, recording);
             project.ModalTemplate.ModalDataContainer.Add(record);
             project.DaqSampleAlignment(record);
-            loc.OpticalTriaxes.Add(new OpticalTriax { X = responseMm, Y = responseMm.Select(v => -0.5 * v).ToArray() });
+            loc.OpticalTriaxes.Add(new OpticalTriax { X = responseMm.Select(v => v / 0.0254).ToArray(), Y = responseMm.Select(v => -0.5 * v / 0.0254).ToArray() });
         }
 
         /// <summary>

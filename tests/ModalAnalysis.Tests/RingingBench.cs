@@ -125,8 +125,9 @@ namespace ModalAnalysis.Tests
                 var motion = new List<double[]>();
                 foreach (MeasurementLocationStruct loc in locations)
                 {
+                    // The motion in mm, stored as 021 gives it: in mils.
                     double[] x = Respond(force, loc.Index);
-                    loc.OpticalTriaxes.Add(new OpticalTriax { X = x, Y = x.Select(v => 0.3 * v).ToArray() });
+                    loc.OpticalTriaxes.Add(new OpticalTriax { X = x.Select(v => v / 0.0254).ToArray(), Y = x.Select(v => 0.3 * v / 0.0254).ToArray() });
                     motion.Add(x);
                 }
                 // The camera's recording of the sample: each location a bright spot moving with it.
@@ -211,10 +212,14 @@ namespace ModalAnalysis.Tests
         {
             ModalRecord record = project.ModalTemplate.ModalDataContainer.Single();
             MeasurementLocationStruct loc = project.MeasurementLocations.Single(l => l.Name == location);
-            // 021 gives mils: 0.93 x the distance x the pixel (5.918 um, 017's for the 23S6M) /
-            // the lens a pixel, 8.67 at 2 m; the modal data turns the sign.
-            double milsPerPixel = 0.93 * loc.Distance * 39370.08 * 5.91833e-3 / project.ModalTemplate.FocalLength;
-            double[] px = loc.OpticalTriaxes.Single().X.Select(x => -x / milsPerPixel).ToArray();
+            // The project's waveform in the metric view, in mm: 0.93 x the distance x the pixel
+            // (5.918 um, 017's for the 23S6M) / the lens a pixel, 0.220 mm at 2 m (021 gives
+            // 8.67 mils); the modal data turns the sign.
+            Assert.Equal(enUnitSystem.Metric, project.UnitSystem);
+            double mmPerPixel = 0.93 * loc.Distance * 1000 * 5.91833e-3 / project.ModalTemplate.FocalLength;
+            var (mm, _, units) = project.GetWaveform(project.GetMeasurements().Single(m => m.Name == location + "X"), 0, false, false);
+            Assert.Equal("mm", units);
+            double[] px = mm.Select(x => -x / mmPerPixel).ToArray();
             double[] sync = record.DaqStream.Sync;
             Assert.Equal(Enumerable.Range(1, sync.Length - 1).Count(i => sync[i - 1] < sync.Max() / 2 && sync[i] >= sync.Max() / 2), px.Length);
             MeasurementStruct input = project.MeasurementLocations.Single(l => l.ItemType == ItemType.Input).Measurements.Single();

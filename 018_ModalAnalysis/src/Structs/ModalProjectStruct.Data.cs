@@ -8,7 +8,7 @@ namespace QUAVIREX.Modal.Structs
 {
     /// <summary>
     /// The project's data as the plots and the stability analysis read it. Each sample holds a
-    /// recording (its locations' optical motion, one value per camera frame, in mm) and a DAQ
+    /// recording (its locations' optical motion, one value per camera frame, in mils) and a DAQ
     /// record (volts at AnalysisSampleRate, with the camera's sync pulse per frame). The DAQ data
     /// is brought to engineering units through the channels' sensitivities (N or lbf, g) and to
     /// the camera's rate by averaging each frame's ADC samples from the first sync pulse on, so
@@ -18,7 +18,7 @@ namespace QUAVIREX.Modal.Structs
     /// </summary>
     public partial class ModalProjectStruct
     {
-        private const double MM_PER_INCH = 25.4;
+        private const double MM_PER_MIL = 0.0254;
 
         #region Sample records
 
@@ -125,11 +125,11 @@ namespace QUAVIREX.Modal.Structs
             {
                 if (sample >= loc.OpticalTriaxes.Count || loc.OpticalTriaxes[sample] == null)
                     return (null, 0);
-                double[] mm = loc.OpticalTriaxes[sample].GetAxis(meas.Orientation);
-                if (mm == null)
+                double[] mils = loc.OpticalTriaxes[sample].GetAxis(meas.Orientation);
+                if (mils == null)
                     return (null, 0);
-                double scale = UnitSystem == enUnitSystem.US ? 1.0 / MM_PER_INCH : 1.0;
-                return (Skip(mm.Select(v => v * scale).ToArray(), shift), 1.0 / ActualFramerate);
+                double scale = UnitSystem == enUnitSystem.US ? 1.0 / 1000.0 : MM_PER_MIL;
+                return (Skip(mils.Select(v => v * scale).ToArray(), shift), 1.0 / ActualFramerate);
             }
 
             double[] daq = DaqRecord(sample, DaqChannelOf(loc));
