@@ -601,8 +601,12 @@ namespace ModalAnalysis
                 }
             }
 
-            // Verify Licensing
+            // Verify Licensing; a refused licence has closed the window
             ManageLicense(true);
+            if (IsDisposed)
+            {
+                return;
+            }
 
             // The stereo licence flag must reach the feed manager before a command-line project
             // opens cameras.

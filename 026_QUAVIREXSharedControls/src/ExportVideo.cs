@@ -1475,7 +1475,7 @@ namespace QUAVIREX.Shared.Controls
 
                 foreach (ReadContainer item in newItems)
                 {
-                    _readQueue.Enqueue(item);
+                    lock (_readQueue) _readQueue.Enqueue(item);
                 }
 
                 // Wait if queue too large
@@ -1512,7 +1512,8 @@ namespace QUAVIREX.Shared.Controls
                 }
 
                 // Dequeue next item
-                ReadContainer item = _readQueue.Dequeue();
+                ReadContainer item;
+                lock (_readQueue) item = _readQueue.Dequeue();
 
                 if (item != null)
                 {
@@ -1576,7 +1577,7 @@ namespace QUAVIREX.Shared.Controls
                         amplifiedFrame = new AmplifiedContainer(item.Index, item.Date, item.ReadBytes_8, amplFrame);
                     }
 
-                    _amplifiedQueue.Enqueue(amplifiedFrame);
+                    lock (_amplifiedQueue) _amplifiedQueue.Enqueue(amplifiedFrame);
                 }
 
                 // Wait if Export queue too large
@@ -1608,7 +1609,8 @@ namespace QUAVIREX.Shared.Controls
                 }
 
                 // Dequeue next item
-                AmplifiedContainer item = _amplifiedQueue.Dequeue();
+                AmplifiedContainer item;
+                lock (_amplifiedQueue) item = _amplifiedQueue.Dequeue();
 
                 if (item != null)
                 {
@@ -1622,7 +1624,7 @@ namespace QUAVIREX.Shared.Controls
 
                     RenderExportFrameBytes(ref outputFrom, idx, amplBmp, origBmp);
 
-                    _reformattedQueue.Enqueue(outputFrom);
+                    lock (_reformattedQueue) _reformattedQueue.Enqueue(outputFrom);
                 }
 
                 // Wait if Export queue too large
@@ -1972,7 +1974,8 @@ namespace QUAVIREX.Shared.Controls
                 }
 
                 // Dequeue next item
-                byte[] item = _reformattedQueue.Dequeue();
+                byte[] item;
+                lock (_reformattedQueue) item = _reformattedQueue.Dequeue();
 
                 if (item != null)
                 {

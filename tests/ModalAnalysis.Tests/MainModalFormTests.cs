@@ -80,13 +80,18 @@ namespace ModalAnalysis.Tests
         [Fact]
         public void Start_EulaDeclined_Closes_EulaAccepted_ThenTheRefusedLicenceCloses()
         {
+            // A project given on the command line opens only after a passed check.
+            ModalTemplate template = new ModalTemplate();
+            template.SetDefaults(InputMode.Impact, QUAVIREX.Common.enUnitSystem.Metric, 50);
+            string column = Path.Combine(_dir, "Column.mdl");
+            new ModalProjectStruct(column, template, new AppSettingsModal(), null).Save(null);
             foreach (bool accept in new[] { false, true })
             {
                 MainModalForm form = null;
                 DateTime made = default(DateTime);
                 Ui.Run(() =>
                 {
-                    form = NewWindow(null);
+                    form = NewWindow(accept ? new[] { column } : null);
                     made = Ui.Field<DateTime>(Ui.Field<object>(form, "_licenseManager"), "_lastLicenseValidationTime");
                     Thread.Sleep(20);
                     form.Show();
@@ -102,6 +107,8 @@ namespace ModalAnalysis.Tests
                 // Only an accepted agreement goes on to the licence check.
                 DateTime validated = Ui.Field<DateTime>(Ui.Field<object>(form, "_licenseManager"), "_lastLicenseValidationTime");
                 Assert.Equal(accept, validated > made);
+                Assert.True(form.IsDisposed);
+                Assert.Null(Ui.Field<ModalProjectStruct>(form, "_currentProject"));
             }
         }
 

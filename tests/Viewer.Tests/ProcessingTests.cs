@@ -327,21 +327,20 @@ namespace Viewer.Tests
         {
             string path = Write(withReference: true);
             var ifaIn = Open(path, out var rp);
-            PhaseMapDlg dlg = null;
             Ui.Run(() =>
             {
-                dlg = new PhaseMapDlg(rp, ifaIn);
+                var dlg = new PhaseMapDlg(rp, ifaIn);
                 dlg.Shown += (s, e) =>
                 {
                     Ui.Field<Button>(dlg, "buttonCalc").PerformClick();
                     dlg.Close();
                 };
                 dlg.ShowDialog();
+                var amp = Ui.Field<float[][]>(dlg, "_specAmpArray");
+                Assert.Equal(W * H, amp.Length);
+                Assert.Equal(10, Array.IndexOf(amp[0], amp[0].Skip(1).Max()));
+                Assert.NotNull(Ui.Field<PictureBox>(dlg, "pictureBoxResult").Image);
             }, f => null);
-            var amp = Ui.Field<float[][]>(dlg, "_specAmpArray");
-            Assert.Equal(W * H, amp.Length);
-            Assert.Equal(10, Array.IndexOf(amp[0], amp[0].Skip(1).Max()));
-            Assert.NotNull(Ui.Field<PictureBox>(dlg, "pictureBoxResult").Image);
         }
 
         [Theory]

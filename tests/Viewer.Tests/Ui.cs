@@ -50,12 +50,17 @@ namespace Viewer.Tests
         /// <summary>
         /// Runs body on the UI thread and, until it returns, answers each modal form that shows:
         /// message boxes with OK (their texts go to Messages, which it returns), others as answer
-        /// says (null leaves the form alone). Fails after the given seconds.
+        /// says (null leaves the form alone). Fails after the given seconds. The modal forms seen
+        /// that have closed are disposed on the UI thread when body returns: Mono disposes neither
+        /// a message box nor a dialog after ShowDialog, and keeps the window that was active as
+        /// its owner, so its finalizer would lay out that window off the UI thread, after the
+        /// window's font may be gone (an ArgumentException from Font.Height that ends the run).
         /// </summary>
         public static List<string> Run(Action body, Func<Form, DialogResult?> answer = null, int seconds = 60)
         {
             var texts = Messages = new List<string>();
             var handled = new HashSet<Form>();
+            var closed = new HashSet<Form>();
             Exception error = null;
             var done = new ManualResetEventSlim();
             _ui.BeginInvoke(new Action(() =>
@@ -87,7 +92,7 @@ namespace Viewer.Tests
                         }
                         // A form shown again (Flicker reuses its dialog) is handled again.
                         handled.Add(f);
-                        f.VisibleChanged += (s, e) => { if (!((Form)s).Visible) handled.Remove((Form)s); };
+                        f.VisibleChanged += (s, e) => { if (!((Form)s).Visible && handled.Remove((Form)s)) closed.Add((Form)s); };
                         var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string;
                         DialogResult? result = text != null ? DialogResult.OK : answer?.Invoke(f);
                         if (text != null)
@@ -101,6 +106,11 @@ namespace Viewer.Tests
                     }
                 }));
             }
+            _ui.Invoke(new Action(() =>
+            {
+                foreach (Form f in handled.ToList().Concat(closed).Where(f => !f.Visible && !f.IsDisposed))
+                    f.Dispose();
+            }));
             if (error != null)
             {
                 throw new Exception("UI thread failed; message boxes: " + string.Join(" | ", texts), error);
