@@ -136,15 +136,15 @@ namespace Viewer.Tests
 
         /// <summary>
         /// Once a visible form of type T is open and cond holds for it, act runs on it (from a
-        /// timer, so inside a modal loop).
+        /// timer, so inside a modal loop); other forms left open do not hide it.
         /// </summary>
         public static void When<T>(Func<T, bool> cond, Action<T> act) where T : Form
         {
             var timer = new System.Windows.Forms.Timer { Interval = 50 };
             timer.Tick += (s, e) =>
             {
-                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible);
-                if (form != null && cond(form))
+                T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && cond(f));
+                if (form != null)
                 {
                     timer.Stop();
                     act(form);
