@@ -112,13 +112,13 @@ namespace StereoCalibrator.Tests
                     Form form = Open(0, f => Text(f, "labelStatus") != "");
                     if (start == 1)
                     {
-                        // OK with a missing folder (from a timer: the refusal's message box waits inside
-                        // the click), then Cancel once the message has been answered.
+                        // OK with a missing folder (from a timer, inside the dialog's loop), then Cancel
+                        // once the closing that the refusal's message box kept open has ended.
                         Ui.When<UserPreferences>(dlg => true, dlg =>
                         {
                             shown = Ui.Ctl<TextBox>(dlg, "textBoxRootFolder").Text;
                             Ui.Ctl<TextBox>(dlg, "textBoxRootFolder").Text = Path.Combine(_home, "missing");
-                            Ui.When<UserPreferences>(d => Ui.Messages.Count > 0 && Application.OpenForms.Count == 2, d => d.DialogResult = DialogResult.Cancel);
+                            dlg.FormClosing += (s, e) => { if (e.Cancel) dlg.BeginInvoke(new Action(() => dlg.DialogResult = DialogResult.Cancel)); };
                             Ui.Click(dlg, "buttonOK");
                         });
                     }
