@@ -60,7 +60,7 @@ namespace Viewer.Tests
         {
             var texts = Messages = new List<string>();
             var handled = new HashSet<Form>();
-            var closed = new HashSet<Form>();
+            var seen = new HashSet<Form>();
             Exception error = null;
             var done = new ManualResetEventSlim();
             _ui.BeginInvoke(new Action(() =>
@@ -92,7 +92,8 @@ namespace Viewer.Tests
                         }
                         // A form shown again (Flicker reuses its dialog) is handled again.
                         handled.Add(f);
-                        f.VisibleChanged += (s, e) => { if (!((Form)s).Visible && handled.Remove((Form)s)) closed.Add((Form)s); };
+                        seen.Add(f);
+                        f.VisibleChanged += (s, e) => { if (!((Form)s).Visible) handled.Remove((Form)s); };
                         var text = f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string;
                         DialogResult? result = text != null ? DialogResult.OK : answer?.Invoke(f);
                         if (text != null)
@@ -108,7 +109,7 @@ namespace Viewer.Tests
             }
             _ui.Invoke(new Action(() =>
             {
-                foreach (Form f in handled.ToList().Concat(closed).Where(f => !f.Visible && !f.IsDisposed))
+                foreach (Form f in seen.Where(f => !f.Visible && !f.IsDisposed))
                     f.Dispose();
             }));
             if (error != null)
