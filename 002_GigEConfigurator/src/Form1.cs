@@ -106,6 +106,9 @@ namespace GigEConfigurator
 
         List<CCPStatusHelper> m_CCPList;
 
+        // Panel update requested while the panel worker was still running; started when it completes.
+        PanelUpdateHelper? m_pendingPanelUpdate;
+
         private bool bLabelVisible = false;
         
         public Form1()
@@ -747,8 +750,7 @@ namespace GigEConfigurator
         }
 
         /// <summary>
-        /// Runs on the UI thread. If cancellation is pending, every remaining step is dropped and
-        /// the waiting AfterSelect handler is released.
+        /// Runs on the UI thread. If cancellation is pending, every remaining step is dropped.
         /// </summary>
         private void m_PanelWorker_ProgressChanged(object sender, ProgressChangedEventArgs e)
         {
@@ -808,21 +810,28 @@ namespace GigEConfigurator
         }
 
         /// <summary>
-        /// On error the tree stays disabled, since it is only re-enabled on the success path.
+        /// On error the tree is re-enabled without reselecting the node.
         /// </summary>
         private void m_PanelWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             Cursor.Current = Cursors.Default;
             this.UseWaitCursor = false;
+            if (m_pendingPanelUpdate.HasValue)
+            {
+                PanelUpdateHelper pending = m_pendingPanelUpdate.Value;
+                m_pendingPanelUpdate = null;
+                treeViewDeviceList.Enabled = true;
+                m_PanelWorker.RunWorkerAsync(pending);
+                return;
+            }
             if (e.Cancelled)
             {
-                // Releases AfterSelect if it is waiting for this worker to stop before restarting
-                // it.
                 m_workerCanceled.Set();
                 return;
             }
             else if (e.Error != null)
             {
+                treeViewDeviceList.Enabled = true;
                 return;
             }
             else
@@ -899,17 +908,9 @@ namespace GigEConfigurator
                 {
 
                     m_PanelWorker.CancelAsync();
-                    // Waits on the UI thread for up to 10 s. The event is set from ProgressChanged
-                    // or RunWorkerCompleted, which also run on the UI thread, so they cannot fire
-                    // during this wait and it ends by timeout. If the worker is still busy the
-                    // restart throws and is ignored.
-                    m_workerCanceled.WaitOne(10000);
-
-                    try
-                    {
-                        m_PanelWorker.RunWorkerAsync(helper);
-                    }
-                    catch (Exception) { }
+                    // The worker is restarted with this request from RunWorkerCompleted once it
+                    // has stopped.
+                    m_pendingPanelUpdate = helper;
                 }
 
             }

@@ -46,6 +46,23 @@ namespace FlyCapture2.Tests
         }
 
         [Fact]
+        public void SelectingAnotherCameraWhileThePanelLoadsShowsTheLastSelected()
+        {
+            using (Form1Driver driver = new Form1Driver())
+            {
+                driver.Set(() =>
+                {
+                    driver.Tree.SelectedNode = driver.Tree.Nodes[1].Nodes[0];
+                    driver.Tree.SelectedNode = driver.Tree.Nodes[1].Nodes[1];
+                });
+                driver.WaitIdle();
+                MELREMEXDeviceControl panel = driver.Get(() => (MELREMEXDeviceControl)driver.Panel);
+                Assert.Equal("18000002", driver.Get(() => F<TextBox>(panel, "textBoxCameraSerialNumber").Text));
+                Assert.True(driver.Get(() => driver.Tree.Enabled));
+            }
+        }
+
+        [Fact]
         public void IpModeAndAddressesAreWrittenToTheCameraAndReadBackAfterRescan()
         {
             using (Form1Driver driver = new Form1Driver())
