@@ -913,11 +913,14 @@ namespace GigEConfigurator
 
                     PopulateGoodCameraData();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    // A failed lookup or connect leaves m_camera null. Handlers that guard only
-                    // the Connect call will then throw when they read or write a register.
+                    // A failed lookup or connect leaves m_camera null, and the controls that need
+                    // the camera are disabled.
                     m_camera = null;
+                    DisableControls(true);
+                    MessageBox.Show(string.Format("There was an error connecting to the camera. Error: {0}", ex.Message),
+                                    "Error connecting to camera", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 }
                 finally
                 {
@@ -1276,9 +1279,12 @@ namespace GigEConfigurator
 
             try
             {
-                // If m_camera is null the register read below throws a NullReferenceException,
-                // which the FC2Exception handler does not catch. The connection is opened only for
+                // Nothing is done when m_camera is null. The connection is opened only for
                 // this change and closed again in the finally block.
+                if (m_camera == null)
+                {
+                    return;
+                }
                 if ((m_camera != null) && (!m_camera.IsConnected()))
                 {
                     m_camera.Connect(m_guid);
