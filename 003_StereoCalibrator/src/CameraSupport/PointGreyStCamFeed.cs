@@ -263,7 +263,7 @@ namespace StereoCalibrator.CameraSupport {
                     if ( it == InterfaceType.Usb2 ) {  // this 'suggests' that the camera is not connected to a USB3 port
                         MessageBox.Show( "USB2 connection to camera has been detected.  Acquisition framerate would be very limited given this connection type.  Please verify camera is connected to a USB3 port.  Restarting your computer could solve this problem if connection is correct.", "Connection Type", MessageBoxButtons.OK, MessageBoxIcon.Warning );
                         abort = true;
-                        break;
+                        return 0;
                     }
                     using ( ManagedCamera cam = new ManagedCamera() ) {
                         bool cameraConnected = true;
@@ -283,6 +283,7 @@ namespace StereoCalibrator.CameraSupport {
                             if ( cami.modelName.CompareTo( CAMERA_23S6M ) != 0 ) {
                                 MessageBox.Show( "Unsupported camera model detected.\nPlease connect onlyGrasshopper3 GS3-U3-23S6M cameras", "Unsupported Camera", MessageBoxButtons.OK, MessageBoxIcon.Stop );
                                 abort = true;
+                                return 0;
                             }
                             break;
                         }
@@ -803,8 +804,8 @@ namespace StereoCalibrator.CameraSupport {
             catch ( Exception ) {
             }
 
-            // InitializeFeed already starts a grab loop; a second one is started only when the
-            // feed was not re-initialised here.
+            // InitializeFeed already starts a grab loop; the grab loop is started here only when
+            // the feed was not re-initialised here.
             if ( !feedInitialized ) {
                 _grabImages = true;
                 InitializeGrabLoop();
@@ -838,6 +839,8 @@ namespace StereoCalibrator.CameraSupport {
         }
 
         private void InitializeGrabLoop() {
+            if ( _grabThread != null && _grabThread.IsAlive && !_grabThreadCtl.CancelRequested )
+                return;  // the running grab thread resumes once _grabImages is set
             _grabThreadCtl.Reset();
             _grabThread = new Thread( new ThreadStart( GrabLoop ) );  // creat new thread with reference to GrabLoop
             _grabThread.Name = "acqPgFeed_Grab";
