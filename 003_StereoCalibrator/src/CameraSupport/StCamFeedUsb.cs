@@ -107,6 +107,7 @@ namespace StereoCalibrator.CameraSupport
         {
             if (!_stoppingFeedBkg)
             {
+                _stoppingFeedBkg = true;
                 // A new Thread is a foreground thread by default, so the process stays alive until
                 // StopFeed returns.
                 var t = new System.Threading.Thread(DoStopFeedBackground);
