@@ -100,6 +100,7 @@ namespace RecordingViewer
                 if ( _turningSpeedEst.ProcessFrame(i) == false )
                 {
                     MessageBox.Show("Error calculating flow", "Error in AutoSpeedCalc.processImages");
+                    e.Cancel = true;
                     break;
                 }
 
@@ -126,6 +127,7 @@ namespace RecordingViewer
                 if (_turningSpeedEst.EstimateTurningSpeed(numFrames, 720.0f) == false)
                 {
                     MessageBox.Show("Error estimating turning speed", "Error in turning speed calculation");
+                    e.Cancel = true;
                 }
             }
         }
