@@ -483,7 +483,13 @@ namespace RecordingViewer
             Application.DoEvents();
 
             // Calculate number of frames for low limit, round to whole number
-            float low_limit = Convert.ToSingle(textBoxLowLimit.Text);
+            float low_limit;
+            if (!float.TryParse(textBoxLowLimit.Text, out low_limit))
+            {
+                MessageBox.Show("Please enter a numeric low limit.", "Invalid Low Limit", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                textBoxSpeedCalcTime.Text = "0";
+                return;
+            }
             // A low limit of zero or below gives 0 s here, so the frame count falls back to the
             // whole recording below.
             float low_limit_s = low_limit > 0 ? 1 / low_limit : 0;
