@@ -158,6 +158,11 @@ namespace RecordingViewer
                 }
 
                 _tmm.CalculateMotionMap(ProcessStatus, _calcFlow);
+                if (worker.CancellationPending)
+                {
+                    e.Cancel = true;
+                    break;
+                }
             }
             watch.Stop();
             _logger.LogToDesktop_ForPrototypingOnly($"Motion Map for [{numFrames}] frames took [{watch.ElapsedMilliseconds}]ms from file:[{_imageFileAccess.GetFilename()}]", null);
