@@ -180,9 +180,11 @@ namespace RecordingViewer
 
                 //Parallel.ForEach with .DIV files limit = num of .DIV files in each recording
                 string[] files = Directory.GetFiles(dirPath, "*.div");
+                Array.Sort(files);
 
                 ParallelOptions parallelOptionsDiv = new ParallelOptions();
-                parallelOptionsDiv.MaxDegreeOfParallelism = Environment.ProcessorCount;
+                // Compare-to-previous reads one file at a time, in order.
+                parallelOptionsDiv.MaxDegreeOfParallelism = _compareToRef ? Environment.ProcessorCount : 1;
 
                 Parallel.ForEach(files, parallelOptionsDiv, fileName =>
                 {
@@ -230,8 +232,9 @@ namespace RecordingViewer
 
                 // Using Parallel.For
                 ParallelOptions parallelOptionsNew = new ParallelOptions();
-                // The tracking pass uses half the logical processors.
-                parallelOptionsNew.MaxDegreeOfParallelism = Environment.ProcessorCount / 2;
+                // The tracking pass uses half the logical processors; compare-to-previous runs one
+                // frame at a time, in order.
+                parallelOptionsNew.MaxDegreeOfParallelism = _compareToRef ? Environment.ProcessorCount / 2 : 1;
                 Parallel.For(start, count1, parallelOptionsNew, (i, loopState) =>
                 {
                     CalculateDisplacement((int)i, factor); //Convert the long long i to int
@@ -398,8 +401,8 @@ namespace RecordingViewer
 
         private void UpdatePkPkValues(double avgX, double avgY)
         {
-            // Min and max start at 0, so the peak-to-peak range always includes zero. Example:
-            // values 2 and 5 give 5, not 3.
+            // Min and max start from the first value, so the peak-to-peak range is that of the
+            // data. Example: values 2 and 5 give 3.
             double minX = 0.0, maxX = 0.0, minY = 0.0, maxY = 0.0;
             for (int idx = 0; idx < _amplitudeDataX.Length; idx++)
             {
@@ -415,19 +418,19 @@ namespace RecordingViewer
                 }
 
                 //Determine max & min values
-                if (_amplitudeDataX[idx] > maxX)
+                if (idx == 0 || _amplitudeDataX[idx] > maxX)
                 {
                     maxX = _amplitudeDataX[idx];
                 }
-                if (_amplitudeDataX[idx] < minX)
+                if (idx == 0 || _amplitudeDataX[idx] < minX)
                 {
                     minX = _amplitudeDataX[idx];
                 }
-                if (_amplitudeDataY[idx] > maxY)
+                if (idx == 0 || _amplitudeDataY[idx] > maxY)
                 {
                     maxY = _amplitudeDataY[idx];
                 }
-                if (_amplitudeDataY[idx] < minY)
+                if (idx == 0 || _amplitudeDataY[idx] < minY)
                 {
                     minY = _amplitudeDataY[idx];
                 }
@@ -590,7 +593,7 @@ namespace RecordingViewer
                     ref double amplitudeX = ref _amplitudeDataX[idx];
                     ref double amplitudeY = ref _amplitudeDataY[idx];
 
-                    (double amplitudeX, double amplitudeY) amplitudeData = CalculateAmplitudeDataXY(idx, factor, goodStartFeaturesArray.ToArray(), goodFeaturesArray.ToArray());
+                    (double amplitudeX, double amplitudeY) amplitudeData = CalculateAmplitudeDataXY(idx + 1, factor, goodStartFeaturesArray.ToArray(), goodFeaturesArray.ToArray());
                     amplitudeX = amplitudeData.amplitudeX;
                     amplitudeY = amplitudeData.amplitudeY;
 
@@ -598,7 +601,7 @@ namespace RecordingViewer
                     {
                         for (int i = 0; i < _refInputFeaturesArray.Length; i++)
                         {
-                            PointF newRefFeature = new PointF(_refInputFeaturesArray_Original[i].X + (float)_amplitudeDataX[idx - 1], _refInputFeaturesArray_Original[i].Y - (float)_amplitudeDataY[idx - 1]);
+                            PointF newRefFeature = new PointF(_refInputFeaturesArray_Original[i].X + (float)_amplitudeDataX[idx], _refInputFeaturesArray_Original[i].Y - (float)_amplitudeDataY[idx]);
                             _refInputFeaturesArray[i] = newRefFeature; //Necessary for cumulative displacement
                         }
                     }
@@ -968,9 +971,9 @@ namespace RecordingViewer
             }
             else
             {
-                // When the grown ROI would pass the right edge, the width runs from the original X
-                // to the edge. This is measured from roiLoc, not from the new left edge.
-                newRoiWidth = maxSize.Width - roiLoc.X;
+                // When the grown ROI would pass the right edge, the width runs from the new left
+                // edge to the frame edge.
+                newRoiWidth = maxSize.Width - newRoiLocX;
             }
 
             int increaseByHeight = (int)Math.Round(roiSize.Height * _increasePercent / 2);

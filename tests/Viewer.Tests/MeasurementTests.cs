@@ -160,6 +160,47 @@ namespace Viewer.Tests
             ifa.CloseImageFile();
         }
 
+        [Fact]
+        public void DisplacementPeakToPeakIsTheSwingWhenTheFeatureLocationIsAdded()
+        {
+            var (path, ifa, rp) = Open("disppk");
+            Ui.Run(() =>
+            {
+                using (var dlg = new Displacement(_logger, ifa, rp, path))
+                {
+                    Shown(dlg);
+                    Ui.Field<ComboBox>(dlg, "comboDisplayUnits").SelectedIndex = 1;     // pixels
+                    Ui.Field<CheckBox>(dlg, "checkAddFeatureLocation").Checked = true;  // every value lies far right of zero
+                    DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
+                    Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
+                    // The patch swings from 3 px left to 3 px right.
+                    Assert.InRange(double.Parse(Ui.Field<Label>(dlg, "labelPkPkX").Text), 5.9, 6.1);
+                }
+            });
+            ifa.CloseImageFile();
+        }
+
+        [Fact]
+        public void DisplacementComparedWithThePreviousFrameAddsUpToTheSwing()
+        {
+            var (path, ifa, rp) = Open("dispprev");
+            Ui.Run(() =>
+            {
+                using (var dlg = new Displacement(_logger, ifa, rp, path))
+                {
+                    Shown(dlg);
+                    Ui.Field<ComboBox>(dlg, "comboDisplayUnits").SelectedIndex = 1;     // pixels
+                    Ui.Field<ComboBox>(dlg, "comboBoxComparison").SelectedIndex = 1;    // previous frame
+                    DrawRoi(dlg, new Rectangle(30, 16, 36, 38));
+                    Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
+                    var x = Ui.Field<ChartControl>(dlg, "chartDisplacementX").Series[0].Points.Cast<SeriesPoint>().Select(p => p.Values[0]).ToList();
+                    // Frame by frame the shifts add up to the patch's swing, 3 px left to 3 px right.
+                    Assert.InRange(x.Max() - x.Min(), 5.9, 6.1);
+                }
+            });
+            ifa.CloseImageFile();
+        }
+
         /// <summary>
         /// Stereo on a pair of known disparity d: the right recording's patch lies d px left of the
         /// left one's (the frames are wider than the others, so that the match's ORB features, kept
