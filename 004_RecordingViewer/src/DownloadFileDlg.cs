@@ -52,6 +52,7 @@ namespace RecordingViewer
             WebClient webClient = new WebClient();
             webClient.DownloadFileCompleted += new System.ComponentModel.AsyncCompletedEventHandler(Completed);
             webClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler(ProgressChanged);
+            buttonLaunch.Enabled = false;
             webClient.DownloadFileAsync(new Uri(_strFile), _strDownloadedFile);
         }
 
@@ -62,7 +63,13 @@ namespace RecordingViewer
 
         private void Completed(object sender, System.ComponentModel.AsyncCompletedEventArgs e)
         {
+            if (e.Error != null || e.Cancelled)
+            {
+                MessageBox.Show("Download failed.");
+                return;
+            }
             labelDownloadedFile.Text = _strDownloadedFile;
+            buttonLaunch.Enabled = true;
         }
 
         private void buttonLaunch_Click(object sender, EventArgs e)
