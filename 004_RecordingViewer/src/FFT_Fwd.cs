@@ -61,7 +61,7 @@ namespace RecordingViewer
             for (int ii = 0; ii < _fftLength * 2; ii++)
                 din[ii] = input[ii];
 
-            fftwf.execute(plan);
+            fftw.execute(plan);
             Marshal.Copy(pout, dout, 0, dout.Length);
             // FFTW leaves transforms unscaled. Dividing by n here means FFT_Rev on this result
             // gives back the original amplitudes.
@@ -79,8 +79,8 @@ namespace RecordingViewer
         /// </summary>
         public void Cleanup()
         {
-            fftwf.free(pout);
-            fftwf.destroy_plan(plan);
+            fftw.free(pout);
+            fftw.destroy_plan(plan);
             hdin.Free();
             hdout.Free();
         }
@@ -124,7 +124,7 @@ namespace RecordingViewer
             for (int ii = 0; ii < _fftLength * 2; ii++)
                 din[ii] = input[ii];
 
-            fftwf.execute(plan);
+            fftw.execute(plan);
             Marshal.Copy(pout, dout, 0, dout.Length);
 
             output = dout;
@@ -132,8 +132,8 @@ namespace RecordingViewer
 
         public void Cleanup()
         {
-            fftwf.free(pout);
-            fftwf.destroy_plan(plan);
+            fftw.free(pout);
+            fftw.destroy_plan(plan);
             hdin.Free();
             hdout.Free();
         }
