@@ -180,10 +180,10 @@ namespace RecordingViewer
             for (int i = 0; i < sampleCnt; i++)
             {
                 double t = i * sampleTime;
-                // The overlay is a cosine at the peak frequency, magnitude and phase, centred on
+                // The overlay is a cosine at the peak frequency, amplitude and phase, centred on
                 // the mean pixel value. Phase is stored in degrees and converted to radians here.
                 // The result is a pixel value, not an angle.
-                float phaseAngle = meanPix + maxMag * (float)Math.Cos(2.0 * Math.PI * maxFreq * t + maxPhase * Math.PI / 180.0);
+                float phaseAngle = meanPix + maxMag / data.Length * (float)Math.Cos(2.0 * Math.PI * maxFreq * t + maxPhase * Math.PI / 180.0);
                 series3.Points.Add(new SeriesPoint(t, new double[] { phaseAngle }));
             }
 
@@ -413,7 +413,7 @@ namespace RecordingViewer
                 // 601 frames at 120 fps is trimmed to 600, giving 0.2 Hz bins.
                 float binSize = (float)_recProps.Framerate / (float)(recordSize);
                 // last bin is max freq, first bin is offset not freq
-                int maxBin = _spec.Length - 1;
+                int maxBin = recordSize / 2 - 1;
                 int minBinIndex, maxBinIndex;
 
                 float lowCutoffFreq = 0, highCutoffFreq = 0;
@@ -432,7 +432,7 @@ namespace RecordingViewer
                         // bandpass
                         minBinIndex = (int)Math.Round((double)(lowCutoffFreq / binSize));
                         maxBinIndex = (int)Math.Round((double)(highCutoffFreq / binSize));
-                        minFreq = lowCutoffFreq;
+                        minFreq = lowCutoffFreq > 0 ? lowCutoffFreq : 2 * binSize;
                     }
                     else if (this.comboBoxFilterType.SelectedIndex == 3)
                     {
@@ -468,8 +468,8 @@ namespace RecordingViewer
                     factor = Convert.ToDouble(this.textBoxFactor.Text);
                     double cycles = Convert.ToDouble(this.textBoxCycles.Text);
                     // minFreq differs by filter type: the band's lower edge for bandpass and
-                    // highpass, and 2*binSize for lowpass and bandstop. A zero lower edge divides
-                    // by zero here.
+                    // highpass, and 2*binSize for lowpass and bandstop. A zero bandpass lower edge
+                    // also uses 2*binSize.
                     sampleCnt = (int)Math.Round(factor * (float)_recProps.Framerate / minFreq * cycles);
 
                     // if sampleCnt is cycles for slowest frequency, then over 5x times slower, at same sampling rate, likely too many frames
@@ -522,7 +522,7 @@ namespace RecordingViewer
                 int deadSpace = (int)((float)(this.pictureBoxImage.Width - actualImageWidth) / 2);
                 float imageScale = (float)this.pictureBoxImage.Image.Height / (float)this.pictureBoxImage.Height;
                 // A click in the side margin gives a negative or out-of-range coordinate. It is
-                // written to the boxes unclamped.
+                // clamped to the image edge before it is written to the boxes.
                 imageX = (int)((clickX - deadSpace) * imageScale);
                 imageY = (int)(clickY * imageScale);
             }
@@ -536,6 +536,8 @@ namespace RecordingViewer
                 imageX = (int)(clickX * imageScale);
             }
 
+            imageX = Math.Max(0, Math.Min(imageX, this.pictureBoxImage.Image.Width - 1));
+            imageY = Math.Max(0, Math.Min(imageY, this.pictureBoxImage.Image.Height - 1));
             this.textBoxLocX.Text = imageX.ToString();
             this.textBoxLocY.Text = imageY.ToString();
 
