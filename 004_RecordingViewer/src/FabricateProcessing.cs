@@ -381,7 +381,7 @@ public class FabricateProcessing : Form
                     int start;
 
                     start = 2;
-                    float[] pixBand1 = new float[_idxHigh - start + 1];
+                    float[] pixBand1 = new float[Math.Max(0, _idxLow - start + 1)];
                     Array.Copy(specAmpArray[pixIdx], start, pixBand1, 0, pixBand1.Length);
                     Peak[] peakArray1 = _pkUtil.PeakList(20, pixBand1, deltaFreq, start * deltaFreq);
 

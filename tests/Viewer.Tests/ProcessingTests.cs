@@ -377,6 +377,34 @@ namespace Viewer.Tests
         }
 
         [Fact]
+        public void HdrBandstopRemovesTheStoppedBand()
+        {
+            string path = Write();
+            var ifaIn = Open(path, out var rp);
+            Ui.Run(() =>
+            {
+                var dlg = new FabricateDlg(ifaIn, rp, path);
+                dlg.Shown += (s, e) =>
+                {
+                    // Bandstop 20 to 30 Hz, chosen and fabricated without a Display first.
+                    Ui.Field<ComboBox>(dlg, "comboBoxFilterType").SelectedIndex = 2;
+                    Ui.Field<TextBox>(dlg, "textBoxFreqLow").Text = "20";
+                    Ui.Field<TextBox>(dlg, "textBoxFreqHigh").Text = "30";
+                    Ui.Field<CheckBox>(dlg, "checkBoxSimple").Checked = true;
+                    Ui.Field<Button>(dlg, "buttonFab").PerformClick();
+                    dlg.Close();
+                };
+                dlg.ShowDialog();
+            }, f => null);
+            var ifa = Open(Path.Combine(_dir, "rec_hdr.quavirex"), out var rpOut);
+            Assert.Equal((uint)N, rpOut.TotalNumImages);
+            // Only the 10 Hz swing (320 in 12 bits) is left: frame 8 lies 320 above frame 0 (the 25 Hz
+            // swing would add 57).
+            Assert.InRange(MeanDiff(ifa, rpOut, 8, 0), 295, 345);
+            ifa.CloseImageFile();
+        }
+
+        [Fact]
         public void MotionMapFindsTheFrequencyOfTheLargestMotion()
         {
             string path = Write(w: 64, h: 48);
