@@ -60,9 +60,9 @@ namespace RecordingViewer
 					fixed (ushort* ptr = imageWords)
 					{
 						var p = (System.IntPtr)ptr;
-						// Stride is Width*2 because each pixel is a 16-bit word. The image wraps
-						// the pinned array, so it is used only while imageWords is alive.
-						im = new Image<Gray, ushort>((int)recProps.Width, (int)recProps.Height, (int)(recProps.Width * 2), p);
+						// Stride is Width*2 because each pixel is a 16-bit word. The image is
+						// copied while the array is pinned, so it owns its own pixel data.
+						im = new Image<Gray, ushort>((int)recProps.Width, (int)recProps.Height, (int)(recProps.Width * 2), p).Copy();
 					}
 				}
 				var avgGray1 = im.GetAverage();
@@ -96,7 +96,7 @@ namespace RecordingViewer
 					fixed (ushort* ptr = imageWords)
 					{
 						var p = (IntPtr)ptr;
-						im = new Image<Gray, ushort>((int)recProps.Width, (int)recProps.Height, (int)(recProps.Width * 2), p);
+						im = new Image<Gray, ushort>((int)recProps.Width, (int)recProps.Height, (int)(recProps.Width * 2), p).Copy();
 					}
 				}
 
@@ -171,7 +171,7 @@ namespace RecordingViewer
 					fixed (ushort* ptr = imageWords)
 					{
 						var p = (System.IntPtr)ptr;
-						im = new Image<Gray, ushort>((int)recProps.Width, (int)recProps.Height, (int)(recProps.Width * 2), p);
+						im = new Image<Gray, ushort>((int)recProps.Width, (int)recProps.Height, (int)(recProps.Width * 2), p).Copy();
 					}
 				}
 				var avgGray = im.GetAverage();
