@@ -44,6 +44,7 @@ namespace RecordingViewer
         //Flags to control images grabbing
         private bool m_grabImages;
         private bool _captureSingleImage;
+        private volatile bool _flushPending;
 
         private readonly uint MAX_CAMERAS = 2;
         private uint _strobeSource =2;
@@ -94,8 +95,11 @@ namespace RecordingViewer
                 // every start, so earlier frames are dropped.
                 _circFrameBuffer = new CircBuffer<LightweightImage>((int)(_bufferedFrames * _frameBufferMultiplier));
                 // Stale frames queued in the driver are drained so the first frame added after
-                // start belongs to this acquisition.
-                FlushFrames();
+                // start belongs to this acquisition. While the grab worker runs, it drains them itself.
+                if (m_grabThread != null && m_grabThread.IsBusy)
+                    _flushPending = true;
+                else
+                    FlushFrames();
                 _frameCount = 0;
             }
 
@@ -848,6 +852,12 @@ namespace RecordingViewer
 
                 if (m_grabImages)
                 {
+                    if (_flushPending)
+                    {
+                        _flushPending = false;
+                        FlushFrames();
+                        continue;
+                    }
                     try
                     {
                         //Release buffers
@@ -862,7 +872,7 @@ namespace RecordingViewer
                             last = sw.Elapsed;
 
                         }
-                        catch { }
+                        catch (Exception) when (!_captureActive) { }
                     }
                     catch (FC2Exception ex)
                     {
