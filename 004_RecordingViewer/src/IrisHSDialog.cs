@@ -115,7 +115,7 @@ namespace RecordingViewer
         /// <summary>
         /// Relabels the four parameter inputs for the chosen action. Where the camera can report
         /// the current value, it is read back and pre-filled, so Execute without edits re-applies
-        /// the current setting. Those read-back cases require ActiveCamera to be set.
+        /// the current setting. Without a connected camera the inputs keep their values.
         /// </summary>
         private async void ActionSelector_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -145,7 +145,7 @@ namespace RecordingViewer
                 case 2: // Set LiveMA
                     // Awaited on the UI context, so the continuation resumes on the UI thread. The
                     // InvokeRequired branch below is only for a caller off that thread.
-                    bool liveMaOn = await ActiveCamera!.GetLiveMAOnAsync();
+                    bool liveMaOn = ActiveCamera != null && await ActiveCamera.GetLiveMAOnAsync();
                     parameter1Label.Text = "(0,1)=(OFF,ON):";
                     if (parameter1Input.InvokeRequired)
                     {
@@ -173,15 +173,15 @@ namespace RecordingViewer
                     break;
                 case 5: // Set Brightness
                     parameter1Label.Text = "Brightness %:";
-                    // Result blocks until the brightness read completes.
-                    var bp = ActiveCamera!.GetBrightnessAsync();
+                    // The brightness read is awaited, so the UI thread is not blocked.
+                    decimal bp = ActiveCamera != null ? (decimal)await ActiveCamera.GetBrightnessAsync() : parameter1Input.Value;
                     if (parameter1Input.InvokeRequired)
                     {
-                        parameter1Input.Invoke(new Action(() => parameter1Input.Value = (decimal)bp.Result));
+                        parameter1Input.Invoke(new Action(() => parameter1Input.Value = bp));
                     }
                     else
                     {
-                        parameter1Input.Value = (decimal)bp.Result;
+                        parameter1Input.Value = bp;
                     }
                     parameter2Label.Text = "Not Used:";
                     parameter3Label.Text = "Not Used:";
@@ -191,6 +191,11 @@ namespace RecordingViewer
                     parameter1Label.Text = "Not Used:";
                     parameter2Label.Text = "Not Used:";
                     parameter3Label.Text = "ROI (x,y,w,h):";
+                    if (ActiveCamera == null)
+                    {
+                        parameter4Label.Text = "Not Used:";
+                        break;
+                    }
                     var roiTask = ActiveCamera!.GetImageROIAsync();
                     var roi = await roiTask;
                     if (parameter3Input.InvokeRequired)
@@ -207,8 +212,8 @@ namespace RecordingViewer
                     break;
                 case 7: // Set FPS
                     parameter1Label.Text = "FPS:";
-                    var fpsTask = ActiveCamera!.GetFrameRateAsync();
-                    var fps = await fpsTask;
+                    var fpsTask = ActiveCamera?.GetFrameRateAsync();
+                    decimal fps = fpsTask != null ? (decimal)await fpsTask : parameter1Input.Value;
                     if (parameter1Input.InvokeRequired)
                     {
                         parameter1Input.Invoke(new Action(() => parameter1Input.Value = (decimal)fps));
@@ -223,7 +228,7 @@ namespace RecordingViewer
                     break;
                 case 8: // Set LowLight Mode
                     parameter1Label.Text = "LowLight (0,1):";
-                    bool lowlight = await ActiveCamera!.GetLowLightOnAsync();
+                    bool lowlight = ActiveCamera != null && await ActiveCamera.GetLowLightOnAsync();
                     int value = lowlight ? 1 : 0;
                     parameter1Input.Value = value;
                     parameter2Label.Text = "Not Used:";
@@ -281,7 +286,7 @@ namespace RecordingViewer
                 case 17: // Set LiveMA Span
                     parameter1Label.Text = "Not Used:";
                     parameter2Label.Text = "Span:";
-                    int span = await ActiveCamera!.GetLiveMASpanAsync();
+                    int span = ActiveCamera != null ? await ActiveCamera.GetLiveMASpanAsync() : (int)parameter2Input.Value;
                     if (parameter2Input.InvokeRequired)
                     {
                         parameter2Input.Invoke(new Action(() => parameter2Input.Value = span));
@@ -297,8 +302,8 @@ namespace RecordingViewer
                     parameter1Label.Text = "Not Used:";
                     parameter2Label.Text = "Not Used:";
                     parameter3Label.Text = "Factor:";
-                    var factorTask = ActiveCamera!.GetLiveMAFactorAsync();
-                    var factor = await factorTask;
+                    var factorTask = ActiveCamera?.GetLiveMAFactorAsync();
+                    var factor = factorTask != null ? (await factorTask).ToString() : parameter3Input.Text;
                     if (parameter3Input.InvokeRequired)
                     {
                         parameter3Input.Invoke(new Action(() => parameter3Input.Text = factor.ToString()));
@@ -313,8 +318,8 @@ namespace RecordingViewer
                     parameter1Label.Text = "Not Used:";
                     parameter2Label.Text = "Not Used:";
                     parameter3Label.Text = "Not Used:";
-                    var playBackRate = ActiveCamera!.GetLiveMAPlaybackRateAsync();
-                    int pb = await playBackRate;
+                    var playBackRate = ActiveCamera?.GetLiveMAPlaybackRateAsync();
+                    int pb = playBackRate != null ? await playBackRate : (int)parameter4Input.Value;
                     parameter4Label.Text = "Playback:";
                     if (parameter4Input.InvokeRequired)
                     {
@@ -345,9 +350,12 @@ namespace RecordingViewer
                     break;
                 case 23: // Set SyncIn
                     parameter1Label.Text = "(1=ON,0=OFF):";
-                    bool syncInOn = await ActiveCamera!.GetSyncInOnAsync();
+                    bool syncInOn = ActiveCamera != null && await ActiveCamera.GetSyncInOnAsync();
                     // The sync-in rate is read here, but its value is discarded.
-                    await ActiveCamera!.GetSyncInRateAsync();
+                    if (ActiveCamera != null)
+                    {
+                        await ActiveCamera.GetSyncInRateAsync();
+                    }
                     parameter1Input.Value = syncInOn ? 1 : 0;
                     parameter2Label.Text = "Not Used:";
                     parameter3Label.Text = "Not Used:";
@@ -361,7 +369,7 @@ namespace RecordingViewer
                     break;
                 case 25: // Set Binning
                     parameter1Label.Text = "Bin (1,2,4):";
-                    var binning = await ActiveCamera!.GetBinningAsync();
+                    var binning = ActiveCamera != null ? await ActiveCamera.GetBinningAsync() : IxveToEnumBinning.BinningX1;
                     // Maps the camera's binning enum onto the 1/2/4 value typed into parameter 1.
                     // Any value other than X1 or X2 shows as 4.
                     int binningValue = binning switch
@@ -377,7 +385,7 @@ namespace RecordingViewer
                     break;
                 case 26: // Set LowLight Brightness
                     parameter1Label.Text = "Percent:";
-                    var lowlightBrightness = await ActiveCamera!.GetLowLightBrightnessAsync();
+                    decimal lowlightBrightness = ActiveCamera != null ? (decimal)await ActiveCamera.GetLowLightBrightnessAsync() : parameter1Input.Value;
                     parameter1Input.Value = (decimal)lowlightBrightness;
                     parameter2Label.Text = "Not Used:";
                     parameter3Label.Text = "Not Used:";
@@ -415,7 +423,7 @@ namespace RecordingViewer
                 case 30: // Set Pyramid Amplification
                     // ConfigureAwait(false) lets the rest of this case run off the UI thread.
                     // Control updates therefore go through Invoke when required.
-                    bool pyr_enabled = await ActiveCamera!.GetLiveMAPyramidEnabledAsync().ConfigureAwait(false);
+                    bool pyr_enabled = ActiveCamera != null && await ActiveCamera.GetLiveMAPyramidEnabledAsync().ConfigureAwait(false);
                     int pyr_enabled_int = pyr_enabled ? 1 : 0;
                     if (this.InvokeRequired)
                     {
@@ -715,7 +723,7 @@ namespace RecordingViewer
                     default:
                         break;
                 }
-            }).ConfigureAwait(false);
+            }).ContinueWith(t => ShowModalMessage("Error: " + t.Exception!.GetBaseException().Message, "Error", MessageBoxIcon.Error), TaskContinuationOptions.OnlyOnFaulted);
         }
 
         /// <summary>
@@ -1286,7 +1294,9 @@ namespace RecordingViewer
                         // Check again inside UI thread in case we're closing
                         if (!_isClosing && !IsDisposed)
                         {
+                            var previousImage = pictureBox.Image;
                             pictureBox.Image = ByteStringToImage(imageData.ImageData_);
+                            previousImage?.Dispose();
                         }
                     }));
                 }
@@ -1301,7 +1311,9 @@ namespace RecordingViewer
             }
             else
             {
+                var previousImage = pictureBox.Image;
                 pictureBox.Image = ByteStringToImage(imageData.ImageData_);
+                previousImage?.Dispose();
             }
         }
 
