@@ -722,16 +722,9 @@ namespace RecordingViewer
                         for (uint i = 0; i < _camerasFound; i++)
                             m_rawImages[i].ReleaseBuffer();
                            
-                        try
-                        {
-                            for (uint i = 0; i < _cameraArray.Count(); i++)
-                            {  _cameraArray[i].RetrieveBuffer(m_rawImages[i]); }
-                            TimeSpan now = stopwatch.Elapsed;
-                        }
-                        catch
-                        {
-                            ;
-                        }
+                        for (uint i = 0; i < _cameraArray.Count(); i++)
+                        {  _cameraArray[i].RetrieveBuffer(m_rawImages[i]); }
+                        TimeSpan now = stopwatch.Elapsed;
                    
                     }
                     catch (FC2Exception ex)
@@ -1264,7 +1257,7 @@ namespace RecordingViewer
             StopProcessing();
 
             string fname = Path.Combine(_saveDirName, _saveFilePrefix + ".quavirex");
-            SaveFrameBufferToFile(fname);
+            Invoke(new Action(() => SaveFrameBufferToFile(fname)));
 
             // _imageFileAccess_In is reopened on the saved file because ComputeDisplacement passes
             // it to DispCalcs.PerformCalcs.
@@ -1273,10 +1266,11 @@ namespace RecordingViewer
             BeginInvoke(new Action(() =>
             {
                 ComputeDisplacement(_currentROIs, out _dispX, out _dispY);
+                _imageFileAccess_In.CloseImageFile();
                 OldModalRecord modalRecord = new OldModalRecord();
                 // _dispX and _dispY are indexed once per ROI, so ComputeDisplacement must have
                 // produced one entry for every ROI in _currentROIs.
-                for (int i = 0; i < _currentROIs.Count; i++)
+                for (int i = 0; _dispX != null && _dispY != null && i < _currentROIs.Count; i++)
                 { 
                     ModalSensor ms = new ModalSensor();
                     ms.displacementX = _dispX[i];
@@ -1470,11 +1464,11 @@ namespace RecordingViewer
                     // _tachCount keeps a running total of edges for the whole run. GrabLoop and
                     // the save routines compare it with _frameCount.
                     _tachCount += CountTachs(tach);
-                    // 5120 equals 1024 samples per channel times the 5 listed channels, the
-                    // designer's default buffer size. Any buffer with a different count is taken
+                    // A full buffer holds BufferSize samples per channel times the 5 listed
+                    // channels. Any buffer with a different count is taken
                     // as the last one, after the reference trigger's post-trigger scans, and it
                     // closes the frame gate.
-                    if (5120 != oldBuffer.ValidSamples)
+                    if (modalDaq.BufferSize * _enabledChans != oldBuffer.ValidSamples)
                     {
                         // From here on GrabLoop stops adding frames to circFrameBuffer, so the
                         // frame ring ends at the same moment as the analog data.
@@ -2365,8 +2359,8 @@ namespace RecordingViewer
             uint tachsBefore = CountTachs(_channelTach);
 
             // Both counters are uint. This difference is the number of frames buffered beyond the
-            // counted tach edges, and it assumes _frameCount is not below _tachCount.
-            uint countAfterCapture     = _frameCount - _tachCount;
+            // counted tach edges, and it is 0 when _frameCount is below _tachCount.
+            uint countAfterCapture     = (_frameCount > _tachCount) ? _frameCount - _tachCount : 0;
 
             string message = "Frames = {0}, Tachs = {1} Buffered Tachs = {2} Delta = {3} Buffered Frames = {4}";
             Console.WriteLine(message, _frameCount, _tachCount, tachsBefore, countAfterCapture, circFrameBuffer.Count());
@@ -2465,7 +2459,7 @@ namespace RecordingViewer
             uint samples_at_frame = CountTachs(tachArray0, 0);
 
             // What frame above the 'new' frames of the whole tach/frames have we got since our acquisition started?
-            uint countAfterCapture = _frameCount - _tachCount;  // this is our offset.
+            uint countAfterCapture = (_frameCount > _tachCount) ? _frameCount - _tachCount : 0;  // this is our offset.
             string message = "Frames = {0}, Tachs = {1} Buffered Tachs = {2} Delta = {3} Buffered Frames = {4}";
             Console.WriteLine(message, _frameCount, _tachCount, samples_at_frame, countAfterCapture, circFrameBuffer.Count());
 
