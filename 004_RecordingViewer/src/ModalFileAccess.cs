@@ -54,7 +54,7 @@ namespace RecordingViewer
 
         /// <summary>
         /// The native call fills a header structure in unmanaged memory, which is then copied back
-        /// into _hdr. The memory is freed only after the copy.
+        /// into _hdr. If the file opens, the memory is freed only after the copy.
         /// </summary>
         public bool OpenModalFile(string filename)
         {
@@ -64,6 +64,11 @@ namespace RecordingViewer
             Marshal.StructureToPtr(_hdr, hdrPtr, false);
 
             _filePtr = Z_OpenModalFile(new StringBuilder(filename), hdrPtr);
+            if (_filePtr == IntPtr.Zero)
+            {
+                Marshal.FreeHGlobal(hdrPtr);
+                return false;
+            }
 
             _hdr = (ModalHeader)Marshal.PtrToStructure(hdrPtr, typeof(ModalHeader));
             Marshal.FreeHGlobal(hdrPtr);
