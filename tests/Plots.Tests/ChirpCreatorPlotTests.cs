@@ -42,5 +42,19 @@ namespace Plots.Tests
                 }
             }
         }
+
+        [Fact]
+        public void Chirp_opens_as_the_modal_shaker_opens_it_at_its_rate_and_up_to_half_the_frame_rate()
+        {
+            // The Modal job's Create button: 16000 Hz, from 10 Hz to half of 240 fps, for 1 s.
+            using (ChirpCreator dialog = new ChirpCreator(16000, 10, 120, 1))
+            {
+                dialog.Show();
+                Assert.Equal(120m, dialog.Controls.Find("numStopFreq", true).OfType<System.Windows.Forms.NumericUpDown>().Single().Value);
+                Assert.Equal("16000", dialog.Controls.Find("cbSampleRate", true).OfType<System.Windows.Forms.ComboBox>().Single().SelectedItem);
+                PlotView view = dialog.Controls.OfType<PlotView>().Single();
+                Assert.Equal(16000, ((LineSeries)view.Model.Series.Single()).Points.Count);
+            }
+        }
     }
 }

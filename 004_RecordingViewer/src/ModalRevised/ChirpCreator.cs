@@ -39,6 +39,8 @@ namespace RecordingViewer.ModalRevised
             _model = new PlotModel();
             // Initial values are set before ValueChanged is hooked, so these assignments do not
             // rebuild the chirp before all fields hold their values.
+            numStartFreq.Maximum = decimal.MaxValue;
+            numStopFreq.Maximum = decimal.MaxValue;
             numStartFreq.Value = (decimal)startFreq;
             numStopFreq.Value = (decimal)stopFreq;
             numDuration.Value = (decimal)duration;
@@ -49,6 +51,7 @@ namespace RecordingViewer.ModalRevised
             numDuration.ValueChanged += ChirpParameter_ValueChanged;
 
             cbSampleRate.DataSource = ChirpSampleRate;
+            cbSampleRate.SelectedItem = sampleRate.ToString();
             cbMethod.DataSource = Enum.GetNames(typeof(ChirpMethod));// enum to strings
 
             // This is hooked after DataSource is bound, so binding the list does not overwrite the
