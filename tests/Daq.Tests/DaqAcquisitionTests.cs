@@ -37,6 +37,22 @@ namespace Daq.Tests
         }
 
         [Fact]
+        public void DT9837A_AcquiresFewerSamplesThanTheTriggerBlockHoldsAfterTheStrike()
+        {
+            var daq = new DT9837A();
+            Assert.True(daq.Init());
+            daq.SetDelegates(s => { });
+            // 100 samples after the trigger plus 10 % history: the strike's own block holds more than 100 after it.
+            Assert.True(daq.Configure(6000.0, 100.0, 100, 0.5, 10.0, 1.0, 1.0));
+
+            Acquire(daq.AcquireData, out double seconds);
+
+            List<double[]> data = daq.GetData();
+            Assert.All(data, channel => Assert.Equal(100 + 10, channel.Length));
+            Assert.Equal(10, Array.FindIndex(data[0], x => x > 0.5));
+        }
+
+        [Fact]
         public void NI923X_AcquiresTheTriggeredBlockAtTheSampleRate()
         {
             var daq = new NI923X();

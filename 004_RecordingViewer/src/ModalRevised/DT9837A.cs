@@ -155,7 +155,10 @@ namespace RecordingViewer.ModalRevised
 
             try
             {
-                LoadDeviceConfig();
+                if (!LoadDeviceConfig())
+                {
+                    return false;
+                }
                 // The caller is told the state is Running before the hardware starts, so the state
                 // can change before any buffer arrives.
                 _masd(ModalAcqState.Running);
@@ -215,7 +218,15 @@ namespace RecordingViewer.ModalRevised
         {
             bool bCancelled = false;
             _bw = bw;
-            Start();
+            if (!Start())
+            {
+                // As after a cancel, GetData returns null for this run.
+                _stimChan = null;
+                _syncChan = null;
+                _sensorChan = null;
+                _readbackChan = null;
+                return;
+            }
             // The worker thread polls every 10 ms while buffer-done events on the driver's threads
             // advance the acquisition and set the completion flag.
             while (!_bAcqComplete)
@@ -263,16 +274,11 @@ namespace RecordingViewer.ModalRevised
             }
 
             List<double[]> retList = new List<double[]>();
-            for (int j = 0; j < _stimChan.Length; ++j)
-            {
-                // Scaling is done in place on the stored arrays. Each call to GetData divides
-                // force and sensor data by the scales again.
-                _stimChan[j] /= _hammerScale;
-                _sensorChan[j] /= _accelScale;
-            }
-            retList.Add(_stimChan);
+            // Force and sensor data are scaled into new arrays, so the stored ones stay in volts
+            // and every call returns the same values.
+            retList.Add(_stimChan.Select(x => x / _hammerScale).ToArray());
             retList.Add(_syncChan);
-            retList.Add(_sensorChan);
+            retList.Add(_sensorChan.Select(x => x / _accelScale).ToArray());
             retList.Add(_readbackChan);
 
             return retList;
@@ -347,14 +353,24 @@ namespace RecordingViewer.ModalRevised
                 // the most recent history for the pre-trigger window.
                 if (!_triggered)
                 {
+                    // In Pre-Trigger wail for trigger in the last acq
+                    int indexBelow = Array.FindIndex(stimChanData, x => x > _triggerLevel);
+                    // A trigger block that holds more than the requested samples after the
+                    // crossing is cut to them, as the final block is below.
+                    if (indexBelow > 0 && samplesPerChannel - indexBelow > _samplesRequested)
+                    {
+                        samplesPerChannel = indexBelow + _samplesRequested;
+                        Array.Resize(ref stimChanData, samplesPerChannel);
+                        Array.Resize(ref syncChanData, samplesPerChannel);
+                        Array.Resize(ref sensorChanData, samplesPerChannel);
+                        Array.Resize(ref voltsChanData, samplesPerChannel);
+                    }
                     _stimChBuff.Add(stimChanData);
                     _syncChBuff.Add(syncChanData);
                     _accelChBuff.Add(sensorChanData);
                     _voltsChBuff.Add(voltsChanData);
                     _tachCount += _tachProcessor.CountTachs(syncChanData);
 
-                    // In Pre-Trigger wail for trigger in the last acq
-                    int indexBelow = Array.FindIndex(stimChanData, x => x > _triggerLevel);
                     // Index 0 is not taken as a trigger. A crossing must occur after the first
                     // sample of the block, and if no sample exceeds the level, FindIndex returns
                     // -1.
@@ -368,6 +384,11 @@ namespace RecordingViewer.ModalRevised
                         _sampleCount = samplesPerChannel - indexBelow;
 
                         PostAcqMsg(DaqHardware.AcqMessage.Triggered);
+                        if (_sampleCount >= _samplesRequested)
+                        {
+                            _masd(ModalAcqState.Complete);
+                            _bAcqComplete = true;
+                        }
                     }
                 }
                 else
