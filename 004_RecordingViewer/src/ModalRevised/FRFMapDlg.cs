@@ -206,6 +206,7 @@ namespace RecordingViewer.ModalRevised
             // Keeps the bin index within the cube's last bin.
             numBinIndex.Maximum = _frfBins - 1;
 
+            _scale = (float)numScale.Value;
             UpdateFRFMapImage();
 
         }
