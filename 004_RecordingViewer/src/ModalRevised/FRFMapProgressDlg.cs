@@ -59,12 +59,24 @@ namespace RecordingViewer.ModalRevised
             try
             {
                 _frfMapCalcs.RenderCube( GetProgress );
+                if (wrkrSender.CancellationPending)
+                {
+                    e.Cancel = true;
+                }
             }
             catch (Exception ex)
             {
                 throw ex;
             }
 
+        }
+
+        private void buttonCancel_Click(object sender, EventArgs e)
+        {
+            // The worker is blocked inside the native RenderCube, so the render is stopped through
+            // the native library as well.
+            _processThread.CancelAsync();
+            _frfMapCalcs.CancelRenderCube();
         }
 
         private void ProgressUpdate(object sender, ProgressChangedEventArgs e)
@@ -136,6 +148,7 @@ namespace RecordingViewer.ModalRevised
             this.buttonCancel.TabIndex = 5;
             this.buttonCancel.Text = "Cancel";
             this.buttonCancel.UseVisualStyleBackColor = false;
+            this.buttonCancel.Click += new System.EventHandler( this.buttonCancel_Click );
             // 
             // progressBarStabilizing
             // 

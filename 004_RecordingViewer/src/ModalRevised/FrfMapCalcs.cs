@@ -43,6 +43,9 @@ namespace RecordingViewer.ModalRevised
         [DllImport("ModalCalcLib.dll", EntryPoint = "RenderCube")]
         private static extern int RenderCube(nint frfMapCalcsPointer, callback cb);
 
+        [DllImport("ModalCalcLib.dll", EntryPoint = "CancelRenderCube")]
+        private static extern void CancelRenderCube(nint frfMapCalcsPointer);
+
         [DllImport("ModalCalcLib.dll", EntryPoint = "CloseCube")]
         private static extern int CloseCube(nint frfMapCalcsPointer);
 
@@ -123,6 +126,14 @@ namespace RecordingViewer.ModalRevised
         public void RenderCube(FrfMapCalcs.callback cb)
         {
             RenderCube(_frfMapCalcsPointer, cb);
+        }
+
+        /// <summary>
+        /// Makes a RenderCube running on another thread stop early and delete its partial cube.
+        /// </summary>
+        public void CancelRenderCube()
+        {
+            CancelRenderCube(_frfMapCalcsPointer);
         }
 
         public bool IsCubeCreated(string filename)
