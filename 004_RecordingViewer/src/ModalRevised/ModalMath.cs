@@ -141,7 +141,7 @@ namespace RecordingViewer.ModalRevised
 
 
             // create frequency bin scale
-            double deltaf = (double)fs / 2 / bins;
+            double deltaf = (double)fs / length;
             for (int i = 0; i < bins; i++)
             {
                 freqBins[i] = (double)i * deltaf;
@@ -271,7 +271,7 @@ namespace RecordingViewer.ModalRevised
             sumSxx = sumSxx / (Complex)numBuffers / (Complex)fs;
 
             // create frequency bin scale
-            double deltaf = (double)fs / 2 / bins;
+            double deltaf = (double)fs / N;
             for (int i = 0; i < bins; i++)
             {
                 rval.FreqBins[i] = (double)i * deltaf;
