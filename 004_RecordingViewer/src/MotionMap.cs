@@ -634,9 +634,12 @@ namespace RecordingViewer
                 if (checkBoxBlur.Checked)
                 {
                     // The kernel size and sigma are parsed only when blur is on. Otherwise 0 is
-                    // passed, which disables smoothing. Text that does not parse throws from here.
-                    kernelSize = Convert.ToInt32(textBoxKernalSize.Text);
-                    kernelSigma = Convert.ToSingle(textBoxSigma.Text);
+                    // passed, which disables smoothing. Text that does not parse also disables it.
+                    if (!int.TryParse(textBoxKernalSize.Text, out kernelSize) || !float.TryParse(textBoxSigma.Text, out kernelSigma))
+                    {
+                        kernelSize = 0;
+                        kernelSigma = 0f;
+                    }
                 }
 
                 if (checkBoxViewPhase.Checked)
@@ -675,8 +678,11 @@ namespace RecordingViewer
 
                 if (checkBoxBlur.Checked)
                 {
-                    kernelSize = Convert.ToInt32(textBoxKernalSize.Text);
-                    kernelSigma = Convert.ToSingle(textBoxSigma.Text);
+                    if (!int.TryParse(textBoxKernalSize.Text, out kernelSize) || !float.TryParse(textBoxSigma.Text, out kernelSigma))
+                    {
+                        kernelSize = 0;
+                        kernelSigma = 0f;
+                    }
                 }
 
                 if (checkBoxViewPhase.Checked)
@@ -714,8 +720,11 @@ namespace RecordingViewer
 
                 if (checkBoxBlur.Checked)
                 {
-                    kernelSize = Convert.ToInt32(textBoxKernalSize.Text);
-                    kernelSigma = Convert.ToSingle(textBoxSigma.Text);
+                    if (!int.TryParse(textBoxKernalSize.Text, out kernelSize) || !float.TryParse(textBoxSigma.Text, out kernelSigma))
+                    {
+                        kernelSize = 0;
+                        kernelSigma = 0f;
+                    }
                 }
 
                 if (!checkBoxViewPhase.Checked)
@@ -842,11 +851,13 @@ namespace RecordingViewer
                 }
 
                 calcMotionMap.Process(_imageFileAccess, _recProps, _tmm);
-                // Anything other than OK from the progress dialog leaves the map built but without
-                // a selected slice. No view is drawn in that case.
+                // Anything other than OK from the progress dialog discards the incomplete map.
+                // No view is drawn in that case.
                 if (calcMotionMap.DialogResult != System.Windows.Forms.DialogResult.OK)
                 {
                     // User stopped calculation before it was complete
+                    _tmm.Dispose();
+                    _tmm = null;
                     return;
                 }
 
@@ -882,8 +893,8 @@ namespace RecordingViewer
                 }
             }
 
-            // Runs whether or not the map was just rebuilt. If calculation was cancelled on a
-            // fresh map, _tmm is non-null here and its spectrum is still plotted.
+            // Runs whether or not the map was just rebuilt. A cancelled calculation discards its
+            // map, so only a complete map reaches here.
             int nBins = _tmm.FreqBins();
             float[] arMeasurments = new float[nBins];
 
@@ -949,7 +960,12 @@ namespace RecordingViewer
                 g.DrawImage(mapBmp, rectDestImage, 0, 0, mapSlice.Width, mapSlice.Height, GraphicsUnit.Pixel);
             }
 
+            imgBmp?.Dispose();
+            mapBmp.Dispose();
+
+            Image oldImage = _playbackImage.Image;
             _playbackImage.Image = result;
+            oldImage?.Dispose();
 
             if (checkBoxViewPhase.Checked)
             {
@@ -1439,10 +1455,10 @@ namespace RecordingViewer
 
         private void textBoxSetFrequency_KeyDown(object sender, KeyEventArgs e)
         {
-            // Runs on every key press. Only text that parses as a number moves the spectrum cursor
-            // and selects that frequency.
+            // Runs when Enter is pressed. Only text that parses as a number moves the spectrum
+            // cursor and selects that frequency.
             double frequency;
-            if (!double.TryParse(textBoxSetFrequency.Text, out frequency))
+            if (e.KeyCode != Keys.Enter || !double.TryParse(textBoxSetFrequency.Text, out frequency))
             {
                 return;
             }
