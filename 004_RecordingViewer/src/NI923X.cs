@@ -190,6 +190,7 @@ namespace RecordingViewer
         private bool Stop()
         {
             _aiTask.Stop();
+            _aoTask.Stop();
             return true;
         }
 
@@ -261,17 +262,27 @@ namespace RecordingViewer
         int bufferCount = 0;
         long _lastTime;
         /// <summary>
-        /// Each finished write queues another buffer of zeros. Regeneration is disabled, so the
-        /// output must be refilled continuously.
+        /// Each finished write queues another buffer of zeros until the acquisition completes.
+        /// Regeneration is disabled, so the output must be refilled continuously.
         /// </summary>
         private void OnBufferDone(IAsyncResult k)
         {
-            _writer.EndWrite(k);
+            try
+            {
+                _writer.EndWrite(k);
+            }
+            catch (DaqException)
+            {
+                return;
+            }
 
             var now = DateTimeOffset.Now.ToUnixTimeMilliseconds();
             Console.WriteLine("BufferDone {0} Time = {1}", bufferCount++, now - _lastTime);
             _lastTime = now;
 
+
+            if (_bAcqComplete)
+                return;
 
             double[,] outputData = new double[1, _bufferSizeOut];
             _writer.BeginWriteMultiSample(false, outputData, OnBufferDone, null);
@@ -368,12 +379,13 @@ namespace RecordingViewer
         }
 
         /// <summary>
-        /// Creates an AO channel on every call. The initial write primes the buffer before the task
+        /// Creates the AO channel on the first call. The initial write primes the buffer before the task
         /// starts, and the asynchronous write begins the refill chain.
         /// </summary>
         public void StartOutputTest()
         {
-            _aoTask.AOChannels.CreateVoltageChannel("DAC1/ao0", "ao0", 0.0, 3.3, AOVoltageUnits.Volts);
+            if (_aoTask.AOChannels.Count == 0)
+                _aoTask.AOChannels.CreateVoltageChannel("DAC1/ao0", "ao0", 0.0, 3.3, AOVoltageUnits.Volts);
 
             _aoTask.Timing.ConfigureSampleClock("", _sampleRate, SampleClockActiveEdge.Falling, SampleQuantityMode.ContinuousSamples);
 

@@ -31,6 +31,7 @@ namespace NationalInstruments.DAQmx
             lock (_lock)
             {
                 _readPosition = 0;
+                _written = 0;
             }
         }
 
