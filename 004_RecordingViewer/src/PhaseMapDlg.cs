@@ -148,12 +148,12 @@ namespace RecordingViewer {
 
             // Signals a missing reference frame from GetReferenceFrame; the phase map needs that
             // frame as its base image.
-            LorraRex.Convert.ConvertImageData.ConvertWordsSixteenToBytesEight(_recProps.Width,
+            byte[] refBytes = LorraRex.Convert.ConvertImageData.ConvertWordsSixteenToBytesEight(_recProps.Width,
                                                                                   _recProps.Height,
                                                                                   refFrame);
             _refBmp = ImageFileAccess.BuildBitmap(_recProps.Width,
                                                   _recProps.Height,
-                                                  frame_in);
+                                                  refBytes);
             pictureBoxResult.Image = _refBmp;
 
 
@@ -438,6 +438,9 @@ namespace RecordingViewer {
         }
 
         private void buttonUpdate_Click(object sender, EventArgs e) {
+            if (_refBmp == null || _specAmpArray == null || _specPhaseArray == null) {
+                return;
+            }
             UpdatePhaseMapDisplay();
         }
 
@@ -509,6 +512,9 @@ namespace RecordingViewer {
             // The Click event on a PictureBox is raised with MouseEventArgs, which carries the
             // click position.
             Point loc = ((MouseEventArgs)e).Location;
+            if (loc.X < 0 || loc.Y < 0 || loc.X >= _recProps.Width || loc.Y >= _recProps.Height) {
+                return;
+            }
             _mouseLocX = loc.X;
             _mouseLocY = loc.Y;
 
