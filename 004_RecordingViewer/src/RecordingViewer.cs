@@ -377,6 +377,8 @@ namespace RecordingViewer
             // RestoreMutexTimeout runs even when encoding throws.
             _imageFileAccess.SetMutextTimeout(100000);
 
+            LosslessEncoder encoder = null;
+
             try
             {
                 string strOutVideoName = Path.Combine(_strDirectory, _strDirectory + ".mp4");
@@ -384,7 +386,7 @@ namespace RecordingViewer
                 // The output goes to a file named after the directory, inside that directory,
                 // relative to the current working directory; for a recording "run1.raw" this is
                 // "run1\run1.mp4".
-                var encoder = new LosslessEncoder(_recProps.Width, _recProps.Height, _bitDepth, strOutVideoName);
+                encoder = new LosslessEncoder(_recProps.Width, _recProps.Height, _bitDepth, strOutVideoName);
                 if ( encoder.Ready() == false)
                 {
                     throw new InvalidOperationException("Unable to instantiate lossless encoder");
@@ -418,7 +420,10 @@ namespace RecordingViewer
                          histogramEqualize ( imageData, cdf, _bitDepth, 12 - _bitDepth );
                     }
 
-                    encoder.EncodeFrame(imageData);
+                    if ( encoder.EncodeFrame(imageData) == false)
+                    {
+                        break;
+                    }
 
                     Interlocked.Increment (ref imageCounter);
                     int percentProgress = (int)((float)imageCounter / (float)_recProps.TotalNumImages * 100);
@@ -429,12 +434,12 @@ namespace RecordingViewer
                     }
                 }
 
-                // Dispose is not reached when an exception is thrown inside the try block or when
-                // the loop returns on cancel.
+                // On an exception or a cancel, the finally block disposes the encoder instead.
                 encoder.Dispose();
+                encoder = null;
 
-                // The loop only leaves early through the cancel return, which skips this check, so
-                // here imageNumber always equals TotalNumImages.
+                // The loop leaves early through the cancel return, which skips this check, or
+                // through a failed frame, which leaves imageNumber below TotalNumImages.
                 if ( imageNumber < _recProps.TotalNumImages)
                 {
                     throw new InvalidOperationException("Unable to encode video");
@@ -443,6 +448,13 @@ namespace RecordingViewer
            catch ( Exception except)
            {
                 MessageBox.Show("error converting file\n" + except.ToString());
+           }
+           finally
+           {
+                if ( encoder != null)
+                {
+                    encoder.Dispose();
+                }
            }
 
             _imageFileAccess.RestoreMutexTimeout();
@@ -577,15 +589,15 @@ namespace RecordingViewer
             {
                 if ( bitShift > 0)
                 { 
-                    // A cdf of 1.0 yields exactly 2^bitDepth, one past the largest value of that
-                    // depth; with the shift this gives 4096 for every depth below 12.
-                    framePixels [ i ]  = (ushort)((ushort)Math.Round ( (float)Math.Pow ( 2, bitDepth) * cdf [ framePixels [ i ] ] ) << bitShift);
+                    // A cdf of 1.0 would yield 2^bitDepth, one past the largest value of that
+                    // depth, so the result is capped at 2^bitDepth - 1 before the shift.
+                    framePixels [ i ]  = (ushort)((ushort)Math.Min ( Math.Round ( (float)Math.Pow ( 2, bitDepth) * cdf [ framePixels [ i ] ] ), Math.Pow ( 2, bitDepth ) - 1 ) << bitShift);
                 }
                 else
                 { 
                     // Reached only when bitShift is zero, that is bitDepth 12, so values run from
-                    // 0 to 4096 without shifting.
-                    framePixels [ i ] = (ushort)Math.Round ( (float)Math.Pow ( 2, bitDepth )* cdf [ framePixels [ i ] ] );
+                    // 0 to 4095 without shifting.
+                    framePixels [ i ] = (ushort)Math.Min ( Math.Round ( (float)Math.Pow ( 2, bitDepth )* cdf [ framePixels [ i ] ] ), Math.Pow ( 2, bitDepth ) - 1 );
                 }
             });
         }
