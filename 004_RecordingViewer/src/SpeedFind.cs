@@ -59,9 +59,9 @@ namespace RecordingViewer
         {
             if (_bitDepth == 0)
             {
-                // Frames 0 to 359 are exported. The five-digit zero padding, as in 00042.tif,
+                // Every frame of the recording is exported. The five-digit zero padding, as in 00042.tif,
                 // keeps the files in frame order when sorted by name.
-                Parallel.ForEach(Enumerable.Range(0, 360), idx =>
+                Parallel.ForEach(Enumerable.Range(0, (int)_recProps.TotalNumImages), idx =>
                 {
                     try
                     {
@@ -469,7 +469,7 @@ namespace RecordingViewer
                 try
                 {
                     string jsonString = File.ReadAllText( jsonfilepath );
-                    _slc = Newtonsoft.Json.JsonConvert.DeserializeObject<ShaftLocationCollection>( teststring );
+                    _slc = Newtonsoft.Json.JsonConvert.DeserializeObject<ShaftLocationCollection>( jsonString );
                 }
                 catch (Exception ex)
                 {
