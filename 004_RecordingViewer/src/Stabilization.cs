@@ -68,7 +68,7 @@ namespace RecordingViewer
                 {
                     System.IntPtr v = (((System.IntPtr)ptr));
                     // The stride is Width because the demosaiced buffer holds one byte per pixel.
-                    imageReference8 = new Image<Gray, byte>(recProps.Width, recProps.Height, recProps.Width, v);
+                    imageReference8 = new Image<Gray, byte>(recProps.Width, recProps.Height, recProps.Width, v).Clone();
                 }
             }
 
@@ -161,7 +161,7 @@ namespace RecordingViewer
                     fixed (byte* ptr = _ImageDataRaw8Ddemosaiced)
                     {
                         System.IntPtr v = (((System.IntPtr)ptr));
-                        imageSceneCurrentFrame8 = new Image<Gray, byte>(recProps.Width, recProps.Height, recProps.Width, v);
+                        imageSceneCurrentFrame8 = new Image<Gray, byte>(recProps.Width, recProps.Height, recProps.Width, v).Clone();
                     }
                 }
 
@@ -174,7 +174,7 @@ namespace RecordingViewer
 
                 // The reference descriptors form the train set, so each match maps a point in the
                 // current frame to a point in the reference.
-                BFMatcher bf = new BFMatcher(DistanceType.L2, false);
+                BFMatcher bf = new BFMatcher(DistanceType.Hamming, false);
                 bf.Add(featuresBase);
                 VectorOfVectorOfDMatch matches = new VectorOfVectorOfDMatch();
 
@@ -200,10 +200,13 @@ namespace RecordingViewer
                 if (nonZero >= 4 && Features2DToolbox.VoteForSizeAndOrientation(kpBase, kpToMatch, matches, mask, 1.5, 20) >= 4)
                     homography = Features2DToolbox.GetHomographyMatrixFromMatchedFeatures(kpBase, kpToMatch, matches, mask, 2);
 
+                if (homography == null)
+                    homography = Mat.Eye(3, 3, DepthType.Cv64F, 1);
+
                 Mat homographyInv = new Mat();
                 // The inverse maps the current frame back into reference coordinates. The output
                 // keeps the input size, so all frames share one shape.
-                CvInvoke.Invert(homography, homographyInv, Emgu.CV.CvEnum.DecompMethod.Cholesky);
+                CvInvoke.Invert(homography, homographyInv, Emgu.CV.CvEnum.DecompMethod.LU);
 
                 Mat warpedImage = new Mat();
 

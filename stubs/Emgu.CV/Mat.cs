@@ -86,6 +86,8 @@ namespace Emgu.CV
 
         public static Mat Ones(int rows, int cols, DepthType type, int channels) => new Mat(OpenCvSharp.Mat.Ones(rows, cols, Arr.Type(type, channels)).ToMat());
 
+        public static Mat Eye(int rows, int cols, DepthType type, int channels) => new Mat(OpenCvSharp.Mat.Eye(rows, cols, Arr.Type(type, channels)).ToMat());
+
         #region operators
         public static Mat operator *(double v, Mat m) => new Mat((v * m.M).ToMat());
         public static Mat operator -(double v, Mat m) => new Mat((new OpenCvSharp.Scalar(v) - m.M).ToMat());

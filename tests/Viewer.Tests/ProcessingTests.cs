@@ -124,6 +124,26 @@ namespace Viewer.Tests
             Assert.Equal(display.Select(v => v << 4), output.Select(v => (int)v));
         }
 
+        [Fact]
+        public void StabilizeKeepsAFrameWithoutMatchesAsItIs()
+        {
+            // Frame 0 is textured, frame 1 flat grey (as a blurred frame): no homography is found for frame 1.
+            string path = Path.Combine(_dir, "flat.quavirex");
+            var writer = Ui.Create(path, Ui.Props(160, 120, enImageFormat.EightBit, Fps));
+            for (uint i = 0; i < 2; i++)
+                Assert.Equal(0, writer.AddImage(new QUAVIREX_Image(Enumerable.Range(0, 160 * 120).Select(p => (byte)(i == 0 ? Ui.Value(p, 0, 160) >> 4 : 128)).ToArray(), i, Ui.T0.AddMilliseconds(1000 / Fps * i)), false));
+            writer.UpdateAndCloseImageFile(2);
+            var ifaIn = Open(path, out var rp);
+            var texts = Ui.Run(() => Stabilization.StabilizeFrames(rp, path, ifaIn, new ImageFileAccess()), f => DialogResult.OK);
+            Assert.Contains("Stabilization complete.", texts);
+            var ifa = Open(Path.Combine(_dir, "flat_stab.quavirex"), out var rpOut);
+            Assert.Equal(2u, rpOut.TotalNumImages);
+            ifaIn.ReadImage(1, rp, out DateTime _, out ushort[] _, true, out byte[] display);
+            ifa.ReadImage(1, rpOut, out DateTime _, out ushort[] output, false);
+            ifa.CloseImageFile();
+            Assert.Equal(display.Select(v => v << 4), output.Select(v => (int)v));
+        }
+
         [Theory]
         [InlineData(enImageFormat.EightBit)]
         [InlineData(enImageFormat.SixteenBit)]
