@@ -88,6 +88,7 @@ namespace RecordingViewer
         private double[] _fftDataDepth;
         private System.Drawing.Point _roiOffset;
         private Image<Rgb, byte>[] _comparisonROIs;
+        private int _fftDescriptorLength;
 
 
 
@@ -571,9 +572,14 @@ namespace RecordingViewer
             fixed (MKL_Complex8* p_input = input)
             fixed (MKL_Complex8* p_output = output)
             {
-                // The native FFT uses the descriptor prepared by MKLCreateDescriptor, which is
-                // sized from the left waveform length in OnROIDefinedLeft; input arrays must match
-                // that length and the call must follow the descriptor creation.
+                // The native FFT uses the descriptor prepared by MKLCreateDescriptor; it is
+                // created again here whenever the input length differs from the size it was last
+                // created for.
+                if (_fftDescriptorLength != original.Length)
+                {
+                    MKLCreateDescriptor(original.Length);
+                    _fftDescriptorLength = original.Length;
+                }
                 MKLExecuteFFT_Forward(p_input, p_output);
             }
 
@@ -694,10 +700,10 @@ namespace RecordingViewer
             _pixelYLeft = AddPixelOffset(_amplitudeYLeft, roiNewPoint.Y);
             ComputeDisparity();
 
-            // The FFT descriptor is sized from the left waveform only; the right and disparity
-            // spectra rely on having the same length, which ComputeDisparity enforces for
-            // disparity.
+            // The FFT descriptor is sized here from the left waveform; Execute creates it again
+            // when a spectrum of another length is requested.
             MKLCreateDescriptor(_pixelXLeft.Length);
+            _fftDescriptorLength = _pixelXLeft.Length;
 
             UpdateAllPlots();
             return enResult.Ok;
@@ -935,10 +941,10 @@ namespace RecordingViewer
             {
                 for (int j = 0; j < 2; j++)
                 {
-                    if (matches[i][j].QueryIdx < key1.Size && matches[i][j].TrainIdx < key2.Size)
+                    if (matches[i][j].QueryIdx < key2.Size && matches[i][j].TrainIdx < key1.Size)
                     {
-                        PointF pt1 = key1[matches[i][j].QueryIdx].Point;
-                        PointF pt2 = key2[matches[i][j].TrainIdx].Point;
+                        PointF pt1 = key1[matches[i][j].TrainIdx].Point;
+                        PointF pt2 = key2[matches[i][j].QueryIdx].Point;
                         double dx = pt1.X - pt2.X;
                         double dy = pt1.Y - pt2.Y;
                         double dist = Math.Sqrt(dx * dx + dy * dy);
@@ -1002,14 +1008,18 @@ namespace RecordingViewer
                 Features2DToolbox.DrawMatches(modelImage, modelKeyPoints, observedImage, observedKeyPoints,
                    bestMatches, result, new MCvScalar(255, 0, 0), new MCvScalar(0, 0, 255), mask);
 
-                double dx, dy;
-                // The offset is taken from the first keypoint of each list, which are not
-                // necessarily a matched pair.
-                dx = observedKeyPoints[0].Point.X - modelKeyPoints[0].Point.X;
-                dy = observedKeyPoints[0].Point.Y - modelKeyPoints[0].Point.Y;
+                double dx = 0, dy = 0;
+                // The offset is taken from the first pair of the best matches; it stays zero when
+                // no match survives.
+                if (bestMatches.Size > 0)
+                {
+                    MDMatch m = bestMatches[0][0];
+                    dx = observedKeyPoints[m.QueryIdx].Point.X - modelKeyPoints[m.TrainIdx].Point.X;
+                    dy = observedKeyPoints[m.QueryIdx].Point.Y - modelKeyPoints[m.TrainIdx].Point.Y;
+                }
 
                 Console.WriteLine("delta_x = {0}, delta_y = {1}, tx = {2}, ty = {3}",
-                    dx, dy, homography.GetValue(0, 2), homography.GetValue(1, 2));
+                    dx, dy, homography?.GetValue(0, 2), homography?.GetValue(1, 2));
                 _roiOffset.X = (int)Math.Round(dx);
                 _roiOffset.Y = (int)Math.Round(dy);
 
