@@ -62,7 +62,7 @@ namespace RecordingViewer
                     IntPtr ptr1 = (IntPtr)pt;
                     // Stride equals Width, so rows are taken as tightly packed at one byte per
                     // pixel.
-                    rec1 = new Image<Gray, byte>((int)_recProps_1.Width, (int)_recProps_1.Height, (int)_recProps_1.Width, ptr1);
+                    rec1 = new Image<Gray, byte>((int)_recProps_1.Width, (int)_recProps_1.Height, (int)_recProps_1.Width, ptr1).Clone();
                 }
             }
 
@@ -73,7 +73,7 @@ namespace RecordingViewer
                 fixed (byte* pt = byteRec_2)
                 {
                     IntPtr ptr1 = (IntPtr)pt;
-                    rec2 = new Image<Gray, byte>((int)_recProps_2.Width, (int)_recProps_2.Height, (int)_recProps_2.Width, ptr1);
+                    rec2 = new Image<Gray, byte>((int)_recProps_2.Width, (int)_recProps_2.Height, (int)_recProps_2.Width, ptr1).Clone();
                 }
             }
             Emgu.CV.Image<Bgr, byte> imgMatchResult;
