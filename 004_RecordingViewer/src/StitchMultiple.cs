@@ -84,7 +84,7 @@ namespace RecordingViewer
 
             // view
             pictureBoxAnalysis.Image = imgMatchResult.AsBitmap();
-            pictureBoxComposite.Image = imgComposite.AsBitmap();
+            pictureBoxComposite.Image = imgComposite?.AsBitmap();
         }
 
         private void buttonBrowseRec1_Click(object sender, EventArgs e)

@@ -36,7 +36,7 @@ namespace RecordingViewer
                 fastCPU.DetectRaw(matchSource, observedKeyPoints);
                 UMat observedDescriptors = new UMat();
                 descriptor.Compute(matchSource, observedKeyPoints, observedDescriptors);
-                BFMatcher matcher = new BFMatcher(DistanceType.L2);
+                BFMatcher matcher = new BFMatcher(DistanceType.Hamming);
                 matcher.Add(modelDescriptors);
                 int k = 2;
                 double uniquenessThreshold = 0.8;
@@ -84,6 +84,11 @@ namespace RecordingViewer
                     }
                 }
                 analysis = result.ToImage <Bgr, byte>();
+                if (homography == null)
+                {
+                    analysis = CropImageBasedOnContent_Color(analysis);
+                    return;
+                }
                 Mat stitchResult = new Mat();
                 int width = matchSource.Width;
                 int height = matchSource.Height;

@@ -128,7 +128,7 @@ namespace RecordingViewer
             StitchingCalcs.DetectComputeMatch(rightImage, leftImage, out analysis, out composite);
 
             pictureBoxAnalysis.Image = analysis.AsBitmap();
-            pictureBoxComposite.Image = composite.AsBitmap();
+            pictureBoxComposite.Image = composite?.AsBitmap();
         }
     }
 }

@@ -278,6 +278,28 @@ namespace Viewer.Tests
         }
 
         [Fact]
+        public void StitchOfAFlatRecordingShowsTheMatchesWithoutAComposite()
+        {
+            // One flat grey frame: no corners, so no homography can be found.
+            string path = Path.Combine(_dir, "flat.quavirex");
+            var writer = Ui.Create(path, Ui.Props(160, 120, enImageFormat.EightBit));
+            Assert.Equal(0, writer.AddImage(new QUAVIREX_Image(Enumerable.Repeat((byte)128, 160 * 120).ToArray(), 0, Ui.T0), false));
+            writer.UpdateAndCloseImageFile(1);
+            Ui.Run(() =>
+            {
+                var ifa = Open(path, out RecordingProperties rp);
+                var stitching = new StitchingDlg();
+                stitching.Setup(ifa, rp);
+                stitching.Show();
+                Ui.Click(stitching, "buttonProcess");
+                Assert.NotNull(Ui.Ctl<PictureBox>(stitching, "pictureBoxAnalysis").Image);
+                Assert.Null(Ui.Ctl<PictureBox>(stitching, "pictureBoxComposite").Image);
+                stitching.Close();
+                ifa.CloseImageFile();
+            });
+        }
+
+        [Fact]
         public void ScanTimesFindsADroppedFrame()
         {
             string path = Ui.Write(_dir, "rec", 8, 6, 6, enImageFormat.EightBit, new double[] { 0, 10, 20, 40, 50, 60 });
