@@ -64,7 +64,7 @@ namespace RecordingViewer
                     IntPtr srcbptr = (IntPtr)srcptrbeg;
                     // The image wraps the pinned buffer with stride editWidth, so the pixel rows
                     // are laid out with no padding.
-                    leftImage = new Image<Gray, byte>(editWidth, (int)_recProps.Height, editWidth, srcbptr);
+                    leftImage = new Image<Gray, byte>(editWidth, (int)_recProps.Height, editWidth, srcbptr).Copy();
                 }
             }
             //Offset the image to the left so that the overlap is the only section in the buffer
@@ -102,7 +102,7 @@ namespace RecordingViewer
                 fixed (byte* srcptrbeg = rightBuffer)
                 {
                     IntPtr srcbptr = (IntPtr)srcptrbeg;
-                    rightImage = new Image<Gray, byte>(editWidth, (int)_recProps.Height, editWidth, srcbptr);
+                    rightImage = new Image<Gray, byte>(editWidth, (int)_recProps.Height, editWidth, srcbptr).Copy();
                     int offset = Convert.ToInt32(textBoxOffset.Text);
                     if (offset != 0)
                     {
