@@ -116,6 +116,10 @@ namespace RecordingViewer
                     if (worker.CancellationPending)
                     {
                         e.Cancel = true;
+                        if (bCreatedQUAVIREXFile)
+                        {
+                            _imageFileAccess_Out.UpdateAndCloseImageFile(frame);
+                        }
                         return;
                     }
 
@@ -190,7 +194,7 @@ namespace RecordingViewer
             }
 
             // Runs after success, failure or normal completion, but a cancel returns from inside
-            // the loop and skips this restore and the output file close.
+            // the loop and skips this restore; the output file is closed there instead.
             _imageFileAccess.RestoreMutexTimeout();
             timer.Stop();
 
