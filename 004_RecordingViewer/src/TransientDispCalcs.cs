@@ -303,10 +303,13 @@ namespace RecordingViewer
 
                 double prevX = 0, prevY = 0;
                 // Frame 1 has no earlier cumulative value, so its accumulation starts from zero.
-                if (idx > 1)
+                int prevIdx = idx - 1;
+                while (prevIdx > 0 && _error[prevIdx] != 0)
+                    prevIdx--;
+                if (prevIdx > 0)
                 {
-                    prevX = _pixDataX[idx - 1];
-                    prevY = _pixDataY[idx - 1];
+                    prevX = _pixDataX[prevIdx];
+                    prevY = _pixDataY[prevIdx];
                 }
 
                 for (int x = 0; x < currentPnts.Length; x++)
@@ -720,9 +723,8 @@ namespace RecordingViewer
             else
             {
                 
-                // At the right edge the width runs to the image edge measured from the old X, not
-                // the new left. So the new left and width together do not always reach the edge.
-                newWidthOnRight = maxSize.Width - roiLoc.X;
+                // At the right edge the width runs to the image edge measured from the new left.
+                newWidthOnRight = maxSize.Width - left;
             }
 
             int heightChange = (int)Math.Round(roiSize.Height * _increasePercent / 2.0f);
