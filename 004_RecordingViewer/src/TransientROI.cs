@@ -230,13 +230,16 @@ namespace RecordingViewer
             DevExpress.XtraCharts.Series seriesError = chartError.Series[0];
             seriesError.Points.Clear();
 
-            // Convert throws on text that is not a number, so a bad entry in any input box ends
+            // Text that is not a number fails to parse, so a bad entry in any input box ends
             // the run here before calculation starts.
-            int numFeat = Convert.ToInt32(textNumFeat.Text);
-            int numIter = Convert.ToInt32(textMaxIterations.Text);
-            double epsilon = Convert.ToDouble(textFlowEpsilon.Text);
-            int searchWindowSize = Convert.ToInt32(textSearchWindowSize.Text);
-            int maxLevels = Convert.ToInt32(textMaxPyramidLevels.Text);
+            int numFeat, numIter, searchWindowSize, maxLevels;
+            double epsilon;
+            if (!int.TryParse(textNumFeat.Text, out numFeat) || !int.TryParse(textMaxIterations.Text, out numIter) ||
+                !double.TryParse(textFlowEpsilon.Text, out epsilon) || !int.TryParse(textSearchWindowSize.Text, out searchWindowSize) ||
+                !int.TryParse(textMaxPyramidLevels.Text, out maxLevels))
+            {
+                return enResult.doROI_FAILED;
+            }
 
             // Index 0 of comboDisplayUnits is "Mils" and index 1 is "Pixels". Only the axis titles
             // and the plotted array depend on this choice. The pk-pk labels always show the values
@@ -547,7 +550,7 @@ namespace RecordingViewer
             using (StreamWriter sw = new StreamWriter(Path.Combine(foldername, 
                 Path.GetFileNameWithoutExtension(_filename) + "-" + orientation + "-" + DateTime.Now.ToShortTimeString() + ".csv").Replace(":", "_"), true))
             {
-                for (int i = 0; i < arAmp.Length; i++)
+                for (int i = 0; arAmp != null && i < arAmp.Length; i++)
                 {
                     // One value is written per line with a trailing comma, in the current
                     // culture's number format.
@@ -607,7 +610,7 @@ namespace RecordingViewer
         private void DrawPath(double[] pathX, double[] pathY, Image<Rgb, byte> imageClr, int idx)
         {
 
-            if ((pathX != null) && (pathY != null))
+            if ((pathX != null) && (pathY != null) && (_refInputFeaturesArray != null))
             {
                 int X, Y;
                 Point pnt;
@@ -649,7 +652,9 @@ namespace RecordingViewer
             {
                 // Entered indices are clamped to the range 0..TotalNumImages-1. For example, with
                 // 500 frames an entry of 600 shows frame 499, and -3 shows frame 0.
-                int idx = Convert.ToInt32(textBoxImgIdx.Text);
+                int idx;
+                if (!int.TryParse(textBoxImgIdx.Text, out idx))
+                    return;
 
                 if (idx < 0)
                     idx = 0;
