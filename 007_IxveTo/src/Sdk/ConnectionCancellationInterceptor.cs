@@ -24,11 +24,31 @@ namespace IxveTo.Sdk
             // Fails fast when the connection is already closed instead of starting a call.
             _cancellationToken.ThrowIfCancellationRequested();
 
-            // Replaces any token the caller set on the call options, so only connection close
-            // cancels the call.
-            var options = context.Options.WithCancellationToken(_cancellationToken);
-            var updatedContext = new ClientInterceptorContext<TRequest, TResponse>(context.Method, context.Host, options);
-            return continuation(request, updatedContext);
+            // Combines the connection token with any token the caller set on the call options,
+            // so either connection close or the caller cancels the call.
+            var callerToken = context.Options.CancellationToken;
+            if (!callerToken.CanBeCanceled)
+            {
+                var options = context.Options.WithCancellationToken(_cancellationToken);
+                var updatedContext = new ClientInterceptorContext<TRequest, TResponse>(context.Method, context.Host, options);
+                return continuation(request, updatedContext);
+            }
+
+            var linkedSource = CancellationTokenSource.CreateLinkedTokenSource(_cancellationToken, callerToken);
+            var linkedOptions = context.Options.WithCancellationToken(linkedSource.Token);
+            var linkedContext = new ClientInterceptorContext<TRequest, TResponse>(context.Method, context.Host, linkedOptions);
+            AsyncUnaryCall<TResponse> call;
+            try
+            {
+                call = continuation(request, linkedContext);
+            }
+            catch
+            {
+                linkedSource.Dispose();
+                throw;
+            }
+            call.ResponseAsync.ContinueWith(_ => linkedSource.Dispose(), TaskScheduler.Default);
+            return call;
         }
     }
 }
