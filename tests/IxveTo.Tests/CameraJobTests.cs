@@ -160,6 +160,25 @@ namespace IxveTo.Tests
         }
 
         [Fact]
+        public async Task TestConfigWithLegacyKeysKeepsItsEnvironmentAndTrackWhenSaved()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "ixveto-fwcfg-" + Guid.NewGuid().ToString("N") + ".json");
+            try
+            {
+                File.WriteAllText(path, "{\"channel\":\"dev\",\"preferred_release_channel\":\"beta\"}");
+                var config = new FirmwareUpdateConfigService(path);
+                await config.SetAwsBucketAsync("bench-bucket");
+
+                Assert.Equal("dev", await config.GetUpdateServerEnvironmentAsync());
+                Assert.Equal("beta", await config.GetPreferredReleaseTrackAsync());
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
         public async Task CallToCameraThatIsGoneRaisesClientError()
         {
             IrisMA camera;

@@ -355,6 +355,15 @@ namespace IxveTo.Sdk
 
             // Serializing through a JObject lets the legacy keys be stripped before writing.
             var normalizedDocument = JObject.FromObject(document);
+            if (document.UpdateServerEnvironment is null && document.GetConfiguredUpdateServerEnvironment().Length != 0)
+            {
+                normalizedDocument["update_server_environment"] = document.GetConfiguredUpdateServerEnvironment();
+            }
+
+            if (document.PreferredReleaseTrack is null && document.GetConfiguredPreferredReleaseTrack().Length != 0)
+            {
+                normalizedDocument["preferred_release_track"] = document.GetConfiguredPreferredReleaseTrack();
+            }
             // These legacy keys are still read on load but dropped on save, so the file migrates
             // to the current key names after the first write.
             normalizedDocument.Remove("channel");
