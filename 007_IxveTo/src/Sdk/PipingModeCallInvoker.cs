@@ -436,6 +436,13 @@ namespace IxveTo.Sdk {
             string host,
             CallOptions options,
             TRequest request) {
+            if (request is BeginPipingModeRequest
+                || request is KeepAlivePipingModeRequest
+                || request is EndPipingModeRequest) {
+                using (var call = InvokeUnary(method, host, options, request, false)) {
+                    return call.ResponseAsync.GetAwaiter().GetResult();
+                }
+            }
             return _inner.BlockingUnaryCall(method, host, WithLease(options), request);
         }
 
