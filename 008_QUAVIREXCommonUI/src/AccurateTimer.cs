@@ -113,12 +113,14 @@ public class AccurateTimer
 		// EVENT_TYPE (1) makes the event periodic. The delay is read only here, so a new Interval
 		// takes effect on the next Start.
 		_mTimerId = timeSetEvent(_delay, 0, _mHandler, IntPtr.Zero, EVENT_TYPE);
+		_enabled = true;
 		Console.WriteLine("Start Timer");
 
     }
 
 	public void Stop()
 	{
+		_enabled = false;
 		timeKillEvent(_mTimerId);
 		timeEndPeriod(1);
 		// Gives callbacks that are already in flight time to finish after the event is killed.
