@@ -38,7 +38,7 @@ namespace QUAVIREX.Segmentation
         /// </summary>
         ~MaskRCNNPredictor()
         {
-            _networkSession.Dispose();
+            _networkSession?.Dispose();
         }
 
         /// <summary>
