@@ -228,6 +228,7 @@ namespace QUAVIREX.Segmentation
             Mat beta = new Mat(input.Rows, input.Cols, DepthType.Cv32F, 1);
             // Beta is the weight of the original image. With transparency 0.5, each pixel inside
             // the mask is half image and half colour.
+            beta.Dispose();
             beta = 1 - alpha;
 
             // Make scaled independent color channels
@@ -237,7 +238,8 @@ namespace QUAVIREX.Segmentation
 
             // Combine color channels into one image
             Mat colorForegroundScaled = new Mat();
-            CvInvoke.Merge(new VectorOfMat(bc, gc, rc), colorForegroundScaled);
+            using (VectorOfMat colorChannels = new VectorOfMat(bc, gc, rc))
+                CvInvoke.Merge(colorChannels, colorForegroundScaled);
 
             // Convert original image to 3 float channels
             Mat[] originalRgb = input8Bit3Chan.Split();
@@ -263,7 +265,8 @@ namespace QUAVIREX.Segmentation
 
             // Re-combine these 3 scaled input channels
             Mat scaledInput = new Mat();
-            CvInvoke.Merge(new VectorOfMat(inputbeta, inputgbeta, inputrbeta), scaledInput);
+            using (VectorOfMat inputChannels = new VectorOfMat(inputbeta, inputgbeta, inputrbeta))
+                CvInvoke.Merge(inputChannels, scaledInput);
 
             //Add the scaled input to the color mask to make the segmentation overlay
             Mat outputD = new Mat();
@@ -275,6 +278,13 @@ namespace QUAVIREX.Segmentation
             Mat output = new Mat(input.Rows, input.Cols, DepthType.Cv8U, 3);
             // Converting to 8-bit rounds and saturates, so 227.5 becomes 228.
             outputD.ConvertTo(output, DepthType.Cv8U, 1.0, 0.0);
+
+            // Release the intermediate native images
+            input8Bit3Chan.Dispose(); alpha.Dispose(); beta.Dispose();
+            bc.Dispose(); gc.Dispose(); rc.Dispose(); colorForegroundScaled.Dispose();
+            foreach (Mat channel in originalRgb) channel.Dispose();
+            inputBbyBeta.Dispose(); inputbeta.Dispose(); inputGbyBeta.Dispose(); inputgbeta.Dispose();
+            inputRbyBeta.Dispose(); inputrbeta.Dispose(); scaledInput.Dispose(); outputD.Dispose();
 
             // Return the overlayed image
             return output;
