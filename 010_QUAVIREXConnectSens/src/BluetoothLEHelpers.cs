@@ -28,9 +28,13 @@ namespace QUAVIREX.ConnectSens
                 throw new System.ArgumentException("deviceId cannot be NULL or whitespace");
             }
 
-            // The result can be null when no sensor matches the id; it is returned as is for the
-            // caller to check.
+            // The result can be null when no sensor matches the id; that case throws so the
+            // caller always gets a usable device.
             BluetoothLEDevice bluetoothLeDevice = await BluetoothLEDevice.FromIdAsync(deviceId);
+            if (bluetoothLeDevice == null)
+            {
+                throw new System.Exception($"BluetoothLEDevice {deviceId} was not found");
+            }
             return bluetoothLeDevice;
         }
 
