@@ -213,6 +213,9 @@ namespace QUAVIREX.ConnectSens
                     }
                 }
 
+                // New characteristics have no notifications or handlers yet, so the next read sets up all axes.
+                _lastAxisDataMask = (AxisDataMask)(-1);
+
                 _dataService = await BluetoothLEHelpers.GetGattDeviceServiceAsync(_device, Constants.DataServiceUuid);
 
                 _xAxisDataCharacteristic = await BluetoothLEHelpers.GetGattCharacteristicAsync(_dataService, Constants.XAxisDataCharacteristicUuid);
@@ -317,7 +320,7 @@ namespace QUAVIREX.ConnectSens
             }
 
             // Notifications are changed only for axes whose selection differs from the previous
-            // read. A mask of -1 means no read has happened yet, so all three axes get set up.
+            // read. A mask of -1 means no read has happened since configuration, so all three axes get set up.
             if (_lastAxisDataMask == (AxisDataMask)(-1) || (_lastAxisDataMask & AxisDataMask.X) != (axisDataMask & AxisDataMask.X))
             {
                 await ConfigureAxisNotification(AxisDataMask.X, axisDataMask, _xAxisDataCharacteristic, _xAxisPageCharacteristic);
