@@ -93,7 +93,7 @@ namespace QUAVIREX.ConnectSens
             // create conversion factor based on the desired G mode
             double multFactor = 1 / Math.Pow(2, GetScalingDivisor(gModeDesired));
             // An odd-length array leaves its last byte unread; the array holds Length / 2 values.
-            for (int i = 0; i < sensorData.Length; i += 2)
+            for (int i = 0; i + 1 < sensorData.Length; i += 2)
             {
                 // shift bytes into int16, accounting for little endian
                 Int16 tempVal = (Int16)((sensorData[i + 1] << 8) | (sensorData[i]));
