@@ -55,12 +55,12 @@ namespace CommunicationsLibrary
 			lookForConnectionTimer.Interval = 2000;
 			lookForConnectionTimer.Elapsed += LookForConnectionTimer_Elapsed;
 			lookForConnectionTimer.Start();
-			// The first connection attempt runs now instead of after the first 2 s tick.
-			LookForConnectionTimer_Elapsed(this, null);
 			_serializer = new XmlSerializer(typeof(TransportData));
 			_tw = new StringWriter();
 			_ss = new StreamString(client_pipe);
 			_status = enCommStatus.Disconnected;
+			// The first connection attempt runs now instead of after the first 2 s tick.
+			LookForConnectionTimer_Elapsed(this, null);
 		}
 
 		public QUAVIREX_log Logger

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
+using System.IO.Pipes;
+using System.Threading.Tasks;
 using System.Threading;
 using CommunicationsLibrary;
 using Xunit;
@@ -50,6 +52,31 @@ namespace Base.Tests
             Side lonely = new Side("Nobody_to_Modal" + id, "Modal_to_Nobody" + id);
 
             Assert.False(lonely.SharedPreferenceResetRequested());
+        }
+
+        [Fact]
+        public void ClientStartedWhileTheServerListensKeepsCheckingTheLink()
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+            string name = "Modal_to_Explorer" + Guid.NewGuid().ToString("N");
+            using (NamedPipeServerStream server = new NamedPipeServerStream(name, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous))
+            {
+                Task accepted = server.WaitForConnectionAsync();
+                CommManagerClient client = new CommManagerClient(name, null);
+                Assert.True(accepted.Wait(15000));
+
+                // The status check sent on connecting, then the keep-alive checks every 2 s.
+                StreamString link = new StreamString(server);
+                Task<int> checks = Task.Run(() =>
+                {
+                    int n = 0;
+                    while (n < 3 && TransportData.Deserialize(link.ReadString()).Message == CommStrings.STATUS_CHECK)
+                        n++;
+                    return n;
+                });
+                Assert.True(checks.Wait(15000));
+                Assert.Equal(3, checks.Result);
+            }
         }
     }
 }
