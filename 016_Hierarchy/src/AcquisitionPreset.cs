@@ -384,6 +384,7 @@ namespace Hierarchy
                     catch (SQLiteException ex)
                     {
                         ex.ToString();
+                        throw;
                     }
                 }
 
