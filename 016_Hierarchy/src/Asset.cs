@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Forms;
 using System.Data.SQLite;
 
@@ -119,12 +120,13 @@ namespace Hierarchy
 		}
 
 		/// <summary>
-		/// Loads every asset in the database without a parent; the order check then runs across the
-		/// whole table as one list.
+		/// Loads every asset in the database without a parent; the order check then runs separately
+		/// for the assets of each parent.
 		/// </summary>
 		public static List<Asset> GetAssets(int dbID)
 		{
 			List<Asset> retVal = new List<Asset>();
+			Dictionary<string, List<Asset>> byParent = new Dictionary<string, List<Asset>>();
 			try
 			{
 				using (SQLiteConnection conn = new SQLiteConnection(HierarchyAccess.GetConnectionString(dbID), true))
@@ -145,6 +147,12 @@ namespace Hierarchy
 								int orderOnParent = int.Parse(reader["OrderOnParent"].ToString());
 								Asset newItem = new Asset(name, desc, id, guid, orderOnParent, dbID);
 								retVal.Add(newItem);
+								string parentKey = reader["ParentFolderID"].ToString();
+								if (!byParent.ContainsKey(parentKey))
+								{
+									byParent[parentKey] = new List<Asset>();
+								}
+								byParent[parentKey].Add(newItem);
 							}
 
 						}//end using SQLite Datareader
@@ -158,7 +166,10 @@ namespace Hierarchy
 			{
 				string n = se.ToString();
 			}
-			VerifyOrder(retVal);
+			foreach (List<Asset> group in byParent.Values)
+			{
+				VerifyOrder(group.OrderBy(a => a.OrderOnParent).ToList());
+			}
 
 			return retVal;
 		}
@@ -533,6 +544,10 @@ namespace Hierarchy
 			// The copy is created through CreateAsset, so it gets a fresh guid and a name made
 			// unique under the destination.
 			Asset newAsset = CreateAsset(destination, Name, Description);
+			if (newAsset == null)
+			{
+				return null;
+			}
 
 
 			// Children are loaded if needed so that the copy includes every job, movie project and
