@@ -34,9 +34,8 @@ namespace Hierarchy
 
       SerialNumber = serialNumber;
 
-      // The parent may be null or not a camera, for example when GetAllEdgeSensors cannot find the
-      // camera. In that case the connection and monitoring flags keep their base defaults and no
-      // display name is set.
+      // The parent may not be a camera. In that case the connection and monitoring flags keep
+      // their base defaults and no display name is set.
       MonitoringCamera monCam = parent as MonitoringCamera;
       if (monCam != null)
       {
@@ -208,9 +207,12 @@ namespace Hierarchy
               while (dataReader.Read())
               {
                 EdgeSensorProperties props = ReadSensorProperties(dataReader);
-                // A camera id with no match passes a null parent, which the constructor allows. It
-                // also means that sensor gets no connection state.
+                // A camera id with no match gives null here, and such a row is skipped.
                 MonitoringCamera monCam = MonitoringCamera.FindFromCameraId(props.ParentId, databaseId);
+                if (monCam == null)
+                {
+                  continue;
+                }
                 EdgeSensor sensor = new EdgeSensor(props.Name, props.Desc, props.SensorId, props.Guid, monCam, props.OrderOnParent, props.SerialNumber, props.ROIImage);
                 sensor.ReferenceSensorID = props.ReferenceSensorId;
                 sensor.ReferenceSensor = props.ReferenceSensor;
@@ -311,8 +313,7 @@ namespace Hierarchy
 
     /// <summary>
     /// Maps one Sensors row to properties. A null or malformed SensorID, Guid, ReferenceSensorID,
-    /// OrderOnParent or ParentID throws FormatException. A NULL ReferenceSensor throws
-    /// InvalidCastException.
+    /// OrderOnParent or ParentID throws FormatException. A NULL ReferenceSensor maps to null.
     /// </summary>
     public static EdgeSensorProperties ReadSensorProperties(SQLiteDataReader reader)
     {
@@ -324,7 +325,7 @@ namespace Hierarchy
       props.OrderOnParent = int.Parse(reader["OrderOnParent"].ToString());
       props.SerialNumber = string.Format("{0}", reader["SerialNumber"]);
       props.ReferenceSensorId = Guid.Parse(string.Format("{0}", reader["ReferenceSensorID"]));
-      props.ReferenceSensor = (byte[])reader["ReferenceSensor"];
+      props.ReferenceSensor = reader["ReferenceSensor"] as byte[];
       props.Measurements = string.Format("{0}", reader["Measurements"]);
 
       // An empty or NULL DataStorage column, such as one cleared by RemoveAssociation, maps to
@@ -337,11 +338,12 @@ namespace Hierarchy
       string roiImage = reader["ROIImage"].ToString();
       if (!string.IsNullOrEmpty(roiImage))
       {
-        // The stream is disposed right after the Bitmap is built. GDI+ generally needs the stream
-        // kept alive for the bitmap's lifetime, so this bitmap depends on that behaviour.
+        // The stream is disposed right after the image is read. The stored bitmap is a copy, so it
+        // does not depend on the stream.
         using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(roiImage)))
+        using (Bitmap streamBitmap = new Bitmap(ms))
         {
-          props.ROIImage = new Bitmap(ms);
+          props.ROIImage = new Bitmap(streamBitmap);
         }
       }
       else

@@ -134,6 +134,19 @@ namespace Hierarchy.Tests
         }
 
         [Fact]
+        public void EdgeSensor_WithoutAReferenceArray_IsListedUnderItsCamera()
+        {
+            Assert.True(Create(Current));
+            MonitoringDevice device = MonitoringDevice.CreateMonitoringDevice(DeviceRoot.GetRoot(_db), "Line 1", "", "http://localhost:8080", "host", HardwareType.Edge);
+            MonitoringCamera camera = MonitoringCamera.CreateCamera(device, "Camera", "", Guid.NewGuid(), "1234", "IrisM", enFrameOrientation.Standard, 0, enDistanceUnits.ft, 0, AcquisitionType.Standard);
+            EdgeSensor.CreateEdgeSensor(camera, "Edge", "", Guid.NewGuid(), "E1", Guid.Empty, null, "");
+
+            EdgeSensor read = EdgeSensor.GetEdgeSensors(camera).Single();
+            Assert.Equal("Edge", read.Name);
+            Assert.Null(read.ReferenceSensor);
+        }
+
+        [Fact]
         public void NewerDatabase_IsRefused()
         {
             Assert.True(Create(new Version(9, 0, 0, 0)));
