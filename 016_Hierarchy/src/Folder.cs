@@ -528,6 +528,10 @@ namespace Hierarchy
         private IItem Copy(IItem destination)
         {
             Folder newFolder = Folder.CreateFolder(destination, Name, Description);
+            if (newFolder == null)
+            {
+                return null;
+            }
 
             if (_children == null)
             {
@@ -722,9 +726,9 @@ namespace Hierarchy
                             int id2 = -1;
                             try
                             {
-                                // A parent whose own ParentFolderID is NULL fails the parse, and
-                                // the root is used as parent instead.
-                                id2 = int.Parse(reader2["ParentFolderID"].ToString());
+                                // The parent's own FolderID is its table id; the root is used
+                                // as parent only if that value cannot be read.
+                                id2 = int.Parse(reader2["FolderID"].ToString());
                                 parent = new Folder(nameParent, descParent, id2, guidParent, orderOnParentParent, dbId);
                             }
                             catch (Exception)
