@@ -488,7 +488,7 @@ namespace Hierarchy
                 conn.Open();
 
                 //check to see if the file is already in the current JOB (can be in multiple jobs, but not the same one)
-                if (CheckIfFileAlreadyInJob(conn, path))
+                if (CheckIfFileAlreadyInJob(conn, path) || CheckIfRecordingAlreadyInJob(conn, path))
                 {
                     return returnRecording;
                 }
@@ -665,6 +665,22 @@ namespace Hierarchy
                 return true;
             }
 
+
+            return false;
+        }
+
+        private bool CheckIfRecordingAlreadyInJob(SQLiteConnection conn, string path)
+        {
+            using (SQLiteCommand command = new SQLiteCommand("SELECT COUNT(*) FROM Recordings WHERE ParentJobID = @Parent AND FilePath = @Path", conn))
+            {
+                command.Parameters.AddWithValue("@Parent", _id);
+                command.Parameters.AddWithValue("@Path", path);
+                if (Convert.ToInt64(command.ExecuteScalar()) > 0)
+                {
+                    MessageBox.Show("File already present in current job.", "File Already Present", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    return true;
+                }
+            }
 
             return false;
         }
@@ -850,7 +866,9 @@ namespace Hierarchy
                                     parentAsset = UnassignedJobContainer.GetContainer(Root.GetRoot(dbId));
                                 }
 
-                                job = new Job(name, desc, jobId, guid, parentAsset, orderOnParent, createDate, exportDate); 
+                                job = parentAsset != null
+                                    ? new Job(name, desc, jobId, guid, parentAsset, orderOnParent, createDate, exportDate)
+                                    : new Job(name, desc, jobId, guid, orderOnParent, dbId, createDate, exportDate);
                             }
                         }
                     }
