@@ -584,8 +584,8 @@ namespace Hierarchy
         }
 
         /// <summary>
-        /// Duplicate check looks only at the Files table, so a recording with the same path as an
-        /// earlier recording, but with no file link, is still inserted.
+        /// Duplicate check looks at the Files and Recordings tables, so a path already held by this
+        /// location is not inserted again.
         /// </summary>
         public Recording AddRecording(string path, Guid fileGuid, RecordingDistanceContainer dc, string distMarkerContXMl, string ampRegionXML,
                                     string mapRegionXML, string mapRegionUncalXML, string annotationsXML,
@@ -598,7 +598,7 @@ namespace Hierarchy
                 conn.Open();
 
 
-                if (CheckIfFileAlreadyInMeasLoc(conn,path)) // only add a particular file once,
+                if (CheckIfFileAlreadyInMeasLoc(conn,path) || CheckIfRecordingAlreadyInMeasLoc(conn, path)) // only add a particular file once,
                     return null;
 
                 // default name and description
@@ -821,6 +821,23 @@ namespace Hierarchy
             return false;
         }
 
+        private bool CheckIfRecordingAlreadyInMeasLoc(SQLiteConnection conn, string path)
+        {
+            using (SQLiteCommand query = new SQLiteCommand("SELECT COUNT(*) FROM Recordings WHERE ParentMeasLocID = @Parent AND FilePath = @Path", conn))
+            {
+                query.Parameters.AddWithValue("@Parent", _id);
+                query.Parameters.AddWithValue("@Path", path);
+                if (Convert.ToInt64(query.ExecuteScalar()) > 0)
+                {
+                    MessageBox.Show("File already present in current measurement location.", "File Already Present",
+                        MessageBoxButtons.OK, MessageBoxIcon.Stop);
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
         public static MeasurementLocation CreateMeasurementLocation(IItem parent, string measLocName, string measLocDesc)
         {
             Guid measLocGuid = Guid.NewGuid();
@@ -906,8 +923,8 @@ namespace Hierarchy
 
         /// <summary>
         /// Looks up by Guid and resolves the parent through Asset.FindFromTableId; when the asset
-        /// row is missing, the location is built with a null parent, which the parent-based
-        /// constructor cannot take without throwing.
+        /// row is missing, the location is built without a parent, from the database id
+        /// alone.
         /// </summary>
         public static MeasurementLocation FindFromId(Guid key, int dbId)
         {
@@ -952,10 +969,12 @@ namespace Hierarchy
                                         }
                                     }
                                 }
-                                // This constructor reads parent.DatabaseID, so a null parent
-                                // throws NullReferenceException, which is not caught by the
-                                // SQLiteException handler.
-                                foundItem = new MeasurementLocation(name, desc, measLocId, guid, parent, orderOnParent);
+                                // Without a parent the location is built from the database id
+                                // alone, since the parent-based constructor reads
+                                // parent.DatabaseID.
+                                foundItem = parent != null
+                                    ? new MeasurementLocation(name, desc, measLocId, guid, parent, orderOnParent)
+                                    : new MeasurementLocation(name, desc, measLocId, guid, orderOnParent, dbId);
                             }
                         }
                     }
@@ -1150,7 +1169,9 @@ namespace Hierarchy
                                 {
                                     parent = Asset.FindFromTableId(parentAssetId, databaseID);
                                 }
-                                foundItem = new MeasurementLocation(name, desc, id, guid, parent, orderOnParent);
+                                foundItem = parent != null
+                                    ? new MeasurementLocation(name, desc, id, guid, parent, orderOnParent)
+                                    : new MeasurementLocation(name, desc, id, guid, orderOnParent, databaseID);
                             }
                         }
                     }
