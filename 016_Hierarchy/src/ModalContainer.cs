@@ -541,8 +541,8 @@ namespace Hierarchy
                                 IItem parent = null;
                                 
                                 // A NULL parent arrives as -1 and matches no asset, so parent
-                                // stays null. The container is then built through the
-                                // parent-taking constructor, which dereferences that parent.
+                                // stays null. The container is then built with the database id
+                                // given directly.
                                 using (SQLiteCommand parentCmd = new SQLiteCommand($@"SELECT * FROM Assets WHERE AssetID = {parentId.ToString()}", conn))
                                 {
                                     using (SQLiteDataReader parentReader = parentCmd.ExecuteReader())
@@ -558,7 +558,7 @@ namespace Hierarchy
                                     }
                                 }
 
-                                ret = new ModalContainer(name, desc, id, guid, parent, orderOnParent);
+                                ret = parent != null ? new ModalContainer(name, desc, id, guid, parent, orderOnParent) : new ModalContainer(name, desc, id, guid, orderOnParent, dbId);
                             }
                         }
                     }
@@ -635,8 +635,8 @@ namespace Hierarchy
                 _orderOnParent = newSiblings.Count;
                 _name = newName;
 
-                // An unassigned-container destination gives -1, and that value is stored as
-                // ParentAssetID rather than NULL.
+                // An unassigned-container destination gives -1, and is stored as a NULL
+                // ParentAssetID.
                 int parentID = FindParentID(conn, destination);
                 
                 using (SQLiteCommand cmd = new SQLiteCommand(conn))
@@ -644,7 +644,7 @@ namespace Hierarchy
                     cmd.CommandText = "UPDATE ModalContainers SET Name = @Name, ParentAssetID = @ParentID, OrderOnParent = @Order WHERE ModalContainerId = @Id";
                     cmd.Prepare();
 
-                    cmd.Parameters.AddWithValue("@ParentID", parentID);
+                    cmd.Parameters.AddWithValue("@ParentID", destination.Type == enItemType.UnassignedModalContainer ? (object)DBNull.Value : parentID);
                     cmd.Parameters.AddWithValue("@Name", _name);
                     cmd.Parameters.AddWithValue("@Order", _orderOnParent);
                     cmd.Parameters.AddWithValue("@Id", _id);
@@ -771,7 +771,7 @@ namespace Hierarchy
 
                                 // Uses the requested id rather than the one read back; both refer
                                 // to the same row.
-                                ret = new ModalContainer(name, desc, id, guid, parent, orderOnParent);
+                                ret = parent != null ? new ModalContainer(name, desc, id, guid, parent, orderOnParent) : new ModalContainer(name, desc, id, guid, orderOnParent, databaseID);
                             }
                         }
                     }
