@@ -52,7 +52,7 @@ namespace Hierarchy
         /// This Constructor reads the modal project from another modal project.
         /// </summary>
         /// <param name="mp">This parameter gets the parent modal project.</param>
-        public ModalProject(ModalProject mp) : base(Path.GetFileNameWithoutExtension(mp.LinkPath), mp.Description, mp._id, mp._guid, mp._parent, 0, mp._parent.DatabaseID)
+        public ModalProject(ModalProject mp) : base(Path.GetFileNameWithoutExtension(mp.LinkPath), mp.Description, mp._id, mp._guid, mp._parent, 0, mp._parent != null ? mp._parent.DatabaseID : mp._dbID)
         {
             _projectFile = mp._projectFile;
             _id = mp._id;
@@ -438,10 +438,11 @@ namespace Hierarchy
 
                         long id = conn.LastInsertRowId;
 
-                        // The new project is created with a null parent, so its database id stays
-                        // 0 and not the company's database. PullSamples and any later writes then
+                        // The new project is created with a null parent, so its database id is
+                        // set to the company's database. PullSamples and any later writes then
                         // use that id.
                         mproject = new ModalProject(projectFile, desc, (int)id, fileGuid, null);
+                        mproject._dbID = company.DatabaseID;
                         if (mproject != null)
                         {
                             mproject.PullSamples();
