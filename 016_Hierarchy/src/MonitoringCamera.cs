@@ -376,9 +376,9 @@ namespace Hierarchy
                                 out defaultDistance, out distanceUnits, out focalLength, out acquisType, out deviceID, out assetID);
 
 
-                            // When the parent is an asset, the device is looked up only from the
-                            // first row's ParentDeviceID and then reused for every later row.
-                            if (parentDevice == null)
+                            // When the parent is an asset, the device is looked up again for every
+                            // row from that row's ParentDeviceID.
+                            if (parentDevice == null || parent.Type == enItemType.Asset)
                                 parentDevice = MonitoringDevice.FindFromTableId(deviceID, parent.DatabaseID);
 
                             // When the parent is a device, the asset is looked up again for every
@@ -429,12 +429,13 @@ namespace Hierarchy
                     command.Parameters.AddWithValue("@Id", _id);
                     try
                     {
-                        // A failed delete is swallowed, so callers cannot tell it from success.
+                        // A failed delete is passed on to the caller.
                         command.ExecuteNonQuery();
                     }
                     catch (SQLiteException ex)
                     {
                         ex.ToString();
+                        throw;
                     }
                 }
 
@@ -485,6 +486,7 @@ namespace Hierarchy
                     catch (SQLiteException ex)
                     {
                         ex.ToString();
+                        throw;
                     }
                 }
 
@@ -914,12 +916,12 @@ namespace Hierarchy
                 _orderOnParent = newOrderOnParent;
                 _name = newName;
 
-                int destAssetID = FindParentID(conn, destination);
+                int destAssetID = (destination is Asset) ? (destination as Asset).TableId : FindParentID(conn, destination);
 
                 using (SQLiteCommand command = new SQLiteCommand(conn))
                 {
                     command.CommandText = "UPDATE MonitoringCameras SET Name = @Name, ParentAssetID = @ParentID, " +
-                        "OrderOnParent = @Order WHERE AssetId = @Id";
+                        "OrderOnParent = @Order WHERE CameraId = @Id";
                     command.Prepare();
                     command.Parameters.AddWithValue("@Name", _name);
                     command.Parameters.AddWithValue("@Order", _orderOnParent);
@@ -946,6 +948,8 @@ namespace Hierarchy
 
                 // Update the data object's state
                 _parent = destination;
+                if (destination is Asset)
+                    _parentAsset = destination as Asset;
 
                 conn.Close();
             }

@@ -147,6 +147,39 @@ namespace Hierarchy.Tests
         }
 
         [Fact]
+        public void VariableDurationTrigger_WithAFractionalMaximumDuration_IsReadBack()
+        {
+            Assert.True(Create(Current));
+            MonitoringDevice device = MonitoringDevice.CreateMonitoringDevice(DeviceRoot.GetRoot(_db), "Line 1", "", "http://localhost:8080", "host", HardwareType.Edge);
+            MonitoringCamera camera = MonitoringCamera.CreateCamera(device, "Camera", "", Guid.NewGuid(), "1234", "IrisM", enFrameOrientation.Standard, 0, enDistanceUnits.ft, 0, AcquisitionType.Standard);
+            ComplexTrigger start = ComplexTrigger.CreateComplexTrigger(device, camera, "Start", "", true, Guid.NewGuid(), new byte[] { 1 }, new byte[] { 2 }, true);
+            ComplexTrigger stop = ComplexTrigger.CreateComplexTrigger(device, camera, "Stop", "", true, Guid.NewGuid(), new byte[] { 3 }, new byte[] { 4 }, true);
+            VariableDurationTrigger.CreateVariableDurationTrigger(device, camera, "Run", "", true, Guid.NewGuid(), start, stop, 2.5);
+
+            VariableDurationTrigger read = VariableDurationTrigger.GetVariableDurationTriggers(device).Single();
+            Assert.Equal("Run", read.Name);
+            Assert.Equal(2.5, read.MaximumDuration);
+        }
+
+        [Fact]
+        public void MonitoringCamera_CutOntoAnotherAsset_MovesThere()
+        {
+            Assert.True(Create(Current));
+            Asset pump = Asset.CreateAsset(Root.GetRoot(_db), "Pump", "");
+            Asset fan = Asset.CreateAsset(Root.GetRoot(_db), "Fan", "");
+            MonitoringDevice device = MonitoringDevice.CreateMonitoringDevice(DeviceRoot.GetRoot(_db), "Line 1", "", "http://localhost:8080", "host", HardwareType.Edge);
+            MonitoringCamera camera = MonitoringCamera.CreateCamera(device, "Camera", "", Guid.NewGuid(), "1234", "IrisM", enFrameOrientation.Standard, 0, enDistanceUnits.ft, 0, AcquisitionType.Standard);
+            camera.AssociateWithAsset(pump);
+            pump.GetChildren();
+
+            camera.Paste(fan, enCutCopyType.Cut);
+            camera.Update();
+
+            Assert.Empty(MonitoringCamera.GetCameras(pump));
+            Assert.Equal("Camera", MonitoringCamera.GetCameras(fan).Single().Name);
+        }
+
+        [Fact]
         public void NewerDatabase_IsRefused()
         {
             Assert.True(Create(new Version(9, 0, 0, 0)));
