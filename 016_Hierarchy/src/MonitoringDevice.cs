@@ -145,20 +145,20 @@ namespace Hierarchy
                         {
                             // Basler-ness picks between the generic and the Basler icon sets.
                             // Connected and monitoring state pick the icon within the chosen set.
-                            return isBaslerCamera
+                            return !isBaslerCamera
                                 ? (int) ImageLib.ImageIndex.SETUP_DEVICE_MONITORING
                                 : (int) ImageLib.ImageIndex.SETUP_BASLER_MONITORING;
                         }
                         else
                         {
-                            return isBaslerCamera
+                            return !isBaslerCamera
                                 ? (int) ImageLib.ImageIndex.SETUP_DEVICE_CONNECTED
                                 : (int) ImageLib.ImageIndex.SETUP_BASLER_CONNECTED;
                         }
                     }
                     else
                     {
-                        return isBaslerCamera
+                        return !isBaslerCamera
                             ? (int) ImageLib.ImageIndex.SETUP_DEVICE_DISCONNECTED
                             : (int) ImageLib.ImageIndex.SETUP_BASLER_DISCONNECTED;
                     }
@@ -212,6 +212,8 @@ namespace Hierarchy
                 }
                 else if (Hardware == HardwareType.Edge && EdgePTMode == EdgePanTiltMode.EdgeAsPanTiltTrigger)
                 {
+                    if (child.Type == enItemType.Sensor)
+                        child.VisibleInHierarchy = _deviceConnected;
                     if (child.Type == enItemType.Trigger)
                     {
                         // In pan-tilt trigger mode, triggers stay hidden while the device is
@@ -812,6 +814,7 @@ namespace Hierarchy
             // The copy gets a fresh Guid and a unique name. Only the device's default edge mode
             // and interval are used, and only Job children are copied to it.
             MonitoringDevice deviceCopy = CreateMonitoringDevice(destination, Name, Description, Uri, MachineName, Hardware);
+            if (deviceCopy == null) return null;
 
             if (_children == null)
             {
