@@ -81,7 +81,7 @@ namespace Hierarchy
 					catch (SQLiteException e)
 					{
 						e.ToString();
-						return;
+						throw;
 					}
 				}
 			}
@@ -163,9 +163,8 @@ namespace Hierarchy
 					cmd.Parameters.AddWithValue("@AboveIntensity", AboveIntensity);
 					cmd.Parameters.AddWithValue("@BelowIntensity", BelowIntensity);
 					cmd.Parameters.AddWithValue("@Intensity", Intensity);
-					// FindCameraID reads Camera.Id, so Camera must be a non-null MonitoringCamera
-					// before Update is called.
-					cmd.Parameters.AddWithValue("@Camera", FindCameraID(conn, Camera as MonitoringCamera));
+					// A light without a camera stores -1, as an unknown camera does.
+					cmd.Parameters.AddWithValue("@Camera", Camera is MonitoringCamera cam ? FindCameraID(conn, cam) : -1);
 					cmd.Parameters.AddWithValue("@Order", OrderOnParent);
 					cmd.Parameters.AddWithValue("@Id", TableId);
 
