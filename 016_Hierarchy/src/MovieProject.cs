@@ -235,10 +235,12 @@ namespace Hierarchy
                     catch (SQLiteException se)
                     {
                         se.ToString();
+                        throw;
                     }
                     catch (Exception ex)
                     {
                         ex.ToString();
+                        throw;
                     }
                 }
                 conn.Close();
