@@ -311,9 +311,9 @@ namespace Hierarchy
             int notifId = int.Parse(reader["NotificationTargetID"].ToString());
             string email = reader["EmailAddress"].ToString();
             TimeSpan interval = TimeSpan.Parse(reader["Interval"].ToString());
-            // Unlike GetNotificationTargets, this value is not converted with ToUniversalTime, so
-            // a stored "Z" timestamp comes back as local time.
-            DateTime timestamp = DateTime.Parse(reader["UtcTimestamp"].ToString());
+            // As in GetNotificationTargets, the value is converted with ToUniversalTime, so a
+            // stored "Z" timestamp comes back as UTC.
+            DateTime timestamp = DateTime.Parse(reader["UtcTimestamp"].ToString()).ToUniversalTime();
 
             // The parent is resolved as the root of the database, so a target built here always
             // carries that database's ID even when the search started from a different item.
