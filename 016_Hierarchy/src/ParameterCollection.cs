@@ -478,7 +478,11 @@ namespace Hierarchy {
                     try {
                         cmd.ExecuteNonQuery();
                     } catch(SQLiteException) { 
+                        Dehydrate();
+                        throw;
                     } catch(Exception) { 
+                        Dehydrate();
+                        throw;
                     }
                 }
             }
