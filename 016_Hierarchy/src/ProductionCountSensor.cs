@@ -156,9 +156,12 @@ namespace Hierarchy
                             {
                                 ProductionCountSensorProperties sensorProperties = ReadSensorProperties(reader);
                                 // The parent is looked up per row; if it is not found, cam is null
-                                // and the constructor throws a non-SQLite exception that the catch
-                                // below does not handle.
+                                // and the row is skipped.
                                 MonitoringCamera cam = MonitoringCamera.FindFromCameraId(sensorProperties.ParentId, databaseId);
+                                if (cam == null)
+                                {
+                                    continue;
+                                }
                                 var sensor = new ProductionCountSensor(sensorProperties.Name, sensorProperties.Desc, sensorProperties.SensorId, sensorProperties.Guid, cam, sensorProperties.OrderOnParent, sensorProperties.SerialNumber, sensorProperties.ROIImage)
                                 {
                                     ReferenceSensorID = sensorProperties.ReferenceSensorId,
@@ -335,7 +338,7 @@ namespace Hierarchy
                    OrderOnParent = int.Parse(reader["OrderOnParent"].ToString()),
                    SerialNumber = string.Format("{0}", reader["SerialNumber"]),
                    ReferenceSensorId = Guid.Parse(string.Format("{0}", reader["ReferenceSensorID"])),
-                   ReferenceSensor = (byte[])reader["ReferenceSensor"],
+                   ReferenceSensor = reader["ReferenceSensor"] as byte[],
                    Measurements = string.Format("{0}", reader["Measurements"]),
                    ParentId = int.Parse(reader["ParentID"].ToString()),
                    DataStorage = string.IsNullOrEmpty( string.Format("{0}", reader["DataStorage"]) ) ? Guid.Empty : Guid.Parse( string.Format("{0}", reader["DataStorage"]))
@@ -349,7 +352,10 @@ namespace Hierarchy
                 {
                     // The Bitmap is created inside the using block, while the stream is still
                     // open.
-                    sensorProperties.ROIImage = new Bitmap(memStream);
+                    using (var streamImage = new Bitmap(memStream))
+                    {
+                        sensorProperties.ROIImage = new Bitmap(streamImage);
+                    }
                 }
             }
             else
