@@ -949,11 +949,12 @@ namespace Hierarchy
                                 }
                                 catch (Exception e) { }
 
-                                // These recordings have no parent, so their DatabaseID stays 0
-                                // whatever dbID they were read from.
+                                // These recordings have no parent, so their DatabaseID is set
+                                // from the dbID they were read from.
                                 Recording rec = new Recording(path, desc, recID, guid, null, dc, distMarkerCont, ampRegProps,
                                     mapRegProps, mapRegUncalProps, annotationsProps, roiProps, settingsXML, triggerTime, triggerInfo, triggerData,
                                     recordingSource, filt, flag, enItemType.Recording, segmentedObjectsListXML);
+                                rec._dbID = dbID;
 
                                 returnList.Add(rec);
                             }
@@ -2056,7 +2057,7 @@ namespace Hierarchy
 
             // Both values go through ToLocalTime, so a Utc input is converted before the ticks are
             // subtracted; a value already marked Local is left as it is.
-            var t2 = TriggerDateTime.ToLocalTime().Ticks;
+            var t2 = (TriggerDateTime.Kind == DateTimeKind.Unspecified ? DateTime.SpecifyKind(TriggerDateTime, DateTimeKind.Local) : TriggerDateTime).ToLocalTime().Ticks;
             var t1 = dateTime.ToLocalTime().Ticks;
             // The result is positive when the trigger comes after dateTime; for example a trigger
             // 90 seconds later gives a span of +00:01:30.
