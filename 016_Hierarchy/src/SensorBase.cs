@@ -134,9 +134,9 @@ namespace Hierarchy
                                 // value. Only SQLiteException is caught below, so that error
                                 // reaches the caller.
                                 ReferenceSensorID = Guid.Parse(string.Format("{0}", reader["ReferenceSensorID"]));
-                                // A NULL blob comes back as DBNull, and this cast then throws
-                                // InvalidCastException.
-                                ReferenceSensor = (byte[])reader["ReferenceSensor"];
+                                // A NULL blob comes back as DBNull, which is read as a null
+                                // array.
+                                ReferenceSensor = reader["ReferenceSensor"] as byte[];
                                 Measurements = string.Format("{0}", reader["Measurements"]);
                                 // Virtual sensors store two locations, X and Y. Every other type
                                 // stores the single DataStorage column. Only the relevant field or
