@@ -34,8 +34,8 @@ namespace Hierarchy
 			_parent = spec._parent;
 			_specDate = spec._specDate;
 			_spectrumXML = spec._spectrumXML;
-			_roiImage = spec._roiImage;
-			_plotImage = spec._plotImage;
+			_roiImage = spec._roiImage == null ? null : new Bitmap(spec._roiImage);
+			_plotImage = spec._plotImage == null ? null : new Bitmap(spec._plotImage);
 			_rpm = spec._rpm;
 			_name = spec._name;
 			_description = spec._description;
