@@ -37,7 +37,7 @@ namespace Hierarchy
       // The parent is the camera.
       MonitoringCamera monCam = parent as MonitoringCamera;
       // Unlike EdgeSensor, a null or non-camera parent throws NullReferenceException here.
-      // GetAllSpotSensors hits this when the camera id is not found.
+      // GetAllSpotSensors skips rows whose camera id is not found.
       SensorConnected = monCam.CameraConnected;
       SensorMonitoring = monCam.CameraMonitoring;
 
@@ -180,9 +180,12 @@ namespace Hierarchy
               while (dataReader.Read())
               {
                 SpotSensorProperties props = ReadSensorProperties(dataReader);
-                // A missing camera gives null here, and the constructor then throws, which this
-                // catch does not handle.
+                // A missing camera gives null here, and such a row is skipped.
                 MonitoringCamera monCam = MonitoringCamera.FindFromCameraId(props.ParentID, databaseId);
+                if (monCam == null)
+                {
+                  continue;
+                }
                 SpotSensor sensor = new SpotSensor(props.Name, props.Desc, props.SensorID, props.Guid, monCam, props.OrderOnParent, props.SerialNumber, props.ROIImage);
                 sensor.ReferenceSensorID = props.ReferenceSensorID;
                 sensor.ReferenceSensor = props.ReferenceSensor;
@@ -345,7 +348,7 @@ namespace Hierarchy
 
     /// <summary>
     /// Maps one Sensors row to properties. Null or invalid ids and Guids throw FormatException, and
-    /// a NULL ReferenceSensor throws InvalidCastException.
+    /// a NULL ReferenceSensor maps to null.
     /// </summary>
     public static SpotSensorProperties ReadSensorProperties(SQLiteDataReader reader)
     {
@@ -357,7 +360,7 @@ namespace Hierarchy
       props.OrderOnParent = int.Parse(reader["OrderOnParent"].ToString());
       props.SerialNumber = string.Format("{0}", reader["SerialNumber"]);
       props.ReferenceSensorID = Guid.Parse(string.Format("{0}", reader["ReferenceSensorID"]));
-      props.ReferenceSensor = (byte[])reader["ReferenceSensor"];
+      props.ReferenceSensor = reader["ReferenceSensor"] as byte[];
       props.Measurements = string.Format("{0}", reader["Measurements"]);
 
       // An empty or NULL DataStorage column, such as one cleared by RemoveAssociation, becomes
@@ -370,11 +373,14 @@ namespace Hierarchy
       string roiImage = reader["ROIImage"].ToString();
       if (!string.IsNullOrEmpty(roiImage))
       {
-        // The source stream is disposed while the Bitmap still exists. Update copies the bitmap
-        // before saving it.
+        // The Bitmap is copied so it does not depend on the disposed source stream. Update copies
+        // the bitmap before saving it.
         using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(roiImage)))
         {
-          props.ROIImage = new Bitmap(ms);
+          using (Bitmap loaded = new Bitmap(ms))
+          {
+            props.ROIImage = new Bitmap(loaded);
+          }
         }
       }
       else
@@ -465,7 +471,7 @@ namespace Hierarchy
       string imageString = string.Empty;
       if (ROIImage != null)
       {
-        // A copy of the bitmap is saved rather than the stream-backed original.
+        // A copy of the bitmap is saved rather than the original.
         using (Bitmap temp = new Bitmap(ROIImage))
         {
           using (MemoryStream memstream = new MemoryStream())
