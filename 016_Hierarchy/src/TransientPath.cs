@@ -37,7 +37,7 @@ namespace Hierarchy
 
         /// <summary>
         /// Copy constructor. The source is hydrated first so the copy gets its data struct and
-        /// images; the bitmaps are shared by reference, not cloned, while the data struct is copied
+        /// images; the bitmaps are cloned, and the data struct is copied
         /// through its own constructor.
         /// </summary>
         public TransientPath(TransientPath path)
@@ -54,8 +54,8 @@ namespace Hierarchy
             _parent = path._parent;
             _transientPathDate = path._transientPathDate;
             _transientPathDate = path._transientPathDate;
-            _roiImage = path._roiImage;
-            _plotImage = path._plotImage;
+            _roiImage = path._roiImage != null ? new Bitmap(path._roiImage) : null;
+            _plotImage = path._plotImage != null ? new Bitmap(path._plotImage) : null;
             _rpm = path._rpm;
             _name = path._name;
             _description = path._description;
@@ -787,8 +787,8 @@ namespace Hierarchy
                         rdr.Read();
                         if (rdr.HasRows)
                         {
-                            // For a Job destination the JobID is still written into
-                            // ParentMeasLocID, and ParentJobID is never changed.
+                            // The ID is written into the parent column matching the destination
+                            // type, and the other parent column is cleared.
                             int parentID = int.Parse(rdr[idColumn].ToString());
 
                             // Update database
@@ -799,7 +799,10 @@ namespace Hierarchy
                                 // it is swallowed.
                                 if (parentID >= 0)
                                 {
-                                    updater.CommandText = "UPDATE TransientPath SET ParentMeasLocID = @ParentID WHERE TransientPathId = @Id";
+                                    if (destination is MeasurementLocation)
+                                        updater.CommandText = "UPDATE TransientPath SET ParentMeasLocID = @ParentID, ParentJobID = NULL WHERE TransientPathId = @Id";
+                                    else
+                                        updater.CommandText = "UPDATE TransientPath SET ParentJobID = @ParentID, ParentMeasLocID = NULL WHERE TransientPathId = @Id";
                                     updater.Prepare();
                                     updater.Parameters.AddWithValue("@ParentID", parentID);
                                     updater.Parameters.AddWithValue("@Id", _id);
