@@ -204,7 +204,7 @@ namespace Hierarchy
 					command.Parameters.AddWithValue("@Complex", Complex);
 					// The camera is resolved by Guid on this connection. An unknown camera stores
 					// -1.
-					command.Parameters.AddWithValue("@Camera", FindCameraID(conn, Camera as MonitoringCamera));
+					command.Parameters.AddWithValue("@Camera", Camera is MonitoringCamera cam ? FindCameraID(conn, cam) : -1);
 					// A trigger without an asset writes NULL, which the loaders read back as "no
 					// asset".
 					if (ParentAsset != null)
