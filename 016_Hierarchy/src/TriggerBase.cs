@@ -180,12 +180,12 @@ namespace Hierarchy
 		#region IReorderable Implementation
 
 		/// <summary>
-		/// Siblings are always taken from the edge-trigger group and sorted by order, so orders are
+		/// Siblings are always taken from the group of this trigger's own type and sorted by order, so orders are
 		/// assumed to run 0..n-1 with no gaps.
 		/// </summary>
 		public void MoveUp(bool moveToFirst)
 		{
-			List<IReorderable> theSiblings = GetSiblings(enItemType.Trigger_Edge).OrderBy(x => x.OrderOnParent).ToList();
+			List<IReorderable> theSiblings = GetSiblings(Type).OrderBy(x => x.OrderOnParent).ToList();
 
 			if (_orderOnParent <= 0)
 				return;
@@ -221,7 +221,7 @@ namespace Hierarchy
 
 		public void MoveDown(bool moveToLast)
 		{
-			List<IReorderable> theSiblings = GetSiblings(enItemType.Trigger_Edge).OrderBy(x => x.OrderOnParent).ToList();
+			List<IReorderable> theSiblings = GetSiblings(Type).OrderBy(x => x.OrderOnParent).ToList();
 
 			// Nothing happens when this is already last, e.g. at 4 of 5 siblings.
 			if (_orderOnParent >= theSiblings.Count - 1) //Is this object already the last item so cant be moved down?
