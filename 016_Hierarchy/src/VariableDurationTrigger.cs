@@ -221,7 +221,7 @@ namespace Hierarchy
         /// </summary>
         private static void ReadProperties(IItem parent, SQLiteDataReader reader, out MonitoringCamera camera, out int id, out string name,
             out string desc, out bool enabled, out Guid guid, out int startTriggerId, out int stopTriggerId,
-            out int maximumDuration, out int orderOnParent)
+            out double maximumDuration, out int orderOnParent)
         {
             camera = (parent as MonitoringDevice)?.GetCameras()
                 .Find(x => x.TableId == int.Parse(reader["CameraID"].ToString()));
@@ -233,7 +233,7 @@ namespace Hierarchy
             guid = new Guid(reader["Guid"].ToString());
             startTriggerId = int.Parse(reader["StartTriggerID"].ToString());
             stopTriggerId = int.Parse(reader["StopTriggerID"].ToString());
-            maximumDuration = int.Parse(reader["MaximumDuration"].ToString());
+            maximumDuration = Convert.ToDouble(reader["MaximumDuration"]);
             orderOnParent = int.Parse(reader["OrderOnParent"].ToString());
         }
         #endregion
@@ -290,7 +290,7 @@ namespace Hierarchy
                         cmd.Parameters.AddWithValue("@Name", Name);
                         cmd.Parameters.AddWithValue("@Desc", Description);
                         cmd.Parameters.AddWithValue("@Enabled", Enabled);
-                        cmd.Parameters.AddWithValue("@CameraId", FindCameraID(conn, Camera as MonitoringCamera));
+                        cmd.Parameters.AddWithValue("@CameraId", Camera is MonitoringCamera cam ? FindCameraID(conn, cam) : -1);
                         // With no asset, NULL is written, and the readers then treat the
                         // ParentAssetID as -1, meaning no asset.
                         if (ParentAsset != null)
@@ -351,7 +351,7 @@ namespace Hierarchy
                                 Name = reader["Name"].ToString();
                                 Description = reader["Description"].ToString();
                                 Enabled = int.Parse(reader["Enabled"].ToString()) == 1;
-                                MaximumDuration = int.Parse(reader["MaximumDuration"].ToString());
+                                MaximumDuration = Convert.ToDouble(reader["MaximumDuration"]);
                                 var startTriggerId = int.Parse(reader["StartTriggerID"].ToString());
                                 var stopTriggerId = int.Parse(reader["StopTriggerID"].ToString());
                                 // A start or stop complex trigger that no longer exists under the
