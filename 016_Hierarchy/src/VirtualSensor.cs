@@ -166,8 +166,12 @@ namespace Hierarchy
                                 var sensor = ReadSensorProperties(rdr);
                                 var parent = MonitoringCamera.FindFromCameraId(sensor.ParentID, databaseId);
 
-                                // Parent comes from a lookup; if no camera is found, the
-                                // constructor's camera cast fails on this row.
+                                // Parent comes from a lookup; rows with no matching camera are
+                                // skipped.
+                                if (parent == null)
+                                {
+                                    continue;
+                                }
                                 var sub = new VirtualSensor(sensor.Name, sensor.Desc, sensor.SensorID, sensor.Guid, parent, sensor.OrderOnParent, sensor.SerialNumber, sensor.ROIImage)
                                 {
                                     ReferenceSensorID = sensor.ReferenceSensorID,
@@ -344,7 +348,7 @@ namespace Hierarchy
                 OrderOnParent = int.Parse(reader["OrderOnParent"].ToString()),
                 SerialNumber = $"{reader["SerialNumber"]}",
                 ReferenceSensorID = Guid.Parse($"{reader["ReferenceSensorID"]}"),
-                ReferenceSensor = (byte[])reader["ReferenceSensor"],
+                ReferenceSensor = reader["ReferenceSensor"] as byte[],
 
                 Measurements = $"{reader["Measurements"]}",
 
@@ -362,7 +366,10 @@ namespace Hierarchy
             {
                 using (MemoryStream ms = new MemoryStream(Convert.FromBase64String(imgStr)))
                 {
-                    sensor.ROIImage = new Bitmap(ms);
+                    using (var loaded = new Bitmap(ms))
+                    {
+                        sensor.ROIImage = new Bitmap(loaded);
+                    }
                 }
             }
             else
