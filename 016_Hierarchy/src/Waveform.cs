@@ -36,7 +36,7 @@ namespace Hierarchy
         //copy constructor
         public Waveform(Waveform wfrm)
         {
-            // The source must hold its samples and images before they are shared, otherwise this
+            // The source must hold its samples and images before they are copied, otherwise this
             // copy would read back nulls and mark itself hydrated.
             wfrm.Hydrate();//make sure it's hydrated
             this._id = wfrm._id;
@@ -47,16 +47,16 @@ namespace Hierarchy
             this._parent = wfrm._parent;
             this._wfrmDate = wfrm._wfrmDate;
             this._waveformXML = wfrm._waveformXML;
-            // Both images are shared by reference with the source, not copied, so a Dehydrate on
-            // either object disposes the bitmaps the other one still points at.
-            this._roiImage = wfrm._roiImage;
-            this._plotImage = wfrm._plotImage;
+            // Both images are copied into new bitmaps, so a Dehydrate on either object leaves the
+            // other one's bitmaps intact.
+            this._roiImage = wfrm._roiImage != null ? new Bitmap(wfrm._roiImage) : null;
+            this._plotImage = wfrm._plotImage != null ? new Bitmap(wfrm._plotImage) : null;
             this._rpm = wfrm._rpm;
             this._name = wfrm._name;
             this._description = wfrm._description;
             this._recordingID = wfrm._recordingID;
-            // Only the sample data gets a deep copy here; the rest of the state is copied as plain
-            // values or shared references.
+            // The sample data and images get their own copies here; the rest of the state is
+            // copied as plain values or shared references.
             this._hydrated = true;
             this._wds = new WaveformDataStruct(wfrm._wds);
         }
