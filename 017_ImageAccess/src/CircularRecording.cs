@@ -73,6 +73,14 @@ namespace ImageAccess
         /// return it without reading the file again.
         /// </summary>
         private Image<Gray, Byte> _last_imageOut = null;
+        [NonSerializedAttribute]
+        private UInt64 _last_roiFrameIndex = 0;
+        [NonSerializedAttribute]
+        private Point _last_roiPoint;
+        [NonSerializedAttribute]
+        private Size _last_roiSize;
+        [NonSerializedAttribute]
+        private DateTime _last_roiDate = DateTime.MinValue;
 
         [NonSerializedAttribute]
         private FileSegment _segmentOpenForAdd;
@@ -223,7 +231,9 @@ namespace ImageAccess
                 _imagesPerSegment = target._imagesPerSegment;
                 _imageFormat = target._imageFormat;
 
-                UInt64 start_index_this_segment = 0;
+                // Every segment but the newest holds _imagesPerSegment frames, so the first one on
+                // disk starts at its segment number times that count.
+                UInt64 start_index_this_segment = (UInt64)_firstSegmentIndex * _imagesPerSegment;
                 uint images_so_far_this_segment = 0;
                 // _frameRate is not copied from target, so it keeps whatever value this instance
                 // already had.
@@ -231,8 +241,8 @@ namespace ImageAccess
                 {
                     try
                     {
-                        // Start indices are rebuilt from 0 by adding up the image counts, not from
-                        // the saved global frame numbers.
+                        // Start indices are rebuilt from the first segment's start by adding up
+                        // the image counts, not from the saved global frame numbers.
                         FileSegment segment = new FileSegment(idx,
                                                               start_index_this_segment,
                                                               _strSegmentDir,
@@ -303,10 +313,11 @@ namespace ImageAccess
                 _segmentOpenForRead = null;
                 _segmentOpenForAdd = null;
                 Serialize(_strBaseDir, _cameraSerialNum);
-                // The cached image is disposed but the field is not set to null.
+                // The cached image is disposed and the field is cleared.
                 if (_last_imageOut != null)
                 {
                     _last_imageOut.Dispose();
+                    _last_imageOut = null;
                 }
             }
         }
@@ -481,12 +492,11 @@ namespace ImageAccess
                     return false;
                 }
 
-                // _last_frameIndex is only set by ReadFrame, so this cache matches the last frame
-                // read through ReadFrame, not the last ROI request.
-                if ((frameIndex == _last_frameIndex) && (_last_imageOut != null))
+                // This cache matches the frame and region of the last ROI request.
+                if ((frameIndex == _last_roiFrameIndex) && (roiPoint == _last_roiPoint) && (roiSize == _last_roiSize) && (_last_imageOut != null))
                 {
-                    imgDate = _last_imgDate;
-                    imageOut = _last_imageOut;
+                    imgDate = _last_roiDate;
+                    imageOut = _last_imageOut.Copy();
                     return true;
                 }
 
@@ -512,6 +522,10 @@ namespace ImageAccess
                 // The cache holds a copy, so the caller can dispose the returned image freely. The
                 // earlier cached image is replaced without being disposed.
                 _last_imageOut = imageOut.Copy();
+                _last_roiFrameIndex = frameIndex;
+                _last_roiPoint = roiPoint;
+                _last_roiSize = roiSize;
+                _last_roiDate = imgDate;
             }
             return true;
         }
@@ -715,13 +729,13 @@ namespace ImageAccess
                         uint frames = viaSeg.NumImages;
                         TimeSpan fileLen = new TimeSpan(fEndDate.Ticks - fStartDate.Ticks);
                         // Assumes frames are evenly spaced in time. For example, a span of 10 s
-                        // over 100 frames gives 0.1 s per frame, so a date 2.55 s in maps to
+                        // over 101 frames gives 0.1 s per frame, so a date 2.55 s in maps to
                         // offset 26 (rounded).
-                        double frTime = (double)fileLen.Ticks / (double)frames;
+                        double frTime = (frames > 1) ? (double)fileLen.Ticks / (double)(frames - 1) : 0;
                         TimeSpan idxInfile = new TimeSpan(reqDate.Ticks - fStartDate.Ticks);
                         // If a segment has one frame or zero duration, frTime is 0 and the
-                        // division yields NaN or Infinity, so the index cast is undefined.
-                        index = (ulong)Math.Round((double)(idxInfile.Ticks / frTime)) + st_idx_temp;
+                        // segment's first frame is used.
+                        index = (frTime > 0) ? (ulong)Math.Round((double)(idxInfile.Ticks / frTime)) + st_idx_temp : st_idx_temp;
                     }
                     result = true;
                 }
