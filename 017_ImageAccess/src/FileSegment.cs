@@ -105,11 +105,13 @@ namespace ImageAccess
                                                 0f,
                                                 null);
 
-            // A failed initialisation is only traced. The object is still built and marked open,
-            // so later writes go to an uninitialised file.
+            // A failed initialisation is traced and then thrown, so no segment is built for a
+            // file that could not be initialised.
             if (!_ifa.InitializeImageFile(_segmentFilename, _recProps, false))
             {
                 Trace.WriteLine("FileSegment - " + strDirectory + ": Constructor - FAILED to InitializeImageFile!!!");
+
+                throw new Exception("Failed to initialise '" + _segmentFilename + "'.");
             }
 
             _availableImgIndex = 0;
