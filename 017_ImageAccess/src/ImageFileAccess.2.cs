@@ -676,15 +676,15 @@ namespace ImageAccess
                 {
                     if (props.ImageFormat == enImageFormat.ImageFormat16BitMonochrome)
                     {
-                        LorraRex.Convert.ConvertImageData.ConvertBytesSixteenToBytesEight(props.Width, props.Height, bytes, props.Threshold_Low, props.Threshold_High);
+                        bytes = LorraRex.Convert.ConvertImageData.ConvertBytesSixteenToBytesEight(props.Width, props.Height, bytes, props.Threshold_Low, props.Threshold_High);
                     }
                     else if (props.ImageFormat == enImageFormat.ImageFormat12BitMonochrome)
                     {
-                        LorraRex.Convert.ConvertImageData.ConvertBytesTwelveToBytesEight(props.Width, props.Height, bytes, props.Threshold_Low, props.Threshold_High);
+                        bytes = LorraRex.Convert.ConvertImageData.ConvertBytesTwelveToBytesEight(props.Width, props.Height, bytes, props.Threshold_Low, props.Threshold_High);
                     }
                     else
                     {
-                        LorraRex.Convert.ConvertImageData.ThresholdBytesEightToBytesEight(props.Width, props.Height, bytes, props.Threshold_Low, props.Threshold_High);
+                        bytes = LorraRex.Convert.ConvertImageData.ThresholdBytesEightToBytesEight(props.Width, props.Height, bytes, props.Threshold_Low, props.Threshold_High);
                     }
                 }
                 else
@@ -692,11 +692,11 @@ namespace ImageAccess
                     //QUAVIREX is discarding thresholds - you are good to ignore thresholds for sure.
                     if (props.ImageFormat == enImageFormat.ImageFormat16BitMonochrome)
                     {
-                        LorraRex.Convert.ConvertImageData.ConvertBytesSixteenToBytesEight(props.Width, props.Height, bytes);
+                        bytes = LorraRex.Convert.ConvertImageData.ConvertBytesSixteenToBytesEight(props.Width, props.Height, bytes);
                     }
                     else if (props.ImageFormat == enImageFormat.ImageFormat12BitMonochrome)
                     {
-                        LorraRex.Convert.ConvertImageData.ConvertBytesTwelveToBytesEight(props.Width, props.Height, bytes);
+                        bytes = LorraRex.Convert.ConvertImageData.ConvertBytesTwelveToBytesEight(props.Width, props.Height, bytes);
                     }                    
                 }                
             }
@@ -925,7 +925,7 @@ namespace ImageAccess
                 });
 
             }
-            return 0;
+            return 255;
         }
 
         public unsafe byte ReadImageROI(uint imageIndex,
