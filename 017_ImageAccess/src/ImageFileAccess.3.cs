@@ -315,6 +315,10 @@ namespace ImageAccess
             // The bitmap is built from the converted buffer first, and only then is the buffer
             // handed back to the pool.
             BufferPool.Instance.ReleaseBuffer(convertedFileBytes);
+            if (!ReferenceEquals(rawFileBytes, convertedFileBytes))
+            {
+                BufferPool.Instance.ReleaseBuffer(rawFileBytes);
+            }
             return 0;
         }
 
