@@ -897,6 +897,13 @@ namespace ImageAccess
 			ushort fileNumberL = (ushort)(imageIndex / _imagesInEachFile);
 			ushort fileNumberR = (ushort)(fileNumberL + _imgFilePtrList.Count / 2);
 
+			if (_imgFilePtrList == null || _imgFilePtrList.Count <= fileNumberL || _imgFilePtrList.Count <= fileNumberR)
+			{
+				dateTime = DateTime.MinValue;
+				image = null;
+				return 1;
+			}
+
 			IntPtr avPtrL = _imgFilePtrList[fileNumberL];
 			IntPtr avPtrR = _imgFilePtrList[fileNumberR];
 
