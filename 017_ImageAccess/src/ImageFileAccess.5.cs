@@ -644,9 +644,14 @@ namespace ImageAccess
             }
 
             ushort chunkIndex_L = (ushort)(imageIndex / _imagesInEachFile);
-            // This method does not range-check the chunk index, so an index past the recording
-            // throws from the list indexer instead of returning 1.
             ushort chunkIndex_R = (ushort)(chunkIndex_L + _imgFilePtrList.Count / 2);
+
+            if ((_imgFilePtrList == null) || (_imgFilePtrList.Count <= chunkIndex_L) || (_imgFilePtrList.Count <= chunkIndex_R))
+            {
+                dateTime = DateTime.MinValue;
+                imageOut = null;
+                return 1;
+            }
 
             IntPtr pChunk_L = _imgFilePtrList[chunkIndex_L];
             IntPtr pChunk_R = _imgFilePtrList[chunkIndex_R];
@@ -855,7 +860,7 @@ namespace ImageAccess
                     ConvertImageData.ConvertBytesTwelveToWordsSixteen(recProps.Width, recProps.Height,
                                                 imageBytes, p_words);
                 }
-                else
+                else if (recProps.ImageFormat != enImageFormat.QUAVIREX_16U)
                 {
                     ConvertImageData.ConvertBytesEightToWordsSixteen(recProps.Width, recProps.Height,
                                                 imageBytes, p_words);

@@ -134,6 +134,26 @@ namespace ImageAccess.Tests
         }
 
         [Fact]
+        public void SixteenBitFrameIsReadAsWords()
+        {
+            const ushort w = 4, h = 2;
+            var words = new ushort[w * h];
+            for (int p = 0; p < words.Length; p++) words[p] = (ushort)(p * 4000 + 7);
+            string path = Path.Combine(_dir, "w16.quavirex");
+            var ifa = new ImageFileAccess();
+            Assert.True(ifa.InitializeImageFile(path, Props(w, h, enImageFormat.SixteenBit)));
+            Assert.Equal(0, ifa.AddImage(new QUAVIREX_Image(words, 0, T0), false));
+            ifa.UpdateAndCloseImageFile(1);
+
+            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
+            var read = new ushort[w * h];
+            Assert.Equal(0, ifa.ReadImageWords(0, rp, out DateTime when, read));
+            Assert.Equal(words, read);
+            AssertTime(T0, when);
+            ifa.CloseImageFile();
+        }
+
+        [Fact]
         public void StereoPairRecordingIsReadBackPerEye()
         {
             const ushort w = 4, h = 3;
