@@ -329,10 +329,15 @@ namespace ImageAccess
             pFileM = IntPtr.Zero;
             pFileP = IntPtr.Zero;
 
-            // make new pixFreq file, if necessary
             if (_pixFreqInCurrentFile == 0)
             {
                 ++_totalFiles;
+            }
+
+            // make new pixFreq file, if necessary; a chunk that OpenBasisFile already opened is
+            // written again through its open file pointers, from its first slot
+            if (_pixFreqInCurrentFile == 0 && !_pixFreqMChunkDictionary.ContainsKey(_totalFiles - 1))
+            {
                 pFileM = CreatePixFreqChunk_Uncal(
                     PixFreqMagnitudeFilename(_totalFiles));
                 pFileP = CreatePixFreqChunk_Uncal(

@@ -245,6 +245,38 @@ namespace ImageAccess.Tests
         }
 
         [Fact]
+        public void UncalibratedBasisIsWrittenAgainAfterItWasOpened()
+        {
+            string path = Write8("mbu", 3, 2, 8);
+            Assert.Equal(0, new ImageFileAccess().OpenImageFile(path, out RecordingProperties rp));
+            for (int run = 0; run < 2; run++)
+            {
+                // Each run opens the basis before adding, as the cube calculation does; the
+                // second run finds the chunk files of the first.
+                var mba = new MotionBasisAccess_Uncal(null, path, rp);
+                if (!mba.BasisFileExists)
+                    Assert.True(mba.InitializeBasisFile());
+                mba.OpenBasisFile(out MotionBasisFileHeader_Uncal header);
+                Assert.Equal(4, header.TotalPixFreq);
+                for (uint f = 0; f < 4; f++)
+                {
+                    var mag = new float[6];
+                    for (int p = 0; p < 6; p++) mag[p] = 10 * run + f + p;
+                    Assert.Equal(0, mba.AddPixFreq_Uncal(mag, new sbyte[6], f, f));
+                }
+                mba.UpdateAndCloseFiles(4);
+            }
+
+            var reader = new MotionBasisAccess_Uncal(null, path, rp);
+            Assert.Equal(0, reader.OpenBasisFile(out _));
+            var m = new float[6];
+            reader.ReadPixFreq_Uncal(1, m, new sbyte[6], out float frequency);
+            Assert.Equal(1f, frequency);
+            Assert.Equal(new float[] { 11f, 12f, 13f, 14f, 15f, 16f }, m);
+            reader.CloseBasisFiles();
+        }
+
+        [Fact]
         public void CircularRecordingRollsOverItsSegments()
         {
             const uint w = 4, h = 2;
