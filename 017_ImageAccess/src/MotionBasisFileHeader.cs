@@ -219,12 +219,11 @@ namespace ImageAccess
         {
             lock (_specLock)
             {
-                // The result is built once and cached. Later calls to UpdateAdvPkInfo or
-                // UpdateSpectra do not clear the cache, so they do not change what this method
-                // returns.
+                // The result is built once and cached. UpdateAdvPkInfo and UpdateSpectra clear
+                // the cache, so the next call builds it again.
                 if (_advPkSpect == null)
                 {
-                    if (_kPkAmpl != null && _kPkFreq != null)
+                    if (_avgSpec != null && _kPkAmpl != null && _kPkFreq != null)
                     {
                         _advPkSpect = new float[_avgSpec.Length];
                         for (int i = 0; i < _advPkSpect.Length; i++)
@@ -316,6 +315,8 @@ namespace ImageAccess
                 _pkSpec = pkSpectrum;
                 _firstFreq = firstBinFreq;
                 _deltaFreq = deltaFreq;
+                _advPkSpect = null;
+                _advPkOccPctSpect = null;
             }
         }
 
@@ -327,6 +328,8 @@ namespace ImageAccess
                 _kPkAmpl = ampl;
                 _kPkFreq = freq;
                 _kPkOccPct = occPct;
+                _advPkSpect = null;
+                _advPkOccPctSpect = null;
             }
         }
 
