@@ -43,6 +43,7 @@ namespace ImageAccess
         private int _transparency;
         private bool _useRegion;
         private float[] _advPkSpect;
+        private float[] _advPkOccSpect;
 
         /// <summary>
         /// Guards the spectrum arrays and the cached advanced-peak spectrum so they are read and
@@ -216,11 +217,10 @@ namespace ImageAccess
         {
             lock (_specLock)
             {
-                // The cache is never cleared, so the result reflects the peak data present on the
-                // first call.
+                // The cache is cleared whenever the spectra or peak data are updated.
                 if (_advPkSpect == null)
                 {
-                    if (_kPkAmpl != null && _kPkFreq != null)
+                    if (_avgSpec != null && _kPkAmpl != null && _kPkFreq != null)
                     {
                         _advPkSpect = new float[_avgSpec.Length];
                         for (int j = 0; j < _advPkSpect.Length; j++)
@@ -241,24 +241,23 @@ namespace ImageAccess
         {
             lock (_specLock)
             {
-                // Shares the cache field with GetAdvPkSpec, so whichever of the two runs first
-                // decides what both return.
-                if (_advPkSpect == null)
+                // Uses its own cache field, separate from the one GetAdvPkSpec uses.
+                if (_advPkOccSpect == null)
                 {
                     if (_avgSpec != null && _avgSpec.Length > 0 &&
                         _kPkFreq != null && _kPkFreq.Length > 0 &&
                         _kPkFreq.Length <= _avgSpec.Length)
                     {
-                        _advPkSpect = new float[_avgSpec.Length];
+                        _advPkOccSpect = new float[_avgSpec.Length];
                         for (int j = 0; j < _kPkFreq.Length; j++)
                         {
                             int index = (int)(Math.Round(_kPkFreq[j] / _deltaFreq));
-                            _advPkSpect[index] = _kPkOccPct[j];
+                            _advPkOccSpect[index] = _kPkOccPct[j];
                         }
                     }
                 }
 
-                return _advPkSpect;
+                return _advPkOccSpect;
             }
         }
 
@@ -315,6 +314,8 @@ namespace ImageAccess
                 _pkSpec = pkSpectrum;
                 _firstFreq = firstBinFreq;
                 _deltaFreq = deltaFreq;
+                _advPkSpect = null;
+                _advPkOccSpect = null;
             }
         }
 
@@ -326,6 +327,8 @@ namespace ImageAccess
                 _kPkAmpl   = ampl;
                 _kPkFreq   = freq;
                 _kPkOccPct = occPct;
+                _advPkSpect = null;
+                _advPkOccSpect = null;
             }
         }
 
