@@ -1084,12 +1084,15 @@ namespace ModalAnalysis
                 string path = Path.Combine(durPath, name);
                 long durSize = 0;
                 // Directory.GetFiles throws if the recording's cube folder does not exist.
-                foreach (string dur in Directory.GetFiles(path, "*.fft", SearchOption.TopDirectoryOnly))
+                if (Directory.Exists(path))
                 {
-                    var f = new FileInfo(dur);
-                    // Each complex point takes 8 bytes, so the sum counts points across all .fft
-                    // files. A recording is complete once this reaches _cube_Size.
-                    durSize += f.Length / 8;
+                    foreach (string dur in Directory.GetFiles(path, "*.fft", SearchOption.TopDirectoryOnly))
+                    {
+                        var f = new FileInfo(dur);
+                        // Each complex point takes 8 bytes, so the sum counts points across all .fft
+                        // files. A recording is complete once this reaches _cube_Size.
+                        durSize += f.Length / 8;
+                    }
                 }
                 if (durSize < _cube_Size)
                     cubesToCalc.Add(assocRecNames[i]);
@@ -1269,7 +1272,7 @@ namespace ModalAnalysis
                     // These sums run over all associated recordings, one sensor spectrum per
                     // recording, matched by index. The sensor list therefore needs at least as
                     // many entries as there are recordings.
-                    acpC1 += Cv.Add(MathNetComplex.Conjugate(_inputDataFftList[i][_binIndex]));
+                    acpC1 += Cv.Multiply(MathNetComplex.Conjugate(_inputDataFftList[i][_binIndex]));
                     acpC2 += Vector<MathNetComplex>.op_DotHat(Vector<MathNetComplex>.Abs(Cv), 2);
                     acpTFC5 += Vector<MathNetComplex>.op_DotHat(Vector<MathNetComplex>.Abs(C2v), 2);
                 }
@@ -1318,8 +1321,9 @@ namespace ModalAnalysis
 
                 _imageControl.SetExternalOverlay(mapImage);
             }
-            catch(Exception)
+            catch(Exception ex)
             {
+                MessageBox.Show(this, "The coherence map could not be calculated." + Environment.NewLine + Environment.NewLine + ex.Message, "Coherence Map Not Available", MessageBoxButtons.OK, MessageBoxIcon.Warning);
             }
 
             panelLeft.Enabled = true;

@@ -203,10 +203,12 @@ namespace ModalAnalysis.Tests
                         frequency.SelectedItem = frequency.Items.Cast<object>().Single(i => Math.Abs(float.Parse(i.ToString().Split(' ')[0]) - F0) < 0.5);
                     Assert.InRange(float.Parse(frequency.Text.Split(' ')[0]), F0 - 0.5, F0 + 0.5);
 
-                    // Where the spots move the pixels follow the blows; the still background has none.
+                    // Where the spots move the pixels follow the blows in every sample: their coherence
+                    // with the force is high, so the map (one minus it) stays low; the still
+                    // background has none.
                     float[] values = Field<float[]>(map, "_mapValues");
                     int spot = SpotIndex(1);
-                    Assert.InRange(values.Skip(spot - 4 * Width).Take(9 * Width).Max(), 0.9f, 1.0f);
+                    Assert.InRange(values.Skip(spot - 4 * Width).Take(9 * Width).Max(), 0f, 0.5f);
                     Assert.Equal(0f, values[0]);
 
                     // The map is saved as an image among the other files, under the name asked for.
