@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
+using System.Globalization;
 
 using Hierarchy;
 using ImageAccess;
@@ -366,23 +367,24 @@ namespace ModalAnalysis
 			if (associatedRecordings.Count > 0)
 			{
 				// The recording is reloaded only when the first associated recording differs from
-				// the one shown. A match returns early and leaves the measurement locations as
-				// they are.
+				// the one shown. A match skips the reload, and the project data is still refreshed
+				// below.
 				if (_currentRecPath != null && string.Compare(associatedRecordings[0], _currentRecPath) == 0)
 				{
-					// We're already set to the proper recording so just return...
-					return;
+					// We're already set to the proper recording so no reload is needed...
 				}
-
-				_currentRecPath = associatedRecordings[0];
-				LoadFile(false);
-				AmplifyCurrentIndex();
-				if (!_imageControl.IsRawImageValid)
+				else
 				{
-					Trace.WriteLine("No raw image!");
+					_currentRecPath = associatedRecordings[0];
+					LoadFile(false);
+					AmplifyCurrentIndex();
+					if (!_imageControl.IsRawImageValid)
+					{
+						Trace.WriteLine("No raw image!");
+					}
+					// Load the annotations...
+					LoadAnnotations();	
 				}
-				// Load the annotations...
-				LoadAnnotations();	
 			}
 			
 			_mlep.SetMeasurementLocations(project, true, true);
@@ -588,9 +590,9 @@ namespace ModalAnalysis
 				return;
 			}
 			
-			CloseRecordingFile();
-			
 			buttonPause_Click(this, null);
+			
+			CloseRecordingFile();
 			
 			string baseRecName = files[0];
 
@@ -1933,9 +1935,9 @@ namespace ModalAnalysis
 					var progress = new Progress<int>(value => _processingDialog.UpdateProgress(value));
 					Task.Run(() => _prf.ProcessImagesAsync(progress));
 
-					// In the partial-span case, any result other than Cancel, including Abort,
-					// reads and saves the reference frame.
-					if (_processingDialog.ShowDialog() != DialogResult.Cancel)
+					// In the partial-span case, only an OK result reads and saves the reference
+					// frame.
+					if (_processingDialog.ShowDialog() == DialogResult.OK)
 					{
 						// Get the reference frame.
 						_ampRefFrame = _prf.GetReferenceFrame();
@@ -2702,7 +2704,7 @@ namespace ModalAnalysis
 					sVal = ss.Length > 0 ? int.Parse(ss) : 0;
 					if (frac.Length > 1)
 					{
-						fracVal = double.Parse(frac);
+						fracVal = double.Parse(frac, CultureInfo.InvariantCulture);
 					}
 				}
 				TimeSpan ts = new TimeSpan(hVal, mVal, sVal);
