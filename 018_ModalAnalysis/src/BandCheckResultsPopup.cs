@@ -36,6 +36,7 @@ namespace ModalAnalysis
             _plot.AutoScaleYAxisToXAxisRange = true;
             _plot.XAxisLabel = "";
             _plot.YAxisLabel = "";
+            _plot.EndUpdate();
         }
 
         /// <summary>
