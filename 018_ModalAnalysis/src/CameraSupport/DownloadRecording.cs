@@ -27,7 +27,7 @@ namespace ModalAnalysis.CameraSupport
         private DateTime                        _buildDate;
         /// <summary>
         /// Static, so every instance shares one timer. Each new dialog replaces it in
-        /// InitUpdateTimer, and the timer is never stopped here when the dialog closes.
+        /// InitUpdateTimer, and the timer is disposed in OnFormClosing when the dialog closes.
         /// </summary>
         private static System.Timers.Timer      _timerProgUpdate;
         /// <summary>
@@ -319,6 +319,7 @@ namespace ModalAnalysis.CameraSupport
             {
                 this.Invoke(new Action(() =>
                 {
+                    DialogResult = System.Windows.Forms.DialogResult.Abort;
                     Close();
                 }));
             }
@@ -335,6 +336,8 @@ namespace ModalAnalysis.CameraSupport
             _feed.DownloadProgressUpdate -= _feed_DownloadProgressUpdate;
             _feed.FatalDownloadFailure -= _feed_FatalDownloadFailure;
             _feed.CameraUnplugged -= _feed_CameraUnplugged;
+            _timerProgUpdate.Elapsed -= timerProgUpdate_Tick;
+            _timerProgUpdate.Dispose();
             NativeMethods.AllowSleep();
 
             base.OnFormClosing(e);
@@ -343,9 +346,9 @@ namespace ModalAnalysis.CameraSupport
         // A high rate of download stream errors is reported to the user as a visible warning.
         void _feed_DownloadProgressUpdate(object sender, uint max, uint start, uint end, uint current, uint rcvd, uint dropped)
         {
-            // This cast assumes the feed is a FastecModalFeed. Any other feed type throws here,
-            // outside the try block.
-            float f1 = ((FastecModalFeed)_feed).DownloadStreamErrorPercent;
+            // The error percentage is read only from a FastecModalFeed; other feed types report
+            // none here.
+            float f1 = (_feed is FastecModalFeed) ? ((FastecModalFeed)_feed).DownloadStreamErrorPercent : 0f;
             if (f1 > 10f)
             {
                 ShowVisibleWarning(string.Format("Download errors: {0:f2} %", f1));
