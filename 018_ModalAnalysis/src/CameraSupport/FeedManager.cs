@@ -628,8 +628,10 @@ namespace ModalAnalysis.CameraSupport {
 						}
 						float focalLength;
 						_activePane.GetFocalLength(out focalLength);
+						bool foundCalibration = false;
 						foreach (StereoCalibrationFile scf in _stereoCalibrationFiles) {
 							if (scf.FocalLength == focalLength) {
+								foundCalibration = true;
 								// Keeps the existing calibration object when the matching file is
 								// the one already loaded.
 								if (_activeStereoCalibration == null || _activeStereoCalibration.CalibrationFileName != scf.FileName) {
@@ -638,7 +640,7 @@ namespace ModalAnalysis.CameraSupport {
 								break;
 							}
 						}
-						if (_activeStereoCalibration != null && _activeStereoCalibration.FocalLength == focalLength) {
+						if (foundCalibration && _activeStereoCalibration != null && _activeStereoCalibration.FocalLength == focalLength) {
 							_stereoCalibrated = true;
 							_steroRectification = new StereoRectificationWrapper(_activeStereoCalibration.CalibrationFilePath);
 							_feed.SetCameraIndices(_activeStereoCalibration.LeftSerialNo, _activeStereoCalibration.RightSerialNo);
