@@ -540,8 +540,8 @@ namespace ModalAnalysis.CameraSupport
 							rslt = _camSele.ShowDialog(_mainForm);
 						}));
 						// If the user cancels or selects nothing, _cameraHandle keeps its previous
-						// value, which may be null, and that value is still passed to
-						// ActivateCamera below.
+						// value, which may be null. A null value makes the method return false
+						// without calling ActivateCamera.
 						if (rslt == DialogResult.OK)
 						{
 							if (_camSele.SelectedIndex >= 0)
@@ -553,6 +553,11 @@ namespace ModalAnalysis.CameraSupport
 					else
 					{
 						_cameraHandle = hndls[0];
+					}
+
+					if (_cameraHandle == null)
+					{
+						return false;
 					}
 
 					_shim.ActivateCamera(_cameraHandle, true);
@@ -608,7 +613,7 @@ namespace ModalAnalysis.CameraSupport
 			{
 				if (ValidateFastecModel(models[i]) && (handles[i] == handle))
 				{
-					_cameraHandle = null;
+					_cameraHandle = _shim.ActivateCamera(handle, true);
 					if (_cameraHandle != null)
 					{
 						return true;
