@@ -174,9 +174,9 @@ namespace ModalAnalysis.CameraSupport
                 if (_listFrameSizesHS_Slow == null)
                 {
                     _listFrameSizesHS_Slow = new List<ModalFrameSize>();
-                    // Unlike the other rows, this entry's height of 2048 does not match its 304
-                    // top offset or its 16:9 type. The type indices also jump from 0 to 4.
-                    _listFrameSizesHS_Slow.Add(new ModalFrameSize(enMFrmSzType.Fastec16x9, 0, 2560, 2048, 0, 304, 120.5));
+                    // Unlike the other rows, this entry covers the full sensor height of 2048, which
+                    // does not match its 16:9 type. The type indices also jump from 0 to 4.
+                    _listFrameSizesHS_Slow.Add(new ModalFrameSize(enMFrmSzType.Fastec16x9, 0, 2560, 2048, 0, 0, 120.5));
                     _listFrameSizesHS_Slow.Add(new ModalFrameSize(enMFrmSzType.Fastec16x9, 4, 1600, 900, 480, 574, 175.0));
                     _listFrameSizesHS_Slow.Add(new ModalFrameSize(enMFrmSzType.Fastec16x9, 5, 1280, 720, 640, 664, 211.0));
                     _listFrameSizesHS_Slow.Add(new ModalFrameSize(enMFrmSzType.Fastec16x9, 6, 1024, 576, 768, 736, 256.0));
