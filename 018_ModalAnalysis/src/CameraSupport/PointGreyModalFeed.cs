@@ -298,7 +298,7 @@ namespace ModalAnalysis.CameraSupport
                     {
                         MessageBox.Show("USB2 connection to camera has been detected.  Acquisition framerate would be very limited given this connection type.  Please verify camera is connected to a USB3 port.  Restarting your computer could solve this problem if connection is correct.", "Connection Type", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                         failed = true;
-                        break;
+                        return 0;
                     }
 
                     using (ManagedCamera cam = new ManagedCamera())
@@ -326,6 +326,7 @@ namespace ModalAnalysis.CameraSupport
                             {
                                 MessageBox.Show("Unsupported camera model detected.\nPlease connect onlyGrasshopper3 GS3-U3-23S6M cameras", "Unsupported Camera", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                                 failed = true;
+                                return 0;
                             }
                             break;
                         }
@@ -1529,7 +1530,8 @@ namespace ModalAnalysis.CameraSupport
                                 // During startup frames are counted in _stFrameCount only; they go
                                 // into the circular buffer and advance _frameCount only once the
                                 // state is Running.
-                                if (_daqAcquire)
+                                bool bufferedSet = _daqAcquire;
+                                if (bufferedSet)
                                 {
                                     ++_frameCount;    
                                     _circFrameBuffer.Add(lwia);
@@ -1582,6 +1584,15 @@ namespace ModalAnalysis.CameraSupport
 
                                     if (!_daqLiveImagePushed)
                                     { _daqLiveImagePushed = true; }
+                                }
+
+                                if (!bufferedSet)
+                                {
+                                    for (int n = 0; n < lwia.Length; ++n)
+                                    {
+                                        if (lwia[n] != null)
+                                        { _bufferPool.ReleaseBuffer(lwia[n]._bytes); }
+                                    }
                                 }
                             }
 #endregion
