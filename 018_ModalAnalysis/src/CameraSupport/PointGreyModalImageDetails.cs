@@ -105,12 +105,13 @@ namespace ModalAnalysis.CameraSupport
         // method overrides
         public override void SetAsReference()
         {
-            // Makes this frame time zero for its camera. Storing the rollover count too keeps the
-            // reference and the count paired.
+            // Makes this frame time zero for its camera. Restarting the rollover count at zero keeps
+            // the reference and the count paired.
             lock (_baseLock)
             {
                 _baseTimestamp[_camIndex] = _timestamp;
-                _baseRollovers[_camIndex] = _rollovers;
+                _baseRollovers[_camIndex] = 0;
+                _rollovers = 0;
             }
         }
 
