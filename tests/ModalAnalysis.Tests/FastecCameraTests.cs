@@ -109,6 +109,8 @@ namespace ModalAnalysis.Tests
                 var image = Ui.Field<ImageControl>(configure, "_imageControl");
                 Assert.True(Ui.PumpUntil(() => image.IsRawImageValid, 30), "live view");
                 Settle(feed);
+                // Its updates done, the camera's updating dialog has closed and the pane takes input again.
+                Assert.True(Ui.PumpUntil(() => configure.Enabled, 10), "pane enabled after the camera's updates");
                 // Of the size the pane asked for: at Fmax 60 (120 frames a second) 2560 x 1440.
                 Assert.True(Ui.PumpUntil(() => image.GetCurrentImage()?.Size == new System.Drawing.Size(2560, 1440), 30),
                     "live frames of 2560 x 1440: " + image.GetCurrentImage()?.Size);

@@ -93,7 +93,10 @@ namespace ModalAnalysis.CameraSupport {
             }
 
             // Closing must be marshalled to the UI thread and is skipped if the form was already
-            // disposed.
+            // disposed. It waits for the window handle, since the work can end before the form is shown.
+            while (!this.IsHandleCreated && !this.IsDisposed) {
+                System.Threading.Thread.Sleep(100);
+            }
             if (this.IsHandleCreated && !this.IsDisposed) {
                 this.Invoke(new Action(() => {
                     this.Close();
