@@ -2551,8 +2551,8 @@ namespace ModalAnalysis.ContentPanes
                                 double highThr = _thresholdHigh * scale8to12;
                                 double scale = (double)ThresholdMapping.THRESHOLD_MAX_8_BIT / (highThr - lowThr);
                                 // cvConvertScale computes src * scale + shift, so the shift is
-                                // applied after the gain and is not itself scaled.
-                                double shift = -lowThr;
+                                // pre-multiplied by the scale to give (src - low) * scale.
+                                double shift = -lowThr * scale;
 
                                 Image<Gray, Byte> thrR = new Image<Gray, byte>((int)width, (int)height);
 
