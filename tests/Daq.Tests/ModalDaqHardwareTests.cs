@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Threading.Tasks;
 using ModalAnalysis;
 using ModalAnalysis.DaqSupport;
 using QUAVIREX.Modal.Structs;
@@ -32,6 +34,24 @@ namespace Daq.Tests
             Assert.Equal(3, data.Count);
             Assert.All(data, channel => Assert.Equal(samples + (int)(0.1 * samples), channel.Length));
             Assert.Equal(new List<AcqMessage> { AcqMessage.Started, AcqMessage.Triggered, AcqMessage.Completed }, _messages);
+        }
+
+        [Fact]
+        public void DT9837A_ASampleEndingInTheTriggeringBuffer_CompletesWithThePretriggerBeforeTheStrike()
+        {
+            var daq = new DT9837A();
+            Assert.True(daq.Init(100.0));
+            daq.SetDelegates((state, triggered, trigIdx) => { });
+            daq.ChannelConfigArray = new[] { new DT9837A.ChannelConfig(), new DT9837A.ChannelConfig(), new DT9837A.ChannelConfig(), new DT9837A.ChannelConfig() };
+            // 100 samples end within the 1024-scan buffer that holds the strike at 1 s.
+            int samples = 100;
+            Assert.True(daq.Configure(daq.GetADCClockFrequency(100.0), samples, 0.5, 10.0, 1.0, 1.0));
+
+            Assert.True(Task.Run(() => daq.AcquireData(this, false)).Wait(TimeSpan.FromSeconds(20)), "The acquisition did not complete");
+
+            List<double[]> data = daq.GetData();    // force, sync, accelerometer, volts
+            Assert.Equal(samples + samples / 10, data[0].Length);
+            Assert.Equal(samples / 10, Array.FindIndex(data[0], x => x > 0.5));
         }
 
         public bool DaqAcquireCancelRequested => false;

@@ -243,7 +243,13 @@ namespace ModalAnalysis.DaqSupport
             _da = da;
             _operationalMode = operationalMode;
 
-            Start();       // start the DAQ buffered read
+            if (!Start())       // start the DAQ buffered read
+            {
+                // on a board error, stop the Daq and tell the main form to cancel
+                Stop();
+                _da.CancelDaqAcquire();
+                return;
+            }
 
             while (!_bAcqComplete)
             {
@@ -306,8 +312,8 @@ namespace ModalAnalysis.DaqSupport
         }
 
         /// <summary>
-        /// Returns null after a cancel. The scaling is done in place on the stored arrays, so each
-        /// call divides the force and sensor data again.
+        /// Returns null after a cancel. The force and sensor data are scaled into new arrays, so
+        /// the stored ones stay in volts and every call returns the same values.
         /// </summary>
         public List<double []>GetData()
         {
@@ -316,14 +322,9 @@ namespace ModalAnalysis.DaqSupport
             else
             {
                 List<double[]> retList = new List<double[]>();
-                for (int i = 0; i < _stimChan.Length; i++)
-                {
-                    _stimChan[i] /= _hammerScale;
-                    _sensorChan [i] /= _accelScale;
-                }
-                retList.Add(_stimChan);
+                retList.Add(_stimChan.Select(x => x / _hammerScale).ToArray());
                 retList.Add(_syncChan);
-                retList.Add(_sensorChan);
+                retList.Add(_sensorChan.Select(x => x / _accelScale).ToArray());
                 retList.Add(_readbackChan);
                 return retList;
             }
@@ -405,6 +406,21 @@ namespace ModalAnalysis.DaqSupport
                 // before the strike remain there as pretrigger data.
                 if (! _triggered && ! _operationalMode)
                 {
+                    // FindIndex returns -1 when no sample exceeds the level. Only a crossing after
+                    // the first sample of the buffer counts as the trigger.
+                    int index = Array.FindIndex(trigChan, x => x > _triggerLevel);
+                    // When more scans follow the crossing than were requested, the buffer is cut
+                    // after the last requested scan, so the history ends where the record ends.
+                    if (index > 0 && scanCount - index > _samplesRequested)
+                    {
+                        scanCount = index + _samplesRequested;
+                        trigChan = trigChan.Take(scanCount).ToArray();
+                        syncChan = syncChan.Take(scanCount).ToArray();
+                        sourceChan = sourceChan.Take(scanCount).ToArray();
+                        aux1Chan = aux1Chan.Take(scanCount).ToArray();
+                        aux2Chan = aux2Chan.Take(scanCount).ToArray();
+                    }
+
                     // Look for trigger
                     _triggerChBuff.Add(trigChan);
                     _syncChBuff.Add(syncChan);
@@ -414,9 +430,6 @@ namespace ModalAnalysis.DaqSupport
 
                     _tachCount += _tachProcessor.CountTachs(syncChan);
 
-                    // FindIndex returns -1 when no sample exceeds the level. Only a crossing after
-                    // the first sample of the buffer counts as the trigger.
-                    int index = Array.FindIndex(trigChan, x => x > _triggerLevel);
                     if (index > 0)
                     {
                         _triggered = true;
@@ -425,6 +438,8 @@ namespace ModalAnalysis.DaqSupport
                         // crossing at index 100, 924 samples are already stored.
                         _sampleCount = scanCount - index;    // start remaining points from the rest of the buffer          
                         PostAcqMsg(AcqMessage.Triggered);
+                        if (_sampleCount >= _samplesRequested)
+                            _bAcqComplete = true;
                     }
                     else
                     {
@@ -495,9 +510,26 @@ namespace ModalAnalysis.DaqSupport
 
             catch (OlException comEx)
             {
+                Console.WriteLine(comEx.Message);
+                RequeueInputBuffer(bufferDoneData.OlBuffer);
             }
             catch (Exception e)
             {
+                Console.WriteLine(e.Message);
+                RequeueInputBuffer(bufferDoneData.OlBuffer);
+            }
+        }
+
+        private void RequeueInputBuffer(OlBuffer buffer)
+        {
+            try
+            {
+                if (!_bAcqComplete)
+                    ainSS.BufferQueue.QueueBuffer(buffer);
+            }
+            catch (OlException ex)
+            {
+                Console.WriteLine(ex.Message);
             }
         }
 
