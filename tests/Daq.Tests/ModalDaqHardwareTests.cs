@@ -37,6 +37,25 @@ namespace Daq.Tests
         }
 
         [Fact]
+        public void DaqHardware_ASampleEndingInTheTriggeringBlock_KeepsThePretriggerBeforeTheStrike()
+        {
+            var project = new ModalProjectStruct { InputMode = InputMode.Impact, RequestedFramerate = 240.0 };
+            DaqHardware daq = DaqHardware.Instance;
+            Assert.Equal(DaqHW.NI923X_3X, daq.Init(project));
+            daq.SetDelegates((state, triggered, trigIdx) => { });
+            // 512 samples end well within the 2048-sample block that holds the strike at 0.1 s.
+            int samples = 512;
+            Assert.True(daq.Configure(daq.GetADCClockFrequency(project.RequestedFramerate), samples, 0.5, 10.0, 0.00225, 0.1));
+
+            daq.AcquireData(this, false);
+
+            List<double[]> data = daq.GetData();    // force in N, accelerometer, sync
+            daq.Dispose();
+            Assert.Equal(samples + samples / 10, data[0].Length);
+            Assert.Equal(samples / 10, Array.FindIndex(data[0], x => x > 0.5 / 0.00225));
+        }
+
+        [Fact]
         public void DT9837A_ASampleEndingInTheTriggeringBuffer_CompletesWithThePretriggerBeforeTheStrike()
         {
             var daq = new DT9837A();

@@ -440,7 +440,7 @@ namespace ModalAnalysis.DaqSupport {
 
             if (!_triggered) {
                 double[] data = _channelData.GetRow(0); 
-                _triggerChBuff.Add(data);
+                int keepSamples = samples;
 
                 // A crossing at index 0 is not accepted, because the test is greater than 0; the
                 // block is still buffered and the search continues in later blocks.
@@ -453,12 +453,17 @@ namespace ModalAnalysis.DaqSupport {
                     // Only the samples from the crossing onward count toward the post-trigger
                     // total.
                     _postTriggerSamples = samples - triggeredSample;
+                    if (_postTriggerSamples > _samplesRequested) {
+                        keepSamples = triggeredSample + _samplesRequested;
+                        _postTriggerSamples = _samplesRequested;
+                    }
                     _masd(ModalDaqAcqState.Running, true, _triggeredSample);
 
                     PostAcqMsg(AcqMessage.Triggered);
                 }
-                _refChBuff.Add(_channelData.GetRow(1));
-                _syncChBuff.Add(_channelData.GetRow(2));
+                _triggerChBuff.Add(data.Take(keepSamples).ToArray());
+                _refChBuff.Add(_channelData.GetRow(1).Take(keepSamples).ToArray());
+                _syncChBuff.Add(_channelData.GetRow(2).Take(keepSamples).ToArray());
             }
             else {
                 if( _operationalTrigger ) {
