@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Numerics;
@@ -10,6 +11,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using CommunicationsLibrary;
 using ImageAccess;
+using ModalAnalysis.Export;
 using QUAVIREX.Common;
 using QUAVIREX.Modal.Structs;
 using Viewer.Tests;
@@ -142,6 +144,32 @@ namespace ModalAnalysis.Tests
                 var (coherence, _) = project.GetCoherence(dm, true);
                 Assert.Equal(coherence[peak], float.Parse(lines[s + 13 + peak / 6].Substring(peak % 6 * 13, 13)), 4);
             }
+        }
+
+        [Fact]
+        public void ExportUff_OnAMachineWithCommaDecimals_WritesItsNumbersWithPoints()
+        {
+            // Other programs read the file's fields with a decimal point, whatever the culture
+            // of the machine that wrote it.
+            string file = Path.Combine(_dir, "de.uff");
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var record = new UFFRecord("de", Ui.T0, FunctionType.Coherence, 0, "P1", 2, Direction.PositiveX_Translation,
+                    "Hammer", 1, Direction.PositiveX_Translation, DataType.RealSinglePrecision, 2);
+                record.AbscissaIncrement = 0.25;
+                record.Values = new List<float> { 0.5f, 1f };
+                UFF.WriteAsync(new List<UFFRecord> { record }, file).Wait();
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            string[] lines = File.ReadAllLines(file);
+            Assert.Equal("  2.50000E-01", lines[8].Substring(43, 13));
+            Assert.Equal("  5.00000E-01  1.00000E+00", lines[13]);
         }
 
         /// <summary>

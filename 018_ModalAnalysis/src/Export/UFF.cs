@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Numerics;
@@ -12,6 +13,7 @@ namespace ModalAnalysis.Export {
 
         private static List<string> _uff58Lines;
         private static int _numberBytes = 0;
+        private static readonly object _linesLock = new object();
 
         private const string _dataFormat = "0.00000E+00";      // force to 15 characters
         private const string _complexDataFormat = "0.00000000000E+00"; // force to 25 characters
@@ -33,6 +35,7 @@ namespace ModalAnalysis.Export {
 
                             int accumulator = 0;
                             int index = 0;
+                            int numberBytes = 0;
                             bool reading = true;
                             string line = string.Empty;
 
@@ -54,11 +57,8 @@ namespace ModalAnalysis.Export {
                                             int conItem = Convert.ToInt32(line.Substring(13, 6).Trim());
                                             int bedataItem = Convert.ToInt32(line.Substring(19, 12).Trim());
 
-                                            // This value is kept in shared static state.
-                                            // PrepareItems overwrites it, so a write running
-                                            // alongside a read changes how many bytes the read
-                                            // expects.
-                                            _numberBytes = Convert.ToInt32(line.Substring(31, 12).Trim());
+                                            // This value is kept local to this read.
+                                            numberBytes = Convert.ToInt32(line.Substring(31, 12).Trim());
 
                                             record.IsBinary = true;
                                             break;
@@ -119,14 +119,14 @@ namespace ModalAnalysis.Export {
                                         record.OrdinateDataType = (DataType)Convert.ToInt32(line.Substring(0, 10).Trim());
                                         record.DataPoints = Convert.ToInt32(line.Substring(11, 10).Trim());
                                         record.AbscissaSpacing = (AbscissaSpacing)Convert.ToInt32(line.Substring(20, 10).Trim());
-                                        record.AbscissaMinimum = Convert.ToDouble(line.Substring(30, 13).Trim());
-                                        record.AbscissaIncrement = Convert.ToDouble(line.Substring(43, 13).Trim());
-                                        record.ZAxisValue = Convert.ToDouble(line.Substring(56, 13).Trim());
+                                        record.AbscissaMinimum = Convert.ToDouble(line.Substring(30, 13).Trim(), CultureInfo.InvariantCulture);
+                                        record.AbscissaIncrement = Convert.ToDouble(line.Substring(43, 13).Trim(), CultureInfo.InvariantCulture);
+                                        record.ZAxisValue = Convert.ToDouble(line.Substring(56, 13).Trim(), CultureInfo.InvariantCulture);
 
                                         // Which lists exist depends on the ordinate type. For real
                                         // types, Values and DoubleValues are allocated. For
-                                        // complex types, DoubleValues and ComplexValues are
-                                        // allocated.
+                                        // complex types, Values, DoubleValues and ComplexValues
+                                        // are allocated.
                                         if (record.OrdinateDataType == DataType.RealSinglePrecision ||
                                             record.OrdinateDataType == DataType.RealDoublePrecision) {
                                             // Use this for ASCII data AND binary data.
@@ -134,6 +134,7 @@ namespace ModalAnalysis.Export {
                                             record.DoubleValues = new List<double>();
                                         } else if (record.OrdinateDataType == DataType.ComplexSinglePrecision ||
                                                    record.OrdinateDataType == DataType.ComplexDoublePrecision) {
+                                            record.Values = new List<float>();
                                             record.DoubleValues = new List<double>();
                                             record.ComplexValues = new List<Complex>();
                                         }
@@ -186,11 +187,11 @@ namespace ModalAnalysis.Export {
                                         break;
                                     }
                                     default: {
-                                        // ReadLine splits on '\n' only, so every line keeps its
-                                        // trailing '\r'. The terminator therefore matches only as
-                                        // "    -1\r". Header cases get by because they Trim or cut
+                                        // ReadLine splits on '\n' only, so a line may keep a
+                                        // trailing '\r'. It is trimmed before the terminator is
+                                        // compared. Header cases get by because they Trim or cut
                                         // fixed columns.
-                                        if (line.Equals("    -1\r", StringComparison.OrdinalIgnoreCase)) {
+                                        if (line.TrimEnd('\r').Equals("    -1", StringComparison.OrdinalIgnoreCase)) {
                                             // Escape reading loop if terminating character(s) is encountered.
                                             reading = false;
                                         } else {
@@ -200,7 +201,7 @@ namespace ModalAnalysis.Export {
                                                 // fields. Six fields make 78 characters, and the
                                                 // leftover '\r' is dropped by Split.
                                                 foreach (var val in Split(line, 13).ToList()) {
-                                                    record.Values.Add(Convert.ToSingle(val));
+                                                    record.Values.Add(Convert.ToSingle(val, CultureInfo.InvariantCulture));
                                                     accumulator++;
                                                 }
                                             } else {
@@ -209,13 +210,14 @@ namespace ModalAnalysis.Export {
                                                 // a field, so an 80-character line plus '\r' still
                                                 // gives 4 values.
                                                 foreach (var val in Split(line, 20).ToList()) {
-                                                    record.DoubleValues.Add(Convert.ToDouble(val));
+                                                    record.DoubleValues.Add(Convert.ToDouble(val, CultureInfo.InvariantCulture));
                                                     accumulator++;
                                                 }
 
-                                                if (record.AbscissaSpacing != AbscissaSpacing.Uneven) {
-                                                    // Number of ordinate data points per row is four values.
-                                                    for (int i = accumulator - 4; i < accumulator; i += 2) {
+                                                if (record.OrdinateDataType == DataType.ComplexDoublePrecision &&
+                                                    record.AbscissaSpacing != AbscissaSpacing.Uneven) {
+                                                    // Pair each double not yet stored as a complex value.
+                                                    for (int i = record.ComplexValues.Count * 2; i + 1 < accumulator; i += 2) {
                                                         record.ComplexValues.Add(new Complex(record.DoubleValues[i],
                                                                                              record.DoubleValues[i + 1]));
                                                     }
@@ -232,7 +234,7 @@ namespace ModalAnalysis.Export {
 
                             // If in binary mode, then move on to reading binary section.
                             if (record.IsBinary) {
-                                byte[] buffer = new byte[_numberBytes];
+                                byte[] buffer = new byte[numberBytes];
 
                                 // The binary block begins right after the '\n' that ends header
                                 // line 12, because ReadLine consumed exactly up to that character.
@@ -284,18 +286,22 @@ namespace ModalAnalysis.Export {
                 }
 
                 for (int r = 0; r < records.Count; r++) {
-                    PrepareItems(records[r], useBinary);
+                    List<string> lines;
+                    lock (_linesLock) {
+                        PrepareItems(records[r], useBinary);
+                        lines = _uff58Lines;
+                    }
 
                     // PrepareItems always assigns a new list, so this guard only matters if that
                     // method changes.
-                    if (_uff58Lines == null) {
+                    if (lines == null) {
                         throw new NullReferenceException();
                     }
 
                     // Write the ASCII (and possibly BINARY) portion of UFF58 element.
                     using (FileStream fileStream = new FileStream(fileName, r == 0 ? FileMode.Create : FileMode.Append)) {
                         using (var streamWriter = new StreamWriter(fileStream)) {
-                            foreach (var objLine in _uff58Lines) {
+                            foreach (var objLine in lines) {
                                 streamWriter.WriteLine(objLine);
                             }
                         }
@@ -332,18 +338,22 @@ namespace ModalAnalysis.Export {
                 }
 
                 for (int r = 0; r < records.Count; r++) {
-                    // This shares the same static line buffer as Write. Two writes running at once
-                    // overwrite each other's lines.
-                    PrepareItems(records[r], useBinary);
+                    // Lines are prepared under a lock shared with Write, and each call keeps its
+                    // own list.
+                    List<string> lines;
+                    lock (_linesLock) {
+                        PrepareItems(records[r], useBinary);
+                        lines = _uff58Lines;
+                    }
 
-                    if (_uff58Lines == null) {
+                    if (lines == null) {
                         throw new NullReferenceException();
                     }
 
                     // Write the ASCII (and possibly BINARY) portion of UFF58 element.
                     using (FileStream fileStream = new FileStream(fileName, r == 0 ? FileMode.Create : FileMode.Append)) {
                         using (var streamWriter = new StreamWriter(fileStream)) {
-                            foreach (var objLine in _uff58Lines) {
+                            foreach (var objLine in lines) {
                                 await streamWriter.WriteLineAsync(objLine);
                             }
                         }
@@ -392,9 +402,9 @@ namespace ModalAnalysis.Export {
             // Each double takes a 13-character field in the 0.00000E+00 form. The reader cuts
             // these at columns 30, 43 and 56.
             _uff58Lines.Add($"{(int)record.OrdinateDataType,10}{record.DataPoints,10}{(int)record.AbscissaSpacing,10}" +
-                string.Format("{0,13:" + _dataFormat + "}", record.AbscissaMinimum) +
-                string.Format("{0,13:" + _dataFormat + "}", record.AbscissaIncrement) +
-                string.Format("{0,13:" + _dataFormat + "}", record.ZAxisValue));
+                string.Format(CultureInfo.InvariantCulture, "{0,13:" + _dataFormat + "}", record.AbscissaMinimum) +
+                string.Format(CultureInfo.InvariantCulture, "{0,13:" + _dataFormat + "}", record.AbscissaIncrement) +
+                string.Format(CultureInfo.InvariantCulture, "{0,13:" + _dataFormat + "}", record.ZAxisValue));
             _uff58Lines.Add($"{(int)record.AbscissaSpecificDataType,10}{record.AbscissaLengthUnitsExponent,5}" +
                 $"{record.AbscissaForceUnitsExponent,5}" +
                 $"{record.AbscissaTempUnitsExponent,5} {record.AbscissaAxisLabel,-20} " +
@@ -421,7 +431,7 @@ namespace ModalAnalysis.Export {
                     // RealDoublePrecision data is also written from the float list, at
                     // single-precision width.
                     for (int item = 0; item < record.Values.Count; item++) {
-                        builder.Append($"{record.Values[item].ToString(_dataFormat),13}");
+                        builder.Append($"{record.Values[item].ToString(_dataFormat, CultureInfo.InvariantCulture),13}");
 
                         // This bases the next line off the previous segment length.
                         if (builder.Length == 78) {      // Maximum 6 values per line, see enum table 2411:8-3.
@@ -437,7 +447,7 @@ namespace ModalAnalysis.Export {
                 } else if (record.OrdinateDataType == DataType.ComplexDoublePrecision) {
                     if (record.AbscissaSpacing == AbscissaSpacing.Even) {
                         for (int item = 0; item < record.ComplexValues.Count; item++) {
-                            builder.Append($"{record.ComplexValues[item].Real.ToString(_complexDataFormat),20}{record.ComplexValues[item].Imaginary.ToString(_complexDataFormat),20}");
+                            builder.Append($"{record.ComplexValues[item].Real.ToString(_complexDataFormat, CultureInfo.InvariantCulture),20}{record.ComplexValues[item].Imaginary.ToString(_complexDataFormat, CultureInfo.InvariantCulture),20}");
 
                             // This bases the next line off the previous segment length.
                             if (builder.Length == 80) {      // Maximum 2 values per line, see enum table 2411:8-3.
