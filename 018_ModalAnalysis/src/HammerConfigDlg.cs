@@ -82,11 +82,14 @@ namespace ModalAnalysis
 		}
 
         /// <summary>
-        /// Runs on any close, including Cancel, so zero or negative values block closing even when
-        /// the user only wants to dismiss the dialog.
+        /// Runs when the dialog closes with OK; zero or negative values then block closing.
+        /// Cancel or closing the window dismisses the dialog without checking the values.
         /// </summary>
         private void HammerConfigDlg_FormClosing(object sender, FormClosingEventArgs e)
         {
+            if (this.DialogResult != DialogResult.OK)
+                return;
+
             double v = textBoxSensitivity.Value;
             // Zero counts as invalid, so both fields must be strictly positive before the form can
             // close.

@@ -222,6 +222,14 @@ namespace ModalAnalysis.Tests
                 Ui.Call(pane, "buttonInputSensorInfo_Click", null, EventArgs.Empty);
                 Assert.Equal(2, steps());
                 Assert.Equal(new[] { "Invalid sensitivity specified." }, Ui.Messages);
+                // Cancel dismisses it even with a sensitivity of 0, and keeps what was set.
+                Ui.When<HammerConfigDlg>(f => true, f =>
+                {
+                    Ui.Ctl<FloatTextBox>(f, "textBoxSensitivity").Value = 0f;
+                    Ui.Click(f, "buttonCancel");
+                });
+                Ui.Call(pane, "buttonInputSensorInfo_Click", null, EventArgs.Empty);
+                Assert.Single(Ui.Messages);
                 ModalTemplate saved = Saved(pane, main, project);
                 Assert.Equal("Ref", saved.MeasurementLocations.Single(l => l.ItemType == ItemType.MOTION_REFERENCE).Name);
                 Assert.Equal(98.5, saved.DaqDevice.Channels[1].Sensitivity, 3);
