@@ -191,7 +191,7 @@ public class LiveFrameHistoryPlaybackDlg : Form
         }
 
         // 256 bins over 0 to 255, one per byte value.
-        DenseHistogram hist = new(256, new RangeF(0.0f, 255.0f));
+        DenseHistogram hist = new(256, new RangeF(0.0f, 256.0f));
         hist.Calculate(new[] { croppedColorComponent }, false, null);
 
         float[] grayhist = hist.GetBinValues();
@@ -231,7 +231,11 @@ public class LiveFrameHistoryPlaybackDlg : Form
         if (fileDlg.ShowDialog(this) == DialogResult.OK)
         {
             // Load the selected image file
-            Image tmp =  Image.FromFile(fileDlg.FileName);
+            Image tmp;
+            using (Image fileImage = Image.FromFile(fileDlg.FileName))
+            {
+                tmp = new Bitmap(fileImage);
+            }
 
             // A loaded file replaces the whole history with a single frame.
             this._imageList.Clear();
