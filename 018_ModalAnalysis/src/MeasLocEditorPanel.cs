@@ -725,9 +725,9 @@ namespace ModalAnalysis
                     // For stereo ROI's, the second roi has a different wfrmX
                     sr.SecondaryRoi.CalculationContainer = new ROICalcContainer(
                         sr.SecondaryRoi,
-                        mls.OpticalTriaxes[idx].wfrmXRight,
-                        mls.OpticalTriaxes[idx].wfrmYRight,
-                        mls.OpticalTriaxes[idx].wfrmZ,
+                        ot.wfrmXRight,
+                        ot.wfrmYRight,
+                        ot.wfrmZ,
                         null,
                         null,
                         null,
@@ -740,7 +740,7 @@ namespace ModalAnalysis
                         QUAVIREX.Common.enAmplitudeUnits.mm,
                         _project.UnitModes,
                         QUAVIREX.Common.enFreqUnits.Hz,
-                        mls.OpticalTriaxes[idx].errors,
+                        ot.errors,
                         mls.Distance,
                         (enDistanceUnits)mls.DistanceUnit - 1);
                 }
@@ -1087,7 +1087,7 @@ namespace ModalAnalysis
         /// </summary>
         public void SyncOpticalMeasLocRoiNames()
         {
-            if (_project.ModalTemplate.MeasurementLocations == null)
+            if (_project == null || _project.ModalTemplate.MeasurementLocations == null)
                 return;
 
             List<Roi> rois = _imageControl.GetROIs();
