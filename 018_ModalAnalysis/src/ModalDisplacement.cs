@@ -127,7 +127,7 @@ namespace ModalAnalysis
             recProps, mLoc.Distance, (enDistanceUnits)(mLoc.DistanceUnit - 1), ShowMessage, progressIndicator,
             enHighPassFilter.Disabled, 0, recProps.TotalNumImages - 1, false, 0).GetAwaiter().GetResult();
 
-        _processingDialog.ShowDialog();
+        dr = _processingDialog.ShowDialog();
 
         if (results.DisplacementCalculationsResult == Result.Success)
         {
@@ -347,7 +347,7 @@ namespace ModalAnalysis
             recProps, mLoc.Distance, (enDistanceUnits)(mLoc.DistanceUnit - 1), ShowMessage, progressIndicator,
             enHighPassFilter.Disabled, 0, recProps.TotalNumImages - 1, false, 0).GetAwaiter().GetResult();
 
-        _processingDialog.ShowDialog();
+        dr = _processingDialog.ShowDialog();
 
         if (results.DisplacementCalculationsResult == Result.Success)
         {
