@@ -215,6 +215,8 @@ namespace ModalAnalysis
             base.SetAttributeSet(_attributeIdx, attrTu);
             _attributeIdx += 1;
 
+            orders = new float[1];
+            freqs = new float[1];
             stabSymbols.TryGetValue("f", out List<QUAVIREX.Modal.Calculations.StabSymbol> triangles);
             if (triangles.Count > 0)
             {
@@ -237,6 +239,8 @@ namespace ModalAnalysis
             base.SetAttributeSet(_attributeIdx, attrSu);
             _attributeIdx += 1;
 
+            orders = new float[1];
+            freqs = new float[1];
             stabSymbols.TryGetValue("s", out List<QUAVIREX.Modal.Calculations.StabSymbol> stars);
             if (stars.Count > 0)
             {
@@ -410,7 +414,10 @@ namespace ModalAnalysis
                 // The bitmap is written as PNG and read back, so the returned Image is loaded from
                 // that encoded data rather than being the drawn bitmap object.
                 bitmap.Save(m, format);
-                image = Image.FromStream(m);
+                using (Image loaded = Image.FromStream(m))
+                {
+                    image = new Bitmap(loaded);
+                }
             }
             return image;
         }
