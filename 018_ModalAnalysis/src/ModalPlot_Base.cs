@@ -212,7 +212,8 @@ namespace ModalAnalysis
             using (var ms = new MemoryStream())
             {
                 bmp.Save(ms, f);
-                img = Image.FromStream(ms);
+                using (var decoded = Image.FromStream(ms))
+                    img = new Bitmap(decoded);
             }
             return img;
         }
