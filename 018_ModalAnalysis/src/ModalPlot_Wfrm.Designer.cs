@@ -224,7 +224,8 @@ namespace ModalAnalysis
                     if (_showSync || data != null)
                     {
                         EnableNoDataMsg(false);
-                        AddData(data, (float)deltaTime, strUnits, meas);
+                        if (data != null)
+                            AddData(data, (float)deltaTime, strUnits, meas);
                     }
                     else
                         EnableNoDataMsg(true);
@@ -589,7 +590,7 @@ namespace ModalAnalysis
                         System.Text.StringBuilder waveformCSV = new System.Text.StringBuilder();
 
                         waveformCSV.AppendLine(meas_name.ToString() + ", Sample: " + sample);
-                        for (int i = 0; i < waveform.Length; i++)
+                        for (int i = 0; waveform != null && i < waveform.Length; i++)
                         {
                             double sampleTime = i * deltaTime;
                             waveformCSV.AppendLine(sampleTime.ToString() + ls + waveform[i].ToString());
