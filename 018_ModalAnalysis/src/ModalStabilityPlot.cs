@@ -194,8 +194,7 @@ namespace ModalAnalysis
       SetAttributeSet(_attributeIdx, ta1);
       _attributeIdx++;
       bool success = stabSymbols.TryGetValue("d", out List<StabSymbol> list1);
-      // An empty list keeps the previous arrays, so an empty group repeats the points of the group
-      // before it, or one point at 0 for the first group.
+      // An empty list leaves one point at 0 for its group.
       if(list1.Count>0){
         xdValues = DoubleToFloat(list1.Select((StabSymbol d) => { return d.order; }).ToArray());
         ydValues = DoubleToFloat(list1.Select((StabSymbol d) => { return d.freq; }).ToArray());
@@ -217,6 +216,8 @@ namespace ModalAnalysis
       SetAttributeSet(_attributeIdx, ta2);
       _attributeIdx++;
       bool success2 = stabSymbols.TryGetValue("f", out List<StabSymbol> list2);
+      xdValues = new float[1];
+      ydValues = new float[1];
       if(list2.Count>0){
           xdValues = DoubleToFloat(list2.Select((StabSymbol f) => { return f.order; }).ToArray());
           ydValues = DoubleToFloat(list2.Select((StabSymbol f) => { return f.freq; }).ToArray());
@@ -236,6 +237,8 @@ namespace ModalAnalysis
       SetAttributeSet(_attributeIdx, ta3);
       _attributeIdx++;
       bool success3 = stabSymbols.TryGetValue("s", out List<StabSymbol> list3);
+      xdValues = new float[1];
+      ydValues = new float[1];
       if(list3.Count>0){
           xdValues = DoubleToFloat(list3.Select((StabSymbol s) => { return s.order; }).ToArray());
           ydValues = DoubleToFloat(list3.Select((StabSymbol s) => { return s.freq; }).ToArray());
@@ -409,7 +412,8 @@ namespace ModalAnalysis
         using (MemoryStream stream = new MemoryStream())
         {
           bmp.Save(stream, mFormat);
-          srcImage = Image.FromStream(stream);
+          using (Image streamImage = Image.FromStream(stream))
+            srcImage = new Bitmap(streamImage);
         }
       }
       return srcImage;
