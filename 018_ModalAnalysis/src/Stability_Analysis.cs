@@ -434,7 +434,7 @@ namespace ModalAnalysis
 			{
 				if (dm.IsValid)
 				{
-					var calcContainer = _useAlignedData ? dm.AltCalcContainer : dm.CalcContainer;
+					var calcContainer = (_useAlignedData && dm.AltCalcContainer != null) ? dm.AltCalcContainer : dm.CalcContainer;
 
 					// A grouped shape matches measurements with any calculated mode inside its
 					// min..max frequency range, inclusive. All values are rounded to 3 decimals
@@ -491,6 +491,7 @@ namespace ModalAnalysis
 					if (cc == null)
 					{
 						_currentProject.CalculateDerivedMeasData(dm, calculateStabilityPlotData: true, recalcOrVerbose: true, setAlignedData: _useAlignedData);
+						cc = (_useAlignedData && dm.AltCalcContainer != null) ? dm.AltCalcContainer : dm.CalcContainer;
 					}
 
 					if (cc != null)
@@ -556,7 +557,7 @@ namespace ModalAnalysis
 						DerivedMeasurement dm = _selectedDerivedMeas[i];
 						// Reads the same container family (aligned or normal) that the curves
 						// above were taken from, so the reference axis matches the plotted data.
-						if (_useAlignedData)
+						if (_useAlignedData && dm.AltCalcContainer != null)
 						{
 							if (dm.AltCalcContainer.DeltaFreq > deltaFreq)
 							{
@@ -574,7 +575,7 @@ namespace ModalAnalysis
 						}
 					}
 
-					var ccRef = _useAlignedData ? _selectedDerivedMeas[index].AltCalcContainer : _selectedDerivedMeas[index].CalcContainer;
+					var ccRef = (_useAlignedData && _selectedDerivedMeas[index].AltCalcContainer != null) ? _selectedDerivedMeas[index].AltCalcContainer : _selectedDerivedMeas[index].CalcContainer;
 					_plotOverall.SetFRFRecon(normalized, ccRef.DeltaFreq, _currentProject.ActualFmax, ccRef.BinFreqs, _currentProject.StabilityProperties.MinFrequency, _currentProject.ActualFmax);
 
 					List<ModeShape> shapesToPlot = new List<ModeShape>();
@@ -585,7 +586,7 @@ namespace ModalAnalysis
 					{
 						foreach (DerivedMeasurement dm in listDerivedMeas)
 						{
-							var ccTemp = _useAlignedData ? dm.AltCalcContainer : dm.CalcContainer;
+							var ccTemp = (_useAlignedData && dm.AltCalcContainer != null) ? dm.AltCalcContainer : dm.CalcContainer;
 							foreach (CalculatedModeShape cms in ccTemp.CalculatedModeShapes)
 							{
 								if (shape.ListModeShapes.Any(x => x.CenterFrequency == cms.frequency))
@@ -894,7 +895,8 @@ namespace ModalAnalysis
 			using (var stream = new MemoryStream())
 			{
 				bitmap.Save(stream, imageFormat);
-				stabilityMeasurements = Image.FromStream(stream);
+				using (Image loaded = Image.FromStream(stream))
+					stabilityMeasurements = new Bitmap(loaded);
 			}
 
 			var finalBitmap = new Bitmap(basePlot.Width, basePlot.Height);
