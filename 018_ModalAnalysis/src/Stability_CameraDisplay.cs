@@ -103,14 +103,13 @@ namespace ModalAnalysis
 			{
 				imgAccess = new ImageFileAccess();
 				imgAccess.OpenImageFile(recs[0], out recProps);
-				// recProps is checked for null here, yet the lines that follow read it without a
-				// check, so a failed open still reaches them with whatever the call left in
-				// recProps.
+				// recProps is checked for null here and in the lines that follow, so a failed open
+				// leaves the image empty.
 				if (recProps != null && recProps.IsStereo)
 					_imageControl.SubImageDisplay = recProps.StereoOverlapRonL;
 				else
 					_imageControl.SubImageDisplay = System.Drawing.Rectangle.Empty;
-				_imageControl.AllowStereo = recProps.IsStereo;
+				_imageControl.AllowStereo = recProps != null && recProps.IsStereo;
 				_imageControl.AllowRoiArray = !_project.IsStereo;
 				_imageControl.AllowThresholdMapping = _project.HasStoredData;
 				_imageControl.AllowThresholdMappingEditing = _project.HasStoredData;
@@ -128,6 +127,8 @@ namespace ModalAnalysis
 					_thresholdSetBy = recProps.Threshold_SetBy;
 				}
 
+				if (recProps != null)
+				{
 				DateTime ts;
 				Bitmap im1;
 				// Stereo recordings show the left channel as the first frame; mono recordings read
@@ -142,6 +143,7 @@ namespace ModalAnalysis
 				}
 
                 _imageControl.SetImage(0, new DateTime?(ts), im1);
+				}
 				imgAccess.CloseImageFile();
 			}
 

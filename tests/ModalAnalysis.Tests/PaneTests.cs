@@ -127,6 +127,12 @@ namespace ModalAnalysis.Tests
                 var image = Field<ImageControl>(camera, "_imageControl");
                 Assert.True(image.IsRawImageValid);
                 Assert.Equal(new[] { "P1", "P2" }, image.GetROIs().Select(r => ((MeasurementLocationStruct)r.Tag).Name).OrderBy(n => n));
+                // A project whose first recording can't be opened is loaded with its locations.
+                string recording = project.GetAssociatedRecordings()[0];
+                File.Move(recording, recording + ".moved");
+                camera.LoadProject(project);
+                File.Move(recording + ".moved", recording);
+                Assert.Equal(new[] { "P1", "P2" }, image.GetROIs().Select(r => ((MeasurementLocationStruct)r.Tag).Name).OrderBy(n => n));
 
                 Assert.True(pane.ChangingContext());
                 pane.Cleanup();
