@@ -18,13 +18,13 @@ namespace QUAVIREX.Calculations
         }
         
         /// <summary>
-        /// The three-channel input is treated as Bayer BG data and demosaiced to gray before
+        /// The three-channel BGR input is converted to gray before
         /// measuring.
         /// </summary>
         public static float ImageMeanIntensity( Image<Bgr, Byte> img, Rectangle roi )
         {
-            Image<Gray, Byte> tmpImg = new Image<Gray, byte>(img.Rows, img.Cols);
-            CvInvoke.CvtColor(img, tmpImg, ColorConversion.BayerBg2Gray);
+            Image<Gray, Byte> tmpImg = new Image<Gray, byte>(img.Cols, img.Rows);
+            CvInvoke.CvtColor(img, tmpImg, ColorConversion.Bgr2Gray);
             
             var found = ImageMeanIntensity(tmpImg, roi);
             
