@@ -48,6 +48,18 @@ namespace Calculations.Tests
         }
 
         [Fact]
+        public void BandpassKeepsAToneOnTheLowestBinOfTheBandWhole()
+        {
+            // Around 40 Hz, 10 Hz wide: bins 35 to 45 are kept, so a 35 Hz tone passes as it is.
+            var bandpass = new BandpassFilterWaveform_MKL(null, N, 10);
+            float[] filtered = bandpass.Execute(Tones((1.0, 35)), 1.0, 40);
+            bandpass.MKLCleanup();
+
+            float[] expected = Tones((1.0, 35));
+            Assert.True(filtered.Zip(expected, (a, b) => Math.Abs(a - b)).Max() < 1e-3);
+        }
+
+        [Fact]
         public void PeakListWithQuartileThresholdFindsTheTwoTonesOnly()
         {
             // A falling DC end, then a floor rippling between 0.010 and 0.012. A peak's height is the

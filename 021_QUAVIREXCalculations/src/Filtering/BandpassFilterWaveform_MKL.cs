@@ -49,8 +49,8 @@ namespace QUAVIREX.Calculations.Filtering
                 frequencyDomain[i].real = 0.0f;
                 frequencyDomain[i].imag = 0.0f;
 
-                frequencyDomain[len - 1 - i].real = 0.0f;
-                frequencyDomain[len - 1 - i].imag = 0.0f;
+                frequencyDomain[(len - i) % len].real = 0.0f;
+                frequencyDomain[(len - i) % len].imag = 0.0f;
             }
 
             // Zero out above.
@@ -59,8 +59,8 @@ namespace QUAVIREX.Calculations.Filtering
                 frequencyDomain[i].real = 0.0f;
                 frequencyDomain[i].imag = 0.0f;
 
-                frequencyDomain[len - 1 - i].real = 0.0f;
-                frequencyDomain[len - 1 - i].imag = 0.0f;
+                frequencyDomain[(len - i) % len].real = 0.0f;
+                frequencyDomain[(len - i) % len].imag = 0.0f;
             }
 
             // SPECIAL CASE: Set Nyqist Frequency to Zero
