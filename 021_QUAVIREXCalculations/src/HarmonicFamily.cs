@@ -92,8 +92,8 @@ namespace QUAVIREX.Calculations
 
             Constants cons = new Constants();
 
-            // nMaxNumber is checked only against the limit; it does not cap how many families are
-            // returned.
+            // nMaxNumber is checked against the limit here and caps how many families are
+            // returned below.
             if (nMaxNumber > cons.MaxNumFamilies)
                 throw new ArgumentException(
                     "Number of harmonic families must be between 0 (for all) and " +
@@ -136,9 +136,12 @@ namespace QUAVIREX.Calculations
 
             // Step 3: build HarmonicFamily objects.
             MakeFreqsPositive(pkFreq);
-            // The count comes from the work state, and basePkV carries BasePkValRatios, which the
-            // work state never fills, so it is all zeros.
-            return HarmonicList(work.NumHarmonicFamilies,
+            // The count comes from the work state, capped by nMaxNumber when it is above 0, and
+            // basePkV carries BasePkValRatios, which the work state never fills, so it is all zeros.
+            int numFamilies = work.NumHarmonicFamilies;
+            if (nMaxNumber > 0 && nMaxNumber < numFamilies)
+                numFamilies = nMaxNumber;
+            return HarmonicList(numFamilies,
                                 baseFreqs, basePkV,
                                 fRPM / 60.0f,
                                 pkFreq, pkMag, numPeaks,
@@ -460,8 +463,7 @@ namespace QUAVIREX.Calculations
                 return;
 
             // This loop restores the negated entries and adds every other peak at or above the
-            // cutoff. valList gets only the first-pass peaks, so pkValBest can be shorter than the
-            // other two outputs.
+            // cutoff to all three lists, so the outputs stay the same length.
             for (int i = 0; i < strongFreq.Length; i++)
             {
                 if (strongFreq[i] < 0.0)
@@ -472,6 +474,7 @@ namespace QUAVIREX.Calculations
                 {
                     freqList.Add(strongFreq[i]);
                     magList.Add(strongMag[i]);
+                    valList.Add(strongVal[i]);
                 }
             }
 
@@ -541,7 +544,7 @@ namespace QUAVIREX.Calculations
 
                     // The peak-to-valley ratio uses the higher of the two valleys. Example: a peak
                     // of 10 with valleys 2 and 4 gives 2.5, which passes the threshold of 2.
-                    double ratio = yk / Math.Min(lo, hi);
+                    double ratio = yk / Math.Max(lo, hi);
 
                     // The ratio is floored at 1e-9 times the weakest peak.
                     if (ratio < cons.PkCheckLoMultiplier * pkMagMin)
