@@ -218,7 +218,7 @@ namespace QUAVIREX.Calculations
 
                         if ((nonZeroMask >= 4) & voteStereo)
                         {
-                            nonZeroMask     = VoteForStereoHorizontal(modelKeyPoints, observedKeyPoints, matches, mask, modelImage.Width, modelImage.Height);
+                            nonZeroMask     = VoteForStereoHorizontal(observedKeyPoints, modelKeyPoints, matches, mask, modelImage.Width, modelImage.Height);
                         }
 
                         if (nonZeroMask >= 4)
