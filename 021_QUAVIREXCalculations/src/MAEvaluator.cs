@@ -151,7 +151,7 @@ namespace QUAVIREX.Calculations
                     _cudaRef_16?.Dispose();
                     _cudaSum_8?.Dispose();
 
-                    _cudaSum_16 = new GpuMat(_height, _width, DepthType.Cv16S, 1);
+                    _cudaSum_16 = new GpuMat(_height, _width, DepthType.Cv32S, 1);
                     _cudaRef_16 = new GpuMat(_height, _width, DepthType.Cv16S, 1, false);
                     _cudaSum_8 = new GpuMat(_height, _width, DepthType.Cv8U, 1);
                 }
@@ -161,13 +161,13 @@ namespace QUAVIREX.Calculations
             _sum_16 = new Mat(_height, _width, DepthType.Cv16S, 1);
             // This replaces the Mat allocated on the line above without disposing it. The running
             // sum starts at zero, so the first frames are added to a clean accumulator.
-            _sum_16 = Mat.Zeros(_height, _width, DepthType.Cv16S, 1); // Setting is effectively the same as setting it explicitly to zero
+            _sum_16 = Mat.Zeros(_height, _width, DepthType.Cv32S, 1); // Setting is effectively the same as setting it explicitly to zero
             _removeImage?.Dispose();
             _removeImage = new Image<Gray, Byte>(_width, _height);
             _currentAddImage?.Dispose();
             _currentAddImage = new Image<Gray, Byte>(_width, _height);
             _tmp_16?.Dispose();
-            _tmp_16 = new Mat(_height, _width, DepthType.Cv16S, 1);
+            _tmp_16 = new Mat(_height, _width, DepthType.Cv32S, 1);
         }
 
         /// <summary>
@@ -219,9 +219,8 @@ namespace QUAVIREX.Calculations
             {
                 // Once the window is full, the oldest frame is subtracted from the running sum
                 // before the new one is added. This keeps the sum covering at most _bufferSize
-                // frames without summing the whole list each time. The sum is 16-bit signed, so it
-                // can hold at most 32767 before saturating. A window of 255-valued frames
-                // saturates after 128 frames.
+                // frames without summing the whole list each time. The sum is 32-bit signed, so it
+                // does not saturate for practical window sizes.
                 if (_currentIdx >= _bufferSize)
                 {
                     // This assumes the bytes stored for the oldest frame are exactly _width *
@@ -234,14 +233,14 @@ namespace QUAVIREX.Calculations
                         {
                             using (var tmp_device = new GpuMat())
                             {
-                                image_device.ConvertTo(tmp_device, DepthType.Cv16S, 1.0);
+                                image_device.ConvertTo(tmp_device, DepthType.Cv32S, 1.0);
                                 CudaInvoke.Subtract(_cudaSum_16, tmp_device, _cudaSum_16);
                             }
                         }
                     }
                     else
                     {
-                        _removeImage.Mat.ConvertTo(_tmp_16, DepthType.Cv16S);
+                        _removeImage.Mat.ConvertTo(_tmp_16, DepthType.Cv32S);
                         CvInvoke.Subtract(_sum_16, _tmp_16, _sum_16);
                     }
 
@@ -271,15 +270,15 @@ namespace QUAVIREX.Calculations
                     {
                         using (var tmp_device = new GpuMat())
                         {
-                            image_device.ConvertTo(tmp_device, DepthType.Cv16S, 1.0);
+                            image_device.ConvertTo(tmp_device, DepthType.Cv32S, 1.0);
                             CudaInvoke.Add(tmp_device, _cudaSum_16, _cudaSum_16);
                         }
                     }
                 }
                 else
                 {
-                    _currentAddImage.Mat.ConvertTo(_tmp_16, DepthType.Cv16S);
-                    CvInvoke.Add(_tmp_16, _sum_16, _sum_16); // Sum of all the frames, in 16-bit format
+                    _currentAddImage.Mat.ConvertTo(_tmp_16, DepthType.Cv32S);
+                    CvInvoke.Add(_tmp_16, _sum_16, _sum_16); // Sum of all the frames, in 32-bit format
                 }
 
                 // _currentIdx keeps counting after the window fills. Only the comparison with
@@ -302,14 +301,15 @@ namespace QUAVIREX.Calculations
         {
             // This passes through the null result returned before the window fills, so it throws
             // until _bufferSize frames have been added.
-            return GetAmplifiedFrame_Core(false, out _, false, out _).ToBitmap();
+            using var output = GetAmplifiedFrame_Core(false, out _, false, out _);
+            return output.ToBitmap();
         }
 
         public byte[] GetAmplifiedFrameBytes(
             out DateTime? timestamp,
             out bool isBlackFrame)
         {
-            var output = GetAmplifiedFrame_Core(true, out isBlackFrame, true, out timestamp);
+            using var output = GetAmplifiedFrame_Core(true, out isBlackFrame, true, out timestamp);
             // A null result (window not yet full) becomes a null byte array here instead of
             // throwing.
             using var image = output?.ToImage<Gray, Byte>();
@@ -320,7 +320,7 @@ namespace QUAVIREX.Calculations
             out DateTime? timestamp,
             out bool isBlackFrame)
         {
-            var output = GetAmplifiedFrame_Core(true, out isBlackFrame, true, out timestamp);
+            using var output = GetAmplifiedFrame_Core(true, out isBlackFrame, true, out timestamp);
             return output.ToBitmap();
         }
 
@@ -458,7 +458,7 @@ namespace QUAVIREX.Calculations
             // The reference form does not use the running window. It exaggerates
             // currentFrameData's difference from the given refFrameData using the same formula,
             // output = im + (im - ref) * _factor.
-            var output = GetAmplifiedFrame_Reference_Core(refFrameData, currentFrameData, true, out isBlackFrame);
+            using var output = GetAmplifiedFrame_Reference_Core(refFrameData, currentFrameData, true, out isBlackFrame);
             return output.ToBitmap();
         }
 
@@ -466,7 +466,7 @@ namespace QUAVIREX.Calculations
             byte[] refFrameData,
             byte[] currentFrameData)
         {
-            var output = GetAmplifiedFrame_Reference_Core(refFrameData, currentFrameData, false, out var _);
+            using var output = GetAmplifiedFrame_Reference_Core(refFrameData, currentFrameData, false, out var _);
             return output.ToBitmap();
         }
 
@@ -505,9 +505,9 @@ namespace QUAVIREX.Calculations
                                     {
                                         using (var res8 = new GpuMat())
                                         {
-                                            // res16 is returned through ToMat and so stays out of
-                                            // a using block.
-                                            var res16 = new GpuMat();
+                                            // res16 is copied out through ToMat before it is
+                                            // disposed.
+                                            using var res16 = new GpuMat();
 
                                             // convert image from 8U to 16S
                                             image_device.ConvertTo(image16, DepthType.Cv16S, 1);

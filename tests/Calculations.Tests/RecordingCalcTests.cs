@@ -146,5 +146,22 @@ namespace Calculations.Tests
             Assert.Equal(60, amplified.GetPixel(12, 3).R);
             ma.Cleanup();
         }
+
+        [Fact]
+        public void LiveAmplificationOfABrightSceneOverTheDefaultWindowKeepsItsMean()
+        {
+            // 30 fps with 0.5 Hz of interest: a window of 180 frames of a bright scene flickering
+            // 198/202; their sum (36000) is above what 16 bits hold.
+            const int w = 16, h = 8;
+            var ma = new MAEvaluator();
+            ma.SetParameters(30, 0.5, w, h, 10, false);
+            for (int i = 0; i < 180; i++)
+                ma.AddFrame(Enumerable.Repeat((byte)(i % 2 == 0 ? 198 : 202), w * h).ToArray());
+
+            // The last frame is 202 against a mean of 200: 202 + 10 * 2 = 222.
+            Bitmap amplified = ma.GetAmplifiedFrame();
+            Assert.Equal(222, amplified.GetPixel(2, 3).R);
+            ma.Cleanup();
+        }
     }
 }
