@@ -25,7 +25,7 @@ namespace QUAVIREX.Calculations
 
             // Offset assumes rows are packed with no padding (row * Cols + col) and ElementSize
             // bytes per element; a padded or sub-matrix view would be read at the wrong place.
-            Marshal.Copy( (IntPtr)((long)mat.DataPointer + (row * mat.Cols + col) * mat.ElementSize), res, 0, 1);
+            ReadElement((IntPtr)((long)mat.DataPointer + (row * mat.Cols + col) * mat.ElementSize), (Array)res);
 
             return res[0];
         }
@@ -35,7 +35,21 @@ namespace QUAVIREX.Calculations
             // The value is stored into a typed one-element array, so it must be assignable to the
             // depth's element type or the dynamic assignment throws.
             dynamic v_cache = CreateElement(mat.Depth, value);
-            Marshal.Copy(v_cache, 0, (IntPtr)((long)mat.DataPointer + (row * mat.Cols + col) * mat.ElementSize), 1);
+            WriteElement((Array)v_cache, (IntPtr)((long)mat.DataPointer + (row * mat.Cols + col) * mat.ElementSize));
+        }
+
+        private static void ReadElement(IntPtr source, Array destination)
+        {
+            byte[] bytes = new byte[Buffer.ByteLength(destination)];
+            Marshal.Copy(source, bytes, 0, bytes.Length);
+            Buffer.BlockCopy(bytes, 0, destination, 0, bytes.Length);
+        }
+
+        private static void WriteElement(Array source, IntPtr destination)
+        {
+            byte[] bytes = new byte[Buffer.ByteLength(source)];
+            Buffer.BlockCopy(source, 0, bytes, 0, bytes.Length);
+            Marshal.Copy(bytes, 0, destination, bytes.Length);
         }
 
         private static dynamic CreateElement(DepthType depthType, dynamic value)
