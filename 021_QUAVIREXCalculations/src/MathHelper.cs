@@ -299,12 +299,12 @@ namespace QUAVIREX.Calculations
 
                 aliasFreq = Single.MaxValue;
                 // Folds around successively higher multiples of the sample rate until the result
-                // falls below Nyquist. At 100 fps, 130 Hz gives |100 - 130| = 30 Hz. A result
-                // exactly equal to Nyquist keeps the loop going to the next multiple.
-                while (aliasFreq >= nyquist)
+                // falls to or below Nyquist. At 100 fps, 130 Hz gives |100 - 130| = 30 Hz. A result
+                // exactly equal to Nyquist ends the loop.
+                while (aliasFreq > nyquist)
                 {
                     aliasFreq = Math.Abs((2 * multiple * nyquist) - freq);
-                    if (aliasFreq >= nyquist) multiple++;
+                    if (aliasFreq > nyquist) multiple++;
                 }
                 retVal = true;
             }
