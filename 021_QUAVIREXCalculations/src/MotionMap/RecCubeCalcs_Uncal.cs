@@ -604,6 +604,13 @@ namespace QUAVIREX.Calculations.MotionMap
             // Descriptor length must match the hldInp length (_numFrames) that each FFT uses.
             MKLCreateDescriptor((int)_recProps.TotalNumImages);
 
+            // Hann window applied to each pixel's time series before the FFT.
+            float[] hannWin = new float[_numFrames];
+            for (var f = 0; f < _numFrames; f++)
+            {
+                hannWin[f] = 0.5f - 0.5f * (float)Math.Cos(2.0 * Math.PI * f / _numFrames);
+            }
+
             for (uint iCube = 0; iCube < numOfSubCubes; iCube++)
             {
                 if (_cts.IsCancellationRequested)
@@ -697,7 +704,7 @@ namespace QUAVIREX.Calculations.MotionMap
                     {
                         // The mean is removed first so the zero-frequency bin does not dominate
                         // the average and peak spectra.
-                        hldInp[f] = pixValues[f][pix] - meanValue;
+                        hldInp[f] = (pixValues[f][pix] - meanValue) * hannWin[f];
                     }
 
                     //fft
