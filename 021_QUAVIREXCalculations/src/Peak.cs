@@ -414,8 +414,8 @@ namespace QUAVIREX.Calculations
             {
                 if (data[i] >= halfAmpVal && data[i + 1] < halfAmpVal)
                 {
-                    upperF = delta * (halfAmpVal - data[i + 1]) / (data[i] - data[i + 1])
-                             + delta * (i + 1);
+                    upperF = delta * (i + 1)
+                             - delta * (halfAmpVal - data[i + 1]) / (data[i] - data[i + 1]);
                     break;
                 }
             }
