@@ -68,7 +68,7 @@ namespace QUAVIREX.Calculations
             // freq must map inside 0..N-1 or the index throws.
             int nFreq = (int)Math.Round(freq/freqStep); // "index" of requested freq
             // capture the phase at the requested freq
-            if (Math.Abs(outData[nFreq].imag) < 0.00001 || Math.Abs(outData[nFreq].real) < 0.00001)
+            if (Math.Abs(outData[nFreq].imag) < 0.00001 && Math.Abs(outData[nFreq].real) < 0.00001)
                 return false;
             double phaseRad = Math.Atan2(outData[nFreq].imag, outData[nFreq].real);
 
