@@ -207,13 +207,13 @@ namespace QUAVIREX.Calculations
                 uint frameNum = _startFrame + i;
                 try
                 {
-                    // A failed read is swallowed, so trfFrameData keeps the previous frame (or
-                    // null on the first frame) and that data is summed again.
+                    // A failed read is passed on to the caller, so no stale or missing frame data
+                    // is summed.
                     _imageFileAccess.ReadImage(frameNum, _recProps, out trfDateTime, out trfFrameData);
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    e.ToString();
+                    throw;
                 }
 
                 // Lock the Add to sum operation so it remains thread safe during transient amplification calculations.
@@ -275,8 +275,8 @@ namespace QUAVIREX.Calculations
         }
 
         /// <summary>
-        /// The caller holds _lockTransRef but not _lockObj, so this add is not serialised against
-        /// DoWork, which uses the same Mats.
+        /// The caller holds _lockTransRef but not _lockObj, so this add takes _lockObj to serialise
+        /// against DoWork, which uses the same Mats.
         /// </summary>
         protected override void AddFrameToTransRef(ushort[] framedata)
         {
@@ -285,11 +285,14 @@ namespace QUAVIREX.Calculations
             {
                 throw new Exception("ProcessMeanOcv.AddFrameToTransRef - Inconsistent setup");
             }
-            _add_16.SetTo<ushort>(framedata);
-            _add_16.ConvertTo(_add_32, DepthType.Cv32F);
-            // The float sum stays exact for 16-bit values over small windows, so later
-            // subtractions undo these adds without drift.
-            CvInvoke.Add(_sum_32, _add_32, _sum_32, null, DepthType.Cv32F);
+            lock (_lockObj)
+            {
+                _add_16.SetTo<ushort>(framedata);
+                _add_16.ConvertTo(_add_32, DepthType.Cv32F);
+                // The float sum stays exact for 16-bit values over small windows, so later
+                // subtractions undo these adds without drift.
+                CvInvoke.Add(_sum_32, _add_32, _sum_32, null, DepthType.Cv32F);
+            }
         }
 
         protected override void RemoveFrameFromTransRef(ushort[] framedata)
@@ -299,11 +302,14 @@ namespace QUAVIREX.Calculations
             {
                 throw new Exception("ProcessMeanOcv.RemoveFrameFromTransRef - Inconsistent setup");
             }
-            _add_16.SetTo<ushort>(framedata);
-            _add_16.ConvertTo(_add_32, DepthType.Cv32F);
-            // Must receive exactly the data that was added earlier, or the sum no longer matches
-            // the window's frames.
-            CvInvoke.Subtract(_sum_32, _add_32, _sum_32, null, DepthType.Cv32F);
+            lock (_lockObj)
+            {
+                _add_16.SetTo<ushort>(framedata);
+                _add_16.ConvertTo(_add_32, DepthType.Cv32F);
+                // Must receive exactly the data that was added earlier, or the sum no longer
+                // matches the window's frames.
+                CvInvoke.Subtract(_sum_32, _add_32, _sum_32, null, DepthType.Cv32F);
+            }
         }
 
         protected override void GetTransRefFrame(ref ushort[] refFrame)
