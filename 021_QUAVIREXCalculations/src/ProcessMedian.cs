@@ -32,9 +32,9 @@ namespace QUAVIREX.Calculations
         public override async Task<Result> ProcessImagesAsync(IProgress<int> progress)
         {
             _progress = progress;
-            // Unlike the mean, an existing token source is reused, so once it has been cancelled
-            // every later run returns Cancelled at once.
-            if (_cts == null)
+            // An existing token source is reused unless it has been cancelled, in which case a
+            // fresh one is created for this run.
+            if (_cts == null || _cts.IsCancellationRequested)
             {
                 _cts = new System.Threading.CancellationTokenSource();
             }
