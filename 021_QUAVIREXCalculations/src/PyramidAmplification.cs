@@ -74,14 +74,15 @@ namespace QUAVIREX.Calculations
         }
 
         /// <summary>
-        /// The handle is not reset to zero after release, so a second Dispose passes the same
-        /// pointer to the destructor again.
+        /// The handle is reset to zero after release, so a second Dispose or any later native call
+        /// is skipped.
         /// </summary>
         public void Dispose()
         {
             if (_unmanagedInstance != IntPtr.Zero)
             {
                 pyramidAmplificationDestructor(_unmanagedInstance); // release unmanaged memory resources
+                _unmanagedInstance = IntPtr.Zero;
             }
         }
 
