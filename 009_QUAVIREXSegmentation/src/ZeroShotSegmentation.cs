@@ -29,8 +29,8 @@ namespace QUAVIREX.Segmentation
         /// </summary>
         ~ZeroShotSegmentation()
         {
-            _encoderSession.Dispose();
-            _decoderSession.Dispose();
+            _encoderSession?.Dispose();
+            _decoderSession?.Dispose();
         }
 
         /**
