@@ -155,7 +155,7 @@ namespace Hierarchy
 					cmd.Parameters.AddWithValue("@Enabled", Enabled);
 					// The stored camera id is looked up again from the current camera each time,
 					// so changing Camera moves the trigger to that camera on save.
-					cmd.Parameters.AddWithValue("@Camera", FindCameraID(conn, Camera as MonitoringCamera));
+					cmd.Parameters.AddWithValue("@Camera", Camera is MonitoringCamera cam ? FindCameraID(conn, cam) : -1);
 
 					// A missing parent asset is written as NULL so that later reads map it to -1
 					// and skip the asset lookup.
