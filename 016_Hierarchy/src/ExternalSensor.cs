@@ -420,7 +420,7 @@ namespace Hierarchy
         /// <summary>
         /// Columns are parsed strictly: a NULL or malformed SensorID, Guid, OrderOnParent,
         /// SensorType, ReferenceSensorID or ParentID throws a FormatException, which callers do not
-        /// catch. A NULL ReferenceSensor fails the byte[] cast.
+        /// catch. A NULL ReferenceSensor maps to null.
         /// </summary>
         public static ExternalSensorProperties ReadSensorProperties(SQLiteDataReader reader)
         {
@@ -435,7 +435,7 @@ namespace Hierarchy
                 ManufacturerID = string.Format("{0}", reader["ManufacturerID"]),
                 SensorType = (enSensorType)Enum.ToObject(typeof(enSensorType), int.Parse(string.Format("{0}", reader["SensorType"]))),
                 ReferenceSensorID = Guid.Parse(string.Format("{0}", reader["ReferenceSensorID"])),
-                ReferenceSensor = (byte[])reader["ReferenceSensor"],
+                ReferenceSensor = reader["ReferenceSensor"] as byte[],
                 Measurements = string.Format("{0}", reader["Measurements"]),
                 DataStorage = string.IsNullOrEmpty(string.Format("{0}", reader["DataStorage"])) ? Guid.Empty : Guid.Parse(string.Format("{0}", reader["DataStorage"])),
                 ParentID = int.Parse(reader["ParentID"].ToString())
