@@ -177,7 +177,8 @@ namespace Hierarchy
 
         /// <summary>
         /// Builds a timer from the current reader row. The parent camera is looked up by ParentID,
-        /// and the parse and cast calls throw on NULL or malformed columns.
+        /// and the parse calls throw on NULL or malformed columns. A NULL ReferenceSensor maps to
+        /// null.
         /// </summary>
         public static TimerSensor ReadSensorProperties(SQLiteDataReader reader, int dbID)
         {
@@ -187,7 +188,7 @@ namespace Hierarchy
 
             TimerSensor sensor = new TimerSensor(string.Format("{0}", reader["Name"]), string.Format("{0}", reader["Description"]), Int32.Parse(string.Format("{0}", reader["SensorID"])),
                 Guid.Parse(string.Format("{0}", reader["Guid"])), parent)
-            { ReferenceSensorID = Guid.Parse(string.Format("{0}", reader["ReferenceSensorID"])), ReferenceSensor = (byte[])reader["ReferenceSensor"], Measurements = string.Format("{0}", reader["Measurements"]), MeasurementLocationForDataStorage = dataStorage };
+            { ReferenceSensorID = Guid.Parse(string.Format("{0}", reader["ReferenceSensorID"])), ReferenceSensor = reader["ReferenceSensor"] as byte[], Measurements = string.Format("{0}", reader["Measurements"]), MeasurementLocationForDataStorage = dataStorage };
 
             return sensor;
         }
