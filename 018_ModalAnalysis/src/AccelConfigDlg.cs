@@ -66,11 +66,14 @@ namespace ModalAnalysis
 			sensitivity = this.textBoxSensitivity.Value;
 		}
 		/// <summary>
-		/// Runs on every close, Cancel included. A zero or negative sensitivity keeps the dialog
-		/// open, with focus on the box.
+		/// Runs when the dialog closes with OK. A zero or negative sensitivity then keeps the
+		/// dialog open, with focus on the box; Cancel or closing the window dismisses it.
 		/// </summary>
 		private void AccelConfigDlg_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
 		{
+			if (this.DialogResult != DialogResult.OK)
+				return;
+
 			if (this.textBoxSensitivity.Value <= 0)
 			{
 				MessageBox.Show("Invalid sensitivity specified.");
