@@ -1895,7 +1895,10 @@ namespace QUAVIREX.Shared.Controls
                 plot.Size = sizeSave;
                 plot.Visible = true;
 
-                imgBitmap = Image.FromStream(memStream);
+                using (Image loaded = Image.FromStream(memStream))
+                {
+                    imgBitmap = new Bitmap(loaded);
+                }
             }
 
             return (imgBitmap);
