@@ -854,7 +854,10 @@ namespace QUAVIREX.Shared.Controls
             {
                 // The plot bitmap is re-encoded as PNG and reloaded into a separate image.
                 plotBmp.Save(stream, format);
-                plotImage = Image.FromStream(stream);
+                using (Image loaded = Image.FromStream(stream))
+                {
+                    plotImage = new Bitmap(loaded);
+                }
             }
 
             //create new bitmap
