@@ -820,8 +820,8 @@ namespace QUAVIREX.Shared.Controls
         #endregion
 
         /// <summary>
-        /// The plot bitmap goes through a PNG round trip in memory. The returned Image is built
-        /// from the stream, and the caller owns it.
+        /// The plot bitmap goes through a PNG round trip in memory. The returned Image is a copy
+        /// of the one read back, so it outlives the stream, and the caller owns it.
         /// </summary>
         protected Image CopyBaseCascadePlot()
         {
@@ -831,7 +831,10 @@ namespace QUAVIREX.Shared.Controls
             using (System.IO.MemoryStream memory = new System.IO.MemoryStream())
             {
                 plot.GetPlotBitmap().Save(memory, iFormat);
-                plotImg = Image.FromStream(memory);
+                using (Image loaded = Image.FromStream(memory))
+                {
+                    plotImg = new Bitmap(loaded);
+                }
             }
 
             return plotImg;
