@@ -37,8 +37,8 @@ namespace QUAVIREX.Calculations.Filtering
                 frequencyDomain[i].real = 0.0f;
                 frequencyDomain[i].imag = 0.0f;
 
-                frequencyDomain[len - 1 - i].real = 0.0f;
-                frequencyDomain[len - 1 - i].imag = 0.0f;
+                frequencyDomain[(len - i) % len].real = 0.0f;
+                frequencyDomain[(len - i) % len].imag = 0.0f;
             }
 
             // Nyquist bin set to zero, as the band filters do.
