@@ -198,8 +198,8 @@ namespace ModalAnalysis.CameraSupport
         }
 
         /// <summary>
-        /// Returns false while a background stop is already running. The flag is set on the new
-        /// thread, so two quick calls can both start a thread.
+        /// Returns false while a background stop is already running. The flag is set before the
+        /// thread starts, so a second quick call does not start another.
         /// </summary>
         public bool StopFeedBackground()
         {
@@ -208,6 +208,7 @@ namespace ModalAnalysis.CameraSupport
                 return false;
             }
 
+            _stoppingFeedBkg = true;
             Thread thread = new Thread(new ThreadStart(DoStopFeedBackground));
             thread.Start();
             return true;
