@@ -17,7 +17,7 @@ namespace RecordingViewer.ModalRevised
                 spectrum = ConvertToLog(spectrum);
 
             double[] frequency = new double[spectrum.Length];
-            double freqRes = sampleRate / 2.0 / frequency.Length;
+            double freqRes = sampleRate / 2.0 / (frequency.Length - 1);
             for (int i = 0; i < frequency.Length; i++)
             {
                 frequency[i] = i * freqRes;

@@ -1164,7 +1164,7 @@ namespace RecordingViewer.ModalRevised
         void AddCoherencePlot(double[] spectrum, string name, double sampleRate, OxyColor? color)
         {
             double[] frequency = new double[spectrum.Length];
-            double freqRes = sampleRate / 2.0 / frequency.Length;
+            double freqRes = sampleRate / 2.0 / (frequency.Length - 1);
             for (int i = 0; i < frequency.Length; i++)
             {
                 frequency[i] = i * freqRes;
