@@ -968,11 +968,11 @@ namespace QUAVIREX.Calculations
                 newx = 0;
 
             // When the padding would run past the edge, the width is clipped to the image edge
-            // measured from the original x, not from the shifted x.
+            // measured from the shifted x.
             if (roiLoc.X + roiSize.Width + wPadding * 2 < maxSize.Width)
                 neww = roiSize.Width + wPadding * 2;
             else
-                neww = maxSize.Width - roiLoc.X;
+                neww = maxSize.Width - newx;
 
             int hPadding = (int)System.Math.Round((roiSize.Height * _increasePercent) / 2);
 
