@@ -1003,7 +1003,7 @@ namespace QUAVIREX.Calculations
 
          int wide;
          if ((roiLoc.X + roiSize.Width + xDiff * 2) < maxSize.Width) { wide = roiSize.Width + (xDiff * 2); }
-         else { wide = (maxSize.Width - roiLoc.X); }
+         else { wide = (maxSize.Width - locX); }
 
          // Height
          int yDiff = (int)Math.Round(roiSize.Height * _increasePercent / 2);
