@@ -917,14 +917,14 @@ namespace QUAVIREX.Calculations
 
             int widthON;
             // When the widened box would reach past the right edge, the width stops at the frame
-            // edge measured from the original left position.
+            // edge measured from the new left position.
             if ((origROILocation.X + origROISize.Width + xLeftOffset * 2) < maxSize.Width)
             {
                 widthON = origROISize.Width + xLeftOffset * 2;
             }
             else
             {
-                widthON = maxSize.Width - origROILocation.X;
+                widthON = maxSize.Width - xLocON;
             }
 
             // The width is padded to a supported size, and the box is shifted left by half the
