@@ -44,7 +44,8 @@ namespace StereoCalibrator.CameraSupport
             lock (_baseLock)
             {
                 _baseTimestamp[_camIndex] = _timestamp;
-                _baseRollovers[_camIndex] = _rollovers;
+                _baseRollovers[_camIndex] = 0;
+                _rollovers = 0;
             }
         }
 
