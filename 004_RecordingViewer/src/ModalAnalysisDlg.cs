@@ -759,8 +759,9 @@ namespace RecordingViewer
                     uint discardCount = tachProc.CountTachs(sync);
                     uint tachCameraCount = _daqHW.GetTachCount();
                     // This counts camera frames beyond the tach pulses the DAQ saw. Both values
-                    // are uint, so the subtraction is unsigned.
-                    uint extraFrames = gS3Camera.GetFrameCount() - tachCameraCount;
+                    // are uint, so it is 0 when the camera counted fewer frames than tach pulses.
+                    uint frameCount = gS3Camera.GetFrameCount();
+                    uint extraFrames = (frameCount > tachCameraCount) ? frameCount - tachCameraCount : 0;
                     Console.WriteLine("Extra Frames = {0}", extraFrames);
 
                     string filename = BuildFileName(_acquisitionCount, ".quavirex");
