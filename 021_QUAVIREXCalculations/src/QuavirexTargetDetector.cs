@@ -236,7 +236,10 @@ namespace QUAVIREX.Calculations
             Bitmap bitmap;
             using (MemoryStream memoryStream = new MemoryStream(imageBytes))
             {
-                bitmap = new Bitmap(memoryStream);
+                using (Bitmap decoded = new Bitmap(memoryStream))
+                {
+                    bitmap = new Bitmap(decoded);
+                }
             }
             return bitmap;
         }
