@@ -93,8 +93,8 @@ namespace QUAVIREX.Calculations
         }
 
         /// <summary>
-        /// The "Avg" values are running sums of all deltas, because no division by the count
-        /// happens. Min and max stay at their start values when there are fewer than 2 images.
+        /// The "Avg" values are the mean of all deltas of a completed scan.
+        /// Min and max stay at their start values when there are fewer than 2 images.
         /// </summary>
         public void Results(out float expectedFrameTime, 
             out float[] leftFrameTimes, out float leftAvgFrameTime, out float leftMinFrameTime, 
@@ -187,6 +187,11 @@ namespace QUAVIREX.Calculations
                 this.UpdateProgress(i, totalImages);
             }
 
+            if (this._leftFrameTimes.Length > 0)
+            {
+                this._leftAvgFrameTime /= this._leftFrameTimes.Length;
+            }
+
             this._progress?.Report(100);
         }
 
@@ -277,6 +282,12 @@ namespace QUAVIREX.Calculations
                 previousTimestampR = currentTimestampR;
 
                 this.UpdateProgress(i, totalImages);
+            }
+
+            if (this._leftFrameTimes.Length > 0)
+            {
+                this._leftAvgFrameTime /= this._leftFrameTimes.Length;
+                this._rightAvgFrameTime /= this._rightFrameTimes.Length;
             }
 
             this._progress?.Report(100);
