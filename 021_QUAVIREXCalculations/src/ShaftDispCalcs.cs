@@ -257,11 +257,11 @@ namespace QUAVIREX.Calculations
                                 {
                                     foreach (PointF gap in fp[fp.Count - 1])
                                     {
-                                        // Links only when a point of the last segment sits one row
-                                        // above in the same column. Column scanning puts only
-                                        // same-column points into a segment, so this matches the
-                                        // segment's own column, not a neighbouring one.
-                                        if (gap.Y == i - 1 && gap.X == j)
+                                        // Links only when a point of the last segment sits one column
+                                        // to the left in the same row as the new segment's first
+                                        // pixel. Column scanning puts only same-column points into a
+                                        // segment, so this matches the neighbouring column.
+                                        if (gap.X == j - 1 && gap.Y == i)
                                         {
                                             edgeList = fp;
                                             bestEdgesList = new List<PointF>();

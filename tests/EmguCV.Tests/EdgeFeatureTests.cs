@@ -29,5 +29,22 @@ namespace EmguCV.Tests
             Assert.Equal(13, edge.Min(p => p.X));
             Assert.Equal(151, edge.Max(p => p.X));
         }
+
+        [Fact]
+        public void WideDarkVerticalLineKeepsEveryColumnOfTheEdge()
+        {
+            const int w = 64, h = 160;
+            var frame = Enumerable.Repeat((ushort)3000, w * h).ToArray();
+            for (int y = 10; y < 150; y++)
+                for (int x = 30; x <= 32; x++) frame[y * w + x] = 500;   // the shaft edge: 3 px wide, 140 px long
+
+            var gray = ShaftDispCalcs.AdjustThreshold(frame, w, h);
+            PointF[] edge = ShaftDispCalcs.FindFeatures(null, false, gray);
+
+            Assert.NotNull(edge);
+            // As above, turned: the blur takes the line's first column, and the column segments that
+            // start side by side join into one edge.
+            Assert.Equal(new float[] { 31, 32 }, edge.Select(p => p.X).Distinct().ToArray());
+        }
     }
 }
