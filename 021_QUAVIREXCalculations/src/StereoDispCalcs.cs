@@ -271,7 +271,7 @@ namespace QUAVIREX.Calculations
                 recProps.StereoBaseline,
                 progress).ConfigureAwait(false);
 
-            if (res == Result.CANCELED || res == Result.ABORTED)
+            if (res == Result.CANCELED || res == Result.ABORTED || res == Result.FAILURE)
             {
                 result.DisplacementCalculationsResult = res;
                 progress?.Report(100);
@@ -459,8 +459,8 @@ namespace QUAVIREX.Calculations
                     // Use samples between 1/2fs and fs to calculate the apparent noise level...wow
                     var input = Array.ConvertAll(zArrayWithMean, x => (float)x);
                     // The FFT of the filtered depth signal finds its largest peak. Peaks are
-                    // sorted low to high by magnitude, so the code relies on peaks[0] being the
-                    // one it treats as the main peak.
+                    // sorted low to high by magnitude, so the code relies on the last entry being
+                    // the one it treats as the main peak.
                     var output = fft.Execute(input, enWindowType.NONE);
                     output = TrimSpectrum(output, input.Length);
                     int peaksToFind = 40;
@@ -472,8 +472,8 @@ namespace QUAVIREX.Calculations
                     float mainPeakMag = sigLimit * sigLeft; // Primary peak must be greater than main-spread noise, this is not the HDR component
                     if (peaks != null)
                     {
-                        mainPeakLoc = (int)System.Math.Floor(peaks[0, 1] / (float)df);
-                        mainPeakMag = System.Math.Max(peaks[0, 0], sigLimit * sigLeft);
+                        mainPeakLoc = (int)System.Math.Floor(peaks[peaks.GetLength(0) - 1, 1] / (float)df);
+                        mainPeakMag = System.Math.Max(peaks[peaks.GetLength(0) - 1, 0], sigLimit * sigLeft);
                     }
 
                     // Removing ROI offset so Z distance is calculated properly
@@ -1138,7 +1138,7 @@ namespace QUAVIREX.Calculations
                 _error = new bool[_numFrames];
                 _comparisonROIsLeft = new Image<Rgb, byte>[_numFrames];
                 _comparisonROIsRight = new Image<Rgb, byte>[_numFrames];
-                _progress = progress;
+                _progress = progress ?? new Progress<int>();
 
                 _cts = new CancellationTokenSource();
                 // The token only stops the task from starting. DoWork checks the token between
@@ -1159,8 +1159,8 @@ namespace QUAVIREX.Calculations
                 _cts?.Dispose();
                 _cts = null;
             }
-            // Any exception in setup or tracking is turned into FAILURE. The caller only checks
-            // for CANCELED and ABORTED, so it goes on to read the data.
+            // Any exception in setup or tracking is turned into FAILURE. The caller checks for
+            // FAILURE, CANCELED and ABORTED and stops before reading the data.
             return (bRetVal) ? Result.SUCCESS : Result.FAILURE;
         }
 
@@ -1206,7 +1206,7 @@ namespace QUAVIREX.Calculations
                     return;
                 }
                 // Left must be computed before right for the same frame. Both write the shared
-                // _error[idx], so the right result replaces the left one.
+                // _error[idx], and a failure in either channel flags the frame.
                 CalculateDisplacement(enStereoChannel.LEFT, (int)i, factor);
                 CalculateDisplacement(enStereoChannel.RIGHT, (int)i, factor);
 
@@ -1498,7 +1498,8 @@ namespace QUAVIREX.Calculations
                     }
                 }
 
-                _error[idx] = false;
+                if (stChan == enStereoChannel.LEFT)
+                    _error[idx] = false;
             }
             else
             {
