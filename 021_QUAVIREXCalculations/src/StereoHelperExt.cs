@@ -215,13 +215,17 @@ namespace QUAVIREX.Calculations
             Image<Gray, byte> group1 = left;
             Image<Gray, byte> group2 = right;
             // Setting ROI here changes the ROI on the caller's own images, because group1 and
-            // group2 are the same objects as left and right, and it is not reset afterwards.
+            // group2 are the same objects as left and right, so it is restored once copied.
+            Rectangle group1_oldRoi = group1.ROI;
+            Rectangle group2_oldRoi = group2.ROI;
             group1.ROI = group1_roi;
             group2.ROI = group2_roi;
             Image<Gray, byte> group1_copy = group1.Copy();
             // Copy gives dense buffers holding only the ROI, which is what the native call reads
             // through Bytes.
             Image<Gray, byte> group2_copy = group2.Copy();
+            group1.ROI = group1_oldRoi;
+            group2.ROI = group2_oldRoi;
 
             // get pointers to the left/right images
             fixed (byte* pLeftImg = group1_copy.Bytes, pRightImg = group2_copy.Bytes)
