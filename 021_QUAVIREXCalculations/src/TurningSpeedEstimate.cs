@@ -107,16 +107,17 @@ namespace QUAVIREX.Calculations
                 out _, LKFlowFlag.LkGetMinEigenvals, 0.0001);
 
             // check for any bad status returns
-            foreach (var s in status)
+            for (var i = 0; i < status.Length; i++)
             {
-                // One lost point fails the whole frame, so its samples for all objects stay at
-                // zero.
-                if (s != 1) return false;
+                // One lost point of a valid object fails the whole frame, so its samples for all
+                // objects stay at zero.
+                if (status[i] != 1 && _segmentedObjectsValid[i]) return false;
             }
 
             // store the current results
             for (var i = 0; i < _segmentedObjects.Count; i++)
             {
+                if (!_segmentedObjectsValid[i]) continue;
                 _waveformsX[i][frameIdx] = curfeatures[i].X - prevfeatures[i].X;
                 // Y is reversed, prev minus cur, because image rows grow downward; this way upward
                 // motion is positive.
@@ -127,9 +128,9 @@ namespace QUAVIREX.Calculations
         }
 
         /// <summary>
-        /// procFrames must be greater than zero. It sets the frequency resolution, framerate /
-        /// procFrames, and it also truncates the waveforms in ComputeSpectrum. With zero, deltaFreq
-        /// becomes infinite.
+        /// procFrames sets the frequency resolution, framerate / procFrames, and it also truncates
+        /// the waveforms in ComputeSpectrum. Zero, or a value not below the frame count, uses all
+        /// frames.
         /// </summary>
         public bool EstimateTurningSpeed(int procFrames = 0, float minRPM = 720f)
         {
@@ -149,7 +150,8 @@ namespace QUAVIREX.Calculations
             if (_spectraAll == null) return false;
 
             // get the delta frequency
-            var deltaFreq = (float)_recProps.Framerate / procFrames;
+            var numSamples = procFrames > 0 && procFrames < _waveformsX[0].Length ? procFrames : _waveformsX[0].Length;
+            var deltaFreq = (float)_recProps.Framerate / numSamples;
 
             // get the delta index of the minimum RPM as a filter
             var minRpmIndex = (int)Math.Ceiling(minRPM / 60 / deltaFreq);
@@ -180,7 +182,7 @@ namespace QUAVIREX.Calculations
                 var peaks = Peaks.PeakList(ref foundPeaks, _spectraAll[o], minRpmIndex, _spectraAll[o].Length,
                     deltaFreq, 0, enWindowType.NONE, Peaks.enSortOrder.ByMagnitudeHighToLow, false, 0);
 
-                if (peaks.GetLength(0) > 0)
+                if (peaks != null && peaks.GetLength(0) > 0)
                 {
                     // Column 1 of the peak list is used as the frequency in Hz, and multiplying by
                     // 60 turns it into RPM. A speed of 0 means no valid spectrum or no peak was

@@ -108,6 +108,27 @@ namespace Calculations.Tests
         }
 
         [Fact]
+        public void TurningSpeedSkipsAnObjectWithoutACorner()
+        {
+            // The spot of the test above, with a second object on the flat background (no corner),
+            // estimated over all frames (procFrames left at 0).
+            string path = _rec.Write("shaft", 64, 48, 128, 256, (i, x, y) => (byte)Spot(x, y,
+                32 + 2 * Math.Cos(2 * Math.PI * 21 * i / 256.0), 24 + 2 * Math.Sin(2 * Math.PI * 21 * i / 256.0)));
+            var ifa = new ImageFileAccess();
+            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
+            var estimate = new TurningSpeedEstimate(null, ifa, rp);
+            Assert.True(estimate.LoadObjects(new List<SegmentationResult> { Object("shaft", new Rectangle(20, 12, 24, 24), 64, 48),
+                Object("wall", new Rectangle(50, 34, 10, 10), 64, 48) }));
+            for (int i = 0; i < 128; i++)
+                Assert.True(estimate.ProcessFrame(i));
+            Assert.True(estimate.EstimateTurningSpeed());
+            ifa.CloseImageFile();
+
+            Assert.InRange(estimate.GetTurningSpeedRPM()[0], 1230f, 1290f);
+            Assert.Equal(0f, estimate.GetTurningSpeedRPM()[1]);
+        }
+
+        [Fact]
         public void ObjectAlarmFiresAboveItsLimitAndNotBelow()
         {
             // An object vibrating 1 px at 10 Hz in a still scene, 100 fps, 128 frames.
