@@ -335,8 +335,8 @@ namespace QUAVIREX.Calculations
                 var curResult = total / window.Count;
 
                 // idx is the slot of the current sample inside the window, not curSample. The
-                // result is written there, not at the current sample's own position.
-                newWfrm[idx] = curResult;
+                // result is written at the current sample's own position.
+                newWfrm[curSample] = curResult;
             }
 
             return newWfrm;
@@ -497,7 +497,7 @@ namespace QUAVIREX.Calculations
 
                     if (adjUnits)
                     {
-                        ampUnit = QUAVIREX.Common.Helpers.SelectAmplitudeUnit(unitSystem, desiredAmpUnits, arWfrm.Min(), arWfrm.Max());
+                        ampUnit = QUAVIREX.Common.Helpers.SelectAmplitudeUnit(unitSystem, desiredAmpUnits, displayData.Min(), displayData.Max());
                     }
 
                     if (ampUnit != AmpDisplayUnit.INCHES)
