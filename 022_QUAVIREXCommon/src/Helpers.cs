@@ -614,7 +614,8 @@ namespace QUAVIREX.Common
             {
                 return listAu[0];
             }
-            else if( !listAu.All( a=> AmpDisplayUnitSystem( a ) == AmpDisplayUnitSystem( listAu[0] ) ) )  // Units aren't in the same system
+            else if( !listAu.All( a=> AmpDisplayUnitSystem( a ) == AmpDisplayUnitSystem( listAu[0] ) &&
+                AmpDisplayUnitCategory( a ) == AmpDisplayUnitCategory( listAu[0] ) ) )  // Units aren't in the same system or category
             {
                 return AmpDisplayUnit.None;
             }
@@ -748,8 +749,8 @@ namespace QUAVIREX.Common
             // None extAu returns None at the system check.
             bool okAu = extAu != AmpDisplayUnit.None && AmpDisplayUnitCategory( extAu ) == AmpDisplayUnitCategory( scaled.NativeUnit );
 
-            // Every data set's native unit must match extAu's category and system. Data sets
-            // before a failing one are not converted, because the loop converts as it checks.
+            // Every data set's native unit must match extAu's category and system. No data set is
+            // converted unless all of them pass, because the checks run before any conversion.
             enAmplitudeUnits auCategory = AmpDisplayUnitCategory( extAu );
             enUnitSystem? auSystem = AmpDisplayUnitSystem( extAu );
             if( auSystem == null )
@@ -773,7 +774,15 @@ namespace QUAVIREX.Common
                     {
                         return AmpDisplayUnit.None;
                     }
+                }
+            }
 
+            for( int i = 0; i < dataSets.Length; i++ )
+            {
+                scaled = dataSets[i] as ScaledDataSetF;
+
+                if( scaled != null )
+                {
                     // See if the display unit of this particular data set does not match the desired extAu
                     if( scaled.DispUnit != extAu )
                     {
@@ -910,7 +919,7 @@ namespace QUAVIREX.Common
         }
 
         /// <summary>
-        /// Gs and None have no label and throw.
+        /// None has no label and throws.
         /// </summary>
         public static string AmplUnitString( AmpDisplayUnit dispUnit )
         {
@@ -925,6 +934,7 @@ namespace QUAVIREX.Common
                 case AmpDisplayUnit.Meters: return "m";
                 case AmpDisplayUnit.InchesPerSec: return "in/sec";
                 case AmpDisplayUnit.MillimetersPerSec: return "mm/sec";
+                case AmpDisplayUnit.Gs: return "g";
                 default: throw new Exception( "Helpers.AmplUnitString - unrecognized dispUnit" );
             }
         }
