@@ -219,8 +219,8 @@ namespace QUAVIREX.Common
         {
             // First, copy this whole object
             ScaledDataSetF ret = new ScaledDataSetF( this );
-            // This fills the cache of the original, not of ret, so the limits computed for ret
-            // stay stale after the shift.
+            // This fills the cache of the original, not of ret; ret's limits are invalidated
+            // after the shift.
             if( !_limitsValid )
             {
                 ComputeLimits();
@@ -236,6 +236,7 @@ namespace QUAVIREX.Common
                 // IndexOutOfRangeException.
                 ret._vals[i + ret._offset] -= newVal;
             }
+            ret._limitsValid = false;
 
             return ret;
         }
