@@ -101,9 +101,9 @@ namespace QUAVIREX.Common
             }
             else
             {
-                // For example, distance 1000, intersect 186.6 and FOV 30° give 813.4·tan 15° ≈
-                // 218.
-                overlapSizeMM = distToTarget * Math.Tan(DegToRad(fovAngle / 2));
+                // For example, distance 1000, intersect 186.6 and FOV 30° give 2·813.4·tan 15° ≈
+                // 436.
+                overlapSizeMM = 2.0 * distToTarget * Math.Tan(DegToRad(fovAngle / 2));
             }
 
             return overlapSizeMM;
