@@ -37,17 +37,14 @@ namespace FastecImaging
         }
 
         /// <summary>
-        /// Handles are freed only when disposing is true; both paths mark the object disposed.
+        /// Handles are freed whether or not disposing is true; both paths mark the object disposed.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
             if (!this._isDisposed)
             {
-                if (disposing)
-                {
-                    if (header_gch.IsAllocated) header_gch.Free();
-                    if (image_gch.IsAllocated) image_gch.Free();
-                }
+                if (header_gch.IsAllocated) header_gch.Free();
+                if (image_gch.IsAllocated) image_gch.Free();
             }
             this._isDisposed = true;
         }
@@ -73,7 +70,11 @@ namespace FastecImaging
 
         public void UnpinHeader()
         {
-            if (header_gch.IsAllocated) header_gch.Free();
+            if (header_gch.IsAllocated)
+            {
+                header = (Fastec.FI_READ_STREAM)header_gch.Target;
+                header_gch.Free();
+            }
         }
         public void UnpinImage()
         {
