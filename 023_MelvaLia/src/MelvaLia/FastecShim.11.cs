@@ -355,7 +355,7 @@ namespace MelvaLia
     {
       get
       {
-        if (_camera_info.LensStatusValid)
+        if (!_camera_info.LensStatusValid)
         {
           GetLensStatus();
         }
@@ -366,7 +366,7 @@ namespace MelvaLia
     {
       get
       {
-        if (_camera_info.LensStatusValid)
+        if (!_camera_info.LensStatusValid)
         {
           GetLensStatus();
         }
@@ -377,7 +377,7 @@ namespace MelvaLia
     {
       get
       {
-        if (_camera_info.LensStatusValid)
+        if (!_camera_info.LensStatusValid)
         {
           GetLensStatus();
         }
