@@ -116,7 +116,7 @@ namespace MelvaLia
                     LogAndThrow(new Exception("FastecShim.ResetExtIO - FI_setup_io_syn failure (FI_PARAM_ERROR)"));
                 }
                 // Update our copy
-                _camera_info.IOSettings = modIOSettings;
+                GetIOSettings();
             }
         }
 
@@ -635,6 +635,10 @@ namespace MelvaLia
             // Monitor battery charge level, sensor temperature   
             bool rtnBatt = this.GetBatteryInfo();
             bool rtnTemp = this.GetTemperature();
+            if (rtnTemp)
+            {
+                _latest_a10_internal_temp = this._camera_info.Temperature.a10_internal;
+            }
             // If either the battery or temperature read fails, the row is skipped, because the CSV
             // would otherwise contain stale values.
             if (!rtnBatt || !rtnTemp)
@@ -670,8 +674,7 @@ namespace MelvaLia
             string fanState = (_camera_info.IOSettings.fan.fan_disable == 1) ? "off" : "on";
 
             FastecImaging.Fastec.FI_TEMPERATURE tmp = this._camera_info.Temperature;
-            // This is the only place the cached HS5 temperature is refreshed, so it only changes
-            // when a CSV row is produced.
+            // The cached HS5 temperature is also refreshed here from the same reading.
             _latest_a10_internal_temp = tmp.a10_internal;
 
             // The column order here must match the header order below, and each field ends in a
