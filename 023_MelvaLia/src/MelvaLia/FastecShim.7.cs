@@ -332,9 +332,9 @@ namespace MelvaLia
                 LogAndThrow(new Exception("FastecShim.DownloadRestart - FI_setup_download_syn failure (!= FI_OK)"));
             }
 
-            // The parameter error is checked in the settings passed by ref, not in info. A
+            // The parameter error is checked in the returned info. A
             // rejected range is treated as fatal and gets no retry.
-            if ((settings.flags & FastecImaging.Fastec.FI_PARAM_ERROR) != 0)
+            if ((info.flags & FastecImaging.Fastec.FI_PARAM_ERROR) != 0)
             {
                 LogString("FastecShim.DownloadRestart - Parameter error in FI_setup_download_syn:");
                 LogString("FastecShim.DownloadRestart - Parameter error in FI_setup_download_syn.  Cancelling the download and raising the FatalDownloadFailure event");
@@ -519,6 +519,8 @@ namespace MelvaLia
             Stopwatch sw = Stopwatch.StartNew();
 
             _playbackControlActive = true;
+            try
+            {
 
             LogString($"FastecShim.PlaybackControl - PlaybackBuffers: posted = {_camera_info.PlaybackBuffersPosted}  free = {rx_playback_free.Count}  total = {rx_playback_buffers.Count}");
             LogFlush();
@@ -751,6 +753,7 @@ namespace MelvaLia
                     LogString("FastecShim.PlaybackControl WARNING! _camera_info.PlaybackBuffersPosted Empty. Attempting to Recover them.");
                     LogFlush();
                     PlaybackStop();
+                    _releasingPlaybackBuffers = false;
                     PlaybackPushRxBuffers();
                 }
 
@@ -791,8 +794,12 @@ namespace MelvaLia
             LogFlush();
 
             // This is reached by every exit path of the loop, so the re-entry guard is always
-            // cleared. An exception from LogAndThrow would leave it set.
-            _playbackControlActive = false;
+            // cleared. An exception from LogAndThrow clears it as well.
+            }
+            finally
+            {
+                _playbackControlActive = false;
+            }
 
             LogString($"FastecShim.PlaybackControl - {sw.Elapsed.TotalMilliseconds:f2} ms");
             LogFlush();
