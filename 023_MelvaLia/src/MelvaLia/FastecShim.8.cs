@@ -59,7 +59,7 @@ namespace MelvaLia
                 LogString("FastecShim.ShutDown - canceling background workers");
                 LogFlush();
 
-                // Workers are only asked to cancel; this method does not wait for them to exit.
+                // Workers are asked to cancel; this method then waits for them to exit before the SDK is released.
                 if ( _processQueuedOperationsThread != null && _processQueuedOperationsThreadCtl.Active )
                     _processQueuedOperationsThreadCtl.CancelRequested = true;
 
@@ -68,6 +68,11 @@ namespace MelvaLia
 
                 if ( _processDownloadFramesThread != null && _processDownloadFramesThreadCtl.Active )
                     _processDownloadFramesThreadCtl.CancelRequested = true;
+
+                while ( (_processQueuedOperationsThread != null && _processQueuedOperationsThreadCtl.Active) ||
+                        (_processDownloadBuffersThread != null && _processDownloadBuffersThreadCtl.Active) ||
+                        (_processDownloadFramesThread != null && _processDownloadFramesThreadCtl.Active) )
+                    Thread.Sleep(5);
 
                 if ( _availableCameras.Count > 0 )
                 {
