@@ -670,8 +670,8 @@ namespace MelvaLia
                   this.LogAndThrow(new System.Exception("FastecShim.SetAnalogGain - FI_setup_capture_syn failed (! = FI_OK)"));
                }
 
-               // This checks _capture_settings_chk, not csRep, for the parameter error flag.
-               if ((_capture_settings_chk.flags & (uint)FI_PARAM_FLAGS.FI_FLAG_PARAMETER_ERROR) != 0)
+               // This checks the reply csRep for the parameter error flag.
+               if ((csRep.flags & (uint)FI_PARAM_FLAGS.FI_FLAG_PARAMETER_ERROR) != 0)
                {
                   this.LogString("FastecShim.SetAnalogGain - FI_setup_capture_syn returned FI_PARAM_ERROR");
                   this.LogFlush();
@@ -780,7 +780,7 @@ namespace MelvaLia
                   this.LogAndThrow(new System.Exception("FastecShim.SetAnalogGain - FI_setup_capture_syn failed (! = FI_OK)"));
                }
 
-               if ((_capture_settings_chk.flags & (uint)FI_PARAM_FLAGS.FI_FLAG_PARAMETER_ERROR) != 0)
+               if ((csRep.flags & (uint)FI_PARAM_FLAGS.FI_FLAG_PARAMETER_ERROR) != 0)
                {
                   this.LogString("FastecShim.SetAnalogGain - FI_setup_capture_syn returned FI_PARAM_ERROR");
                   this.LogFlush();
