@@ -350,10 +350,10 @@ namespace QUAVIREX.Shared.Controls
                 {
                     return false;
                 }
-                // This checks the .cmm file, while CalculateBasis and DeleteBasisFiles use .smm
-                // and .sfl.
+                // This checks the .smm map file, the same one that CalculateBasis saves and
+                // DeleteBasisFiles removes.
                 string folder = _imageFileAccess.GetDivFilesDirectory();
-                string filename = Path.GetFileName(Path.ChangeExtension(_imageFileAccess.GetFilename(), ".cmm"));
+                string filename = Path.GetFileName(Path.ChangeExtension(_imageFileAccess.GetFilename(), ".smm"));
                 return File.Exists(Path.Combine(folder, filename));
             }
         }

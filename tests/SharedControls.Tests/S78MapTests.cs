@@ -149,6 +149,7 @@ namespace SharedControls.Tests
                 aem.Initialize(_log, _settings);
                 aem.SetRecording(ifa, rp);
                 Assert.True(aem.CalculateBasis());
+                Assert.True(aem.HaveBasis);           // the saved basis is found again
                 Color c = aem.FormMap(QUAVIREX.Shared.Controls.enMapType.RawMap, prefs).GetPixel(Square.Left + 8, Square.Top + 8);
                 AlarmEvaluationManager.Release();
                 return c;
