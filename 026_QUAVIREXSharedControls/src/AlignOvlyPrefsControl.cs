@@ -27,11 +27,10 @@ namespace QUAVIREX.Shared.Controls
         // nondestructible data
         private ColorSlider _slider = null;
         /// <summary>
-        /// Static, so every instance shares one filter, and each new instance replaces it. A filter
-        /// already registered by an older instance is then no longer the one the hide branch
-        /// removes.
+        /// Each instance owns its own filter, so the hide branch removes the filter that this
+        /// instance added.
         /// </summary>
-        static private MouseDownFilter _mdf = null;
+        private MouseDownFilter _mdf = null;
         private bool _mdfActive = false;
 
         private Color _overlayColor = Color.Yellow;
@@ -243,12 +242,13 @@ namespace QUAVIREX.Shared.Controls
         }
 
         /// <summary>
-        /// The filter's point is compared with this control's client rectangle; pressing a button
+        /// The filter's screen point is converted to client coordinates and compared with this
+        /// control's client rectangle; pressing a button
         /// anywhere outside it raises CloseRequest with null event args.
         /// </summary>
         private void _mdf_MouseDown(Point p)
         {
-            if (this.ClientRectangle.Contains(p) == false)
+            if (this.ClientRectangle.Contains(this.PointToClient(p)) == false)
             {
                 if (CloseRequest != null)
                     CloseRequest(this, null);
@@ -570,7 +570,9 @@ namespace QUAVIREX.Shared.Controls
                 {
                     // The low word of LParam is x and the high word is y; the Point(int)
                     // constructor splits them the same way.
-                    MouseDown?.Invoke(new Point(m.LParam.ToInt32()));
+                    Control target = Control.FromHandle(m.HWnd);
+                    Point p = new Point(m.LParam.ToInt32());
+                    MouseDown?.Invoke(target != null ? target.PointToScreen(p) : Control.MousePosition);
                 }
 
                 // Returning false lets every click through, so the control under the pointer still
