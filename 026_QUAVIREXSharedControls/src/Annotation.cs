@@ -215,7 +215,7 @@ namespace QUAVIREX.Shared.Controls
                     _creating = value;
 
                     // only activate ROI's as 'graphic' gets set externally
-                    if (!_creating && !IsROI) _container.ActivateAnnotation(this);
+                    if (!_creating && IsROI) _container.ActivateAnnotation(this);
                 }
             }
         }
