@@ -449,7 +449,8 @@ namespace QUAVIREX.Shared.Controls
                                         // Path data is indexed relative to the path start, so only
                                         // frames within the active segment's path range give a
                                         // vector.
-                                        if ((motVectorIndex >= motSeg.PathStartIdx) &&
+                                        if ((motSeg != null) &&
+                                            (motVectorIndex >= motSeg.PathStartIdx) &&
                                             (motVectorIndex <= motSeg.PathEndIdx))
                                         {
                                             // Example: motVectorIndex 105 with PathStartIdx 100
