@@ -428,10 +428,11 @@ namespace QUAVIREX.Shared.Controls
                 if (sg == null)
                     continue;
 
-                // The return value of the lookup is ignored, so the grid takes whatever value and
-                // units the lookup puts out, even when the name did not resolve.
-                _imageControl.GetNamedDistance(sg.DistanceName, out double d, out enDistanceUnits u);
-                if (sg.Distance != d || sg.DistanceUnit != u)
+                // A grid whose named distance no longer resolves falls back to the default
+                // distance.
+                if (!_imageControl.GetNamedDistance(sg.DistanceName, out double d, out enDistanceUnits u))
+                    sg.SetDistanceInfo(DefaultDistanceInfo, 0.0);
+                else if (sg.Distance != d || sg.DistanceUnit != u)
                 {
                     sg.SetDistanceInfo(new DistanceInfo(sg.DistanceName, d, u), 0.0);
                 }
