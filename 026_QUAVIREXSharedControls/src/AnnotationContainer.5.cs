@@ -372,9 +372,13 @@ namespace QUAVIREX.Shared.Controls
                     }
                     else if (zoomAnnot.TargetLocationImage != null)
                     {
-                        // This cast assumes the conversion succeeds; a null result throws here
-                        // instead of setting success to false.
-                        zoomAnnot.TargetLocationScreen = (PointF)_targetControl.ImageToDisplay(zoomAnnot.TargetLocationImage.Value);
+                        PointF? targetPt = _targetControl.ImageToDisplay(zoomAnnot.TargetLocationImage.Value);
+                        if (targetPt == null)
+                        {
+                            success = false;
+                            goto done;
+                        }
+                        zoomAnnot.TargetLocationScreen = targetPt.Value;
                     }
                     else if (!zoomAnnot.TargetLocationScreen.IsEmpty)
                     {
