@@ -187,7 +187,7 @@ namespace QUAVIREX.Shared.Controls
             foreach (Roi origRoi in origRois)
             {
                 // create the replacement ROI
-                Roi rotRoi = new Roi(origRoi, true);
+                Roi rotRoi = (origRoi is StereoRoi) ? new StereoRoi((StereoRoi)origRoi, true) : new Roi(origRoi, true);
 
                 // fix up the anchor and moment point images
                 rotRoi.AnchorImage = Helpers.RotatedPoint(origRoi.AnchorImage.Value, rotateMode, (SizeF)imageSize);
@@ -316,7 +316,14 @@ namespace QUAVIREX.Shared.Controls
                 using (XmlTextReader xrdr = new XmlTextReader(srdr))
                 {
                     xrdr.XmlResolver = null;
-                    srcRois = ConvertXmlToROIs(xrdr, out tgtRoisScaled, out tgtRoisMotVecScaling);
+                    bool srcRoisScaled;
+                    MotionVectorScaling srcRoisMotVecScaling;
+                    srcRois = ConvertXmlToROIs(xrdr, out srcRoisScaled, out srcRoisMotVecScaling);
+                    if (tgtBlob == null || tgtBlob.Length <= 0)
+                    {
+                        tgtRoisScaled = srcRoisScaled;
+                        tgtRoisMotVecScaling = srcRoisMotVecScaling;
+                    }
                 }
             }
 
@@ -967,7 +974,10 @@ namespace QUAVIREX.Shared.Controls
                 // older region set versions do not contain this element
                 if (rsVer >= 4)
                 {
-                    if (rsTypeOnDisk == enRegionSetType.Amplification)
+                    // An empty set (EmptyRegionSetXml) holds UseSegObjsForAmpRegion whatever its type.
+                    if (rsTypeOnDisk != enRegionSetType.Amplification && xr.IsStartElement("UseSegObjsForAmpRegion"))
+                        xr.Skip();
+                    else if (rsTypeOnDisk == enRegionSetType.Amplification)
                         _imageControl.UseSegmnetedObjectsAsAmpRegion = Boolean.Parse(xr.ReadElementString("UseSegObjsForAmpRegion"));
                     else if (rsTypeOnDisk == enRegionSetType.Mapping)
                         _imageControl.UseSegmnetedObjectsAsMapRegion = Boolean.Parse(xr.ReadElementString("UseSegObjsForMapRegion"));
@@ -979,8 +989,9 @@ namespace QUAVIREX.Shared.Controls
                 // element above having been read in the order RegionSetToXml writes them.
                 xr.ReadEndElement(); // End region set - AnalysisRegion
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new Exception("Exception in AnnotationContainer.RegionSetFromXml: ", ex);
             }
         }
 
@@ -1205,16 +1216,19 @@ namespace QUAVIREX.Shared.Controls
                 }
                 // These brushes are created only when a segment list exists. With a null list,
                 // nothing is filled at all.
-                SolidBrush sbInclude = new SolidBrush(colInclude);
-                SolidBrush sbExclude = new SolidBrush(colExclude);
-
-                // Filling is skipped when a region is empty for this Graphics, which avoids a
-                // pointless fill call.
-                if (!regInclude.IsEmpty(g))
-                    g.FillRegion(sbInclude, regInclude);
-                if (!regExclude.IsEmpty(g))
-                    g.FillRegion(sbExclude, regExclude);
+                using (SolidBrush sbInclude = new SolidBrush(colInclude))
+                using (SolidBrush sbExclude = new SolidBrush(colExclude))
+                {
+                    // Filling is skipped when a region is empty for this Graphics, which avoids a
+                    // pointless fill call.
+                    if (!regInclude.IsEmpty(g))
+                        g.FillRegion(sbInclude, regInclude);
+                    if (!regExclude.IsEmpty(g))
+                        g.FillRegion(sbExclude, regExclude);
+                }
             }
+            regInclude.Dispose();
+            regExclude.Dispose();
         }
 
         /// <summary>
@@ -1251,7 +1265,13 @@ namespace QUAVIREX.Shared.Controls
             }
 
             // Convert colors back to mask
-            return ImageAccess.ImageFileAccess.ImageMask(bmpMask);
+            byte[] mask = ImageAccess.ImageFileAccess.ImageMask(bmpMask);
+            sbExclude.Dispose();
+            sbInclude.Dispose();
+            bmpMask.Dispose();
+            regInclude.Dispose();
+            regExclude.Dispose();
+            return mask;
         }
 
         #endregion
