@@ -430,7 +430,7 @@ namespace QUAVIREX.Shared.Controls
 				throw new Exception("AnnotationContainer.ActivateDistMarker called with _regionEditActive = false");
 
 			String activeName = aa != null ? aa.Name : String.Empty;
-			foreach (Annotation ann in _listDistMarkers)
+			foreach (Annotation ann in _listDistMarkers.ToArray())
 			{
 				if (ann.Name != activeName && ann.Active)
 				{
@@ -444,11 +444,10 @@ namespace QUAVIREX.Shared.Controls
 						if (ann.KeepInvalidAnnotation)
 							return;
 						ann.Active = false;
-						// The invalid marker is removed from _listAnnotations, not from
-						// _listDistMarkers. The break also stops the other markers from being
-						// deactivated.
-						_listAnnotations.Remove(ann);
-						break;
+						// The invalid marker is removed from _listDistMarkers, and the loop goes
+						// on so the other markers are deactivated too.
+						_listDistMarkers.Remove(ann);
+						continue;
 					}
 					ann.Active = false;
 				}
