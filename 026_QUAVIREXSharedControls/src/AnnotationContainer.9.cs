@@ -153,7 +153,7 @@ namespace QUAVIREX.Shared.Controls
         {
           PositionAnnotation(org_roi);
         }
-        Roi lcl_roi = new Roi(org_roi, true);
+        Roi lcl_roi = (org_roi is StereoRoi) ? new StereoRoi((StereoRoi)org_roi, true) : new Roi(org_roi, true);
         lcl_roi.AnchorImage = Helpers.RotatedPoint(org_roi.AnchorImage.Value, rotateMode, _targetControl.ImageSize);
         lcl_roi.SizeImage = Helpers.RotatedPoint(org_roi.SizeImage.Value, rotateMode, _targetControl.ImageSize);
         // A quarter turn swaps the image axes, so the full-trace and frame-index calculation modes
@@ -366,6 +366,10 @@ namespace QUAVIREX.Shared.Controls
           }
           else
           {
+            if (org_rs.AnchorImage == null || org_rs.SizeImage == null)
+            {
+              PositionAnnotation(org_rs);
+            }
             PointF anchor = org_rs.AnchorImage.Value;
             PointF size = org_rs.SizeImage.Value;
             lcl_rs.AnchorImage = new PointF(anchor.X - cropRect.X, anchor.Y - cropRect.Y);
@@ -446,8 +450,8 @@ namespace QUAVIREX.Shared.Controls
         {
           continue;
         }
-        // Only a missing anchor triggers positioning here, yet SizeImage.Value is read below, so
-        // it must already be set.
+        // Only a missing anchor triggers positioning here; SizeImage is translated below only when
+        // present.
         if (org_ds.AnchorImage == null)
         {
           PositionAnnotation(org_ds);
@@ -489,9 +493,12 @@ namespace QUAVIREX.Shared.Controls
           throw new Exception("AnnotationContainer.CropDistMarkers - unexpected annotation type");
         }
         PointF ancr = org_ds.AnchorImage.Value;
-        PointF size = org_ds.SizeImage.Value;
         lcl_ds.AnchorImage = new PointF(ancr.X - cropRect.X, ancr.Y - cropRect.Y);
-        lcl_ds.SizeImage = new PointF(size.X - cropRect.X, size.Y - cropRect.Y);
+        if (org_ds.SizeImage != null)
+        {
+          PointF size = org_ds.SizeImage.Value;
+          lcl_ds.SizeImage = new PointF(size.X - cropRect.X, size.Y - cropRect.Y);
+        }
         lcl_listRegSegs.Add(lcl_ds);
       }
       StringBuilder sb = new StringBuilder();
@@ -757,12 +764,17 @@ namespace QUAVIREX.Shared.Controls
         {
           PositionAnnotation(d);
         }
-        // Only the anchor is rescaled here; SizeImage keeps its old value.
+        // The anchor is rescaled here, and SizeImage too when present.
         Point anchor = Point.Round(d.AnchorImage.Value);
         int x = (int)Math.Round(anchor.X * ratio);
         int y = (int)Math.Round(anchor.Y * ratio);
         anchor = new Point(x, y);
         d.AnchorImage = anchor;
+        if (d.SizeImage != null)
+        {
+          Point size = Point.Round(d.SizeImage.Value);
+          d.SizeImage = new Point((int)Math.Round(size.X * ratio), (int)Math.Round(size.Y * ratio));
+        }
         d.AnchorScreen = PointF.Empty;
         d.SizeScreen = PointF.Empty;
       }
