@@ -655,15 +655,15 @@ namespace QUAVIREX.Shared.Controls
                         nudHeight.Value = 0;
                     }
                 }
-                // The lock flags override the enabled state computed earlier, and they do not
-                // include readOnly. A locked anchor disables only the position fields. Locked
+                // The lock flags and readOnly override the enabled state computed earlier.
+                // A locked anchor disables only the position fields. Locked
                 // points disable the position and the size fields.
-                lblCenter.Enabled = !this.activeAnnotation.LockAnchor && !this.activeAnnotation.LockPoints;
-                nudLocX.Enabled = !this.activeAnnotation.LockAnchor && !this.activeAnnotation.LockPoints;
-                nudLocY.Enabled = !this.activeAnnotation.LockAnchor && !this.activeAnnotation.LockPoints;
-                lblSize.Enabled = !this.activeAnnotation.LockPoints;
-                nudWidth.Enabled = !this.activeAnnotation.LockPoints;
-                nudHeight.Enabled = !this.activeAnnotation.LockPoints;
+                lblCenter.Enabled = !readOnly && !this.activeAnnotation.LockAnchor && !this.activeAnnotation.LockPoints;
+                nudLocX.Enabled = !readOnly && !this.activeAnnotation.LockAnchor && !this.activeAnnotation.LockPoints;
+                nudLocY.Enabled = !readOnly && !this.activeAnnotation.LockAnchor && !this.activeAnnotation.LockPoints;
+                lblSize.Enabled = !readOnly && !this.activeAnnotation.LockPoints;
+                nudWidth.Enabled = !readOnly && !this.activeAnnotation.LockPoints;
+                nudHeight.Enabled = !readOnly && !this.activeAnnotation.LockPoints;
             }
 
             // All plot controls start disabled and are enabled only as the ROI and its data allow.
@@ -774,7 +774,7 @@ namespace QUAVIREX.Shared.Controls
                         }
 
                         //if the current type is no longer selected in the combo box, the pick the first one in the list
-                        if (cmbPlotType.SelectedItem == null)
+                        if (cmbPlotType.SelectedItem == null && cmbPlotType.Items.Count > 0)
                         {
                             cmbPlotType.SelectedIndex = 0;
                             switch ((string)cmbPlotType.SelectedItem)
@@ -910,11 +910,11 @@ namespace QUAVIREX.Shared.Controls
             }
 
             // This final angle setting overrides the advanced-group values. It uses the geometry's
-            // own lock flag, ignores readOnly, and disables the angle for zoom annotations.
+            // own lock flag and readOnly, and disables the angle for zoom annotations.
             if (isTypeGeomAnnotation)
             {
-                lblAngle.Enabled = !geomAnnot.LockPoints && !isTypeRoiAnnotation && !isTypeZoomAnnotation;
-                nudAngle.Enabled = !geomAnnot.LockPoints && !isTypeRoiAnnotation && !isTypeZoomAnnotation;
+                lblAngle.Enabled = !readOnly && !geomAnnot.LockPoints && !isTypeRoiAnnotation && !isTypeZoomAnnotation;
+                nudAngle.Enabled = !readOnly && !geomAnnot.LockPoints && !isTypeRoiAnnotation && !isTypeZoomAnnotation;
                 nudAngle.Value = (decimal)geomAnnot.Angle;
             }
             else
