@@ -511,8 +511,9 @@ namespace QUAVIREX.Shared.Controls
             // The earlier bitmap is only replaced, never disposed here, because Update may have
             // shared it with another instance.
             using (MemoryStream ms = new MemoryStream(_exportLogoBytes))
+            using (Bitmap decoded = new Bitmap(ms))
             {
-                _logoBitmap = new Bitmap(ms);
+                _logoBitmap = new Bitmap(decoded);
             }
         }
 
@@ -569,8 +570,9 @@ namespace QUAVIREX.Shared.Controls
         private void UpdateRawLogoImage()
         {
             using (MemoryStream ms = new MemoryStream(_rawLogoBytes))
+            using (Bitmap decoded = new Bitmap(ms))
             {
-                _rawLogoBitmap = new Bitmap(ms);
+                _rawLogoBitmap = new Bitmap(decoded);
             }
         }
 
@@ -932,7 +934,7 @@ namespace QUAVIREX.Shared.Controls
             // one is null and the other is not
             if (_customColors == null && cols != null || _customColors != null && cols == null)
             {
-                return true;
+                return false;
             }
             // different lengths
             if (_customColors.Length != cols.Length)
