@@ -119,8 +119,8 @@ namespace QUAVIREX.Shared.Controls
                         return;
                     }
                 }
-                // Reached when nothing is pending or a nudge is still running; the next key press
-                // starts the timer again.
+                // Reached when nothing is pending or a nudge is still running; the next key press,
+                // or DoNudgeComplete with offsets pending, starts the timer again.
                 EnableNudgeTimer(false);
             }
         }
@@ -131,6 +131,8 @@ namespace QUAVIREX.Shared.Controls
         public void DoNudgeComplete()
         {
             _nudgeActive = false;
+            if ((_dx != 0 || _dy != 0) && !_timerActive)
+                EnableNudgeTimer(true);
         }
     }
 }
