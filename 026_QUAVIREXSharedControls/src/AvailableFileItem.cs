@@ -75,9 +75,11 @@ namespace QUAVIREX.Shared.Controls
                                 {
                                     // The EXIF rotation has to happen before scaling so the
                                     // thumbnail's width and height match the upright image.
-                                    Bitmap fullImage = (Bitmap)Image.FromFile(fl.LinkPath);
-                                    ImageHelper.RotateImageByExifOrientationData(fullImage);
-                                    thumb = CreateThumb(fullImage);
+                                    using (Bitmap fullImage = (Bitmap)Image.FromFile(fl.LinkPath))
+                                    {
+                                        ImageHelper.RotateImageByExifOrientationData(fullImage);
+                                        thumb = CreateThumb(fullImage);
+                                    }
 
                                     // Add rather than assignment: this is only reached when the
                                     // key was missing, so it cannot meet a duplicate.
