@@ -80,10 +80,10 @@ namespace QUAVIREX.Shared.Controls
             /// <summary>
             /// Log dB transform toggle.
             /// </summary>
-            Decibel = 0x00000002,
+            Decibel = 0x00000020,
             /// <summary>
-            /// Decibel shares the value 0x2 with Log, so enabling, disabling or testing either one
-            /// acts on both. Test sits in a high bit and is removed from the starting feature set
+            /// Decibel has its own bit, so it can be enabled, disabled or tested apart from Log.
+            /// Test sits in a high bit and is removed from the starting feature set
             /// by the constructor.
             /// </summary>
             Test = 0x40000000,
