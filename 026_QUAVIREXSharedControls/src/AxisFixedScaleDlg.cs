@@ -83,6 +83,7 @@ namespace QUAVIREX.Shared.Controls
             {
                 DialogResult = DialogResult.Cancel;
                 this.Close();
+                return;
             }
 
             // Negative entry is allowed on every axis except a PositiveAxis.
