@@ -488,6 +488,20 @@ namespace QUAVIREX.Shared.Controls
             PlotCursorSyncEvents.Instance.PlotCursorUpdated -= new PlotCursorSyncEvents.PlotCursorUpdatedDelegate(OnPlotCursorUpdated);
             PlotCursorSyncEvents.Instance.PlotCursorsClear -= new PlotCursorSyncEvents.PlotCursorsClearDelegate(OnPlotCursorsClear);
 
+			if (_mmc != null && _mmc.Preferences != null)
+			{
+				_mmc.Preferences.FreqChanged -= new MotionMapPrefs.FreqChangedHandler(MotMapFreqChanged);
+			}
+			if (_mmc_Uncal != null && _mmc_Uncal.Preferences != null)
+			{
+				_mmc_Uncal.Preferences.FreqChanged -= new MotionMapPrefs_Uncal.FreqChangedHandler(MotMapFreqChanged);
+			}
+			if (_pmc != null)
+			{
+				_pmc.PrefsChanged -= new PhaseMapCalculator_Uncal.PhaseMapPrefsChangedHandler(PhaseMapPrefsChanged);
+				_pmc.PhaseMapStateChanged -= new PhaseMapCalculator_Uncal.PhaseMapStateChangedHandler(_pmc_PhaseMapStateChanged);
+			}
+
             _container.RoiDisplayNameChanged -= new AnnotationContainer.RoiChangedHandler(_container_RoiDisplayNameChanged);
 			_container.FrameIndexUpdate -= new AnnotationContainer.FrameIndexUpdateHandler(DoFrameIndexUpdate);
 
@@ -768,6 +782,11 @@ namespace QUAVIREX.Shared.Controls
 						plot.GetCoordinateStrings(refc, out refcf);
 						lines += 4;
 					}
+				}
+				else if (refc[0] != null)
+				{
+					plot.GetCoordinateStrings(refc, out refcf);
+					lines += 2;
 				}
 
 				text = new string[lines];
