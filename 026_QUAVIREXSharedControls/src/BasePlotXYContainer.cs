@@ -462,13 +462,13 @@ namespace QUAVIREX.Shared.Controls
                 {
                     xLMin = (double)axisMinList[0];
                     xLMax = (double)axisMaxList[0];
-                    // Both the min and the max keep the smaller value across plots. For the max,
-                    // this gives the narrowest upper bound rather than the widest.
+                    // The min keeps the smaller value and the max keeps the larger value across
+                    // plots, giving the widest range.
                     for (int i = 1; i < axisMinList.Count; i++)
                     {
                         if ((double)axisMinList[i] < (double)xLMin)
                             xLMin = (double)axisMinList[i];
-                        if ((double)axisMaxList[i] < (double)xLMax)
+                        if ((double)axisMaxList[i] > (double)xLMax)
                             xLMax = (double)axisMaxList[i];
                     }
                 }
@@ -480,7 +480,7 @@ namespace QUAVIREX.Shared.Controls
                     {
                         if ((DateTime)axisMinList[i] < (DateTime)xLMin)
                             xLMin = (DateTime)axisMinList[i];
-                        if ((DateTime)axisMaxList[i] < (DateTime)xLMax)
+                        if ((DateTime)axisMaxList[i] > (DateTime)xLMax)
                             xLMax = (DateTime)axisMaxList[i];
                     }
 
