@@ -96,8 +96,18 @@ namespace QUAVIREX.Shared.Controls
 
         private void timer_Tick(object sender, EventArgs e)
         {
+            _bufferingTimer.Stop();
             this.DialogResult = DialogResult.OK;
             this.Hide();
+        }
+
+        protected override void OnVisibleChanged(EventArgs e)
+        {
+            base.OnVisibleChanged(e);
+            if (this.Visible)
+                _bufferingTimer.Start();
+            else
+                _bufferingTimer.Stop();
         }
 
         protected override void Dispose(bool disposing)
@@ -105,6 +115,10 @@ namespace QUAVIREX.Shared.Controls
             if (disposing && (components != null))
             {
                 components.Dispose();
+            }
+            if (disposing && (_bufferingTimer != null))
+            {
+                _bufferingTimer.Dispose();
             }
             base.Dispose(disposing);
         }
