@@ -176,6 +176,7 @@ namespace QUAVIREX.Shared.Controls
                     // see a pending cancel.
                     _tmm.CalculateMotionMap(ProcessStatus, _calcFlow);
                 }
+                e.Cancel = worker.CancellationPending;
             }
         }
 
@@ -199,8 +200,8 @@ namespace QUAVIREX.Shared.Controls
                 MessageBox.Show(e.Error.Message, "Error in CalculateAlarmBasis.processImages_RunWorkerCompleted");
                 return;
             }
-            // CancelAsync only sets CancellationPending. DoWork never sets e.Cancel, so
-            // e.Cancelled stays false here even after the user cancels.
+            // CancelAsync only sets CancellationPending. DoWork sets e.Cancel when a cancel was
+            // requested during the calculation, so e.Cancelled reports it here.
             if (e.Cancelled)
             {
                 DialogResult = DialogResult.Cancel;
