@@ -289,6 +289,8 @@ namespace QUAVIREX.Shared.Controls
             _distance = src.Distance;
             _activeDistance = src.ActiveDistance;
             _default = src.IsDefault;
+            _length = 1.0;
+            _lengthUnit = AmpDisplayUnit.Inch;
         }
 
         /// <summary>
