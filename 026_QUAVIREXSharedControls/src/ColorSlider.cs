@@ -890,10 +890,18 @@ namespace QUAVIREX.Shared.Controls
             this.Controls.Remove(lblTooltipRef);
 
             BackColor = Color.Transparent;
-            // Minimum is applied while Maximum still holds its default of 100, so min must be
-            // below 100 here or the setter throws.
-            Minimum = min;
-            Maximum = max;
+            // The limit nearer the current range is applied second, so neither setter compares
+            // against a stale default.
+            if (min >= barMaximum)
+            {
+                Maximum = max;
+                Minimum = min;
+            }
+            else
+            {
+                Minimum = min;
+                Maximum = max;
+            }
             Value = value;
 
             Click += new EventHandler(ColorSlider_Click);
@@ -2027,7 +2035,10 @@ namespace QUAVIREX.Shared.Controls
         protected override bool ProcessDialogKey(Keys keyData)
         {
             // handle TAB key and SHIFT modified keys as dialog keys
-            if (keyData == Keys.Tab || Control.ModifierKeys == Keys.Shift)
+            Keys code = keyData & Keys.KeyCode;
+            bool navKey = code == Keys.Left || code == Keys.Right || code == Keys.Up || code == Keys.Down ||
+                          code == Keys.Home || code == Keys.End || code == Keys.PageUp || code == Keys.PageDown;
+            if (keyData == Keys.Tab || Control.ModifierKeys == Keys.Shift || !navKey)
             {
                 return base.ProcessDialogKey(keyData);
             }

@@ -15,6 +15,11 @@ namespace SharedControls.Tests
             {
                 OnKeyDown(new KeyEventArgs(key));
             }
+
+            public bool DialogKey(Keys key)
+            {
+                return ProcessDialogKey(key);
+            }
         }
 
         [Fact]
@@ -39,6 +44,27 @@ namespace SharedControls.Tests
                 slider.Press(Keys.Right);
                 Assert.Equal(100, slider.Value);
                 Assert.Equal(2, changes);
+                Application.DoEvents();
+            }
+        }
+
+        [Fact]
+        public void ColorSlider_LeavesEnterToTheDialogsAcceptButton()
+        {
+            using (Form form = new Form())
+            using (Button ok = new Button())
+            using (KeyedColorSlider slider = new KeyedColorSlider { Width = 200, Height = 40 })
+            {
+                int clicks = 0;
+                ok.Click += (s, e) => clicks++;
+                form.Controls.Add(ok);
+                form.Controls.Add(slider);
+                form.AcceptButton = ok;
+                form.Show();
+
+                Assert.True(slider.DialogKey(Keys.Enter));
+                Assert.Equal(1, clicks);
+                Assert.Equal(50, slider.Value);
                 Application.DoEvents();
             }
         }
