@@ -172,7 +172,7 @@ namespace QUAVIREX.Shared.Controls
 				if (val < 0) val = 0;
 				alphaBkgnd = val;
 				// Setting BackColor raises OnBackColorChanged, which sees the alpha already
-				// matches and does nothing further.
+				// matches and passes the change on to the base class.
 				Color c = Color.FromArgb(alphaBkgnd, BackColor);
 				BackColor = c;
 				Invalidate();
@@ -803,6 +803,10 @@ namespace QUAVIREX.Shared.Controls
 				Color c = Color.FromArgb(alphaBkgnd, BackColor);
 				BackColor = c;
 				Invalidate();
+			}
+			else
+			{
+				base.OnBackColorChanged(e);
 			}
 		}
 
