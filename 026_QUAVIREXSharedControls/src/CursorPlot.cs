@@ -197,6 +197,11 @@ namespace QUAVIREX.Shared.Controls
                     }
                 } 
  
+                if (epts[0] == null && rpts[0] != null)
+                {
+                    GetCoordinateStrings(rpts, out rstrs);
+                    lines += 2; // ref only
+                }
                 text = new string[lines];
                 int id = 0;
                 if (epts[0] != null)

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using QUAVIREX.Common;
@@ -83,6 +84,35 @@ namespace SharedControls.Tests
                     Assert.Equal(40.0, D(cy), 3);
                 }
             }
+        }
+
+        [Fact]
+        public void ScanTimesPlot_ReferenceCursorLeftAlone_ReadsTheReference()
+        {
+            // the viewer's Scan Times > Plots window, filled as ScanTimesForm fills it
+            using (ScanFrametimesPlots form = new ScanFrametimesPlots())
+            {
+                form.SetData(4, new float[] { 10f, 10f, 20f, 10f });
+                form.Show();
+                Application.DoEvents();
+                CursorPlot plot = All(form).OfType<CursorPlot>().First(p => p.Visible);
+                Assert.True(plot.CursorToPoint(0, 1));
+                Assert.True(plot.ReferenceCursorToPoint(0, 2));
+
+                // only the reference cursor is left, and the cursors are brought up to date
+                plot.ClearActiveCursor();
+                plot.ForceCursorUpdate();
+                Application.DoEvents();
+
+                MeasurementOverlay readout = (MeasurementOverlay)typeof(CursorPlot)
+                    .GetField("_ovlyCursor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(plot);
+                Assert.Equal(new[] { "Ref-Frame / Time", "    2 / 20.000" }, readout.Text);
+            }
+        }
+
+        private static IEnumerable<Control> All(Control c)
+        {
+            return c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
         }
 
         [Fact]
