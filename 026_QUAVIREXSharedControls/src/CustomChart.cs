@@ -31,6 +31,10 @@ namespace QUAVIREX.Shared.Controls
                 case Keys.Control | Keys.Up:
                 case Keys.Control | Keys.Left:
                 case Keys.Control | Keys.Right:
+                case Keys.Shift | Keys.Down:
+                case Keys.Shift | Keys.Up:
+                case Keys.Shift | Keys.Left:
+                case Keys.Shift | Keys.Right:
                     return true;
             }
             return base.IsInputKey(keyData);
