@@ -431,7 +431,7 @@ namespace QUAVIREX.Shared.Controls
 
         /// <summary>
         /// Turns the tree selection into domain items for _lisd. Nodes whose image marks them as
-        /// recordings count as files. Any other node ends the scan.
+        /// recordings or modal projects count as files. Any other node ends the scan.
         /// </summary>
         private void EvaluateTreeSelection()
         {
@@ -445,7 +445,7 @@ namespace QUAVIREX.Shared.Controls
                 {
                     // A recording node that cannot be resolved to a loaded item is skipped without
                     // counting as invalid, so _lisd can get an empty list.
-                    if (tn.ImageIndex == 5 || tn.ImageIndex == 11) // quavirex extension exists and quavirex is filetype
+                    if (tn.ImageIndex == 5 || tn.ImageIndex == 11 || tn.ImageIndex == 79) // quavirex or mdl extension exists and is filetype
                     {
                         string filePath = tn.Tag as string;
 
@@ -458,8 +458,8 @@ namespace QUAVIREX.Shared.Controls
                             continue;
                         }
 
-                        // .mdl nodes carry image 79, not 5 or 11, so this branch runs only if such
-                        // a path sits under a recording image.
+                        // .mdl nodes carry image 79, which is accepted above, so this branch
+                        // handles modal project files.
                         if (filePath.EndsWith(".mdl", StringComparison.OrdinalIgnoreCase))
                         {
                             ModalProject item = ModalProject.FindModalProjectFromPath(filePath);
@@ -482,8 +482,9 @@ namespace QUAVIREX.Shared.Controls
             if (selectedNodes.Count > 1 && !allClear)
             {
                 MessageBox.Show("Invalid selection.  Selection may only contain files.", "Selection Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                // This call runs even when _lisd is null, unlike the null-checked call below.
-                _lisd(null);
+                // Like the call below, this runs only when _lisd is set.
+                if (_lisd != null)
+                    _lisd(null);
                 return;
             }
 
