@@ -330,7 +330,7 @@ namespace QUAVIREX.Shared.Controls
         /// </summary>
         public override void CheckLimits()
         {
-            if (nPoints < 0)
+            if (nPoints <= 0)
                 return;
 
             fZMin = 0F;
