@@ -70,8 +70,8 @@ namespace QUAVIREX.Shared.Controls
         {
             nDimensions = 2;
             nPoints = nNewPoints;
-            // nPoints is capped to what the X array holds past iStartAt, but the copy below still
-            // uses the uncapped nNewPoints.
+            // nPoints is capped to what the X array holds past iStartAt, and the copy below uses
+            // the capped count.
             if(nPoints>fNewXData.Length-iStartAt)
                 nPoints = fNewXData.Length - iStartAt;
 
@@ -84,10 +84,10 @@ namespace QUAVIREX.Shared.Controls
             }
             else
             {
-                fDataX = new float[nNewPoints];
-                fDataY = new float[nNewPoints];
+                fDataX = new float[nPoints];
+                fDataY = new float[nPoints];
 
-                for (int i = 0; i < nNewPoints; i++)
+                for (int i = 0; i < nPoints; i++)
                 {
                     fDataX[i] = fNewXData[i + iStartAt];
                     fDataY[i] = fNewYData[i + iStartAt];
@@ -154,9 +154,9 @@ namespace QUAVIREX.Shared.Controls
 
             // X limits are taken from the first and last points, so this overload assumes X is
             // sorted ascending.
-            fXMin = fDataX[0];
-            // With zero points this reads index -1 and throws.
-            fXMax = fDataX[nPoints - 1];
+            fXMin = (nPoints > 0) ? fDataX[0] : 0F;
+            // With zero points the X range falls back to 0 to 1.
+            fXMax = (nPoints > 0) ? fDataX[nPoints - 1] : 1F;
             fYMin = fNewYMin;
             fYMax = fNewYMax;
             fZMin = 0F;
@@ -253,7 +253,7 @@ namespace QUAVIREX.Shared.Controls
             fYMin = Single.MaxValue;
             fYMax = Single.MinValue;
 
-            for (int i = iFirstPt; i <= iLastPt; i++)
+            for (int i = iFirstPt; i <= iLastPt && i < nPoints; i++)
             {
                 if (Single.IsNaN(fDataX[i]) || Single.IsInfinity(fDataX[i]) ||
                     Single.IsNaN(fDataY[i]) || Single.IsInfinity(fDataY[i]))
