@@ -71,7 +71,7 @@ namespace QUAVIREX.Shared.Controls
 		/// </summary>
 		public override void CheckLimits()
 		{
-			if (nPoints < 0)
+			if (nPoints <= 0)
 				return;
 
 			// Seeded inverted so the first finite point sets both the min and the max of each
@@ -163,9 +163,12 @@ namespace QUAVIREX.Shared.Controls
 
 			// Copy existing points to the new array
 			int nRealPoints = newDataX.Length - 1;
-			System.Array.Copy(fDataX, start, newDataX, 0, nRealPoints);
-			System.Array.Copy(fDataY, start, newDataY, 0, nRealPoints);
-			System.Array.Copy(fDataZ, start, newDataZ, 0, nRealPoints);
+			if (nRealPoints > 0)
+			{
+				System.Array.Copy(fDataX, start, newDataX, 0, nRealPoints);
+				System.Array.Copy(fDataY, start, newDataY, 0, nRealPoints);
+				System.Array.Copy(fDataZ, start, newDataZ, 0, nRealPoints);
+			}
 
 			// Add the new point
 			float fX = DrawingMath.ToFloat(oX);
