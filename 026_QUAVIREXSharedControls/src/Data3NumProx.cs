@@ -203,7 +203,7 @@ namespace QUAVIREX.Shared.Controls
             i2 = -1;
             fract = 0.0f;
 
-            float x = DrawingMath.ToFloat(oX);
+            float x = DrawingMath.ToFloat(oX) + fXOffset;
 
             // Check bounds
             if (x < fDataX[iFirstPt] || x > fDataX[iLastPt])
