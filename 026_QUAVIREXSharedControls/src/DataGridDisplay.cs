@@ -705,7 +705,7 @@ namespace QUAVIREX.Shared.Controls
         Guid itemId = (Guid)itemArray[(int)enDisplayColumnIndex.Id];
         if (itemId.Equals(selItem.Id))
         {
-          selItem = _listIItems[i];
+          selItem = _listIItems.Find(x => x.Id.Equals(itemId));
 
           int rowHandle = gridView.GetRowHandle(i);
           gridView.Focus();
@@ -873,6 +873,7 @@ namespace QUAVIREX.Shared.Controls
 
     private void DoubleClickTimer_Tick(object sender, System.EventArgs e)
     {
+      _doubleClickTimer.Stop();
       _showEditorEnabled = true;
       gridView.ShowEditor();
       _showEditorEnabled = false;
