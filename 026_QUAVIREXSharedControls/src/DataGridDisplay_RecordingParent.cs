@@ -617,7 +617,8 @@ namespace QUAVIREX.Shared.Controls
                 if (((Guid)values[4]).Equals(selItem.Id))
                 {
                     // The caller's reference is replaced by the list's own instance for that Id.
-                    selItem = _listIItems[row];
+                    Guid selId = selItem.Id;
+                    selItem = _listIItems.Find(x => x.Id.Equals(selId));
 
                     int rowHandle = gridView.GetRowHandle(row);
                     gridView.Focus();
@@ -793,9 +794,11 @@ namespace QUAVIREX.Shared.Controls
                 foreach (IItem listItem in _listIItems)
                 {
                     string itemName;
+                    string typedName = name;
                     if (listItem is Recording)
                     {
-                        itemName = (listItem as Recording).LinkPath;
+                        itemName = Path.GetFileNameWithoutExtension((listItem as Recording).Name);
+                        typedName = RemoveExtension(name, listItem);
                     }
                     else
                     {
@@ -803,7 +806,7 @@ namespace QUAVIREX.Shared.Controls
                     }
 
                     if (listItem.Id != selItem.Id && listItem.Type == selItem.Type
-                        && itemName.ToUpper() == name.ToUpper())
+                        && itemName.ToUpper() == typedName.ToUpper())
                     {
                         MessageBox.Show("Item with specified name already exists.", "Error",
                             MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -1309,6 +1312,7 @@ namespace QUAVIREX.Shared.Controls
         private void DoubleClickTimer_Tick(object sender, EventArgs e)
         {
             // Allow the editor to be shown
+            _doubleClickTimer.Stop();
 
             _showEditorEnabled = true;
             gridView.ShowEditor();
