@@ -856,8 +856,11 @@ namespace QUAVIREX.Shared.Controls
 			this.iLastPt = (this.nPoints > 0) ? this.nPoints - 1 : 0;
 
 			// store valid range
-			this.tXMin = tNewData[this.iFirstPt];
-			this.tXMax = tNewData[this.iLastPt];
+			if (this.nPoints > 0)
+			{
+				this.tXMin = tNewData[this.iFirstPt];
+				this.tXMax = tNewData[this.iLastPt];
+			}
 			this.fYMin = fNewYMin;
 			this.fYMax = fNewYMax;
 
@@ -874,7 +877,7 @@ namespace QUAVIREX.Shared.Controls
 		/// </summary>
 		public override void CheckLimits()
 		{
-			if (this.nPoints < 0) return;
+			if (this.nPoints <= 0) return;
 
 			// initialize X values
 			tXMin = tXMax = tData[iFirstPt];
@@ -1072,8 +1075,8 @@ namespace QUAVIREX.Shared.Controls
 			// iFirstPt is left unchanged, so a range set earlier with SetValidPoints now ends at
 			// the newest point.
 			iLastPt = (nPoints > 0) ? nPoints - 1 : 0;  // may represent special case (dataset empty)
-			// only call CheckLimits if there are few points; otherwise limits update dynamically.
-			if ( nPoints <= 2 ) CheckLimits();
+			// only call CheckLimits if there are few points or old points were dropped; otherwise limits update dynamically.
+			if ( nPoints <= 2 || offset > 0 ) CheckLimits();
 			else
 			{
 				// update local limits
@@ -1081,8 +1084,11 @@ namespace QUAVIREX.Shared.Controls
 				if (tX > tXMax) tXMax = tX;
 				// Comparisons with NaN are always false, so a NaN value never moves fYMin or
 				// fYMax.
-				if (fY < fYMin) fYMin = fY;
-				if (fY > fYMax) fYMax = fY;
+				if (!float.IsInfinity(fY) && fY >= fYScaleMin && fY <= fYScaleMax)
+				{
+					if (fY < fYMin) fYMin = fY;
+					if (fY > fYMax) fYMax = fY;
+				}
 			}
 		}
 		/// <summary>
@@ -1124,13 +1130,13 @@ namespace QUAVIREX.Shared.Controls
 			if (!ValidIndex(i1)) return false;
 			// An i2 of -1 with a fraction of 0 is the exact-hit result that Locate returns, so the
 			// value at i1 is returned unchanged.
-			if (i2 == -1 && fract == 0.0f) { GetPoint(i1, out oX, out oY, out oZ); return true; }
+			if (i2 == -1 && fract == 0.0f) { GetPoint(i1, bTransform, out oX, out oY, out oZ); return true; }
 			if (!ValidIndex(i2)) return false;
 			if (fract < 0.0f || fract > 1.0f) return false;
-			// This point is reached only when fract is exactly 0 or 1. The calls use the
-			// transforming GetPoint overload, so endpoints are transformed whatever bTransform is.
-			if (fract <= 0.0f) { GetPoint(i1, out oX, out oY, out oZ); return true; }
-			if (fract >= 1.0f) { GetPoint(i2, out oX, out oY, out oZ); return true; }
+			// This point is reached only when fract is exactly 0 or 1. The calls pass
+			// bTransform on to GetPoint.
+			if (fract <= 0.0f) { GetPoint(i1, bTransform, out oX, out oY, out oZ); return true; }
+			if (fract >= 1.0f) { GetPoint(i2, bTransform, out oX, out oY, out oZ); return true; }
 
 			// Since DateTime arrays are set up for this search, perform a local
 			// interpolation of time value.
