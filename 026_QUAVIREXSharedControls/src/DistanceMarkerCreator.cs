@@ -282,9 +282,9 @@ namespace QUAVIREX.Shared.Controls
                     break;
                 }
             }
-            // The narrow remove position is used here even when no marker is calculated, so the
-            // width shrinks after the first load.
-            _removeX = _removeXnarrow;
+            // The wide remove position is used when any marker is calculated, so the length and
+            // unit columns fit; otherwise the narrow position is used.
+            _removeX = _haveCalc ? _removeXwide : _removeXnarrow;
 
 			int designerWidth = _removeX + _removeSize.Width + _panelSidePad;
 			this.Width = designerWidth + _panelWindowWidthDelta;
