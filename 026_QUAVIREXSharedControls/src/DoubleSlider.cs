@@ -93,11 +93,13 @@ namespace QUAVIREX.Shared.Controls
 
             BackColor = Color.Transparent;
             // Both thumbs are flagged visible before the values are assigned, because the value
-            // setters ignore writes while their thumb is hidden.
+            // setters ignore writes while their thumb is hidden. Low is set again after high, so a
+            // low above the default high of 75 is kept.
             _showLowThumb = true;
             _showHighThumb = true;
             SliderValueLow = valueLow;
             SliderValueHigh = valueHigh;
+            SliderValueLow = valueLow;
             this.Click += DoubleSlider_Click;
         }
 
@@ -321,6 +323,7 @@ namespace QUAVIREX.Shared.Controls
                     return;
 
                 // Same lock that OnMouseDown holds while it picks a thumb.
+                bool changed = false;
                 lock (_lockObj)
                 {
                     if (value < barMinimum)
@@ -344,13 +347,14 @@ namespace QUAVIREX.Shared.Controls
                     if (sliderValueLow != value)
                     {
                         sliderValueLow = value;
-
-                        if (_autoSet == false)
-                        {
-                            NotifyValuesChanged();
-                            ForceUpdate();
-                        }
+                        changed = true;
                     }
+                }
+
+                if (changed && _autoSet == false)
+                {
+                    NotifyValuesChanged();
+                    ForceUpdate();
                 }
             }
         }
@@ -371,6 +375,7 @@ namespace QUAVIREX.Shared.Controls
                 if (_showHighThumb == false)
                     return;
 
+                bool changed = false;
                 lock (_lockObj)
                 {
                     if (value < barMinimum)
@@ -393,12 +398,14 @@ namespace QUAVIREX.Shared.Controls
                     if (sliderValueHigh != value)
                     {
                         sliderValueHigh = value;
-                        if (_autoSet == false)
-                        {
-                            NotifyValuesChanged();
-                            ForceUpdate();
-                        }
+                        changed = true;
                     }
+                }
+
+                if (changed && _autoSet == false)
+                {
+                    NotifyValuesChanged();
+                    ForceUpdate();
                 }
             }
         }
@@ -1320,6 +1327,16 @@ namespace QUAVIREX.Shared.Controls
                     {
                         if (!_tooltip.Rect.IsEmpty)
                             Invalidate(_tooltip.Rect);
+                        // The value under the cursor, mapped as a thumb drag maps it.
+                        int half = thumbSize >> 1;
+                        int frame = barOrientation == Orientation.Horizontal
+                            ? (int)((e.X - half) * ((float)(barMaximum - barMinimum) / (float)(ClientSize.Width - (2 * half))) + barMinimum)
+                            : (int)(barMaximum - (e.Y - half) * ((float)(barMaximum - barMinimum) / (float)(ClientSize.Height - (2 * half))));
+                        frame = Math.Max(barMinimum, Math.Min(barMaximum, frame));
+                        _tooltip.Cursor = e.Location;
+                        _tooltip.FrameNo = frame;
+                        _tooltip.Value = _tooltipShowDegrees ? frame * _tooltipDegPerFrame : frame / _tooltipFramesPerSec;
+                        _tooltip.Text = _tooltip.Value.ToString("F" + TOOLTIP_FRM);
                     }
 
                     toolTipTimer.Enabled = true;
