@@ -165,7 +165,7 @@ namespace QUAVIREX.Shared.Controls
             }
             else if (state == enEnableDisableButtonState.DisableHover)
             {
-                int ids = _currentMode < _imgIdxDisable.Count ? _currentMode : 0;
+                int ids = _currentMode < _imgIdxDisableHover.Count ? _currentMode : 0;
                 bm1 = _imageList_button.Images[(int)_imgIdxDisableHover[ids]] as Bitmap;
                 bm2 = _imageList_aux.Images[2] as Bitmap;
             }
@@ -335,7 +335,7 @@ namespace QUAVIREX.Shared.Controls
 
             if (_prevEnabledState == enEnableDisableButtonState.Disable)
             {
-                BuildButtonImage(enEnableDisableButtonState.InactiveEnabled);
+                BuildButtonImage(enEnableDisableButtonState.Inactive);
             }
             else
             {
