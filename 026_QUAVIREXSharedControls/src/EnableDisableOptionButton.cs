@@ -267,8 +267,8 @@ namespace QUAVIREX.Shared.Controls
         /// <param name="e">Event arguments.</param>
         private void DropDownButton_Click(object sender, EventArgs e)
         {
-            // Only Inactive swallows clicks; every other state shows the hover look and
-            // dispatches.
+            // Only Inactive swallows clicks; every other state shows its own hover look, if it
+            // has one, and dispatches.
             if (_currentState == enEnableDisableButtonState.Inactive)
             {
                 // Do nothing
@@ -276,7 +276,7 @@ namespace QUAVIREX.Shared.Controls
             }
 
             // Leaves _currentState as it is, so the next MouseLeave restores the stored look.
-            BuildButtonImage(enEnableDisableButtonState.EnableHover);
+            BuildButtonImage(_currentState == enEnableDisableButtonState.Disable ? enEnableDisableButtonState.DisableHover : _currentState == enEnableDisableButtonState.Enable ? enEnableDisableButtonState.EnableHover : _currentState);
             LogStatus("EnableDisableOptionButton.DropDownButton_Click");
 
             // Clicks that do not arrive as MouseEventArgs redraw the button but call neither
