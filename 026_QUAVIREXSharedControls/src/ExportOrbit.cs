@@ -266,8 +266,17 @@ namespace QUAVIREX.Shared.Controls
                 }
 
                 // Overwrites without further prompting, because the overwrite was confirmed above.
-                // Any I/O exception thrown here is not caught in this handler.
-                File.WriteAllText(_exportFile, sb.ToString());
+                // If the write fails, an error is shown and the dialog stays open.
+                try
+                {
+                    File.WriteAllText(_exportFile, sb.ToString());
+                }
+                catch (Exception)
+                {
+                    MessageBox.Show("The file cannot be written.  Please specify a different location.", "Specified Location", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    e.Cancel = true;
+                    return;
+                }
             }
         }
 
