@@ -210,9 +210,18 @@ namespace QUAVIREX.Shared.Controls
                     sb.AppendLine(line);
                 }
 
-                // Overwrites the file, which was confirmed above. Exceptions thrown here are not
-                // handled in this method.
-                File.WriteAllText(_exportFile, sb.ToString());
+                // Overwrites the file, which was confirmed above. A failed write keeps the dialog
+                // open.
+                try
+                {
+                    File.WriteAllText(_exportFile, sb.ToString());
+                }
+                catch (Exception)
+                {
+                    MessageBox.Show("File cannot be written.  Please specify a different location.", "Specified Location", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    e.Cancel = true;
+                    return;
+                }
             }
         }
 
