@@ -103,7 +103,7 @@ namespace QUAVIREX.Shared.Controls
         public void SetRPM(double dMin, double dAvg, double dMax) {
             UnscaleRangeOffset();
             AdjustRPM(dMin, dAvg, dMax);
-            RescaleRangeOffset(true, true);
+            RescaleRangeOffset(true, true, true);
         }
 
         /// <summary>
