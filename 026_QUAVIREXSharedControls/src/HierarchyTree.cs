@@ -968,7 +968,7 @@ namespace QUAVIREX.Shared.Controls
             // Find the node - this will trigger the children to get added 
             TreeListNode thisNode = FindNode(item, root);
 
-            if (!thisNode.Nodes.Any())
+            if (thisNode == null || !thisNode.Nodes.Any())
                 return;
 
             // For a MachineModel, the first child node is sorted rather than the node itself. For
@@ -1054,7 +1054,7 @@ namespace QUAVIREX.Shared.Controls
         {
             Hierarchy.IItem item = e.Node.Tag as Hierarchy.IItem;
 
-            TreeListColumn col = tree.Columns["Name"];
+            TreeListColumn col = _treeCol;
             string name = (string)e.Node.GetValue(col);
 
             name = name.Trim();
