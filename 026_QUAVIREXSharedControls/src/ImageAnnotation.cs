@@ -248,10 +248,12 @@ namespace QUAVIREX.Shared.Controls
 
         /// <summary>
         /// Compares by PNG encoding, so two bitmaps with the same pixels match even if they are
-        /// different objects. Both arguments must be non-null.
+        /// different objects. Without an image, they match only when neither holds one.
         /// </summary>
         public static bool ImagesEqual(Bitmap firstImage, Bitmap secondImage)
         {
+            if (firstImage == null || secondImage == null)
+                return firstImage == secondImage;
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
 
             firstImage.Save(ms, System.Drawing.Imaging.ImageFormat.Png);
@@ -304,8 +306,6 @@ namespace QUAVIREX.Shared.Controls
 
             if (_angle != ia._angle) return (false);
 
-            // Two annotations with no image make ImagesEqual fail on null, so callers should only
-            // compare annotations that hold images.
             if (!(ImagesEqual(_image, ia._image)))
                 return (false);
             if (_aspectFixed != ia._aspectFixed) return (false);
