@@ -599,9 +599,8 @@ namespace QUAVIREX.Shared.Controls
             }
             else
             {
-                separator10.Visible = false;
-                buttonLiveMA.Visible = false;
-                buttonReturnToLive.Visible = false;
+                separator9A.Visible = false;
+                buttonAcqAccel.Visible = false;
             }
 
             if (_allowLiveMA || _allowReturnToLive)
