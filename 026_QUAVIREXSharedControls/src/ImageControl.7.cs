@@ -38,11 +38,11 @@ namespace QUAVIREX.Shared.Controls
         public byte[] GetAmplifyRegion(ushort width, ushort height)
         {
             // When segmented objects define the amplification region, the drawn annotation region
-            // is ignored entirely, and the mask uses this control's current default sense rather
-            // than re-reading it from the container.
+            // is ignored entirely, and the mask uses the container's default sense for the
+            // amplification region.
             if (UseSegmnetedObjectsAsAmpRegion)
             {
-                (Bitmap bmp, Bitmap alarms) = SegmentedObjectManager.Instance.CreateJointMask(enRegionSetType.Amplification, _regionDefaultSense, width, height);
+                (Bitmap bmp, Bitmap alarms) = SegmentedObjectManager.Instance.CreateJointMask(enRegionSetType.Amplification, _annotationContainer.GetDefaultRegionSense(enRegionSetType.Amplification), width, height);
                 if (bmp != null)
                 {
                     // The clone is fixed to 32bpp ARGB at exactly width x height, so the mask
