@@ -249,10 +249,15 @@ namespace QUAVIREX.Shared.Controls
          {
             _enableLowLight = enabled;
             EnableLowLightButtons();
-            // Only switching on redraws the button and slider; switching off just hides the
-            // buttons.
+            // Only switching on redraws the button and slider; switching off hides the buttons
+            // and the slider.
             if(_enableLowLight)
                SetLowLightState();
+            else
+            {
+               sliderLowLight.Enabled = false;
+               sliderLowLight.Visible = false;
+            }
          }
       }
 
