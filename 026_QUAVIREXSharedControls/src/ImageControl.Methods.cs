@@ -22,7 +22,7 @@ namespace QUAVIREX.Shared.Controls
       {
          return imageZoomPan.DisplayedImage;
       }
-      public Point TopRightCorner { get { return PointToScreen(new Point(Right, Top)); } }
+      public Point TopRightCorner { get { return PointToScreen(new Point(Width, 0)); } }
       public void FormMoved()
       {
          if(imageZoomPan != null)
