@@ -75,7 +75,7 @@ namespace QUAVIREX.Shared.Controls
                 return;
             }
 
-            if (_motionMapState)
+            if (_motionMapState || _motionMapState_Uncal)
             {
                 return;
             }
