@@ -734,8 +734,12 @@ namespace QUAVIREX.Shared.Controls
         {
             if (image != null)
             {
-                float wRatio = (float)Width / (float)image.Width;
-                float hRatio = (float)Height / (float)image.Height;
+                // On a resize, image is only the visible part, so the full displayed size is used.
+                Size fitSize = isResize ? GetFullDisplaySize() : image.Size;
+                if (fitSize.Width <= 0 || fitSize.Height <= 0)
+                    fitSize = image.Size;
+                float wRatio = (float)Width / (float)fitSize.Width;
+                float hRatio = (float)Height / (float)fitSize.Height;
                 _baseZoom = wRatio < hRatio ? wRatio : hRatio;
 
                 float lastZoom = _zoom;
@@ -754,6 +758,28 @@ namespace QUAVIREX.Shared.Controls
                 _baseZoom = 1.0F;
                 _zoom = 1.0F;
             }
+        }
+
+        /// <summary>
+        /// Size of the whole displayed image: the raw frame, or the sub-area when set, after
+        /// rotation.
+        /// </summary>
+        private Size GetFullDisplaySize()
+        {
+            Size size;
+            lock (_rawImageLock)
+            {
+                size = new Size(_rawImageWidth, _rawImageHeight);
+            }
+            lock (_subImageLock)
+            {
+                if (!_subImageRect.IsEmpty)
+                    size = _subImageRect.Size;
+            }
+            // Odd RotateFlipType values turn the image by 90 or 270 degrees.
+            if (((int)_rotateMode & 1) == 1)
+                size = new Size(size.Height, size.Width);
+            return size;
         }
 
         protected override void OnLoad(EventArgs e)
