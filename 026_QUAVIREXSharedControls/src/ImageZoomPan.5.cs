@@ -294,7 +294,7 @@ namespace QUAVIREX.Shared.Controls
                     imageAnnotation.Height=(int)Math.Round(imageAnnotation.Width/imageAnnotation.AspectRatio.Value);
                   else if(shapeAnnotation.ActiveHandle==5 || shapeAnnotation.ActiveHandle==1)
                     imageAnnotation.Width=(int)Math.Round(imageAnnotation.AspectRatio.Value*imageAnnotation.Height);
-                  else if(dX>dY)
+                  else if(Math.Abs(dX)>Math.Abs(dY))
                     imageAnnotation.Height=(int)Math.Round(imageAnnotation.Width/imageAnnotation.AspectRatio.Value);
                   else imageAnnotation.Width=(int)Math.Round(imageAnnotation.AspectRatio.Value*imageAnnotation.Height);
                 }
@@ -304,7 +304,7 @@ namespace QUAVIREX.Shared.Controls
                   // drives the other.
                   if(shapeAnnotation.ActiveHandle==7 || shapeAnnotation.ActiveHandle==3) shapeAnnotation.Height=shapeAnnotation.Width;
                   else if(shapeAnnotation.ActiveHandle==5 || shapeAnnotation.ActiveHandle==1) shapeAnnotation.Width=shapeAnnotation.Height;
-                  else if(dX>dY) shapeAnnotation.Height=shapeAnnotation.Width;
+                  else if(Math.Abs(dX)>Math.Abs(dY)) shapeAnnotation.Height=shapeAnnotation.Width;
                   else shapeAnnotation.Width=shapeAnnotation.Height;
                 }
 
@@ -482,7 +482,7 @@ namespace QUAVIREX.Shared.Controls
                     if(shiftKeyDwn)
                     { if(shapeAnnotation.ActiveHandle==7 || shapeAnnotation.ActiveHandle==3) shapeAnnotation.HeightImage=shapeAnnotation.WidthImage;
                       else if(shapeAnnotation.ActiveHandle==5 || shapeAnnotation.ActiveHandle==1) shapeAnnotation.WidthImage=shapeAnnotation.HeightImage;
-                      else if(dX>dY) shapeAnnotation.HeightImage=shapeAnnotation.WidthImage;
+                      else if(Math.Abs(dX)>Math.Abs(dY)) shapeAnnotation.HeightImage=shapeAnnotation.WidthImage;
                       else shapeAnnotation.WidthImage=shapeAnnotation.HeightImage;
                     }
                   }
