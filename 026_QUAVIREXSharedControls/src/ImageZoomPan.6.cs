@@ -62,7 +62,7 @@ namespace QUAVIREX.Shared.Controls
                     _annotationContainer.ActiveDistMarkerChanged += new AnnotationContainer.ActiveDistMarkerChangedHandler(_annotationContainer_ActiveDistMarkerChanged);
                 }
                 // check if there is an AnnotationContainer associated with the UserControl. If so, register global properties
-                if (QUAVIREX.Shared.Controls.Annotation.Preferences == null)
+                if (QUAVIREX.Shared.Controls.Annotation.Preferences == null && _annotationContainer != null)
                     QUAVIREX.Shared.Controls.Annotation.Preferences = _annotationContainer.Preferences;
             }
         }
@@ -824,6 +824,10 @@ namespace QUAVIREX.Shared.Controls
                         g.FillRegion(sbExclude, rgExclude);
 
                     }
+                    sbInclude.Dispose();
+                    sbExclude.Dispose();
+                    rgInclude.Dispose();
+                    rgExclude.Dispose();
                 }
             }
         }
@@ -1198,19 +1202,26 @@ namespace QUAVIREX.Shared.Controls
             get { return _updateTimerInterval; }
         }
 
+        private readonly object _updateTimerSync = new object();
+
         /// <summary>
         /// Start the timer.
         /// </summary>
         private void UpdateTimerStart()
         {
-            // _updateHandlerActive is set inside the new thread, not here. Two quick calls can
-            // both see it false and each start a thread.
-            if (!_updateHandlerActive)
+            // _updateHandlerActive is set here under the lock, so a pending stop is withdrawn
+            // and only one thread is started.
+            lock (_updateTimerSync)
             {
-                _updateTimerInterval = 10;
-                _updateHandlerThread = new Thread(new ThreadStart(UpdateHandler));
-                _updateHandlerThread.IsBackground = true;
-                _updateHandlerThread.Start();
+                _updateHandlerCancelRequest = false;
+                if (!_updateHandlerActive)
+                {
+                    _updateHandlerActive = true;
+                    _updateTimerInterval = 10;
+                    _updateHandlerThread = new Thread(new ThreadStart(UpdateHandler));
+                    _updateHandlerThread.IsBackground = true;
+                    _updateHandlerThread.Start();
+                }
             }
             // Even when the thread is already running, restarting stamps a fresh tick time.
             _lastUpdateHandlerTick = DateTime.Now;
@@ -1236,6 +1247,9 @@ namespace QUAVIREX.Shared.Controls
             _updateTimerWakeUp = new AutoResetEvent(false);
             _updateHandlerActive = true;
             _lastUpdateHandlerTick = DateTime.Now;
+            bool restart;
+            do
+            {
             while (!_updateHandlerCancelRequest)
             {
                 if (!_updateHandlerCancelRequest)
@@ -1265,9 +1279,17 @@ namespace QUAVIREX.Shared.Controls
             // Clearing the cancel request and the active flag at exit lets a later
             // UpdateTimerStart launch a fresh thread. Otherwise the new loop would end right away,
             // or the start would be skipped.
-            _updateHandlerCancelRequest = false;
-            _updateHandlerActive = false;
-            _updateHandlerThread = null;
+            lock (_updateTimerSync)
+            {
+                restart = !_updateHandlerCancelRequest;
+                if (!restart)
+                {
+                    _updateHandlerCancelRequest = false;
+                    _updateHandlerActive = false;
+                    _updateHandlerThread = null;
+                }
+            }
+            } while (restart);
         }
 
         #endregion Timer Support
