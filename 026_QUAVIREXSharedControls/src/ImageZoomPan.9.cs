@@ -331,7 +331,7 @@ namespace QUAVIREX.Shared.Controls
 			if (ParentImageControl.AcquisitionROIsActive && ParentImageControl.AnnotationContainer.ROIsPresent)
 			{
 				// just refresh clicked roi if clicked and active
-				if (_activeAnnotation != null && _activeAnnotation.IsROI && _clickedAnnotation.Name == _activeAnnotation.Name)
+				if (_activeAnnotation != null && _activeAnnotation.IsROI && _clickedAnnotation != null && _clickedAnnotation.Name == _activeAnnotation.Name)
 				{
 					if (!((Roi)_activeAnnotation).CalculationNeeded)
 					{
@@ -549,6 +549,7 @@ namespace QUAVIREX.Shared.Controls
 				{
 					List<Roi> rois = _annotationContainer.GetROIs();
 					List<Roi> newRois = new List<Roi>();
+					_pendingDuplicateRois = newRois;
 					foreach (Roi r in rois)
 					{
                         var newRoi = CreateDuplicateRoi(r);
@@ -558,10 +559,11 @@ namespace QUAVIREX.Shared.Controls
 							newRois.Add(newRoi);
 						}
 					}
+					_pendingDuplicateRois = null;
 
 					// The duplicates are added only after every one has been created. Adding them
-					// inside the first loop would change the list being iterated, and each new ROI
-					// would then block space for the next search.
+					// inside the first loop would change the list being iterated; the pending
+					// duplicates are checked separately during each search.
 					foreach (Roi r in newRois)
 						_annotationContainer.AddROI(r);
 
@@ -662,14 +664,25 @@ namespace QUAVIREX.Shared.Controls
             return RectangleF.Empty;
         }
 
+        private List<Roi> _pendingDuplicateRois = null;
+
         /// <summary>
         /// A candidate is rejected if its rounded rectangle intersects the rounded image rectangle
-        /// of any existing ROI. The source ROI is in that list as well, so the source position
-        /// itself never counts as clear.
+        /// of any existing ROI, or of a duplicate made earlier in the same Duplicate All. The
+        /// source ROI is in that list as well, so the source position itself never counts as clear.
         /// </summary>
         private bool IsRectClear(float x, float y, float w, float h)
         {
             var testRect = Rectangle.Round(new RectangleF(x, y, w, h));
+
+            if (_pendingDuplicateRois != null)
+            {
+                foreach (var pendingRoi in _pendingDuplicateRois)
+                {
+                    if (testRect.IntersectsWith(Rectangle.Round(pendingRoi.ImageRectangle)))
+                        return false;
+                }
+            }
 
             foreach (var existingRoi in _annotationContainer.GetROIs())
             {
@@ -934,8 +947,8 @@ namespace QUAVIREX.Shared.Controls
 			else if (_localClipboard.Data is List<Annotation>)	// List<Annotation>
 			{
 				List<Annotation> anns = (List<Annotation>)_localClipboard.Data;
-				// A pasted list adds the clipboard objects themselves, not replicas. This differs
-				// from pasting a single annotation.
+				// AddAnnotations adds replicas of the clipboard objects under unique names, so the
+				// list can be pasted again.
 				if (anns.Count > 0)
 					_annotationContainer.AddAnnotations(anns, true, true);
 			}
