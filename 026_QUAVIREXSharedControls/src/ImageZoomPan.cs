@@ -688,11 +688,11 @@ namespace QUAVIREX.Shared.Controls
                 }
             }
 
-            // Here the overhang limit is scaled by rz after the rectangles have already been
-            // recomputed for the new zoom. This is unlike AdjustPanForZoom, which applies rz to
+            // Here the overhang limit uses the rectangles already recomputed for the new zoom, so
+            // rz is not applied again. This is unlike AdjustPanForZoom, which applies rz to
             // the old _scrnRect.
-            float mx = rz * (_scrnRect.Width - _visScrnRect.Width) / 2;
-            float my = rz * (_scrnRect.Height - _visScrnRect.Height) / 2;
+            float mx = (_scrnRect.Width - _visScrnRect.Width) / 2;
+            float my = (_scrnRect.Height - _visScrnRect.Height) / 2;
 
             if (mx <= 0)
             {
