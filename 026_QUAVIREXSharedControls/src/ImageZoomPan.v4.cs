@@ -27,6 +27,7 @@ namespace QUAVIREX.Shared.Controls
             // Allows one correction for an off-screen image; a second invalid visible rectangle
             // after that correction throws instead of looping forever.
             bool attemptedFix = false;
+            bool attemptedFill = false;
             RectangleF vRect;
             while (true)
             {
@@ -163,8 +164,13 @@ namespace QUAVIREX.Shared.Controls
                             yFix = -yFix;
                         }
                     }
-                    // This branch does not set attemptedFix, so the loop ends only once the
-                    // visible part fills the area on each oversized axis.
+                    // This branch is tried once; if rounding still leaves a gap afterwards, the
+                    // loop ends with the current visible part.
+                    if (attemptedFill == true)
+                    {
+                        break;
+                    }
+                    attemptedFill = true;
                     _panXOffset -= xFix;
                     _panYOffset -= yFix;
                     continue; // loop
@@ -238,7 +244,10 @@ namespace QUAVIREX.Shared.Controls
                         if (ShowAlignmentOverlay)
                         {
                             // Draw the previous image with opacity
-                            g.DrawImage(DrawingTools.SetImageOpacity(_image, (1 - _alignOvlyOpacity)), _dstRect);
+                            using (Bitmap fadedImage = DrawingTools.SetImageOpacity(_image, (1 - _alignOvlyOpacity)))
+                            {
+                                g.DrawImage(fadedImage, _dstRect);
+                            }
                         }
                         else
                         {
@@ -266,6 +275,8 @@ namespace QUAVIREX.Shared.Controls
 
                             // Now, draw the rotated and opacity-adjusted overlay image on top of the original image
                             g.DrawImage(m_img2, _dstRect);
+                            m_img2.Dispose();
+                            rotatedOverlay.Dispose();
                         }
 
                         // Saturation and grid overlays are hidden while any annotation, region,
@@ -476,6 +487,8 @@ namespace QUAVIREX.Shared.Controls
                 float rawY = (scrnPt.Y - _scrnRect.Top - (float)_scrnRect.Height / 2) / _zoom;
                 float rWidth = 0;
                 float rHeight = 0;
+                float subX = 0;
+                float subY = 0;
                 lock (_rawImageLock)
                 {
                     rWidth = _rawImageWidth;
@@ -489,8 +502,8 @@ namespace QUAVIREX.Shared.Controls
                     {
                         rWidth = _subImageRect.Width;
                         rHeight = _subImageRect.Height;
-                        rawX += _subImageRect.X;
-                        rawY += _subImageRect.Y;
+                        subX = _subImageRect.X;
+                        subY = _subImageRect.Y;
                     }
                 }
                 if (_rotateMode == RotateFlipType.RotateNoneFlipNone)
@@ -520,7 +533,7 @@ namespace QUAVIREX.Shared.Controls
                     // Flipped modes are not supported and throw.
                     throw new Exception("ImageZoomPan.ScreenToRawImage - unrecognized _rotateMode");
                 }
-                return new PointF(x, y);
+                return new PointF(x + subX, y + subY);
             }
             return null;
         }

@@ -135,6 +135,25 @@ namespace SharedControls.Tests
         }
 
         [Fact]
+        public void RotatedSubImage_ScreenPointsMapBackToTheRawPixelsTheyShow()
+        {
+            using (var form = new Form())
+            {
+                ImageControl ic = ShowImageControl(form);
+                ic.SetImage(0, T0, Frame(0), W, H, enFrameOrientation.Rotate_90);
+                ImageZoomPan zp = ic.GetImageZoomPan();
+                zp.ForceImageUpdate();
+                ic.SubImageDisplay = new Rectangle(8, 4, 40, 32);   // as a stereo overlap is shown
+
+                var raw = new PointF(20, 15);
+                PointF scrn = zp.RawImageToScreen(raw).Value;
+                PointF back = zp.ScreenToRawImage(scrn).Value;
+                Assert.Equal(raw.X, back.X, 3);
+                Assert.Equal(raw.Y, back.Y, 3);
+            }
+        }
+
+        [Fact]
         public void Annotation_IsAdded_EditedThroughItsPropertyDialog_AndTheEditIsUndoneAndRedone()
         {
             RecordingProperties rp;
