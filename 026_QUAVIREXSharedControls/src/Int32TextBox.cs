@@ -92,7 +92,7 @@ namespace QUAVIREX.Shared.Controls
                     return;
                 if (value1 < 0)
                 {
-                    if (this.SelectionStart != 0)
+                    if (!allowNegative || this.SelectionStart != 0)
                         return;
                 }
             }
