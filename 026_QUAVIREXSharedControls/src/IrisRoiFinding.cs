@@ -464,7 +464,7 @@ namespace QUAVIREX.Shared.Controls
 			}
 
 			// Arbitrary difference in columns or rows considered a different recording size (e.g., crop size).
-			if (cols_diff > 4 && rows_diff > 4)
+			if (cols_diff > 4 || rows_diff > 4)
 			{
 				info = "Image size of current recording does not match the reference recording";
 				return false;
