@@ -91,6 +91,7 @@ namespace LogicControlLibrary
 
                 SuspendLayout();
                 Controls.Clear();
+                this._blb?.Dispose();
 
                 this._blb = new BooleanLogicBlock(
                     this._lc.ContainerLogicBlock,
@@ -210,12 +211,25 @@ namespace LogicControlLibrary
             }
 			
             // Find returns null when the first sensor has no LatestTemperature measurement, and
-            // that null is passed into the new LogicMeasurement.
+            // then no group is added.
+            var measurement = this._listSensors[0].TriggerMeasurements.Find(
+                    (x) =>
+                    x.MeasurementType == QUAVIREX.Common.enCalculationType.LatestTemperature);
+            if (measurement == null)
+            {
+                MessageBox.Show(
+                    this,
+                    "There are no available sensors.\nEnsure sensors are connected and measurements are available for trigger configuration.",
+                    Resources.ID_Warning,
+                    MessageBoxButtons.OK,
+                    MessageBoxIcon.Warning);
+
+                return;
+            }
+
             var lm = new LogicMeasurement(
                 this._listSensors[0],
-                this._listSensors[0].TriggerMeasurements.Find(
-                    (x) =>
-                    x.MeasurementType == QUAVIREX.Common.enCalculationType.LatestTemperature));
+                measurement);
 
             this._lc.AddGroup(lb, lm, QUAVIREX.Common.ComplexTriggers.enSimpleTriggerMathOperator.GT, 10);
 
