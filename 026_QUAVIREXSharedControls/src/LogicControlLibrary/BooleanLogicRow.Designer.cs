@@ -146,7 +146,7 @@ namespace LogicControlLibrary
                 comboBoxOrientation.Enabled = _isEnabled && _le.Measurement.Sensor.SensorConnected && HandleSensorOrientation(_le.Measurement.Sensor as VirtualSensor);
                 comboBoxMeasType.Enabled = _isEnabled && _le.Measurement.Sensor.SensorConnected;
                 buttonBandInfo.Enabled = _isEnabled && _le.Measurement.Sensor.SensorConnected;
-                comboBoxOperator.Enabled = _le.Measurement.Sensor.SensorConnected;
+                comboBoxOperator.Enabled = _isEnabled && _le.Measurement.Sensor.SensorConnected;
                 textBoxValue.Enabled = _isEnabled && _le.Measurement.Sensor.SensorConnected;
                 buttonAcquire.Enabled = _le.Measurement.Sensor.SensorConnected;
             }
