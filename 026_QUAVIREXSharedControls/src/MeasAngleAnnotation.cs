@@ -95,6 +95,12 @@ namespace QUAVIREX.Shared.Controls
             double[] p1 = this.PointCoordinates( this.PointsImage[0], this.PointDistances[0] );
             double[] p2 = this.PointCoordinates( this.PointsImage[1], this.PointDistances[1] );
             double[] p3 = this.PointCoordinates( this.PointsImage[2], this.PointDistances[2] );
+            // Without pixel scaling the angle is unknown.
+            if ( p1 == null || p2 == null || p3 == null )
+            {
+                this._valDisp = "??.??";
+                return;
+            }
             // AngleABC measures at the middle point p2 and returns 0..π from Acos. The wrap below
             // applies only if a negative value arrives.
             double radians = this.AngleABC( p1, p2, p3 );
@@ -131,7 +137,7 @@ namespace QUAVIREX.Shared.Controls
         private double[] PointCoordinates( PointF ptImg, DistanceInfo dist )
         {
             double width, height;
-            // A null return here makes AngleABC throw on indexing.
+            // A null return here makes CalculateValue show the angle as unknown.
             if ( !this._container.GetPixelScalingInfo( out width, out height ) )
                 return null;
             DistanceInfo distDef = this._container.DefaultDistanceInfo;
@@ -184,7 +190,7 @@ namespace QUAVIREX.Shared.Controls
 
         public MeasAngleAnnotation( Point pt ) : base( pt ) { }
 
-        public MeasAngleAnnotation( MeasAngleAnnotation src ) : base( (MeasurementAnnotation) src ) { }
+        public MeasAngleAnnotation( MeasAngleAnnotation src ) : base( (MeasurementAnnotation) src ) { this._showAcute = src._showAcute; }
 
         public override Annotation Replicate()
         {
