@@ -49,6 +49,7 @@ namespace QUAVIREX.Shared.Controls
                 if ( this._dispUnit != value )
                 {
                     this._dispUnit = value;
+                    this.UpdateDisplayValue();
                     this._container.ProcessExternalAnnotationChange();
                     // Only a non-null choice is written back to preferences, and only into the
                     // slot for the current unit system.
@@ -153,7 +154,7 @@ namespace QUAVIREX.Shared.Controls
                 double aDegs = DrawingMath.RadToDeg( a );
                 // ThirdSide also returns null for mixed units, which leads to the "??.??" display
                 // below.
-                distance = this.ThirdSide( a, d1, d2 );
+                distance = double.IsNaN( a ) ? null : this.ThirdSide( a, d1, d2 );
             }
             if ( distance == null )
             {
@@ -213,10 +214,10 @@ namespace QUAVIREX.Shared.Controls
         private double AngleBetweenPoints( PointF p1, PointF p2 )
         {
             double width, height;
-            // Throws rather than returning null, so CalculateValue would fail when scaling is
-            // unavailable.
+            // Returns NaN when scaling is unavailable, so CalculateValue shows the value as
+            // unknown.
             if ( !this._container.GetPixelScalingInfo( out width, out height ) )
-                throw new Exception( "MeasurementAnnotation.AngleToPoint - GetPixelScalingInfo error" );
+                return double.NaN;
             // Uses only the container default distance, not the points' own distances.
             DistanceInfo dist = this._container.DefaultDistanceInfo;
             double distInSecSecMsec = dist.DistanceUnit == enDistanceUnits.Feet ? dist.Distance * 12000d : dist.Distance * 39370.07874015748;

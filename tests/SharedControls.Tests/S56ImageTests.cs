@@ -310,5 +310,36 @@ namespace SharedControls.Tests
                 Assert.True(dm.Distance > 0);
             }
         }
+
+        [Fact]
+        public void Measurements_OnAnImageWithoutPixelScaling_ShowTheValueAsUnknown()
+        {
+            using (var form = new Form())
+            {
+                ImageControl ic = ShowImageControl(form);
+                ic.SharedSettings = new AppSettingsShared();
+                ic.SetImage(0, T0, Frame(0), W, H, enFrameOrientation.Normal);   // no recording properties, so no pixel scaling
+                AnnotationContainer ac = ic.AnnotationContainer;
+                ImageZoomPan zp = ic.GetImageZoomPan();
+                PointF[] img = { new PointF(10, 15), new PointF(10 + SQ, 15), new PointF(10 + SQ, 15 + SQ) };
+                Point[] scr = Array.ConvertAll(img, p => Point.Round(zp.ImageToDisplay(p).Value));
+
+                // Drawn as the image display draws them: the points are placed, then creation ends.
+                var dist = new MeasDistAnnotation(scr[0]);
+                ac.AddAnnotation(dist);
+                dist.AddDragPoint(scr[1]);
+                dist.Creating = false;
+                dist.PointsImage = new[] { img[0], img[1], img[1] };
+                Assert.Equal("??.??", dist.ValueDisplay);
+
+                var angle = new MeasAngleAnnotation(scr[0]);
+                ac.AddAnnotation(angle);
+                angle.AddDragPoint(scr[1]);
+                angle.FinalDragPoint(scr[2]);
+                angle.PointsImage = img;
+                angle.CalculateValue();
+                Assert.Equal("??.??", angle.ValueDisplay);
+            }
+        }
     }
 }
