@@ -189,7 +189,7 @@ namespace QUAVIREX.Shared.Controls
                 if (currentItem.Id == _filterBuffer.SourceItem.Id)
                     return false;
 
-                enablePaste = false;
+                enablePaste = true;
 
             }
 
