@@ -135,8 +135,9 @@ namespace QUAVIREX.Shared.Controls
 			// This bitmap only wraps the pinned buffer. Copying it into a new Bitmap before
 			// returning keeps the result valid once the handle is freed.
 			Bitmap bitm1 = new Bitmap(w, h, 4 * w, PixelFormat.Format32bppArgb, ptr);
+			Bitmap bitm2 = new Bitmap(bitm1);
 			handle.Free();
-			return new Bitmap(bitm1);
+			return bitm2;
 		}
 
 		public virtual Bitmap GetVerticalBarBitmap(PaletteSlider slider)
@@ -179,8 +180,9 @@ namespace QUAVIREX.Shared.Controls
 			GCHandle handle = GCHandle.Alloc(Argb32bitsAry, GCHandleType.Pinned);
 			IntPtr ptr = handle.AddrOfPinnedObject();
 			Bitmap bitm1 = new Bitmap(w, h, 4 * w, PixelFormat.Format32bppArgb, ptr);
+			Bitmap bitm2 = new Bitmap(bitm1);
 			handle.Free();
-			return new Bitmap(bitm1);
+			return bitm2;
 		}
 
 	}
