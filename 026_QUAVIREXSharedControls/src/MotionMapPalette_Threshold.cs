@@ -82,8 +82,9 @@ namespace QUAVIREX.Shared.Controls
 			System.Runtime.InteropServices.GCHandle handle = System.Runtime.InteropServices.GCHandle.Alloc(Argb32bitsAry, System.Runtime.InteropServices.GCHandleType.Pinned);
 			IntPtr ptr = handle.AddrOfPinnedObject();
 			Bitmap bitm1 = new Bitmap(w, h, 4 * w, System.Drawing.Imaging.PixelFormat.Format32bppArgb, ptr);
+			Bitmap copy = new Bitmap(bitm1);
 			handle.Free();
-			return new Bitmap(bitm1);
+			return copy;
 		}
 
 		public override Bitmap GetVerticalBarBitmap(PaletteSlider slider)
@@ -116,8 +117,9 @@ namespace QUAVIREX.Shared.Controls
 			System.Runtime.InteropServices.GCHandle handle = System.Runtime.InteropServices.GCHandle.Alloc(Argb32bitsAry, System.Runtime.InteropServices.GCHandleType.Pinned);
 			IntPtr ptr = handle.AddrOfPinnedObject();
 			Bitmap bitm1 = new Bitmap(w, h, 4 * w, System.Drawing.Imaging.PixelFormat.Format32bppArgb, ptr);
+			Bitmap copy = new Bitmap(bitm1);
 			handle.Free();
-			return new Bitmap(bitm1);
+			return copy;
 		}
 	}
 }
