@@ -508,9 +508,8 @@ public class MotionMapPrefs
 	public int PhsOpacity {
 		get
 			{
-			// Same lazy cache as Opacity; the PhsIntensity setter clears _phsOpacity. CoreFromXml
-			// assigns _phsIntensity directly without clearing it, so a value computed before
-			// loading stays in use.
+			// Same lazy cache as Opacity; the PhsIntensity setter clears _phsOpacity, and so does
+			// CoreFromXml when it assigns _phsIntensity directly.
 			if (! _phsOpacity.HasValue)
 				{
 				// Calculate the raw opacity from intensity
@@ -1096,6 +1095,7 @@ public void CoreFromXml (XmlTextReader xr)
 			}
 
 		_intensity = int.Parse(xr.ReadElementString ("intensity"));
+		_opacity = null;	// cached value
 		if( storedVersion >= 2 ) { _showTransparency = bool.Parse (xr.ReadElementString ("showIntensity")); }
 
 		if (storedVersion == 3)		// ver 3
@@ -1165,6 +1165,7 @@ public void CoreFromXml (XmlTextReader xr)
 			{
 			_phsAmplTHold = int.Parse (xr.ReadElementString ("phsAmplTHold"));
 			_phsIntensity = int.Parse (xr.ReadElementString ("phsIntensity"));
+			_phsOpacity = null;	// cached value
 			_phsMapAmplUnits = (enMotMapAmplitudeUnits) int.Parse (xr.ReadElementString ("phsMapAmplUnits"));
 			_phsMapDirection = (enMotMapDirectionality) int.Parse (xr.ReadElementString ("phsMapDirection"));
 			_phsMapSpecType = (enMotMapSpecType) int.Parse (xr.ReadElementString ("phsMapSpecType"));
