@@ -509,9 +509,9 @@ namespace QUAVIREX.Shared.Controls
 				_plot.ClearData( true );
 				_plot.Visible = false;
 
-				// _grpd is called here without a null check, unlike the calls in UpdateControls
-				// and the spectrum branch below.
-				RecordingProperties rec = _grpd();
+				// _grpd is checked for null here, as in UpdateControls and the spectrum branch
+				// below.
+				RecordingProperties rec = _grpd != null ? _grpd() : null;
 
 				if( rec != null && ( ! rec.IsFabricated ))
 				{
