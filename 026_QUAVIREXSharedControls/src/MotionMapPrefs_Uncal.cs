@@ -662,6 +662,7 @@ namespace QUAVIREX.Shared.Controls
                         this.CoreFromXml(xr);
                     }
                 }
+                this._prefsChanged = true;
                 this.NotifyPrefsChanged(false);
             }
         }
@@ -776,6 +777,7 @@ namespace QUAVIREX.Shared.Controls
                     xr.ReadElementString("threshold");                                                         // ignore threshold
                 }
                 this._intensity = int.Parse(xr.ReadElementString("intensity"));                                 // get intensity
+                this._opacity = null;
                 if (verRead >= 2)
                 { this._showTransparency = bool.Parse(xr.ReadElementString("showIntensity")); }                 // get showIntensity
                 // rangeFract exists only in version 3.
