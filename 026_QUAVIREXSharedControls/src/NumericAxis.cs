@@ -1037,7 +1037,7 @@ namespace QUAVIREX.Shared.Controls
 						// The increase loop ends at or above the target, and the reduce loop can
 						// then go below it. For example, with span 10 and N=6 the target is 2, and
 						// the 1-2-5 ladder reaches exactly 2.
-						double	intv = (dMax - dMin) / (double) (forceTickCount - 1);
+						double	intv = (dMax - dMin) / (double) Math.Max (forceTickCount - 1, 1);
 						while (dp10new < intv)
 							dp10new = IncreaseInterval (dp10new);
 						while (dp10new > intv)
