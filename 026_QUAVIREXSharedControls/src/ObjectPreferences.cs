@@ -864,6 +864,14 @@ namespace QUAVIREX.Shared.Controls
 
       _defFixAspectRatio = bool.Parse(xr.ReadElementString("defFixAspectRatio"));
 
+      // Version 9 writes the grid annotation font here, before the dialog location.
+      if (ver >= 9)
+      {
+        _defGridFontFamily = xr.ReadElementString("defGridFontFamily");
+        _defGridFontStyle = (FontStyle)int.Parse(xr.ReadElementString("defGridFontStyle"));
+        _defGridFontImageHeightFract = float.Parse(xr.ReadElementString("defGridFontImageHeightFract"), NumberStyles.Any, prefCI);
+      }
+
       // Version 1 files also carry a frame margin after the aspect-ratio flag, read and discarded
       // for the same reason.
       if (ver < 2) // for backwards compatibility
@@ -879,21 +887,14 @@ namespace QUAVIREX.Shared.Controls
       if (ver >= 7)
         _textDlgSize = DrawingTools.SizeFromXml("textDlgSize", xr);
 
-      if (ver >= 8)
+      // Version 8 stored the grid font after the text dialog size, with a defGridFontSize that is
+      // read and dropped.
+      if (ver == 8)
       {
         _defGridFontFamily = xr.ReadElementString("defGridFontFamily");
         _defGridFontStyle = (FontStyle)int.Parse(xr.ReadElementString("defGridFontStyle"));
-        // The writer uses the element name defGridFontImageHeightFract, but this reads
-        // defGridFontSize. Both names must be kept in step with any change here.
-        if (ver >= 9)
-        {
-          _defGridFontImageHeightFract = float.Parse(xr.ReadElementString("defGridFontSize"), NumberStyles.Any, prefCI);
-        }
-        else
-        {
-          // handled but ignored
-          xr.ReadElementString("defGridFontSize");
-        }
+        // handled but ignored
+        xr.ReadElementString("defGridFontSize");
       }
     }
 

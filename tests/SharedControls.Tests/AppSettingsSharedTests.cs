@@ -45,5 +45,27 @@ namespace SharedControls.Tests
                     Directory.Delete(dataHome, true);
             }
         }
+
+        [Fact]
+        public void SavedObjectPreferences_LoadIntoANewInstance()
+        {
+            ObjectPreferences.Release();
+            ObjectPreferences saved = ObjectPreferences.GetInstance(null, "SharedControlsTests", null);
+            saved.DefaultGridFontImageHeightFract = 0.07f;
+            Assert.True(saved.Save());
+
+            ObjectPreferences.Release();
+            ObjectPreferences loaded = ObjectPreferences.GetInstance(null, "SharedControlsTests", null);
+            try
+            {
+                Assert.True(loaded.Load());
+                Assert.Equal(0.07f, loaded.DefaultGridFontImageHeightFract);
+            }
+            finally
+            {
+                loaded.DeleteFile();
+                ObjectPreferences.Release();
+            }
+        }
     }
 }
