@@ -1281,7 +1281,7 @@ namespace QUAVIREX.Shared.Controls
 
             for (int i = 0; i < OverlayCount; ++i)
             {
-                SpectrumOverlayTrace ovr = GetOverlay(i) as SpectrumOverlayTrace;
+                OrbitOverlayTrace ovr = GetOverlay(i) as OrbitOverlayTrace;
                 if (ovr.MaxAmpDisplay > maxAmp)
                     maxAmp = ovr.MaxAmpDisplay;
             }
@@ -1327,6 +1327,11 @@ namespace QUAVIREX.Shared.Controls
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing && _roi != null)
+            {
+                _roi.DataChanged -= new Roi.DataChangedHandler(_roi_DataChanged);
+                _roi.UnitsChanged -= new Roi.UnitsChangedHandler(_roi_UnitsChanged);
             }
             base.Dispose(disposing);
         }
