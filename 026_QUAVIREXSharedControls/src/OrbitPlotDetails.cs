@@ -50,9 +50,9 @@ namespace QUAVIREX.Shared.Controls
         public bool UpdateDetails(OrbitRevLimits orl, bool limitToSpec, bool useExtLim, double extMin, double extMax, AmpDisplayUnit extUnit, bool showLegend, enDirectionCombination axisOrientation)
         {
             bool flag = base.UpdateDetails(useExtLim, extMin, extMax, extUnit, showLegend);
-            // This dereferences _orl, so it needs _orl to be non-null. When the limits differ, the
+            // The limits match only if both are null, or both are non-null replicas. When the limits differ, the
             // caller's instance is stored without a copy.
-            if (!this._orl.IsReplica(orl))
+            if (((this._orl == null) != (orl == null)) || ((this._orl != null) && !this._orl.IsReplica(orl)))
             {
                 this._orl = orl;
                 flag = true;
