@@ -703,6 +703,8 @@ namespace QUAVIREX.Shared.Controls
 				this.BackColor = colBkgnd;
 				Invalidate();
 			}
+			else
+				base.OnBackColorChanged(e);
 		}
 
 		protected override void OnPaint(PaintEventArgs e)
@@ -850,7 +852,7 @@ namespace QUAVIREX.Shared.Controls
 					}
 					else
 					{
-						Rectangle rc1=new Rectangle(rc.Left,top+fnt.Height*overlay.SkipLines,
+						Rectangle rc1=new Rectangle(rc.Left,top+((top>rc.Top || !ignoreSkipAtEdge) ? fnt.Height*overlay.SkipLines : 0),
 							rc.Width,2+fnt.Height*overlay.Lines);
 						rc1.Inflate(-1,-1);
 
