@@ -46,6 +46,7 @@ namespace QUAVIREX.Shared.Controls
             _srcRoi = _dstRoi.Container.LocateRoi(srcRoiName);
             if (_srcRoi == null)
             {
+                _dstRoi.UnitsChanged -= this.DestinationRoi_UnitsChanged;
                 throw new Exception("BaseOverlayTrace - Unable to locate source ROI");
             }
             _srcRoi.DataChanged += this.SourceRoi_DataChanged;
@@ -73,6 +74,7 @@ namespace QUAVIREX.Shared.Controls
             _srcRoi = _dstRoi.Container.LocateRoi(dragDrop.SourceRoiId);
             if (_srcRoi == null)
             {
+                _dstRoi.UnitsChanged -= this.DestinationRoi_UnitsChanged;
                 throw new Exception("BaseOverlayTrace - Unable to locate source ROI");
             }
             _srcRoi.DataChanged += this.SourceRoi_DataChanged;
@@ -253,11 +255,15 @@ namespace QUAVIREX.Shared.Controls
                 var roiName = _dstRoi.Container.SharedSettings.ShowRoiNames ? _srcRoi.DisplayName : string.Empty;
                 var dirName = DirectionString(_srcDirection);
 
-                // The direction suffix is added only when there is a name, so hidden names give an
-                // empty label, not just a direction.
+                // The direction suffix is added only when there is a name; hidden names leave the
+                // direction alone as the label.
                 if (roiName.Length > 0 && dirName.Length > 0)
                 {
                     roiName += " - " + dirName;
+                }
+                else if (roiName.Length == 0)
+                {
+                    roiName = dirName;
                 }
 
                 return roiName;
@@ -365,6 +371,8 @@ namespace QUAVIREX.Shared.Controls
             _dataDisplay = _dstRoi.CalculationContainer.ScaleSpecOvlyForDisplay(_dataOriginal, _deltaFreq, _rpm,
                 _sourceAmpUnits, Name, LabelString, SourceRoi.LineColor);
 
+            _maxAmpDisplay = Math.Max(Math.Abs(_dataDisplay.Minimum), Math.Abs(_dataDisplay.Maximum));
+
             base.DestinationRoi_UnitsChanged(sender);
         }
 
@@ -403,6 +411,7 @@ namespace QUAVIREX.Shared.Controls
         protected float _minAmpDisplay;
         protected enAmplitudeUnits _sourceAmpUnits;
         protected int _numPts;
+        private int _displayStart;
 
         // Constructor from index-based drag-drop
         public WaveformOverlayTrace(Roi dstRoi, WfrmDragDropContainer wfDragDrop)
@@ -416,9 +425,9 @@ namespace QUAVIREX.Shared.Controls
             // value.
             _isHistorical = wfDragDrop.isHistorical;
 
-            // Only this constructor sets the point count. Traces built from a source region keep
-            // zero, and a unit change rescales with that zero count and the saved offset.
+            // Each constructor records the point count and start that a unit change rescales with.
             _numPts = wfDragDrop.NumPoints;
+            _displayStart = wfDragDrop.DataOffset;
             _dataDisplay = dstRoi.CalculationContainer.ScaleWfrmOvlyForDisplay(
                 _dataOriginal, _deltaTime, _rpm, wfDragDrop.DataOffset, wfDragDrop.NumPoints, _sourceAmpUnits, Name, LabelString, SourceRoi.LineColor);
 
@@ -450,6 +459,8 @@ namespace QUAVIREX.Shared.Controls
 
             _dataDisplay = dstRoi.CalculationContainer.ScaleWfrmOvlyForDisplay(
                 _dataOriginal, _deltaTime, _rpm, start, num, _sourceAmpUnits, Name, LabelString, SourceRoi.LineColor);
+            _numPts = num;
+            _displayStart = start;
 
             _maxAmpDisplay = _dataDisplay.Maximum;
             _minAmpDisplay = _dataDisplay.Minimum;
@@ -458,8 +469,11 @@ namespace QUAVIREX.Shared.Controls
         protected override void DestinationRoi_UnitsChanged(Object sender)
         {
             _dataDisplay = _dstRoi.CalculationContainer.ScaleWfrmOvlyForDisplay(_dataOriginal,
-                _deltaTime, _rpm, _dataOffset, _numPts, _sourceAmpUnits,
+                _deltaTime, _rpm, _displayStart, _numPts, _sourceAmpUnits,
                 Name, LabelString, SourceRoi.LineColor);
+
+            _maxAmpDisplay = _dataDisplay.Maximum;
+            _minAmpDisplay = _dataDisplay.Minimum;
 
             base.DestinationRoi_UnitsChanged(sender);
         }
@@ -559,7 +573,7 @@ namespace QUAVIREX.Shared.Controls
         }
 
         /// <summary>
-        /// Unlike the constructors, the maximum amplitude is not worked out again after a unit
+        /// As in the constructors, the maximum amplitude is worked out again after a unit
         /// change.
         /// </summary>
         protected override void DestinationRoi_UnitsChanged(Object sender)
@@ -576,6 +590,10 @@ namespace QUAVIREX.Shared.Controls
             }
 
             _ampUnit = _dataDisplayX.DispUnit;
+
+            var maxX = Math.Max(Math.Abs(_dataDisplayX.Minimum), Math.Abs(_dataDisplayX.Maximum));
+            var maxY = Math.Max(Math.Abs(_dataDisplayY.Minimum), Math.Abs(_dataDisplayY.Maximum));
+            _maxAmpDisplay = Math.Max(maxX, maxY);
 
             base.DestinationRoi_UnitsChanged(sender);
         }
