@@ -63,7 +63,7 @@ namespace QUAVIREX.Shared.Controls
 		/// </summary>
 		public override void CheckLimits()
 		{
-			if (nPoints < 0)
+			if (nPoints <= 0)
 				return;
 
 			// Seeded from the first visible point, so tData must hold at least one entry.
@@ -110,8 +110,11 @@ namespace QUAVIREX.Shared.Controls
 
 			// Copy existing points below to the new arrays
 			int nRealPoints = newDateData.Length - 1;
-            Array.Copy(tData, start, newDateData, 0, nRealPoints);
-            Array.Copy(bData, start, newNumData, 0, nRealPoints);
+            if (nRealPoints > 0)
+            {
+                Array.Copy(tData, start, newDateData, 0, nRealPoints);
+                Array.Copy(bData, start, newNumData, 0, nRealPoints);
+            }
 
 			// Add the new points
 			DateTime newDate = (DateTime)oX;	// don't use DrawingMath.Convert() with DateTime objects!
@@ -383,7 +386,7 @@ namespace QUAVIREX.Shared.Controls
 
                     min = max = tData[start];
 
-                    for (int i = iFirstPt; i <= iLastPt; ++i)
+                    for (int i = start; i <= end; ++i)
                     {
                         if (tData[i] < min)
                             min = tData[i];
