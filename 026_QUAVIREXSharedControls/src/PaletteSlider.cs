@@ -322,6 +322,7 @@ namespace QUAVIREX.Shared.Controls
             {
                 // Writes to a hidden thumb are dropped, and nothing is raised.
                 if (!_showLowThumb) return;
+                bool changed = false;
                 lock (_lockObj)
                 {
                     // Clamping runs first to the bar range and then to minimumSpan below high. A
@@ -344,12 +345,16 @@ namespace QUAVIREX.Shared.Controls
                     if (sliderValueLow != value)
                     {
                         sliderValueLow = value;
-                        if (!_autoSet)
-                        {
-                            NotifyValuesChanged();
-                            ForceUpdate();
-                        }
+                        changed = true;
                     }
+                }
+
+                // Listeners and the repaint run after the lock is released: ForceUpdate waits in
+                // Invoke for the UI thread, which may be waiting for the lock in OnMouseDown.
+                if (changed && !_autoSet)
+                {
+                    NotifyValuesChanged();
+                    ForceUpdate();
                 }
             }
         }
@@ -371,6 +376,7 @@ namespace QUAVIREX.Shared.Controls
             {
                 if (!_showHighThumb) return;
 
+                bool changed = false;
                 lock (_lockObj)
                 {
                     if (value < barMinimum)
@@ -391,12 +397,16 @@ namespace QUAVIREX.Shared.Controls
                     if (sliderValueHigh != value)
                     {
                         sliderValueHigh = value;
-                        if (!_autoSet)
-                        {
-                            NotifyValuesChanged();
-                            ForceUpdate();
-                        }
+                        changed = true;
                     }
+                }
+
+                // Listeners and the repaint run after the lock is released: ForceUpdate waits in
+                // Invoke for the UI thread, which may be waiting for the lock in OnMouseDown.
+                if (changed && !_autoSet)
+                {
+                    NotifyValuesChanged();
+                    ForceUpdate();
                 }
             }
         }
@@ -752,10 +762,11 @@ namespace QUAVIREX.Shared.Controls
             this.BackColor = Color.Transparent;
             _showLowThumb = true;
             _showHighThumb = true;
-            // Low is set before high, so it is clamped against the default high of 75. new
-            // PaletteSlider(80, 90) gives low 73 and then high 90.
+            // Low is set before high and again after it, so a low above the default high of 75
+            // is kept. new PaletteSlider(80, 90) gives low 80 and high 90.
             this.SliderValueLow = valueLow;
             this.SliderValueHigh = valueHigh;
+            this.SliderValueLow = valueLow;
             this.Click += PaletteSlider_Click;
         }
         public PaletteSlider() : this(25, 75) { }
@@ -1420,6 +1431,10 @@ namespace QUAVIREX.Shared.Controls
                         {
                             Invalidate(_tooltip.Rect);//remove old tool tip
                         }
+                        _tooltip.Cursor = e.Location;
+                        _tooltip.FrameNo = val;
+                        _tooltip.Value = _tooltipShowDegrees ? val * _tooltipDegPerFrame : val / _tooltipFramesPerSec;
+                        _tooltip.Text = _tooltip.Value.ToString("F" + TOOLTIP_FRM);
                     }
                     toolTipTimer.Enabled = true;
                 }
