@@ -65,10 +65,11 @@ namespace QUAVIREX.Shared.Controls
                 // Must be assigned before the scaled setters below, because they divide by it.
                 // Example: a fraction of 0.5 and CurrentLimitLow 10 give a slider value of 20.
                 _rangeScale = _mmc.Preferences.SliderRangeFract;
-                // Low is applied before high, so the new low is limited by the high value still in
-                // place at that moment.
+                // Low is applied again after high, because the first pass is limited by the high
+                // value still in place at that moment.
                 ScaledValueLow = _mmc.Preferences.CurrentLimitLow;
                 ScaledValueHigh = _mmc.Preferences.CurrentLimitHigh;
+                ScaledValueLow = _mmc.Preferences.CurrentLimitLow;
                 _autoSet = false;
             }
         }
@@ -236,6 +237,7 @@ namespace QUAVIREX.Shared.Controls
                     return;
                 }
 
+                bool changed = false;
                 lock (_lockObj)
                 {
                     if (value < barMinimum)
@@ -257,12 +259,16 @@ namespace QUAVIREX.Shared.Controls
                     if (sliderValueLow != value)
                     {
                         sliderValueLow = value;
-                        if (!_autoSet)
-                        {
-                            NotifyValuesChanged();
-                            ForceUpdate();
-                        }
+                        changed = true;
                     }
+                }
+
+                // Listeners and the repaint run after the lock is released: ForceUpdate waits in
+                // Invoke for the UI thread, which may be waiting for the lock in OnMouseDown.
+                if (changed && !_autoSet)
+                {
+                    NotifyValuesChanged();
+                    ForceUpdate();
                 }
             }
         }
@@ -274,6 +280,7 @@ namespace QUAVIREX.Shared.Controls
             }
             set
             {
+                bool changed = false;
                 lock (_lockObj)
                 {
                     if (value < barMinimum)
@@ -297,12 +304,16 @@ namespace QUAVIREX.Shared.Controls
                     if (sliderValueHigh != value)
                     {
                         sliderValueHigh = value;
-                        if (!_autoSet)
-                        {
-                            NotifyValuesChanged();
-                            ForceUpdate();
-                        }
+                        changed = true;
                     }
+                }
+
+                // Listeners and the repaint run after the lock is released: ForceUpdate waits in
+                // Invoke for the UI thread, which may be waiting for the lock in OnMouseDown.
+                if (changed && !_autoSet)
+                {
+                    NotifyValuesChanged();
+                    ForceUpdate();
                 }
             }
         }
@@ -689,10 +700,11 @@ namespace QUAVIREX.Shared.Controls
 
             BackColor = Color.Transparent;
             _showLowThumb = true;
-            // Low is set before high, so it is clamped against the default high of 75. Example:
-            // (80, 90) gives low 73, then high 90.
+            // Low is set before high and again after it, so a low above the default high of 75
+            // is kept. Example: (80, 90) gives low 80 and high 90.
             SliderValueLow = valueLow;
             SliderValueHigh = valueHigh;
+            SliderValueLow = valueLow;
 
             Click += new EventHandler(PaletteSlider_Click);
         }// PaletteSlider(int valueLow, int valueHigh)
@@ -1411,13 +1423,23 @@ namespace QUAVIREX.Shared.Controls
                 Rectangle barRect = new Rectangle(this.barRect.Left, ClientRectangle.Top, this.barRect.Width, ClientRectangle.Height);
                 if (barRect.Contains(e.Location))
                 {
-                    // Still over the bar: clear the old tooltip area and keep the timer running
+                    // Still over the bar: clear the old tooltip area, set the text for the value
+                    // under the cursor and keep the timer running
+                    int half = thumbSize >> 1;
+                    int val = barOrientation == Orientation.Horizontal
+                        ? (int)((e.X - half) * ((float)(barMaximum - barMinimum) / (float)(ClientSize.Width - (2 * half))) + barMinimum)
+                        : (int)(barMaximum - (e.Y - half) * ((float)(barMaximum - barMinimum) / (float)(ClientSize.Height - (2 * half))));
+                    val = Math.Max(barMinimum, Math.Min(barMaximum, val));
                     lock (_tooltip)
                     {
                         if (!_tooltip.Rect.IsEmpty)
                         {
                             Invalidate(_tooltip.Rect);
                         }
+                        _tooltip.Cursor = e.Location;
+                        _tooltip.FrameNo = val;
+                        _tooltip.Value = _tooltipShowDegrees ? val * _tooltipDegPerFrame : val / _tooltipFramesPerSec;
+                        _tooltip.Text = _tooltip.Value.ToString("F" + TOOLTIP_FRM);
                     }
 
                     toolTipTimer.Enabled = true;
