@@ -929,7 +929,8 @@ namespace QUAVIREX.Shared.Controls
 					}
 					// The offset is read again because the DC and non-DC sets may carry different
 					// offsets.
-					_offset = (int)_arWfrmX_display.Offset;
+					if (_arWfrmX_display != null)
+						_offset = (int)_arWfrmX_display.Offset;
                     TracesChanged = true;
                     DisplayTraces(false);
 					ClearAllCursors();
@@ -1033,6 +1034,11 @@ namespace QUAVIREX.Shared.Controls
 			if (disposing && (components != null))
 			{
 				components.Dispose();
+			}
+			if (disposing && _roi != null)
+			{
+				_roi.DataChanged -= _roi_DataChanged;
+				_roi.UnitsChanged -= _roi_UnitsChanged;
 			}
 			base.Dispose(disposing);
 		}
