@@ -319,6 +319,14 @@ namespace QUAVIREX.Shared.Controls
             {
                 AmpContainer ampItem = _amplQueue.Take();
                 BufferPool.Instance.ReleaseBuffer(ampItem._bytes);
+                if (ampItem._grayVals != null)
+                {
+                    BufferPool.Instance.ReleaseBuffer(ampItem._grayVals);
+                }
+                if (ampItem._image != null)
+                {
+                    ampItem._image.Dispose();
+                }
             }
             _transQueueLastIdx = -1;
 
@@ -331,13 +339,15 @@ namespace QUAVIREX.Shared.Controls
             {
                 try
                 {
-                    // Reset comes before queuing each worker. Each worker sets Active itself only
-                    // once it starts, so a FillQueue or CancelFill that follows immediately may
-                    // not wait for it.
+                    // Reset comes before queuing each worker. Active is set here, before the
+                    // worker starts, so a FillQueue or CancelFill that follows immediately waits
+                    // for it.
                     _readThreadCtl.Reset();
+                    _readThreadCtl.Active = true;
                     System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(ReadFrames));
 
                     _amplThreadCtl.Reset();
+                    _amplThreadCtl.Active = true;
                     System.Threading.ThreadPool.QueueUserWorkItem(new WaitCallback(AmplifyFrames));
                 }
                 catch (Exception ex)
@@ -440,6 +450,14 @@ namespace QUAVIREX.Shared.Controls
             {
                 ampItem = _amplQueue.Take();
                 BufferPool.Instance.ReleaseBuffer(ampItem._bytes);
+                if (ampItem._grayVals != null)
+                {
+                    BufferPool.Instance.ReleaseBuffer(ampItem._grayVals);
+                }
+                if (ampItem._image != null)
+                {
+                    ampItem._image.Dispose();
+                }
             }
             _transQueueLastIdx = -1;
 
@@ -813,6 +831,11 @@ namespace QUAVIREX.Shared.Controls
             }
             finally
             {
+                if (_readThreadCtl.Active)
+                {
+                    _readThreadCtl.CancelRequested = true;
+                }
+
                 // Clears a pending hold on exit, so the viewer is not left waiting for frames that
                 // will never arrive.
                 if (_bufferingHold)
@@ -832,7 +855,7 @@ namespace QUAVIREX.Shared.Controls
         }
 
         /// <summary>
-        /// Returns null when nothing is ready. While the reader is still running, an empty queue
+        /// Returns null when nothing is ready. While the reader and amplifier are running, an empty queue
         /// starts a buffering hold: the stop count goes up, and the hold target grows with it.
         /// </summary>
         public AmpContainer GetNextAmplifiedFrame(out bool clickPause)
@@ -842,7 +865,7 @@ namespace QUAVIREX.Shared.Controls
 
             if (_amplQueue.Count <= 0)
             {
-                if ((!_bufferingHold) && _readThreadCtl.Active)
+                if ((!_bufferingHold) && _readThreadCtl.Active && _amplThreadCtl.Active)
                 {
                     _bufferingHold = true;
                     _bufferingHoldStart = DateTime.Now;
