@@ -93,8 +93,13 @@ namespace QUAVIREX.Shared.Controls
             }
             else
             {
-                // slow motion
-                index = (int)(speed - framerate);
+                // slow motion: the inverse of the slow-motion step of GetPlaybackSpeedFromIndex,
+                // so a fractional framerate gives each speed its own index back (29.97 fps: 28 fps
+                // is index -2, 9 fps is index -20).
+                int diffPositive = (int)framerate - 1;
+                index = diffPositive > 0
+                    ? (int)Math.Round((speed - 2) * diffPositive / (framerate - 1)) + 1 - diffPositive
+                    : (int)(speed - framerate);
             }
             return index;
         }
