@@ -906,16 +906,17 @@ namespace QUAVIREX.Shared.Controls
 						double prevX_min, prevX_max;
 						double prevY_min, prevY_max;
 
-						prevX_min = (double)ppd.ExtMinimumX.Value;
-						prevX_max = (double)ppd.ExtMaximumX.Value;
+						prevX_min = ppd.ExtMinimumX.HasValue ? (double)ppd.ExtMinimumX.Value : (double)pd.ExtMinimum;
+						prevX_max = ppd.ExtMaximumX.HasValue ? (double)ppd.ExtMaximumX.Value : (double)pd.ExtMaximum;
+						AmpDisplayUnit extUnitX = (ppd.ExtMinimumX.HasValue && (ppd.ExtUnitX ?? AmpDisplayUnit.Unspecified) != AmpDisplayUnit.Unspecified) ? ppd.ExtUnitX.Value : pd.ExtUnit;
 						prevY_min = (double)ppd.ExtMinimumY;
 						prevY_max = (double)ppd.ExtMaximumY;
 
-						if (this._xAxisUnit != AmpDisplayUnit.Unspecified && this._xAxisUnit != ppd.ExtUnitX)
+						if (this._xAxisUnit != AmpDisplayUnit.Unspecified && this._xAxisUnit != extUnitX)
 						{
 							// convert our limits to display units used
-							prevX_min = Helpers.ConvertValue(pd.ExtUnit, prevX_min, this._xAxisUnit);
-							prevX_max = Helpers.ConvertValue(pd.ExtUnit, prevX_max, this._xAxisUnit);
+							prevX_min = Helpers.ConvertValue(extUnitX, prevX_min, this._xAxisUnit);
+							prevX_max = Helpers.ConvertValue(extUnitX, prevX_max, this._xAxisUnit);
 						}
 
 						if (this._yAxisUnit != AmpDisplayUnit.Unspecified && this._yAxisUnit != ppd.ExtUnit)
