@@ -132,8 +132,8 @@ namespace QUAVIREX.Shared.Controls
             if ( this._ftbPointDistChanged )
             {
                 this._ftbPointDistChanged = false;
-                // A typed value is a custom distance with no location name. Here _ptDist may be a
-                // combo item itself, which would then be modified in place.
+                // A typed value is a custom distance with no location name. Here _ptDist is always
+                // a copy, so combo items are not modified.
                 this._ptDist.LocationName = null;
                 this._ptDist.Distance = this._ftbPointDist.Value;
                 this._ptDist.DistanceUnit = this._annotationContainer.DistanceUnits;
@@ -164,8 +164,8 @@ namespace QUAVIREX.Shared.Controls
                 return;
             if ( this.cmbDistances.SelectedItem != null )
             {
-                // The combo item itself is kept, not a copy.
-                this._ptDist = (DistanceInfo) this.cmbDistances.SelectedItem;
+                // A copy of the combo item is kept, not the item itself.
+                this._ptDist = new DistanceInfo( (DistanceInfo) this.cmbDistances.SelectedItem );
                 this._ftbPointDist.Value = (float) this._ptDist.Distance;
                 this.ValidateDistance();
             }
