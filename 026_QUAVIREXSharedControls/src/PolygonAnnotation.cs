@@ -126,9 +126,10 @@ namespace QUAVIREX.Shared.Controls
 			pts[5] = new PointF(center.X - dx, center.Y - dy);
 			pts[6] = new PointF(center.X - 4.0f * dx, center.Y);
 			pts[7] = new PointF(center.X - dx, center.Y + dy);
-			// Only the screen points are replaced. The image points are left unchanged here, so
-			// the caller must rebuild them.
+			// Only the screen points are replaced. The image points are cleared here, so they
+			// are rebuilt from the new screen points before use.
 			_ptsScreen = pts;
+			_ptsImage = null;
 			_numPts = _ptsScreen.Length;
 		}
 
@@ -479,7 +480,7 @@ namespace QUAVIREX.Shared.Controls
 				// If the cached image geometry is missing, the container converts the shape from
 				// screen coordinates first. If that fails, an empty rectangle is returned instead
 				// of stale bounds.
-				if (!_anchorImage.HasValue || !_sizeImage.HasValue)
+				if (!_anchorImage.HasValue || !_sizeImage.HasValue || _ptsImage == null)
 				{
 					if (!_container.PositionAnnotation(this))
 						return RectangleF.Empty;
