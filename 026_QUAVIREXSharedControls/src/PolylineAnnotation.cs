@@ -114,6 +114,7 @@ namespace QUAVIREX.Shared.Controls
 			pts[3] = new PointF(center.X + 2.0f * dx, center.Y - 2.0f * dy);
 			pts[4] = new PointF(center.X - 4.0f * dx, center.Y - 4.0f * dy);
 			_ptsScreen = pts;
+			_ptsImage = null;
 			_numPts = _ptsScreen.Length;
 		}
 
@@ -397,7 +398,7 @@ namespace QUAVIREX.Shared.Controls
 			{
 				// Missing image geometry is rebuilt through the container before the bounds are
 				// measured. If that fails, the result is empty.
-				if (!_anchorImage.HasValue || !_sizeImage.HasValue)
+				if (!_anchorImage.HasValue || !_sizeImage.HasValue || _ptsImage == null)
 				{
 					if (!_container.PositionAnnotation(this))
 						return RectangleF.Empty;
