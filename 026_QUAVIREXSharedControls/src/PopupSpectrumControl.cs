@@ -380,7 +380,7 @@ namespace QUAVIREX.Shared.Controls
             }
             else
             {
-                _textBoxFreq.Value = (float)_seleFreq;
+                _textBoxFreq.Value = DrawingMath.ToFloat(_plot.XAxis.ScaleValue((float)_seleFreq));
                 // The cursor is placed only once a data set is loaded.
                 if(_plot.DataSets > 0)
                 {
