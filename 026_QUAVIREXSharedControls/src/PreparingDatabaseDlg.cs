@@ -124,8 +124,11 @@ namespace QUAVIREX.Shared.Controls
 
         private void processImages_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            // Setting OK first is what lets FormClosing allow this close.
-            this.DialogResult = DialogResult.OK;
+            // Setting OK, or Abort when the work failed, first is what lets FormClosing allow this close.
+            // Abort tells DatabaseAccessUI not to open the database.
+            if (e.Error != null)
+                MessageBox.Show(this, e.Error.Message, "Database Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            this.DialogResult = (e.Error != null) ? DialogResult.Abort : DialogResult.OK;
             this.Close();
         }
 
@@ -136,7 +139,7 @@ namespace QUAVIREX.Shared.Controls
                 return;
 
             // Prevent Cancel/Escape key or 'X' button
-            if (this.DialogResult != DialogResult.OK)
+            if (this.DialogResult != DialogResult.OK && this.DialogResult != DialogResult.Abort)
                 e.Cancel = true;
         }
         #endregion  // Void Methods
