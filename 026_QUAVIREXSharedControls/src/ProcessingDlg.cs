@@ -15,6 +15,7 @@ namespace QUAVIREX.Shared.Controls
         private Bitmap[] _spinnerBitmaps;
         private int _currentSpinnerBitmap = -1;
         private CancelRequestDelegate _crd = null;
+        private volatile bool _finished = false;
 
         public ProcessingDlg(string title, string text, bool allowCancel, bool allowClose = true)
         {
@@ -121,7 +122,7 @@ namespace QUAVIREX.Shared.Controls
             // Cancellation is checked once per frame.
             while (true)
             {
-                if (worker.CancellationPending)
+                if (worker.CancellationPending || _finished)
                 {
                     e.Cancel = true;
                     return;
@@ -186,6 +187,7 @@ namespace QUAVIREX.Shared.Controls
         /// </summary>
         public void Finished()
         {
+            _finished = true;
             // Let it know we're asking it to cancel
             _processingWorker.CancelAsync();
         }
