@@ -985,6 +985,11 @@ namespace QUAVIREX.Shared.Controls {
       // Fonts assigned through the font properties are therefore disposed with it too.
       if (disposing) {
 
+        if (loadTimer != null) {
+          loadTimer.Dispose();
+          loadTimer = null;
+        }
+
         if (blkBrush != null)
           blkBrush.Dispose();
 
@@ -1109,11 +1114,13 @@ namespace QUAVIREX.Shared.Controls {
     protected override void OnBackColorChanged(EventArgs e) {
       // Setting BackColor inside its own change handler raises this handler again. The alpha
       // comparison stops that recursion once the alpha matches alphaBkgnd. Base OnBackColorChanged
-      // is never called here, so BackColorChanged subscribers get no event.
+      // is called only once the alpha matches, so subscribers see the final color.
       if (BackColor.A != alphaBkgnd) {
         Color c = Color.FromArgb(alphaBkgnd, BackColor);
         BackColor = c;
         Invalidate();
+      } else {
+        base.OnBackColorChanged(e);
       }
     }
 
