@@ -835,7 +835,7 @@ namespace QUAVIREX.Shared.Controls
 			}
 			if (pt.Y >= frame.Top && pt.Y <= frame.Bottom)
 			{
-				if (fill == TraceAttributes.FillStyle.HorizontalArea || fill == TraceAttributes.FillStyle.HorizontalArea)
+				if (fill == TraceAttributes.FillStyle.HorizontalArea || fill == TraceAttributes.FillStyle.HorizontalBars)
 				{
 					// update data area bounds
 					if (pt.Y < pointsMinY)
