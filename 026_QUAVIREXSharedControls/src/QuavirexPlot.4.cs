@@ -361,10 +361,10 @@ namespace QUAVIREX.Shared.Controls
                         pt1 = pt;
                         bpt1 = bpt;
                         RectangleF frameRectF = RectangleF.Empty;
-                        frameRectF = set.frame;
+                        frameRectF = ptArea;
                         // The frame is grown by a hundredth of a pixel so points lying exactly on
-                        // its edge still count as inside after float rounding. An empty frame is
-                        // inflated too, so with clipping on it holds almost no points.
+                        // its edge still count as inside after float rounding. An empty set frame
+                        // falls back to the whole data area, as ptArea does.
                         frameRectF.Inflate(.01f, .01f);
 
                         for (int i = 0; i < set.nPointsList; i++)
@@ -402,8 +402,10 @@ namespace QUAVIREX.Shared.Controls
                                     if (set.data.FillColors != null && set.data.FillColors.Length > ci)
                                     {
                                         // A per-point fill brush replaces fi and is not reset for
-                                        // the next point. The brush it replaces is not disposed;
-                                        // only the last one is freed at set cleanup.
+                                        // the next point. The per-point brush it replaces is
+                                        // disposed; the last one is freed at set cleanup.
+                                        if (fi != bfi)
+                                            fi.Dispose();
                                         fi = new SolidBrush(set.data.FillColors[ci]);
                                     }
                                 }
@@ -417,9 +419,17 @@ namespace QUAVIREX.Shared.Controls
                                 object px, py, pz;
                                 set.data.GetPoint(set.pointsCref[i], out px, out py, out pz);
                                 if (set.trace.FillMode == TraceAttributes.FillStyle.VerticalBars)
+                                {
+                                    if (fi != bfi)
+                                        fi.Dispose();
                                     fi = new SolidBrush(colorTable.GetValueColor(py));
+                                }
                                 else if (set.trace.FillMode == TraceAttributes.FillStyle.HorizontalBars)
+                                {
+                                    if (fi != bfi)
+                                        fi.Dispose();
                                     fi = new SolidBrush(colorTable.GetValueColor(px));
+                                }
                             }
 
 
@@ -495,6 +505,14 @@ namespace QUAVIREX.Shared.Controls
                                     grf.DrawRectangle(pn1, Rectangle.Round(re));
                             }
 
+
+                            // Vector style lines do not need to connect data points, just draw a line vector to each point from the origin
+                            if (set.trace.LineMode == TraceAttributes.LineStyle.Vector)
+                            {
+                                // Vector lines start at the set's origin, not at the previous
+                                // point, so every non-empty point gets one.
+                                grf.DrawLine(pn1, set.origin, set.pointsList[i]);
+                            }
 
                             // draw lines between points, and fill areas
                             if (i > 0)
@@ -670,16 +688,6 @@ namespace QUAVIREX.Shared.Controls
                                         }
                                     }
                                 } // drawing point-to-point lines done
-
-
-                                // Vector style lines do not need to connect data points, just draw a line vector to each point from the origin
-                                if (set.trace.LineMode == TraceAttributes.LineStyle.Vector)
-                                {
-                                    // Vector lines start at the set's origin, not at the previous
-                                    // point. They are only drawn from the second point on, and
-                                    // only when the previous point is not empty.
-                                    grf.DrawLine(pn1, set.origin, set.pointsList[i]);
-                                }
 
                             }
 
