@@ -851,9 +851,9 @@ namespace QUAVIREX.Shared.Controls
         {
           // Find nearest point on the curve
           DataSet ds = this.dataSetList[i];
-          // Unlike NearestDataPoint, visibility bounds are not checked for being non-negative
+          // As in NearestDataPoint, visibility bounds are checked for being non-negative
           // here.
-          if (ds.pointsList != null && ds.nPointsList > 0)
+          if (ds.pointsList != null && ds.nPointsList > 0 && ds.firstVisPt >= 0 && ds.lastVisPt >= 0)
           {
             for (int ik = ds.firstVisPt; ik <= ds.lastVisPt; ik++)
             {
