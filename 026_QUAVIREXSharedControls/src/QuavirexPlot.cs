@@ -999,6 +999,7 @@ namespace QUAVIREX.Shared.Controls
       {
         // Compares the exact runtime type name, so a subclass of FrequencyAxis or TimeAxis is not
         // picked up here.
+        if (null == this.axis[i]) continue;
         string t = this.axis[i].GetType().FullName;
 
         if (t == typeof(FrequencyAxis).FullName) fa.Add(axis[i] as FrequencyAxis);
@@ -1297,11 +1298,11 @@ namespace QUAVIREX.Shared.Controls
         return this.modeCursors;
       }
 
-      // Off and All are rejected as arguments. Leaving Differential drops every cursor that has a
+      // All is rejected as an argument. Leaving Differential drops every cursor that has a
       // reference cursor.
       set
       {
-        if ((value == PlotCursorMode.Off) || (value == PlotCursorMode.All))
+        if (value == PlotCursorMode.All)
         {
           throw new ArgumentException("Invalid cursor mode specified.", "value");
         }
