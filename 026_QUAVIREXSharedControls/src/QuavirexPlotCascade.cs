@@ -1122,6 +1122,7 @@ namespace QUAVIREX.Shared.Controls
 							}
 
 							// Generate lower harmonics.
+							myPt			= this.WorldToScreen(setPri, coordNewX, coordNewY, coordNewZ);
 							PointF pMin		= myPt;
 							float ht2		= ht;
 							float fade2		= fade;
@@ -1135,7 +1136,7 @@ namespace QUAVIREX.Shared.Controls
 								float fPrevX = myPt.X;
 
 								iCoord2			= this.axis[0].AdjustValue(iCoord2, coord, false);
-								lastTraceX2		= dataPri.data.UntransformValue(axisDataIndex[0], iCoord2);
+								lastTraceX2		= dataPri.data.TransformValue(axisDataIndex[0], iCoord2);
 								myPt.X			= this.AxisScaleWorldToScreen(PlotAxis.X, setPri, iCoord2);
 
 								// Stop this loop once the X coordinate leaves the data area.
@@ -1208,7 +1209,7 @@ namespace QUAVIREX.Shared.Controls
 								float fPrevX = myPt.X;
 
 								iCoord2			= this.axis[0].AdjustValue(iCoord2, coord, true);
-								lastTraceX2		= dataPri.data.UntransformValue(axisDataIndex[0], iCoord2);
+								lastTraceX2		= dataPri.data.TransformValue(axisDataIndex[0], iCoord2);
 								myPt.X			= this.AxisScaleWorldToScreen(PlotAxis.X, setPri, iCoord2);
 
 								if (myPt.X > this.dataArea.Right)
