@@ -253,12 +253,12 @@ namespace QUAVIREX.Shared.Controls
                 {
                     // Rotating by 180 degrees lets the vertical tick labels be drawn with
                     // DirectionVertical so they read bottom-to-top; every X coordinate is negated
-                    // below to match. The origin omits fLegendHt, unlike the horizontal case.
+                    // below to match. The origin matches the horizontal case.
                     Matrix invert = new Matrix(-1, 0, 0, -1, 0, 0);
 
                     Matrix mtrInvert = invert;
                     mtrInvert.Translate((xSpare / 2) + extraLeftBorder + fYAxisWd + leftOverlayWidth,
-                        this.Size.Height - ySpare / 2 - extraBottomBorder - fXAxisHt,
+                        this.Size.Height - ySpare / 2 - extraBottomBorder - fXAxisHt - fLegendHt,
                         MatrixOrder.Append);
                     grfB.Transform = mtrInvert;
 
@@ -744,7 +744,7 @@ namespace QUAVIREX.Shared.Controls
                                 break; // Break out of the loop, we're done.
                             
                         } 
-                        while (rectX < dataArea.Right);
+                        while (rectW > 0 && rectX < dataArea.Right);
                     }
                     else if (band.Axis == PlotAxis.Y)
                     {
@@ -766,7 +766,7 @@ namespace QUAVIREX.Shared.Controls
                                 break; // Break out of the loop, we're done.
 
                         }
-                        while (rectY + height > dataArea.Top);
+                        while (height > 0 && rectY + height > dataArea.Top);
                     }
                     else
                     {
