@@ -158,21 +158,24 @@ namespace QUAVIREX.Shared.Controls
 
                         case MarkerOverlay.CoordinateType.Periodic:
                             // Periodic repeats the step coord[1] from coord[0]. It stops at the
-                            // first marker past the right edge for a positive step, or past the
-                            // left edge for a negative one. That last marker is still drawn, off
-                            // the data area.
+                            // first marker past the right edge when markers move right on screen,
+                            // or past the left edge when they move left, and at once when they do
+                            // not move. That last marker is still drawn, off the data area.
+                            float prevx = xscreen;
                             relvalue = axis[0].AdjustValue(relvalue, coord[1], true);
                             xscreen = AxisScaleWorldToScreen(PlotAxis.X, ao.DataSetIndex, relvalue);
-                            if (DrawingMath.ToFloat(coord[1]) > 0)
+                            if (xscreen > prevx)
                             {
                                 if (xscreen > displayArea.Right)
                                     lastone = true;
                             }
-                            else
+                            else if (xscreen < prevx)
                             {
                                 if (xscreen < displayArea.Left)
                                     lastone = true;
                             }
+                            else
+                                lastone = true;
                             break;
 
                         case MarkerOverlay.CoordinateType.Mirror:
@@ -399,18 +402,21 @@ namespace QUAVIREX.Shared.Controls
                         case MarkerOverlay.CoordinateType.Periodic:
                             // Periodic stepping uses coord[1] only, exactly as in
                             // DrawXAxisMarkerOverlay.
+                            float prevx = xscreen;
                             relvalue = axis[0].AdjustValue(relvalue, coord[1], true);
                             xscreen = AxisScaleWorldToScreen(PlotAxis.X, ao.DataSetIndex, relvalue);
-                            if (DrawingMath.ToFloat(coord[1]) > 0)
+                            if (xscreen > prevx)
                             {
                                 if (xscreen > displayArea.Right)
                                     lastone = true;
                             }
-                            else
+                            else if (xscreen < prevx)
                             {
                                 if (xscreen < displayArea.Left)
                                     lastone = true;
                             }
+                            else
+                                lastone = true;
                             break;
 
                         case MarkerOverlay.CoordinateType.Mirror:
