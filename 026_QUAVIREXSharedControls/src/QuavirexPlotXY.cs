@@ -325,10 +325,10 @@ namespace QUAVIREX.Shared.Controls
 				axis[ GetAxisID(PlotAxis.Y) ].SetMap( hmap, yAxisInset );
 
 				// retry until the frame sizes settle
-				if( ( nloop != 0
-					|| fXAxisHt == this.ComputeXAxisFrameHeight()
-					&& (overrideOriginX <= 0 || fYAxisWd == overrideOriginX ) )
-					&& (overrideOriginX > 0 || fYAxisWd == this.ComputeYAxisFrameWidth()) ) break;
+				if( nloop != 0
+					|| ( fXAxisHt == this.ComputeXAxisFrameHeight()
+					&& (overrideOriginX <= 0 || fYAxisWd == overrideOriginX )
+					&& (overrideOriginX > 0 || fYAxisWd == this.ComputeYAxisFrameWidth()) ) ) break;
 				nloop++;
 			}
 
