@@ -225,9 +225,9 @@ namespace QUAVIREX.Shared.Controls
                 this.axis[2].SetMap(h, this.yyAxisInset);
 
                 // check for layout stablization
-                if (((iRef != 0) || ((fXAxisHt == ComputeXAxisFrameHeight()) &&
-                    (!(this.overrideOriginX > 0) || (fYAxisWd == this.overrideOriginX)))) &&
-                    (!(this.overrideOriginX <= 0) || ((fYAxisWd == ComputeYAxisFrameWidth()) && (fYYAxisWd == ComputeYYAxisFrameWidth()))))
+                if ((iRef != 0) || (((fXAxisHt == ComputeXAxisFrameHeight()) &&
+                    (!(this.overrideOriginX > 0) || (fYAxisWd == this.overrideOriginX))) &&
+                    (!(this.overrideOriginX <= 0) || ((fYAxisWd == ComputeYAxisFrameWidth()) && (fYYAxisWd == ComputeYYAxisFrameWidth())))))
                     break;
                 iRef++;
 
@@ -989,9 +989,9 @@ namespace QUAVIREX.Shared.Controls
                             RectangleF loc = new RectangleF(clkMinL, clkMinT, clkMinW, clkMinH);
                             RectangleF maxloc = new RectangleF(clkMinL, clkMaxT, clkMinW, clkMinH);
                             loc = DrawingMath.TransformRectangle(loc, true, mtxNeg.OffsetX, mtxNeg.OffsetY);
-                            this.axis[1].SetMinClickArea(loc, 0);
+                            this.axis[2].SetMinClickArea(loc, 0);
                             maxloc = DrawingMath.TransformRectangle(maxloc, true, mtxNeg.OffsetX, mtxNeg.OffsetY);
-                            this.axis[1].SetMaxClickArea(maxloc, 0);
+                            this.axis[2].SetMaxClickArea(maxloc, 0);
                         }
                     }
                 }
@@ -2415,21 +2415,23 @@ namespace QUAVIREX.Shared.Controls
                             break;
                         case MarkerOverlay.CoordinateType.Periodic:  // Periodic
                             // Periodic repeats at the fixed step in entry 1 until it passes the
-                            // data area edge in the step's direction. With a step of 0 the
-                            // position never changes, and the loop ends only if it is already past
-                            // the edge.
+                            // data area edge in the direction the markers move on screen, and
+                            // stops at once when they do not move (a step of 0).
+                            float prevx = xlate;
                             xlateCoord = axis[0].AdjustValue(xlateCoord, adjCrds[1], true); // coord in unscaled units
                             xlate = AxisScaleWorldToScreen(PlotAxis.X, ao.DataSetIndex, xlateCoord); // coord in unscaled units
-                            if (DrawingMath.ToFloat(adjCrds[1]) > 0)
+                            if (xlate > prevx)
                             {
                                 if (xlate > dataA.Right)
                                     atEnd = true;
                             }
-                            else
+                            else if (xlate < prevx)
                             {
                                 if (xlate < dataA.Left)
                                     atEnd = true;
                             }
+                            else
+                                atEnd = true;
                             break;
                         case MarkerOverlay.CoordinateType.Mirror:  // Mirror
                             // Mirror draws each entry and its negation in turn. For example,
@@ -2629,18 +2631,21 @@ namespace QUAVIREX.Shared.Controls
                                 atEnd = true;
                             break;
                         case MarkerOverlay.CoordinateType.Periodic:  // Periodic
+                            float prevx = xlate;
                             xlateCoord = axis[0].AdjustValue(xlateCoord, coord[1], true); // coord in unscaled units
                             xlate = AxisScaleWorldToScreen(PlotAxis.X, ao.DataSetIndex, xlateCoord); // coord in unscaled units
-                            if (DrawingMath.ToFloat(coord[1]) > 0)
+                            if (xlate > prevx)
                             {
                                 if (xlate > dataA.Right)
                                     atEnd = true;
                             }
-                            else
+                            else if (xlate < prevx)
                             {
                                 if (xlate < dataA.Left)
                                     atEnd = true;
                             }
+                            else
+                                atEnd = true;
                             break;
                         case MarkerOverlay.CoordinateType.Mirror:  // Mirror
                             float xlFact = DrawingMath.ToFloat(coord[(int)(iOvMrk / 2)]);  // value scale factor to use
@@ -3828,16 +3833,16 @@ namespace QUAVIREX.Shared.Controls
             }
             if (this.areaZoom == AreaZoomMode.VertOnly || this.areaZoom == AreaZoomMode.Area)
             {
-                // The vertical zoom applies the same value range to both y and yy, taken from the
-                // corners' y coordinates. Neither is changed unless both can still zoom.
+                // The vertical zoom applies to both y and yy, each taken from the corners' own
+                // coordinates on that axis. Neither is changed unless both can still zoom.
                 if (!this.axis[1].AtMinRange && !this.axis[2].AtMinRange)
                 {
                     float span = Math.Abs(DrawingMath.ToFloat(oEn[1]) - DrawingMath.ToFloat(oSt[1]));
                     float offset = Math.Min(DrawingMath.ToFloat(oEn[1]), DrawingMath.ToFloat(oSt[1]));
                     this.axis[this.axisDataIndex[1]].SetRangeOffset(span, offset);
 
-                    span = Math.Abs(DrawingMath.ToFloat(oEn[1]) - DrawingMath.ToFloat(oSt[1]));
-                    offset = Math.Min(DrawingMath.ToFloat(oEn[1]), DrawingMath.ToFloat(oSt[1]));
+                    span = Math.Abs(DrawingMath.ToFloat(oEn[2]) - DrawingMath.ToFloat(oSt[2]));
+                    offset = Math.Min(DrawingMath.ToFloat(oEn[2]), DrawingMath.ToFloat(oSt[2]));
                     this.axis[this.axisDataIndex[2]].SetRangeOffset(span, offset);
                 }
             }
