@@ -421,8 +421,8 @@ namespace QUAVIREX.Shared.Controls
             _transFeatureLocs = transFeatureLocs;
 
             // v15a - refactor so we only have static version of standard anchor in the container.  transiet / path anchor returns delta for image location adjustment.
-            _anchorX = roi.AnchorImage != null && _transPixX != null && _transPixX.Length > _calcIdx ? roi.AnchorImage.Value.X - _transPixX[_calcIdx] : 0.0f;
-            _anchorY = roi.AnchorImage != null && _transPixY != null && _transPixY.Length > _calcIdx ? roi.AnchorImage.Value.Y - _transPixY[_calcIdx] : 0.0f;
+            _anchorX = roi.AnchorImage != null && _transPixX != null && _calcIdx >= 0 && _transPixX.Length > _calcIdx ? roi.AnchorImage.Value.X - _transPixX[_calcIdx] : 0.0f;
+            _anchorY = roi.AnchorImage != null && _transPixY != null && _calcIdx >= 0 && _transPixY.Length > _calcIdx ? roi.AnchorImage.Value.Y - _transPixY[_calcIdx] : 0.0f;
         }
 
         /// <summary>
@@ -472,6 +472,18 @@ namespace QUAVIREX.Shared.Controls
             {
                 _specY = new float[src._specY.Length];
                 src._specY.CopyTo(_specY, 0);
+            }
+
+            if (src._wfrmZ != null)
+            {
+                _wfrmZ = new float[src._wfrmZ.Length];
+                src._wfrmZ.CopyTo(_wfrmZ, 0);
+            }
+
+            if (src._specZ != null)
+            {
+                _specZ = new float[src._specZ.Length];
+                src._specZ.CopyTo(_specZ, 0);
             }
 
             _specStart = src._specStart;
@@ -2333,7 +2345,7 @@ namespace QUAVIREX.Shared.Controls
             // back in the same order, gated by version. Any change here needs a version bump and a
             // matching gated read.
             xw.WriteElementString("version", version.ToString());
-            xw.WriteElementString("roiName", _roi.Name);
+            xw.WriteElementString("roiName", RoiName);
             DrawingTools.FloatArrayToXml(_wfrmX, "wfrmX", xw);
             DrawingTools.FloatArrayToXml(_wfrmY, "wfrmY", xw);
             DrawingTools.FloatArrayToXml(_wfrmZ, "wfrmZ", xw);
@@ -2712,14 +2724,14 @@ namespace QUAVIREX.Shared.Controls
                     _calcIdx = 0;
                     // This walk reads _errors, so an error array is needed whenever the calc index
                     // leaves the window.
-                    while (_calcIdx < numFrames && _errors[_calcIdx])
+                    while (_calcIdx < numFrames && _errors[_calcIdx + startIdx])
                         _calcIdx++;
                 }
                 // v15
                 if (_calcIdx >= numFrames)
                 {
                     _calcIdx = numFrames -1;
-                    while (_calcIdx > 0 && _errors[_calcIdx])
+                    while (_calcIdx > 0 && _errors[_calcIdx + startIdx])
                         _calcIdx--;
                 }
             }
@@ -2861,7 +2873,7 @@ namespace QUAVIREX.Shared.Controls
             _specX = null;
             _specY = null;
             // Spectra are recomputed only when more than 64 samples remain. Otherwise they stay
-            // null, and UpdateDeltaFreq is not called here.
+            // null.
             if (_wfrmX != null && _wfrmX.Length > 64)
             {
                 source = new float[_wfrmX.Length];
@@ -2888,6 +2900,7 @@ namespace QUAVIREX.Shared.Controls
                     mkl_fft.Cleanup();
                 }
             }
+            UpdateDeltaFreq();
             // reset error count
             _errorCount = 0;
             if (_errors != null && _errors.Length != 0)
