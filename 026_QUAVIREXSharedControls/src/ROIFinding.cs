@@ -84,7 +84,13 @@ namespace QUAVIREX.Shared.Controls
                         {
                             break;
                         }
-                        CvInvoke.MinMaxLoc(new Bitmap(searchImage.ToBitmap(), new Size(scaledWidth, scaledHeight)).ToImage<Gray, byte>().MatchTemplate(targetImage, TemplateMatchingType.CcoeffNormed), ref min, ref max, ref minLoc, ref maxLoc);
+                        using (var searchBitmap = searchImage.ToBitmap())
+                        using (var scaledBitmap = new Bitmap(searchBitmap, new Size(scaledWidth, scaledHeight)))
+                        using (var scaledImage = scaledBitmap.ToImage<Gray, byte>())
+                        using (var matchResult = scaledImage.MatchTemplate(targetImage, TemplateMatchingType.CcoeffNormed))
+                        {
+                            CvInvoke.MinMaxLoc(matchResult, ref min, ref max, ref minLoc, ref maxLoc);
+                        }
                         // Strict comparison keeps the first, larger scale on ties, and a
                         // correlation of zero or below never records a scale.
                         if (max > maxSurety)
@@ -249,7 +255,7 @@ namespace QUAVIREX.Shared.Controls
             {
                 // Drawing at the negative crop origin copies just the crop area into the new
                 // bitmap.
-                g.DrawImage(searchBmp, -cropArea.X, -cropArea.Y);
+                g.DrawImage(searchBmp, new Rectangle(-cropArea.X, -cropArea.Y, searchBmp.Width, searchBmp.Height));
             }
 
             if (DIAGNOSTICS)
