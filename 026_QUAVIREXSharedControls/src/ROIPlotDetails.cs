@@ -568,9 +568,8 @@ namespace QUAVIREX.Shared.Controls
 
 		#region Serialization
 		/// <summary>
-		/// Writes the whole block as one "RoiPlotDetails" element. Any exception is only traced and
-		/// not rethrown, so a failure part way can leave a partly written element in the stream,
-		/// and the caller is not told.
+		/// Writes the whole block as one "RoiPlotDetails" element. Any exception is traced and
+		/// then rethrown, so the caller learns that the element may be only partly written.
 		/// </summary>
 		public virtual void ToXml( System.Xml.XmlTextWriter xw)
 		{
@@ -583,6 +582,7 @@ namespace QUAVIREX.Shared.Controls
 			catch(Exception ex)
 			{
 				System.Diagnostics.Trace.WriteLine(ex.ToString());
+				throw;
 			}
 		}
 		/// <summary>
@@ -596,7 +596,7 @@ namespace QUAVIREX.Shared.Controls
 		{
 			xw.WriteElementString("version",version.ToString());
             // Needs an attached Roi. An instance built with the parameterless constructor and
-            // never given one throws here, and ToXml swallows that exception.
+            // never given one throws here, and ToXml traces and rethrows that exception.
             xw.WriteElementString("roiName", _roi.Name);
 
             // Written with the current culture's number format, while CoreFromXml parses it with
