@@ -248,7 +248,7 @@ namespace QUAVIREX.Shared.Controls
 
 					// Overlays are drawn before rotation so they turn together with the frame and
 					// stay aligned.
-					bmp = ApplyAnnotatation(bmp, 0, collectionDate);
+					bmp = bmp != null ? ApplyAnnotatation(bmp, 0, collectionDate) : null;
 
 
                     if (bmp != null)
@@ -578,7 +578,7 @@ namespace QUAVIREX.Shared.Controls
         private void TextBox_Enter(object sender, EventArgs e)
         {
             // Buttons appear only for editable recordings that still have a file to write to.
-            if (this._currentRecording.FileExists == true && this._editable == true)
+            if (this._currentRecording != null && this._currentRecording.FileExists == true && this._editable == true)
             {
                 this.buttonSave.Visible = true;
                 this.buttonCancel.Visible = true;
@@ -611,7 +611,15 @@ namespace QUAVIREX.Shared.Controls
             byte stat; // ImageFileAccess.OpenImageFile code, 0 = success
             // Reopening reloads the header from disk. Only focal length, distance, asset speed and
             // notes are written back over it, so other header fields keep their stored values.
-            stat = this._imageFileAccess.OpenImageFile(this._currentRecording.LinkPath, out this._recProps);
+            RecordingProperties reopenedProps;
+            stat = this._imageFileAccess.OpenImageFile(this._currentRecording.LinkPath, out reopenedProps);
+            if (stat != 0)
+            {
+                MessageBox.Show(this, "The recording file could not be opened.", "Unable to save changes",
+                    MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+            this._recProps = reopenedProps;
 
             if (this._recProps.FocalLength != this.textBoxFocalLength.Value)
             {
