@@ -657,9 +657,9 @@ namespace QUAVIREX.Shared.Controls
             {
                 string newName = dlg.GetNewName();
                 var appendExt = true;
-                if (newName.Length > 4)
+                if (newName.Length > ".quavirex".Length)
                 {
-                    if (newName.Substring(newName.Length - 4, 4).CompareTo(".quavirex") == 0)
+                    if (newName.Substring(newName.Length - ".quavirex".Length, ".quavirex".Length).CompareTo(".quavirex") == 0)
                         appendExt = false;
                 }
 
@@ -675,7 +675,7 @@ namespace QUAVIREX.Shared.Controls
                     return;
                 }
 
-                if (System.IO.Directory.Exists(newFilename.Substring(0, newFilename.Length - 4)))
+                if (System.IO.Directory.Exists(newFilename.Substring(0, newFilename.Length - ".quavirex".Length)))
                 {
                     MessageBox.Show("Unable to complete the rename operation because a folder having the same name as the file already exists.", "Rename Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return;
@@ -769,7 +769,7 @@ namespace QUAVIREX.Shared.Controls
                     var analysisSettingsStr = string.Empty;
                     if (oldRecording != null && !string.IsNullOrEmpty(oldRecording.AnalysisSettingsXML))
                         analysisSettingsStr = oldRecording.AnalysisSettingsXML;
-                    _onrd?.Invoke(stabilizeFilename, out recordingProperties, oldRecording.FilterInformation, analysisSettingsStr, enRoiAction.ReplaceCalc, roiDataStr, null, null, null, null, null, null);
+                    _onrd?.Invoke(stabilizeFilename, out recordingProperties, oldRecording?.FilterInformation, analysisSettingsStr, enRoiAction.ReplaceCalc, roiDataStr, null, null, null, null, null, null);
                     _recProps = recordingProperties;
                     // Reloads every label for the new recording.
                     RecordingInfoDlg_Load(null, null);
@@ -1366,6 +1366,7 @@ namespace QUAVIREX.Shared.Controls
             lblBinning = new Label();
             lblDynRange = new Label();
             labelSpeed = new Label();
+            spellChecker = new DevExpress.XtraSpellChecker.SpellChecker(components);
             SuspendLayout();
             // buttonOK
             buttonOK.DialogResult = DialogResult.OK;
@@ -1682,6 +1683,9 @@ namespace QUAVIREX.Shared.Controls
             labelSpeed.Size = new Size(173, 25);
             labelSpeed.TabIndex = 44;
             labelSpeed.Text = "Asset Speed (RPM):";
+            // spellChecker
+            spellChecker.Culture = new System.Globalization.CultureInfo("en-US");
+            spellChecker.SpellingFormType = DevExpress.XtraSpellChecker.SpellingFormType.Word;
             // RecordingInfoDlg
             AutoScaleDimensions = new SizeF(6F, 13F);
             AutoScaleMode = AutoScaleMode.Font;
@@ -1730,6 +1734,7 @@ namespace QUAVIREX.Shared.Controls
             Name = "RecordingInfoDlg";
             StartPosition = FormStartPosition.CenterParent;
             Text = "Recording Information";
+            FormClosing += RecordingInfoDlg_FormClosing;
             Load += RecordingInfoDlg_Load;
             ResumeLayout(false);
             PerformLayout();

@@ -340,5 +340,22 @@ namespace SharedControls.Tests
                 dlg.Close();
             }
         }
+
+        [Fact]
+        public void RecordingInformationInTouchModeSpellChecksTheNotes()
+        {
+            string path = WriteRecording("infotouch");
+            var ifa = Open(path, out RecordingProperties rp);
+            using (var dlg = new RecordingInfoDlg(enApplication.MotionAmplification, path, rp, ifa, T0, new ImageProvider(), _log,
+                       0, enFreqUnits.Hz, enUnitSystem.Metric, null, null, false, true))
+            {
+                dlg.Show();
+                Control notes = dlg.Controls.Find("textDesc", true).Single();
+                notes.Text = "the";
+                notes.ContextMenu.MenuItems.Cast<MenuItem>().Single(m => m.Text == "Spell Check").PerformClick();
+                Assert.Equal("the", notes.Text);
+                dlg.Close();
+            }
+        }
     }
 }
