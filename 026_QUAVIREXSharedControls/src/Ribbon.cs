@@ -2228,7 +2228,6 @@ namespace QUAVIREX.Shared.Controls {
             }
 
             _disableProcessing = true;
-            _itemMonitoring_CameraReview.Down = !_itemMonitoring_CameraReview.Down;
             itemClick( sender, e );
             _disableProcessing = false;
         }

@@ -248,5 +248,30 @@ namespace SharedControls.Tests
 
             Assert.Equal(enItemActionType.NewFolder, raised);
         }
+
+        [Fact]
+        public void Ribbon_TriggerClickReportsTheNewTriggerStateAndKeepsTheCameraView()
+        {
+            enActionState? trigger = null;
+            Ribbon ribbon = new Ribbon((action, context, state) => { if (action == enItemActionType.Trigger_Enable) trigger = state; }, null, null);
+
+            using (Form host = new Form())
+            {
+                host.Controls.Add(ribbon);
+                host.Show();
+                ribbon.PopulateMotionMonitor(new[] { enItemActionType.Camera_Configure, enItemActionType.Camera_Review, enItemActionType.Trigger_Enable }
+                    .Select(a => new ActionItem(a, enActionControlType.Ribbon)).ToList());
+                ribbon.SetCameraView(enCameraView.Review);
+
+                ToolStripItem[] items = Find<RibbonControl>(ribbon).Controls.OfType<ToolStrip>().SelectMany(t => t.Items.OfType<ToolStripItem>()).ToArray();
+                DevExpress.XtraBars.BarButtonItem Item(enItemActionType a) => items.Select(i => i.Tag as DevExpress.XtraBars.BarButtonItem).First(b => b?.Tag is enItemActionType t && t == a);
+                items.First(i => i.Tag == Item(enItemActionType.Trigger_Enable)).PerformClick();
+
+                // the user switched the trigger on; the camera view stays on Review
+                Assert.Equal(enActionState.True, trigger);
+                Assert.True(Item(enItemActionType.Trigger_Enable).Down);
+                Assert.True(Item(enItemActionType.Camera_Review).Down);
+            }
+        }
     }
 }
