@@ -391,9 +391,9 @@ namespace QUAVIREX.Shared.Controls {
             // Each region's distance to the camera is scaled into the working unit according to
             // its own distance unit.
             double distanceLine1 = roi1.DistanceUnit == enDistanceUnits.Meter ?
-                roi1.Distance * 12000 : roi1.Distance * 39370.07874015748;
+                roi1.Distance * 39370.07874015748 : roi1.Distance * 12000;
             double distanceLine2 = roi2.DistanceUnit == enDistanceUnits.Meter ?
-                roi2.Distance * 12000 : roi2.Distance * 39370.07874015748;
+                roi2.Distance * 39370.07874015748 : roi2.Distance * 12000;
             // Pixel size at the target grows linearly with distance: distance times sensor pixel
             // size (divided by 1000) divided by focal length, so doubling the distance doubles it.
             double pixelSizeUM1 = distanceLine1 * (pltMgr.PixelSize / 1000.0) / pltMgr.FocalLength;
@@ -463,9 +463,9 @@ namespace QUAVIREX.Shared.Controls {
                 return false;
 
             double distanceLine1 = roi1.DistanceUnit == enDistanceUnits.Meter ?
-                roi1.Distance * 12000 : roi1.Distance * 39370.07874015748;
+                roi1.Distance * 39370.07874015748 : roi1.Distance * 12000;
             double distanceLine2 = roi2.DistanceUnit == enDistanceUnits.Meter ?
-                roi2.Distance * 12000 : roi2.Distance * 39370.07874015748;
+                roi2.Distance * 39370.07874015748 : roi2.Distance * 12000;
             double pixelSizeUM1 = distanceLine1 * (pltMgr.PixelSize / 1000.0) / pltMgr.FocalLength;
             double pixelSizeUM2 = distanceLine2 * (pltMgr.PixelSize / 1000.0) / pltMgr.FocalLength;
 
@@ -492,7 +492,7 @@ namespace QUAVIREX.Shared.Controls {
             for (int ni = 0; ni < temp.Length; ni++) {
                 // For moving regions the pixel offset is taken again at every sample from the
                 // tracked pixel positions, so the base separation follows the path.
-                double pixelCenterOffset = Math.Abs(d2[ni] - d1[ni]);
+                double pixelCenterOffset = Math.Abs(d2[ni + overlapStart] - d1[ni + overlapStart]);
                 double absoluteDistance1 = pixelSizeUM1 * pixelCenterOffset;
                 double absoluteDistance2 = pixelSizeUM2 * pixelCenterOffset;
                 double x1 = -absoluteDistance1 / 2;
@@ -539,41 +539,40 @@ namespace QUAVIREX.Shared.Controls {
                 return false;
 
             float[] d1x = null, d1y = null, d2x = null, d2y = null;
-            AmpDisplayUnit u1, u2, u3, u4;
             double offsetX, offsetY;
 
             switch (axisOrient) {
                 case enDirectionCombination.XY:
-                    d1x = roi1.CalculationContainer.GetWfrmXDisplay(out u1);
-                    d1y = roi1.CalculationContainer.GetWfrmYDisplay(out u2);
-                    d2x = roi2.CalculationContainer.GetWfrmXDisplay(out u3);
-                    d2y = roi2.CalculationContainer.GetWfrmYDisplay(out u4);
+                    d1x = roi1.CalculationContainer.WfrmX;
+                    d1y = roi1.CalculationContainer.WfrmY;
+                    d2x = roi2.CalculationContainer.WfrmX;
+                    d2y = roi2.CalculationContainer.WfrmY;
                     // The anchor offsets follow the same axis pair as the waveforms, so XZ uses X
                     // and Z anchors.
                     offsetX = Math.Abs(roi1.CalculationContainer.StdAnchorX - roi2.CalculationContainer.StdAnchorX);
                     offsetY = Math.Abs(roi1.CalculationContainer.StdAnchorY - roi2.CalculationContainer.StdAnchorY);
                     break;
                 case enDirectionCombination.XZ:
-                    d1x = roi1.CalculationContainer.GetWfrmXDisplay(out u1);
-                    d1y = roi1.CalculationContainer.GetWfrmZDisplay(out u2);
-                    d2x = roi2.CalculationContainer.GetWfrmXDisplay(out u3);
-                    d2y = roi2.CalculationContainer.GetWfrmZDisplay(out u4);
+                    d1x = roi1.CalculationContainer.WfrmX;
+                    d1y = roi1.CalculationContainer.WfrmZ;
+                    d2x = roi2.CalculationContainer.WfrmX;
+                    d2y = roi2.CalculationContainer.WfrmZ;
                     offsetX = Math.Abs(roi1.CalculationContainer.StdAnchorX - roi2.CalculationContainer.StdAnchorX);
                     offsetY = Math.Abs(roi1.CalculationContainer.StdAnchorZ - roi2.CalculationContainer.StdAnchorZ);
                     break;
                 case enDirectionCombination.YZ:
-                    d1x = roi1.CalculationContainer.GetWfrmYDisplay(out u1);
-                    d1y = roi1.CalculationContainer.GetWfrmZDisplay(out u2);
-                    d2x = roi2.CalculationContainer.GetWfrmYDisplay(out u3);
-                    d2y = roi2.CalculationContainer.GetWfrmZDisplay(out u4);
+                    d1x = roi1.CalculationContainer.WfrmY;
+                    d1y = roi1.CalculationContainer.WfrmZ;
+                    d2x = roi2.CalculationContainer.WfrmY;
+                    d2y = roi2.CalculationContainer.WfrmZ;
                     offsetX = Math.Abs(roi1.CalculationContainer.StdAnchorY - roi2.CalculationContainer.StdAnchorY);
                     offsetY = Math.Abs(roi1.CalculationContainer.StdAnchorZ - roi2.CalculationContainer.StdAnchorZ);
                     break;
                 default:
-                    d1x = roi1.CalculationContainer.GetWfrmXDisplay(out u1);
-                    d1y = roi1.CalculationContainer.GetWfrmYDisplay(out u2);
-                    d2x = roi2.CalculationContainer.GetWfrmXDisplay(out u3);
-                    d2y = roi2.CalculationContainer.GetWfrmYDisplay(out u4);
+                    d1x = roi1.CalculationContainer.WfrmX;
+                    d1y = roi1.CalculationContainer.WfrmY;
+                    d2x = roi2.CalculationContainer.WfrmX;
+                    d2y = roi2.CalculationContainer.WfrmY;
                     offsetX = Math.Abs(roi1.CalculationContainer.StdAnchorX - roi2.CalculationContainer.StdAnchorX);
                     offsetY = Math.Abs(roi1.CalculationContainer.StdAnchorY - roi2.CalculationContainer.StdAnchorY);
                     break;
@@ -590,9 +589,9 @@ namespace QUAVIREX.Shared.Controls {
                 return false;
 
             double distanceLine1 = roi1.DistanceUnit == enDistanceUnits.Meter ?
-                roi1.Distance * 12000 : roi1.Distance * 39370.07874015748;
+                roi1.Distance * 39370.07874015748 : roi1.Distance * 12000;
             double distanceLine2 = roi2.DistanceUnit == enDistanceUnits.Meter ?
-                roi2.Distance * 12000 : roi2.Distance * 39370.07874015748;
+                roi2.Distance * 39370.07874015748 : roi2.Distance * 12000;
             double pixelSizeUM1 = distanceLine1 * (pltMgr.PixelSize / 1000.0) / pltMgr.FocalLength;
             double pixelSizeUM2 = distanceLine2 * (pltMgr.PixelSize / 1000.0) / pltMgr.FocalLength;
 
@@ -647,9 +646,9 @@ namespace QUAVIREX.Shared.Controls {
                 return false;
 
             double distanceLine1 = roi1.DistanceUnit == enDistanceUnits.Meter ?
-                roi1.Distance * 12000 : roi1.Distance * 39370.07874015748;
+                roi1.Distance * 39370.07874015748 : roi1.Distance * 12000;
             double distanceLine2 = roi2.DistanceUnit == enDistanceUnits.Meter ?
-                roi2.Distance * 12000 : roi2.Distance * 39370.07874015748;
+                roi2.Distance * 39370.07874015748 : roi2.Distance * 12000;
 
             double pixelSizeUM1 = distanceLine1 * (pltMgr.PixelSize / 1000.0) / pltMgr.FocalLength;
             double pixelSizeUM2 = distanceLine2 * (pltMgr.PixelSize / 1000.0) / pltMgr.FocalLength;
@@ -677,8 +676,8 @@ namespace QUAVIREX.Shared.Controls {
 
             for (int ni = 0; ni < temp.Length; ni++) {
                 // Pixel offsets are measured from the tracked X and Y positions of each sample.
-                float offsetX = Math.Abs(d1Xd[ni] - d2Xd[ni]);
-                float offsetY = Math.Abs(d1Yd[ni] - d2Yd[ni]);
+                float offsetX = Math.Abs(d1Xd[ni + overlapStart] - d2Xd[ni + overlapStart]);
+                float offsetY = Math.Abs(d1Yd[ni + overlapStart] - d2Yd[ni + overlapStart]);
                 double pixelOffsetXInUM1 = pixelSizeUM1 * offsetX;
                 double pixelOffsetXInUM2 = pixelSizeUM2 * offsetX;
                 double pixelOffsetYInUM1 = pixelSizeUM1 * offsetY;

@@ -236,5 +236,50 @@ namespace SharedControls.Tests
                 Assert.Equal(0.0, D(cy), 1);
             }
         }
+
+        [Fact]
+        public void AbsoluteDifferenceOfTwoRegions_GivesTheSameSeparationWithDistancesInMetersOrFeet()
+        {
+            // two still regions on one anchor, 2 m and 2.01 m from the camera (6.562 ft and 6.594 ft)
+            float meters = AbsoluteSeparation(2.0, 2.01, enDistanceUnits.Meters);
+            float feet = AbsoluteSeparation(2.0 / 0.3048, 2.01 / 0.3048, enDistanceUnits.Feet);
+            Assert.True(meters > 0);
+            Assert.InRange(feet / meters, 0.999, 1.001);
+        }
+
+        private static float AbsoluteSeparation(double distance1, double distance2, enDistanceUnits unit)
+        {
+            if (Annotation.Preferences == null)
+                Annotation.Preferences = ObjectPreferences.GetInstance(null, "test", new AppSettingsShared());
+            Roi[] rois = new Roi[2];
+            double[] distances = { distance1, distance2 };
+            for (int i = 0; i < 2; i++)
+            {
+                rois[i] = new Roi(new Point(10, 10), new Size(20, 20));
+                rois[i].SetDistanceInfo(new DistanceInfo("", distances[i], unit));
+                rois[i].CalculationContainer = new ROICalcContainer(rois[i], new float[8], new float[8], null, null, 0, 0, 100, 0,
+                    enUnitSystem.Imperial, enAcquisitionMode.NORMAL, enLightingType.UNKNOWN, default(structAmpUnits),
+                    enAmplitudeUnits.Displacement, null, enFreqUnits.Hz, new bool[8], distances[i], unit, "", 0, 20f, 20f);
+            }
+            ScaledDataSetF diff;
+            bool[] err;
+            int tOffset;
+            IPlotManager pltMgr = (IPlotManager)new PlotManagerOptics().GetTransparentProxy();
+            Assert.True(RoiDifferenceCalcs.DifferenceAbsoluteDirection(pltMgr, rois[0], rois[1], enDirection.X, out diff, out err, out tOffset));
+            return diff.Values[0];
+        }
+
+        /// <summary> A plot manager that knows only the camera's pixel size (um) and focal length (mm). </summary>
+        private class PlotManagerOptics : System.Runtime.Remoting.Proxies.RealProxy
+        {
+            public PlotManagerOptics() : base(typeof(IPlotManager)) { }
+
+            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage msg)
+            {
+                var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)msg;
+                object ret = call.MethodName == "get_PixelSize" ? 5.86 : call.MethodName == "get_FocalLength" ? (object)25.0 : null;
+                return new System.Runtime.Remoting.Messaging.ReturnMessage(ret, null, 0, call.LogicalCallContext, call);
+            }
+        }
     }
 }
