@@ -595,6 +595,11 @@ namespace QUAVIREX.Shared.Controls
                         lines = lines + 4;
                     }
                 }
+                else if (o3[0] != null)
+                {
+                    _plot.GetCoordinateStrings(o3, out str4);
+                    lines = lines + 2;
+                }
                 text = new string[lines];
                 int index = 0;
                 if (o1[0] != null)
