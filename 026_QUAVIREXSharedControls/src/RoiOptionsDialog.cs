@@ -134,6 +134,7 @@ namespace QUAVIREX.Shared.Controls
 				while (control.Controls.Count > 0)
 				{
 					int numSubControls = control.Controls.Count;
+					Control parent = control;
 					for (int j = 0; j < numSubControls; j++)
 					{
 						Control subControl = control.Controls[j];
@@ -141,6 +142,7 @@ namespace QUAVIREX.Shared.Controls
 						control = subControl;
 						break;
 					}
+					if (control == parent) break;
 				}
 
 				focusedControl = control;
