@@ -1244,14 +1244,10 @@ namespace QUAVIREX.Shared.Controls
             _annotationContainer.AvailableLocations(out dists);
             foreach (DistanceInfo d in dists)
             {
-                if (r.Distance != d.Distance)
-                    return false;
-                if (r.DistanceName != d.LocationName)
-                    return false;
-                if (r.DistanceUnit != d.DistanceUnit)
-                    return false;
+                if (r.Distance == d.Distance && r.DistanceName == d.LocationName && r.DistanceUnit == d.DistanceUnit)
+                    return true;
             }
-            return true;
+            return false;
         }
 
         /// <summary>
@@ -1435,6 +1431,7 @@ namespace QUAVIREX.Shared.Controls
                 {
                     while (ctl.Controls.Count > 0)
                     {
+                        Control parent = ctl;
                         for (int ci2 = 0; ci2 < ctl.Controls.Count; ci2++)
                         {
                             Control ctl2 = ctl.Controls[ci2];
@@ -1444,6 +1441,7 @@ namespace QUAVIREX.Shared.Controls
                                 break;
                             }
                         }
+                        if (ctl == parent) break;
                     }
                     focusedControl = ctl;
                     break;
