@@ -230,7 +230,10 @@ namespace QUAVIREX.Shared.Controls
 
                 // Copy unsigned 16-bit buffer to the bitmap.
                 IntPtr scan0Pointer = bitmapData.Scan0;
-                Marshal.Copy(signedWords, 0, scan0Pointer, numInWords);
+                for (int row = 0; row < _inRecProps.Height; row++)
+                {
+                    Marshal.Copy(signedWords, row * _inRecProps.Width, new IntPtr(scan0Pointer.ToInt64() + (long)row * bitmapData.Stride), _inRecProps.Width);
+                }
                 bitmap.UnlockBits(bitmapData);
 
                 // Apply crop if needed // Instantiate a new bitmap with the new content cropped
@@ -238,7 +241,9 @@ namespace QUAVIREX.Shared.Controls
                 {
                     // The crop keeps the top-left region, dropping the remainder columns and rows
                     // at the right and bottom edges.
-                    bitmap = bitmap.Clone(new Rectangle(0, 0, _cropWidth, _cropHeight), bitmap.PixelFormat);
+                    Bitmap croppedBitmap = bitmap.Clone(new Rectangle(0, 0, _cropWidth, _cropHeight), bitmap.PixelFormat);
+                    bitmap.Dispose();
+                    bitmap = croppedBitmap;
                 }
 
                 // Rotate the bitmap.
@@ -269,6 +274,8 @@ namespace QUAVIREX.Shared.Controls
                     imageData = LorraRex.Convert.ConvertImageData.ConvertWordsSixteenToBytesTwelve((UInt16)bitmap.Width, (UInt16)bitmap.Height, outputImageWords);
                 }
                 
+                bitmap.Dispose();
+
                 _imageFileAccess_Out.AddImage(new QUAVIREX_Image(imageData, frameIndex, timeStamp), false);
 
                 processedOperations++;
