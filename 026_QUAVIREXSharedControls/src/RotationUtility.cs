@@ -135,7 +135,7 @@ namespace QUAVIREX.Shared.Controls
                     }
                     // OR keeps the 4 bits the neighbouring destination pixel puts in this same
                     // byte.
-                    rotatedImgBytes[newPos] = (byte)(rotatedImgBytes[newPos] | (xxxx_0000));
+                    lock (rotatedImgBytes) rotatedImgBytes[newPos] = (byte)(rotatedImgBytes[newPos] | (xxxx_0000));
                     pos++;
                     #endregion
                     #region ================== second byte of a pixel pair ==================
@@ -156,7 +156,7 @@ namespace QUAVIREX.Shared.Controls
                         // when 'odd' line, the last '1 byte' goes first
                         newPos -= 1;
                     }
-                    rotatedImgBytes[newPos] = (byte)(rotatedImgBytes[newPos] | xxxx0000);
+                    lock (rotatedImgBytes) rotatedImgBytes[newPos] = (byte)(rotatedImgBytes[newPos] | xxxx0000);
                     #endregion
                 }
                 
