@@ -145,6 +145,8 @@ namespace QUAVIREX.Shared.Controls
 			_distance = src._distance;
 			_distanceName = src._distanceName;
             _distanceUnit = src._distanceUnit;
+            DistanceDetection = src.DistanceDetection;
+            _initialized = src._initialized;
 
 			_fontFamily = src._fontFamily;
 			_fontStyle = src._fontStyle;
