@@ -234,9 +234,9 @@ namespace QUAVIREX.Shared.Controls
                     }
                 }
             }
-            // forceReload is only true after at least one object was processed, so the list has an
-            // element at index 0 here.
-            if (forceReload) _alarmEditor.SetContext(SegmentedObjectManager.Instance.SegmentedObjects[0]);
+            // forceReload is only true after at least one object was processed, so the alarm
+            // editor is reloaded with the active object here.
+            if (forceReload) _alarmEditor.SetContext(_activeSegObj);
         }
 
         private void UpdateControls()
@@ -839,7 +839,10 @@ namespace QUAVIREX.Shared.Controls
                 SegmentedObjectManager.Instance.SegmentedObjects.Add(segmentedObject);
 
                 // Give it an ID
-                segmentedObject.ID = (uint)SegmentedObjectManager.Instance.SegmentedObjects.Count;
+                uint newId = 0;
+                foreach (SegmentedObject so in SegmentedObjectManager.Instance.SegmentedObjects)
+                    if (so != segmentedObject && so.ID >= newId) newId = so.ID + 1;
+                segmentedObject.ID = newId;
 
                 // Set Name
                 string baseName = result.Label;
