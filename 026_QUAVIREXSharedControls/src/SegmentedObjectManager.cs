@@ -59,13 +59,12 @@ namespace QUAVIREX.Shared.Controls
             objectColor = Color.FromArgb(128, objectColor);
 
 
-            // Create a new bitmap with dimensions the same as the mask, but with a 4-bytes-per-pixel format (32 bits per pixel).
-            Bitmap imageBitmap = new Bitmap(mask.Width, mask.Height, PixelFormat.Format32bppArgb);
-
             // The rendered bitmap is cached on the object and built only once. Later colour or
             // mask changes are not shown until VisibleMask is set back to null.
             if (segObj.VisibleMask == null)
             {
+                // Create a new bitmap with dimensions the same as the mask, but with a 4-bytes-per-pixel format (32 bits per pixel).
+                Bitmap imageBitmap = new Bitmap(mask.Width, mask.Height, PixelFormat.Format32bppArgb);
 
                 // The loop reads one byte per pixel, so the mask is expected to be an 8-bit
                 // single-channel bitmap; any other pixel format is indexed wrongly.
@@ -320,9 +319,12 @@ namespace QUAVIREX.Shared.Controls
             int ver = int.Parse(xr.ReadElementString("version"));
             if (ver > version)
                 throw new Exception("Invalid SegmentedObject version");
-            // The writer's culture name is read to keep the reader in step with the element order,
-            // but it is not applied; numbers below are parsed with the current culture.
+            // The writer's culture name is read and used to parse the numbers below; a name this
+            // machine does not know leaves the current culture in use, as before.
             var cultureName = xr.ReadElementString("cultureName");
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            try { culture = System.Globalization.CultureInfo.GetCultureInfo(cultureName); }
+            catch (System.Globalization.CultureNotFoundException) { }
 
             var numSegObjects = int.Parse(xr.ReadElementString("numSegObjects"));
             for (int k = 0; k < numSegObjects; ++k)
@@ -330,9 +332,8 @@ namespace QUAVIREX.Shared.Controls
                 xr.ReadStartElement("SegmentedObject");
                 int id = int.Parse(xr.ReadElementString("Id"));
                 string name = xr.ReadElementString("Name");
-                // float.Parse uses the current culture, so a recording written under a culture
-                // with a different decimal separator can fail or misread here.
-                float distance = float.Parse(xr.ReadElementString("Distance"));
+                // Parsed with the writer's culture, so the decimal separator matches the stored text.
+                float distance = float.Parse(xr.ReadElementString("Distance"), culture);
                 Color drawColor = DrawingTools.ColorFromXml("ObjectColor", xr);
                 bool isCalculated = bool.Parse(xr.ReadElementString("IsCalculated"));
                 var numPredictions = int.Parse(xr.ReadElementString("numPredictions"));
@@ -342,8 +343,8 @@ namespace QUAVIREX.Shared.Controls
                     xr.ReadStartElement("Prediction");
                     string label = xr.ReadElementString("Label");
                     int labelIdx = int.Parse(xr.ReadElementString("LabelIdx"));
-                    float score = float.Parse(xr.ReadElementString("Score"));
-                    RectangleF boundingBox = DrawingTools.RectangleFFromXml("BoundingBox", xr, System.Globalization.CultureInfo.CurrentCulture);
+                    float score = float.Parse(xr.ReadElementString("Score"), culture);
+                    RectangleF boundingBox = DrawingTools.RectangleFFromXml("BoundingBox", xr, culture);
                     Bitmap mask = ReadMaskFromXml(xr);
                     xr.ReadEndElement(); // End of Prediction
 
@@ -359,7 +360,7 @@ namespace QUAVIREX.Shared.Controls
                     xr.ReadStartElement("IncludePoint");
                     // .Value assumes each stored point is non-null; a point written as null throws
                     // here.
-                    var point = DrawingTools.PointFNullFromXml("IncludePoint", xr, System.Globalization.CultureInfo.CurrentCulture).Value;
+                    var point = DrawingTools.PointFNullFromXml("IncludePoint", xr, culture).Value;
                     xr.ReadEndElement();
                     includePoints.Add(point);
                 }
@@ -368,7 +369,7 @@ namespace QUAVIREX.Shared.Controls
                 for (int i = 0; i < numExcludePoints; i++)
                 {
                     xr.ReadStartElement("ExcludePoint");
-                    var point = DrawingTools.PointFNullFromXml("ExcludePoint", xr, System.Globalization.CultureInfo.CurrentCulture).Value;
+                    var point = DrawingTools.PointFNullFromXml("ExcludePoint", xr, culture).Value;
                     xr.ReadEndElement();
                     excludePoints.Add(point);
                 }
@@ -397,14 +398,14 @@ namespace QUAVIREX.Shared.Controls
                     // All eight values must appear in this exact order; the writer emits them in
                     // the same order when all four limit objects are present.
                     xr.ReadStartElement("AlarmLimits");
-                    double specDispAlert = double.Parse(xr.ReadElementString("SpecDispAlert"));
-                    double specDispFault = double.Parse(xr.ReadElementString("SpecDispFault"));
-                    double specVelAlert = double.Parse(xr.ReadElementString("SpecVelAlert"));
-                    double specVelFault = double.Parse(xr.ReadElementString("SpecVelFault"));
-                    double wfrmDispAlert = double.Parse(xr.ReadElementString("WfrmDispAlert"));
-                    double wfrmDispFault = double.Parse(xr.ReadElementString("WfrmDispFault"));
-                    double wfrmVelAlert = double.Parse(xr.ReadElementString("WfrmVelAlert"));
-                    double wfrmVelFault = double.Parse(xr.ReadElementString("WfrmVelFault"));
+                    double specDispAlert = double.Parse(xr.ReadElementString("SpecDispAlert"), culture);
+                    double specDispFault = double.Parse(xr.ReadElementString("SpecDispFault"), culture);
+                    double specVelAlert = double.Parse(xr.ReadElementString("SpecVelAlert"), culture);
+                    double specVelFault = double.Parse(xr.ReadElementString("SpecVelFault"), culture);
+                    double wfrmDispAlert = double.Parse(xr.ReadElementString("WfrmDispAlert"), culture);
+                    double wfrmDispFault = double.Parse(xr.ReadElementString("WfrmDispFault"), culture);
+                    double wfrmVelAlert = double.Parse(xr.ReadElementString("WfrmVelAlert"), culture);
+                    double wfrmVelFault = double.Parse(xr.ReadElementString("WfrmVelFault"), culture);
                     xr.ReadEndElement();
 
                     var alarmLimits_SpecDisp = new SegmentedObjectAlarmLimits(specDispAlert, specDispFault);
@@ -430,7 +431,7 @@ namespace QUAVIREX.Shared.Controls
                 // happened.
                 try
                 {
-                    obj.AssetSpeed = float.Parse(xr.ReadElementString("AssetSpeed"));
+                    obj.AssetSpeed = float.Parse(xr.ReadElementString("AssetSpeed"), culture);
                     obj.AssetType = (enAssetType)int.Parse(xr.ReadElementString("AssetType"));
                     obj.BearingType = (enBearingType)int.Parse(xr.ReadElementString("BearingType"));
                     obj.VibrationCategory = (enVibrationCategory)int.Parse(xr.ReadElementString("VibrationCategory"));
@@ -485,10 +486,10 @@ namespace QUAVIREX.Shared.Controls
             // Reads the content of the Bitmap element and moves past it.
             string base64EncodedImage = xr.ReadElementContentAsString();
 
-            using (MemoryStream memoryStream = new MemoryStream(Convert.FromBase64String(base64EncodedImage)))
+            MemoryStream memoryStream = new MemoryStream(Convert.FromBase64String(base64EncodedImage));
             {
-                // GDI+ needs the stream for as long as a Bitmap built from it is alive, and this
-                // stream is disposed once the method returns.
+                // GDI+ needs the stream for as long as a Bitmap built from it is alive, so this
+                // stream is left open and is released with the Bitmap.
                 return new Bitmap(memoryStream);
             }
         }

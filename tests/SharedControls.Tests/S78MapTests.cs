@@ -163,6 +163,34 @@ namespace SharedControls.Tests
         }
 
         [Fact]
+        public void SegmentedObjectsSavedUnderACommaDecimalCultureReadBackUnderADotOne()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            var som = SegmentedObjectManager.Instance;
+            try
+            {
+                var saved = SquareObject();
+                saved.Distance = 2.5;
+                som.SegmentedObjects.Clear();
+                som.SegmentedObjects.Add(saved);
+                var xml = new System.Text.StringBuilder();
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                using (var xw = new System.Xml.XmlTextWriter(new StringWriter(xml)))
+                    som.SegmentedObjectsToXml(xw);
+
+                System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+                using (var xr = new System.Xml.XmlTextReader(new StringReader(xml.ToString())))
+                    som.SegmentedObjectsFromXml(xr);
+                Assert.Equal(2.5, som.SegmentedObjects.Single().Distance, 3);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                som.SegmentedObjects.Clear();
+            }
+        }
+
+        [Fact]
         public void LogicBlockTakesItsRulesFromItsInputs()
         {
             var sensor = new ExternalSensor("probe", "", 1, Guid.NewGuid(), new Asset("pump", "", 1, Guid.NewGuid(), 0, 1), 0, "sn", "mf", enSensorType.External);
