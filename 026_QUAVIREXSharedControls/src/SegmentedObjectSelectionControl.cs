@@ -281,7 +281,7 @@ namespace QUAVIREX.Shared.Controls
         private void Sosc_Resize(object sender, EventArgs e)
         {
             // Keeps the list 10 px above the OK button as the control is resized.
-            flowLayoutPanel.Size = new System.Drawing.Size(Width, btnOK.Location.Y - 10);
+            flowLayoutPanel.Size = new System.Drawing.Size(btnCancel.Right - flowLayoutPanel.Left, btnOK.Location.Y - 10 - flowLayoutPanel.Top);
         }
 
         protected override void Dispose(bool disposing)
