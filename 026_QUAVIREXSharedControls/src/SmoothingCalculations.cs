@@ -343,7 +343,7 @@ namespace QUAVIREX.Shared.Controls
                     {
                         sum[ii].Dispose();
                     }
-                    sum[ii] = Mat.Zeros((int)_recProps.Height, (int)_recProps.Width, Emgu.CV.CvEnum.DepthType.Cv16U, 1);
+                    sum[ii] = Mat.Zeros((int)_recProps.Height, (int)_recProps.Width, Emgu.CV.CvEnum.DepthType.Cv32S, 1);
                 }
 
                 int[] refFrameIdx = new int[2];
@@ -360,14 +360,14 @@ namespace QUAVIREX.Shared.Controls
                             refFrameIdx[ii] = jj;
                         }
 
-                        CvInvoke.Add(sum[ii], _frames[ii][jj].Frame, sum[ii], null, Emgu.CV.CvEnum.DepthType.Cv16U);
+                        CvInvoke.Add(sum[ii], _frames[ii][jj].Frame, sum[ii], null, Emgu.CV.CvEnum.DepthType.Cv32S);
                     }
                 }
 
                 // Calculate averages.
                 for (int ii = 0; ii < _cameras; ii++)
                 {
-                    output[ii] = sum[ii] / _frames[ii].Count;
+                    sum[ii].ConvertTo(output[ii], Emgu.CV.CvEnum.DepthType.Cv16U, 1.0 / _frames[ii].Count);
                 }
 
                 // Save averages in output buffer.
