@@ -97,7 +97,7 @@ namespace QUAVIREX.Shared.Controls
 			// Parabolic vertex offset; e.g. yMin=2, yMx=4, yRt=3 gives p + 1/6.
 			double exactPk = p + (yRt - yMin) / (2.0 * (2.0 * yMx - yMin - yRt));
 			// A vertex outside the three bins means the fit is not usable.
-			if ((exactPk < m) || (exactPk > n)) return false;
+			if (!((exactPk >= m) && (exactPk <= n))) return false;
 
 			pkFrq = exactPk * deltaFreq + frqMin;
 
@@ -105,7 +105,7 @@ namespace QUAVIREX.Shared.Controls
 			double w = 1.0; // Amplitude compensation applied separately now
 
 			// Fit parabola on top of 3 lowest sizes of highest tone to find actual peak
-			pkAmp = yMx + (2.0 * yMx - yMin - yRt) * w * (exactPk - p) * (exactPk - p);
+			pkAmp = yMx + 0.5 * (2.0 * yMx - yMin - yRt) * w * (exactPk - p) * (exactPk - p);
 
 			// Get the individual lower and upper frequency points
 			int indexLower = (int)Math.Truncate(exactPk);
