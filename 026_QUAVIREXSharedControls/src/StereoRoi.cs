@@ -178,6 +178,10 @@ namespace QUAVIREX.Shared.Controls
 
             _displayName = (fullCopy == true) ? src._displayName : null;
 
+            _autoLocatedSecRoi = src._autoLocatedSecRoi;
+            _autoLocImageRect = src._autoLocImageRect;
+            _secRoiStatus = src._secRoiStatus;
+
             if (src._secRoi != null)
             {
                 // The secondary ROI is copied with the same fullCopy rule and then re-linked to
@@ -378,7 +382,7 @@ namespace QUAVIREX.Shared.Controls
                 // above tell whether the primary has moved since.
                 _autoLocImageRect = this.ImageRectangle;
             }
-            else if (_secOffset != null)     // Can't make assumptions about the offset staying the same
+            else if ((_secRoiStatus != enSecondaryRoiReturnCode.UsingManualOffset) && (_secOffset != null))     // Can't make assumptions about the offset staying the same
             {
                 // set roi rect based on roi origin and static secondary offset
                 RectangleF rect = this.ImageRectangle;
