@@ -236,7 +236,7 @@ namespace QUAVIREX.Shared.Controls
                 fData[i] = fMaxVal * (float)rnd.NextDouble();
             }
 
-            fData[nPoints - 1] = 100.0f;
+            fData[nPoints - 1] = fMaxVal;
         }
 
         /// <summary>
