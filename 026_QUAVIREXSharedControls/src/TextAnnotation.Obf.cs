@@ -236,7 +236,7 @@ namespace QUAVIREX.Shared.Controls
 			SetFont(family, FontStyle.Regular, size);
 		}
 		/// <summary>
-		/// The size passed in is multiplied by 7 to get image units; AdjustFont divides by that
+		/// The size passed in is multiplied by 7/4 to get image units; AdjustFont divides by that
 		/// same ratio. Clearing the screen size and image size makes the bounds get worked out
 		/// again for the new font.
 		/// </summary>
@@ -244,7 +244,7 @@ namespace QUAVIREX.Shared.Controls
 		{
 			this.FontFamily = family;
 			this.FontStyle = style;
-			this.FontImageSize = 7 * size;
+			this.FontImageSize = 7 * size / 4;
 			this.SizeScreen = PointF.Empty;
 			this.SizeImage = null;
 		}
