@@ -536,11 +536,11 @@ namespace QUAVIREX.Shared.Controls
             else
             {
                 // This keeps the high marker at least MIN_WIDTH bins above the low marker, and it
-                // runs after the clamp. If low is 254, dataPos becomes 256, which is past the end
-                // of _bins.
+                // runs after the clamp. The result is capped at the 8-bit maximum, so a low of 254
+                // or more gives 255.
                 if ((dataPos - low) < MIN_WIDTH)
                 {
-                    dataPos = low + MIN_WIDTH;
+                    dataPos = Math.Min(low + MIN_WIDTH, ThresholdMapping.THRESHOLD_MAX_8_BIT);
                 }
                 _threshold_max = dataPos * 16;
             }
