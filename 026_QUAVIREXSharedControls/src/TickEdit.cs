@@ -30,6 +30,9 @@ namespace QUAVIREX.Shared.Controls {
         private float         _curMin;
         private float         _curMax;
 
+        private bool          _closing;
+        private bool          _showingMessage;
+
         public TickEdit(Axis axis, Font font, bool isMin) {
             InitializeComponent();
 
@@ -60,6 +63,8 @@ namespace QUAVIREX.Shared.Controls {
             _btnClear.Click += _btnClear_Click;
             this.Controls.Remove(pnlClear);
             this.Controls.Add(_btnClear);
+
+            this.FormClosing += (s, e) => _closing = true;
         }
 
         private void _ftxValue_KeyDown(object sender, KeyEventArgs e) {
@@ -82,11 +87,12 @@ namespace QUAVIREX.Shared.Controls {
         private void TickEdit_Load(object sender, EventArgs e) {
             DialogResult = DialogResult.None;
 
-            // Close() here does not stop the rest of Load from running, so the casts and reads
-            // below still execute for a non-numeric axis.
+            // Close() here does not stop the rest of Load from running, so Load returns at once
+            // for a non-numeric axis.
             if (!(_axis is NumericAxis)) {
                 DialogResult = DialogResult.Cancel;
                 Close();
+                return;
             }
 
             // Only a PositiveAxis blocks negative entry; any other numeric axis allows it.
@@ -139,7 +145,8 @@ namespace QUAVIREX.Shared.Controls {
         }
 
         private void TickEdit_Leave(object sender, EventArgs e) {
-            ProcessChanges();
+            if (!_closing && !_showingMessage)
+                ProcessChanges();
         }
 
         private void TickEdit_KeyDown(object sender, KeyEventArgs e) {
@@ -200,7 +207,9 @@ namespace QUAVIREX.Shared.Controls {
             }
 
             if (errMsg.Length > 0) {
+                _showingMessage = true;
                 MessageBox.Show(errMsg);
+                _showingMessage = false;
                 // Returns focus to the popup so the user can correct the value after dismissing
                 // the message.
                 this.Focus();
@@ -262,7 +271,7 @@ namespace QUAVIREX.Shared.Controls {
             this.Text = "TickEdit";
             this.Load += new System.EventHandler(this.TickEdit_Load);
             this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.TickEdit_KeyDown);
-            this.Leave += new System.EventHandler(this.TickEdit_Leave);
+            this.Deactivate += new System.EventHandler(this.TickEdit_Leave);
             this.ResumeLayout(false);
             this.PerformLayout();
         }
