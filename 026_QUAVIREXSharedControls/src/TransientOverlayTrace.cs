@@ -250,10 +250,12 @@ namespace QUAVIREX.Shared.Controls
                    
                     string dirString = DirectionString(_srcDirection);
                     string roiString = (showRoiNames ? _srcRoi.DisplayName : string.Empty);
-                    // The separator is added only when both parts are non-empty, so a hidden ROI
-                    // name yields an empty label even with a direction.
+                    // The separator is added only when both parts are non-empty; a hidden ROI
+                    // name leaves the direction alone as the label.
                     if ((roiString.Length > 0) && (dirString.Length > 0))
                         roiString += " - " + dirString;
+                    else if (roiString.Length == 0)
+                        roiString = dirString;
                     return roiString;
                 }
             }
