@@ -818,10 +818,13 @@ namespace QUAVIREX.Shared.Controls
                 _arWfrm_display_noDC = _roi.CalculationContainer.ScaleTransientWfrmForDisplay(_arWfrm_original, MainTag, LabelString, _roi.LineColor);
                 _arWfrmSmooth_display_noDC = _roi.CalculationContainer.ScaleTransientWfrmForDisplay(_arWfrmSmooth_original, MainTag + SmTag, LabelString, _roi.LineColor);
 
-                // Unlike SetData, a refresh restores both traces with a zero offset, so the
-                // smoothed DC trace loses the offset SetData applied.
+                // As in SetData, the raw trace is restored with zero and only the smoothed trace
+                // is shifted by the DC offset.
+                int indOffset = _arWfrmSmooth_display_noDC.Offset;
+                float dcOffset = _arWfrm_display_noDC.Values[indOffset] - _arWfrmSmooth_display_noDC.Values[indOffset];
+
                 _arWfrm_display_DC = _arWfrm_display_noDC.RestoreDcOffset(0);
-                _arWfrmSmooth_display_DC = _arWfrmSmooth_display_noDC.RestoreDcOffset(0);
+                _arWfrmSmooth_display_DC = _arWfrmSmooth_display_noDC.RestoreDcOffset(dcOffset);
 
                 if (_dcAdjust)
                 {
@@ -1202,8 +1205,11 @@ namespace QUAVIREX.Shared.Controls
                         _arWfrmSmooth_display = _arWfrmSmooth_display_DC;
                     }
 
-                    _offset = _arWfrm_display.Offset;
-                    _numPts = _arWfrm_display.NumPoints;
+                    if (_arWfrm_display != null)
+                    {
+                        _offset = _arWfrm_display.Offset;
+                        _numPts = _arWfrm_display.NumPoints;
+                    }
 
                     TracesChanged = true;
                     DisplayTraces();
@@ -1529,6 +1535,11 @@ namespace QUAVIREX.Shared.Controls
         {
             if (disposing && components != null)
                 components.Dispose();
+            if (disposing && _roi != null)
+            {
+                _roi.DataChanged -= new Roi.DataChangedHandler(_roi_DataChanged);
+                _roi.UnitsChanged -= new Roi.UnitsChangedHandler(_roi_UnitsChanged);
+            }
             base.Dispose(disposing);
         }
 
