@@ -29,8 +29,8 @@ namespace QUAVIREX.Shared.Controls
              
             _dataDisplay = dstRoi.CalculationContainer.ScaleTrendForDisplay(
                 _times, _dataOriginal, _paramType, Name, LabelString, SourceRoi.LineColor);
-            // Min and max are captured once here and not refreshed on unit change, so they stay in
-            // the units used at construction.
+            // Min and max are captured here and refreshed on unit change, so they stay in
+            // the current display units.
             _maxAmpDisplay = _dataDisplay.Maximum;
             _minAmpDisplay = _dataDisplay.Minimum;
         }
@@ -43,6 +43,8 @@ namespace QUAVIREX.Shared.Controls
         {
             _dataDisplay = _dstRoi.CalculationContainer.ScaleTrendForDisplay(
                 _times, _dataOriginal, _paramType, Name, LabelString, SourceRoi.LineColor);
+            _maxAmpDisplay = _dataDisplay.Maximum;
+            _minAmpDisplay = _dataDisplay.Minimum;
             base.DestinationRoi_UnitsChanged(sender);
         }
 
