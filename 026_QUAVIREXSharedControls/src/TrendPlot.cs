@@ -409,7 +409,7 @@ namespace QUAVIREX.Shared.Controls
 
                 protected override void Overlay_DestinationUnitsChanged(object sender)
                 {
-                    if (sender is WaveformOverlayTrace)
+                    if (sender is TrendOverlayTrace)
                         OverlaysChanged();
                 }
 
@@ -906,6 +906,8 @@ namespace QUAVIREX.Shared.Controls
                 {
                     // Colons in the track name are replaced with dots for the export. This needs
                     // _trendSds, which stays null while no values are loaded.
+                    if (_trendSds == null)
+                        return null;
                     string trackNo = _trendSds.Name2.Replace(':', '.');
                     ExportContainer_Trend exp = new ExportContainer_Trend(_pltMgr,
                                                                             _defFreqUnits,
@@ -928,6 +930,8 @@ namespace QUAVIREX.Shared.Controls
                     {
                         components.Dispose();
                     }
+                    if (disposing && _roi != null)
+                        _roi.UnitsChanged -= new Roi.UnitsChangedHandler(_roi_UnitsChanged);
                     base.Dispose(disposing);
                 }
 
@@ -1031,7 +1035,8 @@ namespace QUAVIREX.Shared.Controls
                             TrendPlot trend = _plot as TrendPlot;
                             ExportContainer_Trend exp = trend.GetExportData();
 
-                            ret.Add(exp);
+                            if (exp != null)
+                                ret.Add(exp);
                         }
                     }
 
