@@ -221,13 +221,14 @@ namespace QUAVIREX.Shared.Controls {
 
 			if (pnlLenses.Height > MAX_PANEL_HEIGHT) {
 				pnlLenses.Height = MAX_PANEL_HEIGHT;
+				pnlLenses.AutoScroll = true;
 			}
 
 			this.Height	= pnlLenses.Height + _panelWindowHeightDelta;
 
 			// Update rows
 
-			int	y = _1stRowCenterY;
+			int	y = _1stRowCenterY + pnlLenses.AutoScrollPosition.Y;
 
 			for (int idx = 0; idx < n; idx++) {
 				_listFocLen[idx].Location	= new Point(_focLenX, y - (_listFocLen[idx].Height / 2));
