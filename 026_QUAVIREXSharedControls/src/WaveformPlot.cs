@@ -2304,7 +2304,8 @@ namespace QUAVIREX.Shared.Controls
                 // location or a container item.
                 Hierarchy.IItem hi = (obj as ToolStripMenuItem).Tag as Hierarchy.IItem;
                 var wfrm = this.CopyCompositePlot(false, System.Drawing.Size.Empty, true, true);
-                _pdc.AttachWaveform(hi, _roi, _arWfrm_original, _deltaTime, _firstTime, _direction, enAmplitudeUnits.Displ_mil, string.Empty, wfrm);
+                _pdc.AttachWaveform(hi, _roi, _arWfrm_original, _deltaTime, _firstTime, _direction,
+                    _roi.CalculationContainer.SourceAmpUnits == enAmplitudeUnits.Displacement ? enAmplitudeUnits.Displ_mil : _roi.CalculationContainer.SourceAmpUnits, string.Empty, wfrm);
             }
         }
 
@@ -2349,6 +2350,11 @@ namespace QUAVIREX.Shared.Controls
                 SpecRegionEvents.Instance.SpecRegionLockEvent -= OnSpecRegionLock;
                 SpecRegionEvents.Instance.SpecRegionResetEvent -= OnSpecRegionReset;
                 SpecRegionEvents.Instance.SpecRegionUpdateSpanEvent -= OnSpecRegionUpdateSpan;
+            }
+            if (disposing && _roi != null)
+            {
+                _roi.UnitsChanged -= _roi_UnitsChanged;
+                _roi.DataChanged -= _roi_DataChanged;
             }
 
             // The base dispose is skipped on a control that is already disposed.
