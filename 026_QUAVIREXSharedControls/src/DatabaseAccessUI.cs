@@ -36,6 +36,9 @@ namespace QUAVIREX.Shared.Controls
                 // finished, so GetRoot below sees the prepared database.
                 PreparingDatabaseDlg pd = new PreparingDatabaseDlg();
                 pd.PrepareDatabase(dbID, currentVersion);
+                // A failed create or update (Abort) gives null, so the caller does not continue.
+                if (pd.DialogResult != DialogResult.OK)
+                    return (null);
             }
             else if (dbState == enDatabaseState.MustUpdateSoftware)
             {
@@ -64,6 +67,8 @@ namespace QUAVIREX.Shared.Controls
             // default and import databases.
             PreparingDatabaseDlg pd = new PreparingDatabaseDlg();
             pd.PrepareExportDatabase(dbID, currentVersion);
+            if (pd.DialogResult != DialogResult.OK)
+                return (null);
 
             return (Root.GetRoot(dbID));
         }
@@ -83,6 +88,9 @@ namespace QUAVIREX.Shared.Controls
             {
                 PreparingDatabaseDlg pd = new PreparingDatabaseDlg();
                 pd.PrepareDatabase(dbID, currentVersion);
+                // A failed create or update (Abort) gives null, so the caller does not continue.
+                if (pd.DialogResult != DialogResult.OK)
+                    return (null);
             }
             else if (dbState == enDatabaseState.MustUpdateSoftware)
             {
