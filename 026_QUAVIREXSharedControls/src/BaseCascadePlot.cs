@@ -389,14 +389,19 @@ namespace QUAVIREX.Shared.Controls
                 {
                     plot.GetCoordinateStrings(cursorXs, out strCursorXvalues);
                     lines += 2;
-                    // The reference rows are counted only when an active cursor is also present.
-                    // When only the reference cursor is shown, no lines are counted, so the
-                    // reference-only branch below writes into an empty array.
+                    // The reference and difference rows are counted only when an active cursor is
+                    // also present. When only the reference cursor is shown, its two rows are
+                    // counted below.
                     if (refCursorXs[0] != null)
                     {
                         plot.GetCoordinateStrings(refCursorXs, out strRefCursorXvalues);
                         lines += 4;
                     }
+                }
+                else if (refCursorXs[0] != null)
+                {
+                    plot.GetCoordinateStrings(refCursorXs, out strRefCursorXvalues);
+                    lines += 2;
                 }
 
                 // Fill in lines
