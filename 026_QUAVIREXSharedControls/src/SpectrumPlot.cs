@@ -123,6 +123,11 @@ namespace QUAVIREX.Shared.Controls
             {
                 components.Dispose();
             }
+            if (disposing && _roi != null)
+            {
+                _roi.DataChanged -= new Roi.DataChangedHandler(_roi_DataChanged);
+                _roi.UnitsChanged -= new Roi.UnitsChangedHandler(_roi_UnitsChanged);
+            }
             base.Dispose(disposing);
         }
 
