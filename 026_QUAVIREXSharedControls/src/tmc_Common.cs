@@ -395,9 +395,20 @@ namespace QUAVIREX.Shared.Controls
 					sb.AppendLine(dataRow);
 				}
 
-				// This overwrites any existing file. An exception here is not caught inside this
-				// handler.
-				System.IO.File.WriteAllText(_exportFile, sb.ToString());
+				// This overwrites any existing file. If the write fails, an error is shown and the
+				// dialog stays open.
+				try
+				{
+					System.IO.File.WriteAllText(_exportFile, sb.ToString());
+				}
+				catch (Exception)
+				{
+					MessageBox.Show("File cannot be written.  Please specify a different location.", "Specified Location",
+						MessageBoxButtons.OK, MessageBoxIcon.Error);
+					e.Cancel = true;
+
+					return;
+				}
 			}
 		}
 
