@@ -850,8 +850,9 @@ namespace QUAVIREX.Shared.Controls
             IntPtr pointer = pinnedArray.AddrOfPinnedObject();
             // Stride is 4 bytes per pixel, matching one int per pixel in Format32bppArgb.
             Bitmap retBmp = new Bitmap(mmtc.Width, mmtc.Height, 4 * mmtc.Width, PixelFormat.Format32bppArgb, pointer);
+            Bitmap copy = new Bitmap(retBmp);
             pinnedArray.Free();
-            return new Bitmap(retBmp);
+            return copy;
         }
 
         Bitmap _horzBar;
