@@ -852,15 +852,14 @@ namespace QUAVIREX.Shared.Controls
          var gch = GCHandle.Alloc(blockv, GCHandleType.Pinned);
          // Obtain the address of the pinned buffer.
          var scan0 = gch.AddrOfPinnedObject();
-         // The bitmap wraps the pinned block array rather than copying it, so it is only copied
-         // into overlayBitmap below; the handle is freed in between, so that copy must come
-         // directly after this and the wrapper must not be used afterwards.
+         // The bitmap wraps the pinned block array rather than copying it, so it is copied into
+         // overlayBitmap before the handle is freed, and the wrapper is not used afterwards.
          Bitmap unsafeBitmap = new Bitmap(mmtc.Width, mmtc.Height, 4 * mmtc.Width, PixelFormat.Format32bppArgb, scan0);
-         gch.Free();
 
          // This copy owns its own pixel memory, so it stays valid after the block array is
          // unpinned and moved or collected by the GC.
          Bitmap overlayBitmap = new Bitmap(unsafeBitmap);
+         gch.Free();
 
          string label = "?";
          if (appId != null && appId.Equals("Modal Amplified", StringComparison.InvariantCultureIgnoreCase))
@@ -907,9 +906,8 @@ namespace QUAVIREX.Shared.Controls
             var gch = GCHandle.Alloc(block, GCHandleType.Pinned);
             var scan0 = gch.AddrOfPinnedObject();
             Bitmap unsafeBitmap = new Bitmap(w, h, 4 * w, PixelFormat.Format32bppArgb, scan0);
-            gch.Free();
-
             _horzBar = new Bitmap(unsafeBitmap);
+            gch.Free();
          }
          return _horzBar;
       }
@@ -929,9 +927,8 @@ namespace QUAVIREX.Shared.Controls
             var gch = GCHandle.Alloc(block, GCHandleType.Pinned);
             var scan0 = gch.AddrOfPinnedObject();
             Bitmap unsafeBitmap = new Bitmap(w, h, 4 * w, PixelFormat.Format32bppArgb, scan0);
-            gch.Free();
-
             _vertBar = new Bitmap(unsafeBitmap);
+            gch.Free();
          }
          return _vertBar;
       }
