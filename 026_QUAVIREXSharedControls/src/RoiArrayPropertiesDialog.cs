@@ -746,6 +746,7 @@ namespace QUAVIREX.Shared.Controls
                     // panels hold the spin boxes, so the focused child is inside one of them.
                     while (c.Controls.Count > 0)
                     {
+                        Control parent = c;
                         for (int j = 0; j < c.Controls.Count; j++)
                         {
                             Control d = c.Controls[j];
@@ -755,6 +756,7 @@ namespace QUAVIREX.Shared.Controls
                                 break;
                             }
                         }
+                        if (c == parent) break;
                     }
 
                     focusedControl = c;
