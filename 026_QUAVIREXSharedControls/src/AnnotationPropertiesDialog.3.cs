@@ -877,9 +877,8 @@ namespace QUAVIREX.Shared.Controls
             focusedControl = null;
             focusedText = false;
             // This walks down from the top-level control that holds the focus, taking at each
-            // level the child that contains it. The loop assumes some child always contains the
-            // focus. A container that has focus itself while also having children would never end
-            // the loop.
+            // level the child that contains it. A container that has focus itself while also having
+            // children ends the walk there.
             for (int i = 0; i < Controls.Count; ++i)
             {
                 Control c = Controls[i];
@@ -887,6 +886,7 @@ namespace QUAVIREX.Shared.Controls
                 {
                     while (c.Controls.Count > 0)
                     {
+                        Control parent = c;
                         for (int j = 0; j < c.Controls.Count; ++j)
                         {
                             Control c2 = c.Controls[j];
@@ -896,6 +896,7 @@ namespace QUAVIREX.Shared.Controls
                                 break;
                             }
                         }
+                        if (c == parent) break;
                     }
                     focusedControl = c;
                     break;
