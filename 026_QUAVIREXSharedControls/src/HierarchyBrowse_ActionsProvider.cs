@@ -113,8 +113,8 @@ namespace QUAVIREX.Shared.Controls {
         }
 
         /// <summary>
-        /// Whatever is in the filter buffer, this returns false; pasting onto the filter's own
-        /// source item is rejected first.
+        /// Returns true when the filter buffer holds a filter, except for the filter's own source
+        /// item.
         /// </summary>
         public static bool EvaluateFilterPasteState(IItem currentItem) {
             bool pasteState = false;
@@ -123,7 +123,7 @@ namespace QUAVIREX.Shared.Controls {
                 // Assumes that a non-null filter buffer always has a SourceItem; if it is null,
                 // this throws.
                 if (currentItem.Id == _filterBuffer.SourceItem.Id) return false;
-                pasteState = false;
+                pasteState = true;
             }
             return pasteState;
         }
