@@ -168,6 +168,7 @@ namespace QUAVIREX.Shared.Controls
             TimeSpan ts = stopWatch.Elapsed;
             // Elapsed time also covers passes that were cut short by a cancel.
             _calcSec = ts.TotalSeconds;
+            e.Cancel = _cancelRequested;
         }
 
         /// <summary>
@@ -198,8 +199,8 @@ namespace QUAVIREX.Shared.Controls
             if (e.Cancelled)
             {
                 DialogResult = DialogResult.Cancel;
-                // On error and on cancel the dialog is not hidden here. It stays up until the
-                // Cancel button, which sets DialogResult, closes it.
+                // On error and on cancel the dialog is not hidden here. Setting DialogResult
+                // closes it.
                 MessageBox.Show("Map data calculation cancelled");
                 return;
             }
