@@ -592,7 +592,7 @@ namespace QUAVIREX.Calculations
 
                     if (adjUnits)
                     {
-                        ampUnit = Helpers.SelectAmplitudeUnit(unitSystem, desiredAmpUnits, arSpec.Min(), arSpec.Max());
+                        ampUnit = Helpers.SelectAmplitudeUnit(unitSystem, desiredAmpUnits, arReturnSpec.Min(), arReturnSpec.Max());
                     }
 
                     var convFactor = 1.0f;
