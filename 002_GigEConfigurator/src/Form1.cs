@@ -89,8 +89,6 @@ namespace GigEConfigurator
         // Event subscription.
         IntPtr m_removalHandle;
 
-        //events to keep track of when worker is busy or free.
-        AutoResetEvent m_workerCanceled;
 
         BackgroundWorker m_treeViewworker;
         BackgroundWorker m_PanelWorker;
@@ -134,7 +132,6 @@ namespace GigEConfigurator
             m_CCPStatusTimer.Interval = 2000;
             m_CCPStatusTimer.Tick += new EventHandler(this.m_CCPStatusTimer_Tick);
 
-            m_workerCanceled = new AutoResetEvent(false);
             m_CCPList = new List<CCPStatusHelper>();
             RegisterCallbacks();
         }
@@ -757,7 +754,6 @@ namespace GigEConfigurator
             BackgroundWorker worker = (BackgroundWorker)sender;
             if (worker.CancellationPending)
             {
-                m_workerCanceled.Set();
                 return;
             }
 
@@ -826,7 +822,6 @@ namespace GigEConfigurator
             }
             if (e.Cancelled)
             {
-                m_workerCanceled.Set();
                 return;
             }
             else if (e.Error != null)

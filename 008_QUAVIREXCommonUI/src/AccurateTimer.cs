@@ -101,9 +101,6 @@ public class AccurateTimer
 
             if (value) Start();
             else Stop();
-            // Set after Start runs, so ticks that arrive during Start are dropped by the check in
-            // TimerCallback.
-            _enabled = value;
         }
 	}
 

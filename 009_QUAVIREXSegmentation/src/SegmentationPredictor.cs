@@ -225,11 +225,9 @@ namespace QUAVIREX.Segmentation
             maskOnes.ConvertTo(alpha, DepthType.Cv32F, style.Transparency, 0);
 
             // Make a beta channel
-            Mat beta = new Mat(input.Rows, input.Cols, DepthType.Cv32F, 1);
             // Beta is the weight of the original image. With transparency 0.5, each pixel inside
             // the mask is half image and half colour.
-            beta.Dispose();
-            beta = 1 - alpha;
+            Mat beta = 1 - alpha;
 
             // Make scaled independent color channels
             Mat bc = style.Color.Blue * alpha;

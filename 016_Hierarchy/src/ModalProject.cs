@@ -52,7 +52,7 @@ namespace Hierarchy
         /// This Constructor reads the modal project from another modal project.
         /// </summary>
         /// <param name="mp">This parameter gets the parent modal project.</param>
-        public ModalProject(ModalProject mp) : base(Path.GetFileNameWithoutExtension(mp.LinkPath), mp.Description, mp._id, mp._guid, mp._parent, 0, mp._parent != null ? mp._parent.DatabaseID : mp._dbID)
+        public ModalProject(ModalProject mp) : base(Path.GetFileNameWithoutExtension(mp.LinkPath), mp.Description, mp._id, mp._guid, mp._parent, 0, mp._dbID)
         {
             _projectFile = mp._projectFile;
             _id = mp._id;

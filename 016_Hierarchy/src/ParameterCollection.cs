@@ -477,9 +477,6 @@ namespace Hierarchy {
                     cmd.Parameters.AddWithValue("@Id", TableId);
                     try {
                         cmd.ExecuteNonQuery();
-                    } catch(SQLiteException) { 
-                        Dehydrate();
-                        throw;
                     } catch(Exception) { 
                         Dehydrate();
                         throw;

@@ -205,16 +205,9 @@ namespace QUAVIREX.Calculations
                 }
 
                 uint frameNum = _startFrame + i;
-                try
-                {
-                    // A failed read is passed on to the caller, so no stale or missing frame data
-                    // is summed.
-                    _imageFileAccess.ReadImage(frameNum, _recProps, out trfDateTime, out trfFrameData);
-                }
-                catch (Exception)
-                {
-                    throw;
-                }
+                // A failed read is passed on to the caller, so no stale or missing frame data
+                // is summed.
+                _imageFileAccess.ReadImage(frameNum, _recProps, out trfDateTime, out trfFrameData);
 
                 // Lock the Add to sum operation so it remains thread safe during transient amplification calculations.
                 lock (_lockObj)

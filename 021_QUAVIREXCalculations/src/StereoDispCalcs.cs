@@ -1138,7 +1138,7 @@ namespace QUAVIREX.Calculations
                 _error = new bool[_numFrames];
                 _comparisonROIsLeft = new Image<Rgb, byte>[_numFrames];
                 _comparisonROIsRight = new Image<Rgb, byte>[_numFrames];
-                _progress = progress ?? new Progress<int>();
+                _progress = progress;
 
                 _cts = new CancellationTokenSource();
                 // The token only stops the task from starting. DoWork checks the token between
@@ -1169,10 +1169,6 @@ namespace QUAVIREX.Calculations
             if (null == _cts)
             {
                 throw new NullReferenceException(nameof(_cts));
-            }
-            if (null == _progress)
-            {
-                throw new NullReferenceException(nameof(_progress));
             }
             int n = 0;
             int progress = 0;

@@ -91,18 +91,18 @@ namespace QUAVIREX.Shared.Controls
         /// Duplicates an existing ROI in code
         /// </summary>
         /// <returns></returns>
-        public Roi DuplicateROI(Roi r)
+        public static Roi DuplicateROI(Roi r, bool fullCopy = false)
         {
             Roi retRoi = null;
             // StereoRoi is tested first because a StereoRoi is also a Roi. The base copy
             // constructor would drop its stereo data.
             if (r is StereoRoi)
             {
-                retRoi = new StereoRoi((StereoRoi)r, false);
+                retRoi = new StereoRoi((StereoRoi)r, fullCopy);
             }
             else
             {
-                retRoi = new Roi(r, false);
+                retRoi = new Roi(r, fullCopy);
             }
             return retRoi;
         }
@@ -187,7 +187,7 @@ namespace QUAVIREX.Shared.Controls
             foreach (Roi origRoi in origRois)
             {
                 // create the replacement ROI
-                Roi rotRoi = (origRoi is StereoRoi) ? new StereoRoi((StereoRoi)origRoi, true) : new Roi(origRoi, true);
+                Roi rotRoi = DuplicateROI(origRoi, true);
 
                 // fix up the anchor and moment point images
                 rotRoi.AnchorImage = Helpers.RotatedPoint(origRoi.AnchorImage.Value, rotateMode, (SizeF)imageSize);

@@ -153,7 +153,7 @@ namespace QUAVIREX.Shared.Controls
         {
           PositionAnnotation(org_roi);
         }
-        Roi lcl_roi = (org_roi is StereoRoi) ? new StereoRoi((StereoRoi)org_roi, true) : new Roi(org_roi, true);
+        Roi lcl_roi = DuplicateROI(org_roi, true);
         lcl_roi.AnchorImage = Helpers.RotatedPoint(org_roi.AnchorImage.Value, rotateMode, _targetControl.ImageSize);
         lcl_roi.SizeImage = Helpers.RotatedPoint(org_roi.SizeImage.Value, rotateMode, _targetControl.ImageSize);
         // A quarter turn swaps the image axes, so the full-trace and frame-index calculation modes

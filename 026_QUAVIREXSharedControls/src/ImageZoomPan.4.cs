@@ -236,7 +236,7 @@ namespace QUAVIREX.Shared.Controls
                             {
                                 polyAnn.PointsImage = new PointF[polyAnn.NumPoints];
                                 for (int n = 0; n < polyAnn.NumPoints; n++)
-                                    polyAnn.PointsImage[n] = ScreenToRawImage(polyAnn.PointsScreen[n]) ?? ScreenToWorld(Point.Round(polyAnn.PointsScreen[n]));
+                                    polyAnn.PointsImage[n] = ScreenToRawImage(polyAnn.PointsScreen[n]) ?? PointF.Empty;
                             }
                             else if (polylineAnn != null)
                             {

@@ -319,14 +319,8 @@ namespace QUAVIREX.Shared.Controls
             {
                 AmpContainer ampItem = _amplQueue.Take();
                 BufferPool.Instance.ReleaseBuffer(ampItem._bytes);
-                if (ampItem._grayVals != null)
-                {
-                    BufferPool.Instance.ReleaseBuffer(ampItem._grayVals);
-                }
-                if (ampItem._image != null)
-                {
-                    ampItem._image.Dispose();
-                }
+                BufferPool.Instance.ReleaseBuffer(ampItem._grayVals);
+                ampItem._image?.Dispose();
             }
             _transQueueLastIdx = -1;
 
@@ -450,14 +444,8 @@ namespace QUAVIREX.Shared.Controls
             {
                 ampItem = _amplQueue.Take();
                 BufferPool.Instance.ReleaseBuffer(ampItem._bytes);
-                if (ampItem._grayVals != null)
-                {
-                    BufferPool.Instance.ReleaseBuffer(ampItem._grayVals);
-                }
-                if (ampItem._image != null)
-                {
-                    ampItem._image.Dispose();
-                }
+                BufferPool.Instance.ReleaseBuffer(ampItem._grayVals);
+                ampItem._image?.Dispose();
             }
             _transQueueLastIdx = -1;
 

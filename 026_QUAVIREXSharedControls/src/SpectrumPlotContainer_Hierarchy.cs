@@ -45,7 +45,7 @@ namespace QUAVIREX.Shared.Controls
                 scpid, lpd, ifsfd, defFreqUnits, defFreqOrders, defLogAmpl, defDecibelAmpl, defDecibelVRef, showLegend, dispMicrocursorMsg, mddd, _usd, _iusd, spid );
 
             _plot.Name = roi.Name;
-            ((SpectrumPlot)_plot).PointSyncRequest += new PointSyncRequestHandler(_plot_PointSyncRequest);
+            _plot.PointSyncRequest += new PointSyncRequestHandler(_plot_PointSyncRequest);
             _plot.PlotName = _plot.Name;
             _plot.OrientationLabelText = ConstructPlotName();
             AdjustPlotFont();

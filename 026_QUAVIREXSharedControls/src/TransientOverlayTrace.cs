@@ -237,29 +237,6 @@ namespace QUAVIREX.Shared.Controls
             }
         }
 
-
-        public override string LabelString
-        {
-            get
-            {
-                if (_isHistorical)
-                    return _srcRoi.Name;
-                else
-                {
-                    bool showRoiNames = _dstRoi.Container.SharedSettings.ShowRoiNames;
-                   
-                    string dirString = DirectionString(_srcDirection);
-                    string roiString = (showRoiNames ? _srcRoi.DisplayName : string.Empty);
-                    // The separator is added only when both parts are non-empty; a hidden ROI
-                    // name leaves the direction alone as the label.
-                    if ((roiString.Length > 0) && (dirString.Length > 0))
-                        roiString += " - " + dirString;
-                    else if (roiString.Length == 0)
-                        roiString = dirString;
-                    return roiString;
-                }
-            }
-        }
         #endregion
     }
 }

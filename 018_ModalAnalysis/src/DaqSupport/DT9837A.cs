@@ -508,11 +508,6 @@ namespace ModalAnalysis.DaqSupport
 
             }
 
-            catch (OlException comEx)
-            {
-                Console.WriteLine(comEx.Message);
-                RequeueInputBuffer(bufferDoneData.OlBuffer);
-            }
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);

@@ -197,7 +197,13 @@ namespace LogicControlLibrary
                 return;
             }
 
-            if (this._listSensors == null || this._listSensors.Count == 0)
+            // Find returns null when the first sensor has no LatestTemperature measurement, and
+            // then no group is added, as with no sensors.
+            var measurement = (this._listSensors == null || this._listSensors.Count == 0) ? null
+                : this._listSensors[0].TriggerMeasurements.Find(
+                    (x) =>
+                    x.MeasurementType == QUAVIREX.Common.enCalculationType.LatestTemperature);
+            if (measurement == null)
             {
                 var title = Resources.ID_Warning;
                 MessageBox.Show(
@@ -210,23 +216,6 @@ namespace LogicControlLibrary
                 return;
             }
 			
-            // Find returns null when the first sensor has no LatestTemperature measurement, and
-            // then no group is added.
-            var measurement = this._listSensors[0].TriggerMeasurements.Find(
-                    (x) =>
-                    x.MeasurementType == QUAVIREX.Common.enCalculationType.LatestTemperature);
-            if (measurement == null)
-            {
-                MessageBox.Show(
-                    this,
-                    "There are no available sensors.\nEnsure sensors are connected and measurements are available for trigger configuration.",
-                    Resources.ID_Warning,
-                    MessageBoxButtons.OK,
-                    MessageBoxIcon.Warning);
-
-                return;
-            }
-
             var lm = new LogicMeasurement(
                 this._listSensors[0],
                 measurement);
