@@ -91,41 +91,37 @@ namespace Calculations.Tests
         [Fact]
         public void TurningSpeedComesFromTheObjectsMotion()
         {
-            // A spot circling at 21 Hz (1260 RPM), 256 frames per second, 128 frames (2 Hz lines:
-            // the tone lies between two lines, as a real one does).
-            string path = _rec.Write("shaft", 64, 48, 128, 256, (i, x, y) => (byte)Spot(x, y,
-                32 + 2 * Math.Cos(2 * Math.PI * 21 * i / 256.0), 24 + 2 * Math.Sin(2 * Math.PI * 21 * i / 256.0)));
-            var ifa = new ImageFileAccess();
-            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
-            var estimate = new TurningSpeedEstimate(null, ifa, rp);
-            Assert.True(estimate.LoadObjects(new List<SegmentationResult> { Object("shaft", new Rectangle(20, 12, 24, 24), 64, 48) }));
-            for (int i = 0; i < 128; i++)
-                Assert.True(estimate.ProcessFrame(i));
-            Assert.True(estimate.EstimateTurningSpeed(128));
-            ifa.CloseImageFile();
-
-            Assert.InRange(estimate.GetTurningSpeedRPM().Single(), 1230f, 1290f);
+            Assert.InRange(TurningSpeeds(128, Object("shaft", new Rectangle(20, 12, 24, 24), 64, 48)).Single(), 1230f, 1290f);
         }
 
         [Fact]
         public void TurningSpeedSkipsAnObjectWithoutACorner()
         {
-            // The spot of the test above, with a second object on the flat background (no corner),
-            // estimated over all frames (procFrames left at 0).
+            // The spot, with a second object on the flat background (no corner), estimated over all
+            // frames (procFrames left at 0).
+            var rpm = TurningSpeeds(0, Object("shaft", new Rectangle(20, 12, 24, 24), 64, 48),
+                Object("wall", new Rectangle(50, 34, 10, 10), 64, 48));
+            Assert.InRange(rpm[0], 1230f, 1290f);
+            Assert.Equal(0f, rpm[1]);
+        }
+
+        /// <summary>
+        /// A spot circling at 21 Hz (1260 RPM), 256 frames per second, 128 frames (2 Hz lines: the
+        /// tone lies between two lines, as a real one does), estimated for the given objects.
+        /// </summary>
+        private List<float> TurningSpeeds(int procFrames, params SegmentationResult[] objects)
+        {
             string path = _rec.Write("shaft", 64, 48, 128, 256, (i, x, y) => (byte)Spot(x, y,
                 32 + 2 * Math.Cos(2 * Math.PI * 21 * i / 256.0), 24 + 2 * Math.Sin(2 * Math.PI * 21 * i / 256.0)));
             var ifa = new ImageFileAccess();
             Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
             var estimate = new TurningSpeedEstimate(null, ifa, rp);
-            Assert.True(estimate.LoadObjects(new List<SegmentationResult> { Object("shaft", new Rectangle(20, 12, 24, 24), 64, 48),
-                Object("wall", new Rectangle(50, 34, 10, 10), 64, 48) }));
+            Assert.True(estimate.LoadObjects(objects.ToList()));
             for (int i = 0; i < 128; i++)
                 Assert.True(estimate.ProcessFrame(i));
-            Assert.True(estimate.EstimateTurningSpeed());
+            Assert.True(estimate.EstimateTurningSpeed(procFrames));
             ifa.CloseImageFile();
-
-            Assert.InRange(estimate.GetTurningSpeedRPM()[0], 1230f, 1290f);
-            Assert.Equal(0f, estimate.GetTurningSpeedRPM()[1]);
+            return estimate.GetTurningSpeedRPM();
         }
 
         [Fact]

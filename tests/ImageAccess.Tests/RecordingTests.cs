@@ -298,26 +298,15 @@ namespace ImageAccess.Tests
             Assert.Equal(Frame8((int)(w * h), 5), bytes);
             AssertTime(T0.AddMilliseconds(50), when);
             ring.Close();
-        }
 
-        [Fact]
-        public void ReopenedCircularRecordingReadsTheFramesLeftOnDisk()
-        {
-            const uint w = 4, h = 2;
-            var ring = new CircularRecording();
-            ring.SetProperties("cam1", "test", _dir + Path.DirectorySeparatorChar, 3);
-            Assert.True(ring.Create(w, h, 48, enImageFormat.EightBit, 100d));
-            for (int i = 0; i < 10; i++)
-                ring.AddFrame(Frame8((int)(w * h), i), T0.AddMilliseconds(10 * i));
-            ring.Close();
-
+            // Reopened, the frames left on disk are read again.
             var reopened = new CircularRecording();
             Assert.True(reopened.Open(Path.Combine(_dir, "cam1.cdf")));
-            Assert.True(reopened.GetStart(out _, out ulong startIdx));
-            Assert.Equal(4ul, startIdx);
-            Assert.True(reopened.ReadFrame(5, out byte[] bytes, out DateTime when));
-            Assert.Equal(Frame8((int)(w * h), 5), bytes);
-            AssertTime(T0.AddMilliseconds(50), when);
+            Assert.True(reopened.GetStart(out _, out ulong reopenedStart));
+            Assert.Equal(4ul, reopenedStart);
+            Assert.True(reopened.ReadFrame(5, out byte[] again, out DateTime againWhen));
+            Assert.Equal(Frame8((int)(w * h), 5), again);
+            AssertTime(T0.AddMilliseconds(50), againWhen);
             reopened.Close();
         }
 

@@ -95,7 +95,7 @@ namespace SharedControls.Tests
                 form.SetData(4, new float[] { 10f, 10f, 20f, 10f });
                 form.Show();
                 Application.DoEvents();
-                CursorPlot plot = All(form).OfType<CursorPlot>().First(p => p.Visible);
+                CursorPlot plot = S78MapTests.All(form).OfType<CursorPlot>().First(p => p.Visible);
                 Assert.True(plot.CursorToPoint(0, 1));
                 Assert.True(plot.ReferenceCursorToPoint(0, 2));
 
@@ -108,11 +108,6 @@ namespace SharedControls.Tests
                     .GetField("_ovlyCursor", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(plot);
                 Assert.Equal(new[] { "Ref-Frame / Time", "    2 / 20.000" }, readout.Text);
             }
-        }
-
-        private static IEnumerable<Control> All(Control c)
-        {
-            return c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
         }
 
         [Fact]

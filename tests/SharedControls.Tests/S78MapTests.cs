@@ -235,7 +235,7 @@ namespace SharedControls.Tests
             }
         }
 
-        private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
+        internal static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
 
         [Fact]
         public void RotateAndTrimWriteNewRecordingsTurnedAndCut()
