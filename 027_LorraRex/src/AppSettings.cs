@@ -183,9 +183,11 @@ namespace LorraRex
         public static void SetInFile(string key, string value)
         {
             var configurationFile = System.Configuration.ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
-            // Settings[key] is null for a key not already in the file, so this only updates
-            // existing keys.
-            configurationFile.AppSettings.Settings[key].Value = value;
+            // Settings[key] is null for a key not already in the file, so such a key is added.
+            if (configurationFile.AppSettings.Settings[key] == null)
+                configurationFile.AppSettings.Settings.Add(key, value);
+            else
+                configurationFile.AppSettings.Settings[key].Value = value;
             configurationFile.Save(ConfigurationSaveMode.Modified);
 
             // Saving does not refresh the cached section; without this, Get would keep returning
