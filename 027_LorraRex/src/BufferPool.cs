@@ -1414,6 +1414,7 @@ namespace LorraRex
 
         public bool ReleaseU8Buffer(byte[] buf)
         {
+            lock (_lockU8)
             for (int qid = 0; qid < _queuesU8.Count; qid++)
             {
                 // A buffer goes back to the first queue of the same length that has allocated more
@@ -1432,6 +1433,7 @@ namespace LorraRex
 
         public bool ReleaseU16Buffer(ushort[] buf)
         {
+            lock (_lockU16)
             for (int qid = 0; qid < _queuesU16.Count; qid++)
             {
                 if ((buf.Length == _lengthsU16[qid]) && (_queuesU16[qid].Count < _allocsU16[qid]))
@@ -1445,6 +1447,7 @@ namespace LorraRex
 
         public bool ReleaseFltBuffer(float[] buf)
         {
+            lock (_lockFlt)
             for (int qid = 0; qid < _queuesFlt.Count; qid++)
             {
                 if ((buf.Length == _lengthsFlt[qid]) && (_queuesFlt[qid].Count < _allocsFlt[qid]))
@@ -1458,6 +1461,7 @@ namespace LorraRex
 
         public bool ReleaseC8Buffer(MKL_Complex8[] buf)
         {
+            lock (_lockC8)
             for (int qid = 0; qid < _queuesC8.Count; qid++)
             {
                 if ((buf.Length == _lengthsC8[qid]) && (_queuesC8[qid].Count < _allocsC8[qid]))
@@ -1472,6 +1476,7 @@ namespace LorraRex
         public bool ReleaseMatBuffer(Mat buf)
         {
             bool found = false;
+            lock (_lockMat)
             for (int qid = 0; qid < _queuesMat.Count; qid++)
             {
                 if ((buf.Height == _heightsMat[qid]) && (buf.Width == _widthsMat[qid]) && (buf.Depth == _depthsMat[qid]) && (buf.NumberOfChannels == _chansMat[qid]))
