@@ -165,11 +165,15 @@ namespace QUAVIREX.Shared.Controls
 
 		void button_MouseEnter(object sender, EventArgs e)
 		{
+			if (_state == enEnableDisableButtonState.Disable)
+				return;
 			((DropDownButton)sender).SetImage(enEnableDisableButtonState.EnableHover);
 		}
 
 		void button_MouseLeave(object sender, EventArgs e)
 		{
+			if (_state == enEnableDisableButtonState.Disable)
+				return;
 			((DropDownButton)sender).SetImage(enEnableDisableButtonState.Enable);
 		}
 
