@@ -320,6 +320,7 @@ namespace SharedControls.Tests
                 ic.SharedSettings = new AppSettingsShared();
                 ic.SetImage(0, T0, Frame(0), W, H, enFrameOrientation.Normal);   // no recording properties, so no pixel scaling
                 AnnotationContainer ac = ic.AnnotationContainer;
+                Annotation.Preferences = ac.Preferences;   // an earlier test may have left the annotations another instance
                 ImageZoomPan zp = ic.GetImageZoomPan();
                 PointF[] img = { new PointF(10, 15), new PointF(10 + SQ, 15), new PointF(10 + SQ, 15 + SQ) };
                 Point[] scr = Array.ConvertAll(img, p => Point.Round(zp.ImageToDisplay(p).Value));
