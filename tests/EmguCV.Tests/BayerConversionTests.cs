@@ -26,6 +26,11 @@ namespace EmguCV.Tests
             byte[] grey = ConvertBayerImageData.ConvertBayerWordsSixteenToGrayscaleImageBytes(w, h, 0, words);
             Assert.Equal(w * h, grey.Length);
             Assert.InRange(grey[(h / 2) * w + w / 2], 123, 125);
+
+            // The 16-bit grey that 017 analyses weighs the 12-bit scene the same way.
+            var grey16 = new ushort[w * h];
+            ConvertBayerImageData.ConvertBayerWordsSixteenToGrayscaleSixteen(w, h, 0, words, grey16);
+            Assert.InRange(grey16[(h / 2) * w + w / 2], 1985, 1990);
         }
     }
 }

@@ -130,8 +130,8 @@ namespace LorraRex.ConvertImage
                   matRgb16Bit.ConvertTo(matRgb8Bit, DepthType.Cv8U, 1.0 / (1 << 4));
                   using (Mat matGrayscale16Bit = new Mat(height, width, DepthType.Cv16U, 1))
                   {
-                    // Uses Rgb2Gray on data the demosaic produced in BGR order, so the red and
-                    // blue weights are applied to the swapped channels.
+                    // For every iRot the colour table names the gray table's pattern with red and blue
+                    // swapped (BayerRg2Bgr is BayerBg2Rgb), so the demosaic gives RGB order here.
                     CvInvoke.CvtColor(matRgb16Bit, matGrayscale16Bit, ColorConversion.Rgb2Gray, 0);// fourth argument 0 - to scale full range
                     // final step copy to grayvals
                     matGrayscale16Bit.CopyTo(grayscaleVals);
