@@ -273,7 +273,7 @@ namespace QUAVIREX.Shared.Controls
                 }
                 catch (Exception)
                 {
-                    MessageBox.Show("The file cannot be written.  Please specify a different location.", "Specified Location", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    MessageBox.Show("File cannot be written.  Please specify a different location.", "Specified Location", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     e.Cancel = true;
                     return;
                 }

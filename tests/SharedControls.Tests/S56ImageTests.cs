@@ -283,31 +283,15 @@ namespace SharedControls.Tests
                 double expectedMeters = 0.010 * (rp.FocalLength / 1000.0) / (SQ * rp.PixelSize * 1e-6);
                 Assert.Equal(enDistanceUnits.Meters, ac.DistanceUnits);
                 Assert.Equal(expectedMeters, dm.Distance, 3);
-            }
-        }
 
-        [Fact]
-        public void DistanceMarker_SwitchedFromManualToCalculated_GivesADistance()
-        {
-            RecordingProperties rp;
-            WriteRecording(out rp);
-            using (var form = new Form())
-            {
-                ImageControl ic = ShowImageControl(form);
-                ic.SetImage(0, T0, Frame(0), W, H, enFrameOrientation.Normal);
-                AnnotationContainer ac = ic.AnnotationContainer;
-                ac.RecProperties = rp;
-                ic.SetDefaultDistance(rp.Distance, rp.DistanceUnits);
-
+                // The marker dialog's Calculated box: a manual marker is replaced by a calculated one.
                 var manual = new ManualDistanceMarker(new PointF(W / 2f, H / 2f), true);
                 ac.AddDistMarker(manual);
                 Assert.True(ac.PositionAnnotation(manual));
-                // The marker dialog's Calculated box: the manual marker is replaced by a calculated one.
-                var dm = new CalculatedDistanceMarker(manual) { LengthUnit = AmpDisplayUnit.Meter };
-                ac.ReplaceDistMarker(manual, dm);
-
-                Assert.True(dm.CalculateDistance());
-                Assert.True(dm.Distance > 0);
+                var replaced = new CalculatedDistanceMarker(manual) { LengthUnit = AmpDisplayUnit.Meter };
+                ac.ReplaceDistMarker(manual, replaced);
+                Assert.True(replaced.CalculateDistance());
+                Assert.True(replaced.Distance > 0);
             }
         }
 
