@@ -38,23 +38,23 @@ namespace MultiSyncLibrary
         #region SyncManager
 
         // SyncManager::SyncManager()
-        public static SyncManager* db(SyncManager* manager)
+        public static SyncManager* ConstructSyncManager(SyncManager* manager)
         {
             manager->m_started = 0;
             return manager;
         }
 
         // SyncManager::~SyncManager(): a bus this manager started is stopped.
-        public static void da(SyncManager* manager)
+        public static void DestroySyncManager(SyncManager* manager)
         {
             if (manager->m_started != 0)
             {
-                cy(manager);
+                Stop(manager);
             }
         }
 
         // SyncManager::Start()
-        public static MELREMEXSyncError cz(SyncManager* manager)
+        public static MELREMEXSyncError Start(SyncManager* manager)
         {
             lock (s_lock)
             {
@@ -70,7 +70,7 @@ namespace MultiSyncLibrary
         }
 
         // SyncManager::Stop()
-        public static MELREMEXSyncError cy(SyncManager* manager)
+        public static MELREMEXSyncError Stop(SyncManager* manager)
         {
             lock (s_lock)
             {
@@ -85,7 +85,7 @@ namespace MultiSyncLibrary
         }
 
         // SyncManager::RescanMasterTimingBus(): the running bus syncs again; a stopped one can't be scanned.
-        public static MELREMEXSyncError cx(SyncManager* manager)
+        public static MELREMEXSyncError RescanMasterTimingBus(SyncManager* manager)
         {
             lock (s_lock)
             {
@@ -99,7 +99,7 @@ namespace MultiSyncLibrary
         }
 
         // SyncManager::GetSyncStatus()
-        public static MELREMEXSyncMessage cw(SyncManager* manager)
+        public static MELREMEXSyncMessage GetSyncStatus(SyncManager* manager)
         {
             lock (s_lock)
             {
@@ -108,7 +108,7 @@ namespace MultiSyncLibrary
         }
 
         // SyncManager::GetTimeSinceSynced(): seconds since the bus last synced, 0 if it never has.
-        public static double cv(SyncManager* manager)
+        public static double GetTimeSinceSynced(SyncManager* manager)
         {
             lock (s_lock)
             {
@@ -117,13 +117,13 @@ namespace MultiSyncLibrary
         }
 
         // SyncManager::IsTimingBusConnected()
-        public static bool cu(SyncManager* manager)
+        public static bool IsTimingBusConnected(SyncManager* manager)
         {
             return true;
         }
 
         // SyncManager::EnableCrossPCSynchronization()
-        public static bool ct(SyncManager* manager)
+        public static bool EnableCrossPCSynchronization(SyncManager* manager)
         {
             lock (s_lock)
             {
@@ -133,7 +133,7 @@ namespace MultiSyncLibrary
         }
 
         // SyncManager::DisableCrossPCSynchronization()
-        public static bool cs(SyncManager* manager)
+        public static bool DisableCrossPCSynchronization(SyncManager* manager)
         {
             lock (s_lock)
             {
@@ -143,7 +143,7 @@ namespace MultiSyncLibrary
         }
 
         // SyncManager::QueryCrossPCSynchronizationSetting()
-        public static bool cr(SyncManager* manager)
+        public static bool QueryCrossPCSynchronizationSetting(SyncManager* manager)
         {
             lock (s_lock)
             {

@@ -40,7 +40,7 @@ namespace MultiSyncLibraryManaged
             try
             {
                 // If allocation returned null the field stays null and no constructor runs.
-                m_pSyncManager = pMemory != null ? Module1.db(pMemory) : null;
+                m_pSyncManager = pMemory != null ? Module1.ConstructSyncManager(pMemory) : null;
                 constructed = true;
             }
             finally
@@ -63,7 +63,7 @@ namespace MultiSyncLibraryManaged
             if (m_pSyncManager != null)
             {
                 SyncManager* pTemp = m_pSyncManager;
-                Module1.da(pTemp);
+                Module1.DestroySyncManager(pTemp);
                 Module1.delete(pTemp);
                 m_pSyncManager = null;
             }
@@ -74,29 +74,29 @@ namespace MultiSyncLibraryManaged
         {
             // Every call below passes the raw pointer straight to native code with no null check,
             // so none may be made after Dispose or when construction got no memory.
-            return Translate(Module1.cz(m_pSyncManager));
+            return Translate(Module1.Start(m_pSyncManager));
         }
 
         public unsafe MELREMEXSyncError Stop()
         {
-            return Translate(Module1.cy(m_pSyncManager));
+            return Translate(Module1.Stop(m_pSyncManager));
         }
 
         public unsafe MELREMEXSyncError RescanMasterTimingBus()
         {
-            return Translate(Module1.cx(m_pSyncManager));
+            return Translate(Module1.RescanMasterTimingBus(m_pSyncManager));
         }
 
         public unsafe MELREMEXSyncMessage GetSyncStatus()
         {
             // Native values are mapped one by one rather than cast, so a status this enum does not
             // know becomes UNKNOWN_ERROR.
-            return Translate(Module1.cw(m_pSyncManager));		
+            return Translate(Module1.GetSyncStatus(m_pSyncManager));		
         }
 
         public unsafe double GetTimeSinceSynced()
         {
-            return Module1.cv(m_pSyncManager);
+            return Module1.GetTimeSinceSynced(m_pSyncManager);
         }
 
         /// <summary>
@@ -106,25 +106,25 @@ namespace MultiSyncLibraryManaged
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool IsTimingBusConnected()
         {
-            return Module1.cu(m_pSyncManager);
+            return Module1.IsTimingBusConnected(m_pSyncManager);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool EnableCrossPCSynchronization()
         {
-            return Module1.ct(m_pSyncManager);
+            return Module1.EnableCrossPCSynchronization(m_pSyncManager);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool DisableCrossPCSynchronization()
         {
-            return Module1.cs(m_pSyncManager);
+            return Module1.DisableCrossPCSynchronization(m_pSyncManager);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public unsafe bool QueryCrossPCSynchronizationSetting()
         {
-            return Module1.cr(m_pSyncManager);
+            return Module1.QueryCrossPCSynchronizationSetting(m_pSyncManager);
         }
 
         // Private implementation of ManagedSyncManager.
