@@ -66,7 +66,7 @@ public partial class IrisMA : IIxveTo, IDisposable
         public string ReleaseTrack { get; set; }
     }
 
-    // Stale copy: firmware status is GetFwStatusAsync (IrisMA.3.cs); this one builds an IrisHSFirmwareStatus that IrisHS.cs no longer has.
+    // Stale copy: firmware status is GetFwStatusAsync (IrisMA.RecordingAndSupport.cs); this one builds an IrisHSFirmwareStatus that IrisHS.cs no longer has.
 #if IXVETO_REPEATED_COPY
     public async Task<IrisHSFirmwareStatus> GetFirmwareStatusAsync(CancellationToken cancellationToken)
     {
@@ -274,7 +274,7 @@ public partial class IrisMA : IIxveTo, IDisposable
         }
     }
 
-    // Stale copy: discovery listening is ListenForDiscoveryMessagesAsync in IrisMA.5.cs.
+    // Stale copy: discovery listening is ListenForDiscoveryMessagesAsync in IrisMA.StreamsAndDiscovery.cs.
 #if IXVETO_REPEATED_COPY
     private static async Task ListenForDiscoveryMessagesAsync(TaskCompletionSource<bool> listenerReady, CancellationToken cancellationToken = default)
     {

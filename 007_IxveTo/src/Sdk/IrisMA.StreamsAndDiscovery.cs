@@ -457,7 +457,7 @@ public partial class IrisMA : IIxveTo
     }
 
 
-    // Repeated copy: the newer ProcessNotificationsAsync in IrisMA.7.cs (sequence-gap check) is built.
+    // Repeated copy: the newer ProcessNotificationsAsync in IrisMA.NotificationsStopAndOfflineUpdate.cs (sequence-gap check) is built.
 #if IXVETO_REPEATED_COPY
     async Task ProcessNotificationsAsync(CancellationToken token)
     {

@@ -109,7 +109,7 @@ namespace IxveTo.Sdk
             return (matches[0].Entry, matches[0].Path, null);
         }
 
-        // Repeated copy: UpdateFwOfflineAsync of IrisMA.7.cs is built.
+        // Repeated copy: UpdateFwOfflineAsync of IrisMA.NotificationsStopAndOfflineUpdate.cs is built.
 #if IXVETO_REPEATED_COPY
         public async Task<(bool Done, string Message)> UpdateFwOfflineAsync(string packageDirectoryPath, CancellationToken cancellationToken)
         {
@@ -759,7 +759,7 @@ namespace IxveTo.Sdk
             return parsedResponse["status"].ToString() == 0.ToString();
         }
 
-        // Repeated copy: StopLiveStreamAsync of IrisMA.7.cs is built (it drives _imageStopCompletion, which RestoreStreamSubscriptionsAsync waits on); StopLiveStreamCoreAsync served only this copy.
+        // Repeated copy: StopLiveStreamAsync of IrisMA.NotificationsStopAndOfflineUpdate.cs is built (it drives _imageStopCompletion, which RestoreStreamSubscriptionsAsync waits on); StopLiveStreamCoreAsync served only this copy.
 #if IXVETO_REPEATED_COPY
         private async Task<bool> StopLiveStreamAsync(bool waitForImageTask = true)
         {
