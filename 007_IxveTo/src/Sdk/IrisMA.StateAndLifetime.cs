@@ -15,8 +15,8 @@ namespace IxveTo.Sdk
         #region Settings and constants
 
         /// <summary>
-        /// Reads an integer setting from the environment (like IXVETO_SDK_DISCOVERY_TARGET_IP);
-        /// unset or unparsable values give the default.
+        /// Reads a port setting from the environment (like IXVETO_SDK_GRPC_PORT); unset, unparsable
+        /// or out-of-range (not 1-65535) values give the default.
         /// </summary>
         private static int PortSetting(string name, int defaultValue)
         {
