@@ -36,12 +36,12 @@ namespace QUAVIREX.Calculations
         private object _lockObj;
 
         private bool _useCuda;
-        private GpuMat _cudaSum_16;
+        private GpuMat _cudaSum_32;
         private GpuMat _cudaRef_16;
         private GpuMat _cudaSum_8;
 
-        private Mat _sum_16;
-        private Mat _tmp_16;
+        private Mat _sum_32;
+        private Mat _tmp_32;
         private Mat _tmpArray;
         private Image<Gray, Byte> _removeImage;
         private Image<Gray, Byte> _currentAddImage;
@@ -147,27 +147,27 @@ namespace QUAVIREX.Calculations
             {
                 lock (_lockObj)
                 {
-                    _cudaSum_16?.Dispose();
+                    _cudaSum_32?.Dispose();
                     _cudaRef_16?.Dispose();
                     _cudaSum_8?.Dispose();
 
-                    _cudaSum_16 = new GpuMat(_height, _width, DepthType.Cv32S, 1);
+                    _cudaSum_32 = new GpuMat(_height, _width, DepthType.Cv32S, 1);
                     _cudaRef_16 = new GpuMat(_height, _width, DepthType.Cv16S, 1, false);
                     _cudaSum_8 = new GpuMat(_height, _width, DepthType.Cv8U, 1);
                 }
             }
 
-            _sum_16?.Dispose();
-            _sum_16 = new Mat(_height, _width, DepthType.Cv16S, 1);
+            _sum_32?.Dispose();
+            _sum_32 = new Mat(_height, _width, DepthType.Cv16S, 1);
             // This replaces the Mat allocated on the line above without disposing it. The running
             // sum starts at zero, so the first frames are added to a clean accumulator.
-            _sum_16 = Mat.Zeros(_height, _width, DepthType.Cv32S, 1); // Setting is effectively the same as setting it explicitly to zero
+            _sum_32 = Mat.Zeros(_height, _width, DepthType.Cv32S, 1); // Setting is effectively the same as setting it explicitly to zero
             _removeImage?.Dispose();
             _removeImage = new Image<Gray, Byte>(_width, _height);
             _currentAddImage?.Dispose();
             _currentAddImage = new Image<Gray, Byte>(_width, _height);
-            _tmp_16?.Dispose();
-            _tmp_16 = new Mat(_height, _width, DepthType.Cv32S, 1);
+            _tmp_32?.Dispose();
+            _tmp_32 = new Mat(_height, _width, DepthType.Cv32S, 1);
         }
 
         /// <summary>
@@ -234,14 +234,14 @@ namespace QUAVIREX.Calculations
                             using (var tmp_device = new GpuMat())
                             {
                                 image_device.ConvertTo(tmp_device, DepthType.Cv32S, 1.0);
-                                CudaInvoke.Subtract(_cudaSum_16, tmp_device, _cudaSum_16);
+                                CudaInvoke.Subtract(_cudaSum_32, tmp_device, _cudaSum_32);
                             }
                         }
                     }
                     else
                     {
-                        _removeImage.Mat.ConvertTo(_tmp_16, DepthType.Cv32S);
-                        CvInvoke.Subtract(_sum_16, _tmp_16, _sum_16);
+                        _removeImage.Mat.ConvertTo(_tmp_32, DepthType.Cv32S);
+                        CvInvoke.Subtract(_sum_32, _tmp_32, _sum_32);
                     }
 
                     _listFrameBytes.RemoveAt(0);
@@ -271,14 +271,14 @@ namespace QUAVIREX.Calculations
                         using (var tmp_device = new GpuMat())
                         {
                             image_device.ConvertTo(tmp_device, DepthType.Cv32S, 1.0);
-                            CudaInvoke.Add(tmp_device, _cudaSum_16, _cudaSum_16);
+                            CudaInvoke.Add(tmp_device, _cudaSum_32, _cudaSum_32);
                         }
                     }
                 }
                 else
                 {
-                    _currentAddImage.Mat.ConvertTo(_tmp_16, DepthType.Cv32S);
-                    CvInvoke.Add(_tmp_16, _sum_16, _sum_16); // Sum of all the frames, in 32-bit format
+                    _currentAddImage.Mat.ConvertTo(_tmp_32, DepthType.Cv32S);
+                    CvInvoke.Add(_tmp_32, _sum_32, _sum_32); // Sum of all the frames, in 32-bit format
                 }
 
                 // _currentIdx keeps counting after the window fills. Only the comparison with
@@ -381,12 +381,12 @@ namespace QUAVIREX.Calculations
                             // The average is sum / count, rounded into 16-bit signed. It uses the
                             // actual list length, which equals _bufferSize once the window is
                             // full.
-                            _cudaSum_16?.ConvertTo(_cudaRef_16, DepthType.Cv16S, 1.0 / _listFrameBytes.Count);
+                            _cudaSum_32?.ConvertTo(_cudaRef_16, DepthType.Cv16S, 1.0 / _listFrameBytes.Count);
                             _cudaRef_16?.Download(dst);
                         }
                         else
                         {
-                            _sum_16?.ConvertTo(dst, DepthType.Cv16S, 1.0 / _listFrameBytes.Count);
+                            _sum_32?.ConvertTo(dst, DepthType.Cv16S, 1.0 / _listFrameBytes.Count);
                         }
 
                         using (var im = new Mat(image.Mat, new Rectangle(0, 0, image.Width, image.Height)))
@@ -434,12 +434,12 @@ namespace QUAVIREX.Calculations
                 {
                     // With no frames added, the count is 0 and the scale becomes infinity. The
                     // result is then only meaningful after at least one AddFrame.
-                    _cudaSum_16?.ConvertTo(_cudaRef_16, DepthType.Cv16S, 1.0 / _listFrameBytes.Count);
+                    _cudaSum_32?.ConvertTo(_cudaRef_16, DepthType.Cv16S, 1.0 / _listFrameBytes.Count);
                     _cudaRef_16?.Download(_ref_16);
                 }
                 else
                 {
-                    _sum_16?.ConvertTo(_ref_16, DepthType.Cv16S, 1.0 / _listFrameBytes.Count);
+                    _sum_32?.ConvertTo(_ref_16, DepthType.Cv16S, 1.0 / _listFrameBytes.Count);
                 }
 
                 _ref_16?.ConvertTo(_ref_8, DepthType.Cv8U, 1);
@@ -591,15 +591,15 @@ namespace QUAVIREX.Calculations
             // Cleanup leaves _removeImage and _currentAddImage undisposed.
             if (_useCuda)
             {
-                _cudaSum_16?.Dispose();
+                _cudaSum_32?.Dispose();
                 _cudaRef_16?.Dispose();
                 _cudaSum_8?.Dispose();
             }
 
             _ref_8?.Dispose();
             _ref_16?.Dispose();
-            _sum_16?.Dispose();
-            _tmp_16?.Dispose();
+            _sum_32?.Dispose();
+            _tmp_32?.Dispose();
             _tmpArray?.Dispose();
         }
     }
