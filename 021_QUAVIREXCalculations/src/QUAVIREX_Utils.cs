@@ -9,6 +9,6 @@ namespace QUAVIREX.Calculations
         /// Multiplies a length in feet into metres (1 ft = 0.3048 m): StereoDispCalcs turns a
         /// distance in feet into metres with it, and mils per foot into mils per metre by dividing.
         /// </summary>
-        public const double METERS_TO_FEET = 0.3048;
+        public const double FEET_TO_METERS = 0.3048;
     }
 }

@@ -243,7 +243,7 @@ namespace QUAVIREX.Calculations
             }
             // Converts the distance into the unit the later conversions use. When the caller
             // passes -1, the distance and unit saved with the recording are used instead.
-            double distanceInMeters = (distanceUnit == enDistanceUnits.METERS) ? distance : distance * QUAVIREX_Utils.METERS_TO_FEET;
+            double distanceInMeters = (distanceUnit == enDistanceUnits.METERS) ? distance : distance * QUAVIREX_Utils.FEET_TO_METERS;
             res = await PerformCalculationsAsync(
                 _imageFileAccess,
                 recProps,
@@ -1032,7 +1032,7 @@ namespace QUAVIREX.Calculations
             double dDistance = _distance;
             // Mils per pixel = mils per meter × 0.93 × distance × pixel size in mm / focal length.
             // The result is zero-meaned, so absolute position is dropped.
-            double dMilsPerPixel = (MILS_PER_FOOT / QUAVIREX_Utils.METERS_TO_FEET * LEGACY_CORRECTION_FACTOR * dDistance * dPixelSize) / dFocalLength;
+            double dMilsPerPixel = (MILS_PER_FOOT / QUAVIREX_Utils.FEET_TO_METERS * LEGACY_CORRECTION_FACTOR * dDistance * dPixelSize) / dFocalLength;
 
             for (int i = 0; i < input.Length; i++)
             {
@@ -1048,7 +1048,7 @@ namespace QUAVIREX.Calculations
             double dFocalLength = _focalLength;
             double dPixelSize = _pixelSize / 1000.0;
             double dDistance = _distance;
-            double dMilsPerPixel = (MILS_PER_FOOT / QUAVIREX_Utils.METERS_TO_FEET * LEGACY_CORRECTION_FACTOR * dDistance * dPixelSize) / dFocalLength;
+            double dMilsPerPixel = (MILS_PER_FOOT / QUAVIREX_Utils.FEET_TO_METERS * LEGACY_CORRECTION_FACTOR * dDistance * dPixelSize) / dFocalLength;
             return (float)(dMilsPerPixel * input);
         }
 
