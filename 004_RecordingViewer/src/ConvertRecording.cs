@@ -65,7 +65,7 @@ namespace RecordingViewer
         {
             BackgroundWorker worker = sender as BackgroundWorker;
             int lastPercentProgress = 0;
-            ushort width = (ushort)_recProps.Width, height = (ushort)_recProps.Height;
+            ushort width = _recProps.Width, height = _recProps.Height;
 
             if (!_imageFileAccess_Out.InitializeImageFile(_strFilenameOut, _recPropsOut, false))
             {

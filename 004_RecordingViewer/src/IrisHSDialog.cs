@@ -386,7 +386,7 @@ namespace RecordingViewer
                 case 26: // Set LowLight Brightness
                     parameter1Label.Text = "Percent:";
                     decimal lowlightBrightness = ActiveCamera != null ? (decimal)await ActiveCamera.GetLowLightBrightnessAsync() : parameter1Input.Value;
-                    parameter1Input.Value = (decimal)lowlightBrightness;
+                    parameter1Input.Value = lowlightBrightness;
                     parameter2Label.Text = "Not Used:";
                     parameter3Label.Text = "Not Used:";
                     parameter4Label.Text = "Not Used:";
