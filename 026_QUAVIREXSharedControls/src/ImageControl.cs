@@ -16,7 +16,7 @@ namespace QUAVIREX.Shared.Controls
 {
 	public partial class ImageControl : System.Windows.Forms.UserControl
 	{
-        // The delegate types of these events are declared in ImageControl.9.cs (the signatures the raisers and 004/018 handlers use).
+        // The delegate types of these events are declared in ImageControl.PopupsGesturesAndDesigner.cs (the signatures the raisers and 004/018 handlers use).
 		public event RegionChangedHandler AmplifyRegionChanged;
 		public event RegionChangedHandler MappingRegionChanged;
 		public event RegionChangedHandler MappingRegionUncalChanged;
@@ -556,7 +556,7 @@ namespace QUAVIREX.Shared.Controls
 		#region Initialization
 		#endregion
 
-#if IMAGECONTROL_OLD_DESIGNER // stale copy: Dispose/InitializeComponent are built from ImageControl.9.cs (this one hooks the missing panelImageControls_Resize)
+#if IMAGECONTROL_OLD_DESIGNER // stale copy: Dispose/InitializeComponent are built from ImageControl.PopupsGesturesAndDesigner.cs (this one hooks the missing panelImageControls_Resize)
 		#region Overridden Methods
 		/// <summary>
 		/// Managed members are released only when disposing is true. On the finalizer path they are

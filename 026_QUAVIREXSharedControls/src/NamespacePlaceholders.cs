@@ -1,5 +1,5 @@
 // The namespaces below are named only by `using` lines (026 MotionMapCalculator(_Uncal),
-// SegmentedObjectManager, ImageControl.3, AnnotationContainer, Markers; 018 DiskSpaceManager);
+// SegmentedObjectManager, ImageControl.EditStateAndOptions, AnnotationContainer, Markers; 018 DiskSpaceManager);
 // none of their types is used. A namespace exists only through a type, so each holds one empty
 // placeholder.
 
