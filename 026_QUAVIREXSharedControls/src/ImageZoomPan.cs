@@ -336,7 +336,7 @@ namespace QUAVIREX.Shared.Controls
             set { _undoMgr = value; }
         }
 
-        // enum ToolTipMode is declared in ImageZoomPan.10.cs (the values the callers use)
+        // enum ToolTipMode is declared in ImageZoomPan.FrameOverlaysAndTypes.cs (the values the callers use)
 
         public ToolTipMode ToolTip
         {

@@ -1,7 +1,7 @@
 namespace LorraRex
 {
     /// <summary>
-    /// No members yet: 026's ImageZoomPan.2.cs imports it with using static, and nothing it calls comes from here.
+    /// No members yet: 026's ImageZoomPan.ImageDisplay.cs imports it with using static, and nothing it calls comes from here.
     /// </summary>
     public static class Concurrency
     {

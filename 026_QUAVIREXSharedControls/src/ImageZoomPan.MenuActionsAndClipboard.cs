@@ -703,7 +703,7 @@ namespace QUAVIREX.Shared.Controls
 			set { _allowRoiArray = value; }
 		}
 
-		// delegate CreateRoiArrayHandler is declared in ImageZoomPan.10.cs
+		// delegate CreateRoiArrayHandler is declared in ImageZoomPan.FrameOverlaysAndTypes.cs
 		public event CreateRoiArrayHandler CreateRoiArray = null;
 		public void RoiArray_Click(object sender, System.EventArgs e)
 		{
