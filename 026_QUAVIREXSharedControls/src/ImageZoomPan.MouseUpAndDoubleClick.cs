@@ -275,8 +275,7 @@ namespace QUAVIREX.Shared.Controls
                                     // Replicas are stored so that later edits to the live
                                     // annotation do not alter the undo state.
                                     var objs = new object[] { _origAnnotation.Replicate(), _activeAnnotation.Replicate() };
-                                    var oa = new ObjectAction(s, this, ObjectAction.ObjectActionType.ChangeAnnotation, objs);
-                                    _undoMgr.Do(oa);
+                                    _undoMgr.Do(new ObjectAction(s, this, ObjectAction.ObjectActionType.ChangeAnnotation, objs));
                                 }
                                 _annotationContainer.ProcessExternalAnnotationChange();
                             }
@@ -437,8 +436,7 @@ namespace QUAVIREX.Shared.Controls
                                     s = Resources.UndoAction_ResizeRegionSegment;
 
                                 var objs = new object[] { _origAnnotation.Replicate(), _activeRegionSegment.Replicate() };
-                                var oa = new ObjectAction(s, this, ObjectAction.ObjectActionType.ChangeAnnotation, objs);
-                                _undoMgr.Do(oa);
+                                _undoMgr.Do(new ObjectAction(s, this, ObjectAction.ObjectActionType.ChangeAnnotation, objs));
                             }
                         }
                     }
