@@ -104,7 +104,7 @@ namespace QUAVIREX.Shared.Controls
             {
                 if (_container == null || _container.ImageToDisplayFactor == null)
                     return null;
-                return new Font(_fontFamily, FontImageSize * (float)_container.ImageToDisplayFactor.Value, _fontStyle, GraphicsUnit.Point);
+                return new Font(_fontFamily, FontImageSize * _container.ImageToDisplayFactor.Value, _fontStyle, GraphicsUnit.Point);
             }
         }
 
