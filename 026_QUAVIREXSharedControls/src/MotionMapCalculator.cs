@@ -11,7 +11,7 @@ using Emgu.CV;
 using System.IO;
 using System.Drawing.Imaging;
 using System.Runtime.InteropServices;
-using WinTouch;
+using Alteridem.WinTouch;
 
 namespace QUAVIREX.Shared.Controls
 {

@@ -1,5 +1,5 @@
-// The namespaces below are named only by `using` lines (026 MotionMapCalculator(_Uncal),
-// SegmentedObjectManager, ImageControl.EditStateAndOptions, AnnotationContainer, Markers; 018 DiskSpaceManager);
+// The namespaces below are named only by `using` lines (026 MotionMapCalculator_Uncal,
+// SegmentedObjectManager; 018 DiskSpaceManager);
 // none of their types is used. A namespace exists only through a type, so each holds one empty
 // placeholder.
 
@@ -8,4 +8,3 @@ namespace QUAVIREX.Shared.Controls.MyGR { internal static class NamespacePlaceho
 namespace QUAVIREX.Shared.Controls.QuickProperties { internal static class NamespacePlaceholder { } }
 namespace QUAVIREX.Shared.Controls.RegionGrid { internal static class NamespacePlaceholder { } }
 namespace QUAVIREX.Shared.Controls.Utilities { internal static class NamespacePlaceholder { } }
-namespace WinTouch { internal static class NamespacePlaceholder { } }
