@@ -190,7 +190,7 @@ namespace QUAVIREX.Shared.Controls
         //****************************************************
         #region define events that Parent or other clients can subscribe
         // Alert clients that some/all annotations have changed.
-        // The delegate types of these events are declared in AnnotationContainer.10.cs (the signatures the raisers and 004/018 handlers use).
+        // The delegate types of these events are declared in AnnotationContainer.DelegatesAndAnnotationRotateCrop.cs (the signatures the raisers and 004/018 handlers use).
         public event AnnotationsChangedHandler AnnotationsChanged = null;
         // Alert clients that the current set of annotations (or ROIs?) have changed
         public event AnnotationPastedHandler AnnotationPasted = null;
