@@ -226,7 +226,7 @@ namespace QUAVIREX.Shared.Controls
                 float newWidth;
                 if (showImageCoords)
                 {
-                    Annotation ag = activeAnnotation as Annotation;
+                    Annotation ag = activeAnnotation;
                     PointF minImage = new PointF(ag.AnchorImage.Value.X - (float)nudWidth.Value / 2, ag.AnchorImage.Value.Y - ag.HeightImage / 2);
                     PointF maxImage = new PointF(ag.AnchorImage.Value.X + (float)nudWidth.Value / 2, ag.AnchorImage.Value.Y + ag.HeightImage / 2);
                     PointF? minScreen = _annotationContainer.TargetControl.ImageToDisplay(minImage);
@@ -297,7 +297,7 @@ namespace QUAVIREX.Shared.Controls
                 // display around the anchor, using the current image width for the other axis.
                 if (showImageCoords)
                 {
-                    Annotation ag = activeAnnotation as Annotation;
+                    Annotation ag = activeAnnotation;
                     PointF minImage = new PointF(ag.AnchorImage.Value.X - ag.WidthImage / 2, ag.AnchorImage.Value.Y - (float)nudHeight.Value / 2);
                     PointF maxImage = new PointF(ag.AnchorImage.Value.X + ag.WidthImage / 2, ag.AnchorImage.Value.Y + (float)nudHeight.Value / 2);
                     PointF? minScreen = _annotationContainer.TargetControl.ImageToDisplay(minImage);

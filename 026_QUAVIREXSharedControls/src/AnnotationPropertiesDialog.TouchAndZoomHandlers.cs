@@ -19,7 +19,7 @@ namespace QUAVIREX.Shared.Controls
             if (activeAnnotation == null)
                 return;
 
-            Annotation annot = (Annotation)activeAnnotation;
+            Annotation annot = activeAnnotation;
             ShapeAnnotation rectAnnot = activeAnnotation as ShapeAnnotation;
             PolygonAnnotation polygonAnnot = annot as PolygonAnnotation;
             PolylineAnnotation polylineAnnot = annot as PolylineAnnotation;
