@@ -55,13 +55,13 @@ namespace QUAVIREX.Shared.Controls
                 {
                     // Touch mode uses larger handles (radius 8, rotation arm 20) so they are
                     // easier to hit with a finger; mouse mode uses radius 5 and arm 15.
-                    _radiusDragHandle = 8;
-                    _lengthRotationHandle = 20;
+                    _radiusDragHandle = RADIUS_DRAG_HANDLE_TOUCH;
+                    _lengthRotationHandle = LENGTH_ROTATION_HANDLE_TOUCH;
                 }
                 else
                 {
-                    _radiusDragHandle = 5;
-                    _lengthRotationHandle = 15;
+                    _radiusDragHandle = RADIUS_DRAG_HANDLE;
+                    _lengthRotationHandle = LENGTH_ROTATION_HANDLE;
                 }
 
                 #region Declare Local Variables
