@@ -115,10 +115,10 @@ namespace QUAVIREX.Shared.Controls {
 
 					r.PlotDetails.Rpm = rpm;
 					if (r.CalculationContainer != null) {
-						// Only calculation data read from a version before LENGTH_ROTATION_HANDLE
+						// Only calculation data read from a version before 15, the first to store the rpm,
 						// takes the default rpm; newer data keeps its stored value. Plot details
 						// always take the supplied rpm.
-						if (r.CalculationContainer.FromXmlVersion < LENGTH_ROTATION_HANDLE)
+						if (r.CalculationContainer.FromXmlVersion < 15)
 							r.CalculationContainer.RPM = rpm;
 					}
 					this._listROIs.Add(r);
