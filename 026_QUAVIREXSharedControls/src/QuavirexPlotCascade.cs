@@ -1697,7 +1697,7 @@ namespace QUAVIREX.Shared.Controls
 						oVals[1] = this.axis[1].Offset;
 					}
 					
-					this.DrawCursor(grf, penUsed, oVals, cur.iSet, flagType, em, cur.ht, ref cur.cur);
+					this.DrawCursor(grf, penUsed, oVals, cur.iSet, flagType, flagLocation, cur.ht, ref cur.cur);
 					grf.SetClip(saveClip, CombineMode.Replace);
 				}
 			}

@@ -111,7 +111,7 @@ namespace QUAVIREX.Shared.Controls
 			PlotCursorFlagType refLabel = refCursorFlag;
 			PlotCursorFlagType harmLabel = harmCursorFlag;
 			PlotCursorFlagType sideLabel = sideCursorFlag;
-			PlotCursorFlagLocation flgLoc = em;
+			PlotCursorFlagLocation flgLoc = flagLocation;
 
 			bool harmUseRef = harmUseRefCursor;
 
@@ -618,10 +618,10 @@ namespace QUAVIREX.Shared.Controls
 		}
 
 		public PlotCursorFlagLocation CursorFlagLocation
-		{	get { return em;}
+		{	get { return flagLocation;}
 			// Changing the flag location redraws the cursors at once.
 			set
-			{	em = value; RefreshCursors();	}
+			{	flagLocation = value; RefreshCursors();	}
 		}
 
 		public object GetMarkerOverlaySpan(string name)

@@ -837,21 +837,21 @@ namespace QUAVIREX.Shared.Controls
         public virtual void InitExportBitmap(bool hasTracker, int trkStartIdx = -1, int trkEndIdx = -1)
         {
 			// Rebuild any lost export bitmap
-            ei = null;
-            ej = hasTracker;
-            ek = trkStartIdx;
-            el = trkEndIdx;
+            exportPlotImage = null;
+            exportHasTracker = hasTracker;
+            exportTrackStartIdx = trkStartIdx;
+            exportTrackEndIdx = trkEndIdx;
         }
 
         public virtual Bitmap GetExportPlotBitmap(uint idx)
         {
             // Setup Plot chart bitmap ready for print
-            if (ei == null)
+            if (exportPlotImage == null)
             {
                 // The static plot is rendered once and cached, so each exported frame only copies
                 // it and adds the tracker and cursors.
-                ei = new Bitmap(this.Width, this.Height);
-                using (Graphics exportGraphic = Graphics.FromImage(ei))
+                exportPlotImage = new Bitmap(this.Width, this.Height);
+                using (Graphics exportGraphic = Graphics.FromImage(exportPlotImage))
                 {
                     // Clear background (for consistency)
                     SolidBrush sb = new SolidBrush(this.BackColor);
@@ -871,19 +871,19 @@ namespace QUAVIREX.Shared.Controls
             using (Graphics exportGraphic = Graphics.FromImage(bmp))
             {
                 // Copy graphical component of plot-bmp to target image
-                exportGraphic.DrawImage(ei, 0, 0);
+                exportGraphic.DrawImage(exportPlotImage, 0, 0);
 
-                if (ej)
+                if (exportHasTracker)
                 {
                     int exportIdx = (int)idx;
 
                     // With a range set, only indices inside it have a plotted point, and they are
                     // shifted so the range start becomes point 0.
-                    if (ek >= 0 && el >= 0)
+                    if (exportTrackStartIdx >= 0 && exportTrackEndIdx >= 0)
                     {
-                        if (exportIdx >= ek && exportIdx <= el)
+                        if (exportIdx >= exportTrackStartIdx && exportIdx <= exportTrackEndIdx)
                         {
-                            exportIdx -= ek;
+                            exportIdx -= exportTrackStartIdx;
                         }
                         else
                         {

@@ -44,14 +44,14 @@ namespace QUAVIREX.Shared.Controls
 		protected PlotCursorFlagLocation cursorDragFlagLocation;
 
 		/// <summary> where cursor flags are drawn relative to the cursor line </summary>
-		protected PlotCursorFlagLocation em = PlotCursorFlagLocation.Centered;
+		protected PlotCursorFlagLocation flagLocation = PlotCursorFlagLocation.Centered;
 
 		/// <summary> cached static plot image for exported frames (null: render again) </summary>
-		protected Bitmap ei;
+		protected Bitmap exportPlotImage;
 		/// <summary> exported frames draw the tracker </summary>
-		protected bool ej;
+		protected bool exportHasTracker;
 		/// <summary> first/last export index of the tracked range (-1: no range) </summary>
-		protected int ek = -1, el = -1;
+		protected int exportTrackStartIdx = -1, exportTrackEndIdx = -1;
 
 		#endregion// Initialization
 
