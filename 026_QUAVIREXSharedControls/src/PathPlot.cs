@@ -930,7 +930,7 @@ namespace QUAVIREX.Shared.Controls
 					// The offset is read again because the DC and non-DC sets may carry different
 					// offsets.
 					if (_arWfrmX_display != null)
-						_offset = (int)_arWfrmX_display.Offset;
+						_offset = _arWfrmX_display.Offset;
                     TracesChanged = true;
                     DisplayTraces(false);
 					ClearAllCursors();

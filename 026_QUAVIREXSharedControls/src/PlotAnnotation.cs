@@ -906,8 +906,8 @@ namespace QUAVIREX.Shared.Controls
 						double prevX_min, prevX_max;
 						double prevY_min, prevY_max;
 
-						prevX_min = ppd.ExtMinimumX.HasValue ? (double)ppd.ExtMinimumX.Value : (double)pd.ExtMinimum;
-						prevX_max = ppd.ExtMaximumX.HasValue ? (double)ppd.ExtMaximumX.Value : (double)pd.ExtMaximum;
+						prevX_min = ppd.ExtMinimumX.HasValue ? ppd.ExtMinimumX.Value : pd.ExtMinimum;
+						prevX_max = ppd.ExtMaximumX.HasValue ? ppd.ExtMaximumX.Value : pd.ExtMaximum;
 						AmpDisplayUnit extUnitX = (ppd.ExtMinimumX.HasValue && (ppd.ExtUnitX ?? AmpDisplayUnit.Unspecified) != AmpDisplayUnit.Unspecified) ? ppd.ExtUnitX.Value : pd.ExtUnit;
 						prevY_min = (double)ppd.ExtMinimumY;
 						prevY_max = (double)ppd.ExtMaximumY;

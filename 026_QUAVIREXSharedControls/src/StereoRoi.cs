@@ -350,7 +350,7 @@ namespace QUAVIREX.Shared.Controls
                 {
                     // _secOffset.Value throws when the container gave no offset; the catch then
                     // reports that case as Exception.
-                    _secRoiStatus = StereoHelperExt.GetSecondaryROI(_imageL, _imageR, this.ImageRectangle, (float)_secOffset.Value, out _secRect);
+                    _secRoiStatus = StereoHelperExt.GetSecondaryROI(_imageL, _imageR, this.ImageRectangle, _secOffset.Value, out _secRect);
                 }
                 catch (Exception)
                 {
