@@ -75,7 +75,7 @@ namespace Emgu.CV
             try
             {
                 long bytes = (long)Buffer.ByteLength(data);
-                if (bytes < (long)m.Total() * m.ElemSize()) throw new ArgumentException("array too small for the Mat");
+                if (bytes < m.Total() * m.ElemSize()) throw new ArgumentException("array too small for the Mat");
                 CopyOut(m, h.AddrOfPinnedObject());
             }
             finally { h.Free(); }
@@ -87,7 +87,7 @@ namespace Emgu.CV
             var h = GCHandle.Alloc(data, GCHandleType.Pinned);
             try
             {
-                if ((long)Buffer.ByteLength(data) < (long)m.Total() * m.ElemSize()) throw new ArgumentException("array too small for the Mat");
+                if ((long)Buffer.ByteLength(data) < m.Total() * m.ElemSize()) throw new ArgumentException("array too small for the Mat");
                 CopyIn(m, h.AddrOfPinnedObject());
             }
             finally { h.Free(); }

@@ -39,7 +39,7 @@ namespace Emgu.CV
         public Size Size => new Size(M.Cols, M.Rows);
         public DepthType Depth => (DepthType)M.Depth();
         public int NumberOfChannels => M.Channels();
-        public int ElementSize => (int)M.ElemSize();
+        public int ElementSize => M.ElemSize();
         public bool IsEmpty => M.Empty();
         public IntPtr DataPointer => M.Data;
         #endregion
