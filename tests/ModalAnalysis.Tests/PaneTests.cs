@@ -91,7 +91,7 @@ namespace ModalAnalysis.Tests
                     Ui.Click(f, "buttonOK");
                 });
                 Ui.Call(stability, "OnStabilityOptions", null, EventArgs.Empty);
-                Assert.Equal(topOrder - 4, (int)project.StabilityProperties.MaxOrder);
+                Assert.Equal(topOrder - 4, project.StabilityProperties.MaxOrder);
                 stable = (Data2Num)plot.GetData(3);
                 Assert.True(Enumerable.Range(0, stable.Points).Max(i => (int)Point(stable, i).y) <= topOrder - 4);
 
