@@ -20,7 +20,7 @@ using Xunit;
 namespace DevExpress.Tests
 {
     /// <summary>
-    /// The four DevExpress jobs of issue 5, each through a form or control of 026 on the stand-in
+    /// The four DevExpress jobs, each through a form or control of 026 on the stand-in
     /// (stubs/DevExpress), under Xvfb: an editor form, a chart, a grid, a context menu.
     /// </summary>
     public class DevExpressJobsTests : IDisposable

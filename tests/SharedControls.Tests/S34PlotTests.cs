@@ -14,7 +14,7 @@ using Xunit;
 namespace SharedControls.Tests
 {
     /// <summary>
-    /// The plot engine (026 S3) and the analysis plot windows (026 S4), each job through the part's
+    /// The plot engine and the analysis plot windows of 026, each job through the part's
     /// own classes, on a form shown under Xvfb.
     /// </summary>
     public class S34PlotTests

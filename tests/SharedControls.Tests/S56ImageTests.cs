@@ -15,7 +15,7 @@ using Xunit;
 namespace SharedControls.Tests
 {
     /// <summary>
-    /// The image display (S5) and annotation/ROI (S6) jobs of 026, on small recordings written
+    /// The image display and annotation/ROI jobs of 026, on small recordings written
     /// through ImageFileAccess: a bright square on a dark background that moves one pixel to the
     /// right per frame. Window tests run under Xvfb.
     /// </summary>

@@ -20,8 +20,8 @@ using Xunit;
 namespace SharedControls.Tests
 {
     /// <summary>
-    /// Jobs of 026 S7 (motion maps, alarm limits, logic blocks) and S8 (rotate, trim, export,
-    /// frequency filter, recording information), each on a small recording the test writes
+    /// Jobs of 026 on motion maps, alarm limits and logic blocks, and on rotate, trim, export,
+    /// frequency filter and recording information, each on a small recording the test writes
     /// through ImageFileAccess: 64 x 48 pixels, 100 fps, a 16 x 16 square whose bright edge moves
     /// one pixel back and forth at 10 Hz, the rest still.
     /// </summary>

@@ -18,7 +18,7 @@ using Xunit;
 namespace SharedControls.Tests
 {
     /// <summary>
-    /// Subset S9 of 026 (hierarchy and database UI, ribbon), each test on its own temporary
+    /// The hierarchy and database UI and the ribbon of 026, each test on its own temporary
     /// database opened through the export connection, as tests/Hierarchy.Tests does.
     /// </summary>
     public class S9HierarchyTests : IDisposable

@@ -12,7 +12,7 @@ using Xunit;
 namespace Viewer.Tests
 {
     /// <summary>
-    /// The main window's own jobs (V1), each driven as its handler in RecordingViewer.FormEvents.cs drives
+    /// The main window's own jobs, each driven as its handler in RecordingViewer.FormEvents.cs drives
     /// it: the dialogs it shows, the form it hands the open recording to. Every test writes its
     /// recordings through ImageFileAccess into a temporary folder that is also the current
     /// directory (the exports write relative to it).

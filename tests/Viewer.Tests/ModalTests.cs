@@ -12,7 +12,7 @@ using Xunit;
 namespace Viewer.Tests
 {
     /// <summary>
-    /// The Modal job (button 27) on the simulated Grasshopper3 (FLYCAP_SIM_USB_CAMERAS) and the
+    /// The Modal job (the Modal button) on the simulated Grasshopper3 (FLYCAP_SIM_USB_CAMERAS) and the
     /// simulated DT9837A, whose hammer channel strikes every half second. ModalAnalysisDlg is opened
     /// as RecordingViewer's buttonModal_Click opens it, with %userprofile% in a temporary folder.
     /// </summary>

@@ -12,7 +12,7 @@ using Xunit;
 namespace Viewer.Tests
 {
     /// <summary>
-    /// The processing jobs of the viewer (issue 21, V2), each opened as the main window's handler
+    /// The processing jobs of the viewer, each opened as the main window's handler
     /// opens it, on a recording the test writes; dialogs and message boxes are answered as a user
     /// would.
     /// </summary>
