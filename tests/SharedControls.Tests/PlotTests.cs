@@ -17,7 +17,7 @@ namespace SharedControls.Tests
     /// The plot engine and the analysis plot windows of 026, each job through the part's
     /// own classes, on a form shown under Xvfb.
     /// </summary>
-    public class S34PlotTests
+    public class PlotTests
     {
         private static float[] Tones(int n, double rate, params double[] freqAmp)
         {
@@ -95,7 +95,7 @@ namespace SharedControls.Tests
                 form.SetData(4, new float[] { 10f, 10f, 20f, 10f });
                 form.Show();
                 Application.DoEvents();
-                CursorPlot plot = S78MapTests.All(form).OfType<CursorPlot>().First(p => p.Visible);
+                CursorPlot plot = MapTests.All(form).OfType<CursorPlot>().First(p => p.Visible);
                 Assert.True(plot.CursorToPoint(0, 1));
                 Assert.True(plot.ReferenceCursorToPoint(0, 2));
 

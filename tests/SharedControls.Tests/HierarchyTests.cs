@@ -21,20 +21,20 @@ namespace SharedControls.Tests
     /// The hierarchy and database UI and the ribbon of 026, each test on its own temporary
     /// database opened through the export connection, as tests/Hierarchy.Tests does.
     /// </summary>
-    public class S9HierarchyTests : IDisposable
+    public class HierarchyTests : IDisposable
     {
         private static readonly Version Current = new Version(3, 9, 1, 0);
         private readonly int _db = HierarchyAccess.EXPORT_DB_KEY;
         private readonly string _dir = Path.Combine(Path.GetTempPath(), "s9_tests_" + Guid.NewGuid().ToString("N"));
 
-        static S9HierarchyTests()
+        static HierarchyTests()
         {
             // The default database (the backup's source) lies under %userprofile%: a profile of
             // this run's own, set before the connection strings are first built.
             Environment.SetEnvironmentVariable("userprofile", Path.Combine(Path.GetTempPath(), "s9_profile_" + Guid.NewGuid().ToString("N")));
         }
 
-        public S9HierarchyTests()
+        public HierarchyTests()
         {
             Directory.CreateDirectory(_dir);
             HierarchyAccess.SetupDefaultDBConnectionString();

@@ -25,7 +25,7 @@ namespace SharedControls.Tests
     /// through ImageFileAccess: 64 x 48 pixels, 100 fps, a 16 x 16 square whose bright edge moves
     /// one pixel back and forth at 10 Hz, the rest still.
     /// </summary>
-    public class S78MapTests : IDisposable
+    public class MapTests : IDisposable
     {
         private const ushort W = 64, H = 48;
         private const int N = 64;
@@ -35,7 +35,7 @@ namespace SharedControls.Tests
         private readonly QUAVIREX_log _log;
         private readonly AppSettingsShared _settings = new AppSettingsShared();
 
-        public S78MapTests()
+        public MapTests()
         {
             Directory.CreateDirectory(_dir);
             _log = new QUAVIREX_log(Path.Combine(_dir, "log.txt"), false);

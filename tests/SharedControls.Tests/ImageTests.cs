@@ -19,7 +19,7 @@ namespace SharedControls.Tests
     /// through ImageFileAccess: a bright square on a dark background that moves one pixel to the
     /// right per frame. Window tests run under Xvfb.
     /// </summary>
-    public class S56ImageTests : IDisposable
+    public class ImageTests : IDisposable
     {
         private const ushort W = 64, H = 48, SQ = 10;
         private const int N = 6;
@@ -32,7 +32,7 @@ namespace SharedControls.Tests
             public bool DispTransAmplPbSpeedWarn { get; set; }
         }
 
-        public S56ImageTests()
+        public ImageTests()
         {
             Directory.CreateDirectory(_dir);
             _logger = new QUAVIREX_log(Path.Combine(_dir, "test.log"), false);
