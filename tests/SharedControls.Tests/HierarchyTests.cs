@@ -25,13 +25,13 @@ namespace SharedControls.Tests
     {
         private static readonly Version Current = new Version(3, 9, 1, 0);
         private readonly int _db = HierarchyAccess.EXPORT_DB_KEY;
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "s9_tests_" + Guid.NewGuid().ToString("N"));
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "hierarchy_tests_" + Guid.NewGuid().ToString("N"));
 
         static HierarchyTests()
         {
             // The default database (the backup's source) lies under %userprofile%: a profile of
             // this run's own, set before the connection strings are first built.
-            Environment.SetEnvironmentVariable("userprofile", Path.Combine(Path.GetTempPath(), "s9_profile_" + Guid.NewGuid().ToString("N")));
+            Environment.SetEnvironmentVariable("userprofile", Path.Combine(Path.GetTempPath(), "hierarchy_profile_" + Guid.NewGuid().ToString("N")));
         }
 
         public HierarchyTests()

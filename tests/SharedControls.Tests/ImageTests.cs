@@ -24,7 +24,7 @@ namespace SharedControls.Tests
         private const ushort W = 64, H = 48, SQ = 10;
         private const int N = 6;
         private static readonly DateTime T0 = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "s56_" + Guid.NewGuid().ToString("N"));
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "image_" + Guid.NewGuid().ToString("N"));
         private readonly QUAVIREX_log _logger;
 
         private class TransAmpWarn : IAppSettingsTransAmpWarn

@@ -31,7 +31,7 @@ namespace SharedControls.Tests
         private const int N = 64;
         private static readonly Rectangle Square = new Rectangle(24, 16, 16, 16);
         private static readonly DateTime T0 = new DateTime(2024, 5, 6, 7, 8, 9, DateTimeKind.Utc);
-        private readonly string _dir = Path.Combine(Path.GetTempPath(), "s78_" + Guid.NewGuid().ToString("N"));
+        private readonly string _dir = Path.Combine(Path.GetTempPath(), "map_" + Guid.NewGuid().ToString("N"));
         private readonly QUAVIREX_log _log;
         private readonly AppSettingsShared _settings = new AppSettingsShared();
 
