@@ -524,7 +524,7 @@ namespace ModalAnalysis.ContentPanes
                     QUAVIREX.Calculations.AmplificationUtility.CalculateAmplifiedFrame(recProperties.Width, recProperties.Height,
                         data, null, 0, 0, _thresholdLow, _thresholdHigh, ampBytes);
 
-                    _imageControl.SetImage(0, imageTime, ampBytes, (ushort)recProperties.Width, (ushort)recProperties.Height, 0, data, enFrameOrientation.Normal);
+                    _imageControl.SetImage(0, imageTime, ampBytes, recProperties.Width, recProperties.Height, 0, data, enFrameOrientation.Normal);
                 }
 
                 if (loadThresholdInfo)
