@@ -51,10 +51,10 @@ namespace QUAVIREX.Modal.Structs
         private double[] DaqRecord(int sample, int channel)
         {
             DaqStream stream = Records[sample].DaqStream;
-            double[] units;
-            if (channel < 0 || stream == null || stream.Data == null || !stream.Data.TryGetValue(channel, out units) || units == null)
+            double[] record;
+            if (channel < 0 || stream == null || stream.Data == null || !stream.Data.TryGetValue(channel, out record) || record == null)
                 return null;
-            return units;
+            return record;
         }
 
         /// <summary>
