@@ -68,15 +68,14 @@ namespace QUAVIREX.AutoAssetAlarm
             // skipped, and short or empty arrays return 0.
             for (int i = 2; i < spectrumInPerSec.Length; i++)
             {
-                // The variable is named alertValue but holds the fault limit. Above 300 Hz the
-                // limit is infinite, so those lines never qualify.
-                var alertValue = CalcFaultLimit(i * deltaFreqHz);
+                // Above 300 Hz the limit is infinite, so those lines never qualify.
+                var faultValue = CalcFaultLimit(i * deltaFreqHz);
 
                 // Only strict excess over the fault limit counts, and the largest excess wins. On
                 // equal excess, the earliest line is kept.
-                if (spectrumInPerSec[i] >= alertValue && spectrumInPerSec[i] - alertValue > maxViolation)
+                if (spectrumInPerSec[i] >= faultValue && spectrumInPerSec[i] - faultValue > maxViolation)
                 {
-                    maxViolation = spectrumInPerSec[i] - alertValue;
+                    maxViolation = spectrumInPerSec[i] - faultValue;
                     maxOrder = i;
                 }
             }
@@ -127,11 +126,11 @@ namespace QUAVIREX.AutoAssetAlarm
             // This uses the same form as the alert limit with a larger offset and a different
             // divisor. At 100 Hz: (2 + 1.871083) / 2.084547 ≈ 1.8570, giving about 71.9 mm/s,
             // which is about 2.83 in/s. That is roughly five times the alert limit.
-            var alertMm = Math.Pow(10, (Math.Log10(frequencyHz) + 1.871083) / 2.084547);
+            var faultMm = Math.Pow(10, (Math.Log10(frequencyHz) + 1.871083) / 2.084547);
 
             // Dividing by 25.4 converts mm/s to in/s so the limit can be compared directly with
             // the spectrum lines.
-            return (float)(alertMm / 25.4);
+            return (float)(faultMm / 25.4);
         }
     }
 }
