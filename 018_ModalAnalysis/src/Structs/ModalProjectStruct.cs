@@ -33,7 +33,7 @@ namespace QUAVIREX.Modal.Structs
         /// </summary>
         public const int CurrentCalculationVersion = 1;
 
-        public const int MAX_MLOC_NAME_LEN = 32;
+        public const int MAX_MLOC_NAME_LEN = 12;
 
         private QUAVIREX_log _logger;
         private AppSettingsModal _settings;
