@@ -481,10 +481,10 @@ namespace QUAVIREX.Shared.Controls
         private bool _roiUndoPermitted = true;
         //out-of -the-box zoom @ 2:1 works best with the following 'drag handle' rad and test-radius
         //compensate when image is zoomed PAST out-of-the-box zoom factor
-        protected float _radiusDragHandle = 5.0f;
-        protected float _dragHandleRadius = 5.0f;
-        protected float _lengthRotationHandle = 15.0f;
-        private float _rotationHandleLength = 15.0f;
+        protected float _radiusDragHandle = RADIUS_DRAG_HANDLE;
+        protected float _dragHandleRadius = RADIUS_DRAG_HANDLE;
+        protected float _lengthRotationHandle = LENGTH_ROTATION_HANDLE;
+        private float _rotationHandleLength = LENGTH_ROTATION_HANDLE;
         private float _motVecScaleFactor = 100.0f;
         private DateTime _motVecScaleFactorTime = DateTime.MinValue;
         protected int _trCornerSpan = Roi.TRANS_ROI_CORNER;
