@@ -78,12 +78,9 @@ namespace QUAVIREX.Shared.Controls {
             // recalculation.
             _autoSet = true;
 
-            // This dereferences _prefs before the null check below, so a null Preferences from the
-            // calculator fails here rather than being skipped.
-            cmbParameterType.SelectedItem = _prefs.AlarmEvalParamTypeString;
-
             if (_prefs != null)
             {
+                cmbParameterType.SelectedItem = _prefs.AlarmEvalParamTypeString;
                 _prefs.PrefsChanged += new MotionMapPrefs.PrefsChangedHandler(_prefs_PrefsChanged);
                 _prefs.ExternFreqChange += new MotionMapPrefs.ExternFreqChangeHandler(_prefs_ExternFreqChange);
                 _sliderTransparency.Value = _prefs.Transparency;
@@ -152,7 +149,7 @@ namespace QUAVIREX.Shared.Controls {
                 // With no basis or no spectrum, the frequency is reset to -1 only for a real
                 // recording; a fabricated recording, or no recording at all, keeps its frequency.
                 ImageAccess.RecordingProperties rp = _grpd();
-                if (rp != null && !rp.IsFabricated)
+                if (rp != null && !rp.IsFabricated && _prefs != null)
                     _prefs.Frequency = -1;
             }
             else

@@ -296,6 +296,16 @@ namespace SharedControls.Tests
         }
 
         [Fact]
+        public void AlarmOverlayOptionsWindow_OpensBeforeTheCalculatorHasPreferences()
+        {
+            RecordingProperties rp;
+            WriteRecording(out rp);
+            AlarmOverlayCalculator.Release();
+            using (var prefs = new AlarmOverlayPrefsControl(_logger, () => rp, new AppSettingsShared()))
+                Assert.NotNull(prefs);
+        }
+
+        [Fact]
         public void Measurements_OnAnImageWithoutPixelScaling_ShowTheValueAsUnknown()
         {
             using (var form = new Form())
