@@ -35,9 +35,9 @@ namespace QUAVIREX.Shared.Controls
             var distCm = spanCm / (pixLen * _mmPerImgPixFromVert);
 
             // The divisor depends only on the container's distance unit; the unit returned is feet
-            // for Feet and inches otherwise.
+            // for Feet and meters otherwise.
             distance = container.DistanceUnits == enDistanceUnits.Feet ? distCm / 12000.0 : distCm / 39370.07874015748;
-            distanceUnit = container.DistanceUnits == enDistanceUnits.Feet ? AmpDisplayUnit.Imperical_Feet : AmpDisplayUnit.Imperical_Inches;
+            distanceUnit = container.DistanceUnits == enDistanceUnits.Feet ? AmpDisplayUnit.Imperical_Feet : AmpDisplayUnit.Meters;
 
             return true;
         }

@@ -306,6 +306,27 @@ namespace SharedControls.Tests
         }
 
         [Fact]
+        public void DistanceFromAKnownTargetSize_IsGivenInTheContainersUnits()
+        {
+            RecordingProperties rp;
+            WriteRecording(out rp);
+            using (var form = new Form())
+            {
+                ImageControl ic = ShowImageControl(form);
+                ic.SetImage(0, T0, Frame(0), W, H, enFrameOrientation.Normal);
+                AnnotationContainer ac = ic.AnnotationContainer;
+                ac.RecProperties = rp;
+                ic.SetDefaultDistance(rp.Distance, rp.DistanceUnits);
+
+                // A 10 mm target spanning SQ image pixels, as the target finder hands it over.
+                double distance;
+                AmpDisplayUnit unit;
+                Assert.True(DistMarkerHelpers.CalculateDistance(ac, SQ, 10, AmpDisplayUnit.Millimeters, out distance, out unit));
+                Assert.Equal(AmpDisplayUnit.Meters, unit);
+            }
+        }
+
+        [Fact]
         public void Measurements_OnAnImageWithoutPixelScaling_ShowTheValueAsUnknown()
         {
             using (var form = new Form())
