@@ -20,7 +20,7 @@ namespace QUAVIREX.Shared.Controls
             }
 
             // The span is narrowed to float before conversion, so very precise values lose digits.
-            double spanCm = Helpers.ConvertValue(spanUnit, (float)span, AmpDisplayUnit.Metric_Centimeters);
+            double spanCm = Helpers.ConvertValue(spanUnit, (float)span, AmpDisplayUnit.Mils); // mils: the divisors below are mils per foot (12000) and per meter (39370.08)
 
             // Scaling info is required; its absence is treated as an error and thrown instead of
             // returning false.

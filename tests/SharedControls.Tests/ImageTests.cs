@@ -323,6 +323,8 @@ namespace SharedControls.Tests
                 AmpDisplayUnit unit;
                 Assert.True(DistMarkerHelpers.CalculateDistance(ac, SQ, 10, AmpDisplayUnit.Millimeters, out distance, out unit));
                 Assert.Equal(AmpDisplayUnit.Meters, unit);
+                // Pinhole camera: distance = size * focal length / (pixels * pixel size).
+                Assert.Equal(0.010 * (rp.FocalLength / 1000.0) / (SQ * rp.PixelSize * 1e-6), distance, 3);
             }
         }
 
