@@ -35,11 +35,11 @@ namespace QUAVIREX.Shared.Controls
             _sliderAngle.TabIndex = 11;
             _sliderAngle.ThumbPenColor = System.Drawing.Color.FromArgb(75, 75, 75);
             _sliderAngle.ThumbSize = 10;
-            _sliderAngle.ValueChanged += new System.EventHandler(_sliderAngle_ValueChanged);
-            // Minimum and Maximum are set after ValueChanged is hooked, so clamping here can
-            // already push a value to the plot; the range is -45 to 45.
+            // Minimum and Maximum are set before ValueChanged is hooked, so clamping the slider's
+            // default value into -45 to 45 does not push it to the plot.
             _sliderAngle.Minimum = -45;
             _sliderAngle.Maximum = 45;
+            _sliderAngle.ValueChanged += new System.EventHandler(_sliderAngle_ValueChanged);
             // Seeding from the plot keeps the slider in step with the current angle; the change
             // handler skips the write back because the values already match.
             _sliderAngle.Value = _tgtPlot.CascadeAngle;

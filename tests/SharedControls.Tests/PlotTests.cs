@@ -173,6 +173,17 @@ namespace SharedControls.Tests
             Directory.Delete(dir, true);
         }
 
+        [Fact]
+        public void CascadeOptionsWindow_OpensOnThePlotsAngle_AndLeavesItUnchanged()
+        {
+            using (QuavirexPlotCascade plot = new QuavirexPlotCascade())
+            {
+                plot.CascadeAngle = 20;
+                using (CascadePrefsControl prefs = new CascadePrefsControl(plot))
+                    Assert.Equal(20, plot.CascadeAngle);
+            }
+        }
+
         /// <summary> Closes the export dialog with OK on the given path and returns the file written. </summary>
         private static string Export<T>(T dlg, string path, Func<T, string> written) where T : Form
         {
