@@ -80,9 +80,8 @@ namespace QUAVIREX.Shared.Controls
         }
 
         /// <summary>
-        /// Maps the plot's direction combination to the two amplitude column titles. YX and YZ both
-        /// produce AmplitudeY/AmplitudeZ, and any unlisted value falls back to
-        /// AmplitudeX/AmplitudeY.
+        /// Maps the plot's direction combination to the two amplitude column titles, in the order
+        /// the combination names them; any unlisted value falls back to AmplitudeX/AmplitudeY.
         /// </summary>
         private void GetAxisOrientationStrings(enDirectionCombination axisOrientation, out string XAxis, out string YAxis)
         {
@@ -98,7 +97,7 @@ namespace QUAVIREX.Shared.Controls
                     break;
                 case enDirectionCombination.YX:
                     XAxis = "AmplitudeY";
-                    YAxis = "AmplitudeZ";
+                    YAxis = "AmplitudeX";
                     break;
                 case enDirectionCombination.YZ:
                     // Although we can choose YZ or ZY, presently the ordinate and absissa values are fixed corresponding

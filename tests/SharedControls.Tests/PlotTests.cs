@@ -184,6 +184,18 @@ namespace SharedControls.Tests
             }
         }
 
+        [Fact]
+        public void OrbitExport_TitlesTheColumnsByThePlottedDirections()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "orbitdirs_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            string sep = CultureInfo.CurrentCulture.TextInfo.ListSeparator;
+            var orbit = new List<ExportContainer_Base> { new ExportContainer_Orbit(null, enFreqUnits.Hz, 2.0f, "Meters", new float[] { 1f }, new float[] { 2f }, 0.01, 1.0, enDirectionCombination.YX, "mils", "Orbit", false) };
+            string of = Export(new ExportOrbit("run", orbit, new AppSettingsShared { FrequencyUnits = enFreqUnits.Hz }, false), Path.Combine(dir, "o.csv"), f => f.GetExportedFile());
+            Assert.Contains("Time" + sep + "AmplitudeY" + sep + "AmplitudeX", File.ReadAllText(of));
+            Directory.Delete(dir, true);
+        }
+
         /// <summary> Closes the export dialog with OK on the given path and returns the file written. </summary>
         private static string Export<T>(T dlg, string path, Func<T, string> written) where T : Form
         {
