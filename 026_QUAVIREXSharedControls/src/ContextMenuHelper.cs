@@ -216,12 +216,16 @@ namespace QUAVIREX.Shared.Controls
                 case ContextMenuItems.UndoRoiChanges:
                     return Resources.ctx_UndoROIChanges;
                 case ContextMenuItems.DeleteAllMeasLocs:
+                case ContextMenuItems.DeleteAllMeasurementLocations:
                     return Resources.ctx_DeleteAllMeasLocs;
                 case ContextMenuItems.DeleteMeasLoc:
+                case ContextMenuItems.DeleteMeasurementLocation:
                     return Resources.ctx_DeleteMeasLoc;
                 case ContextMenuItems.DuplicateMeasLoc:
+                case ContextMenuItems.DuplicateMeasurementLocation:
                     return Resources.ctx_DuplicateMeasLoc;
                 case ContextMenuItems.DuplicateAllMeasLocs:
+                case ContextMenuItems.DuplicateAllMeasurementLocations:
                     return Resources.ctx_DuplicateAllMeasLocs;
                 case ContextMenuItems.CreateMeasLocArray:
                     return Resources.ctx_CreateMeasLocArray;

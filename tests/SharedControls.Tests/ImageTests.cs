@@ -329,6 +329,15 @@ namespace SharedControls.Tests
         }
 
         [Fact]
+        public void RoiMenu_InModalRoiStyle_NamesTheMeasurementLocationEntries()
+        {
+            Assert.Equal("Delete Measurement Location", ContextMenuHelper.GetContextMenuText(ContextMenuHelper.ContextMenuItems.DeleteMeasurementLocation));
+            Assert.Equal("Delete All Measurement Locations", ContextMenuHelper.GetContextMenuText(ContextMenuHelper.ContextMenuItems.DeleteAllMeasurementLocations));
+            Assert.Equal("Duplicate Measurement Location", ContextMenuHelper.GetContextMenuText(ContextMenuHelper.ContextMenuItems.DuplicateMeasurementLocation));
+            Assert.Equal("Duplicate All Measurement Locations", ContextMenuHelper.GetContextMenuText(ContextMenuHelper.ContextMenuItems.DuplicateAllMeasurementLocations));
+        }
+
+        [Fact]
         public void Measurements_OnAnImageWithoutPixelScaling_ShowTheValueAsUnknown()
         {
             using (var form = new Form())
