@@ -1479,7 +1479,7 @@ namespace QUAVIREX.Shared.Controls
                 }
 
                 // Wait if queue too large
-                while (_readQueue.Count > MAX_QUEUE_SIZE)
+                while (_readQueue.Count > MAX_QUEUE_SIZE && !worker.CancellationPending)
                 {
                     // DEFAULT_AUX_HEIGHT is used here only as a sleep of 100 ms.
                     Thread.Sleep(DEFAULT_AUX_HEIGHT);
@@ -1508,6 +1508,11 @@ namespace QUAVIREX.Shared.Controls
                 // If read list empty, sleep and wait for next interval
                 while (_readQueue.Count == 0)
                 {
+                    if (worker.CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
                     Thread.Sleep(25);
                 }
 
@@ -1581,7 +1586,7 @@ namespace QUAVIREX.Shared.Controls
                 }
 
                 // Wait if Export queue too large
-                while (_amplifiedQueue.Count > MAX_QUEUE_SIZE)
+                while (_amplifiedQueue.Count > MAX_QUEUE_SIZE && !worker.CancellationPending)
                 {
                     Thread.Sleep(DEFAULT_AUX_HEIGHT);
                 }
@@ -1605,6 +1610,11 @@ namespace QUAVIREX.Shared.Controls
                 // If amplify list empty, sleep and wait for next interval
                 while (_amplifiedQueue.Count == 0)
                 {
+                    if (worker.CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
                     Thread.Sleep(25);
                 }
 
@@ -1628,7 +1638,7 @@ namespace QUAVIREX.Shared.Controls
                 }
 
                 // Wait if Export queue too large
-                while (_reformattedQueue.Count > MAX_QUEUE_SIZE)
+                while (_reformattedQueue.Count > MAX_QUEUE_SIZE && !worker.CancellationPending)
                 {
                     Thread.Sleep(DEFAULT_AUX_HEIGHT);
                 }
@@ -1970,6 +1980,11 @@ namespace QUAVIREX.Shared.Controls
                 // If reformatted list empty, sleep and wait for next interval
                 while (_reformattedQueue.Count == 0)
                 {
+                    if (worker.CancellationPending)
+                    {
+                        e.Cancel = true;
+                        return;
+                    }
                     Thread.Sleep(25);
                 }
 
