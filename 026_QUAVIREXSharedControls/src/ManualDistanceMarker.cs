@@ -122,8 +122,8 @@ namespace QUAVIREX.Shared.Controls
             // copy src anchor image to the center of the src size
             if (src.AnchorImage == null || src.SizeImage == null)
             {
-                // Runs while _container is still unset in this constructor.
-                _container.PositionAnnotation(src);
+                // This marker has no container yet, so the source is placed by its own.
+                src.Container.PositionAnnotation(src);
             }
 
             PointF pt = new PointF((src.AnchorImage.Value.X + src.SizeImage.Value.X) / 2f,

@@ -385,5 +385,27 @@ namespace SharedControls.Tests
                 dlg.Close();
             }
         }
+
+        [Fact]
+        public void ManualMarkerFromACalculatedOneNotYetPlacedOnTheImageSitsAtTheLinesMiddle()
+        {
+            using (var form = new Form { Size = new Size(640, 480) })
+            {
+                var ic = new ImageControl(_log, null, null, "test") { Dock = DockStyle.Fill };
+                form.Controls.Add(ic);
+                form.Show();
+                Application.DoEvents();
+                ic.SetImage(0, T0, Frame(0), W, H, enFrameOrientation.Normal);
+                Annotation.Preferences = ic.AnnotationContainer.Preferences;
+                ImageZoomPan zp = ic.GetImageZoomPan();
+
+                // a line drawn on the screen, in its container, whose image points are not worked out yet
+                var calc = new CalculatedDistanceMarker(zp.ImageToDisplay(new PointF(10, 20)).Value, false)
+                { EndPoint = zp.ImageToDisplay(new PointF(30, 20)).Value, Container = ic.AnnotationContainer };
+                var manual = new ManualDistanceMarker(calc);
+                Assert.Equal(20f, manual.AnchorImage.Value.X, 1);
+                Assert.Equal(20f, manual.AnchorImage.Value.Y, 1);
+            }
+        }
     }
 }
