@@ -301,6 +301,8 @@ namespace QUAVIREX.Shared.Controls {
 				ampUnits.accelWfrmAmpUnits = GetAmpUnitsFromString((string)dataGridAmpUnits.Rows[1].Cells[1].Value);
 				ampUnits.accelSpecAmpUnits = GetAmpUnitsFromString((string)dataGridAmpUnits.Rows[1].Cells[2].Value);
 				ampUnits.transAmpUnits = GetAmpUnitsFromString((string)dataGridAmpUnits.Rows[0].Cells[3].Value);
+				// Path units follow the transient units; the acquisition layout keeps both as stored.
+				ampUnits.pathAmpUnits = ampUnits.transAmpUnits;
 			}
 			else {
 				ampUnits.accelWfrmAmpUnits = _prvAccelWfrmAmpUnits;
@@ -308,8 +310,6 @@ namespace QUAVIREX.Shared.Controls {
 				ampUnits.transAmpUnits = _prvUnitsTrans;
 				ampUnits.pathAmpUnits = _prvUnitsPath;
 			}
-			// Path units always follow the transient units, whatever value was assigned above.
-			ampUnits.pathAmpUnits = ampUnits.transAmpUnits;
 			// Compares against the snapshot from SetPreferences. A single changed field sets the
 			// flag.
 			_ampUnitsChanged = _prvDispWfrmAmpUnits != ampUnits.dispWfrmAmpUnits ||   

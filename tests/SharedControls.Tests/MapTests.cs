@@ -407,5 +407,43 @@ namespace SharedControls.Tests
                 Assert.Equal(20f, manual.AnchorImage.Value.Y, 1);
             }
         }
+
+        /// <summary>A plot manager whose every property has its type's default value.</summary>
+        private class DefaultPlotManager : System.Runtime.Remoting.Proxies.RealProxy
+        {
+            public DefaultPlotManager() : base(typeof(IPlotManager)) { }
+
+            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage msg)
+            {
+                var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)msg;
+                Type ret = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
+                return new System.Runtime.Remoting.Messaging.ReturnMessage(ret.IsValueType && ret != typeof(void) ? Activator.CreateInstance(ret) : null,
+                    null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        [Fact]
+        public void PlotSetupDuringAcquisitionHandsTheUnitsBackUnchangedWhenNothingIsChanged()
+        {
+            var units = new structAmpUnits
+            {
+                dispWfrmAmpUnits = enAmplitudeUnits.Displacement, accelWfrmAmpUnits = enAmplitudeUnits.Acceleration,
+                dispSpecAmpUnits = enAmplitudeUnits.Displacement, accelSpecAmpUnits = enAmplitudeUnits.Acceleration,
+                transAmpUnits = enAmplitudeUnits.Velocity, pathAmpUnits = enAmplitudeUnits.Displacement
+            };
+            using (var dlg = new PlotSetupOptions((IPlotManager)new DefaultPlotManager().GetTransparentProxy(), true))
+            {
+                dlg.SetPreferences(units, new[] { enUnitMode.RMS, enUnitMode.Pk, enUnitMode.PkPk }, false, false, 2, true, false, 1f,
+                    false, false, false, false, false, false, 1f, true, 0.5, false);
+                // the displacement row as its combos name the units (the enum's ToString may give another name of the same value)
+                var grid = (DataGridView)dlg.Controls.Find("dataGridAmpUnits", true).Single();
+                grid.Rows[0].Cells[1].Value = grid.Rows[0].Cells[2].Value = "Displacement";
+                dlg.GetPreferences(out structAmpUnits back, out enUnitMode[] modes, out bool b1, out bool b2, out int harm, out bool b3,
+                    out bool b4, out float revs, out bool b5, out bool b6, out bool b7, out bool b8, out bool b9, out bool b10,
+                    out bool b11, out double step, out bool b12);
+                Assert.Equal(units.pathAmpUnits, back.pathAmpUnits);
+                Assert.False(dlg.AmplitudeUnitsChanged);
+            }
+        }
     }
 }
