@@ -168,14 +168,13 @@ namespace QUAVIREX.Shared.Controls {
 				this.dataGridAmpUnits.Columns.Add(this.TransientColumn);
 				dataGridAmpUnits.Rows[1].Cells[3].ReadOnly = true;
 			}
-			// Values are written as enum names because the combo columns hold the strings
-			// "Displacement", "Velocity" and "Acceleration". GetAmpUnitsFromString turns them back
-			// into enum values.
-			dataGridAmpUnits.Rows[0].Cells[1].Value = ampUnits.dispWfrmAmpUnits.ToString();
-			dataGridAmpUnits.Rows[1].Cells[1].Value = ampUnits.accelWfrmAmpUnits.ToString();
-			dataGridAmpUnits.Rows[0].Cells[2].Value = ampUnits.dispSpecAmpUnits.ToString();
-			dataGridAmpUnits.Rows[1].Cells[2].Value = ampUnits.accelSpecAmpUnits.ToString();
-			dataGridAmpUnits.Rows[0].Cells[3].Value = ampUnits.transAmpUnits.ToString();
+			// Values are written as the strings the combo columns hold, "Displacement", "Velocity"
+			// and "Acceleration". GetAmpUnitsFromString turns them back into enum values.
+			dataGridAmpUnits.Rows[0].Cells[1].Value = GetStringFromAmpUnits(ampUnits.dispWfrmAmpUnits);
+			dataGridAmpUnits.Rows[1].Cells[1].Value = GetStringFromAmpUnits(ampUnits.accelWfrmAmpUnits);
+			dataGridAmpUnits.Rows[0].Cells[2].Value = GetStringFromAmpUnits(ampUnits.dispSpecAmpUnits);
+			dataGridAmpUnits.Rows[1].Cells[2].Value = GetStringFromAmpUnits(ampUnits.accelSpecAmpUnits);
+			dataGridAmpUnits.Rows[0].Cells[3].Value = GetStringFromAmpUnits(ampUnits.transAmpUnits);
 		}
 
 		/// <summary>
@@ -209,14 +208,14 @@ namespace QUAVIREX.Shared.Controls {
 			_prvUnitsPath = ampUnits.pathAmpUnits;
 			// The change flag is reset so that only the next GetPreferences call can set it.
 			_ampUnitsChanged = false;
-			dataGridAmpUnits.Rows[0].Cells[1].Value = ampUnits.dispWfrmAmpUnits.ToString();
-			dataGridAmpUnits.Rows[0].Cells[2].Value = ampUnits.dispSpecAmpUnits.ToString();
+			dataGridAmpUnits.Rows[0].Cells[1].Value = GetStringFromAmpUnits(ampUnits.dispWfrmAmpUnits);
+			dataGridAmpUnits.Rows[0].Cells[2].Value = GetStringFromAmpUnits(ampUnits.dispSpecAmpUnits);
 			// The acquisition grid has a single row and no Transient column, so the acceleration
 			// and transient cells are written only in the full layout.
 			if (!_isAcq) {
-				dataGridAmpUnits.Rows[1].Cells[1].Value = ampUnits.accelWfrmAmpUnits.ToString();
-				dataGridAmpUnits.Rows[1].Cells[2].Value = ampUnits.accelSpecAmpUnits.ToString();
-				dataGridAmpUnits.Rows[0].Cells[3].Value = ampUnits.transAmpUnits.ToString();
+				dataGridAmpUnits.Rows[1].Cells[1].Value = GetStringFromAmpUnits(ampUnits.accelWfrmAmpUnits);
+				dataGridAmpUnits.Rows[1].Cells[2].Value = GetStringFromAmpUnits(ampUnits.accelSpecAmpUnits);
+				dataGridAmpUnits.Rows[0].Cells[3].Value = GetStringFromAmpUnits(ampUnits.transAmpUnits);
 			}
 
 			// The enum value is used directly as the list index. The enum's order must match the
@@ -258,6 +257,23 @@ namespace QUAVIREX.Shared.Controls {
 			// value selects "50%".
 			comboStepPerc.SelectedItem = ConverStepPercFromDouble( specRegionStepPerc );
         }
+
+		/// <summary>
+		/// Names a unit as the combo columns do. The enum's own name can be another name of the
+		/// same value.
+		/// </summary>
+		private static string GetStringFromAmpUnits(enAmplitudeUnits units) {
+			switch (units) {
+				case enAmplitudeUnits.Displacement:
+					return "Displacement";
+				case enAmplitudeUnits.Velocity:
+					return "Velocity";
+				case enAmplitudeUnits.Acceleration:
+					return "Acceleration";
+				default:
+					return units.ToString();
+			}
+		}
 
 		/// <summary>
 		/// Maps a grid cell string back to its unit. Any other value throws, including a null value

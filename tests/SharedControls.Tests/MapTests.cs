@@ -435,9 +435,6 @@ namespace SharedControls.Tests
             {
                 dlg.SetPreferences(units, new[] { enUnitMode.RMS, enUnitMode.Pk, enUnitMode.PkPk }, false, false, 2, true, false, 1f,
                     false, false, false, false, false, false, 1f, true, 0.5, false);
-                // the displacement row as its combos name the units (the enum's ToString may give another name of the same value)
-                var grid = (DataGridView)dlg.Controls.Find("dataGridAmpUnits", true).Single();
-                grid.Rows[0].Cells[1].Value = grid.Rows[0].Cells[2].Value = "Displacement";
                 dlg.GetPreferences(out structAmpUnits back, out enUnitMode[] modes, out bool b1, out bool b2, out int harm, out bool b3,
                     out bool b4, out float revs, out bool b5, out bool b6, out bool b7, out bool b8, out bool b9, out bool b10,
                     out bool b11, out double step, out bool b12);
