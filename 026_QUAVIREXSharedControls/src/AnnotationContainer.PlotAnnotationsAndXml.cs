@@ -673,8 +673,7 @@ namespace QUAVIREX.Shared.Controls {
 
 			Roi rNew = new Roi(r, true);
 			rNew.AnchorImage = Helpers.RotatedPoint(r.AnchorImage.Value, rotateMode, targetImageSize);
-			// The size goes through the same point rotation as the anchor, so its meaning after a
-			// quarter turn depends on Helpers.RotatedPoint.
+			// SizeImage holds the ROI's corner point, not an extent, so it turns like the anchor.
 			rNew.SizeImage = Helpers.RotatedPoint(r.SizeImage.Value, rotateMode, targetImageSize);
 			// A quarter turn swaps the image axes, so Axial and Horizontal calculation modes trade
 			// places; other modes stay as they are.
