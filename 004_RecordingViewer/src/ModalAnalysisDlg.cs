@@ -1052,13 +1052,14 @@ namespace RecordingViewer
                 sessionName = msnd.GetName();
                 if (SessionExists(sessionName))
                 {
-                    // If the user answers No, _sessionSavePath keeps its previous value while the
-                    // session state below is still reset.
+                    // If the user answers No, the current session is kept as it is.
                     if (MessageBox.Show("There is an existing session with this name. Do you want to overwrite the existing session?", "Session Already Exists", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                     {
                         DeleteExistingSession(sessionName);
                         _sessionSavePath = Path.Combine(Environment.ExpandEnvironmentVariables("%userprofile%"), "Documents", "QUAVIREX", "ModalRecordings", sessionName, sessionName);
                     }
+                    else
+                        return;
                 }
                 else
                 {

@@ -129,6 +129,45 @@ namespace Viewer.Tests
             }, seconds: 480);
         }
 
+        [Fact]
+        public void Modal_NewSession_OnTheCurrentSessionsName_NotOverwritten_KeepsTheSession()
+        {
+            // New Session keeps the current session's name; the overwrite question is answered
+            // No (the message box's answer is not Yes).
+            Ui.Run(() =>
+            {
+                Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", "1");
+                new FlyCapture2Managed.ManagedBusManager().RescanBus();
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                using (ModalAnalysisDlg dlg = new ModalAnalysisDlg(new QUAVIREX_log("Debug.log", true)))
+                {
+                    dlg.Show();
+                    ImageControl imageControl = dlg.Controls.Find("panelImageControl", true)[0].Controls.OfType<ImageControl>().Single();
+                    Assert.True(Ui.PumpUntil(() => imageControl.IsRawImageValid, 10), "live view");
+                    Assert.True(imageControl.AnnotationContainer.AddROI(new Roi(new Point(860, 480), new Size(200, 200)), true));
+                    imageControl.GetImageZoomPan().UpdateRoiData();
+                    Label count = Ui.Ctl<Label>(dlg, "labelCount");
+                    Ui.Click(dlg, "btnStart");
+                    Assert.True(Ui.PumpUntil(() => count.Text == "Count: 1", 120), "first hit");
+
+                    Ui.Click(dlg, "button1");
+                    Assert.Contains("There is an existing session with this name. Do you want to overwrite the existing session?", Ui.Messages);
+                    Assert.Equal("Count: 1", count.Text);
+                    Assert.Equal(ModalAnalysisDlg.RunState.Stopped, dlg.runState);
+
+                    // The next hit is the session's second, next to its first.
+                    Ui.Click(dlg, "btnStart");
+                    Assert.True(Ui.PumpUntil(() => count.Text == "Count: 2", 120), "second hit");
+                    string session = Ui.Ctl<TextBox>(dlg, "tbSessionName").Text;
+                    string folder = Path.Combine(_home, "Documents", "QUAVIREX", "ModalRecordings", session);
+                    Assert.True(File.Exists(Path.Combine(folder, session + "_001.quavirex")) && File.Exists(Path.Combine(folder, session + "_002.quavirex")));
+                    Ui.PumpUntil(() => false, 2);
+                    dlg.Close();
+                    Ui.Field<System.ComponentModel.BackgroundWorker>(Ui.Field<object>(dlg, "gS3Camera"), "m_grabThread").CancelAsync();
+                }
+            }, f => f is ModalSessionNameDlg ? DialogResult.OK : (DialogResult?)null, seconds: 300);
+        }
+
         /// <summary>The frequency (Hz, between lo and hi) of the largest DFT magnitude of data sampled at rate.</summary>
         private static double PeakFrequency(double[] data, double rate, double lo, double hi)
         {
