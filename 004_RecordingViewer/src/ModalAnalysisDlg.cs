@@ -1011,6 +1011,7 @@ namespace RecordingViewer
 
         private void CreateNewSession(string sessionName)
         {
+            tbSessionName.Text = sessionName;
             _mdc = null;
             _acquisitionCount = 0;
             UpdateAcqCount(0);

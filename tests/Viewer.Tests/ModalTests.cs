@@ -168,6 +168,29 @@ namespace Viewer.Tests
             }, f => f is ModalSessionNameDlg ? DialogResult.OK : (DialogResult?)null, seconds: 300);
         }
 
+        [Fact]
+        public void Modal_NewSession_ShowsTheNewSessionsName()
+        {
+            Ui.Run(() =>
+            {
+                Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", "1");
+                new FlyCapture2Managed.ManagedBusManager().RescanBus();
+                using (ModalAnalysisDlg dlg = new ModalAnalysisDlg(new QUAVIREX_log("Debug.log", true)))
+                {
+                    dlg.Show();
+                    Ui.Click(dlg, "button1");
+                    Assert.Equal("Bench", Ui.Ctl<TextBox>(dlg, "tbSessionName").Text);
+                    dlg.Close();
+                    Ui.Field<System.ComponentModel.BackgroundWorker>(Ui.Field<object>(dlg, "gS3Camera"), "m_grabThread").CancelAsync();
+                }
+            }, f =>
+            {
+                if (!(f is ModalSessionNameDlg)) return null;
+                f.Controls.OfType<TextBox>().Single().Text = "Bench";
+                return DialogResult.OK;
+            });
+        }
+
         /// <summary>The frequency (Hz, between lo and hi) of the largest DFT magnitude of data sampled at rate.</summary>
         private static double PeakFrequency(double[] data, double rate, double lo, double hi)
         {
