@@ -142,9 +142,10 @@ namespace RecordingViewer
                     // Line series for the horizontal displacement
                     this._shaftDispCalcs.CalculateDisplacement((int)_img_idx, out float[] displacementHorz);
 
-                    // Shift the stored reference amplitude for this frame by the average, in
-                    // place. Each time this frame is shown again the same value is subtracted once
-                    // more.
+                    // CalculateDisplacement has just written this frame's amplitude again, with the
+                    // average still in it, into this array (GetData hands out the same array).
+                    // Taking the average off restores the value that the chart shows and Export
+                    // writes, so a frame shown again keeps its value.
                     this._amplitudeDataY_Ref[(int)_img_idx-1] -= _avgAmpY;
 
                     // DISPLACEMENT in Karstonian line format
