@@ -48,13 +48,10 @@ namespace StereoCalibrator
 
 
             dia.Description = "Please select the root folder for stereo calibration data:";
-            dia.ShowDialog();
-            if (!string.IsNullOrWhiteSpace(dia.SelectedPath))
+            if (dia.ShowDialog() == DialogResult.OK && !string.IsNullOrWhiteSpace(dia.SelectedPath))
             {
-                // This writes the setting straight away, so pressing Cancel afterwards does not
-                // undo it.
-                _appSettings.CalibrationRootDirectory = dia.SelectedPath;
-                textBoxRootFolder.Text = _appSettings.CalibrationRootDirectory;
+                // Only the box is set; OK writes it to the settings, Cancel drops it.
+                textBoxRootFolder.Text = dia.SelectedPath;
             }
         }
 

@@ -139,5 +139,29 @@ namespace StereoCalibrator.Tests
             Assert.True(new AppSettingsIO(AppSettingsStCal.Filename).Load(ref app));
             Assert.Equal(root, ((AppSettingsStCal)app).CalibrationRootDirectory);
         }
+
+        [Fact]
+        public void Preferences_BrowseCancelled_ThenCancel_KeepTheRootFolder()
+        {
+            string root = Directory.CreateDirectory(Path.Combine(_home, "Calibrations")).FullName;
+            string shown = null;
+            Ui.Run(() =>
+            {
+                Form form = Open(0, f => Text(f, "labelStatus") != "");
+                AppSettingsStCal settings = Ui.Field<AppSettingsStCal>(form, "_appSettings");
+                settings.CalibrationRootDirectory = root;
+                // Browse, the folder browser cancelled (by the answer below), then Cancel.
+                Ui.When<UserPreferences>(dlg => true, dlg =>
+                {
+                    Ui.Click(dlg, "buttonRootBrowse");
+                    shown = Ui.Ctl<TextBox>(dlg, "textBoxRootFolder").Text;
+                    dlg.DialogResult = DialogResult.Cancel;
+                });
+                Ui.Field<ToolStripMenuItem>(form, "optionsToolStripMenuItem").PerformClick();
+                Assert.Equal(root, settings.CalibrationRootDirectory);
+                form.Close();
+            }, dlg => dlg is UserPreferences ? (DialogResult?)null : DialogResult.Cancel);
+            Assert.Equal(root, shown);
+        }
     }
 }
