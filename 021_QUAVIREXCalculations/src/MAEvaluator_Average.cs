@@ -120,9 +120,9 @@ namespace QUAVIREX.Calculations
                         fixed (ushort* pt = frames)
                         {
                             IntPtr ptr = (IntPtr)pt;
-                            // The image wraps the pinned array with a stride of _width; it must be
+                            // The image wraps the pinned array with a stride of _width * 2 bytes; it must be
                             // uploaded before the array moves, which GpuMat(im) does next.
-                            im = new Image<Gray, UInt16>(_width, _height, _width, ptr);
+                            im = new Image<Gray, UInt16>(_width, _height, _width * 2, ptr);
                         }
                     }
                     using (GpuMat m_frm_16 = new GpuMat(im))
