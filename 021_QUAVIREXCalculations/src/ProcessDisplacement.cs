@@ -614,9 +614,9 @@ namespace QUAVIREX.Calculations
 
       try
       {
-        // Loops over every recording frame from 1, not _startFrame.._endFrame. The waveform arrays
-        // must hold at least TotalNumImages entries.
-        for (int idx = 1; idx < _recProps.TotalNumImages; idx++)
+        // Loops over the frames after _startFrame up to _endFrame; waveform index idx is frame
+        // _startFrame + idx.
+        for (int idx = 1; idx < _numFrames; idx++)
         {
           if (_cts.IsCancellationRequested)
             return;
@@ -626,7 +626,7 @@ namespace QUAVIREX.Calculations
           Interlocked.Increment(ref workingFrameCount);
 
           // Reports only when the integer percentage changes, to limit progress callbacks.
-          int percent = (int)(((workingFrameCount * 1.0f) / _recProps.TotalNumImages) * 100);
+          int percent = (int)(((workingFrameCount * 1.0f) / _numFrames) * 100);
 
           if (percent != prcntComplete)
           {
@@ -665,13 +665,13 @@ namespace QUAVIREX.Calculations
         // The band offset is relative to the ROI, so it is added to the ROI origin to read the
         // same pixels from the full frame.
         Point workPnt = new Point(roiPnt.X + referenceRoiForFlow.X, roiPnt.Y + referenceRoiForFlow.Y);
-        _imageFileAccess.ReadImageROI((uint)idx, _recProps, workPnt,
+        _imageFileAccess.ReadImageROI((uint)(idx + _startFrame), _recProps, workPnt,
                                       workRoiSize, true, out disp, _stripeMethod);
       }
       else
       {
         // cutomized threshold for each frame (slow)
-        _imageFileAccess.ReadImage((uint)idx, _recProps, out DateTime ts, out ushort[] pixData, false, out byte[] arDataDisp, true, false);
+        _imageFileAccess.ReadImage((uint)(idx + _startFrame), _recProps, out DateTime ts, out ushort[] pixData, false, out byte[] arDataDisp, true, false);
 
         ushort[] arWork = new ushort[roiSize.Width * roiSize.Height];
         int index = 0;

@@ -51,6 +51,30 @@ namespace Calculations.Tests
         }
 
         [Fact]
+        public async Task ShaftDisplacementOnAFrameRangeFollowsThoseFrames()
+        {
+            // A long dark line, sloping 1 px down every 10 px, still until frame 4, then moving down 1 px per frame.
+            string path = _rec.Write("shaft", 160, 64, 12, 100, (i, x, y) =>
+                (byte)(x >= 10 && x < 150 ? 220 - 190 * Math.Exp(-Math.Pow(y - 18 - (x - 10) / 10.0 - Math.Max(0, i - 4), 2) / 18.0) : 220));
+            var ifa = new ImageFileAccess();
+            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
+            rp.FocalLength = 50.0;
+
+            var calc = new ProcessDisplacement(null);
+            Result result = await calc.PerformCalculationsAsync(ifa, rp, new Rectangle(0, 0, 160, 64), 10.0, "here", enDistanceUnits.ft,
+                enROICalculationMode.Horizontal, 0, 4, 9, enHighPassFilter.None, null);
+            ifa.CloseImageFile();
+
+            Assert.Equal(Result.Successful, result);
+            calc.GetWaveform(out _, out float[] y, out _, out _, out _, out _);
+            // Frames 4..9, each 1 px (12 mils at 10 ft, 5 um, 50 mm) lower than the one before;
+            // the dense flow finds a little less than the whole pixel.
+            Assert.Equal(6, y.Length);
+            for (int i = 1; i < 6; i++)
+                Assert.InRange(y[i - 1] - y[i], 4.0, 14.0);
+        }
+
+        [Fact]
         public async Task FrameTimeScanFindsTheDroppedFrame()
         {
             // 100 fps, with frame 5 onwards one period late: one drop.
