@@ -244,11 +244,11 @@ namespace QUAVIREX.Calculations
             _refInputFeaturesArray[i] = new PointF(_refInputFeaturesArray_Original[i].X, _refInputFeaturesArray_Original[i].Y);
          }
 
-         // The backward pass needs frame idx - 1, so it stops at frame 1. Frame 0 is filled below
-         // by copying frame 1.
+         // The backward pass fills the frames before the start frame down to frame 1. Frame 0 is
+         // filled below by copying frame 1.
          if (_iniFrameIdx > 1)
          {
-            for (int i = _iniFrameIdx; i > 0; i--)
+            for (int i = _iniFrameIdx - 1; i > 0; i--)
             {
                if (_cts.IsCancellationRequested) { return; }
 
@@ -488,8 +488,8 @@ namespace QUAVIREX.Calculations
       }
 
       /// <summary>
-      /// Mirror of the forward step. It tracks from frame idx to idx - 1 but stores the result at
-      /// idx, and chains from the total at idx + 1.
+      /// Mirror of the forward step. It tracks from frame idx + 1 to idx, stores the result at idx,
+      /// and chains from the total at idx + 1.
       /// </summary>
       public void CalculateDisplacementReverse(int idx, double factor)
       {
@@ -536,7 +536,7 @@ namespace QUAVIREX.Calculations
 
          Image<Gray, byte> refROI = new Image<Gray, byte>(_roiSize);
          // The reference is the later frame. The flow measures motion going back in time.
-         _imageFileAccess.ReadImageROI((UInt16)(idx), _recProps, cutoutLoc, _roiSize, true, out refROI);
+         _imageFileAccess.ReadImageROI((UInt16)(idx + 1), _recProps, cutoutLoc, _roiSize, true, out refROI);
 
          int iWidth = refROI.Width;
 
@@ -546,7 +546,7 @@ namespace QUAVIREX.Calculations
          }
 
          Image<Gray, byte> curROI = new Image<Gray, byte>(_roiSize);
-         _imageFileAccess.ReadImageROI((UInt16)(idx - 1), _recProps, cutoutLoc, _roiSize, true, out curROI);
+         _imageFileAccess.ReadImageROI((UInt16)(idx), _recProps, cutoutLoc, _roiSize, true, out curROI);
 
          if (curROI.Cols != iWidth)
          {
