@@ -212,7 +212,7 @@ namespace QUAVIREX.AutoAssetAlarm
       // The buffer is sized to the map's maximum. Only the first numValues entries are filled and
       // returned.
       float[] tmmValues = new float[_tmm.MaxMeasurements()];
-      int numValues = _tmm.CompositeMeasurements(tmmValues, mapType, (uint)meas.Measurement, (uint)meas.Direction, matMask, preFilter, 3, meas.SpectraStartBin, meas.SpectraEndBin);
+      int numValues = _tmm.CompositeMeasurements(tmmValues, mapType, (uint)meas.Measurement, (uint)meas.Direction, matMask, preFilter, (uint)meas.SpatialFilterKernel, meas.SpectraStartBin, meas.SpectraEndBin);
       if (numValues > 0)
         return tmmValues.Take(numValues).Select(x => x * alarmScalar).ToArray();
 

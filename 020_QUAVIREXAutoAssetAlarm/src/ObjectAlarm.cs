@@ -207,7 +207,7 @@ namespace QUAVIREX.AutoAssetAlarm
       }
 
       float measurement;
-      measurement = tmm.CompositeStatistic(mapType, compCalcType, meas.CompositeParam, (uint)meas.Measurement, (uint)meas.Direction, maskMat, preFilter, 3,
+      measurement = tmm.CompositeStatistic(mapType, compCalcType, meas.CompositeParam, (uint)meas.Measurement, (uint)meas.Direction, maskMat, preFilter, (uint)meas.SpatialFilterKernel,
                                            meas.SpectraStartBin, meas.SpectraEndBin);
 
       // This scaling must stay the same as in AutoAssetAlarm.CalculateObjectData and

@@ -150,5 +150,41 @@ namespace Calculations.Tests
             Assert.Equal(AlarmType.Normal, high.CalculateAlarm(map).Item1);
             map.Dispose();
         }
+
+        [Fact]
+        public void ObjectAlarmFiltersTheMapWithItsKernelSize()
+        {
+            // As above: an object vibrating 1 px at 10 Hz in a still scene, 100 fps, 128 frames,
+            // on the map of an AutoAssetAlarm.
+            const int w = 64, h = 48, n = 128;
+            var assetAlarm = new AutoAssetAlarm(null, Recordings.Props(w, h, 100), enObjectFindType.Planar, 1, n);
+            TensorMotionMapManaged map = assetAlarm.Map;
+            for (int i = 0; i < n; i++)
+            {
+                var frame = new ushort[w * h];
+                for (int y = 0; y < h; y++)
+                    for (int x = 0; x < w; x++)
+                        frame[y * w + x] = (ushort)(256 * Spot(x, y, 32 + Math.Sin(2 * Math.PI * 10 * i / 100.0), 24));
+                Assert.True(map.LoadFrame((uint)i, frame));
+            }
+            Assert.True(map.CalculateMotionMap(v => 0));
+
+            var region = Object("pump", new Rectangle(24, 16, 16, 16), w, h);
+            var alarm = new ObjectAlarm(1, "pump", region);
+            alarm.NewAlarm(AlarmType.Alert, MeasurementType.Displacement, DirectionType.All, QUAVIREX.AutoAssetAlarm.enCalculationType.SpectrumOverall, 1e6f,
+                SpatialFilteringType.Gaussian, 5);
+            var meas = new AlarmMeasurement(AlarmType.Alert, MeasurementType.Displacement, DirectionType.All, QUAVIREX.AutoAssetAlarm.enCalculationType.SpectrumOverall, 1e6f,
+                SpatialFilteringType.Gaussian, 5);
+            // The overall composite is reported times sqrt(2).
+            var mask = SegmentationPredictor.BitmapToMatMask(region.Mask);
+            float k3 = map.CompositeStatistic(TensorMotionMapManaged.CompositeMapType.CompositeOverall, TensorMotionMapManaged.CompositeStatisticType.AbsoluteMax, 0,
+                (uint)MeasurementType.Displacement, (uint)DirectionType.All, mask, TensorMotionMapManaged.MapDataPreFilter.PreFilterGaussian, 3) * (float)Math.Sqrt(2);
+            float k5 = map.CompositeStatistic(TensorMotionMapManaged.CompositeMapType.CompositeOverall, TensorMotionMapManaged.CompositeStatisticType.AbsoluteMax, 0,
+                (uint)MeasurementType.Displacement, (uint)DirectionType.All, mask, TensorMotionMapManaged.MapDataPreFilter.PreFilterGaussian, 5) * (float)Math.Sqrt(2);
+            Assert.NotEqual(k3, k5);
+            Assert.Equal(k5, alarm.CalculateAlarm(map).Item2, 4);
+            Assert.Equal(k5, assetAlarm.CalculateObjectData(meas, region.Mask).Max(), 4);
+            map.Dispose();
+        }
     }
 }
