@@ -822,10 +822,13 @@ namespace Hierarchy
                 else if (destination is ModalProject)
                 {
                     // Get the destination parent Id for this item.  The table row Id in this case            
-                    // is the value of column RowId from the relevant Modal Project table, obtained from 
-                    // the query sql within the preceding command section.
+                    // is the value of column ProjectID from the ModalProjects table, obtained from 
+                    // the query sql below.
+                    sql = @"SELECT * FROM ModalProjects WHERE Guid = @Guid";
+                    idHeader = "ProjectID";
                     using (SQLiteCommand subComm = new SQLiteCommand(sql, conn))
                     {
+                        subComm.Parameters.AddWithValue("@Guid", destination.Id.ToString());
                         using (SQLiteDataReader subReader = subComm.ExecuteReader())
                         {
                             subReader.Read();

@@ -180,6 +180,23 @@ namespace Hierarchy.Tests
         }
 
         [Fact]
+        public void ModalFile_CutOntoAnotherModalProject_MovesThere()
+        {
+            Assert.True(Create(Current));
+            // A project whose file is missing is dropped from the database as it is read.
+            File.WriteAllText(Path.Combine(_dir, "first.qmp"), "");
+            File.WriteAllText(Path.Combine(_dir, "second.qmp"), "");
+            ModalProject first = ModalProject.AddModalProject(Root.GetRoot(_db), Path.Combine(_dir, "first.qmp"), Guid.NewGuid());
+            ModalProject second = ModalProject.AddModalProject(Root.GetRoot(_db), Path.Combine(_dir, "second.qmp"), Guid.NewGuid());
+            FileLink file = first.AddModalFile(Path.Combine(_dir, "notes.txt"), Guid.NewGuid());
+
+            file.Paste(second, enCutCopyType.Cut);
+
+            Assert.Empty(first.GetModalFiles());
+            Assert.Equal(file.Id, Assert.Single(second.GetModalFiles()).Id);
+        }
+
+        [Fact]
         public void NewerDatabase_IsRefused()
         {
             Assert.True(Create(new Version(9, 0, 0, 0)));
