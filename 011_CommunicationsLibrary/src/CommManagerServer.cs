@@ -108,6 +108,10 @@ namespace CommunicationsLibrary
 			catch (Exception ex)
 			{
 				Trace.WriteLine($"Error: {ex.Message}", "Error in CommManagerServer.WaitForConnectionAsyncCallback");
+				// The pipe allows one instance, so it is closed and a new server started, as when
+				// the peer leaves; otherwise no later client could connect.
+				server_pipe.Close();
+				StartServer();
 			}
 		}
 	}

@@ -55,6 +55,34 @@ namespace Base.Tests
         }
 
         [Fact]
+        public void ServerTakesTheNextClientAfterTheListenerThrows()
+        {
+            SynchronizationContext.SetSynchronizationContext(null);
+            string name = "Explorer_to_Modal" + Guid.NewGuid().ToString("N");
+            BlockingCollection<string> received = new BlockingCollection<string>();
+            CommManagerServer server = new CommManagerServer(name, td =>
+            {
+                received.Add(td.Message);
+                if (td.Message == "first")
+                    throw new InvalidOperationException("listener failed");
+            }, null);
+            server.Start();
+
+            foreach (string message in new[] { "first", "second" })
+            {
+                // Gives the server time to be listening again after the previous client.
+                Thread.Sleep(1000);
+                using (NamedPipeClientStream client = new NamedPipeClientStream(name))
+                {
+                    client.Connect(15000);
+                    new StreamString(client).WriteString(TransportData.Serialize(new TransportData { Message = message }));
+                    Assert.True(received.TryTake(out string got, 15000));
+                    Assert.Equal(message, got);
+                }
+            }
+        }
+
+        [Fact]
         public void ClientStartedWhileTheServerListensKeepsCheckingTheLink()
         {
             SynchronizationContext.SetSynchronizationContext(null);
