@@ -58,6 +58,10 @@ namespace ModalAnalysis
             Controls.Add( textBoxTriggerLevel );
             Controls.Remove( panelTriggerLevel );
 
+            _prevExcitationFile = _project.ShakerProperties.ExcitationFile;
+            _prevExcitationResource = _project.ShakerProperties.ExcitationResource;
+            _prevUserDefined = _project.ShakerProperties.UserDefinedFile;
+
             // load the list of availible excitation file names
             comboBoxExcitationFile.Items.AddRange(new object[] 
             { GetExcResString( enExcitationResource.CHIRP ), 
@@ -66,12 +70,9 @@ namespace ModalAnalysis
               GetExcResString( enExcitationResource.NOISE )
             } );
             // This raises SelectedIndexChanged, which writes the selected resource into the
-            // project's ShakerProperties.
+            // project's ShakerProperties, so the stored resource is put back for SetProperties.
             comboBoxExcitationFile.SelectedIndex = 0;
-
-            _prevExcitationFile = _project.ShakerProperties.ExcitationFile;
-            _prevExcitationResource = _project.ShakerProperties.ExcitationResource;
-            _prevUserDefined = _project.ShakerProperties.UserDefinedFile;
+            _project.ShakerProperties.ExcitationResource = _prevExcitationResource;
         }
 
         /// <summary>

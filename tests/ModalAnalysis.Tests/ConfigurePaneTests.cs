@@ -258,6 +258,26 @@ namespace ModalAnalysis.Tests
         }
 
         [Fact]
+        public void ShakerDialog_OpenedAndCancelled_KeepsTheProjectsExcitationSignal()
+        {
+            Ui.Run(() =>
+            {
+                // The project's built-in signal is the noise, not the chirp listed first.
+                Content_Configure pane = Open(InputMode.Shaker, true, out MainModalForm main, out ModalProjectStruct project);
+                project.ShakerProperties.ExcitationResource = enExcitationResource.NOISE;
+                object shown = null;
+                Ui.When<ShakerConfigDlg>(f => true, f =>
+                {
+                    shown = Ui.Ctl<ComboBox>(f, "comboBoxExcitationFile").SelectedItem;
+                    Ui.Click(f, "buttonCancel");
+                });
+                Ui.Call(pane, "buttonInputSensorInfo_Click", null, EventArgs.Empty);
+                Assert.Equal("Noise", shown);
+                Assert.Equal(enExcitationResource.NOISE, Saved(pane, main, project).ShakerProperties.ExcitationResource);
+            });
+        }
+
+        [Fact]
         public void MeasurementLocations_DrawnOnTheLiveImage_RenamedAndRemoved_WithTheDaqFound()
         {
             Ui.Run(() =>
