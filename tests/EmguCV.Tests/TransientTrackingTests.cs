@@ -18,31 +18,38 @@ namespace EmguCV.Tests
 
         public void Dispose() { try { Directory.Delete(_dir, true); } catch (IOException) { } }
 
-        [Fact]
-        public async Task BlobMovedTwoRightOneDownEachFrameIsFollowed()
+        /// <summary>Writes an 8-bit 96 x 64 recording of a Gaussian blob (sigma 4) on a grey background, centred at (48 + offX[f], 32 + offY[f]) in frame f.</summary>
+        private string WriteBlob(string name, int[] offX, int[] offY)
         {
             const ushort w = 96, h = 64;
-            const int frames = 5;
-            string path = Path.Combine(_dir, "blob.quavirex");
+            string path = Path.Combine(_dir, name + ".quavirex");
             var props = new RecordingProperties(w, h, 0, 0, 100d, 50d, 0d, 1d, 0d, enImageFormat.EightBit, "", "", "", 0, "test", "", "", "1234",
                 25.0, 5.0, enDistanceUnits.eFeet, 0, enLightingType.UNKNOWN, enAcquisitionMode.NORMAL, enAcquisitionType.UNKNOWN,
                 "", 60d, 0, enFrameOrientation.NONE, enFrameOrientation.NONE, 100d, enAnalogGain.UNKNOWN,
                 enBinning.UNKNOWN, enAcquisitionDevice.UNKNOWN);
             var writer = new ImageFileAccess();
             Assert.True(writer.InitializeImageFile(path, props));
-            for (uint f = 0; f < frames; f++)
+            for (uint f = 0; f < offX.Length; f++)
             {
-                // A Gaussian blob (sigma 4) centred at (48 + 2f, 32 + f) on a grey background.
                 var pixels = new byte[w * h];
                 for (int y = 0; y < h; y++)
                     for (int x = 0; x < w; x++)
                     {
-                        double dx = x - (48 + 2 * f), dy = y - (32 + f);
+                        double dx = x - (48 + offX[f]), dy = y - (32 + offY[f]);
                         pixels[y * w + x] = (byte)Math.Round(40 + 180 * Math.Exp(-(dx * dx + dy * dy) / 32));
                     }
                 Assert.Equal(0, writer.AddImage(new QUAVIREX_Image(pixels, f, DateTime.UtcNow), false));
             }
-            writer.UpdateAndCloseImageFile(frames);
+            writer.UpdateAndCloseImageFile((uint)offX.Length);
+            return path;
+        }
+
+        [Fact]
+        public async Task BlobMovedTwoRightOneDownEachFrameIsFollowed()
+        {
+            const int frames = 5;
+            // The blob moves 2 px right and 1 px down each frame.
+            string path = WriteBlob("blob", new[] { 0, 2, 4, 6, 8 }, new[] { 0, 1, 2, 3, 4 });
 
             var reader = new ImageFileAccess();
             Assert.Equal(0, reader.OpenImageFile(path, out RecordingProperties rp));
@@ -66,30 +73,10 @@ namespace EmguCV.Tests
         [Fact]
         public async Task BlobIsFollowedBackFromALaterStartFrame()
         {
-            const ushort w = 96, h = 64;
             const int frames = 6;
             // The blob's offsets from (48, 32), frame by frame: steps of different sizes.
             int[] offX = { 0, 2, 6, 8, 14, 16 }, offY = { 0, 1, 3, 4, 7, 8 };
-            string path = Path.Combine(_dir, "blob_back.quavirex");
-            var props = new RecordingProperties(w, h, 0, 0, 100d, 50d, 0d, 1d, 0d, enImageFormat.EightBit, "", "", "", 0, "test", "", "", "1234",
-                25.0, 5.0, enDistanceUnits.eFeet, 0, enLightingType.UNKNOWN, enAcquisitionMode.NORMAL, enAcquisitionType.UNKNOWN,
-                "", 60d, 0, enFrameOrientation.NONE, enFrameOrientation.NONE, 100d, enAnalogGain.UNKNOWN,
-                enBinning.UNKNOWN, enAcquisitionDevice.UNKNOWN);
-            var writer = new ImageFileAccess();
-            Assert.True(writer.InitializeImageFile(path, props));
-            for (uint f = 0; f < frames; f++)
-            {
-                // The same blob as above, centred at (48 + offX[f], 32 + offY[f]).
-                var pixels = new byte[w * h];
-                for (int y = 0; y < h; y++)
-                    for (int x = 0; x < w; x++)
-                    {
-                        double dx = x - (48 + offX[f]), dy = y - (32 + offY[f]);
-                        pixels[y * w + x] = (byte)Math.Round(40 + 180 * Math.Exp(-(dx * dx + dy * dy) / 32));
-                    }
-                Assert.Equal(0, writer.AddImage(new QUAVIREX_Image(pixels, f, DateTime.UtcNow), false));
-            }
-            writer.UpdateAndCloseImageFile(frames);
+            string path = WriteBlob("blob_back", offX, offY);
 
             var reader = new ImageFileAccess();
             Assert.Equal(0, reader.OpenImageFile(path, out RecordingProperties rp));
