@@ -23,6 +23,20 @@ namespace Calculations.Tests
 
         private static double Spot(double x, double y, double cx, double cy) => 20 + 200 * Math.Exp(-((x - cx) * (x - cx) + (y - cy) * (y - cy)) / 18.0);
 
+        /// <summary>Loads n frames of a spot at (32, 24) vibrating 1 px at 10 Hz (100 fps) into the map and calculates it.</summary>
+        private static void LoadVibratingSpot(TensorMotionMapManaged map, int w, int h, int n)
+        {
+            for (int i = 0; i < n; i++)
+            {
+                var frame = new ushort[w * h];
+                for (int y = 0; y < h; y++)
+                    for (int x = 0; x < w; x++)
+                        frame[y * w + x] = (ushort)(256 * Spot(x, y, 32 + Math.Sin(2 * Math.PI * 10 * i / 100.0), 24));
+                Assert.True(map.LoadFrame((uint)i, frame));
+            }
+            Assert.True(map.CalculateMotionMap(v => 0));
+        }
+
         /// <summary>A segmented object as 009 makes it: a grey mask (white inside rect), kept as a bitmap.</summary>
         private static SegmentationResult Object(string label, Rectangle rect, int w, int h)
         {
@@ -130,15 +144,7 @@ namespace Calculations.Tests
             // An object vibrating 1 px at 10 Hz in a still scene, 100 fps, 128 frames.
             const int w = 64, h = 48, n = 128;
             var map = new TensorMotionMapManaged(1, n, w, h, 100f, 3.048f, 50f, 5f);
-            for (int i = 0; i < n; i++)
-            {
-                var frame = new ushort[w * h];
-                for (int y = 0; y < h; y++)
-                    for (int x = 0; x < w; x++)
-                        frame[y * w + x] = (ushort)(256 * Spot(x, y, 32 + Math.Sin(2 * Math.PI * 10 * i / 100.0), 24));
-                Assert.True(map.LoadFrame((uint)i, frame));
-            }
-            Assert.True(map.CalculateMotionMap(v => 0));
+            LoadVibratingSpot(map, w, h, n);
 
             var region = Object("pump", new Rectangle(24, 16, 16, 16), w, h);
             var low = new ObjectAlarm(1, "pump", region);
@@ -159,15 +165,7 @@ namespace Calculations.Tests
             const int w = 64, h = 48, n = 128;
             var assetAlarm = new AutoAssetAlarm(null, Recordings.Props(w, h, 100), enObjectFindType.Planar, 1, n);
             TensorMotionMapManaged map = assetAlarm.Map;
-            for (int i = 0; i < n; i++)
-            {
-                var frame = new ushort[w * h];
-                for (int y = 0; y < h; y++)
-                    for (int x = 0; x < w; x++)
-                        frame[y * w + x] = (ushort)(256 * Spot(x, y, 32 + Math.Sin(2 * Math.PI * 10 * i / 100.0), 24));
-                Assert.True(map.LoadFrame((uint)i, frame));
-            }
-            Assert.True(map.CalculateMotionMap(v => 0));
+            LoadVibratingSpot(map, w, h, n);
 
             var region = Object("pump", new Rectangle(24, 16, 16, 16), w, h);
             var alarm = new ObjectAlarm(1, "pump", region);
