@@ -284,6 +284,12 @@ namespace SharedControls.Tests
                 Assert.Equal(enDistanceUnits.Meters, ac.DistanceUnits);
                 Assert.Equal(expectedMeters, dm.Distance, 3);
 
+                // A 10 mm target spanning SQ image pixels, as the target finder hands it over, gives the same
+                // distance in the container's unit.
+                Assert.True(DistMarkerHelpers.CalculateDistance(ac, SQ, 10, AmpDisplayUnit.Millimeters, out double distance, out AmpDisplayUnit unit));
+                Assert.Equal(AmpDisplayUnit.Meters, unit);
+                Assert.Equal(expectedMeters, distance, 3);
+
                 // The marker dialog's Calculated box: a manual marker is replaced by a calculated one.
                 var manual = new ManualDistanceMarker(new PointF(W / 2f, H / 2f), true);
                 ac.AddDistMarker(manual);
@@ -303,29 +309,6 @@ namespace SharedControls.Tests
             AlarmOverlayCalculator.Release();
             using (var prefs = new AlarmOverlayPrefsControl(_logger, () => rp, new AppSettingsShared()))
                 Assert.NotNull(prefs);
-        }
-
-        [Fact]
-        public void DistanceFromAKnownTargetSize_IsGivenInTheContainersUnits()
-        {
-            RecordingProperties rp;
-            WriteRecording(out rp);
-            using (var form = new Form())
-            {
-                ImageControl ic = ShowImageControl(form);
-                ic.SetImage(0, T0, Frame(0), W, H, enFrameOrientation.Normal);
-                AnnotationContainer ac = ic.AnnotationContainer;
-                ac.RecProperties = rp;
-                ic.SetDefaultDistance(rp.Distance, rp.DistanceUnits);
-
-                // A 10 mm target spanning SQ image pixels, as the target finder hands it over.
-                double distance;
-                AmpDisplayUnit unit;
-                Assert.True(DistMarkerHelpers.CalculateDistance(ac, SQ, 10, AmpDisplayUnit.Millimeters, out distance, out unit));
-                Assert.Equal(AmpDisplayUnit.Meters, unit);
-                // Pinhole camera: distance = size * focal length / (pixels * pixel size).
-                Assert.Equal(0.010 * (rp.FocalLength / 1000.0) / (SQ * rp.PixelSize * 1e-6), distance, 3);
-            }
         }
 
         [Fact]
