@@ -756,22 +756,21 @@ namespace Hierarchy
                     {
                         using (SQLiteCommand command2 = new SQLiteCommand(conn))
                         {
-                            // Read is called once and HasRows decides which statement to use. If
-                            // no folder has the destination's Guid, the parent link is written as
-                            // NULL, which treats the destination as the top level.
+                            // Read is called once and HasRows decides the branch. A device row
+                            // has no parent column, so both branches write only its name and
+                            // order.
                             reader.Read();
                             if (reader.HasRows)
                             {
                                 int destFolderId = Int32.Parse(reader["FolderID"].ToString());
-                                command2.CommandText = "UPDATE Assets SET Name = @Name, ParentFolderID = @ParentID, OrderOnParent = @Order WHERE AssetId = @Id";
+                                command2.CommandText = "UPDATE MonitoringDevices SET Name = @Name, OrderOnParent = @Order WHERE DeviceID = @Id";
                                 command2.Prepare();
-                                // The parameter is added only on this branch, because the other
-                                // statement writes NULL literally and has no @ParentID.
+                                // The statement has no @ParentID, so this parameter is not used.
                                 command2.Parameters.AddWithValue("@ParentID", destFolderId);
                             }
                             else
                             {
-                                command2.CommandText = "UPDATE Assets SET Name = @Name, ParentFolderID = NULL, OrderOnParent = @Order WHERE AssetId = @Id";
+                                command2.CommandText = "UPDATE MonitoringDevices SET Name = @Name, OrderOnParent = @Order WHERE DeviceID = @Id";
                                 command2.Prepare();
                             }
                             command2.Parameters.AddWithValue("@Name", _name);

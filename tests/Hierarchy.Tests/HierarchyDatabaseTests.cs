@@ -162,6 +162,23 @@ namespace Hierarchy.Tests
         }
 
         [Fact]
+        public void MonitoringDevice_CutOntoTheDeviceRoot_LeavesAssetsAlone()
+        {
+            Assert.True(Create(Current));
+            Folder plant = Folder.CreateFolder(Root.GetRoot(_db), "Plant", "");
+            // The first asset and the first device share row id 1.
+            Asset.CreateAsset(plant, "Pump", "");
+            Folder devices = DeviceRoot.GetRoot(_db);
+            MonitoringDevice device = MonitoringDevice.CreateMonitoringDevice(devices, "Line 1", "", "http://localhost:8080", "host", HardwareType.Edge);
+            devices.GetChildren();   // the tree has listed the devices before one is cut
+
+            device.Paste(devices, enCutCopyType.Cut);
+
+            Assert.Equal("Pump", Asset.GetAssets(plant).Single().Name);
+            Assert.Equal("Line 1", MonitoringDevice.GetMonitoringDevices(devices).Single().Name);
+        }
+
+        [Fact]
         public void MonitoringCamera_CutOntoAnotherAsset_MovesThere()
         {
             Assert.True(Create(Current));
