@@ -238,8 +238,8 @@ namespace Hierarchy
 					command.Parameters.AddWithValue("@RouteMode", SpotRouteMode);
 
 					try { command.ExecuteNonQuery(); }
-					catch (SQLiteException se) { }
-					catch (Exception e) { }
+					catch (SQLiteException se) { throw; }
+					catch (Exception e) { throw; }
 				}
 			}
 		}

@@ -162,6 +162,24 @@ namespace Hierarchy.Tests
         }
 
         [Fact]
+        public void Trigger_SavedAfterItsAssetIsDeleted_ReportsTheFailedWrite()
+        {
+            Assert.True(Create(Current));
+            Asset pump = Asset.CreateAsset(Root.GetRoot(_db), "Pump", "");
+            MonitoringDevice device = MonitoringDevice.CreateMonitoringDevice(DeviceRoot.GetRoot(_db), "Line 1", "", "http://localhost:8080", "host", HardwareType.Edge);
+            MonitoringCamera camera = MonitoringCamera.CreateCamera(device, "Camera", "", Guid.NewGuid(), "1234", "IrisM", enFrameOrientation.Standard, 0, enDistanceUnits.ft, 0, AcquisitionType.Standard);
+            SpotSensor spot = SpotSensor.CreateSpotSensor(camera, "Spot", "", Guid.NewGuid(), "S1", Guid.Empty, new byte[] { 1 }, "");
+            Trigger trigger = Trigger.CreateTrigger(device, camera, spot, "Hot spot", "", true, false, Guid.NewGuid(), Guid.Empty, default(enSimpleTriggerMathOperator), 40.0, new byte[] { 9 });
+            trigger.AssociateWithAsset(pump);
+
+            // The open trigger editor still holds the asset when it is deleted elsewhere.
+            pump.Delete(enRemoveType.LinksOnly, null);
+            trigger.Name = "Renamed";
+
+            Assert.Throws<SQLiteException>(() => trigger.Update());
+        }
+
+        [Fact]
         public void MonitoringDevice_CutOntoTheDeviceRoot_LeavesAssetsAlone()
         {
             Assert.True(Create(Current));
