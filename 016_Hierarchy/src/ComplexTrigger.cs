@@ -128,7 +128,7 @@ namespace Hierarchy
 
 		/// <summary>
 		/// Writes every editable column back by table id; the Guid, parent device and component
-		/// flag are not rewritten, and errors are swallowed.
+		/// flag are not rewritten, and a failed write is passed on to the caller.
 		/// </summary>
 		public override void Update()
 		{
@@ -179,9 +179,11 @@ namespace Hierarchy
 					}
 					catch (System.Data.SQLite.SQLiteException)
 					{
+						throw;
 					}
 					catch (Exception)
 					{
+						throw;
 					}
 				}
 			}

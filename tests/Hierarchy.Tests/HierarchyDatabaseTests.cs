@@ -162,7 +162,7 @@ namespace Hierarchy.Tests
         }
 
         [Fact]
-        public void Trigger_SavedAfterItsAssetIsDeleted_ReportsTheFailedWrite()
+        public void Triggers_SavedAfterTheirAssetIsDeleted_ReportTheFailedWrite()
         {
             Assert.True(Create(Current));
             Asset pump = Asset.CreateAsset(Root.GetRoot(_db), "Pump", "");
@@ -170,13 +170,17 @@ namespace Hierarchy.Tests
             MonitoringCamera camera = MonitoringCamera.CreateCamera(device, "Camera", "", Guid.NewGuid(), "1234", "IrisM", enFrameOrientation.Standard, 0, enDistanceUnits.ft, 0, AcquisitionType.Standard);
             SpotSensor spot = SpotSensor.CreateSpotSensor(camera, "Spot", "", Guid.NewGuid(), "S1", Guid.Empty, new byte[] { 1 }, "");
             Trigger trigger = Trigger.CreateTrigger(device, camera, spot, "Hot spot", "", true, false, Guid.NewGuid(), Guid.Empty, default(enSimpleTriggerMathOperator), 40.0, new byte[] { 9 });
+            ComplexTrigger complex = ComplexTrigger.CreateComplexTrigger(device, camera, "Start", "", true, Guid.NewGuid(), new byte[] { 1 }, new byte[] { 2 }, false);
             trigger.AssociateWithAsset(pump);
+            complex.AssociateWithAsset(pump);
 
-            // The open trigger editor still holds the asset when it is deleted elsewhere.
+            // The open trigger editors still hold the asset when it is deleted elsewhere.
             pump.Delete(enRemoveType.LinksOnly, null);
             trigger.Name = "Renamed";
+            complex.Name = "Renamed";
 
             Assert.Throws<SQLiteException>(() => trigger.Update());
+            Assert.Throws<SQLiteException>(() => complex.Update());
         }
 
         [Fact]
