@@ -304,6 +304,20 @@ namespace QUAVIREX.Shared.Controls
                     nudRoiHeight.Value = r.RoiHeight;
                 }
 
+                // Load up the locations
+                cmbRoiDist.Items.Clear();
+                DistanceInfo []locations = null;
+                
+                if (_annotationContainer.AvailableLocations(out locations))
+                {
+                    for (int i = 0; i < locations.Length; i++)
+                    {
+                        cmbRoiDist.Items.Add(locations[i]);
+                    }
+
+                    cmbRoiDist.SelectedIndex = cmbRoiDist.Items.Count > 0 ? 0 : -1;
+                }
+
                 // The first entry is the default; it is replaced only when an entry with the same
                 // location name as the grid's current distance is found, and stays -1 when the
                 // list is empty.
@@ -436,20 +450,6 @@ namespace QUAVIREX.Shared.Controls
 
                 lblRoiDist.Enabled = true;
                 cmbRoiDist.Enabled = true;
-
-                // Load up the locations
-                cmbRoiDist.Items.Clear();
-                DistanceInfo []locations = null;
-                
-                if (_annotationContainer.AvailableLocations(out locations))
-                {
-                    for (int i = 0; i < locations.Length; i++)
-                    {
-                        cmbRoiDist.Items.Add(locations[i]);
-                    }
-
-                    cmbRoiDist.SelectedIndex = cmbRoiDist.Items.Count > 0 ? 0 : -1;
-                }
 
                 // A positive value marks that the dialog was last laid out for a grid; it is used
                 // when the active annotation changes to decide whether to restore the last visible

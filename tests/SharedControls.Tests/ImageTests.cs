@@ -302,6 +302,28 @@ namespace SharedControls.Tests
         }
 
         [Fact]
+        public void RoiArrayDialog_ShowsTheGridsOwnDistanceLocation()
+        {
+            using (var form = new Form())
+            {
+                ImageControl ic = ShowImageControl(form);
+                ic.SharedSettings = new AppSettingsShared();
+                ic.SetImage(0, T0, Frame(0), W, H, enFrameOrientation.Normal);
+                AnnotationContainer ac = ic.AnnotationContainer;
+                foreach (string name in new[] { "Near", "Far" })
+                    ac.AddDistMarker(new ManualDistanceMarker(new PointF(W / 2f, H / 2f), true) { DistanceName = name });
+                var grid = new QUAVIREX.Shared.Controls.ROIs.RoiArrayContainer(new Point(20, 20)) { Distance = new DistanceInfo("Far", 5, enDistanceUnits.Meters) };
+
+                var dlg = new RoiArrayPropertiesDialog(_logger, ac, ic.SharedSettings);
+                var cmbRoiDist = (ComboBox)typeof(RoiArrayPropertiesDialog)
+                    .GetField("cmbRoiDist", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dlg);
+                dlg.ActiveAnnotation = grid;     // first activation, then a refresh
+                dlg.ActiveAnnotation = grid;
+                Assert.Equal("Far", ((DistanceInfo)cmbRoiDist.SelectedItem).LocationName);
+            }
+        }
+
+        [Fact]
         public void AlarmOverlayOptionsWindow_OpensBeforeTheCalculatorHasPreferences()
         {
             RecordingProperties rp;
