@@ -429,18 +429,16 @@ namespace QUAVIREX.Shared.Controls
 				{
 					// ask if user wants to revert changes when closing
 					RegionEditClosePopup dlg = new RegionEditClosePopup(_regSetType, _touchUIMode);
-					// A No answer reloads the region set from the database and skips storing, so
-					// both the annotation set and the segmented objects stay as they are in the
-					// database.
+					// A No answer reloads the region set from the database and the segmented
+					// objects from the snapshot taken when the editor opened, and skips storing.
 					if (dlg.ShowDialog(this) == DialogResult.No)
 					{
 						// revert changes to region set
 						_annotationContainer.LoadRegionSetFromDb(_regSetType);
+						SegmentedObjectManager.Instance.LoadSegmentedObjectSetFromSnapshot();
 						revert = true;
 						_regionWasChanged = false;
-						// After a revert only annotation segments are checked for emptiness, not
-						// region objects.
-						_regionIsEmpty = !_annotationContainer.RegionSegmentsPresent(_regSetType);
+						_regionIsEmpty = !_annotationContainer.RegionSegmentsPresent(_regSetType) && !SegmentedObjectManager.Instance.RegionObjectsPresent(_regSetType);
 					}
 				}
 			}

@@ -408,6 +408,46 @@ namespace SharedControls.Tests
             }
         }
 
+        [Fact]
+        public void RegionEditorClosedWithoutOkAndRevertedPutsTheObjectSelectionBack()
+        {
+            var som = SegmentedObjectManager.Instance;
+            som.SegmentedObjects.Clear();
+            SegmentedObject motor = SquareObject();
+            motor.UsedInMapMask = true;
+            som.SegmentedObjects.Add(motor);
+            try
+            {
+                using (var form = new Form { Size = new Size(640, 480) })
+                {
+                    var ic = new ImageControl(_log, null, null, "test") { Dock = DockStyle.Fill };
+                    form.Controls.Add(ic);
+                    form.Show();
+                    Application.DoEvents();
+                    ic.SetImage(0, T0, Frame(0), W, H, enFrameOrientation.Normal);
+                    using (var rc = new RegionCreator(new ImageProvider(), ic.AnnotationContainer, ic, enRegionSetType.Mapping))
+                    {
+                        rc.Show(form);
+                        All(rc).OfType<Button>().Single(b => b.Text == "Clear All").PerformClick();
+                        Assert.False(som.SegmentedObjects.Single().UsedInMapMask);
+
+                        // closed without OK: No to keeping the changes
+                        var answer = new Timer { Interval = 50 };
+                        answer.Tick += (s, e) => { foreach (var popup in Application.OpenForms.OfType<RegionEditClosePopup>().ToList()) popup.DialogResult = DialogResult.No; };
+                        answer.Start();
+                        rc.Close();
+                        answer.Stop();
+                        Assert.True(som.SegmentedObjects.Single().UsedInMapMask);
+                        Assert.False(rc.RegionIsEmpty);
+                    }
+                }
+            }
+            finally
+            {
+                som.SegmentedObjects.Clear();
+            }
+        }
+
         /// <summary>A plot manager whose every property has its type's default value.</summary>
         private class DefaultPlotManager : System.Runtime.Remoting.Proxies.RealProxy
         {
