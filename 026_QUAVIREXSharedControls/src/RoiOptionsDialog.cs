@@ -207,9 +207,10 @@ namespace QUAVIREX.Shared.Controls
 			rbLetter.Location = new Point(168, 8 * 4);
 
 			// Moves the font group to 10 pixels below the client area as it stood before this
-			// resize.
+			// resize; the form then grows to the touch height so the group shows.
 			gbFont.Location = new Point(0, this.ClientRectangle.Bottom + 10);
 			gbFont.Size = new Size(480, 50);
+			Height = _minHeightTouch;
 
 			txtFontValue.Font = touchFont;
 			txtFontValue.Location = new System.Drawing.Point(79, 9);

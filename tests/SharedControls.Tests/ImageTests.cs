@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -320,6 +321,18 @@ namespace SharedControls.Tests
                 dlg.ActiveAnnotation = grid;     // first activation, then a refresh
                 dlg.ActiveAnnotation = grid;
                 Assert.Equal("Far", ((DistanceInfo)cmbRoiDist.SelectedItem).LocationName);
+            }
+        }
+
+        [Fact]
+        public void RoiOptionsDialog_InTouchMode_ShowsTheFontPicker()
+        {
+            using (var dlg = new RoiOptionsDialog(_logger, new AppSettingsShared(), true))
+            {
+                dlg.Show();
+                Control gbFont = dlg.Controls.Find("gbFont", false).Single();
+                Assert.True(dlg.ClientRectangle.Contains(gbFont.Bounds), $"{gbFont.Bounds} outside {dlg.ClientRectangle}");
+                dlg.Close();
             }
         }
 
