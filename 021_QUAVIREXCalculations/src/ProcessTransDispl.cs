@@ -480,8 +480,10 @@ namespace QUAVIREX.Calculations
          }
          else
          {
-            // The frame keeps whatever values it had. The next frame then builds on
-            // _pixDataX[idx], which was not updated here.
+            // The frame takes the previous frame's running total, so the next frame builds on
+            // the motion tracked so far.
+            _pixDataX[idx] = _pixDataX[idx - 1];
+            _pixDataY[idx] = _pixDataY[idx - 1];
             _error[idx] = true;
             _cumErrForward++;
          }
@@ -621,6 +623,8 @@ namespace QUAVIREX.Calculations
          }
          else
          {
+            _pixDataX[idx] = _pixDataX[idx + 1];
+            _pixDataY[idx] = _pixDataY[idx + 1];
             _error[idx] = true;
             _cumErrReverse++;
          }

@@ -22,9 +22,10 @@ namespace EmguCV.Tests
         /// Writes an 8-bit 96 x 64 recording of a Gaussian blob (sigma 4) on a grey background, centred at
         /// (48 + offX[f], 32 + offY[f]) in frame f, tracks it from startFrame with a 32 x 32 ROI centred on the blob
         /// there (the feature is the blob's centre in ROI coordinates), and checks every frame from 1 on (frame 0
-        /// copies frame 1).
+        /// copies frame 1). Frame blank, if given, is plain grey, so tracking from it fails at the next frame tracked (the
+        /// one after it, or before it when it lies before startFrame).
         /// </summary>
-        private async Task FollowBlob(string name, int[] offX, int[] offY, int startFrame)
+        private async Task FollowBlob(string name, int[] offX, int[] offY, int startFrame, int blank = -1)
         {
             const ushort w = 96, h = 64;
             string path = Path.Combine(_dir, name + ".quavirex");
@@ -41,7 +42,7 @@ namespace EmguCV.Tests
                     for (int x = 0; x < w; x++)
                     {
                         double dx = x - (48 + offX[f]), dy = y - (32 + offY[f]);
-                        pixels[y * w + x] = (byte)Math.Round(40 + 180 * Math.Exp(-(dx * dx + dy * dy) / 32));
+                        pixels[y * w + x] = (byte)Math.Round(40 + (f == blank ? 0 : 180 * Math.Exp(-(dx * dx + dy * dy) / 32)));
                     }
                 Assert.Equal(0, writer.AddImage(new QUAVIREX_Image(pixels, f, DateTime.UtcNow), false));
             }
@@ -60,7 +61,8 @@ namespace EmguCV.Tests
             calc.GetData(out _, out _, out bool[] error);
             for (int f = 1; f < offX.Length; f++)
             {
-                Assert.False(error[f]);
+                Assert.Equal(f == blank + (blank < startFrame ? -1 : 1), error[f]);
+                if (error[f]) continue;
                 Assert.InRange(imgX[f], 48 + offX[f] - 0.1, 48 + offX[f] + 0.1);
                 Assert.InRange(imgY[f], 32 + offY[f] - 0.1, 32 + offY[f] + 0.1);
             }
@@ -78,6 +80,17 @@ namespace EmguCV.Tests
         {
             // Steps of different sizes; tracking starts at frame 3 and runs back to frame 1 and on to the end.
             return FollowBlob("blob_back", new[] { 0, 2, 6, 8, 14, 16 }, new[] { 0, 1, 3, 4, 7, 8 }, 3);
+        }
+
+        [Fact]
+        public async Task BlobIsFollowedOnPastAFrameThatFailsTracking()
+        {
+            // Frame 3 is blank and the blob stands still from frame 2 to 4: tracked on from frame 0, frame 4 fails and
+            // frame 5 goes on from frame 3's total; tracked back from frame 6, frame 2 fails and frame 1 goes on from
+            // frame 3's total.
+            int[] offX = { 0, 2, 4, 4, 4, 6, 8 }, offY = { 0, 1, 2, 2, 2, 3, 4 };
+            await FollowBlob("blob_gap", offX, offY, 0, 3);
+            await FollowBlob("blob_gap_back", offX, offY, 6, 3);
         }
     }
 }
