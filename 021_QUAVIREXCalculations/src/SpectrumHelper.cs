@@ -328,7 +328,8 @@ namespace QUAVIREX.Calculations
             }
             else
             {
-                if (unitSystem == enUnitSystem.Metric)
+                // Acceleration stays in g's in both unit systems.
+                if (unitSystem == enUnitSystem.Metric && ampUnit != enAmplitudeUnits.Acceleration)
                     bandIntervalConv = 25.4f;
                 else
                     bandIntervalConv = 1.0f;

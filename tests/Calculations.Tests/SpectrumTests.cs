@@ -90,5 +90,14 @@ namespace Calculations.Tests
             float[] velocity = SpectrumHelper.ConvertSpecForDisplay(displacement, enAmplitudeUnits.Velocity, enUnitSystem.US, 1.0, null);
             Assert.Equal(0.3142f, velocity[50], 3);
         }
+
+        [Fact]
+        public void AccelerationOverallStaysInGsInMetric()
+        {
+            // Acceleration is in g's in both unit systems: one bin of 1 g gives sqrt(2/3) = 0.816 g.
+            var acceleration = new float[101];
+            acceleration[50] = 1.0f;
+            Assert.Equal(0.8165f, SpectrumHelper.CalculateOverall(acceleration, enAmplitudeUnits.Acceleration, null, enUnitSystem.Metric), 4);
+        }
     }
 }
