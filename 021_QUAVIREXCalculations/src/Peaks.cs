@@ -463,7 +463,7 @@ namespace QUAVIREX.Calculations
                 int nEnd = nAt + 1;
                 for (; nEnd < fSpec.Length - 1; nEnd++)
                 {
-                    if (fSpec[nEnd] <= fSpec[nEnd - 1]) break; // found one
+                    if (fSpec[nEnd] > fSpec[nEnd - 1]) break; // found one
                 }
                 if (nEnd == nAt + 1) continue;
                 // Straight line between the foot values at nStart+1 and nEnd-1; the feet

@@ -82,6 +82,17 @@ namespace Calculations.Tests
         }
 
         [Fact]
+        public void RemovePeaksDrawsALineAcrossThePeakBetweenItsFeet()
+        {
+            // The peak at bin 4 falls to 0.1 at bin 2 and to 0.3 at bin 6; the bins between go onto the line.
+            float[] spectrum = { 0.4f, 0.3f, 0.1f, 0.2f, 1.0f, 0.4f, 0.3f, 0.8f, 0.5f };
+            float[] expected = { 0.4f, 0.3f, 0.1f, 0.15f, 0.2f, 0.25f, 0.3f, 0.8f, 0.5f };
+            float[] removed = Peaks.RemovePeaks(spectrum, new[] { 4 });
+            for (int i = 0; i < spectrum.Length; i++)
+                Assert.Equal(expected[i], removed[i], 5);
+        }
+
+        [Fact]
         public void DisplacementSpectrumConvertsToVelocity()
         {
             // 1 mil at 50 Hz is 2 * pi * 50 * 0.001 = 0.314 in/s.
