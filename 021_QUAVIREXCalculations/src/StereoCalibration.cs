@@ -179,6 +179,7 @@ namespace QUAVIREX.Calculations
                         break;
                 }
             }
+            logger.WriteDebug(logLine);
         }
 
         #endregion Logging methods
