@@ -161,21 +161,20 @@ namespace QUAVIREX.Calculations
                 switch (mat.Cols)
                 {
                     case 1:
-                        // The column index is given as the first argument to GetValue and the row
-                        // as the second.
-                        logLine += string.Format(args, mat.GetValue(0, r));
+                        // GetValue takes the row first and the column second.
+                        logLine += string.Format(args, mat.GetValue(r, 0));
                         break;
                     case 2:
-                        logLine += string.Format(args, mat.GetValue(0, r), mat.GetValue(1, r));
+                        logLine += string.Format(args, mat.GetValue(r, 0), mat.GetValue(r, 1));
                         break;
                     case 3:
-                        logLine += string.Format(args, mat.GetValue(0, r), mat.GetValue(1, r), mat.GetValue(2, r));
+                        logLine += string.Format(args, mat.GetValue(r, 0), mat.GetValue(r, 1), mat.GetValue(r, 2));
                         break;
                     case 4:
-                        logLine += string.Format(args, mat.GetValue(0, r), mat.GetValue(1, r), mat.GetValue(2, r), mat.GetValue(3, r));
+                        logLine += string.Format(args, mat.GetValue(r, 0), mat.GetValue(r, 1), mat.GetValue(r, 2), mat.GetValue(r, 3));
                         break;
                     case 5:
-                        logLine += string.Format(args, mat.GetValue(0, r), mat.GetValue(1, r), mat.GetValue(2, r), mat.GetValue(3, r), mat.GetValue(4, r));
+                        logLine += string.Format(args, mat.GetValue(r, 0), mat.GetValue(r, 1), mat.GetValue(r, 2), mat.GetValue(r, 3), mat.GetValue(r, 4));
                         break;
                 }
             }

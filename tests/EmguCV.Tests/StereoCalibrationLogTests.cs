@@ -18,14 +18,19 @@ namespace EmguCV.Tests
             string path = Path.Combine(Path.GetTempPath(), "logmat_" + Guid.NewGuid().ToString("N") + ".log");
             try
             {
-                // A translation vector, 3 x 1.
+                // A translation vector, 3 x 1, then a matrix of 2 rows of 3.
+                var log = new QUAVIREX_log(path, false);
                 var translation = new Mat(3, 1, DepthType.Cv64F, 1);
                 translation.SetTo(new[] { 1.5, -2.25, 3.0 });
-                StereoCalibration.LogMat(new QUAVIREX_log(path, false), "T", translation);
+                StereoCalibration.LogMat(log, "T", translation);
+                var matrix = new Mat(2, 3, DepthType.Cv64F, 1);
+                matrix.SetTo(new[] { 1.0, 2.0, 3.0, 4.0, 5.0, 6.0 });
+                StereoCalibration.LogMat(log, "M", matrix);
 
-                string[] lines = File.ReadAllLines(path);
-                Assert.EndsWith("Mat: T", lines[0]);
-                Assert.Equal(new[] { 1.5, -2.25, 3.0 }, lines.Skip(1).Select(l => double.Parse(l)));
+                // Each row is a line of its own, indented under its "Mat: name" line.
+                double[][] rows = File.ReadAllLines(path).Where(l => l.StartsWith(" "))
+                    .Select(l => l.Split((char[])null, StringSplitOptions.RemoveEmptyEntries).Select(double.Parse).ToArray()).ToArray();
+                Assert.Equal(new[] { new[] { 1.5 }, new[] { -2.25 }, new[] { 3.0 }, new[] { 1.0, 2.0, 3.0 }, new[] { 4.0, 5.0, 6.0 } }, rows);
             }
             finally { File.Delete(path); }
         }
