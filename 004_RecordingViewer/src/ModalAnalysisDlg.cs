@@ -745,6 +745,7 @@ namespace RecordingViewer
             if (e.Error != null)
             {
                 MessageBox.Show(e.Error.Message);
+                SetRunState(RunState.Stopped);
             }
             else if (!e.Cancelled)
             {

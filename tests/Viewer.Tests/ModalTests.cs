@@ -32,10 +32,13 @@ namespace Viewer.Tests
             Environment.SetEnvironmentVariable("userprofile", _oldHome);
             Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", null);
             // The viewer ends after the dialog (buttonModal_Click closes it), and its live-view timer with it.
-            ((System.Timers.Timer)typeof(ModalAnalysisDlg).GetField("_refreshTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null))?.Stop();
+            RefreshTimer()?.Stop();
             new FlyCapture2Managed.ManagedBusManager().RescanBus();     // the camera unplugged
             try { Directory.Delete(_home, true); } catch (IOException) { }
         }
+
+        /// <summary>The dialog's live-view timer, which asks the camera for a frame every 100 ms.</summary>
+        private static System.Timers.Timer RefreshTimer() => (System.Timers.Timer)typeof(ModalAnalysisDlg).GetField("_refreshTimer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
 
         [Fact]
         public void Modal_AcquiresAHit_ComputesTheRoiDisplacement_AndWritesTheRecordingAndTheModalFile()
@@ -141,11 +144,7 @@ namespace Viewer.Tests
                 System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
                 using (ModalAnalysisDlg dlg = new ModalAnalysisDlg(new QUAVIREX_log("Debug.log", true)))
                 {
-                    dlg.Show();
-                    ImageControl imageControl = dlg.Controls.Find("panelImageControl", true)[0].Controls.OfType<ImageControl>().Single();
-                    Assert.True(Ui.PumpUntil(() => imageControl.IsRawImageValid, 10), "live view");
-                    Assert.True(imageControl.AnnotationContainer.AddROI(new Roi(new Point(860, 480), new Size(200, 200)), true));
-                    imageControl.GetImageZoomPan().UpdateRoiData();
+                    ShowWithRoi(dlg);
                     Label count = Ui.Ctl<Label>(dlg, "labelCount");
                     Ui.Click(dlg, "btnStart");
                     Assert.True(Ui.PumpUntil(() => count.Text == "Count: 1", 120), "first hit");
@@ -166,6 +165,48 @@ namespace Viewer.Tests
                     Ui.Field<System.ComponentModel.BackgroundWorker>(Ui.Field<object>(dlg, "gS3Camera"), "m_grabThread").CancelAsync();
                 }
             }, f => f is ModalSessionNameDlg ? DialogResult.OK : (DialogResult?)null, seconds: 300);
+        }
+
+        /// <summary>Shows the dialog and draws an ROI on the bench's target in its live view: Ready to acquire.</summary>
+        private static void ShowWithRoi(ModalAnalysisDlg dlg)
+        {
+            dlg.Show();
+            ImageControl imageControl = dlg.Controls.Find("panelImageControl", true)[0].Controls.OfType<ImageControl>().Single();
+            Assert.True(Ui.PumpUntil(() => imageControl.IsRawImageValid, 10), "live view");
+            Assert.True(imageControl.AnnotationContainer.AddROI(new Roi(new Point(860, 480), new Size(200, 200)), true));
+            imageControl.GetImageZoomPan().UpdateRoiData();
+        }
+
+        [Fact]
+        public void Modal_AcquisitionFailingAfterTheTrigger_SaysSo_AndIsReadyAgain()
+        {
+            Ui.Run(() =>
+            {
+                Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", "1");
+                new FlyCapture2Managed.ManagedBusManager().RescanBus();
+                System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                using (ModalAnalysisDlg dlg = new ModalAnalysisDlg(new QUAVIREX_log("Debug.log", true)))
+                {
+                    ShowWithRoi(dlg);
+                    // The DAQ fails once the hit has been triggered and taken: the worker ends with its error.
+                    var worker = Ui.Field<System.ComponentModel.BackgroundWorker>(dlg, "backgroundWorker1");
+                    System.ComponentModel.DoWorkEventHandler fail = (s, e) => throw new OpenLayers.Base.OlException("The device was removed.");
+                    worker.DoWork += fail;
+                    Ui.Click(dlg, "btnStart");
+                    Assert.True(Ui.PumpUntil(() => Ui.Messages.Contains("The device was removed."), 120), "error shown, run state " + dlg.runState);
+                    worker.DoWork -= fail;
+
+                    // Ready again, with the live view running: the next hit is acquired.
+                    Assert.Equal(ModalAnalysisDlg.RunState.Stopped, dlg.runState);
+                    Assert.True(Ui.Ctl<Button>(dlg, "btnStart").Enabled);
+                    Assert.True(RefreshTimer().Enabled);
+                    Ui.Click(dlg, "btnStart");
+                    Assert.True(Ui.PumpUntil(() => Ui.Ctl<Label>(dlg, "labelCount").Text == "Count: 1", 120), "hit after the error");
+                    Ui.PumpUntil(() => false, 2);
+                    dlg.Close();
+                    Ui.Field<System.ComponentModel.BackgroundWorker>(Ui.Field<object>(dlg, "gS3Camera"), "m_grabThread").CancelAsync();
+                }
+            }, seconds: 300);
         }
 
         [Fact]
