@@ -406,7 +406,7 @@ public partial class FreqBasedFiltering : Form
         {
             bf = new HighpassFilterWaveform_MKL((int)_recProps.TotalNumImages);
         }
-        else     // bandstop (notch)
+        else if (selIndex == 4)     // bandstop (notch)
         {
             bf = new BandstopFilterWaveform_MKL((int)_recProps.TotalNumImages, BandwidthStandalone: 3);
         }

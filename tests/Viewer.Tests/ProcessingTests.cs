@@ -178,6 +178,15 @@ namespace Viewer.Tests
             return wa.Zip(wb, (x, y) => (double)x - y).Average();
         }
 
+        /// <summary>The filtering window on the recording, as buttonFilter_Click opens it.</summary>
+        private FreqBasedFiltering ShowFiltering(ImageFileAccess ifaIn, RecordingProperties rp, string path)
+        {
+            var fbf = new FreqBasedFiltering(_logger);
+            fbf.Show();
+            fbf.SetProperties(ifaIn, rp, path);
+            return fbf;
+        }
+
         [Theory]
         [InlineData(enImageFormat.EightBit)]
         [InlineData(enImageFormat.SixteenBit)]
@@ -189,9 +198,7 @@ namespace Viewer.Tests
             // As buttonFilter_Click, then Calculate (high-pass 20 Hz, factor 10) and Save.
             var texts = Ui.Run(() =>
             {
-                fbf = new FreqBasedFiltering(_logger);
-                fbf.Show();
-                fbf.SetProperties(ifaIn, rp, path);
+                fbf = ShowFiltering(ifaIn, rp, path);
                 Ui.Field<Button>(fbf, "buttonRecalculate").PerformClick();
                 Ui.Field<Button>(fbf, "buttonSave").PerformClick();
             }, f => null);
@@ -207,17 +214,35 @@ namespace Viewer.Tests
         }
 
         [Fact]
+        public void FilterNoneShowsThePixelsWaveformUnfiltered()
+        {
+            string path = Write(withReference: true);
+            var ifaIn = Open(path, out var rp);
+            FreqBasedFiltering fbf = null;
+            // Filter type None, Calculate, then Display Waveform of pixel (0, 0).
+            Ui.Run(() =>
+            {
+                fbf = ShowFiltering(ifaIn, rp, path);
+                Ui.Field<ComboBox>(fbf, "comboFilterType").SelectedIndex = 0;
+                Ui.Field<Button>(fbf, "buttonRecalculate").PerformClick();
+                Ui.Field<Button>(fbf, "buttonDisplayWfrm").PerformClick();
+            }, f => null);
+            var fwd = Ui.Field<FilteredWfrmDisplay>(fbf, "_fwd");
+            var series = Ui.Field<DevExpress.XtraCharts.ChartControl>(fwd, "chartControlWfrm").Series;
+            Ui.Invoke(() => { fwd.Close(); fbf.Close(); });
+            // The filtered trace is the original one: both swings (20 and 5 grey levels, 320 and 80 in 12 bits) kept.
+            Assert.Equal(N, series[1].Points.Count);
+            Assert.Equal(series[0].Points.Select(p => p.Values[0]), series[1].Points.Select(p => p.Values[0]));
+            Assert.InRange(series[1].Points.Max(p => p.Values[0]) - series[1].Points.Min(p => p.Values[0]), 600, 800);
+        }
+
+        [Fact]
         public void FilterOnARecordingWithoutReferenceFrameAsksForMA()
         {
             string path = Write();
             var ifaIn = Open(path, out var rp);
             FreqBasedFiltering fbf = null;
-            var texts = Ui.Run(() =>
-            {
-                fbf = new FreqBasedFiltering(_logger);
-                fbf.Show();
-                fbf.SetProperties(ifaIn, rp, path);
-            }, f => null);
+            var texts = Ui.Run(() => fbf = ShowFiltering(ifaIn, rp, path), f => null);
             Assert.Equal(new[] { "Please amplify with MA before accessing filtering functionality." }, texts);
             Assert.True(Ui.Invoke(() => fbf.IsDisposed));
         }
