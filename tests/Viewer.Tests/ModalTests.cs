@@ -133,6 +133,45 @@ namespace Viewer.Tests
         }
 
         [Fact]
+        public void ModalReview_InvertedFrf_DrawsTheSameReferenceForEverySource()
+        {
+            Ui.Run(() =>
+            {
+                // Two hits of 0.5 s at 6000 Hz (with the 9 % before the trigger): stimulus, reference and the
+                // ROI's X and Y, each its own noise.
+                var mdc = new ModalDataContainer(6000, 120, 0.5);
+                var rnd = new Random(7);
+                Func<double[]> noise = () => Enumerable.Range(0, 3300).Select(i => rnd.NextDouble() - 0.5).ToArray();
+                for (int hit = 0; hit < 2; hit++)
+                {
+                    mdc.AddRecord(new ModalRecord(new DaqStream(noise(), new double[3300], noise(), new double[3300]),
+                        new System.Collections.Generic.List<OpticalTriax> { new OpticalTriax(noise(), noise(), new double[3300]) }, 0, "hit", 6000));
+                }
+                ModalPlotDlg review = new ModalPlotDlg((keep, index) => { });
+                // The ROI's defaults, as the dialog's image control sets them.
+                if (Annotation.Preferences == null)
+                    Annotation.Preferences = ObjectPreferences.GetInstance(null, "test", new AppSettingsShared());
+                review.UpdateDataSet(mdc, new System.Collections.Generic.List<Roi> { new Roi(new Point(860, 480), new Size(200, 200)) });
+                review.UpdatePlotControls(true);
+                Ui.Ctl<CheckBox>(review, "cbShowReference").Checked = true;
+                Ui.Ctl<CheckBox>(review, "cbInvertOutputInput").Checked = true;
+
+                // The reference's FRF (the stimulus over the reference, inverted) does not depend on the
+                // response's source.
+                ComboBox source = Ui.Ctl<ComboBox>(review, "cbDataset");
+                Func<double[]> reference = () => Ui.Field<OxyPlot.PlotModel>(review, "_model").Series.OfType<OxyPlot.Series.LineSeries>().Single(l => l.Title == "Reference").Points.Select(pt => pt.Y).ToArray();
+                source.SelectedItem = "X_Y";
+                double[] expected = reference();
+                foreach (string name in new[] { "X", "Y" })
+                {
+                    source.SelectedItem = name;
+                    Assert.Equal(expected, reference());
+                }
+                review.Dispose();
+            });
+        }
+
+        [Fact]
         public void Modal_NewSession_OnTheCurrentSessionsName_NotOverwritten_KeepsTheSession()
         {
             // New Session keeps the current session's name; the overwrite question is answered

@@ -940,11 +940,12 @@ namespace RecordingViewer.ModalRevised
                 ds = ModalMath.ComputeFRF(stimulusSelected, responseSelected, _mdc.SampleRate, _mdc.ForceWindow, _mdc.ExponentialWindow);
                 AddFRFPlot(ds.FRF, "Average", _mdc.SampleRate, OxyColors.Purple, false);
             }
-            // If inversion swapped the lists above, stimulusSelected now holds responses and is
-            // swapped again with the reference here.
+            // If inversion swapped the lists above, stimulusSelected now holds responses, so the
+            // stimulus is fetched again before it is swapped with the reference here.
             if (_showReference == true && stimulusSelected.Count > 0)
             {
                 reference = GetSelectedReference(_mdc);
+                stimulusSelected = GetSelectedStimulus(_mdc);
                 if (_bInvertedFRF)
                     SwapInputOuput(ref stimulusSelected, ref reference);
                 ds = ModalMath.ComputeFRF(stimulusSelected, reference, _mdc.SampleRate, _mdc.ForceWindow, _mdc.ExponentialWindow);
