@@ -532,6 +532,10 @@ namespace QUAVIREX.Shared.Controls
 							rightChkObj = axis[axisDataIndex[0]].AdjustValue(rightChkObj, deltaObj, true);
 							rightObj = actDataSet.data.TransformValue(axisDataIndex[0], rightChkObj);
 							rightPoint.X = AxisWorldToScreen(PlotAxis.X, iAct, rightObj);
+							// Neither side moved: the spacing is too small to move a pixel (or zero,
+							// with the reference on the active cursor), so the loop would never end.
+							if (leftPoint.X == pfXL && rightPoint.X == pfXR)
+								break;
 							
 							// Draw the cursor lines.
 							if ((leftPoint.X >= dataArea.Left) && (leftPoint.X != pfXL))

@@ -1905,6 +1905,8 @@ namespace QUAVIREX.Shared.Controls
                             vDn = this.axis[this.axisDataIndex[0]].AdjustValue(vDn, dValue, true);
                             tPtDn = dSet1.data.TransformValue(axisDataIndex[0], vDn);
                             sPtDn.X = this.AxisWorldToScreen(PlotAxis.X, ind1, tPtDn);
+                            if ((sPtUp.X == xLocUp) && (sPtDn.X == xLocDn))
+                                break;  // transformation generator stalled out on both sides
 
                             if ((sPtUp.X >= this.dataArea.Left) && (sPtUp.X != xLocUp))
                             {

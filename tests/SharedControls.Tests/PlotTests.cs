@@ -43,19 +43,9 @@ namespace SharedControls.Tests
                 form.Controls.Add(plot);
                 form.Show();
 
-                // y = 2x at x = 0, 0.5, ... 49.5
-                float[] y = Enumerable.Range(0, 100).Select(i => (float)i).ToArray();
-                Data1Num data = new Data1Num();
-                data.Populate(y.Length, y, 0.5f, 0f);
-
                 foreach (Axis xAxis in new Axis[] { new NumericAxis(), new TimeAxis(), new FrequencyAxis() })
                 {
-                    plot.XAxis = xAxis;
-                    plot.CursorMode = PlotCursorMode.Single;
-                    plot.SetData(data);
-                    plot.XAxis.SetAutoScale();
-                    plot.YAxis.SetAutoScale();
-                    Application.DoEvents();
+                    ShowRamp(plot, xAxis, PlotCursorMode.Single);
 
                     object xMin, xMax;
                     plot.XAxis.GetDataLimits(out xMin, out xMax);
@@ -83,6 +73,46 @@ namespace SharedControls.Tests
                     Assert.Equal(20.0, D(cx), 3);
                     Assert.Equal(40.0, D(cy), 3);
                 }
+            }
+        }
+
+        /// <summary> Shows y = 2x at x = 0, 0.5, ... 49.5 on the plot, over the given x axis and in the given cursor mode. </summary>
+        private static void ShowRamp(QuavirexPlotXY plot, Axis xAxis, PlotCursorMode mode)
+        {
+            float[] y = Enumerable.Range(0, 100).Select(i => (float)i).ToArray();
+            Data1Num data = new Data1Num();
+            data.Populate(y.Length, y, 0.5f, 0f);
+            plot.XAxis = xAxis;
+            plot.CursorMode = mode;
+            plot.SetData(data);
+            plot.XAxis.SetAutoScale();
+            plot.YAxis.SetAutoScale();
+            Application.DoEvents();
+        }
+
+        [Fact]
+        public void SidebandCursors_ReferenceOnTheActiveCursor_AreDrawnOnTheOneAndTwoYAxisPlots()
+        {
+            foreach (QuavirexPlotXY made in new QuavirexPlotXY[] { new QuavirexPlotXY(), new QuavirexPlotXYY() })
+            using (Form form = new Form { Width = 600, Height = 400 })
+            using (QuavirexPlotXY plot = made)
+            {
+                plot.Dock = DockStyle.Fill;
+                form.Controls.Add(plot);
+                form.Show();
+
+                // the readout beside the plot is not needed here; its mode button has no images under Mono
+                plot.CursorDisplayMode = PlotCursorDisplayMode.None;
+                // sideband spacing is the distance between the two cursors, here none; flags and
+                // no count limit are the defaults
+                ShowRamp(plot, new FrequencyAxis(), PlotCursorMode.Sideband);
+                Assert.True(plot.CursorToCoordinate(20.0, null, null));
+                Assert.True(plot.ReferenceCursorToCoordinate(20.0, null, null));
+
+                // drawn on a thread of its own, so a drawing that never ends fails the test
+                Thread draw = new Thread(() => plot.GetPlotBitmap().Dispose()) { IsBackground = true };
+                draw.Start();
+                Assert.True(draw.Join(20000), plot.GetType().Name + " finished drawing its sideband cursors");
             }
         }
 
