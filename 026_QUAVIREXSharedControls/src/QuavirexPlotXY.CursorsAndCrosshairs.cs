@@ -290,9 +290,9 @@ namespace QUAVIREX.Shared.Controls
 								{
 									if (refLabel != PlotCursorFlagType.NoFlag)
 										DrawCursorFlag(grf, teal, refpf.X, dataArea.Bottom - fs2, refLabel, sepFactor);
-									grf.DrawLine(teal, pf.X, dataArea.Bottom - sepFactor - sepSz, refpf.X, dataArea.Bottom - sepFactor - sepSz - cLen);
+									grf.DrawLine(teal, refpf.X, dataArea.Bottom - sepFactor - sepSz, refpf.X, dataArea.Bottom - sepFactor - sepSz - cLen);
 
-									RectangleF hclr = new RectangleF(pf.X - fs2, dataArea.Bottom - cLen, sepFactor, cLen);
+									RectangleF hclr = new RectangleF(refpf.X - fs2, dataArea.Bottom - cLen, sepFactor, cLen);
 									hclr.Intersect(dataArea);
 									refCursor.Bounds = new Region(hclr);
 								}

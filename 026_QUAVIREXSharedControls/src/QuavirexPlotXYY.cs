@@ -1670,8 +1670,8 @@ namespace QUAVIREX.Shared.Controls
                                 {
                                     if (this.refCursorFlag != PlotCursorFlagType.None)
                                         this.DrawCursorFlag(grf, pen, pt1.X, this.dataArea.Bottom - cWd2, fType2, cW);
-                                    grf.DrawLine(pen, sPt.X, this.dataArea.Bottom - cW - this.sepSz, pt1.X, this.dataArea.Bottom - cW - this.sepSz - ht);
-                                    RectangleF tRect = new RectangleF(sPt.X - cWd2, this.dataArea.Bottom - ht, cW, ht);   // target for clicks
+                                    grf.DrawLine(pen, pt1.X, this.dataArea.Bottom - cW - this.sepSz, pt1.X, this.dataArea.Bottom - cW - this.sepSz - ht);
+                                    RectangleF tRect = new RectangleF(pt1.X - cWd2, this.dataArea.Bottom - ht, cW, ht);   // target for clicks
                                     tRect.Intersect(this.dataArea);
                                     cur2.Bounds = new Region(tRect);
                                 }

@@ -91,7 +91,7 @@ namespace SharedControls.Tests
         }
 
         [Fact]
-        public void SidebandCursors_ReferenceOnTheActiveCursor_AreDrawnOnTheOneAndTwoYAxisPlots()
+        public void SidebandAndHarmonicCursorsWithAReference_AreDrawnAndTheReferenceIsGrabbedWhereItIs_OnTheOneAndTwoYAxisPlots()
         {
             foreach (QuavirexPlotXY made in new QuavirexPlotXY[] { new QuavirexPlotXY(), new QuavirexPlotXYY() })
             using (Form form = new Form { Width = 600, Height = 400 })
@@ -113,6 +113,23 @@ namespace SharedControls.Tests
                 Thread draw = new Thread(() => plot.GetPlotBitmap().Dispose()) { IsBackground = true };
                 draw.Start();
                 Assert.True(draw.Join(20000), plot.GetType().Name + " finished drawing its sideband cursors");
+
+                // harmonics every 10 along a numeric axis, drawn as lines from the bottom, with
+                // the active cursor at 20 and the reference at 33: the reference is grabbed at 33
+                ShowRamp(plot, new NumericAxis(), PlotCursorMode.Harmonic);
+                plot.HarmonicCursorPeriod = 10.0;
+                plot.HarmonicCursorTrackData = false;
+                Assert.True(plot.CursorToCoordinate(20.0, null, null));
+                Assert.True(plot.ReferenceCursorToCoordinate(33.0, null, null));
+                plot.GetPlotBitmap().Dispose();
+                QUAVIREX.Shared.Controls.Cursor reference = ((System.Collections.ArrayList)typeof(QuavirexPlot)
+                    .GetField("cursorsList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(plot))
+                    .Cast<QUAVIREX.Shared.Controls.Cursor>().Single(c => c.Reference != null);
+                using (Graphics g = plot.CreateGraphics())
+                {
+                    RectangleF grab = reference.Bounds.GetBounds(g);
+                    Assert.Equal(plot.AxisWorldToScreen(PlotAxis.X, 0, 33.0), grab.X + grab.Width / 2, 0);
+                }
             }
         }
 
