@@ -539,35 +539,35 @@ namespace QUAVIREX.Shared.Controls
                         if (newFreq > _currentSelItem.BaseFreq)
                         {
                             newFreq = _currentSelItem.BaseFreq;
+                            float freqDisplay = newFreq;
                             int decDigits = 2;
                             if(_freqUnits==enFreqUnits.CPM)
                             {
-                                newFreq *= 60;
+                                freqDisplay *= 60;
                                 decDigits = 1;
                             }
                             _updateInProgress = true;
                             // The write-back goes to _lastSelectedRow, not e.RowHandle, so it
                             // relies on the edited row being the one last announced.
-                            gridView.SetRowCellValue(this._lastSelectedRow, gridView.Columns[LOW_FRQ_COL], Math.Round(newFreq, decDigits));
+                            gridView.SetRowCellValue(this._lastSelectedRow, gridView.Columns[LOW_FRQ_COL], Math.Round(freqDisplay, decDigits));
                             _updateInProgress = false;
                         }
                         else
                             if (newFreq < 2*_deltaFreq)
                             {
                                 newFreq = 2*_deltaFreq;
+                                float freqDisplay = newFreq;
                                 int decDigits = 2;
                                 if(_freqUnits==enFreqUnits.CPM)
                                 {
-                                    newFreq *= 60;
+                                    freqDisplay *= 60;
                                     decDigits = 1;
                                 }
                                 _updateInProgress = true;
-                                gridView.SetRowCellValue(this._lastSelectedRow, gridView.Columns[LOW_FRQ_COL], Math.Round(newFreq, decDigits));
+                                gridView.SetRowCellValue(this._lastSelectedRow, gridView.Columns[LOW_FRQ_COL], Math.Round(freqDisplay, decDigits));
                                 _updateInProgress = false;
                             }
-                        // In the clamped branches newFreq has already been multiplied back to CPM
-                        // before it is stored, so FreqLow then holds a display value rather than
-                        // Hz.
+                        // Only the cell is written in display units; FreqLow is stored in Hz.
                         tfc.FreqLow = newFreq;
                         _tfcd(tfc);
                     }
@@ -584,33 +584,34 @@ namespace QUAVIREX.Shared.Controls
                             if (newFreq < _currentSelItem.BaseFreq)
                             {
                                 newFreq = _currentSelItem.BaseFreq;
+                                float freqDisplay = newFreq;
                                 int decDigits = 2;
                                 if(_freqUnits==enFreqUnits.CPM)
                                 {
-                                    newFreq *= 60;
+                                    freqDisplay *= 60;
                                     decDigits = 1;
                                 }
                                 _updateInProgress = true;
-                                gridView.SetRowCellValue(this._lastSelectedRow, gridView.Columns[HI_FRQ_COL], Math.Round(newFreq, decDigits));
+                                gridView.SetRowCellValue(this._lastSelectedRow, gridView.Columns[HI_FRQ_COL], Math.Round(freqDisplay, decDigits));
                                 _updateInProgress = false;
                             }
                             else
                                 if (newFreq > _fmax)
                                 {
                                     newFreq = _fmax;
+                                    float freqDisplay = newFreq;
                                     int decDigits = 2;
                                     if(_freqUnits==enFreqUnits.CPM)
                                     {
-                                        newFreq *= 60;
+                                        freqDisplay *= 60;
                                         decDigits = 1;
                                     }
                                     _updateInProgress = true;
-                                    gridView.SetRowCellValue(this._lastSelectedRow, gridView.Columns[HI_FRQ_COL], Math.Round(newFreq, decDigits));
+                                    gridView.SetRowCellValue(this._lastSelectedRow, gridView.Columns[HI_FRQ_COL], Math.Round(freqDisplay, decDigits));
                                     _updateInProgress = false;
                                 }
 
-                            // As with FreqLow, a clamped CPM value is stored here still multiplied
-                            // by 60.
+                            // As with FreqLow, the value is stored in Hz.
                             tfc.FreqHigh = newFreq;
                             _tfcd(tfc);
                         }

@@ -157,16 +157,23 @@ namespace SharedControls.Tests
             }
         }
 
-        [Fact]
-        public void SpectrumOfKnownTones_PeaksAtTheirFrequencies_TopFrequencyListNamesThem()
+        /// <summary> The spectrum of 3.0 at 12.5 Hz and 1.5 at 31 Hz, 400 samples at 200 Hz, with its line spacing. </summary>
+        private static float[] ToneSpectrum(out float deltaFreq)
         {
             const double rate = 200.0;
             const int n = 400;
             float[] wfrm = Tones(n, rate, 12.5, 3.0, 31.0, 1.5);
             float[] re = (float[])wfrm.Clone();
             float[] im = new float[n];
-            float[] spec = SimpleDFT.PerformDFT_Magnitude(1, enWindowType.Hann, n, ref re, ref im);
-            float deltaFreq = (float)(rate / n);
+            deltaFreq = (float)(rate / n);
+            return SimpleDFT.PerformDFT_Magnitude(1, enWindowType.Hann, n, ref re, ref im);
+        }
+
+        [Fact]
+        public void SpectrumOfKnownTones_PeaksAtTheirFrequencies_TopFrequencyListNamesThem()
+        {
+            float deltaFreq;
+            float[] spec = ToneSpectrum(out deltaFreq);
 
             // lines 25 and 62 carry the tones, with their amplitudes
             Assert.Equal(3.0, spec[25], 1);
@@ -189,6 +196,42 @@ namespace SharedControls.Tests
                 List<float> freqs = top.Select(t => t.BaseFreq).ToList();
                 Assert.Contains(freqs, f => Math.Abs(f - 12.5) < deltaFreq);
                 Assert.Contains(freqs, f => Math.Abs(f - 31.0) < deltaFreq);
+            }
+        }
+
+        [Fact]
+        public void TopFrequencyListInCpm_BandEdgesTypedOutOfRange_AreKeptInHzAtTheirLimits()
+        {
+            float deltaFreq;
+            float[] spec = ToneSpectrum(out deltaFreq);
+            TopFreqContainer changed = null;
+            using (Form form = new Form { Width = 700, Height = 300 })
+            using (TopFreqSelectionList list = new TopFreqSelectionList(t => { }, t => changed = t) { Dock = DockStyle.Fill })
+            {
+                form.Controls.Add(list);
+                form.Show();
+                List<TopFreqContainer> top = list.Populate(spec, deltaFreq, Path.Combine(Path.GetTempPath(), "tones.rec"), enFreqUnits.CPM, enMotMapSpecType.Average);
+                Application.DoEvents();
+                // opening an editor on the first row selects it
+                list.RenameCurrentItem();
+                DevExpress.XtraGrid.Views.Grid.GridView view = (DevExpress.XtraGrid.Views.Grid.GridView)typeof(TopFreqSelectionList)
+                    .GetField("gridView", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(list);
+                Guid id = (Guid)((System.Data.DataRowView)view.GetRow(0))["Id"];
+                TopFreqContainer first = top.Single(t => t.Id == id);
+                float lastLine = (spec.Length - 1) * deltaFreq;
+
+                // the cells are in CPM; an edge typed out of range is kept at its limit, in Hz
+                Func<int, float, TopFreqContainer> type = (column, cpm) =>
+                {
+                    changed = null;
+                    view.SetRowCellValue(0, view.Columns[column], cpm);
+                    Assert.Same(first, changed);
+                    return changed;
+                };
+                Assert.Equal(first.BaseFreq, type(3, 1e6f).FreqLow, 3);     // low edge above the base
+                Assert.Equal(2 * deltaFreq, type(3, 0f).FreqLow, 3);         // low edge below two lines
+                Assert.Equal(first.BaseFreq, type(4, 0f).FreqHigh, 3);       // high edge below the base
+                Assert.Equal(lastLine, type(4, 1e6f).FreqHigh, 3);           // high edge above the last line
             }
         }
 
