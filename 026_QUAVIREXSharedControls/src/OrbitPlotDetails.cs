@@ -30,14 +30,15 @@ namespace QUAVIREX.Shared.Controls
         }
 
         /// <summary>
-        /// This copy sets limitToSpec to false instead of copying it. The unit and legend flag are
-        /// not copied either.
+        /// This copy sets limitToSpec to false instead of copying it.
         /// </summary>
         public OrbitPlotDetails(OrbitPlotDetails src)
         {
             this._useExtLim = src._useExtLim;
             this._extMinY = src._extMinY;
             this._extMaxY = src._extMaxY;
+            this._extUnit = src._extUnit;
+            this._showLegend = src._showLegend;
             this._orl = null;
             if (src._orl != null)
             {

@@ -28,16 +28,18 @@ namespace QUAVIREX.Shared.Controls
         }
 
         /// <summary>
-        /// This copy resets limitToSpec to false. It does not copy the X unit, the Y unit or the
-        /// legend flag.
+        /// This copy resets limitToSpec to false.
         /// </summary>
         public PathPlotDetails(PathPlotDetails src)
         {
             this._useExtLim = src._useExtLim;
             this._extMinY = src._extMinY;
             this._extMaxY = src._extMaxY;
+            this._extUnit = src._extUnit;
+            this._showLegend = src._showLegend;
             this._extMinX = src._extMinX;
             this._extMaxX = src._extMaxX;
+            this._extUnitX = src._extUnitX;
             this._limitToSpec = false;
             this._dcAdjust = src.DC_Adjust;
         }

@@ -22,14 +22,15 @@ namespace QUAVIREX.Shared.Controls
         }
 
         /// <summary>
-        /// This copy leaves the amplitude unit and the legend flag at their defaults rather than
-        /// taking them from src.
+        /// This copy takes the amplitude unit and the legend flag from src with the limits.
         /// </summary>
         public SpectrumPlotDetails(SpectrumPlotDetails src)
         {
             this._useExtLim = src._useExtLim;
             this._extMinY = src._extMinY;
             this._extMaxY = src._extMaxY;
+            this._extUnit = src._extUnit;
+            this._showLegend = src._showLegend;
             this._xUnits = src._xUnits;
             this._yLog = src._yLog;
         }

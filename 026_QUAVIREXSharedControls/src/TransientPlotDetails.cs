@@ -21,13 +21,15 @@ namespace QUAVIREX.Shared.Controls
         }
 
         /// <summary>
-        /// The unit and legend flag are not copied.
+        /// The unit and legend flag are copied with the limits.
         /// </summary>
         public TransientPlotDetails(TransientPlotDetails src)
         {
             this._useExtLim = src._useExtLim;
             this._extMinY = src._extMinY;
             this._extMaxY = src._extMaxY;
+            this._extUnit = src._extUnit;
+            this._showLegend = src._showLegend;
             this._xUnits = src._xUnits;
             this._dcAdjust = src._dcAdjust;
         }

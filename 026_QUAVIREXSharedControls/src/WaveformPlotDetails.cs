@@ -19,13 +19,15 @@ namespace QUAVIREX.Shared.Controls
         }
 
         /// <summary>
-        /// The unit and legend flag are not copied and keep their defaults.
+        /// The unit and legend flag are copied with the limits, which are read in that unit.
         /// </summary>
         public WaveformPlotDetails(WaveformPlotDetails src)
         {
             this._useExtLim = src._useExtLim;
             this._extMinY = src._extMinY;
             this._extMaxY = src._extMaxY;
+            this._extUnit = src._extUnit;
+            this._showLegend = src._showLegend;
             this._xUnits = src._xUnits;
         }
 
