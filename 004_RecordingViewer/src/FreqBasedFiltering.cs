@@ -239,8 +239,8 @@ public partial class FreqBasedFiltering : Form
     private void buttonUp_Click(object sender, EventArgs e)
     {
         var y = Convert.ToInt32(textBoxWfrmY.Text);
-        // The arrow buttons clamp the coordinate to 0..Height-1 (or 0..Width-1 for x). Typed
-        // values and clicks are not clamped.
+        // The coordinate stays in 0..Height-1 (or 0..Width-1 for x); typed values and clicks are
+        // clamped the same way when the waveform is updated.
         if (y > 0)
         {
             y--;
@@ -314,8 +314,10 @@ public partial class FreqBasedFiltering : Form
 
     private void UpdateWaveformBasedOnCurrentValues()
     {
-        var x = Convert.ToInt32(textBoxWfrmX.Text);
-        var y = Convert.ToInt32(textBoxWfrmY.Text);
+        var x = Math.Max(0, Math.Min(Convert.ToInt32(textBoxWfrmX.Text), _recProps.Width - 1));
+        var y = Math.Max(0, Math.Min(Convert.ToInt32(textBoxWfrmY.Text), _recProps.Height - 1));
+        textBoxWfrmX.Text = x.ToString();
+        textBoxWfrmY.Text = y.ToString();
         if (!_playbackTimer.Enabled)
         {
             this.DrawCrosshairs();
@@ -362,8 +364,8 @@ public partial class FreqBasedFiltering : Form
         var y = Convert.ToInt32(textBoxWfrmY.Text);
 
         // Frames are stored row-major, so the pixel at (x, y) is at y * Width + x in every frame.
-        // For example, with Width 640, (10, 2) maps to 1290. Nothing here checks x and y against
-        // the frame bounds.
+        // For example, with Width 640, (10, 2) maps to 1290. UpdateWaveformBasedOnCurrentValues
+        // has kept x and y inside the frame.
         int pos = y * _recProps.Width + x;
 
         var originalData = new float[_recProps.TotalNumImages];

@@ -234,6 +234,17 @@ namespace Viewer.Tests
             Assert.Equal(N, series[1].Points.Count);
             Assert.Equal(series[0].Points.Select(p => p.Values[0]), series[1].Points.Select(p => p.Values[0]));
             Assert.InRange(series[1].Points.Max(p => p.Values[0]) - series[1].Points.Min(p => p.Values[0]), 600, 800);
+
+            // A pixel typed past the frame's edge shows the edge pixel's waveform.
+            Ui.Run(() =>
+            {
+                fbf = ShowFiltering(ifaIn, rp, path);
+                Ui.Field<Button>(fbf, "buttonRecalculate").PerformClick();
+                Ui.Field<TextBox>(fbf, "textBoxWfrmX").Text = "1000";
+                typeof(FreqBasedFiltering).GetMethod("textBoxWfrmX_Leave", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(fbf, new object[] { null, EventArgs.Empty });
+            }, f => null);
+            Assert.Equal((W - 1).ToString(), Ui.Field<TextBox>(fbf, "textBoxWfrmX").Text);
+            Ui.Invoke(() => { Ui.Field<FilteredWfrmDisplay>(fbf, "_fwd").Close(); fbf.Close(); });
         }
 
         [Fact]
