@@ -118,12 +118,14 @@ namespace FlyCapture2.Tests
             return found;
         }
 
-        // Answers a message box and returns its text.
+        // Answers a message box and returns its text once the box is hidden: until then its modal loop
+        // still runs the test's calls, before the code that showed it goes on.
         internal string Answer(string caption, DialogResult answer)
         {
             Form box = WaitForForm(caption);
             string text = Get(() => box.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(box) as string);
             Set(() => box.DialogResult = answer);
+            WaitFor(() => !box.Visible);
             return text;
         }
 
