@@ -79,6 +79,23 @@ namespace MelvaLia.Tests
         }
 
         [Fact]
+        public void FirmwareNewerThan2_5_IsTakenAsPost2_5_2()
+        {
+            // The stand-in camera reports firmware 2.6.1.
+            var shim = ActivatedShim();
+            try
+            {
+                shim.CurrentCaptureSettings();
+                Assert.True((bool)typeof(FastecShim).GetField("_firmwarePost_2_5_2", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(shim));
+            }
+            finally
+            {
+                shim.DeactivateCamera();
+                FastecShim.Release();
+            }
+        }
+
+        [Fact]
         public void LiveFramesArrive()
         {
             var shim = ActivatedShim(live: true);

@@ -59,8 +59,8 @@ namespace MelvaLia
           // version ends this method with an exception.
           verNum.Add(int.Parse(str));
         }
-        // if current version is 2.5.2 or a later 2.5.x
-        _firmwarePost_2_5_2 = ((verNum[0] == 2) && (verNum[1] == 5) && (verNum[2] >= 2));
+        // if current version is 2.5.2 or later
+        _firmwarePost_2_5_2 = ((verNum[0] > 2) || ((verNum[0] == 2) && ((verNum[1] > 5) || ((verNum[1] == 5) && (verNum[2] >= 2)))));
       }
     }
 
