@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using FlyCapture2Managed;
 using QUAVIREX.Common;
 using StereoCalibrator;
+using StereoCalibrator.CameraSupport;
 using Viewer.Tests;
 using Xunit;
 
@@ -71,6 +72,12 @@ namespace StereoCalibrator.Tests
                 Assert.Equal(new Size(1920, 1080), Picture(form, "pictureBoxRight").Size);
                 Image first = Picture(form, "pictureBoxLeft");
                 Assert.True(Ui.PumpUntil(() => Picture(form, "pictureBoxLeft") != first, 10), "a next frame");
+                // A properties object handed in comes back with the camera's current settings.
+                PointGreyStCamFeed feed = Ui.Field<PointGreyStCamFeed>(form, "_feed");
+                ModalAnalysis.CameraSupport.CameraProperties props = feed.GetCurrentCameraProperties(1);
+                props.Width = 64;
+                Assert.True(feed.GetCurrentCameraProperties(1, ref props));
+                Assert.Equal(1920, props.Width);
             });
         }
 

@@ -1123,19 +1123,18 @@ namespace StereoCalibrator.CameraSupport {
             get { return _cameraArray != null && _cameraArray.Length > 0 && _cameraArray[0] != null; }
         }
 
-        public override bool GetCurrentCameraProperties( CameraProperties props ) {
-            return GetCurrentCameraProperties( 0, props );
+        public override bool GetCurrentCameraProperties( ref CameraProperties props ) {
+            return GetCurrentCameraProperties( 0, ref props );
         }
 
-        public bool GetCurrentCameraProperties( int camIdx, CameraProperties props ) {
+        public bool GetCurrentCameraProperties( int camIdx, ref CameraProperties props ) {
             // will work regardless of port open
             if ( props == null )
                 return false;
 
             try {
                 UpdateCameraProperties( camIdx );
-                // Assigning to props replaces only the local reference, so the caller's object is
-                // not filled.
+                // props is passed by reference, so the caller's variable gets the copy.
                 props = (PointGreyCameraProperties)_cameraProps[camIdx].Replicate();
             }
             catch ( FC2Exception fc2E ) {

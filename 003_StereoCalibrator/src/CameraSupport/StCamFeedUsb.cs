@@ -132,7 +132,7 @@ namespace StereoCalibrator.CameraSupport
         #region "Camera Properties"
 
         public abstract bool CameraValid { get; }
-        public abstract bool GetCurrentCameraProperties(CameraProperties props);
+        public abstract bool GetCurrentCameraProperties(ref CameraProperties props);
         public abstract float UpdateCameraFramerate(float framerateVal, bool adjustForMatch = false);
         public abstract bool IsFramerateManual { get; }
         public abstract void ResetManualFramerate();
