@@ -967,6 +967,9 @@ namespace RecordingViewer
                 audioFile = new AudioFileReader(_filePath);
                 outputDevice.NumberOfBuffers = 4;
                 outputDevice.DesiredLatency = 1000; // Buffer time in msec
+                // The chosen device: the primary sound driver (first in the list) is waveOut's default (-1),
+                // the others follow in waveOut's order.
+                outputDevice.DeviceNumber = _guidList.IndexOf(_playbackDevGuid) - 1;
                 outputDevice.Init(audioFile);
             }
             // This waits for any previous playback to end. It blocks the calling thread, which

@@ -322,6 +322,8 @@ namespace Viewer.Tests
                     // PlaybackStopped sets the button back once the half second has been played.
                     Assert.True(Ui.PumpUntil(() => play.Text == "Play", 10), "playback stopped");
                     Assert.Null(Ui.Field<object>(dlg, "audioFile"));
+                    // Played on the chosen amplifier, waveOut's device 0 (the primary driver is the default, -1).
+                    Assert.Equal(0, Ui.Field<NAudio.Wave.WaveOutEvent>(dlg, "outputDevice").DeviceNumber);
                     Ui.Field<NAudio.Wave.WaveOutEvent>(dlg, "outputDevice").Dispose();
                     dlg.Close();
                     Ui.Field<System.ComponentModel.BackgroundWorker>(Ui.Field<object>(dlg, "gS3Camera"), "m_grabThread").CancelAsync();
