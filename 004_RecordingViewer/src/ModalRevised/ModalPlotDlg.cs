@@ -1135,14 +1135,14 @@ namespace RecordingViewer.ModalRevised
             if (sampleRate != null && _eModalPlotTimeUnits == eModalPlotTimeUnits.Secs)
                 tdscale = (double)(1 / sampleRate);
 
-            // The conversion is given the sample spacing tdscale, so the result differs between
-            // Secs and Samples. Displacement data is plotted unconverted.
+            // The conversion is given the sample spacing in seconds, whichever x unit is chosen.
+            // Displacement data is plotted unconverted.
             if (_eDisplayUnits == eModalPlotDisplayUnits.Velocity || _eDisplayUnits == eModalPlotDisplayUnits.Acceleration)
             {
                 float[] floatData = Array.ConvertAll(data, x => (float)x);
                 enAmplitudeUnits displayUnits = _eDisplayUnits == eModalPlotDisplayUnits.Velocity ? enAmplitudeUnits.InPerSec : enAmplitudeUnits.G;
                 AmpDisplayUnit ampUnits;
-                data = Array.ConvertAll(WaveformHelper.ConvertWfrmForDisplay(floatData, tdscale, enAmplitudeUnits.MeterPerSecSq, displayUnits, enUnitSystem.English, false, out ampUnits), x => (double)x);
+                data = Array.ConvertAll(WaveformHelper.ConvertWfrmForDisplay(floatData, (double)(1 / (sampleRate ?? 1)), enAmplitudeUnits.MeterPerSecSq, displayUnits, enUnitSystem.English, false, out ampUnits), x => (double)x);
             }
 
             // Generate ydata
