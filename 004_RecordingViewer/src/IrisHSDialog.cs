@@ -479,14 +479,16 @@ namespace RecordingViewer
         }
 
         /// <summary>
-        /// Sends the selected command with the current parameter values. The index is captured on
-        /// the UI thread. The work runs on the thread pool so slow camera calls do not freeze the
-        /// window. Dialogs raised from there go through ShowModalMessage and ShowYesNoModal, which
-        /// marshal to the UI thread.
+        /// Sends the selected command with the current parameter values. The index and the values
+        /// are captured on the UI thread. The work runs on the thread pool so slow camera calls do
+        /// not freeze the window. Dialogs raised from there go through ShowModalMessage and
+        /// ShowYesNoModal, which marshal to the UI thread.
         /// </summary>
         private void ExecuteActionButton_Click(object sender, EventArgs e)
         {
             int actionIndex = actionSelector.SelectedIndex;
+            decimal value1 = parameter1Input.Value, value2 = parameter2Input.Value, value4 = parameter4Input.Value;
+            string text3 = parameter3Input.Text;
 
             _ = Task.Run(async () =>
             {
@@ -497,7 +499,7 @@ namespace RecordingViewer
                         var timeUnit = TimeUnit.Seconds;
                         // Matches the unit case-insensitively against "second", "minute" and
                         // "hour". Any other text, including empty, falls back to seconds.
-                        switch (parameter3Input.Text.ToLower())
+                        switch (text3.ToLower())
                         {
                             case "second":
                                 timeUnit = TimeUnit.Seconds;
@@ -515,13 +517,13 @@ namespace RecordingViewer
 
                         // Parameter 1 (minutes) is passed as a float. Parameter 2 is truncated to
                         // an int, so 2.9 becomes 2.
-                        _ = ActiveCamera!.StartLongRecordAsync((float)parameter1Input.Value, (int)parameter2Input.Value, timeUnit).ConfigureAwait(false);
+                        _ = ActiveCamera!.StartLongRecordAsync((float)value1, (int)value2, timeUnit).ConfigureAwait(false);
                         break;
                     case 1: //SpeedDetection
                         // SplitRoiString returns four integer strings or an empty list. The
                         // int.Parse calls below only run after the count check, so they cannot see
                         // a non-number.
-                        parts = SplitRoiString(parameter3Input.Text);
+                        parts = SplitRoiString(text3);
                         if (parts.Count == 0 || parts.Count != 4)
                         {
                             ShowModalMessage("Invalid ROI format. Use (x,y,w,h).", "Error", MessageBoxIcon.Error);
@@ -531,20 +533,20 @@ namespace RecordingViewer
                         var cts = new CancellationTokenSource(60000);
                         // Parameter 1 is cast straight to SpeedCalcType. The label offers 0, 1 and
                         // 2, but any value up to the input maximum is passed through.
-                        var (resSpeed, resPressure) = await ActiveCamera!.GetShaftSpeedAsync(new Rectangle(int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2]), int.Parse(parts[3])), (SpeedCalcType)parameter1Input.Value, (float)parameter2Input.Value, cts.Token).ConfigureAwait(false);
+                        var (resSpeed, resPressure) = await ActiveCamera!.GetShaftSpeedAsync(new Rectangle(int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2]), int.Parse(parts[3])), (SpeedCalcType)value1, (float)value2, cts.Token).ConfigureAwait(false);
                         ShowModalMessage($"Speed was {resSpeed}. Status: {resPressure}", "Speed Detected", MessageBoxIcon.Information);
                         break;
                     case 2: // Set LiveMA 
-                        _ = ActiveCamera!.SetLiveMAOnAsync((int)parameter1Input.Value == 1).ConfigureAwait(false);
+                        _ = ActiveCamera!.SetLiveMAOnAsync((int)value1 == 1).ConfigureAwait(false);
                         break;
                     case 3: // Set Live 
                         // The live stream is on only for exactly 1. For example, 0.5 or 2 both
                         // turn it off.
-                        _ = ActiveCamera!.SetLiveStreamOnAsync((int)parameter1Input.Value == 1);
+                        _ = ActiveCamera!.SetLiveStreamOnAsync((int)value1 == 1);
                         break;
                     case 4: // Set Gain
                         {
-                            decimal gain = parameter1Input.Value;
+                            decimal gain = value1;
                             // Gains outside (0, 3] are ignored without a message.
                             if (gain <= 0 || gain > 3)
                             {
@@ -558,10 +560,10 @@ namespace RecordingViewer
                         }
                         break;
                     case 5: // Set Brightness
-                        _ = ActiveCamera!.SetBrightnessAsync((float)parameter1Input.Value).ConfigureAwait(false);
+                        _ = ActiveCamera!.SetBrightnessAsync((float)value1).ConfigureAwait(false);
                         break;
                     case 6: // Set ROI
-                        parts = SplitRoiString(parameter3Input.Text);
+                        parts = SplitRoiString(text3);
                         if (parts.Count == 0 || parts.Count != 4)
                         {
                             ShowModalMessage("Invalid ROI format. Use (x,y,w,h).", "Error", MessageBoxIcon.Error);
@@ -570,22 +572,22 @@ namespace RecordingViewer
                         await ActiveCamera!.SetImageROIAsync(new Rectangle(int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2]), int.Parse(parts[3]))).ConfigureAwait(false);
                         break;
                     case 7: // Set FPS
-                        _ = ActiveCamera!.SetFrameRateAsync((float)parameter1Input.Value).ConfigureAwait(false);
+                        _ = ActiveCamera!.SetFrameRateAsync((float)value1).ConfigureAwait(false);
                         break;
                     case 8: // Set LowLight
                         // Low light is on for any value above 0, unlike the other on/off actions,
                         // which require exactly 1.
-                        _ = ActiveCamera!.SetLowLightOnAsync(parameter1Input.Value > 0).ConfigureAwait(false);
+                        _ = ActiveCamera!.SetLowLightOnAsync(value1 > 0).ConfigureAwait(false);
                         break;
                     case 9: // Get Something
                         // Parameter 1 is an index into the camera's Get* methods. See
                         // GetSomething.
-                        GetSomething((int)parameter1Input.Value);
+                        GetSomething((int)value1);
                         break;
                     case 10: // Shut Down Or Restart
                         // 1 reboots after confirmation. Any other value powers the camera down
                         // without asking.
-                        if ((int)parameter1Input.Value == 1)
+                        if ((int)value1 == 1)
                         {
                             if (ShowYesNoModal("Rebooting the camera may take a minute or two.\nAre you sure you want to reboot?", "Rebooting") == DialogResult.Yes)
                             {
@@ -601,51 +603,51 @@ namespace RecordingViewer
                         }
                         break;
                     case 11: // Start Standard Capture
-                        _ = ActiveCamera!.StartStandardCaptureAsync((float)parameter1Input.Value).ConfigureAwait(false);
+                        _ = ActiveCamera!.StartStandardCaptureAsync((float)value1).ConfigureAwait(false);
                         break;
                     case 12: // Set Fan
                         {
                             // Only switching fans off is checked against the camera's permission.
                             // Switching them on is always sent.
                             var okayToStopFans = await ActiveCamera!.GetOkayToStopFansAsync().ConfigureAwait(false);
-                            if (!okayToStopFans && (int)parameter1Input.Value == 0)
+                            if (!okayToStopFans && (int)value1 == 0)
                             {
                                 ShowModalMessage("Camera temperature too high to turn fans off.", "Error", MessageBoxIcon.Error);
                                 return;
                             }
                         }
-                        _ = ActiveCamera!.SetFansAsync((int)parameter1Input.Value != 0).ConfigureAwait(false);
+                        _ = ActiveCamera!.SetFansAsync((int)value1 != 0).ConfigureAwait(false);
                         break;
                     case 13: // Start Triggered Capture
-                        _ = ActiveCamera!.StartPreTriggerAsync((float)parameter1Input.Value, (float)parameter2Input.Value, true).ConfigureAwait(false);
+                        _ = ActiveCamera!.StartPreTriggerAsync((float)value1, (float)value2, true).ConfigureAwait(false);
                         break;
                     case 14: // Trigger Capture
                         _ = ActiveCamera!.StartPostTriggerAsync().ConfigureAwait(false);
                         break;
                     case 15: // Set BitDepth
                         // 8 selects Mono8. Any other value, not only 12, selects Mono12.
-                        _ = ActiveCamera!.SetBitDepthAsync((int)parameter1Input.Value == 8 ? IxveToEnumImageFormat.Mono8 : IxveToEnumImageFormat.Mono12).ConfigureAwait(false);
+                        _ = ActiveCamera!.SetBitDepthAsync((int)value1 == 8 ? IxveToEnumImageFormat.Mono8 : IxveToEnumImageFormat.Mono12).ConfigureAwait(false);
                         break;
                     case 16: // Stop Recording
                         _ = ActiveCamera!.StopRecordingAsync().ConfigureAwait(false);
                         break;
                     case 17: // Set Span
-                        _ = ActiveCamera!.SetLiveMASpanAsync((int)parameter2Input.Value).ConfigureAwait(false);
+                        _ = ActiveCamera!.SetLiveMASpanAsync((int)value2).ConfigureAwait(false);
                         break;
                     case 18: // Set Factor
                         // float.Parse uses the current culture, so the decimal separator must
                         // match the machine's settings.
-                        _ = ActiveCamera!.SetLiveMAFactorAsync(float.Parse(parameter3Input.Text)).ConfigureAwait(false);
+                        _ = ActiveCamera!.SetLiveMAFactorAsync(float.Parse(text3)).ConfigureAwait(false);
                         break;
                     case 19: // Set playback
-                        _ = ActiveCamera!.SetLiveMAPlaybackRateAsync((int)parameter4Input.Value).ConfigureAwait(false);
+                        _ = ActiveCamera!.SetLiveMAPlaybackRateAsync((int)value4).ConfigureAwait(false);
                         break;
                     case 20: // LiveMA Go Live
                         _ = ActiveCamera!.LiveMAGoLiveAsync().ConfigureAwait(false);
                         break;
                     case 21: // Start Live Displacement
 
-                        parts = SplitRoiString(parameter3Input.Text);
+                        parts = SplitRoiString(text3);
                         if (parts.Count == 0 || parts.Count != 4)
                         {
                             ShowModalMessage("Invalid ROI format. Use (x,y,w,h).", "Error", MessageBoxIcon.Error);
@@ -655,7 +657,7 @@ namespace RecordingViewer
                         // The camera may move or resize the requested ROI. The adjusted rectangle
                         // is written back into parameter 3 so the next run starts from what was
                         // actually used.
-                        if (await ActiveCamera!.StartLiveDisplacementAsync(sendRoi, (float)parameter1Input.Value).ConfigureAwait(false))
+                        if (await ActiveCamera!.StartLiveDisplacementAsync(sendRoi, (float)value1).ConfigureAwait(false))
                         {
                             var adjRoi = ActiveCamera.GetAdjustedLiveDispROI();
                             if (parameter3Input.InvokeRequired)
@@ -674,15 +676,15 @@ namespace RecordingViewer
                         _ = ActiveCamera!.StopLiveDisplacementAsync().ConfigureAwait(false);
                         break;
                     case 23: // Set SyncIn
-                        _ = ActiveCamera!.SetSyncInOnAsync((int)parameter1Input.Value == 1).ConfigureAwait(false);
+                        _ = ActiveCamera!.SetSyncInOnAsync((int)value1 == 1).ConfigureAwait(false);
                         break;
                     case 24: // Start FrameCount Capture
-                        _ = ActiveCamera!.StartFrameCountCaptureAsync((int)parameter1Input.Value).ConfigureAwait(false);
+                        _ = ActiveCamera!.StartFrameCountCaptureAsync((int)value1).ConfigureAwait(false);
                         break;
                     case 25: // Set Binning
                         // Values other than 1, 2 or 4 keep the X1 default.
                         var binning = IxveToEnumBinning.BinningX1;
-                        switch ((int)parameter1Input.Value)
+                        switch ((int)value1)
                         {
                             case 1:
                                 binning = IxveToEnumBinning.BinningX1;
@@ -697,7 +699,7 @@ namespace RecordingViewer
                         _ = ActiveCamera!.SetBinningAsync(binning).ConfigureAwait(false);
                         break;
                     case 26: // Set LowLight Brightness
-                        _ = ActiveCamera!.SetLowLightBrightnessAsync((float)parameter1Input.Value).ConfigureAwait(false);
+                        _ = ActiveCamera!.SetLowLightBrightnessAsync((float)value1).ConfigureAwait(false);
                         break;
                     case 27: // Force Firmware Update
                         // Asks first because the update runs for minutes and is not meant to be
@@ -712,13 +714,13 @@ namespace RecordingViewer
                     case 28: // Start Logging
                         // Parameter 2 is the number of log lines. Parameter 1 equal to 1 makes
                         // logging continuous.
-                        ActiveCamera!.StartSystemLogging((uint)parameter2Input.Value, (int)parameter1Input.Value == 1);
+                        ActiveCamera!.StartSystemLogging((uint)value2, (int)value1 == 1);
                         break;
                     case 29: // Stop Logging
                         ActiveCamera!.StopSystemLogging();
                         break;
                     case 30: // Set Pyramid Amplification
-                        _ = ActiveCamera!.SetLiveMAPyramidEnabledAsync((int)parameter1Input.Value == 1).ConfigureAwait(false);
+                        _ = ActiveCamera!.SetLiveMAPyramidEnabledAsync((int)value1 == 1).ConfigureAwait(false);
                         break;
                     default:
                         break;

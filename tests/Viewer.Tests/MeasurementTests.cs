@@ -445,6 +445,29 @@ namespace Viewer.Tests
         }
 
         [Fact]
+        public void IrisHSExecuteReadsATypedParameterOnTheWindowsThread()
+        {
+            Ui.Run(() =>
+            {
+                bool check = Control.CheckForIllegalCrossThreadCalls;
+                Control.CheckForIllegalCrossThreadCalls = true;     // as under the debugger
+                try
+                {
+                    using (var dlg = new IrisHSDialog())
+                    {
+                        Shown(dlg);
+                        Ui.Ctl<ComboBox>(dlg, "actionSelector").SelectedItem = "Get Something";
+                        Ui.Field<TextBox>(Ui.Ctl<NumericUpDown>(dlg, "parameter1Input"), "txtView").Text = "2";     // typed, not yet validated
+                        Ui.Call(dlg, "ExecuteActionButton_Click", dlg, EventArgs.Empty);
+                        Assert.True(Ui.PumpUntil(() => Ui.Messages.Count > 0, 10));
+                        Assert.Equal(new[] { "No active camera." }, Ui.Messages);
+                    }
+                }
+                finally { Control.CheckForIllegalCrossThreadCalls = check; }
+            });
+        }
+
+        [Fact]
         public void TransientRoiFollowsThePatch()
         {
             var (path, ifa, rp) = Open("trans");
