@@ -418,10 +418,11 @@ namespace QUAVIREX.Calculations
         UpdateProgress(imagesProcessed, _numFrames);
       }
 
+      // The filtered data goes back into the given arrays; an axis not tracked here is null and stays so.
       if (_highpassFilter != enHighPassFilter.none)
       {
-        wfrmX = WaveformHelper.HighPassFilter(_highpassFilter, wfrmX);
-        wfrmY = WaveformHelper.HighPassFilter(_highpassFilter, wfrmY);
+        WaveformHelper.HighPassFilter(_highpassFilter, wfrmX)?.CopyTo(wfrmX, 0);
+        WaveformHelper.HighPassFilter(_highpassFilter, wfrmY)?.CopyTo(wfrmY, 0);
       }
 
       _imageFileAccess.RestoreMutexTimeout();

@@ -35,7 +35,6 @@ namespace Calculations.Tests
             var calc = new ProcessDisplacement(null);
             Result result = await calc.PerformCalculationsAsync(ifa, rp, new Rectangle(16, 10, 32, 28), 10.0, "here", enDistanceUnits.ft,
                 enROICalculationMode.Automatic, 0, 0, 7, enHighPassFilter.None, null);
-            ifa.CloseImageFile();
 
             Assert.Equal(Result.Successful, result);
             calc.GetWaveform(out float[] x, out float[] y, out bool[] errors, out double distance, out _, out _);
@@ -48,6 +47,16 @@ namespace Calculations.Tests
                 Assert.InRange(x[i] - x[i - 1], 11.0, 11.3);
                 Assert.InRange(y[i], -0.5, 0.5);
             }
+
+            // With the 10 Hz high-pass filter the stored waveform is the filtered one (its mean taken out).
+            var filtered = new ProcessDisplacement(null);
+            Assert.Equal(Result.Successful, await filtered.PerformCalculationsAsync(ifa, rp, new Rectangle(16, 10, 32, 28), 10.0, "here", enDistanceUnits.ft,
+                enROICalculationMode.Automatic, 0, 0, 7, enHighPassFilter.TenHz, null));
+            ifa.CloseImageFile();
+            filtered.GetWaveform(out float[] fx, out _, out _, out _, out _, out _);
+            float[] hp = WaveformHelper.HighPassFilter(enHighPassFilter.TenHz, x);
+            for (int i = 0; i < 8; i++)
+                Assert.InRange(fx[i] - (hp[i] - hp.Average()), -0.05, 0.05);
         }
 
         [Fact]
