@@ -638,7 +638,8 @@ namespace QUAVIREX.Calculations
       }
       catch (Exception)
       {
-        // nothing to do
+        // A frame that fails fails the run, as in ProcessImages; a partial waveform is not returned.
+        throw;
       }
 
 

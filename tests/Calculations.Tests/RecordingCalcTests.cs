@@ -84,6 +84,22 @@ namespace Calculations.Tests
         }
 
         [Fact]
+        public async Task ShaftDisplacementPastTheLastFrameFailsInsteadOfReturningZeros()
+        {
+            // The shaft line of the test above on 12 frames; the range asks for frames 4..12.
+            string path = _rec.Write("shaftend", 160, 64, 12, 100, (i, x, y) =>
+                (byte)(x >= 10 && x < 150 ? 220 - 190 * Math.Exp(-Math.Pow(y - 18 - (x - 10) / 10.0 - Math.Max(0, i - 4), 2) / 18.0) : 220));
+            var ifa = new ImageFileAccess();
+            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
+            rp.FocalLength = 50.0;
+
+            var calc = new ProcessDisplacement(null);
+            await Assert.ThrowsAnyAsync<Exception>(() => calc.PerformCalculationsAsync(ifa, rp, new Rectangle(0, 0, 160, 64), 10.0, "here", enDistanceUnits.ft,
+                enROICalculationMode.Horizontal, 0, 4, 12, enHighPassFilter.None, null));
+            ifa.CloseImageFile();
+        }
+
+        [Fact]
         public async Task FrameTimeScanFindsTheDroppedFrame()
         {
             // 100 fps, with frame 5 onwards one period late: one drop.
