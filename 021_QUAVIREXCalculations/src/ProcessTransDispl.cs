@@ -227,7 +227,8 @@ namespace QUAVIREX.Calculations
                {
                   CalculateDisplacementForward(i, convFactor);
                   //$ if there are too many errors, we may have lost the target so abort further processing (bail out early)
-                  if (_cumErrForward > MAX_CUM_ERRORS) { break; }
+                  // The frames left untracked are marked as errors, like the lost frames before them.
+                  if (_cumErrForward > MAX_CUM_ERRORS) { for (int j = i + 1; j < _error.Length; j++) { _error[j] = true; } break; }
                   // imagesProcessed is a local used on one thread. Interlocked only makes each
                   // increment atomic.
                   Interlocked.Increment(ref imagesProcessed);
@@ -254,7 +255,7 @@ namespace QUAVIREX.Calculations
 
                CalculateDisplacementReverse(i, convFactor);
                //$ if there are too many errors, we may have lost the target so abort further processing (bail out early)
-               if (_cumErrReverse > MAX_CUM_ERRORS) { break; }
+               if (_cumErrReverse > MAX_CUM_ERRORS) { for (int j = i - 1; j >= 0; j--) { _error[j] = true; } break; }
                Interlocked.Increment(ref imagesProcessed);
                UpdateProgress(imagesProcessed, _recProps.TotalNumImages);
             }

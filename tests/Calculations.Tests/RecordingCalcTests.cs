@@ -100,6 +100,32 @@ namespace Calculations.Tests
         }
 
         [Fact]
+        public async Task TransientTrackingKeepsFramesAfterTheTargetIsLostOutOfTheSegments()
+        {
+            // A spot swinging 2 px across for 30 frames, then gone (an even grey) for the other 70.
+            string path = _rec.Write("lost", 64, 48, 100, 100, (i, x, y) =>
+            {
+                double dx = x - 32 - 2 * Math.Sin(2 * Math.PI * i / 10.0), dy = y - 24;
+                return (byte)(i < 30 ? 20 + 200 * Math.Exp(-(dx * dx + dy * dy) / 18.0) : 20);
+            });
+            var ifa = new ImageFileAccess();
+            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
+
+            var calc = new ProcessTransDispl(null);
+            Assert.Equal(Result.Success, await calc.PerformCalculations(ifa, rp, 0, enFeatureType.BestSingleCorner, 20, 0.03, 15, 2, 1, new Point(16, 8), new Size(32, 32),
+                new[] { new PointF(16, 16) }, null, 10.0, "here", enDistanceUnits.ft, 50.0, 5.0, null));
+            ifa.CloseImageFile();
+
+            // Tracking stops once the target is lost for more than ten frames; the frames after
+            // that were never tracked, so they are errors and no segment holds them.
+            calc.GetData(out _, out _, out bool[] error);
+            calc.GetPathData(out _, out _, out TransPathSegment[] segments, out int active);
+            Assert.All(error.Skip(45), Assert.True);
+            Assert.Equal(0, active);
+            Assert.True(Assert.Single(segments).DataEndIdx < 31);
+        }
+
+        [Fact]
         public async Task FrameTimeScanFindsTheDroppedFrame()
         {
             // 100 fps, with frame 5 onwards one period late: one drop.
