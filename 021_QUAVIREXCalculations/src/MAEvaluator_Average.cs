@@ -120,9 +120,9 @@ namespace QUAVIREX.Calculations
                         fixed (ushort* pt = frames)
                         {
                             IntPtr ptr = (IntPtr)pt;
-                            // The image wraps the pinned array with a stride of _width * 2 bytes; it must be
-                            // uploaded before the array moves, which GpuMat(im) does next.
-                            im = new Image<Gray, UInt16>(_width, _height, _width * 2, ptr);
+                            // The image copies the array while it is pinned (stride _width * 2 bytes), so the
+                            // upload below does not read it after it may have moved.
+                            im = new Image<Gray, UInt16>(_width, _height, _width * 2, ptr).Copy();
                         }
                     }
                     using (GpuMat m_frm_16 = new GpuMat(im))
@@ -173,7 +173,7 @@ namespace QUAVIREX.Calculations
                     fixed (ushort* pt = frameBytes)
                     {
                         IntPtr ptr = (IntPtr)pt;
-                        im = new Image<Gray, UInt16>(_width, _height, _width * 2, ptr);
+                        im = new Image<Gray, UInt16>(_width, _height, _width * 2, ptr).Copy();
                     }
                 }
 
