@@ -138,7 +138,7 @@ public partial class FreqBasedFiltering : Form
         var freq = Convert.ToDouble(textBoxFilterFreq.Text);
         double freqWidth = Convert.ToDouble(textFilterWidth.Text);
 
-        _arDateTimes = new DateTime[_recProps.TotalNumImages];
+        var arDateTimes = new DateTime[_recProps.TotalNumImages];
         // One FilterRecording is reused across runs and is only rebuilt after it has been
         // disposed.
         if (_fr == null || _fr.IsDisposed)
@@ -152,12 +152,13 @@ public partial class FreqBasedFiltering : Form
                     filtType: filterType,
                     cutoff: freq,
                     freqWidth: freqWidth,
-                    arDateTimes: _arDateTimes);
+                    arDateTimes: arDateTimes);
         // Results are replaced only when processing reports OK. On abort the previous display,
-        // waveform and timestamp data stay as they were, but _arDateTimes has already been
-        // reallocated.
+        // waveform and timestamp data stay as they were, so a save still has the times of its
+        // frames.
         if (_fr.DialogResult == DialogResult.OK)
         {
+            _arDateTimes = arDateTimes;
             _displayValues = _fr.GetDisplayBytes();
             _fr.GetWaveforms(out _originalValues, out _filteredValues);
 
