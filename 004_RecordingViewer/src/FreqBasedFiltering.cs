@@ -55,8 +55,10 @@ public partial class FreqBasedFiltering : Form
         _playbackTimer = new System.Windows.Forms.Timer();
         _playbackTimer.Tick += playbackTimer_Tick;
         _playbackTimer.Interval = 10;
-        buttonPlay.Enabled = true;
+        // Play and Save have no frames until a Calculate run has finished, which enables them.
+        buttonPlay.Enabled = false;
         buttonPause.Enabled = false;
+        buttonSave.Enabled = false;
 
         _fwd = new();
         _fwd.Location = new Point(30, 30);
@@ -161,6 +163,8 @@ public partial class FreqBasedFiltering : Form
             _arDateTimes = arDateTimes;
             _displayValues = _fr.GetDisplayBytes();
             _fr.GetWaveforms(out _originalValues, out _filteredValues);
+            buttonPlay.Enabled = true;
+            buttonSave.Enabled = true;
 
             var bmp = ImageFileAccess.BuildBitmap(_recProps.Width, _recProps.Height, _displayValues[0]);
             _playbackImage.Image = bmp;
@@ -471,8 +475,8 @@ public partial class FreqBasedFiltering : Form
         {
             var filteredascii = ConvertImageData.ConvertWordsSixteenToBytesTwelve(_recProps.Width, _recProps.Height, _filteredValues[idx]);
 
-            // These timestamps are the ones filled in during the last Calculate run, so saving
-            // needs a finished run first.
+            // These timestamps are the ones filled in during the last finished Calculate run,
+            // which Save needs first.
             DateTime dt = _arDateTimes[idx];
             images[idx] = new QUAVIREX_Image(filteredascii, (uint)idx, dt);
         });

@@ -248,6 +248,44 @@ namespace Viewer.Tests
         }
 
         [Fact]
+        public void FilterPlaysAndSavesOnlyAFinishedRunWithItsFrameTimes()
+        {
+            string path = Write(withReference: true);
+            var ifaIn = Open(path, out var rp);
+            var times = Enumerable.Range(0, N).Select(i => { ifaIn.ReadImage((uint)i, rp, out DateTime t, out ushort[] _, false); return t; }).ToList();
+            FreqBasedFiltering fbf = null;
+            bool playedBeforeRun = true, playedAfterRun = false;
+            var texts = Ui.Run(() =>
+            {
+                fbf = ShowFiltering(ifaIn, rp, path);
+                var timer = Ui.Field<System.Windows.Forms.Timer>(fbf, "_playbackTimer");
+                // Play and Save before a Calculate: there is nothing to play or to save yet.
+                Ui.Field<Button>(fbf, "buttonPlay").PerformClick();
+                playedBeforeRun = timer.Enabled;
+                timer.Stop();
+                Ui.Field<Button>(fbf, "buttonSave").PerformClick();
+                Ui.Field<Button>(fbf, "buttonRecalculate").PerformClick();
+                Ui.Field<Button>(fbf, "buttonPlay").PerformClick();
+                playedAfterRun = timer.Enabled;
+                Ui.Field<Button>(fbf, "buttonPause").PerformClick();
+                // The recording can no longer be read: the second run is aborted, and Save writes the first run's frames.
+                ifaIn.CloseImageFile();
+                Ui.Field<Button>(fbf, "buttonRecalculate").PerformClick();
+                Ui.Field<Button>(fbf, "buttonSave").PerformClick();
+            }, f => null);
+            Ui.Invoke(() => fbf.Close());
+            Assert.False(playedBeforeRun);
+            Assert.True(playedAfterRun);
+            Assert.StartsWith("Filtering Complete - 64 Images", texts[0]);
+            Assert.Equal(new[] { "Calculations aborted.", "Save complete." }, texts.Skip(texts.Count - 2));
+            var ifa = Open(Path.Combine(_dir, "rec_filt.quavirex"), out var rpOut);
+            // The saved frames keep the recording's times (written and read back to the microsecond).
+            Assert.All(Enumerable.Range(0, N), i => { ifa.ReadImage((uint)i, rpOut, out DateTime t, out ushort[] _, false); Assert.InRange((t - times[i]).TotalMilliseconds, -0.01, 0.01); });
+            Assert.InRange(MeanDiff(ifa, rpOut, 1, 0), 450, 560);
+            ifa.CloseImageFile();
+        }
+
+        [Fact]
         public void FilterOnARecordingWithoutReferenceFrameAsksForMA()
         {
             string path = Write();
