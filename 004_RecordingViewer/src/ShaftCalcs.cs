@@ -218,13 +218,13 @@ namespace RecordingViewer
 
             this._roiPnt = pt;
             // The width is rounded up to a multiple of 4. For example 37 becomes 40 and 40 stays
-            // 40. The height is not changed. The padded width can reach past the right image edge
-            // when the ROI touches it.
+            // 40. The height is not changed. Where rounding up would reach past the right image
+            // edge, the width is rounded down instead (37 becomes 36).
             int adj = sz.Width % 4;
 
             if (adj != 0)
             {
-                sz.Width += (4 - adj);
+                sz.Width += pt.X + sz.Width + (4 - adj) <= this._fullImage.Width ? (4 - adj) : -adj;
             }
             // This size is stored and reused by Recalculate, so a rebuilt ROI keeps the padded
             // width.

@@ -510,6 +510,12 @@ namespace Viewer.Tests
                     var selected = typeof(ChartControl).GetField("ObjectSelected", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(chart) as Delegate;
                     selected.DynamicInvoke(chart, Activator.CreateInstance(typeof(HotTrackEventArgs), BindingFlags.Instance | BindingFlags.NonPublic, null, new object[] { chart.Series[0], points[4] }, null));
                     Assert.Equal("5", Ui.Field<TextBox>(dlg, "textBoxImgIdx").Text);
+
+                    // With the threshold adjusted, an ROI at the right and bottom edges (54 wide, not a multiple of 4).
+                    Ui.Field<CheckBox>(dlg, "checkBoxAdjThreshold").Checked = true;
+                    DrawRoi(dlg, new Rectangle(W - 54, 10, 54, H - 10));
+                    Assert.True(Ui.Messages.Count == 0, string.Join(" | ", Ui.Messages));
+                    Assert.InRange(double.Parse(Ui.Field<Label>(dlg, "labelPkPkY").Text), 5.9, 6.1);
                 }
             });
             ifa.CloseImageFile();
