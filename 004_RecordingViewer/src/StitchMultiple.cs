@@ -83,7 +83,7 @@ namespace RecordingViewer
             StitchingCalcs.DetectComputeMatch(rec2, rec1, out imgMatchResult, out imgComposite);
 
             // view
-            pictureBoxAnalysis.Image = imgMatchResult.AsBitmap();
+            pictureBoxAnalysis.Image = imgMatchResult?.AsBitmap();
             pictureBoxComposite.Image = imgComposite?.AsBitmap();
         }
 

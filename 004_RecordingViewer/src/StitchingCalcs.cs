@@ -115,7 +115,9 @@ namespace RecordingViewer
             }
             catch (Exception ex)
             {
-                string str = ex.ToString();
+                // The outputs made before the failure are kept (either may still be null), and
+                // the failure is shown.
+                System.Windows.Forms.MessageBox.Show(ex.Message, "Error in StitchingCalcs.DetectComputeMatch");
             }
         }
         public static Image<Gray,byte> CropImageBasedOnContent_Gray(Image<Gray,byte> source)

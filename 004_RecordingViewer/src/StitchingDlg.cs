@@ -127,7 +127,7 @@ namespace RecordingViewer
             // image centred in the match canvas.
             StitchingCalcs.DetectComputeMatch(rightImage, leftImage, out analysis, out composite);
 
-            pictureBoxAnalysis.Image = analysis.AsBitmap();
+            pictureBoxAnalysis.Image = analysis?.AsBitmap();
             pictureBoxComposite.Image = composite?.AsBitmap();
         }
     }

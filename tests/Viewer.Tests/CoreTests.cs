@@ -297,6 +297,23 @@ namespace Viewer.Tests
                 stitching.Close();
                 ifa.CloseImageFile();
             });
+
+            // A black frame has no content to crop the matches to either: that failure is shown.
+            string black = Path.Combine(_dir, "black.quavirex");
+            writer = Ui.Create(black, Ui.Props(160, 120, enImageFormat.EightBit));
+            Assert.Equal(0, writer.AddImage(new QUAVIREX_Image(new byte[160 * 120], 0, Ui.T0), false));
+            writer.UpdateAndCloseImageFile(1);
+            var texts = Ui.Run(() =>
+            {
+                var ifa = Open(black, out RecordingProperties rp);
+                var stitching = new StitchingDlg();
+                stitching.Setup(ifa, rp);
+                stitching.Show();
+                Ui.Click(stitching, "buttonProcess");
+                stitching.Close();
+                ifa.CloseImageFile();
+            });
+            Assert.Single(texts);
         }
 
         [Fact]
