@@ -893,9 +893,11 @@ namespace QUAVIREX.Shared.Controls
                         int legendX = srcAmplRect.Width - img.Width - 10;
                         int legendY = 10;
                         grfxAmpl.DrawImage(img, new Point(legendX, legendY));
+                        img.Dispose();
                     }
                 }
                 BitmapIntoExportArray(augAmplBmp, imgBytes, _videoAmplTgt);
+                augAmplBmp.Dispose();
             }
 
             // original video
@@ -915,6 +917,7 @@ namespace QUAVIREX.Shared.Controls
                     }
                 }
                 BitmapIntoExportArray(augOrigBmp, imgBytes, _videoOrigTgt);
+                augOrigBmp.Dispose();
             }
             
             // plot 1
@@ -928,17 +931,20 @@ namespace QUAVIREX.Shared.Controls
                     SolidBrush lineCrossBrush = new SolidBrush(_roiForPlot.LineColor);
                     Rectangle roiBarRect = new Rectangle(0, 0, _plotBarWidth, _plotOneTgt.Height);
                     grfxPlot.FillRectangle(lineCrossBrush, roiBarRect);
+                    lineCrossBrush.Dispose();
 
                     // plot orientation background
                     SolidBrush stringBackgroundBrush = new SolidBrush(QuavirexPlotSetup.ColorPlotOrientBackground);
                     // The label band starts after the colour bar and spans the rest of the width.
                     roiBarRect = new Rectangle(_plotBarWidth, 0, _plotOneTgt.Width - _plotBarWidth, _plotLabelHeight);   // use roiBarRect as it has lower left corner at 0,0 instead of moving with _plotBarWidth
                     grfxPlot.FillRectangle(stringBackgroundBrush, roiBarRect);
+                    stringBackgroundBrush.Dispose();
 
                     // plot orientation display string
                     SolidBrush stringForegroundBrush = new SolidBrush(QuavirexPlotSetup.ColorPlotOrientForeground);
                     string plotLabel = (_roiForPlot.DisplayName != null && _roiForPlot.DisplayName.Length > 0 ? _roiForPlot.DisplayName + " - " + _plotOne.GetPlotOrientation() : _plotOne.GetPlotOrientation());
                     grfxPlot.DrawString(plotLabel, _fontPlotLbl, stringForegroundBrush, _plotBarWidth + _plotLabelBorder, _plotLabelBorder);
+                    stringForegroundBrush.Dispose();
 
                     // The plot image fills what is left below the label band and to the right of
                     // the colour bar.
@@ -948,10 +954,12 @@ namespace QUAVIREX.Shared.Controls
                     if (plotBmp != null)
                     {
                         grfxPlot.DrawImage(plotBmp, srcPlotRect);
+                        plotBmp.Dispose();
                     }
                 }
 
                 BitmapIntoExportArray(augPlotBmp, imgBytes, _plotOneTgt);
+                augPlotBmp.Dispose();
             }
 
             // plot 2
@@ -965,16 +973,19 @@ namespace QUAVIREX.Shared.Controls
                     SolidBrush lineCrossBrush = new SolidBrush(_roiForPlot.LineColor);
                     Rectangle roiBarRect = new Rectangle(0, 0, _plotBarWidth, _plotTwoTgt.Height);
                     grfxPlot.FillRectangle(lineCrossBrush, roiBarRect);
+                    lineCrossBrush.Dispose();
 
                     // plot orientation background
                     SolidBrush stringBackgroundBrush = new SolidBrush(QuavirexPlotSetup.ColorPlotOrientBackground);
                     roiBarRect = new Rectangle(_plotBarWidth, 0, _plotTwoTgt.Width - _plotBarWidth, _plotLabelHeight);   // use roiBarRect as it has lower left corner at 0,0 instead of moving with _plotBarWidth
                     grfxPlot.FillRectangle(stringBackgroundBrush, roiBarRect);
+                    stringBackgroundBrush.Dispose();
 
                     // plot orientation display string
                     SolidBrush stringForegroundBrush = new SolidBrush(QuavirexPlotSetup.ColorPlotOrientForeground);
                     string plotLabel = (_roiForPlot.DisplayName != null && _roiForPlot.DisplayName.Length > 0 ? _roiForPlot.DisplayName + " - " + _plotTwo.GetPlotOrientation() : _plotTwo.GetPlotOrientation());
                     grfxPlot.DrawString(plotLabel, _fontPlotLbl, stringForegroundBrush, _plotBarWidth + _plotLabelBorder, _plotLabelBorder);
+                    stringForegroundBrush.Dispose();
 
                     Rectangle srcPlotRect = new Rectangle(_plotBarWidth, _plotLabelHeight, _plotTwoTgt.Width - _plotBarWidth, _plotTwoTgt.Height - _plotLabelHeight);
                     Bitmap plotBmp = _plotTwo.Plot.GetExportPlotBitmap(idx);
@@ -982,10 +993,12 @@ namespace QUAVIREX.Shared.Controls
                     if (plotBmp != null)
                     {
                         grfxPlot.DrawImage(plotBmp, srcPlotRect);
+                        plotBmp.Dispose();
                     }
                 }
 
                 BitmapIntoExportArray(augPlotBmp, imgBytes, _plotTwoTgt);
+                augPlotBmp.Dispose();
             }
 
             // logo
@@ -1633,6 +1646,8 @@ namespace QUAVIREX.Shared.Controls
                     PrepareFrameBitmaps(item, out amplBmp, out origBmp, false, out amplBmpFull);
 
                     RenderExportFrameBytes(ref outputFrom, idx, amplBmp, origBmp);
+                    amplBmp.Dispose();
+                    origBmp?.Dispose();
 
                     lock (_reformattedQueue) _reformattedQueue.Enqueue(outputFrom);
                 }
