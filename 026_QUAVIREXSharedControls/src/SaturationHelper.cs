@@ -64,10 +64,10 @@ namespace QUAVIREX.Shared.Controls
                 graphics.Clear(System.Drawing.Color.Blue);
                 graphics.DrawImage(inputImage, destRect, 0, 0, width, height, GraphicsUnit.Pixel, imageAttributes);
             }
-            Color transparent = System.Drawing.Color.FromArgb(0, 0, 0);
-            // The range stops at blue FE, so only pixels whose blue is 255 survive, including the
-            // blue fill.
-            Color color4 = System.Drawing.Color.FromArgb(0xff, 0xff, 0xfe);
+            Color transparent = System.Drawing.Color.FromArgb(1, 0, 0);
+            // The range starts at red 1, so only pixels whose red is 0 survive: the blue fill, but
+            // not white or other bright pixels.
+            Color color4 = System.Drawing.Color.FromArgb(0xff, 0xff, 0xff);
             ImageAttributes imageAttributes2 = new ImageAttributes();
             imageAttributes2.SetColorKey(transparent, color4);
             Bitmap image2 = new Bitmap(image.Width, image.Height);
