@@ -235,6 +235,42 @@ namespace SharedControls.Tests
             }
         }
 
+        [Fact]
+        public void BandDialogCancelledAfterALimitWasEnteredLeavesTheRulesBand_AndOkKeepsIt()
+        {
+            // a tach whose reference spectrum (2560 samples/s, 1024 lines) allows 5 to 1280 Hz
+            var sensor = new ExternalSensor("tach", "", 1, Guid.NewGuid(), new Asset("pump", "", 1, Guid.NewGuid(), 0, 1), 0, "sn", "mf", enSensorType.Speed_Tach)
+            { ReferenceSensor = System.Text.Encoding.UTF8.GetBytes("{\"ReferenceMeasurement\":{\"SampleRate\":2560,\"NumberOfSamples\":1024}}") };
+            var measurement = new Measurement(Guid.NewGuid(), "Vel", QUAVIREX.Common.enCalculationType.FIXED_BAND, 5, 500, "mm/s");
+            var rule = new LogicElement(Guid.NewGuid(), new LogicMeasurement(sensor, measurement), enSimpleTriggerMathOperator.GreaterThan, 1, 400, 1000);
+            foreach (string close in new[] { "&Cancel", "Escape", "&OK" })
+                using (var dlg = new LogicControlLibrary.BandInfoDlg("Band", rule))
+                {
+                    double taken = 0;
+                    var edit = new Timer { Interval = 50 };
+                    edit.Tick += (s, e) =>
+                    {
+                        edit.Stop();
+                        var low = (TextBox)All(dlg).Single(c => c.Name == "textBoxLow");
+                        low.Focus();
+                        low.Text = "600";
+                        Control high = All(dlg).Single(c => c.Name == "textBoxHigh");
+                        high.Focus();   // tabbed away: the limit is taken
+                        taken = rule.FrequencyLow;
+                        var esc = Message.Create(high.Handle, 0x100 /* WM_KEYDOWN */, (IntPtr)Keys.Escape, IntPtr.Zero);
+                        if (close == "Escape")
+                            high.PreProcessMessage(ref esc);
+                        else
+                            All(dlg).OfType<Button>().Single(b => b.Text == close).PerformClick();
+                    };
+                    edit.Start();
+                    Assert.Equal(close == "&OK" ? DialogResult.OK : DialogResult.Cancel, dlg.ShowDialog());
+                    Assert.Equal(600, taken);
+                    Assert.Equal(close == "&OK" ? 600 : 400, rule.FrequencyLow);
+                    Assert.Equal(1000, rule.FrequencyHigh);
+                }
+        }
+
         internal static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(k => new[] { k }.Concat(All(k)));
 
         [Fact]

@@ -11,8 +11,8 @@ namespace LogicControlLibrary
         #region Constructors
 
         /// <summary>
-        /// Edits are written straight into the passed model as each field is validated, so a later
-        /// Cancel does not undo values already accepted on Enter or on leaving a field.
+        /// Edits are written straight into the passed model as each field is validated; closing
+        /// the dialog other than with OK puts back the band the model had when it opened.
         /// </summary>
         public BandInfoDlg(string title, LogicElement model, bool disableFields = false)
         {
@@ -20,6 +20,8 @@ namespace LogicControlLibrary
             Initialize(title);
 
             Model = model;
+            _openedLow = model.FrequencyLow;
+            _openedHigh = model.FrequencyHigh;
             // Values are shown with two decimals, matching the two-decimal truncation used when
             // they are checked against the defaults.
             textBoxLow.Text = string.Format("{0:0.00}", model.FrequencyLow);
@@ -81,6 +83,16 @@ namespace LogicControlLibrary
             }
 
             return (ret);
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            if (DialogResult != DialogResult.OK)
+            {
+                Model.SetBands(_openedLow, _openedHigh);
+            }
+
+            base.OnFormClosed(e);
         }
 
         #endregion Event Handlers
@@ -255,6 +267,8 @@ namespace LogicControlLibrary
 
         private QUAVIREX.Shared.Controls.FloatTextBox textBoxLow;
         private QUAVIREX.Shared.Controls.FloatTextBox textBoxHigh;
+        private double _openedLow;
+        private double _openedHigh;
 
         private IContainer components = null;
         private Label labelBandLow;
