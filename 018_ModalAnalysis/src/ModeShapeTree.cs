@@ -206,9 +206,9 @@ namespace ModalAnalysis
 		}
 
 		/// <summary>
-		/// The height is 80 plus one row height for each parent with children, plus its children
-		/// when the parent is expanded. For example, with 20 px rows, one expanded parent with 3
-		/// children gives 80 + 20 + 60 = 160. Parents without children add nothing.
+		/// The height is 80 plus one row height for each parent, plus its children when the
+		/// parent is expanded. For example, with 20 px rows, one expanded parent with 3 children
+		/// gives 80 + 20 + 60 = 160.
 		/// </summary>
 		private Bitmap GetTableImage()
 		{
@@ -218,9 +218,9 @@ namespace ModalAnalysis
 			// Calculate visible nodes
 			foreach (TreeListNode parentNode in treeListModeShapes.Nodes)
 			{
+				imageHeight += commonHeight;
 				if (parentNode.HasChildren)
 				{
-					imageHeight += commonHeight;
 					if (parentNode.Expanded)
 					{
 						imageHeight += commonHeight * parentNode.Nodes.Count;

@@ -119,6 +119,17 @@ namespace ModalAnalysis.Tests
                 Assert.Equal(project.GetDerivedMeasurements().Where(d => d.CalcContainer.CalculatedModeShapes.Count > 0).Select(d => d.Name).OrderBy(n => n),
                     list.CheckedItems.Cast<DerivedMeasurement>().Select(d => d.Name).OrderBy(n => n));
 
+                // Modes added by hand have no rows under them; the table's image (copied or
+                // saved) still grows by a row for each.
+                Func<int> tableHeight = () => { using (var table = (System.Drawing.Bitmap)Ui.Call(msd, "GetTableImage")) return table.Height; };
+                int height = tableHeight();
+                project.ModeShapes.Add(new ModeShape(F0 + 5, 1, F0 + 4, F0 + 6, ModeShapeSource.UserDefined));
+                project.ModeShapes.Add(new ModeShape(F0 + 9, 1, F0 + 8, F0 + 10, ModeShapeSource.UserDefined));
+                msd.Populate();
+                Assert.Equal(height + 2 * tree.ViewInfo.RowsInfo[tree.Nodes[2]].Bounds.Height, tableHeight());
+                project.ModeShapes.RemoveAll(s => s.Source == ModeShapeSource.UserDefined);
+                msd.Populate();
+
                 // The camera tab: the project's recording with its measurement locations.
                 TabControl tabs = All(stability).OfType<TabControl>().Single();
                 tabs.SelectedIndex = 1;
