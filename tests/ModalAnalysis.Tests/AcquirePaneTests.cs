@@ -76,6 +76,11 @@ namespace ModalAnalysis.Tests
                 FrameOrientation.Identity, 2.0, DistanceUnit.Metric));
             setup?.Invoke(project);
             project.Save(null);
+            // The window is not shown (its Shown handler makes the licence check): the panes'
+            // handles are made here as showing it would (a message box that a camera thread
+            // shows over a pane would make it there).
+            foreach (string name in new[] { "_contentConfigure", "_contentAcquire" })
+                Assert.NotEqual(IntPtr.Zero, Ui.Field<Control>(main, name).Handle);
             HierarchyEntry(project);
             Ui.SetField(main, "_currentProject", project);
             Ui.Call(main, "UpdateContentPane", enPrimaryActionType.Configure, true);
@@ -207,6 +212,39 @@ namespace ModalAnalysis.Tests
             saved.CalculateAllDerivedMeasData();
             var (magnitude, deltaFreq, form, units) = saved.GetFRFMagnitude(saved.GetDerivedMeasurements().Single(d => d.Name == "TX/Hammer"), false, false);
             Assert.InRange(Peak(magnitude, deltaFreq), Ring - deltaFreq, Ring + deltaFreq);
+        }
+
+        [Fact]
+        public void StereoProject_NoCalibrationForTheCameras_StillLoads_AndIsSavedOnLeaving()
+        {
+            // Two cameras plugged in, and no stereo calibration for them (the licence has no
+            // stereo, and the installed calibration folder holds no file for them).
+            Environment.SetEnvironmentVariable("FLYCAP_SIM_USB_CAMERAS", "2");
+            new FlyCapture2Managed.ManagedBusManager().RescanBus();
+            Directory.CreateDirectory(QUAVIREX.Calculations.StereoCalibration.StereoCalibrationDirectory);
+            ModalProjectStruct project = null;
+            Ui.Run(() =>
+            {
+                Content_Acquire pane;
+                MainModalForm main;
+                (main, pane, project) = AcquirePane(p =>
+                {
+                    p.ModalTemplate.AcquisitionType = AcquisitionType.StereoCam;
+                    p.ModalTemplate.AcquisitionProperties.ThresholdSetBy = (int)LorraRex.ThresholdSetMode.User;
+                    p.ModalTemplate.AcquisitionProperties.ThresholdLow = 100;
+                    p.ModalTemplate.AcquisitionProperties.ThresholdHigh = 3000;
+                });
+                Assert.False(FeedManager.Instance.StereoCalibrated);
+                // The load completes: the live view takes the project's threshold mapping.
+                var image = Ui.Field<QUAVIREX.Shared.Controls.ImageControl>(pane, "_imageControl");
+                Assert.True(Ui.PumpUntil(() => image.ThresholdingActive, 30), "threshold mapping");
+                // The user removes the mapping; leaving the pane keeps that in the project.
+                image.ClearMapping();
+                Assert.True(pane.ChangingContext());
+                main.Dispose();
+            }, seconds: 120);
+            var saved = new ModalProjectStruct(project.FileName, new AppSettingsModal(), null, false);
+            Assert.Equal(LorraRex.ThresholdMapping.THRESHOLD_MIN, saved.ModalTemplate.AcquisitionProperties.ThresholdLow);
         }
 
         [Fact]

@@ -777,12 +777,13 @@ namespace ModalAnalysis.ContentPanes
 				}
 
 				// With a stereo project and no calibration available, the method returns before
-				// UpdateCamerasForProject, so the completion callback never runs on this path.
+				// UpdateCamerasForProject, running the completion callback itself.
 				if (_project.IsStereo && !_feedMgr.StereoCalibrated)
 				{
 					_feedMgr.UpdateStereoCalibration();
 					if (!_feedMgr.StereoCalibrated)
 					{
+						CompletionCallback();
 						return;
 					}
 				}
