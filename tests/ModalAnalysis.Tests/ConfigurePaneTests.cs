@@ -156,12 +156,16 @@ namespace ModalAnalysis.Tests
                 Assert.Equal(new Rectangle(0, 330, 1920, 540), feed.GetCurrentCameraProperties(0).ImageRectangle);
 
                 // Brightness and gain go to the camera.
+                CameraProperties filled = feed.GetCurrentCameraProperties(0);
                 Type(pane, "textBoxBrightness", "70", "textBoxBrightness_KeyPress");
                 Type(pane, "textBoxGain", "12", "textBoxGain_KeyPress");
                 CameraProperties camera = feed.GetCurrentCameraProperties(0);
                 // The camera's shutter (the pane maps its range onto 0-100 %).
                 Assert.Equal(70f, (float)Ui.Call(pane, "EfsShutterToPercent", camera.Shutter), 0);
                 Assert.Equal(12f, camera.Gain, 0);
+                // Properties asked for into an object of the caller's are the camera's too.
+                Assert.True(feed.GetCurrentCameraProperties(filled));
+                Assert.Equal((camera.Shutter, camera.Gain), (filled.Shutter, filled.Gain));
                 // A gain past the camera's range is refused with the camera's limits.
                 Type(pane, "textBoxGain", "99", "textBoxGain_KeyPress");
 

@@ -2457,7 +2457,7 @@ namespace ModalAnalysis.CameraSupport
             try
             {
                 UpdateCameraProperties(camIdx);
-                props = _cameraProps[camIdx].Replicate();
+                _cameraProps[camIdx].CopyTo((PointGreyCameraProperties)props);
             }
             catch (FC2Exception fc2Ex)
             {
