@@ -138,6 +138,11 @@ namespace ModalAnalysis.Tests
                         // Fmax 60 (120 frames a second) 2560 x 2048, the first of the slow table.
                         Assert.True(Ui.PumpUntil(() => image.GetCurrentImage()?.Size == new System.Drawing.Size(2560, 2048), 30),
                             "live frames of 2560 x 2048: " + image.GetCurrentImage()?.Size);
+                        // Properties asked for into an object of the caller's are the camera's.
+                        CameraProperties filled = feed.GetCurrentCameraProperties(0);
+                        filled.Width = 1;
+                        Assert.True(feed.GetCurrentCameraProperties(filled));
+                        Assert.Equal(feed.GetCurrentCameraProperties(0).ImageRectangle, filled.ImageRectangle);
                         // The server's picture: a gradient from black at the left to grey (128) at
                         // the right, and a white bar a sixteenth of the width wide, top to bottom.
                         var frame = image.GetCurrentFrameImage();

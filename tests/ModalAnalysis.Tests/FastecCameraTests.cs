@@ -114,6 +114,11 @@ namespace ModalAnalysis.Tests
                 // Of the size the pane asked for: at Fmax 60 (120 frames a second) 2560 x 1440.
                 Assert.True(Ui.PumpUntil(() => image.GetCurrentImage()?.Size == new System.Drawing.Size(2560, 1440), 30),
                     "live frames of 2560 x 1440: " + image.GetCurrentImage()?.Size);
+                // Properties asked for into an object of the caller's are the camera's.
+                CameraProperties filled = feed.GetCurrentCameraProperties(0);
+                filled.Width = 1;
+                Assert.True(feed.GetCurrentCameraProperties(filled));
+                Assert.Equal(feed.GetCurrentCameraProperties(0).ImageRectangle, filled.ImageRectangle);
                 var frame = image.GetCurrentFrameImage();
                 // The stand-in's picture of frame n: a diagonal gradient from 40 at the top left to
                 // 200 at the bottom right, a bar of 250 sixteen columns wide from column 7 n, and

@@ -1479,7 +1479,9 @@ namespace ModalAnalysis.CameraSupport
 
         public override bool GetCurrentCameraProperties(int camIdx, CameraProperties props)
         {
-            return props != null && GetCurrentCameraProperties(camIdx) != null;
+            FastecCameraProperties current = props != null ? GetCurrentCameraProperties(camIdx) as FastecCameraProperties : null;
+            current?.CopyTo((FastecCameraProperties)props);
+            return current != null;
         }
 
         /// <summary>

@@ -1099,7 +1099,9 @@ namespace ModalAnalysis.CameraSupport
 
 		public override bool GetCurrentCameraProperties(int camIdx, CameraProperties props)
 		{
-			return props != null && GetCurrentCameraProperties(camIdx) != null;
+			IrisMACameraProperties current = props != null ? GetCurrentCameraProperties(camIdx) as IrisMACameraProperties : null;
+			current?.CopyTo((IrisMACameraProperties)props);
+			return current != null;
 		}
 
 		/// <summary>
