@@ -176,6 +176,7 @@ namespace ModalAnalysis.ContentPanes
             DateTime dtBuild = BuildInfo.GetBuildDate(Assembly.GetExecutingAssembly(), TimeZoneInfo.Local);
             String sBuildTime = dtBuild.ToShortDateString() + " " + dtBuild.ToShortTimeString();
 
+            _logger = logger;
             _mainForm = mainForm;
             _appSettingsShared = appSettingsShared;
             _appSettingsModal = appSettingsModal;
@@ -183,7 +184,6 @@ namespace ModalAnalysis.ContentPanes
             _feedMgr = FeedManager.Instance;
             if (!_feedMgr.IsInitialized)
             {
-                // _logger has not been assigned yet when this runs, so it is passed as null.
                 _feedMgr.Initialize(_logger, _mainForm, _appSettingsModal, _appSettingsShared);
             }
 
