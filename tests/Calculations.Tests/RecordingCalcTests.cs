@@ -60,7 +60,7 @@ namespace Calculations.Tests
         }
 
         [Fact]
-        public async Task ShaftDisplacementOnAFrameRangeFollowsThoseFrames()
+        public async Task ShaftDisplacementOnAFrameRangeFollowsThoseFrames_AndARangePastTheLastFrameFails()
         {
             // A long dark line, sloping 1 px down every 10 px, still until frame 4, then moving down 1 px per frame.
             string path = _rec.Write("shaft", 160, 64, 12, 100, (i, x, y) =>
@@ -72,6 +72,9 @@ namespace Calculations.Tests
             var calc = new ProcessDisplacement(null);
             Result result = await calc.PerformCalculationsAsync(ifa, rp, new Rectangle(0, 0, 160, 64), 10.0, "here", enDistanceUnits.ft,
                 enROICalculationMode.Horizontal, 0, 4, 9, enHighPassFilter.None, null);
+            // Frames 4..12 of the 12 (0..11): the last cannot be read, and the run fails instead of returning zeros.
+            await Assert.ThrowsAnyAsync<Exception>(() => new ProcessDisplacement(null).PerformCalculationsAsync(ifa, rp, new Rectangle(0, 0, 160, 64), 10.0, "here",
+                enDistanceUnits.ft, enROICalculationMode.Horizontal, 0, 4, 12, enHighPassFilter.None, null));
             ifa.CloseImageFile();
 
             Assert.Equal(Result.Successful, result);
@@ -81,22 +84,6 @@ namespace Calculations.Tests
             Assert.Equal(6, y.Length);
             for (int i = 1; i < 6; i++)
                 Assert.InRange(y[i - 1] - y[i], 4.0, 14.0);
-        }
-
-        [Fact]
-        public async Task ShaftDisplacementPastTheLastFrameFailsInsteadOfReturningZeros()
-        {
-            // The shaft line of the test above on 12 frames; the range asks for frames 4..12.
-            string path = _rec.Write("shaftend", 160, 64, 12, 100, (i, x, y) =>
-                (byte)(x >= 10 && x < 150 ? 220 - 190 * Math.Exp(-Math.Pow(y - 18 - (x - 10) / 10.0 - Math.Max(0, i - 4), 2) / 18.0) : 220));
-            var ifa = new ImageFileAccess();
-            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
-            rp.FocalLength = 50.0;
-
-            var calc = new ProcessDisplacement(null);
-            await Assert.ThrowsAnyAsync<Exception>(() => calc.PerformCalculationsAsync(ifa, rp, new Rectangle(0, 0, 160, 64), 10.0, "here", enDistanceUnits.ft,
-                enROICalculationMode.Horizontal, 0, 4, 12, enHighPassFilter.None, null));
-            ifa.CloseImageFile();
         }
 
         [Fact]
