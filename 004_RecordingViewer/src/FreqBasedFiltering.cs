@@ -72,6 +72,15 @@ public partial class FreqBasedFiltering : Form
 
     public void SetProperties(ImageFileAccess imageFileAccess, RecordingProperties recProps, string filename)
     {
+        // Another recording: the last run's frames are not its frames, so playback stops and Play,
+        // Save and the waveform wait for a run on it.
+        if (filename != _filename)
+        {
+            buttonPause_Click(null, null);
+            buttonPlay.Enabled = false;
+            buttonSave.Enabled = false;
+            _originalValues = null;
+        }
         _imageFileAccess = imageFileAccess;
         _recProps = recProps;
         _filename = filename;

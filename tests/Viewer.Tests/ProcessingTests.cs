@@ -40,9 +40,9 @@ namespace Viewer.Tests
         /// shake, that swing sideways by up to 3 pixels instead; when withReference, the mean frame
         /// is written as the MA reference frame.
         /// </summary>
-        private string Write(bool withReference = false, ushort w = W, ushort h = H, enImageFormat format = enImageFormat.Raw_12, bool shake = false)
+        private string Write(bool withReference = false, ushort w = W, ushort h = H, enImageFormat format = enImageFormat.Raw_12, bool shake = false, string name = "rec")
         {
-            string path = Path.Combine(_dir, "rec.quavirex");
+            string path = Path.Combine(_dir, name + ".quavirex");
             var ifa = Ui.Create(path, Ui.Props(w, h, format, Fps));
             var sum = new double[w * h];
             var rnd = new Random(5);
@@ -283,6 +283,32 @@ namespace Viewer.Tests
             Assert.All(Enumerable.Range(0, N), i => { ifa.ReadImage((uint)i, rpOut, out DateTime t, out ushort[] _, false); Assert.InRange((t - times[i]).TotalMilliseconds, -0.01, 0.01); });
             Assert.InRange(MeanDiff(ifa, rpOut, 1, 0), 450, 560);
             ifa.CloseImageFile();
+        }
+
+        [Fact]
+        public void FilterGivenAnotherRecordingAfterARun_NeitherPlaysNorSavesThatRunsFrames()
+        {
+            string path = Write(withReference: true), other = Write(withReference: true, w: W / 2, h: H / 2, name: "other");
+            var ifaIn = Open(path, out var rp);
+            var ifaOther = Open(other, out var rpOther);
+            FreqBasedFiltering fbf = null;
+            bool playing = true;
+            var texts = Ui.Run(() =>
+            {
+                fbf = ShowFiltering(ifaIn, rp, path);
+                Ui.Field<Button>(fbf, "buttonRecalculate").PerformClick();
+                Ui.Field<Button>(fbf, "buttonPlay").PerformClick();
+                // Filter clicked again, with the other recording open in the viewer, while the run plays.
+                fbf.SetProperties(ifaOther, rpOther, other);
+                playing = Ui.Field<System.Windows.Forms.Timer>(fbf, "_playbackTimer").Enabled;
+                Ui.Field<Button>(fbf, "buttonSave").PerformClick();
+            }, f => null);
+            Ui.Invoke(() => fbf.Close());
+            ifaIn.CloseImageFile();
+            ifaOther.CloseImageFile();
+            Assert.False(playing);
+            Assert.Equal(new[] { "Filtering Complete" }, texts.Select(t => t.Substring(0, 18)));
+            Assert.False(File.Exists(Path.Combine(_dir, "other_filt.quavirex")));
         }
 
         [Fact]
