@@ -2323,8 +2323,8 @@ namespace QUAVIREX.Shared.Controls
         {
             try
             {
-                // Failures are only traced, not rethrown. A failure partway through can leave an
-                // unclosed or partial element in the writer.
+                // Failures are traced and rethrown, so the caller learns that the element may be
+                // unclosed or partial in the writer.
                 xw.WriteStartElement("RoiCalcContainer");
                 CoreToXml(xw);
                 xw.WriteEndElement();
@@ -2332,6 +2332,7 @@ namespace QUAVIREX.Shared.Controls
             catch (Exception ex)
             {
                 System.Diagnostics.Trace.WriteLine(ex.ToString());
+                throw;
             }
         }
 

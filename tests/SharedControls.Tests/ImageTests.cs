@@ -235,6 +235,11 @@ namespace SharedControls.Tests
                     Assert.Equal(i, x[i], 3);
                     Assert.Equal(0, y[i], 3);
                 }
+
+                // A writer that fails (here one already closed) is reported to the caller.
+                var closed = new StringWriter();
+                closed.Dispose();
+                Assert.ThrowsAny<Exception>(() => roi.CalculationContainer.ToXml(new System.Xml.XmlTextWriter(closed)));
             }
         }
 
