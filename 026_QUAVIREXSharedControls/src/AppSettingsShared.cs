@@ -1179,6 +1179,7 @@ namespace QUAVIREX.Shared.Controls
             this._strRecordingDirectory = newPrefs._strRecordingDirectory;
             this._strVideoExportDirectory = newPrefs._strVideoExportDirectory;
             this._strOtherFilesDirectory = newPrefs._strOtherFilesDirectory;
+            this._strMissionsDirectory = newPrefs._strMissionsDirectory;
             this._diskSpaceWarningLimit = newPrefs._diskSpaceWarningLimit;
             this._freqUnits = newPrefs._freqUnits;
             this._folderKeyword = newPrefs._folderKeyword;
@@ -1225,7 +1226,10 @@ namespace QUAVIREX.Shared.Controls
             this._wfrmTimeRevs = newPrefs._wfrmTimeRevs;
             this._specFreqOrders = newPrefs._specFreqOrders;
             this._specLogAmpl = newPrefs._specLogAmpl;
+            this._specDecibelAmpl = newPrefs._specDecibelAmpl;
+            this._decibelRef = newPrefs._decibelRef;
             this._showLegend = newPrefs._showLegend;
+            this._syncPlotCursors = newPrefs._syncPlotCursors;
             // Copied through the property, so null in newPrefs becomes null here.
             this._customColors = newPrefs.CustomColors;
 

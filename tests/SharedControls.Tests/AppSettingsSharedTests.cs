@@ -47,6 +47,23 @@ namespace SharedControls.Tests
         }
 
         [Fact]
+        public void EditedSettings_ApplyThroughUpdate()
+        {
+            AppSettingsShared edited = new AppSettingsShared();
+            edited.DefaultSpecDecibelAmpl = true;
+            edited.DefaultDecibelVRef = 0.5f;
+            edited.SyncPlotCursors = true;
+            edited.MissionsDirectory = "/tmp/Missions";
+
+            AppSettingsShared live = new AppSettingsShared();
+            live.Update(edited);
+            Assert.True(live.DefaultSpecDecibelAmpl);
+            Assert.Equal(0.5f, live.DefaultDecibelVRef);
+            Assert.True(live.SyncPlotCursors);
+            Assert.Equal("/tmp/Missions", live.MissionsDirectory);
+        }
+
+        [Fact]
         public void SavedObjectPreferences_LoadIntoANewInstance()
         {
             ObjectPreferences.Release();
