@@ -797,7 +797,7 @@ namespace QUAVIREX.Shared.Controls
 
         #region -- Serialize to Xml --------------------------------------------------------------------------
         /// <summary>
-        /// Errors are traced and swallowed, which can leave a partly written element in the writer.
+        /// Errors are traced and rethrown, so the caller learns that the element may be partly written.
         /// </summary>
         public virtual void ToXml(XmlTextWriter xw)
         {
@@ -811,6 +811,7 @@ namespace QUAVIREX.Shared.Controls
             catch (Exception ex)
             {
                 Trace.WriteLine(ex.ToString());
+                throw;
             }
         }
 

@@ -240,6 +240,7 @@ namespace SharedControls.Tests
                 var closed = new StringWriter();
                 closed.Dispose();
                 Assert.ThrowsAny<Exception>(() => roi.CalculationContainer.ToXml(new System.Xml.XmlTextWriter(closed)));
+                Assert.ThrowsAny<Exception>(() => roi.ToXml(new System.Xml.XmlTextWriter(closed)));
             }
         }
 
