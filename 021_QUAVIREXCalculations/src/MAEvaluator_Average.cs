@@ -79,7 +79,7 @@ namespace QUAVIREX.Calculations
                     _cudaSum_32?.Dispose();
                     _cudaRef_32?.Dispose();
 
-                    _cudaSum_32 = new GpuMat(_height, _width, DepthType.Cv32S, 1);
+                    _cudaSum_32 = new GpuMat(Mat.Zeros(_height, _width, DepthType.Cv32S, 1));
                     _cudaRef_32 = new GpuMat(_height, _width, DepthType.Cv32S, 1);
                 }
             }
