@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Globalization;
 using System.Runtime;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -74,7 +75,7 @@ namespace QUAVIREX.Calculations
                 return defaultVal;
             }
 
-            return float.Parse(val);
+            return float.Parse(val, CultureInfo.InvariantCulture);
         }
 
         public StabilizeOpenCV (QUAVIREX_log logger, StaticOpenCVInvoke.ProgressCallbackDelegate progress)

@@ -3,7 +3,9 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using ImageAccess;
 using QUAVIREX.AutoAssetAlarm;
@@ -100,6 +102,29 @@ namespace Calculations.Tests
             for (int y = 8; y < 40; y++)
                 for (int x = 8; x < 56; x++)
                     Assert.InRange(odd[y * 64 + x] - even[y * 64 + x], -12, 12);
+        }
+
+        [Fact]
+        public void StabilisationSettingsWrittenWithADotReadTheSameOnACommaMachine()
+        {
+            // The program's appSettings hold f_outlier_ratio = 0.25, and it runs where the decimal separator is a comma.
+            string cfg = System.IO.Path.Combine(_rec.Dir, "app.config");
+            System.IO.File.WriteAllText(cfg, "<configuration><appSettings><add key=\"f_outlier_ratio\" value=\"0.25\" /></appSettings></configuration>");
+            AppDomain program = AppDomain.CreateDomain("stab", null, new AppDomainSetup
+                { ApplicationBase = System.IO.Path.GetDirectoryName(typeof(VisionTests).Assembly.Location), ConfigurationFile = cfg });
+            program.DoCallBack(LoadStabConfigurationOnACommaMachine);
+            float outlierRatio = (float)program.GetData("outlier_ratio");
+            AppDomain.Unload(program);
+            Assert.Equal(0.25f, outlierRatio);
+        }
+
+        private static void LoadStabConfigurationOnACommaMachine()
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            IntPtr config = new StabilizeOpenCV(null, null).LoadStabConfiguration(new StabilizerProperties());
+            // outlier_ratio follows model (int), lin_prog_motion_est (1 byte), subset (int) and thresh (float).
+            AppDomain.CurrentDomain.SetData("outlier_ratio", BitConverter.ToSingle(BitConverter.GetBytes(Marshal.ReadInt32(config, 13)), 0));
+            Marshal.FreeHGlobal(config);
         }
 
         [Fact]
