@@ -137,7 +137,7 @@ namespace QUAVIREX.Calculations
             // Step 3: build HarmonicFamily objects.
             MakeFreqsPositive(pkFreq);
             // The count comes from the work state, capped by nMaxNumber when it is above 0, and
-            // basePkV carries BasePkValRatios, which the work state never fills, so it is all zeros.
+            // basePkV carries BasePkValRatios, the ratios of the peaks at the families' bases.
             int numFamilies = work.NumHarmonicFamilies;
             if (nMaxNumber > 0 && nMaxNumber < numFamilies)
                 numFamilies = nMaxNumber;
@@ -352,6 +352,12 @@ namespace QUAVIREX.Calculations
 
                         if (work.NumHarmonicFamilies > 0)
                         {
+                            // Each family takes the peak-to-valley ratio of the peak within one
+                            // bin of its base frequency.
+                            for (int i = 0; i < work.NumHarmonicFamilies; i++)
+                                for (int j = 0; j < numPeaks; j++)
+                                    if (Math.Abs(Math.Abs(pkFreq[j]) - work.BaseFreqs[i]) < fDeltaF)
+                                        work.BasePkValRatios[i] = pkVRat[j];
                             baseFreqs  = work.BaseFreqs;
                             amplitudes = work.Energies;
                             basePkV    = work.BasePkValRatios;

@@ -82,6 +82,21 @@ namespace Calculations.Tests
         }
 
         [Fact]
+        public void HarmonicFamilyCarriesThePeakToValleyRatioOfItsBasePeak()
+        {
+            // A family at 25 Hz on a floor rippling between 0.010 and 0.012 (1 Hz bins); its base
+            // peak of 0.05 stands over valleys of 0.010 on both sides: a ratio of 5.
+            float[] spectrum = Enumerable.Range(0, 800).Select(i => i % 2 == 0 ? 0.010f : 0.012f).ToArray();
+            float[] harmonics = { 0.05f, 1.0f, 0.8f, 0.6f, 0.5f, 0.4f, 0.3f };
+            for (int h = 1; h <= harmonics.Length; h++)
+                spectrum[25 * h] = harmonics[h - 1];
+
+            HarmonicFamily family = Assert.Single(HarmonicFamily.GetHarmonicFamilies(spectrum, enWindowType.None, 1f, 0f, 1500f, 0));
+            Assert.Equal(25f, family.BaseFrequency, 1);
+            Assert.Equal(5f, family.BaseFreqPkValRatio, 3);
+        }
+
+        [Fact]
         public void RemovePeaksDrawsALineAcrossThePeakBetweenItsFeet()
         {
             // The peak at bin 4 falls to 0.1 at bin 2 and to 0.3 at bin 6; the bins between go onto the line.
