@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Concurrent;
 using System.Drawing;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using FlyCapture2Managed;
+using LorraRex;
+using ModalAnalysis;
 using QUAVIREX.Common;
 using StereoCalibrator;
 using StereoCalibrator.CameraSupport;
@@ -78,6 +83,40 @@ namespace StereoCalibrator.Tests
                 props.Width = 64;
                 Assert.True(feed.GetCurrentCameraProperties(1, ref props));
                 Assert.Equal(1920, props.Width);
+            });
+        }
+
+        [Fact]
+        public void PrepForAcquisition_AfterAFrameOnOneCameraOnly_PairsFramesOfOneTrigger()
+        {
+            WithWindow(2, f => Picture(f, "pictureBoxLeft") != null, form =>
+            {
+                PointGreyStCamFeed feed = Ui.Field<PointGreyStCamFeed>(form, "_feed");
+                ManagedCamera[] cameras = Ui.Field<ManagedCamera[]>(feed, "_cameraArray");
+                var gaps = new ConcurrentQueue<double>();   // right minus left time stamp of each pair
+                feed.PushFrames = false;
+                Thread.Sleep(300);
+                feed.SetDelegates(null, (w, h, images) =>
+                {
+                    gaps.Enqueue(images[1]._details.TimeStampSec - images[0]._details.TimeStampSec);
+                    foreach (LightweightImage lwi in images)
+                        BufferPool.Instance.ReleaseBuffer(lwi._bytes);
+                }, null, null);
+                Action pair = () => { cameras[0].FireSoftwareTrigger(false); cameras[1].FireSoftwareTrigger(false); };
+                pair();
+                Assert.True(Ui.PumpUntil(() => gaps.Count == 1, 5), "a first pair");
+                // A frame that only the left camera took is held by the grab thread, waiting for the right one.
+                cameras[0].FireSoftwareTrigger(false);
+                Thread.Sleep(300);
+
+                feed.PrepForAcquisition();
+                for (int i = 0; i < 10 && gaps.Count < 2; i++)
+                {
+                    pair();
+                    Thread.Sleep(300);
+                }
+                Assert.Equal(2, gaps.Count);
+                Assert.Equal(gaps.First(), gaps.Last(), 0.05);
             });
         }
 

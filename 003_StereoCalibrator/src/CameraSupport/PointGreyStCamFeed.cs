@@ -901,58 +901,60 @@ namespace StereoCalibrator.CameraSupport {
                         break;
 
                     if ( _rawImages != null && _grabImages ) {
-                        try {
-                            // Buffers held from the previous pass are released before the next
-                            // retrieve; a failure here leaves the loop and ends the thread.
-                            for ( uint i = 0; i < _camerasFound; i++ )
-                                _rawImages[i].ReleaseBuffer();
-                        }
-                        catch ( FC2Exception fc2E ) {
-                            fc2E.Dispose();
-                            break;  // if leaving here camera has not reset properly and won't recover - needs a reboot
-                        }
-                        catch ( Exception ) {
-                            break;
-                        }
-
-                        // look for a valid image from each camera
-                        try {
-                            // With grabTimeout -1 each RetrieveBuffer waits until that camera has
-                            // a frame, so the cameras are read in index order and one pass yields
-                            // one frame per camera.
-                            for ( uint i = 0; i < _cameraArray.Length; i++ )
-                                _cameraArray[i].RetrieveBuffer( _rawImages[i] );
-                        }
-                        catch ( FC2Exception fc2E ) {
-                            fc2E.Dispose();
-                            continue;   // try again
-                        }
-                        catch ( Exception ) {
-                            continue; // try again
-                        }
-
-                        if ( _camerasFound <= 0 )
-                            continue;
-
-                        bool allDataOkay = true;
-                        // A pair is dropped unless every camera delivered a non-empty buffer with
-                        // a data pointer and the same byte count as the camera before it, because
-                        // all frames below are copied with the length of camera 0.
-                        for ( int i = 0; i < _camerasFound; i++ )
-                            if ( _rawImages[i].receivedDataSize <= 0 || (IntPtr)_rawImages[i].data == IntPtr.Zero || (i > 0 && _rawImages[i].receivedDataSize != _rawImages[i - 1].receivedDataSize) ) {
-                                allDataOkay = false;
+                        LightweightImage[] lwi = new LightweightImage[_camerasFound];
+                        // The flush of PrepForAcquisition takes the same lock, so it never runs while a pass
+                        // releases, retrieves or copies the frames.
+                        lock ( this ) {
+                            try {
+                                // Buffers held from the previous pass are released before the next
+                                // retrieve; a failure here leaves the loop and ends the thread.
+                                for ( uint i = 0; i < _camerasFound; i++ )
+                                    _rawImages[i].ReleaseBuffer();
+                            }
+                            catch ( FC2Exception fc2E ) {
+                                fc2E.Dispose();
+                                break;  // if leaving here camera has not reset properly and won't recover - needs a reboot
+                            }
+                            catch ( Exception ) {
                                 break;
                             }
 
-                        if ( !allDataOkay )
-                            continue;
+                            // look for a valid image from each camera
+                            try {
+                                // With grabTimeout -1 each RetrieveBuffer waits until that camera has
+                                // a frame, so the cameras are read in index order and one pass yields
+                                // one frame per camera.
+                                for ( uint i = 0; i < _cameraArray.Length; i++ )
+                                    _cameraArray[i].RetrieveBuffer( _rawImages[i] );
+                            }
+                            catch ( FC2Exception fc2E ) {
+                                fc2E.Dispose();
+                                continue;   // try again
+                            }
+                            catch ( Exception ) {
+                                continue; // try again
+                            }
 
-                        int pixelDataBytesLength = (int)_rawImages[0].receivedDataSize;
+                            if ( _camerasFound <= 0 )
+                                continue;
 
-                        LightweightImage[] lwi = new LightweightImage[_camerasFound];
-                        // The driver buffers are reused on the next RetrieveBuffer, so pixel data
-                        // is copied into pool buffers before the frames are handed on.
-                        lock ( this ) {
+                            bool allDataOkay = true;
+                            // A pair is dropped unless every camera delivered a non-empty buffer with
+                            // a data pointer and the same byte count as the camera before it, because
+                            // all frames below are copied with the length of camera 0.
+                            for ( int i = 0; i < _camerasFound; i++ )
+                                if ( _rawImages[i].receivedDataSize <= 0 || (IntPtr)_rawImages[i].data == IntPtr.Zero || (i > 0 && _rawImages[i].receivedDataSize != _rawImages[i - 1].receivedDataSize) ) {
+                                    allDataOkay = false;
+                                    break;
+                                }
+
+                            if ( !allDataOkay )
+                                continue;
+
+                            int pixelDataBytesLength = (int)_rawImages[0].receivedDataSize;
+
+                            // The driver buffers are reused on the next RetrieveBuffer, so pixel data
+                            // is copied into pool buffers before the frames are handed on.
                             try {
                                 // copy the pixel data out so that we can release bufferpool buffer entries
                                 for ( uint i = 0; i < _camerasFound; i++ ) {
@@ -1069,45 +1071,54 @@ namespace StereoCalibrator.CameraSupport {
             // afterwards.
             bool oldGrab = _grabImages;  // get images are handled in the background for plotting
             _grabImages = false;
+            // Stopping capture releases a grab thread waiting in RetrieveBuffer, and the lock keeps it
+            // from retrieving until the flush is done.
+            bool oldCapture = _captureActive;
+            if ( oldCapture )
+                StopCapture();
+            lock ( this ) {
+                if ( oldCapture )
+                    StartCapture();
 
-            for ( int n = 0; n < _camerasFound; n++ ) {
-                FC2Config cfg = _cameraArray[n].GetConfiguration();
-                // A 15 ms timeout makes RetrieveBuffer fail quickly once the queue is empty, which
-                // ends each flush loop.
-                cfg.grabTimeout = 15;  // (ms) so acquisition loop returns quicker in case of empty buffer 
-                _cameraArray[n].SetConfiguration( cfg );
-            }
+                for ( int n = 0; n < _camerasFound; n++ ) {
+                    FC2Config cfg = _cameraArray[n].GetConfiguration();
+                    // A 15 ms timeout makes RetrieveBuffer fail quickly once the queue is empty, which
+                    // ends each flush loop.
+                    cfg.grabTimeout = 15;  // (ms) so acquisition loop returns quicker in case of empty buffer 
+                    _cameraArray[n].SetConfiguration( cfg );
+                }
 
-            for ( int n = 0; n < _camerasFound; n++ ) {
+                for ( int n = 0; n < _camerasFound; n++ ) {
 
-                bool noData = false;
-                while ( !noData ) {  // note that this may return some images after CaptureSingleImage is posted depending on the number of buffered images
+                    bool noData = false;
+                    while ( !noData ) {  // note that this may return some images after CaptureSingleImage is posted depending on the number of buffered images
 
-                    _rawImages[n].ReleaseBuffer(); // release the buffer pointer if returned by earlier call
+                        _rawImages[n].ReleaseBuffer(); // release the buffer pointer if returned by earlier call
 
-                    try {
-                        // expecting exception with FC2Type.ImageConsistencyError while the buffers are empty - may be others - assuming pause at cfg.grabTimeout interval until IC error occurrs
-                        _cameraArray[n].RetrieveBuffer( _rawImages[n] );
-                        if ( _rawImages[n].receivedDataSize == 0 )
+                        try {
+                            // expecting exception with FC2Type.ImageConsistencyError while the buffers are empty - may be others - assuming pause at cfg.grabTimeout interval until IC error occurrs
+                            _cameraArray[n].RetrieveBuffer( _rawImages[n] );
+                            if ( _rawImages[n].receivedDataSize == 0 )
+                                noData = true;
+                        }
+                        catch ( FC2Exception fc2E ) {
+                            fc2E.Dispose();
                             noData = true;
-                    }
-                    catch ( FC2Exception fc2E ) {
-                        fc2E.Dispose();
-                        noData = true;
-                    }
-                    catch ( Exception ) {
-                        noData = true;
+                        }
+                        catch ( Exception ) {
+                            noData = true;
 
+                        }
                     }
                 }
-            }
-            // The normal buffered, blocking grab setup is restored after the flush.
-            for ( int n = 0; n < _camerasFound; n++ ) {
-                FC2Config cfg = _cameraArray[n].GetConfiguration();
-                cfg.numBuffers = NUM_CAMERA_BUFFERS;
-                cfg.grabMode = GrabMode.BufferFrames;
-                cfg.grabTimeout = -1;  // sticking with inf unless problems emerge
-                _cameraArray[n].SetConfiguration( cfg );
+                // The normal buffered, blocking grab setup is restored after the flush.
+                for ( int n = 0; n < _camerasFound; n++ ) {
+                    FC2Config cfg = _cameraArray[n].GetConfiguration();
+                    cfg.numBuffers = NUM_CAMERA_BUFFERS;
+                    cfg.grabMode = GrabMode.BufferFrames;
+                    cfg.grabTimeout = -1;  // sticking with inf unless problems emerge
+                    _cameraArray[n].SetConfiguration( cfg );
+                }
             }
 
             _grabImages = oldGrab;
