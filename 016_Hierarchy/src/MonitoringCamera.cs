@@ -12,7 +12,7 @@ namespace Hierarchy
     /// <summary>
     /// Camera entity in the hierarchy. Each instance is one in-memory copy of a MonitoringCameras
     /// row, and several copies of the same camera can exist at once. They are kept in step through
-    /// a static change event that every copy subscribes to.
+    /// a static list of every copy, held weakly so that a copy no longer used elsewhere is collected.
     /// </summary>
     public class MonitoringCamera : HierarchyBase, IStatusViewItem
     {
@@ -41,9 +41,22 @@ namespace Hierarchy
         private bool _respondingToChangeEvent;
 
         /// <summary>
-        /// static event shared by all instances of the camera class that indicates that a camera has been changed
+        /// static list shared by all instances of the camera class, through which a changed camera updates the others
         /// </summary>
-        private static event MonitoringCameraChangedHandler MonitoringCameraChanged;
+        private static readonly List<WeakReference<MonitoringCamera>> _copies = new List<WeakReference<MonitoringCamera>>();
+
+        /// <summary>
+        /// Indicates to every copy still in use that a camera has been changed.
+        /// </summary>
+        private static void MonitoringCameraChanged(MonitoringCamera camera, bool updateConnectedMonitoringState)
+        {
+            lock (_copies)
+            {
+                foreach (WeakReference<MonitoringCamera> copy in _copies)
+                    if (copy.TryGetTarget(out MonitoringCamera target))
+                        target.OnMonitoringCameraChanged(camera, updateConnectedMonitoringState);
+            }
+        }
 
         /// <summary>
         /// parent is used for DatabaseID before the body runs, and parentDevice is read for its
@@ -66,10 +79,13 @@ namespace Hierarchy
             _parentAsset = parentAsset;
             AcquisitionType = acquisitionType;
 
-            // Every constructed camera subscribes to the static event and never unsubscribes. The
-            // event therefore keeps a reference to each copy, and every copy receives every change
-            // raised afterwards.
-            MonitoringCameraChanged += new MonitoringCameraChangedHandler(OnMonitoringCameraChanged);
+            // Every constructed camera is listed, weakly, so it receives every change raised while
+            // it is in use; the entries of copies already collected are dropped here.
+            lock (_copies)
+            {
+                _copies.RemoveAll(copy => !copy.TryGetTarget(out _));
+                _copies.Add(new WeakReference<MonitoringCamera>(this));
+            }
             _respondingToChangeEvent = false;
 
             // Cameras on these two hardware types are left out of the hierarchy view but are still
@@ -133,9 +149,8 @@ namespace Hierarchy
             set
             {
                 _name = value;
-                // The event is invoked directly. It is never null here because this instance
-                // subscribed in its constructor. Copies applying a change skip the raise because
-                // _respondingToChangeEvent is set.
+                // Every copy in use, this instance among them, is told. Copies applying a change
+                // skip the raise because _respondingToChangeEvent is set.
                 if (!_respondingToChangeEvent)
                     MonitoringCameraChanged(this, false); //Updates all instances of this camera in the program with any changes to the camera name
             }

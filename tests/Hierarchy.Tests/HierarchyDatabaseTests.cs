@@ -4,6 +4,7 @@ using System.Data.SQLite;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using QUAVIREX.Common;
 using QUAVIREX.Common.ComplexTriggers;
 using Xunit;
@@ -216,6 +217,30 @@ namespace Hierarchy.Tests
 
             Assert.Empty(MonitoringCamera.GetCameras(pump));
             Assert.Equal("Camera", MonitoringCamera.GetCameras(fan).Single().Name);
+        }
+
+        [Fact]
+        public void MonitoringCamera_CopiesNoLongerUsed_AreCollected_WhileARenameReachesTheOneKept()
+        {
+            Assert.True(Create(Current));
+            MonitoringDevice device = MonitoringDevice.CreateMonitoringDevice(DeviceRoot.GetRoot(_db), "Line 1", "", "http://localhost:8080", "host", HardwareType.Edge);
+            MonitoringCamera camera = MonitoringCamera.CreateCamera(device, "Camera", "", Guid.NewGuid(), "1234", "IrisM", enFrameOrientation.Standard, 0, enDistanceUnits.ft, 0, AcquisitionType.Standard);
+            MonitoringCamera kept = MonitoringCamera.GetCameras(device).Single();
+            WeakReference[] dropped = LookUpCameras(device, 20);
+
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            camera.Name = "Renamed";
+
+            Assert.Equal("Renamed", kept.Name);
+            Assert.Equal(0, dropped.Count(copy => copy.IsAlive));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static WeakReference[] LookUpCameras(MonitoringDevice device, int times)
+        {
+            return Enumerable.Range(0, times).Select(i => new WeakReference(MonitoringCamera.GetCameras(device).Single())).ToArray();
         }
 
         [Fact]
