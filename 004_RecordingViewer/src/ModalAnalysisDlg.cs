@@ -945,10 +945,13 @@ namespace RecordingViewer
 
         /// <summary>
         /// The reader is disposed and nulled so the next StartPlayback reopens the file and
-        /// re-initialises the output.
+        /// re-initialises the output. A stop that comes in after StartPlayback has played the
+        /// reader again belongs to the earlier playback and is passed over.
         /// </summary>
         private void OnPlaybackStopped(object? sender, StoppedEventArgs args)
         {
+            if (outputDevice.PlaybackState == PlaybackState.Playing)
+                return;
             audioFile.Dispose();
             audioFile = null;
             btnPlay.Text = "Play";
@@ -978,6 +981,9 @@ namespace RecordingViewer
             {
                 System.Threading.Thread.Sleep(50);
             }
+            // A playback that ended during this wait has its stopped handler still queued behind
+            // this thread, so the reader it left at its end is rewound here.
+            audioFile.Position = 0;
             // The first playback waits 3 s. Later ones wait the pretrigger share of the record.
             // Example: Duration 2 s at 10% waits 200 ms.
             if (_acquisitionCount == 0)  // First time

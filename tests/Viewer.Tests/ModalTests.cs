@@ -324,6 +324,20 @@ namespace Viewer.Tests
                     Assert.Null(Ui.Field<object>(dlg, "audioFile"));
                     // Played on the chosen amplifier, waveOut's device 0 (the primary driver is the default, -1).
                     Assert.Equal(0, Ui.Field<NAudio.Wave.WaveOutEvent>(dlg, "outputDevice").DeviceNumber);
+
+                    // The next acquisition (after the first, waiting the pretrigger share) starts while the
+                    // signal still plays: the UI thread waits for its end, then plays it again from its start.
+                    Ui.SetField(dlg, "_acquisitionCount", 1);
+                    var output = Ui.Field<NAudio.Wave.WaveOutEvent>(dlg, "outputDevice");
+                    var statesAtPlay = new System.Collections.Generic.List<NAudio.Wave.PlaybackState>();
+                    play.TextChanged += (s, e) => { if (play.Text == "Play") statesAtPlay.Add(output.PlaybackState); };
+                    Ui.Call(dlg, "StartPlayback");
+                    Ui.Call(dlg, "StartPlayback");
+                    System.Threading.Thread.Sleep(200);
+                    Assert.Equal(NAudio.Wave.PlaybackState.Playing, output.PlaybackState);
+                    // The button goes back to Play, and the file is let go, only once the playback has ended.
+                    Assert.True(Ui.PumpUntil(() => play.Text == "Play" && Ui.Field<object>(dlg, "audioFile") == null, 10), "second playback stopped");
+                    Assert.Equal(NAudio.Wave.PlaybackState.Stopped, Assert.Single(statesAtPlay));
                     Ui.Field<NAudio.Wave.WaveOutEvent>(dlg, "outputDevice").Dispose();
                     dlg.Close();
                     Ui.Field<System.ComponentModel.BackgroundWorker>(Ui.Field<object>(dlg, "gS3Camera"), "m_grabThread").CancelAsync();
