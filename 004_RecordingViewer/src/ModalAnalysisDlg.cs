@@ -286,6 +286,7 @@ namespace RecordingViewer
 
         private void ModalAnalysisDlg_FormClosed(object? sender, FormClosedEventArgs e)
         {
+            StopFrameTimer();
             // The form is already closed when this runs, so calling Close again has no further
             // effect on the closing.
             this.DialogResult = DialogResult.None;

@@ -261,6 +261,7 @@ namespace Viewer.Tests
                     Ui.Click(dlg, "button1");
                     Assert.Equal("Bench", Ui.Ctl<TextBox>(dlg, "tbSessionName").Text);
                     dlg.Close();
+                    Assert.False(RefreshTimer().Enabled, "the closed dialog's live view still asks its camera for frames");
                     Ui.Field<System.ComponentModel.BackgroundWorker>(Ui.Field<object>(dlg, "gS3Camera"), "m_grabThread").CancelAsync();
                 }
             }, f =>
