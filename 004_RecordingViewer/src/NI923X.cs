@@ -43,7 +43,7 @@ namespace RecordingViewer
         private bool _triggered;             // True once the trigger has happened
         private bool _bAcqComplete;          // True if the acquisition is complete
         private double _hammerScale;
-        private double _accelScale;          // mV/g
+        private double _accelScale;          // V/g (Start sets the channel in mV/g)
         private double _frameRate;           // Synchronous framerate
         private uint _tachCount;             // Total tach pulses
         private readonly double _daqToFrameSyncRatio = 50.0;
