@@ -156,6 +156,13 @@ namespace ModalAnalysis.Tests
                 Ui.Call(pane, "buttonDownloadRecording_Click", null, EventArgs.Empty);
                 Assert.True(Ui.PumpUntil(() => State(pane) == "Ready" && Ui.Field<int>(pane, "_acqAvgSampleCount") == 1, 240),
                     State(pane) + "; " + string.Join(" | ", Ui.Messages));
+                // Leaving the pane with the acquisition unfinished is refused, and its live view goes on.
+                var live = Ui.Field<ImageControl>(pane, "_imageControl");
+                Func<byte[,,], int> shown = d => Enumerable.Range(0, 16).Sum(b => d[8, 32 * b + 16, 0] < 20 ? 1 << b : 0);
+                Assert.False(pane.ChangingContext());
+                Ui.PumpUntil(() => false, 1);   // a frame already on its way is shown either way
+                int n = shown(live.GetCurrentFrameImage().Data);
+                Assert.True(Ui.PumpUntil(() => shown(live.GetCurrentFrameImage().Data) != n, 10), "live view after the refused change; " + string.Join(" | ", Ui.Messages));
 
                 // The recording holds the frames the pane asked for (start to stop, both in) that the camera recorded.
                 var project = Ui.Field<ModalProjectStruct>(main, "_currentProject");

@@ -468,16 +468,17 @@ namespace ModalAnalysis.ContentPanes
 		{
 			if (_project != null && _projectLoaded)
 			{
-				ForceFastecCameraIdle();
-				UnsubscribeFeedEvents();
-
 				if (_project.HasStoredData && !_project.AcquisitionComplete)
 				{
 					// acquistion not complete => cannot change context
 					MessageBox.Show(_mainForm, $"Please click {this.buttonEndAcq.Text} to finish the current acquisition.", "Acquisition In Progress");
 					return false;
 				}
-				else if (_project.HasStoredData && _project.AcquisitionComplete)
+
+				ForceFastecCameraIdle();
+				UnsubscribeFeedEvents();
+
+				if (_project.HasStoredData && _project.AcquisitionComplete)
 				{
 					_project.ModalTemplate.AcquisitionProperties.RecThresholdLow = _thresholdLow;
 					_project.ModalTemplate.AcquisitionProperties.RecThresholdHigh = _thresholdHigh;
