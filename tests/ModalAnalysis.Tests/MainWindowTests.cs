@@ -172,6 +172,21 @@ namespace ModalAnalysis.Tests
             Assert.Equal("  5.00000E-01  1.00000E+00", lines[13]);
         }
 
+        [Fact]
+        public void ExportUff_ARealDoubleRecord_ReadsBackItsValues()
+        {
+            string file = Path.Combine(_dir, "real.uff");
+            var record = new UFFRecord("real", FunctionType.Coherence, 0, "P1", 2, Direction.PositiveX_Translation,
+                "Hammer", 1, Direction.PositiveX_Translation) { OrdinateDataType = DataType.RealDoublePrecision, DataPoints = 5 };
+            record.DoubleValues = new List<double> { 0.123456789012, -2.5e-7, 1, 42.0000000001, 1e10 };
+            UFF.Write(new List<UFFRecord> { record }, file);
+
+            UFFRecord read = UFF.ReadAsync(file).Result;
+            Assert.Equal(record.DoubleValues.Count, read.DoubleValues.Count);
+            for (int i = 0; i < record.DoubleValues.Count; i++)
+                Assert.Equal(record.DoubleValues[i], read.DoubleValues[i], 10);
+        }
+
         /// <summary>
         /// A saved project with two recordings named after it, as Acquire names its samples.
         /// </summary>

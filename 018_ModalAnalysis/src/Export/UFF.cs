@@ -426,10 +426,7 @@ namespace ModalAnalysis.Export {
             if (!useBinary) {
                 StringBuilder builder = new StringBuilder();
 
-                if (record.OrdinateDataType == DataType.RealSinglePrecision ||
-                    record.OrdinateDataType == DataType.RealDoublePrecision) {
-                    // RealDoublePrecision data is also written from the float list, at
-                    // single-precision width.
+                if (record.OrdinateDataType == DataType.RealSinglePrecision) {
                     for (int item = 0; item < record.Values.Count; item++) {
                         builder.Append($"{record.Values[item].ToString(_dataFormat, CultureInfo.InvariantCulture),13}");
 
@@ -442,6 +439,16 @@ namespace ModalAnalysis.Export {
                         // If this is the last iteration then make sure no items are missed.
                         if (item == record.Values.Count - 1 && !string.IsNullOrEmpty(builder.ToString())) {
                             _uff58Lines.Add(builder.ToString());
+                        }
+                    }
+                } else if (record.OrdinateDataType == DataType.RealDoublePrecision) {
+                    for (int item = 0; item < record.DoubleValues.Count; item++) {
+                        builder.Append($"{record.DoubleValues[item].ToString(_complexDataFormat, CultureInfo.InvariantCulture),20}");
+
+                        // Maximum 4 values per line, the last line takes what is left.
+                        if (builder.Length == 80 || item == record.DoubleValues.Count - 1) {
+                            _uff58Lines.Add(builder.ToString());
+                            builder.Clear();
                         }
                     }
                 } else if (record.OrdinateDataType == DataType.ComplexDoublePrecision) {
