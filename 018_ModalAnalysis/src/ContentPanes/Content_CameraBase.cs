@@ -936,7 +936,7 @@ namespace ModalAnalysis.ContentPanes
                                             if (src.Length == width * height)
                                             {
                                                 // Build bitmaps
-                                                ImageFileAccess.BuildBitmap(width, height, src);
+                                                ImageFileAccess.BuildBitmap(width, height, src).Dispose();
 
                                                 // Threshold image
                                                 byte[] destb = LorraRex.Convert.ConvertImageData.ThresholdBytesEightToBytesEight(width, height, src, _thresholdLow, _thresholdHigh);
