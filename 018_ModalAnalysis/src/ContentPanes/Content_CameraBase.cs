@@ -1088,7 +1088,9 @@ namespace ModalAnalysis.ContentPanes
 
                                 // The 255 argument marks a fully saturated 8-bit pixel; the
                                 // samples were narrowed to 8 bits just above.
-                                Bitmap satBmp = SaturationHelper.EvaluateSaturation(ImageFileAccess.BuildBitmap(_currWidth, _currHeight, lastDisp), 255);
+                                Bitmap lastBmp = ImageFileAccess.BuildBitmap(_currWidth, _currHeight, lastDisp);
+                                Bitmap satBmp = SaturationHelper.EvaluateSaturation(lastBmp, 255);
+                                lastBmp.Dispose();
                                 _imageControl.SetSaturationOverlay(satBmp, _frameOrientation);
 
                                 BufferPool.Instance.ReleaseBuffer(lastDisp);
