@@ -830,8 +830,8 @@ namespace QUAVIREX.Calculations
             Point minLoc = new Point(0, 0), maxLoc = new Point(0, 0);
             CvInvoke.MinMaxLoc(respMat, ref min, ref max, ref minLoc, ref maxLoc);
 
-            // This plain conversion rounds and saturates floats to 0..255. It does not rescale
-            // them.
+            // The response falls outside 0..255 (negative at edges), so the conversion stretches
+            // its min..max onto 0..255 and the peak becomes 255.
             Image<Gray, byte> resultImage = respImageF.Convert<Gray, byte>();
 
             List<PointF> pointList = new List<PointF>();

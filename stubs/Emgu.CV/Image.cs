@@ -203,10 +203,24 @@ namespace Emgu.CV
             return img;
         }
 
-        /// <summary>The ROI converted to another colour (by OpenCV's colour conversion) and depth (by value).</summary>
+        /// <summary>The ROI converted to another colour (by OpenCV's colour conversion) and depth (by value), except that,
+        /// as in Emgu, bytes from another depth whose values fall outside 0..255 take the ROI's min..max (over all
+        /// channels) stretched onto 0..255 (ConvertScaleAbs with scale 255 / (max - min) and shift -min * scale).</summary>
         public Image<TOtherColor, TOtherDepth> Convert<TOtherColor, TOtherDepth>() where TOtherColor : struct, IColor where TOtherDepth : new()
         {
             var src = View;
+            if (typeof(TOtherDepth) == typeof(byte) && typeof(TDepth) != typeof(byte))
+            {
+                MinMax(out double[] mins, out double[] maxs, out _, out _);
+                double min = mins[0], max = maxs[0];
+                for (int i = 1; i < Channels; i++) { min = Math.Min(min, mins[i]); max = Math.Max(max, maxs[i]); }
+                if (min < 0 || max > 255)
+                {
+                    double scale = max == min ? 0 : 255 / (max - min);
+                    src = new OpenCvSharp.Mat();
+                    OpenCvSharp.Cv2.ConvertScaleAbs(View, src, scale, scale == 0 ? min : -min * scale);
+                }
+            }
             var code = ColorCode(typeof(TColor), typeof(TOtherColor));
             if (code < 0) return Image<TOtherColor, TOtherDepth>.FromMat(src);
             using (var c = new OpenCvSharp.Mat())

@@ -60,6 +60,19 @@ namespace Calculations.Tests
         }
 
         [Fact]
+        public void AutomaticRoiCornersAreTheCornersOfBrightSquares()
+        {
+            // The Automatic mode's corner step on two bright 12 px squares on a black ground: the
+            // Harris response, stretched to 8 bits, peaks 1 px inside each square's four corners.
+            var image = new Emgu.CV.Image<Emgu.CV.Structure.Gray, byte>(64, 64);
+            image.Draw(new Rectangle(10, 10, 12, 12), new Emgu.CV.Structure.Gray(220), -1);
+            image.Draw(new Rectangle(38, 36, 12, 12), new Emgu.CV.Structure.Gray(220), -1);
+            Assert.True(DisplacementCalcs.FindCorners(image, new Rectangle(0, 0, 64, 64), out PointF[] corners, true));
+            Assert.Equal(new[] { "11,11", "20,11", "11,20", "20,20", "39,37", "48,37", "39,46", "48,46" },
+                corners.OrderBy(p => p.Y).ThenBy(p => p.X).Select(p => p.X + "," + p.Y));
+        }
+
+        [Fact]
         public async Task ShaftDisplacementOnAFrameRangeFollowsThoseFrames_AndARangePastTheLastFrameFails()
         {
             // A long dark line, sloping 1 px down every 10 px, still until frame 4, then moving down 1 px per frame.
