@@ -317,6 +317,7 @@ namespace SharedControls.Tests
                 ic.SharedSettings = new AppSettingsShared();
                 ic.SetImage(0, T0, Frame(0), W, H, enFrameOrientation.Normal);
                 AnnotationContainer ac = ic.AnnotationContainer;
+                Annotation.Preferences = ac.Preferences;   // an earlier test may have left the annotations another instance
                 foreach (string name in new[] { "Near", "Far" })
                     ac.AddDistMarker(new ManualDistanceMarker(new PointF(W / 2f, H / 2f), true) { DistanceName = name });
                 var grid = new QUAVIREX.Shared.Controls.ROIs.RoiArrayContainer(new Point(20, 20)) { Distance = new DistanceInfo("Far", 5, enDistanceUnits.Meters) };
