@@ -151,15 +151,23 @@ namespace RecordingViewer
             start.UseShellExecute = false;
             start.RedirectStandardOutput = true;
             string teststring = "";
-            using (Process process = Process.Start(start))
+            try
             {
-                using (StreamReader reader = process.StandardOutput)
+                using (Process process = Process.Start(start))
                 {
-                    // ReadToEnd blocks until the script closes its output, so the window is not
-                    // built until the script finishes.
-                    teststring = reader.ReadToEnd(); // Read output
-                    Console.Write(teststring);
+                    using (StreamReader reader = process.StandardOutput)
+                    {
+                        // ReadToEnd blocks until the script closes its output, so the window is not
+                        // built until the script finishes.
+                        teststring = reader.ReadToEnd(); // Read output
+                        Console.Write(teststring);
+                    }
                 }
+            }
+            catch (System.ComponentModel.Win32Exception ex)
+            {
+                // Without the interpreter the window still opens, with no shaft locations listed.
+                MessageBox.Show(ex.Message, "Speed Find");
             }
 
             // This needs _origImage and the coordinate text boxes, so it must come after

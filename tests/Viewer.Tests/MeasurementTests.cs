@@ -314,6 +314,44 @@ namespace Viewer.Tests
             Assert.InRange(xy[1], 28, 42);
         }
 
+        [Fact]
+        public void SpeedFindOpensWithoutItsInterpreter()
+        {
+            // One frame, so its export (whose TIFF encoder does not run under Mono) shows one message.
+            string path = Ui.Write(_dir, "one", W, H, 1, enImageFormat.EightBit);
+            var ifa = new ImageFileAccess(_logger);
+            Assert.Equal(0, ifa.OpenImageFile(path, out RecordingProperties rp));
+            // The setting goes into the loaded configuration (Mono's AppSettings are read-only copies of it).
+            object system = typeof(System.Configuration.ConfigurationManager).GetProperty("ConfigurationSystem", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            var settings = ((System.Configuration.Configuration)system.GetType().GetProperty("Configuration", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(system)).AppSettings.Settings;
+            settings.Add("PythonExe", Path.Combine(_dir, "python3"));
+            // That message may show on a worker of the export's Parallel.ForEach while the UI thread waits
+            // there, so it is answered on its own thread.
+            var exported = new System.Threading.ManualResetEventSlim();
+            new System.Threading.Thread(() =>
+            {
+                while (!exported.Wait(100))
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f.Visible && (f.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(f) as string)?.StartsWith("error converting file") == true).ToList())
+                        f.BeginInvoke(new Action(() => f.DialogResult = DialogResult.OK));
+            }) { IsBackground = true }.Start();
+            try
+            {
+                // The script's interpreter is missing: the window still opens, with no found locations.
+                var texts = Ui.Run(() =>
+                {
+                    using (var dlg = new SpeedFind(ifa, rp, path))
+                        Assert.Empty(Ui.Ctl<ListBox>(dlg, "listBoxCoords").Items);
+                });
+                Assert.Contains(texts, t => t.Contains("python3"));
+            }
+            finally
+            {
+                exported.Set();
+                settings.Remove("PythonExe");
+                ifa.CloseImageFile();
+            }
+        }
+
         /// <summary>
         /// A bright disc (radius 30) turning at rpm, a dark marker near its rim, at 100 fps: the picture repeats
         /// exactly at each turn (6000 frames a minute), and the 16 frames hold whole turns.
